@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using System.Runtime.Serialization;
+using System.Device.Location;
+
+using Forms = System.Windows.Forms;
+
+using System.Security;
+
+using Synotec.Common.Utils;
+
+namespace Synotec.Common
+{
+    /// <summary>
+    /// Header is an int, as in RowFormula.Header, so a sort refers to a column by number rather
+    /// than by name.
+    /// </summary>
+    public class RowSortOrder
+    {
+        public RowSortType Type { get; set; }
+        public int Header { get; set; }
+    }
+
+    public static class RowFilterType
+    {
+        /// <summary>
+        /// Each code must stay unique because the static constructor adds every one as a key of
+        /// DisplayNames with Add. A duplicate would throw there and make the type fail to
+        /// initialize on first use.
+        /// </summary>
+        public const string EQUALS = "eq";
+        public const string NOT_EQUALS = "ne";
+        public const string LESS_THAN = "lt";
+        public const string LESS_THEN_EQUAL = "lte";
+        public const string GREATER_THAN = "gt";
+        public const string GREATER_THAN_EQUAL = "gte";
+        public const string CONTAINS = "cn";
+        public const string NOT_CONTAINS = "ncn";
+        public const string IN = "in";
+        public const string NOT_IN = "nin";
+        public const string STARTS_WITH = "sw";
+        public const string REGEX = "re";
+
+        /// <summary>
+        /// Keyed by the filter codes above and filled once by the static constructor. The setter is
+        /// private, so the dictionary instance itself is never replaced.
+        /// </summary>
+        public static Dictionary<string, string> DisplayNames { get; private set; }
+
+        static RowFilterType()
+        {
+            DisplayNames = new Dictionary<string, string>();
+            DisplayNames.Add(EQUALS, "Row Filter Type.Equals");
+            DisplayNames.Add(NOT_EQUALS, "Row Filter Type.Does not Equal");
+            DisplayNames.Add(LESS_THAN, "Row Filter Type.Less Than");
+            DisplayNames.Add(LESS_THEN_EQUAL, "Row Filter Type.Less or Equal");
+            DisplayNames.Add(GREATER_THAN, "Row Filter Type.Greater Than");
+            DisplayNames.Add(GREATER_THAN_EQUAL, "Row Filter Type.Greater or Equal");
+            DisplayNames.Add(CONTAINS, "Row Filter Type.Contains");
+            DisplayNames.Add(NOT_CONTAINS, "Row Filter Type.Does not Contain");
+            DisplayNames.Add(IN, "Row Filter Type.In");
+            DisplayNames.Add(NOT_IN, "Row Filter Type.Not In");
+            DisplayNames.Add(STARTS_WITH, "Row Filter Type.Starts With");
+            DisplayNames.Add(REGEX, "Row Filter Type.Regular Expression");
+        }
+    }
+
+    //RowFormula
+    public class RowFormula : FormulaExpr
+    {
+        public int Header { get; set; }
+        public ItemDataType HeaderType { get; set; }
+        public string FilterType { get; set; }
+        public string DataName { get; set; }
+        public string DataValue { get; set; }
+        public string PrevDataValue { get; set; }
+        public bool InUse { get; set; }
+        public string HeaderName { get; set; }
+        public List<string> DataValues { get; set; }
+
+        public RowFormula()
+            : base()
+        {
+        }
+
+        public RowFormula(string formula, FormulaPlaceholderType fpType, List<HeaderConfig> headers = null)
+            : base(formula, fpType, headers)
+        {
+
+        }
+
+        public override void Prepare()
+        {
+
+        }
+
+        public bool IsTrue(RowData item, List<HeaderConfig> headers, string dateFormat = null)
+        {
+             return true;
+        }
+
+        private bool StringFormulaComparer(string a, string b)
+        {
+            return true;
+        }
+
+        public bool IsTrueForFormula(RowData row, List<HeaderConfig> headers, string dateFormat = null)
+        {
+            return true;
+        }
+
+        public string GetColourForRow(RowData item, int headerIdx, string defaultColor, List<HeaderConfig> headers)
+        {
+            return null;
+        }
+
+    }
+
+    /// <summary>
+    /// Serialized as a Rows element holding Row elements, with no XML namespace. Changing Name,
+    /// ItemName or Namespace changes the element names on the wire.
+    /// </summary>
+    [CollectionDataContract(Name = "Rows", ItemName = "Row", Namespace = "")]
+    public class Rows : List<Row>
+    {
+    }
+
+    /// <summary>
+    /// Each cell is written as a Val element, in list order.
+    /// </summary>
+    [CollectionDataContract(Name = "Row", ItemName = "Val", Namespace = "")]
+    public class Row : List<string>
+    {
+    }
+
+    public static class AppDataSource
+    {
+        /// <summary>
+        /// Guid.Parse runs once when the type is first initialized, so a malformed literal would
+        /// throw at that point rather than at a call site.
+        /// </summary>
+        public static readonly Guid ENTRY_DRAFTS = Guid.Parse("fbf38d8c-273b-42b4-8487-d1615afdcd87");
+        public static readonly Guid ENTRY_HISTORY = Guid.Parse("47785784-a5bc-4b09-ab05-c26b8fabe85f");
+        public static readonly Guid TASKS_OPEN = Guid.Parse("1ebdb572-0a9b-4a07-811b-06c79e2c9ef9");
+
+        /// <summary>
+        /// These external ids pair with the Guids above in the same order (drafts, history, open
+        /// tasks). IsAppType and InitFor* each come in a Guid form and a string form.
+        /// </summary>
+        public static readonly string ENTRY_DRAFTS_EXID = "databaseData1";
+        public static readonly string ENTRY_HISTORY_EXID = "databaseData2";
+        public static readonly string TASKS_OPEN_EXID = "databaseData3";
+
+        public static bool IsAppType(Guid id)
+        {
+            return true;
+        }
+
+        public static void InitForId(IDataSource ds, Guid id)
+        {
+
+        }
+
+        public static bool IsAppType(string externalId)
+        {
+            return true;
+        }
+
+        public static void InitForExternalId(IDataSource ds, string externalId)
+        {
+
+        }
+
+        private static void InitEntryDraftsDataSource(IDataSource ds)
+        {
+
+        }
+
+        private static void InitEntryHistoryDataSource(IDataSource ds)
+        {
+
+        }
+
+        private static void InitOpenTasksDataSource(IDataSource ds)
+        {
+
+        }
+    }
+
+}

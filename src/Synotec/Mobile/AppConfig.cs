@@ -1,0 +1,150 @@
+using Synotec.Mobile.Abstraction;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Utils;
+using TinyIoC;
+using TinyMessenger;
+
+namespace Synotec.Mobile
+{
+    /// <summary>
+    /// Process-wide holder: every screen and service reads and shares the same static values.
+    /// </summary>
+    public static class AppConfig
+    {
+        public static readonly string AppVersion;
+        /// <summary>
+        /// These are const, so their values are copied into calling assemblies when those
+        /// assemblies are compiled. Changing them means rebuilding every project that uses them.
+        /// </summary>
+        public const string AppCode = "dratarensolutions";
+        public const string AppName = "Drataren";
+        public const string FCMSenderID = "YOUR_FCM_SENDER_ID";
+
+        /// <summary>
+        /// Private backing state. Code outside this class can reach it only through the properties
+        /// and methods below.
+        /// </summary>
+        private static AppSettings _settings;
+        private static CryptoHelper _crypto;
+        private static AppRecorder _recorder;
+        private static FileSystemBase _fileSystem;
+        private static string _language;
+        private static bool _useEncryption;
+        private static AppUser _user;
+        private static Provider _provider;
+        private static GlobalValues _globalValues;
+
+        /// <summary>
+        /// NoInlining stops the JIT from folding these members into their callers, so each one
+        /// keeps its own frame in stack traces.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void Initialise() { }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void InitialiseServices() { }
+
+        /// <summary>
+        /// Get-only auto properties can be assigned only during type initialisation. Outside this
+        /// class they are read-only for the life of the process.
+        /// </summary>
+        public static bool IsEmpty { get; } = true;
+        /// <summary>
+        /// The private setter means only AppConfig can replace Settings.
+        /// </summary>
+        public static AppSettings Settings { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppSettings); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        /// <summary>
+        /// Public setter: any caller may replace the shared crypto helper, and every later reader
+        /// sees the new instance.
+        /// </summary>
+        public static CryptoHelper Crypto { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(CryptoHelper); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
+        /// <summary>
+        /// The container, hub, logger and services below are get-only, so callers cannot swap them
+        /// at runtime.
+        /// </summary>
+        public static TinyIoCContainer IoC { get; } = null;
+        public static ITinyMessengerHub MessengerHub { get; } = null;
+        public static LoggerBase Logger { get; } = null;
+        /// <summary>
+        /// Public setter: any caller may replace the shared recorder.
+        /// </summary>
+        public static AppRecorder Recorder { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppRecorder); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
+        public static DeviceBase DeviceInfo { get; } = null;
+        public static GeoBase Geo { get; } = null;
+        public static UploadServiceBase UploadService { get; } = null;
+        public static DownloadServiceBase DownloadService { get; } = null;
+        public static string FullAppVersion { get; } = null;
+        public static FileSystemBase FileSystem { get; } = null;
+        public static string ProvidersPath { get; } = null;
+        public static string ScreensPath { get; } = null;
+        public static string TasksPath { get; } = null;
+        public static string DataSourcesPath { get; } = null;
+        public static string FormEntriesPath { get; } = null;
+        public static string DocsPath { get; } = null;
+        public static string FilesPath { get; } = null;
+        public static string IconsPath { get; } = null;
+        public static string TempImageCapturePath { get; } = null;
+        public static string TempFileCapturePath { get; } = null;
+        public static NavigationBase Navigation { get; } = null;
+        public static StylesBase Styles { get; } = null;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string GetProdAPIUrl() { return default(string); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string GetTestAPIUrl() { return default(string); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string AddAPIToUrl(string providerUrl) { return default(string); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string StripAPIFromUrl(string providerUrl) { return default(string); }
+      
+        /// <summary>
+        /// The private setter means outside code cannot change Language directly.
+        /// </summary>
+        public static string Language { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        /// <summary>
+        /// Public setter: any caller may change this flag for the whole process.
+        /// </summary>
+        public static bool UseEncryption { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return true; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
+
+        /// <summary>
+        /// The private setter means outside code changes the current user through SetUser, not by
+        /// assigning User.
+        /// </summary>
+        public static AppUser User { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppUser); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void SetUser(AppUser user) { }
+
+        /// <summary>
+        /// The private setter means outside code refreshes the provider through ReloadProvider, not
+        /// by assigning Provider.
+        /// </summary>
+        public static Provider Provider { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(Provider); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void ReloadProvider() { }
+
+        /// <summary>
+        /// The private setter means only AppConfig can replace GlobalValues.
+        /// </summary>
+        public static GlobalValues GlobalValues { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(GlobalValues); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+
+        /// <summary>
+        /// The theme colours have no setter, so screens can read them but never change them.
+        /// </summary>
+        public static string CurrentIconColor { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentTitleColor1 { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentTitleColor2 { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentTitleColor3 { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentTitleTextColor { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentBackgroundColor1 { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+        public static string CurrentBackgroundColor2 { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } }
+
+        public static System.Text.Encoding ServerTextFileEncoding { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(System.Text.Encoding); } }
+
+        public static bool ShowScrollbarsDefault { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return true; } }
+    }
+}

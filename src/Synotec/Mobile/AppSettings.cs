@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+using Synotec.Common;
+using Synotec.Mobile.Workers;
+using Newtonsoft.Json;
+
+namespace Synotec.Mobile
+{
+	public class AppSettings
+	{
+		public string CurrentTranslation
+		{
+			get => _currentTranslation;
+			set => _currentTranslation = value;
+		}
+
+		public bool DemoEnabled
+		{
+			get => _demoEnabled;
+			set => _demoEnabled = value;
+		}
+
+		public bool ForgotPasswordEnabled
+		{
+			get => _forgotPasswordEnabled;
+			set => _forgotPasswordEnabled = value;
+		}
+
+		public string TranslationETag
+		{
+			get => _translationETag;
+			set => _translationETag = value;
+		}
+		
+		public string ApiServiceUrl
+		{
+			get => _apiServiceUrl;
+			set => _apiServiceUrl = value;
+		}
+
+		/// <summary>
+		/// Null when absent from the file or on a fresh instance; FormAnswer reads TileUrl from it
+		/// without a check.
+		/// </summary>
+		public MappingSettings MapSettings
+		{
+			get { return _mapSettings; }
+			set { _mapSettings = value; }
+		}
+
+		private static string FileName => ThisApp.Info.CodeName + "_settings.txt";
+
+		public static AppSettings GetInstance()
+		{
+			// Save takes the same lock, so a read never sees a file that is only partly written.
+			lock (ThisApp.SettingsSaveLock) {
+				var filePath = Path.Combine(AppConfig.FileSystem.AppRoot, FileName);
+
+				try {
+					if (File.Exists(filePath))
+						using (var reader = new StreamReader(filePath))
+							return JsonConvert.DeserializeObject<AppSettings>(reader.ReadToEnd()) ?? new AppSettings();
+					return new AppSettings();
+				}
+				catch (Exception ex) {
+					Log.Exception("Error Reading App Settings", ex);
+					// Read and parse errors are logged and rethrown; a corrupt file raises an
+					// exception rather than falling back to defaults.
+					throw;
+				}
+			}
+		}
+
+		public void Save()
+		{
+			lock (ThisApp.SettingsSaveLock) {
+				var filePath = Path.Combine(AppConfig.FileSystem.AppRoot, FileName);
+
+				// Overwrites the whole file as UTF-16; StreamReader in GetInstance detects the
+				// byte order mark when reading it back.
+				using (var writer = new StreamWriter(filePath, false, Encoding.Unicode))
+					writer.Write(JsonConvert.SerializeObject(this));
+			}
+		}
+
+		private string _currentTranslation;
+		private bool _demoEnabled;
+		private bool _forgotPasswordEnabled;
+		private string _translationETag;
+		private string _apiServiceUrl;
+		private MappingSettings _mapSettings;
+	}
+
+	public class MappingSettings
+	{
+		public string TileProvider
+		{
+			get { return _tileProvider; }
+			set { _tileProvider = value; }
+		}
+
+		public string TileUrl
+		{
+			get { return _tileUrl; }
+			set { _tileUrl = value; }
+		}
+
+		public string TileAttribution
+		{
+			get { return _tileAttribution; }
+			set { _tileAttribution = value; }
+		}
+
+		private string _tileProvider;
+		private string _tileUrl;
+		private string _tileAttribution;
+	}
+}

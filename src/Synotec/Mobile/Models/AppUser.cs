@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile.Utils;
+using LiteDB;
+using ServiceStack.Text;
+
+namespace Synotec.Mobile.Models
+{
+    /// <summary>
+    /// Signed-in user record stored in both LiteDB and SQLite. Members marked Ignore or BsonIgnore
+    /// live only in memory and are not saved to that store.
+    /// </summary>
+    public class AppUser : ModelBase
+    {
+        private int _id;
+        private string _firstName;
+        private string _lastName;
+        private string _emailAddress;
+        private string _configJsv;
+        private AppUserConfig _config;
+        private DateTime _creationDate;
+        private string _deviceIdSecure;
+        private string _pnsIdSecure;
+        private string _fileKey;
+        private string _userExternalIdSecure;
+        private int _fontSizePref;
+        private Guid _startScreenKey;
+        private DateTime _lastContentCheck;
+        private DateTime _lastTaskCheck;
+        private DateTime _lastNoticeCheck;
+        private List<PushMessageDto> _noticeLog;
+        private DateTime _lastPasswordChange;
+        private bool _rememberAnswers;
+        private bool _requiresWebLogin;
+        private int _logLevel;
+        private string _lastDumpRequest;
+        private string _metaDataJsv;
+        private string _userGroupsJsv;
+        private bool _isDemoUser;
+        private string _screenIdsJsv;
+        private string _docIdsJsv;
+        private LoginAuthMethod _authMethod;
+        private int _providerId;
+        private string _providerName;
+        private string _password;
+        private string _confirmPassword;
+        private string _fileKeyPlain;
+        private Guid _deviceIdPlain;
+        private string _pnsIdPlain;
+        private string _userExternalIdPlain;
+        private DateTime _lastPnsCheck;
+        private List<KeyValue> _metaData;
+        private List<KeyValue> _userGroups;
+        private List<Guid> _screenIds;
+        private List<Guid> _docIds;
+        private string _userIdSecure;
+        private bool? _showScrollbars;
+
+        public AppUser()
+        {
+            StartScreenKey = Guid.Empty;
+        }
+
+        #region Properties
+
+        /// <summary>
+        /// LiteDB document key.
+        /// </summary>
+        [BsonId]
+        public int Id
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
+
+        public string FirstName
+        {
+            get { return _firstName; }
+            set { _firstName = value; }
+        }
+
+        public string LastName
+        {
+            get { return _lastName; }
+            set { _lastName = value; }
+        }
+
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { _emailAddress = value; }
+        }
+
+        public string ConfigJsv
+        {
+            get { return _configJsv; }
+            set
+            {
+                // The cached Config is dropped after the new text is stored, so the next Config
+                // read parses this value. Without the reset, Config would keep returning the
+                // object parsed from the old text.
+                _configJsv = value;
+                _config = null;
+            }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public AppUserConfig Config
+        {
+            // Parsed on first read and cached until ConfigJsv is set again. A null ConfigJsv gives
+            // a default AppUserConfig, which is cached but not written back to ConfigJsv.
+            get
+            {
+                if (_config == null)
+                {
+                    if (_configJsv != null)
+                    {
+                        _config = _configJsv.FromJsv<AppUserConfig>();
+                        // A parse failure raises the error and returns null without caching. Every
+                        // later read parses again and raises the error again until ConfigJsv
+                        // changes.
+                        if (_config == null)
+                        {
+                            RaiseOnError("ErrApp: Could not load user configuration.");
+                            return null;
+                        }
+                    }
+                    else
+                    {
+                        _config = new AppUserConfig();
+                    }
+                }
+                return _config;
+            }
+        }
+
+        public DateTime CreationDate
+        {
+            get { return _creationDate; }
+            set { _creationDate = value; }
+        }
+
+        public string DeviceIdSecure { get { return _deviceIdSecure; } set { _deviceIdSecure = value; } }
+
+        public string PnsIdSecure { get { return _pnsIdSecure; } set { _pnsIdSecure = value; } }
+
+        public string FileKey { get { return _fileKey; } set { _fileKey = value; } }
+
+        public string UserExternalIdSecure { get { return _userExternalIdSecure; } set { _userExternalIdSecure = value; } }
+
+        public int FontSizePref { get { return _fontSizePref; } set { _fontSizePref = value; } }
+
+        public Guid StartScreenKey { get { return _startScreenKey; } set { _startScreenKey = value; } }
+
+        public DateTime LastContentCheck { get { return _lastContentCheck; } set { _lastContentCheck = value; } }
+
+        public DateTime LastTaskCheck { get { return _lastTaskCheck; } set { _lastTaskCheck = value; } }
+
+        public DateTime LastNoticeCheck { get { return _lastNoticeCheck; } set { _lastNoticeCheck = value; } }
+
+        public List<PushMessageDto> NoticeLog { get { return _noticeLog; } set { _noticeLog = value; } }
+
+        public DateTime LastPasswordChange { get { return _lastPasswordChange; } set { _lastPasswordChange = value; } }
+
+        public bool RememberAnswers { get { return _rememberAnswers; } set { _rememberAnswers = value; } }
+        public bool RequiresWebLogin { get { return _requiresWebLogin; } set { _requiresWebLogin = value; } }
+
+        public int LogLevel { get { return _logLevel; } set { _logLevel = value; } }
+
+        public string LastDumpRequest { get { return _lastDumpRequest; } set { _lastDumpRequest = value; } }
+
+        public string MetaDataJsv { get { return _metaDataJsv; } set { _metaDataJsv = value; } }
+
+        public string UserGroupsJsv { get { return _userGroupsJsv; } set { _userGroupsJsv = value; } }
+
+        public bool IsDemoUser { get { return _isDemoUser; } set { _isDemoUser = value; } }
+
+        public string ScreenIdsJsv { get { return _screenIdsJsv; } set { _screenIdsJsv = value; } }
+
+        public string DocIdsJsv { get { return _docIdsJsv; } set { _docIdsJsv = value; } }
+
+        public LoginAuthMethod AuthMethod { get { return _authMethod; } set { _authMethod = value; } }
+
+        public int ProviderId { get { return _providerId; } set { _providerId = value; } }
+
+        public string ProviderName { get { return _providerName; } set { _providerName = value; } }
+
+        /// <summary>
+        /// Password, the plain ids and the parsed lists are never persisted. Only the string
+        /// fields, such as the ...Secure ones and the Jsv texts, reach storage.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public string Password
+        {
+            get { return _password; }
+            set { _password = value; }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public string ConfirmPassword
+        {
+            get { return _confirmPassword; }
+            set { _confirmPassword = value; }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public string FileKeyPlain
+        {
+            get { return _fileKeyPlain; }
+            set { _fileKeyPlain = value; }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public Guid DeviceIdPlain
+        {
+            get { return _deviceIdPlain; }
+            set { _deviceIdPlain = value; }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public string PnsIdPlain
+        {
+            get { return _pnsIdPlain; }
+            set { _pnsIdPlain = value; }
+        }
+
+        [SQLite.Ignore, BsonIgnore]
+        public string UserExternalIdPlain
+        {
+            get { return _userExternalIdPlain; }
+            set { _userExternalIdPlain = value; }
+        }
+
+        /// <summary>
+        /// Not persisted, so it resets to DateTime.MinValue on every load.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public DateTime LastPnsCheck
+        {
+            get { return _lastPnsCheck; }
+            set { _lastPnsCheck = value; }
+        }
+
+        /// <summary>
+        /// Returns null, not an empty list, when MetaDataJsv is null or empty. The list is parsed
+        /// once and cached. Setting MetaDataJsv afterwards does not clear the cache, so the old
+        /// list stays.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public List<KeyValue> MetaData
+        {
+            get
+            {
+                if (_metaData == null && !string.IsNullOrEmpty(MetaDataJsv))
+                {
+                    _metaData = MetaDataJsv.FromJsv<List<KeyValue>>();
+                }
+                return _metaData;
+            }
+        }
+
+        /// <summary>
+        /// Same rules as MetaData: null when UserGroupsJsv is null or empty, cached after the first
+        /// parse, and not refreshed when UserGroupsJsv changes.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public List<KeyValue> UserGroups
+        {
+            get
+            {
+                if (_userGroups == null && !string.IsNullOrEmpty(UserGroupsJsv))
+                {
+                    _userGroups = UserGroupsJsv.FromJsv<List<KeyValue>>();
+                }
+                return _userGroups;
+            }
+        }
+
+        /// <summary>
+        /// Kept only in memory. ScreenIdsJsv is not parsed into this list here.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public List<Guid> ScreenIds { get { return _screenIds; } set { _screenIds = value; } }
+
+        /// <summary>
+        /// Kept only in memory. DocIdsJsv is not parsed into this list here.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public List<Guid> DocIds { get { return _docIds; } set { _docIds = value; } }
+
+        /// <summary>
+        /// Only BsonIgnore is set, so SQLite keeps this column but the LiteDB document does not.
+        /// </summary>
+        [BsonIgnore]
+        public string UserIdSecure { get { return _userIdSecure; } set { _userIdSecure = value; } }
+
+        /// <summary>
+        /// Nullable, so a stored user can hold no value, which is distinct from false.
+        /// </summary>
+        public bool? ShowScrollbars { get { return _showScrollbars; } set { _showScrollbars = value; } }
+
+        #endregion
+
+        #region Public Methods
+
+        public bool ValidateEmail()
+        {
+            return true;
+        }
+
+        public bool Validate(bool validateAll)
+        {
+            return true;
+        }
+
+        public void Delete()
+        {
+        }
+
+        public void ApplyNewPassword(string newPassword)
+        {
+        }
+
+        public void SetPnsId(string registrationId)
+        {
+        }
+
+        public void SetUserExternalId(string externalId)
+        {
+        }
+
+        #endregion
+
+        #region Static Methods
+
+        public static List<AppUser> GetUsersInOrderOfLastSync(string email = null, string password = null, int providerId = 0)
+        {
+            return null;
+        }
+
+        public bool TryDecrypt(CryptoHelper crypto)
+        {
+            return true;
+        }
+
+        public static AppUser Get(string email)
+        {
+            return null;
+        }
+
+        public static int UserCount()
+        {
+            return 0;
+        }
+
+        public void FromLoginTx(LoginTxResponse resp)
+        {
+        }
+
+        public void FromUserTx(UserTx tx)
+        {
+        }
+
+        public void Initialise(string password)
+        {
+        }
+
+        public void Upsert()
+        {
+        }
+
+        #endregion
+    }
+}

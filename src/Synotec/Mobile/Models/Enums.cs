@@ -1,0 +1,26 @@
+namespace Synotec.Mobile.Models
+{
+    public enum DataSourceConnectorType
+    {
+        None,
+        HostedGet
+    }
+
+    public enum TransferStatus
+    {
+        Pending,
+        InProgress,
+        Complete,
+        Error
+    }
+
+    /// <summary>
+    /// Ordered by rising severity, so Error compares greater than Info.
+    /// </summary>
+    public enum ValidationLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

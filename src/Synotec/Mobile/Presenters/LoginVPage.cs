@@ -1,0 +1,23 @@
+using Synotec.Mobile.UI;
+namespace Synotec.Mobile.Presenters
+{
+	public class LoginVPage : VPage
+	{
+		#region Public Properties
+		public VImage LoginLogo { get; set; }
+		public VTextBox EmailBox { get; set; }
+		/// <summary>
+		/// Marked with IgnoreEvents, unlike the other controls; the presenter reads its Text
+		/// directly when it builds login requests.
+		/// </summary>
+		[IgnoreEvents]
+		public VPasswordBox PasswordBox { get; set; }
+		public VButton LoginBtn { get; set; }
+		public VButton UserBtn { get; set; }
+		public VButton DemoBtn { get; set; }
+		public VButton ForgotPasswordBtn { get; set; }
+		public VPicker Translations { get; set; }
+		public VPicker Contexts { get; set; }
+		#endregion
+	}
+}

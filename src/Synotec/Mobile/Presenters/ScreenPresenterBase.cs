@@ -1,0 +1,203 @@
+using System;
+using Xamarin.Forms;
+using Synotec.Mobile.UI;
+using Synotec.Mobile.Models;
+using Synotec.Common.ServiceModel.Screens;
+using Synotec.Common;
+using TinyMessenger;
+using System.Threading.Tasks;
+
+namespace Synotec.Mobile.Presenters
+{
+    public abstract class ScreenPresenterBase<M, V> : PagePresenterBase<M, V>, IScreenPresenter
+        where M : Screen, new()
+        where V : VPage
+    {
+        #region Members
+        protected ScreenDesignButton _navLeft0;
+        protected ScreenDesignButton _navRight0;
+        protected ScreenDesignButton _navRight1;
+
+        protected TorriTia.Core.Model.Condition.EvaluationContext _evalContext;
+
+        protected DateTime _lastRefresh;
+
+        protected abstract ScreenDesignControlBase GetNavBarDesign();
+
+
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Initialises the model.
+        /// </summary>
+        /// <param name="parameters">Parameters.</param>
+        protected override void InitialiseModel(object[] parameters)
+        {
+
+
+        }
+
+        /// <summary>
+        /// Reload the specified screen
+        /// This method can only be called from a background thread
+        /// </summary>
+        /// <param name="callerIsBackground">This method is called from a background thread</param>
+        /// <param name="force">Force a reload</param>
+        /// <returns></returns>
+        public virtual bool Reload(bool callerIsBackground, bool force)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Called when the view is resuming use
+        /// </summary>
+        public override void OnResume()
+        {
+            base.OnResume();
+
+        }
+
+        #region Nav Bar
+        protected override void SetNavBar()
+        {
+            
+        }
+
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// The key for this screen
+        /// </summary>
+        public Guid ScreenKey
+        {
+            get
+            {
+                return Model.Key;
+            }
+        }
+
+        /// <summary>
+        /// Is this the starting screen in the users app
+        /// </summary>
+        public bool IsStartScreen
+        {
+            get
+            {
+                // This is true only when the active user's configured start screen key equals this
+                // screen's model key.
+                return ActiveUser.StartScreen == Model.Key;
+            }
+        }
+
+        /// <summary>
+        /// Controls whether the title logo or screen title is displayed
+        /// </summary>
+        public virtual bool TitleLogoEnabled
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// nav bar buttons pages
+        /// </summary>
+        /// <param name="btnIndex"></param>
+        protected override void NavBtnTapped(int btnIndex)
+        {
+            // The button lookup and the interaction run on a background task, so the tap handler
+            // returns immediately.
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                ScreenDesignButton btn = null;
+
+                // Index 0 is the left button, and 1 and 2 are the right buttons. Any other index
+                // leaves btn null, and RunInteraction reads btn.ButtonText without a null check.
+                switch (btnIndex)
+                {
+                    case 0:
+                        btn = _navLeft0;
+                        break;
+                    case 1:
+                        btn = _navRight0;
+                        break;
+                    case 2:
+                        btn = _navRight1;
+                        break;
+                }
+
+
+                RunInteraction(btn);
+                
+            });
+        }
+
+        protected void RunInteraction(ScreenDesignButton btn, Action<string> result = null)
+        {
+
+            // A button with empty text, or with the DesignNoneText placeholder, counts as unset
+            // and does nothing.
+            if (String.IsNullOrEmpty(btn.ButtonText) || btn.ButtonText == DesignNoneText)
+                return;
+
+            // The interaction depends on both the button's action and the active user. A null
+            // Model or no matching interaction ends the call silently.
+            var interaction = Model?.GetInteractionForAction(btn.Action, ActiveUser.Key);
+
+            if (interaction == null)
+                return;
+
+            // The button text is passed as both the value and the title of the interaction.
+            RunInteraction(interaction, btn.ButtonText, btn.ButtonText, result);
+        }
+
+        protected void RunInteraction(ScreenDesignInteraction interaction, string value, string title, Action<string> result = null)
+        {
+           
+        }
+
+        /// <summary>
+        /// Prepares the interaction.
+        /// </summary>
+        /// <param name="interaction">Interaction.</param>
+        /// <param name="value">Value.</param>
+        protected virtual ScreenDesignInteraction PrepareInteraction(ScreenDesignInteraction interaction, string value)
+        {
+
+            return null;
+        }
+
+        protected virtual bool EvalBoolean(string formula)
+        {
+            bool result = false;
+
+
+            return result;
+        }
+
+        protected bool CanDisplayButton(ScreenDesignButton btn)
+        {
+
+
+            return true;
+        }
+
+        void WriteMessage(string message)
+        {
+
+        }
+        #endregion
+
+
+
+
+
+    }
+
+}

@@ -1,0 +1,213 @@
+using Synotec.Mobile.UI.Objects;
+using Synotec.Win.UI.Controls;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Synotec.Mobile.UI
+{
+    /// <summary>
+    /// Navigation bar layout with a title label, a title image and up to four buttons.
+    /// </summary>
+    public class VNavBar : VLayout
+    {
+        ShellWindow _shell = null;
+
+        VLabel lbTitle = null;
+
+        VImage imgTitle = null;
+
+        VButton btnBack = null;
+
+        VButton btnLeft1 = null;
+
+        VButton btnRight1 = null;
+
+        VButton btnRight2 = null;
+
+        string[] _vBgColors = null;
+
+        Func<string[]> _vBgColorsFn = null;
+
+
+
+        /// <summary>
+        /// <para>
+        /// Attaches to Winui PrimaryArea object...
+        /// </para>
+        /// </summary>
+        /// <param name="shell">
+        /// <para>
+        /// A Controls.ShellWindow 
+        /// object...
+        /// </para>
+        /// </param>
+        public void Attach(ShellWindow shell)
+        {
+            _shell = shell;
+
+            // Every Attach replaces IconBg with a new VView.
+            IconBg = new VView()
+            {
+                BgColor = "#00FF00",
+            };
+        }
+
+
+
+        public override bool UpdateUI()
+        {
+            // Requires Title, TitleImage and the native element to be set, because each is
+            // dereferenced below without a null check. The base update runs first.
+            base.UpdateUI();
+
+            Title.BgColor = BgColor;
+            TitleImage.BgColor = BgColor;
+
+            // Visible consults VisibleFn, so a bound function can hide the bar on each update.
+            if (Visible == false)
+                _element.Visibility = System.Windows.Visibility.Collapsed;
+            else
+                _element.Visibility = System.Windows.Visibility.Visible;
+
+            UpdateBg();
+
+            return true;
+        }
+
+        private void UpdateBg()
+        {
+            MainArea.BgColor = BgColor;
+        }
+
+        public void DetachBtns()
+        {
+            // Only btnBack is checked by the caller, so all four buttons must be set before this
+            // runs.
+            btnBack.Detach();
+            btnLeft1.Detach();
+            btnRight1.Detach();
+            btnRight2.Detach();
+        }
+
+        public override void Detach()
+        {
+            // Title and TitleImage must be non-null here, since both are detached unconditionally.
+            lbTitle.Detach();
+            imgTitle.Detach();
+
+            //if NavBar has been already attached to
+            //a native object, and it is then detached...
+            if (btnBack != null && _element != null)
+                DetachBtns();
+
+            // Runs last so that _element is still set when the button check above runs.
+            base.Detach();
+        }
+
+
+
+        public VLabel Title
+        {
+            get
+            {
+                return lbTitle;
+            }
+            set
+            {
+                lbTitle = value;
+            }
+        }
+
+        public VImage TitleImage
+        {
+            get
+            {
+                return imgTitle;
+            }
+            set
+            {
+                imgTitle = value;
+            }
+        }
+
+        public VButton BackBtn
+        {
+            get
+            {
+                return btnBack;
+            }
+            set
+            {
+                btnBack = value;
+            }
+        }
+
+        /// <summary>
+        /// Public names count from 0 while the fields count from 1: LeftBtn0 is btnLeft1, RightBtn0
+        /// is btnRight1 and RightBtn1 is btnRight2.
+        /// </summary>
+        public VButton LeftBtn0
+        {
+            get
+            {
+                return btnLeft1;
+            }
+            set
+            {
+                btnLeft1 = value;
+            }
+        }
+
+        public VButton RightBtn0
+        {
+            get
+            {
+                return btnRight1;
+            }
+            set
+            {
+                btnRight1 = value;
+            }
+        }
+
+        public VButton RightBtn1
+        {
+            get
+            {
+                return btnRight2;
+            }
+            set
+            {
+                btnRight2 = value;
+            }
+        }
+
+        public string[] BgColors
+        {
+            get
+            {
+                if (BgColorsFn != null)
+                    return BgColorsFn();
+
+                return _vBgColors;
+            }
+            set
+            {
+                _vBgColors = value;
+            }
+        }
+
+        public Func<string[]> BgColorsFn
+        {
+            get
+            {
+                return _vBgColorsFn;
+            }
+            set
+            {
+                _vBgColorsFn = value;
+            }
+        }
+    }
+}

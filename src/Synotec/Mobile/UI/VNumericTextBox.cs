@@ -1,0 +1,33 @@
+namespace Synotec.Mobile.UI
+{
+  using System.Runtime.CompilerServices;
+  using Synotec.Win;
+  using Synotec.Win.UI.Controls;
+
+  /// <summary>
+  /// Text box variant that adds MaxDecimalFragments. All native handling comes from VTextBox.
+  /// </summary>
+  public class VNumericTextBox : VTextBox
+  {
+    private int MaxDecimalFragments_;
+    public int MaxDecimalFragments
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return default(int);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public VNumericTextBox()
+    {
+    }
+
+  }
+
+}

@@ -1,0 +1,290 @@
+using Synotec.Mobile.UI.Objects;
+using Synotec.Win.Pages;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Synotec.Mobile.UI
+{
+    /// <summary>
+    /// Page-level element that owns the page's dialogs, loading indicator, toast and nav bar, and
+    /// forwards content changes to the page root.
+    /// </summary>
+    public abstract class VPage : VElement
+    {
+        private ShelledPageBase _shell = null;
+
+        private VDialogBox _Dialog = null;
+
+        /// <summary>
+        /// <para>
+        /// Gets the dialog used to
+        /// display alert dialog boxes
+        /// on this page...
+        /// </para>
+        /// </summary>
+        public VDialogBox Dialog
+        {
+            get
+            {
+                return _Dialog;
+            }
+
+            private set
+            {
+                _Dialog = value;
+            }
+        }
+
+
+
+        private VInputDialogBox _InputDialog = null;
+
+        /// <summary>
+        /// <para>
+        /// Gets the dialog used to
+        /// display the input dialog
+        /// box on this page...
+        /// </para>
+        /// </summary>
+        public VInputDialogBox InputDialog
+        {
+            get
+            {
+                return _InputDialog;
+            }
+
+            private set
+            {
+                _InputDialog = value;
+            }
+        }
+
+
+
+        private VLoadingIndicator _LoadingIndicator = null;
+
+        /// <summary>
+        /// <para>
+        /// Gets the loading indicator used
+        /// to display various loading states
+        /// on this page...
+        /// </para>
+        /// </summary>
+        public VLoadingIndicator LoadingIndicator
+        {
+            get
+            {
+                return _LoadingIndicator;
+            }
+
+            private set
+            {
+                _LoadingIndicator = value;
+            }
+        }
+
+
+
+        private VToast _Toast = null;
+
+        public VToast Toast
+        {
+            get
+            {
+                return _Toast;
+            }
+
+            private set
+            {
+                _Toast = value;
+            }
+        }
+
+
+
+        private VNavBar _NavBar = null;
+
+        /// <summary>
+        /// <para>
+        /// Gets or sets the navigation bar
+        /// on this page...
+        /// </para>
+        /// </summary>
+        public VNavBar NavBar
+        {
+            get
+            {
+                return _NavBar;
+            }
+            set
+            {
+                _NavBar = value;
+            }
+        }
+
+
+
+        /// <summary>
+        /// Stored only. Assigning a gradient raises no property notification.
+        /// </summary>
+        private List<VGradientPoint> _Bg = null;
+
+        /// <summary>
+        /// <para>
+        /// Gets or sets the page's linear gradient...
+        /// </para>
+        /// </summary>
+        public List<VGradientPoint> BgGradient
+        {
+            get
+            {
+                return _Bg;
+            }
+            set
+            {
+                _Bg = value;
+            }
+        }
+        
+        private VLayout _Content = null;
+
+        public VLayout Content
+        {
+            get
+            {
+                return _Content;
+            }
+
+            private set
+            {
+                _Content = value;
+            }
+        }
+
+        Action _ContentChanged = null;
+
+        public Action ContentChanged
+        {
+            get
+            {
+                return _ContentChanged;
+            }
+
+            set
+            {
+                _ContentChanged = value;
+            }
+        }
+
+        Action _AttachTabs = null;
+
+        public Action AttachTabs
+        {
+            get
+            {
+                return _AttachTabs;
+            }
+            set
+            {
+                _AttachTabs = value;
+            }
+        }
+
+
+
+        /// <summary>
+        /// <para>
+        /// Attaches this VPage
+        /// to a Pages.BasePage object...
+        /// </para>
+        /// </summary>
+        /// <param name="page">
+        /// <para>
+        /// A Pages.BasePage object which
+        /// this VPage will be bound to...
+        /// </para>
+        /// </param>
+        public void Attach(ShelledPageBase page)
+        {
+            //if page is null, just return...
+            if (page == null)
+                return;
+
+            //set internal page to passed-in page...
+            _shell = page;
+
+            //set VPage's 'PropertySet' hook to layout's
+            //'PropertySet' so that all property operations
+            //on pages are invoked automatically...
+            base.PropertySet = delegate (string propertyName, bool skipNativeSetProperty)
+            {
+                // The hook exists only after a non-null Attach. Property sets made before then do
+                // not go through it.
+                base.OnPropertySet(propertyName, skipNativeSetProperty);
+            };
+        }
+
+
+
+        protected override bool CallNative(object[] parameters, [CallerMemberName] string methodName = "")
+        {
+            // Returns false before Attach and after Detach, so calls are not handled in those
+            // states.
+            if (_shell == null)
+                return false;
+
+            //use Strategy pattern...binds all properties...
+            switch (methodName)
+            {
+                // Handled here without reaching the base. The parameters are ignored and a null
+                // handler is skipped.
+                case nameof(ContentChanged):
+                    ContentChanged?.Invoke(); //does nothing if no handler is set...
+                    return true;
+            }
+
+            //if here, then property has not been handled...
+            return base.CallNative(parameters, methodName);
+        }
+
+        public VPage()
+        {
+            // Each new VPage replaces the instances held in GC, so GC always refers to the most
+            // recently constructed page's indicator and toast.
+            GC.LoadingIndicator = new VLoadingIndicator();
+            LoadingIndicator = GC.LoadingIndicator;
+
+            GC.Toast = new VToast();
+            Toast = GC.Toast;
+        }
+
+        /// <summary>
+        /// <para>
+        /// Invoked by native bridge when new content is set...
+        /// </para>
+        /// </summary>
+        public virtual void OnContentChanged(VLayout newView, VTransitionAnimation animation)
+        {
+            // Navigation goes through the VPageRoot singleton rather than this page's shell, so it
+            // does not depend on this page being attached.
+            VPageRoot.Instance.NavigateToLayout(newView, animation);
+        }
+
+        /// <summary>
+        /// <para>
+        /// Detaches itself from the platform-specific UI element 
+        /// it's bound to by removing it altogether...
+        /// </para>
+        /// </summary>
+        public override void Detach()
+        {
+            //can't detach if shell is null...
+            if (this._shell == null)
+                return;
+
+            //to detach a page, just set its shell to null...
+            _shell = null;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+namespace Synotec.Mobile.UI
+{
+  using System.Runtime.CompilerServices;
+  using System.Windows;
+  using System.Windows.Ink;
+  using System.Windows.Media.Animation;
+  using System.Windows.Controls;
+  using Synotec.Win;
+  using Synotec.Win.UI.Controls;
+
+  /// <summary>
+  /// VTextBox variant drawn as a WPF PasswordBox. ToNative is hidden with new, so code holding a
+  /// VTextBox reference calls the base method instead.
+  /// </summary>
+  public class VPasswordBox : VTextBox
+  {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public new System.Windows.Controls.PasswordBox ToNative()
+    {
+      return default(System.Windows.Controls.PasswordBox);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void Attach(System.Windows.FrameworkElement
+    element)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnNativePasswordChanged(object sender, System.Windows.RoutedEventArgs
+    e)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void Detach()
+    {
+      base.Detach();
+    }
+
+    /// <summary>
+    /// Does not call the base method, so the base handling of Text, Lines and MaxLength never runs
+    /// for this box. It only checks attachment and the native box.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    protected override bool SetNativeProperty([CallerMemberName]
+    string
+    propertyName = "")
+    {
+      if (this.Attached == false)
+      {
+        return false;
+      }
+      System.Windows.Controls.PasswordBox
+      native = this.ToNative();
+      if (native == null)
+      {
+        return false;
+      }
+
+      return true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public VPasswordBox()
+    {
+    }
+
+  }
+
+}

@@ -1,0 +1,11 @@
+using Synotec.Common.Models;
+using Synotec.Mobile.Models;
+
+namespace Synotec.Mobile.Workers
+{
+    public class GlobalValBind
+    {
+        public string Key { get; set; }
+        public FormAnswer Answer { get; set; }
+    }
+}

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Synotec.Common;
+using Synotec.Common.ServiceModel;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile.Models;
+
+namespace Synotec.Mobile.Workers
+{
+    public static class TransferScheduler
+    {
+        /// <summary>
+        /// Schedules full scale update requests for all data sources.
+        /// </summary>
+        public static void AllDataSourceUpdates()
+        {
+            //User app only
+            HostedDataSources(priority: 1);
+        }
+
+        /// <summary>
+        /// Schedules a data source request only if the given data source is not already in the DB.
+        /// </summary>
+        /// <param name="dsid">Data source id</param>
+        /// <param name="priority">Priority of the request</param>
+        public static void DataSourceIfNotExists(Guid dsid, int priority)
+        {
+            if (DataSource.Get(dsid) == null)
+                Transfer.EnqueueIfNew(Transfer.CreateDataSourceRequest(dsid: dsid, priority: priority));
+        }
+
+        /// <summary>
+        /// Schedules a request for a list data sources that can be downloaded from Admin
+        /// </summary>
+        /// <param name="id">DataSource id to be updated. Null if all data sources is required</param>
+        public static void HostedDataSources(int priority, Guid? id = null, bool replaceAllRows = false)
+        {
+            Transfer.EnqueueIfNew(Transfer.CreateDataSourceRequest(priority: priority, id: id, replaceAllRows: replaceAllRows));
+        }
+
+        /// <summary>
+        /// Schedules a request for a list of form entries the whole organization uploaded
+        /// </summary>
+        public static void UserContentSearch(int priority)
+        {
+            Transfer.EnqueueIfNew(Transfer.CreateUserContentSearch(priority: priority));
+        }
+
+        /// <summary>
+        /// Schedules a request for a list of Tasks the user has uploaded
+        /// </summary>
+        public static void UserTaskSearch(int priority)
+        {
+            Transfer.EnqueueIfNew(Transfer.CreateUserTaskSearch(priority: priority));
+        }
+
+        /// <summary>
+        /// Schedules a form entry upload
+        /// </summary>
+        public static void EntryUpload(FormEntry entry)
+        {
+            // create transfer object
+            var transfer = Transfer.CreateFormEntryTransaction(entryId: entry.Id, priority: AppSettings.UploadPriority);
+            transfer.Attemp = AppSettings.MaxTransferRetryCount; // reset attemp count
+            Transfer.Enqueue(transfer);
+
+            //  Files
+            if (entry.Attachments.Any() || entry.Documents.Any())
+                TransferScheduler.EntryFileUpload(fileNames: entry.Attachments.Concat(entry.Documents.Values).ToList(), entryId: entry.Id, providerId: entry.ReceiveProvider, dataDirectory: entry.FormAppFile.DataDirectory, priority: AppSettings.UploadPriority);
+
+            if (TransferWorker.IsSilent && !TransferWorker.IsDisabled)
+                TransferWorker.StartSilent();
+        }
+
+        /// <summary>
+        /// Schedules a form entry file upload
+        /// </summary>
+        public static void EntryFileUpload(List<string> fileNames, Guid entryId, int providerId, string dataDirectory, int priority)
+        {
+            Transfer.Enqueue(Transfer.CreateFormEntryFileUpload(fileNames: fileNames, entryId: entryId, providerId: providerId, priority: priority, dataDirectory: dataDirectory, status: TransferStatus.Waiting));
+        }
+
+        /// <summary>
+        /// Schedules a form entry file download
+        /// </summary>
+        public static void FileDownload(string filePath, Guid relatedId, TransferType type, int priority)
+        {
+            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(dataDirectory: AppSettings.DataDirectory, filePath: filePath, relatedId: relatedId, priority: priority, transferType: type, status: TransferStatus.Waiting));
+        }
+
+        /// <summary>
+        /// Schedules a task update
+        /// </summary>
+        public static void TaskUpdate(Task task)
+        {
+            Transfer.Enqueue(Transfer.CreateTaskUpdateRequest(task: task));
+        }
+
+        /// <summary>
+        /// Gets the datasource from db. If it doesn't exist downloads 1 level depth (schema + data) from central server and saves to db. Returns the datasource
+        /// </summary>
+        /// <param name="datasourceId">id of datasource to be download unless it is in the db</param>
+        /// <returns>DataSource object</returns>
+        public static DataSource CheckAndDownloadDataSource(Guid datasourceId)
+        {
+            var ds = DataSource.Get(datasourceId);
+
+            // download if not in the database
+            if (ds == null)
+            {
+                var wh = new System.Threading.ManualResetEvent(false);
+                Exception exception = null;
+                var url = AppSettings.CentralServerUrl + ServiceClient.UrlTransferDSDownload.Replace("{id}", datasourceId.ToString()) + ServiceClient.GetServiceClientParams();
+                ServiceClient.Get<DataSourceTxResponse>(url, (r) =>
+                {
+                    if (r != null && r.Status == ServiceResponseStatus.Receiving)
+                    {
+                        ds = r.DataSource;
+                        ds.Rows = r.Rows;
+                        ds.Columns = r.Columns;
+
+                        // save into the database
+                        PersistenceProvider.AddOrUpdate(ds);
+                    }
+                    wh.Set();
+                }, out exception);
+
+                wh.WaitOne(60 * 60 * 1000, false);
+            }
+
+            return ds;
+        }
+
+        /// <summary>
+        /// Gets datasources from db. If data sources doesn't exists  downloads 1 level depth (schema + data)
+        /// </summary>
+        /// <param name="datasourceIds"></param>
+        /// <returns> datasources </returns>
+        public static Dictionary<string, IDataSource> CheckAndDownloadDataSources(List<Guid> datasourceIds)
+        {
+            var dataSourceDictionary = new Dictionary<string, IDataSource>();
+            try
+            {
+                if (datasourceIds != null)
+                {
+                    if (datasourceIds.Contains(Metadata.TablesDataSourceId))
+                        dataSourceDictionary.Add(Metadata.TablesDataSourceName, Metadata.TablesDataSource);
+                    if (datasourceIds.Contains(Metadata.ColumnsDataSourceId))
+                        dataSourceDictionary.Add(Metadata.ColumnsDataSourceName, Metadata.ColumnsDataSource);
+                    foreach (var datasourceId in datasourceIds)
+                        if (datasourceId != Metadata.TablesDataSourceId && datasourceId != Metadata.ColumnsDataSourceId)
+                        {
+                            var ds = DataSource.Get(datasourceId);
+                            if (ds != null)
+                                dataSourceDictionary.Add(ds.Name, ds);
+                        }
+
+                    datasourceIds.RemoveAll(id => dataSourceDictionary.GetKeyName(id) != string.Empty);
+                    var datasourceIdsString = string.Join(",", datasourceIds);
+                    Transfer.EnqueueIfNew(new Transfer()
+                    {
+                        Id = Guid.NewGuid(),
+                        Priority = 1,
+                        Url = $"{AppSettings.CentralServerUrl}{ServiceClient.UrlTransferDSBatchDownload}{ServiceClient.GetServiceClientParams()}&ids={datasourceIdsString}",
+                        ReqType = ServiceClient.ReqType.Get,
+                        TransferType = TransferType.DataSources
+                    });
+                    TransferWorker.Start(() =>
+                    {
+                        if (TransferWorker.ErrorMessage != null)
+                            throw new QuitTransfersException(false);
+                        datasourceIds.ForEach((id) =>
+                        {
+                            var ds = CheckAndDownloadDataSource(id);
+                            if (ds != null)
+                                dataSourceDictionary.Add(ds.Name, ds);
+                        });
+                    }, 1, true);
+                }
+            }
+            catch (QuitTransfersException)
+            {
+                throw;
+            }
+
+            return dataSourceDictionary;
+        }
+    }
+}

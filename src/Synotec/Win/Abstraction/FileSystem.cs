@@ -1,0 +1,19 @@
+using System.Reflection;
+using Synotec.Mobile.Abstraction;
+using Synotec.Common;
+using System.IO;
+using System.IO.IsolatedStorage;
+
+namespace Synotec.Win.Abstraction
+{
+    public class FileSystem : FileSystemBase
+    {
+        public static string BinPath;
+
+        static FileSystem()
+        {
+            // Set once, before first use of the class: the folder containing this assembly.
+            BinPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+        }
+    }
+}

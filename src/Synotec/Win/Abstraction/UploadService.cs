@@ -1,0 +1,17 @@
+using Synotec.Common;
+using System.Threading;
+
+namespace Synotec.Win.Abstraction
+{
+    public class UploadService : UploadServiceBase
+    {
+        protected override void OnRun()
+        {
+            // Runs the worker on a pool thread so OnRun returns immediately.
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                ThreadPoolRunWorker(CancellationTokenSource.Token);
+            });
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Synotec.Mobile;
+using Synotec.Mobile.Presenters.FormWidgets;
+using System.Windows.Controls;
+
+namespace Synotec.Win.Pages.FormWidgets
+{
+    /// <summary>
+    /// Created by name through FormWidgetHost; keep the parameterless constructor.
+    /// </summary>
+    public class ActionWidget : FormWidgetBase
+    {
+        public override void ConfigAndAttach(FormVWidget vWidget)
+        {
+
+        }
+        public ActionWidget()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using SHDocVw;
+using System;
+using System.Web;
+using System.Windows;
+using System.Windows.Annotations;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+
+namespace Synotec.Win.UI.Controls
+{
+    /// <summary>
+    /// Templated control that looks up its "NativeBrowser" template part. It forwards that
+    /// browser's Navigating and Navigated events, plus the ActiveX TitleChange event, to the public
+    /// callback fields; a callback that is not set is skipped.
+    /// </summary>
+    public class WebView:Control, IDisposable
+    {
+        public System.Windows.Controls.WebBrowser WebBrowser
+        {
+            get
+            {
+                return nativeBrowser;
+            }
+        }
+
+        /// <summary>
+        /// Gets the ActiveX browser instance.
+        /// </summary>
+        /// <value>The ActiveX instance.</value>
+        protected object ActiveXInstance
+        {
+            get
+            {
+                if (WebBrowser == null)
+                    return null;
+
+                // TitleChange exists only on the underlying ActiveX object, so the private
+                // "_axIWebBrowser2" field is read by reflection. The name has no compile-time
+                // check and must match the WPF WebBrowser field.
+                return WebBrowser.GetType().GetField("_axIWebBrowser2", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(this.WebBrowser);
+            }
+        } 
+        static WebView()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(WebView), new FrameworkPropertyMetadata(typeof(WebView)));
+        }
+
+        public Action OnPageLoadFinished;
+        public Action OnPageLoadStarted;
+        public Action<String> OnTitleChanged;
+        private DWebBrowserEvents2_TitleChangeEventHandler titleChangeHandler;
+        private System.Windows.Controls.WebBrowser nativeBrowser;
+        private object activeXBrowser;
+
+        public override void OnApplyTemplate()
+        {
+            // Detach from the previous template part first, so a re-applied template does not
+            // leave the old browser raising callbacks.
+            if (nativeBrowser != null)
+            {
+                nativeBrowser.Navigating -= NativeBrowser_Navigating;
+
+                nativeBrowser.Navigated -= NativeBrowser_Navigated;
+
+                activeXBrowser = null;
+
+
+            }
+
+
+
+
+            nativeBrowser = GetTemplateChild("NativeBrowser") as System.Windows.Controls.WebBrowser;
+            if (nativeBrowser != null)
+            {
+                nativeBrowser.Navigating += NativeBrowser_Navigating;
+
+                nativeBrowser.Navigated += NativeBrowser_Navigated;
+
+                // One delegate instance is kept so the same object can later be removed with -= in
+                // Dispose.
+                if (titleChangeHandler == null)
+                {
+                    titleChangeHandler = new DWebBrowserEvents2_TitleChangeEventHandler(ActiveX_TitleChange);
+                }
+
+                if (this.ActiveXInstance != null)
+                {
+                    (this.ActiveXInstance as SHDocVw.WebBrowser).TitleChange += titleChangeHandler;
+                }
+
+                base.OnApplyTemplate();
+            }
+        }
+
+        private void NativeBrowser_Navigating(object sender, NavigatingCancelEventArgs e)
+        {
+            if (this.OnPageLoadStarted != null)
+            {
+                this.OnPageLoadStarted();
+            }
+        }
+        private void NativeBrowser_Navigated(object sender, NavigationEventArgs e)
+        {
+            if (this.OnPageLoadFinished != null)
+            {
+                this.OnPageLoadFinished();
+            }
+        }
+
+        private void ActiveX_TitleChange(string title)
+        {
+            if (this.OnTitleChanged != null)
+            {
+                this.OnTitleChanged(title);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (nativeBrowser != null)
+            {
+                nativeBrowser.Navigating -= NativeBrowser_Navigating;
+
+                nativeBrowser.Navigated -= NativeBrowser_Navigated;
+            }
+            if (this.ActiveXInstance != null && titleChangeHandler != null)
+            {
+                (this.ActiveXInstance as SHDocVw.WebBrowser).TitleChange -= titleChangeHandler;
+            }
+        }
+    }
+}

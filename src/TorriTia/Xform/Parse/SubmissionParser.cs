@@ -1,0 +1,25 @@
+using TorriTia.Core.Model;
+using TorriTia.Model.Xform;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+
+namespace TorriTia.Xform.Parse
+{
+  public class SubmissionParser
+  {
+    /// <summary>
+    /// Both methods are virtual, so a subclass can override parsing and custom-method matching.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual SubmissionProfile ParseSubmission(string method, string action, XPathReference refvar, XElement element)
+    {
+      return null;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual bool MatchesCustomMethod(string method)
+    {
+      return true;
+    }
+  }
+}
