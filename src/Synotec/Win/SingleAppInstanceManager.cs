@@ -9,14 +9,18 @@ namespace Synotec.Win
 
         public SingleAppInstanceManager()
         {
+            this.IsSingleInstance = true;
         }
 
         /// <summary>
         /// Returning true lets the framework go on into its run step; false would end startup here.
+        /// The WPF application runs here until it exits, so startup ends after it.
         /// </summary>
         protected override bool OnStartup(Microsoft.VisualBasic.ApplicationServices.StartupEventArgs eventArgs)
         {            
-            return true;
+            this.app = new App();
+            this.app.Run();
+            return false;
         }
 
         /// <summary>
@@ -24,6 +28,7 @@ namespace Synotec.Win
         /// </summary>
         protected override void OnStartupNextInstance(Microsoft.VisualBasic.ApplicationServices.StartupNextInstanceEventArgs eventArgs)
         {
+            this.app.Activate();
         }
     }
 }
