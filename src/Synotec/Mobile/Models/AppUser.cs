@@ -296,6 +296,16 @@ namespace Synotec.Mobile.Models
         [BsonIgnore]
         public string UserIdSecure { get { return _userIdSecure; } set { _userIdSecure = value; } }
 
+        public string HashedAPIKey { get; set; }
+
+        public int LoginId { get; set; }
+
+        public AppUserRole Role { get; set; }
+
+        public bool RoleLocked { get; set; }
+
+        public AppUserRole MaxRole { get; set; }
+
         /// <summary>
         /// Nullable, so a stored user can hold no value, which is distinct from false.
         /// </summary>

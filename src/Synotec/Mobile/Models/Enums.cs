@@ -10,8 +10,13 @@ namespace Synotec.Mobile.Models
     {
         Pending,
         InProgress,
-        Complete,
+        Transferred,
         Error
+    }
+
+    public enum AppUserRole
+    {
+        Basic
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Common.Utilities;
 using System;
 using System.Collections.Generic;
 using LiteDB;

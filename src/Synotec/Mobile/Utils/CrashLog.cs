@@ -10,9 +10,7 @@ using Synotec.Context;
 using Synotec.Context.ReStore;
 using Synotec.Locale;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Reminder;
 using Synotec.Mobile.UI;
-using Synotec.Serialization;
 
 namespace Synotec.Mobile.Utils
 {
@@ -36,7 +34,7 @@ namespace Synotec.Mobile.Utils
 				Directory.CreateDirectory(XPlatUtils.ReStoreDirectory);
 			// Starts each session with a header identifying provider, user and assembly version.
 			// It also creates the file that Write depends on.
-			File.AppendAllText(_logFilePath, $"Provider = {provider.Name} ({provider.Id}), User = {lastUser.Email} ({lastUser.ShortName}), Version = {typeof(CrashLog).Assembly.GetName().Version}{Environment.NewLine}---------------{Environment.NewLine}");
+			File.AppendAllText(_logFilePath, $"Provider = {provider.Name} ({provider.Id}), User = {lastUser.EmailAddress} ({lastUser.FirstName}), Version = {typeof(CrashLog).Assembly.GetName().Version}{Environment.NewLine}---------------{Environment.NewLine}");
 		}
 
 		public static string Read()

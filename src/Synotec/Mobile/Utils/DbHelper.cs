@@ -11,9 +11,7 @@ using Synotec.Context;
 using Synotec.Context.ReStore;
 using Synotec.Locale;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Reminder;
 using Synotec.Mobile.UI;
-using Synotec.Serialization;
 using LiteDB;
 
 namespace Synotec.Mobile.Utils
@@ -75,7 +73,7 @@ namespace Synotec.Mobile.Utils
 						// The login is stored first because the user's LoginId is read from el.Id
 						// afterwards.
 						_userDbHandle.Upsert(el);
-						var saner = new AppUser() { Email = null, HashedAPIKey = "HASHED_API_KEY_PLACEHOLDER", LastProvider = p, LoginId = el.Id, Name = "(New user)", Role = AppUserRole.Basic, RoleLocked = false, MaxRole = AppUserRole.Basic };
+						var saner = new AppUser() { EmailAddress = null, HashedAPIKey = "HASHED_API_KEY_PLACEHOLDER", ProviderId = p, LoginId = el.Id, FirstName = "(New user)", Role = AppUserRole.Basic, RoleLocked = false, MaxRole = AppUserRole.Basic };
 						_userDbHandle.Upsert(saner);
 					}
 				}
@@ -92,8 +90,8 @@ namespace Synotec.Mobile.Utils
 		{
 			if (_userDbHandle != null)
 			{
-				// Disposed before the delete so the file is no longer held open.
-				_userDbHandle.Dispose();
+				// Destroyed before the delete so the file is no longer held open.
+				_userDbHandle.Destroy();
 				_userDbHandle = null;
 			}
 			if (File.Exists(UsersDbPath))
@@ -118,7 +116,7 @@ namespace Synotec.Mobile.Utils
 			// If the provider has changed, then dispose the old connection and create a new one.
 			if (_globalDbHandle != null && _globalDbHandle.ProviderId != XPlatUtils.PersistentValues.CurrentProvider.Id)
 			{
-				_globalDbHandle.Dispose();
+				_globalDbHandle.Destroy();
 				_globalDbHandle = null;
 			}
 
@@ -126,6 +124,7 @@ namespace Synotec.Mobile.Utils
 			if (_globalDbHandle == null)
 			{
 				AppDbPath = Path.Combine(XPlatUtils.ReStoreDirectory, _liteDbFolder, _appDbFile);
+				Directory.CreateDirectory(Path.GetDirectoryName(AppDbPath));
 				
 				var oldDatabasePath = Path.Combine(XPlatUtils.ReStoreDirectory, _liteDbFolder, "drataren2.db");
 				if (!File.Exists(AppDbPath) && File.Exists(oldDatabasePath))
@@ -164,12 +163,12 @@ namespace Synotec.Mobile.Utils
 		{
 			if (_userDbHandle != null)
 			{
-				_userDbHandle.Dispose();
+				_userDbHandle.Destroy();
 				_userDbHandle = null;
 			}
 			if (_globalDbHandle != null)
 			{
-				_globalDbHandle.Dispose();
+				_globalDbHandle.Destroy();
 				_globalDbHandle = null;
 			}
 		}

@@ -1,7 +1,6 @@
 using System;
 using LiteDB;
 using System.Reflection;
-using Synotec.Mobile.Helpers;
 using Synotec.Mobile.UI;
 using System.Linq.Expressions;
 
@@ -46,7 +45,7 @@ namespace Synotec.Mobile.Utils
         /// Every helper below resolves its collection through Name&lt;T&gt;, so all of them agree
         /// on where T is stored.
         /// </summary>
-        public static LiteCollection<T> Collection<T>(this LiteDatabase db) where T : new()
+        public static ILiteCollection<T> Collection<T>(this LiteDatabase db) where T : new()
         {
             return db.GetCollection<T>(Name<T>());
         }
@@ -73,14 +72,14 @@ namespace Synotec.Mobile.Utils
 
         public static BsonValue Delete<T>(this LiteDatabase db, T record) where T : new()
         {
-            db.Collection<T>().Delete(new BsonValue(record));
+            db.Collection<T>().Delete(db.Mapper.ToDocument(record)["_id"]);
 
             return null;
         }
 
         public static BsonValue Delete<T>(this LiteDatabase db, Expression<Func<T, bool>> predicate) where T : new()
         {
-            db.Collection<T>().Delete(predicate);
+            db.Collection<T>().DeleteMany(predicate);
 
             return null;
         }

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using Synotec.Context;
+using Synotec.Mobile.Models;
+using Xunit;
+
+namespace Tests.Data
+{
+    /// <summary>
+    /// Points the program's local store at a fresh temp folder; the tests that share the
+    /// store's static state run one at a time in the "Store" collection.
+    /// </summary>
+    public abstract class StoreTest : IDisposable
+    {
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
+
+        protected StoreTest()
+        {
+            Directory.CreateDirectory(Folder);
+            AppInfo.DataFolder = Folder;
+        }
+
+        /// <summary>
+        /// Closes every open store so the next read opens the files again.
+        /// </summary>
+        protected static void Reopen()
+        {
+            DatabaseManager.Close();
+        }
+
+        public virtual void Dispose()
+        {
+            Reopen();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("Store", DisableParallelization = true)]
+    public class StoreCollection
+    {
+    }
+}
