@@ -1,5 +1,4 @@
 using System.IO;
-using Synotec.Mobile.Services;
 
 namespace Synotec.Mobile.Abstraction {
     /// <summary>

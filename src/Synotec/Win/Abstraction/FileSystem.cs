@@ -15,5 +15,19 @@ namespace Synotec.Win.Abstraction
             // Set once, before first use of the class: the folder containing this assembly.
             BinPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
+
+        /// <summary>
+        /// The application root is the program's data folder on this machine.
+        /// </summary>
+        public FileSystem()
+        {
+            AppRoot = Synotec.Context.AppInfo.DataFolder;
+            Directory.CreateDirectory(AppRoot);
+        }
+
+        public override bool FileExists(string filePath)
+        {
+            return File.Exists(filePath);
+        }
     }
 }
