@@ -1,5 +1,3 @@
-using Synotec.Common.ServiceModel.Notifications;
-using Synotec.Common.Workflow;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using Synotec.PortableCommon;
 
 namespace Synotec.Common.Utils
 {

@@ -1,4 +1,3 @@
-using Synotec.Common.Interfaces;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

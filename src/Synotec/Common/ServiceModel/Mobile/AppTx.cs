@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Synotec.Common.Logic;
 using ServiceStack.DataAnnotations;
 using ServiceStack.ServiceHost;
 using ServiceStack.ServiceInterface.ServiceModel;

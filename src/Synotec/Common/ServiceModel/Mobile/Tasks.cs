@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using ServiceStack.ServiceHost;
-using ServiceStack.ServiceInterface.Auth;
 using ServiceStack.DataAnnotations;
-using ServiceStack.OrmLite;
 using ServiceStack.ServiceInterface.ServiceModel;
-using ServiceStack.ServiceInterface;
 using Synotec;
-using Synotec.Common.ServiceModel.Content;
 namespace Synotec.Common.ServiceModel.Mobile
 {
 	public class TaskData

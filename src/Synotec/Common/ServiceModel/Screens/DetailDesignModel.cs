@@ -22,6 +22,20 @@ namespace Synotec.Common.ServiceModel.Screens
         private int? interactValueBind;
         private string reloadDatanames;
 
+        public ScreenDesignInteraction()
+        {
+        }
+
+        /// <summary>
+        /// An interaction of the given type that takes its value from column valueBind and opens screen.
+        /// </summary>
+        public ScreenDesignInteraction(InteractionType type, int valueBind, string screen)
+        {
+            this.interactionType = type;
+            this.interactValueBind = valueBind;
+            this.interactScreen = screen;
+        }
+
         [DataMember(Name = "interactionType")]
         public InteractionType InteractionType
         {
@@ -393,7 +407,7 @@ namespace Synotec.Common.ServiceModel.Screens
         {
             // This returns null when there are no controls or no title bar. If there are several,
             // it returns the first one in list order. A null entry in the list throws.
-            return this.controls == null ? null : this.controls.FirstOrDefault(c => c.Type == ScreenControlTypes.TitleBar);
+            return this.controls == null ? null : this.controls.FirstOrDefault(c => c.Type == DetailDesignControlType.titleBar);
         }
     }
 }

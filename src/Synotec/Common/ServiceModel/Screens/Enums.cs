@@ -113,7 +113,9 @@ namespace Synotec.Common.ServiceModel.Screens
         UploadAndPrintForm,
         ExitNoSave,
         ExitSave,
-        GeocodeAddress
+        GeocodeAddress,
+        Dialog,
+        CallWebService
     }
 
     public enum ListingDesignControlType

@@ -22,17 +22,17 @@ namespace Synotec.Common.ServiceModel.Screens
 		/// </summary>
 		public ListingDesignControl GetTitleBar()
 		{
-			return Controls.FirstOrDefault(c => c.Type == ControlType.TitleBar);
+			return Controls.FirstOrDefault(c => c.Type == ListingDesignControlType.titleBar);
 		}
 
 		public ListingDesignControl GetFilterBar()
 		{
-			return Controls.FirstOrDefault(c => c.Type == ControlType.FilterBar);
+			return Controls.FirstOrDefault(c => c.Type == ListingDesignControlType.filterBar);
 		}
 
 		public ListingDesignControl GetRowLine()
 		{
-			return Controls.FirstOrDefault(c => c.Type == ControlType.RowLine);
+			return Controls.FirstOrDefault(c => c.Type == ListingDesignControlType.rowLine);
 		}
 	}
 }

@@ -34,7 +34,7 @@ namespace Synotec.Common.ServiceModel.Screens
         {
             // Returns null when Controls is null or holds no title bar. With duplicates, the first
             // in list order wins.
-            return Controls?.Find(c => c.Type == MappingDesignControlType.TitleBar);
+            return Controls?.Find(c => c.Type == MappingDesignControlType.titleBar);
         }
 
         /// <summary>
@@ -43,9 +43,8 @@ namespace Synotec.Common.ServiceModel.Screens
         /// <returns>Filter bar control</returns>
         public MappingDesignControl GetFilterBar()
         {
-            // Both conditions must hold, so a horizontal list with any other subtype is never
-            // returned as the filter bar. Only the first match in list order is returned.
-            return Controls?.Find(c => c.Type == MappingDesignControlType.HorizontalList && c.SubType == MappingDesignHorizontalListSubType.Filter);
+            // Only the first match in list order is returned.
+            return Controls?.Find(c => c.Type == MappingDesignControlType.filterBar);
         }
 
         /// <summary>
@@ -55,7 +54,7 @@ namespace Synotec.Common.ServiceModel.Screens
         public MappingDesignControl GetPin()
         {
             // Null when Controls is null or has no pin.
-            return Controls?.Find(c => c.Type == MappingDesignControlType.Pin);
+            return Controls?.Find(c => c.Type == MappingDesignControlType.mapPin);
         }
     }
 }
