@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 
 namespace Synotec.Mobile
 {
-	public class AppSettings
+	public partial class AppSettings
 	{
 		public string CurrentTranslation
 		{

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using LiteDB;
 using System.Linq;
+using ServiceStack;
+using Synotec.Mobile.Workers;
 
 namespace Synotec.Mobile.Models
 {
@@ -38,6 +40,104 @@ namespace Synotec.Mobile.Models
         public string FilePath { get; set; } //For a DSFile this is the local relative path for the file
         public string Url { get; set; } //The URL to transfer (uploads) or the location to put the file (downloads)
         public string Details { get; set; } //JSON object that contains the source and destination in relative URI
+        public DateTime ScheduleTime { get; set; } //When a failed transfer is due again
+        public ServiceErrorResponseCode ErrorCode { get; set; } //What the service answered when it refused
+        public ServiceClient.ReqType ReqType { get; set; } //How Url is called
+
+        /// <summary>
+        /// A provider file (Entity "Provider", Item its id, Action the file: Icon, Letterhead), reached at Uri.
+        /// </summary>
+        [SQLite.Ignore]
+        public string Entity { get; set; }
+        [SQLite.Ignore]
+        public string Item { get; set; }
+        [SQLite.Ignore]
+        public string Action { get; set; }
+        [SQLite.Ignore]
+        public string Uri => $"{ServiceClient.UrlFiles.TrimStart('/')}/{Entity}File/{Item}-{Action}{ServiceClient.GetServiceClientParams()}";
+
+        /// <summary>
+        /// Queues the transfer to run.
+        /// </summary>
+        public static void Enqueue(Transfer transfer)
+        {
+            transfer.TransferStatus = TransferStatus.Pending;
+            transfer.Create();
+        }
+
+        /// <summary>
+        /// Queues the transfer unless one of its type for the same item is already waiting or running.
+        /// </summary>
+        public static void EnqueueIfNew(Transfer transfer)
+        {
+            var queued = DatabaseManager.Query<Transfer>("SELECT * FROM Transfer WHERE transferType = ? and typeId = ? and (transferStatus = ? or transferStatus = ?)",
+                                                          transfer.TransferType, transfer.TypeId, TransferStatus.Pending, TransferStatus.InProgress);
+            if (!queued.Any(t => t.Url == transfer.Url && t.FilePath == transfer.FilePath))
+                Enqueue(transfer);
+        }
+
+        private static Transfer Create(TransferType type, Guid typeId, int priority, string path, ServiceClient.ReqType reqType = ServiceClient.ReqType.Post)
+        {
+            return new Transfer
+            {
+                TransferType = type,
+                TypeId = typeId,
+                Priority = priority,
+                Url = AppSettings.CentralServerUrl + path,
+                ReqType = reqType,
+                ScheduleTime = DateTime.Now
+            };
+        }
+
+        public static Transfer CreateUserContentSearch(int priority)
+        {
+            return Create(TransferType.UserContentSearch, Guid.Empty, priority, ServiceClient.UrlUserContent);
+        }
+
+        public static Transfer CreateUserTaskSearch(int priority)
+        {
+            return Create(TransferType.UserTaskSearch, Guid.Empty, priority, ServiceClient.UrlTaskSearch);
+        }
+
+        /// <summary>
+        /// One data source (id), or all of them when id is null. Details holds true when every row is to be replaced.
+        /// </summary>
+        public static Transfer CreateDataSourceRequest(int priority, Guid? id = null, bool replaceAllRows = false)
+        {
+            var t = Create(TransferType.DataSources, id ?? Guid.Empty, priority, ServiceClient.UrlTransferDSBatchDownload);
+            t.Details = replaceAllRows.ToString();
+            return t;
+        }
+
+        public static Transfer CreateFormEntryTransaction(Guid entryId, int priority)
+        {
+            return Create(TransferType.FormEntry, entryId, priority, ServiceClient.UrlFormEntry);
+        }
+
+        /// <summary>
+        /// The entry's files (names relative to dataDirectory, listed in Details) are uploaded in parts.
+        /// </summary>
+        public static Transfer CreateFormEntryFileUpload(List<string> fileNames, Guid entryId, int providerId, int priority, string dataDirectory, TransferStatus status)
+        {
+            var t = Create(TransferType.FormEntryFileUp, entryId, priority, ServiceClient.UrlUpload);
+            t.ProviderId = providerId;
+            t.FilePath = dataDirectory;
+            t.Details = fileNames.ToJsv();
+            t.TransferStatus = status;
+            return t;
+        }
+
+        /// <summary>
+        /// Downloads the related item's file filePath (relative to dataDirectory) to the same place here.
+        /// </summary>
+        public static Transfer CreateFileDownload(string dataDirectory, string filePath, Guid relatedId, int priority, TransferType transferType, TransferStatus status)
+        {
+            var t = Create(transferType, relatedId, priority, ServiceClient.UrlDownload, ServiceClient.ReqType.Get);
+            t.FilePath = System.IO.Path.Combine(dataDirectory, filePath);
+            t.Details = filePath;
+            t.TransferStatus = status;
+            return t;
+        }
 
         /// <summary>
         /// Highest priority wins, and ties go to the newest Id. With minPriority 3, only priorities

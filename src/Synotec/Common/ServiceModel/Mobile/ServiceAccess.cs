@@ -8,19 +8,35 @@ namespace Synotec.Common.ServiceModel.Mobile
         public const string CMD_RetrieveEntry = "RETRIEVEENTRY:";
         public const string CMD_RetrieveAllInstanceXmls = "RETRIEVEALLINSTANCEXMLS";
 
+        /// <summary>
+        /// Inputs in the order DeviceId, ProviderId, UserId, AppVersion, AppCode, joined by '|' and
+        /// closed by the token.
+        /// </summary>
         public static string MakeAccessKey(params string[] inputs)
         { 
-            return null;
+            return string.Join("|", inputs) + "|" + TOKEN;
         }
 
         public static AccessKey ExtractAccessKey(string accessKey)
         {
-            return null;
+            var parts = (accessKey ?? "").Split('|');
+            if (parts.Length < 3 || !Guid.TryParse(parts[0], out var deviceId) || !int.TryParse(parts[1], out var providerId) || !int.TryParse(parts[2], out var userId))
+                return null;
+            double.TryParse(parts.Length > 4 ? parts[3] : null, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var appVersion);
+            return new AccessKey
+            {
+                DeviceId = deviceId,
+                ProviderId = providerId,
+                UserId = userId,
+                AppVersion = appVersion,
+                AppCode = parts.Length > 5 ? parts[4] : null,
+                Token = parts.Length > 3 ? parts[parts.Length - 1] : null
+            };
         }
 
         public static string MakeAccessKey(int providerId)
         {
-            return null;
+            return MakeAccessKey(Guid.Empty.ToString(), providerId.ToString(System.Globalization.CultureInfo.InvariantCulture), "0");
         }
     }
 

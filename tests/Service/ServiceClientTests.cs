@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Net;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile;
+using Synotec.Mobile.Workers;
+using Xunit;
+
+namespace Tests.Service
+{
+    [Collection("Server")]
+    public class ServiceClientTests
+    {
+        private readonly StandInServer _server;
+
+        public ServiceClientTests(StandInServer server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void SignedInRequest_AnswersTheUsersTasks()
+        {
+            _server.SignIn();
+            var r = ServiceClient.Send<TaskSearchResponse>(ServiceClient.ReqType.Post, _server.Url + ServiceClient.UrlTaskSearch,
+                new TaskSearch { AccessKey = AppSettings.AuthenticationGUID });
+
+            var task = Assert.Single(r.NewTasks);
+            Assert.Equal("Inspect pump station 3", task.Name);
+            Assert.Equal(Synotec.Common.TaskStatus.Sent, task.Status);
+            Assert.Equal(task.Id, r.TaskIds.Single());
+            Assert.True(r.LastUpdated > DateTime.UtcNow.AddMinutes(-5));
+        }
+
+        [Theory]
+        [InlineData("alex@example.com", "wrong-pass")]
+        [InlineData("nobody@example.com", "field-pass")]
+        public void WrongSignIn_ThrowsProtocolError_WithTheServicesErrorCode(string email, string password)
+        {
+            var e = Assert.Throws<WebException>(() => _server.SignIn(email, password));
+
+            Assert.Equal(WebExceptionStatus.ProtocolError, e.Status);
+            var error = Assert.IsType<ErrorResponse>(e.Response.GetResponse(_server.Url));
+            Assert.Equal(ServiceErrorResponseCode.AuthenticationFailed, error.ErrorCode);
+        }
+
+        [Fact]
+        public void AccessKey_RoundTrips()
+        {
+            var device = Guid.NewGuid();
+            var key = ServiceAccess.ExtractAccessKey(ServiceAccess.MakeAccessKey(device.ToString(), "4", "7", "2.5", "app"));
+
+            Assert.Equal(device, key.DeviceId);
+            Assert.Equal(4, key.ProviderId);
+            Assert.Equal(7, key.UserId);
+            Assert.Equal(2.5, key.AppVersion);
+            Assert.Equal("app", key.AppCode);
+            Assert.Null(ServiceAccess.ExtractAccessKey("not a key"));
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Synotec.Mobile;
+using Synotec.Mobile.Workers;
+using Xunit;
+
+namespace Tests.Service
+{
+    /// <summary>
+    /// Starts the stand-in server (stubs/Server, built beside the tests) on 127.0.0.1 at a free
+    /// port with a fresh data folder, and points the program's server URL setting at it.
+    /// </summary>
+    public sealed class StandInServer : IDisposable
+    {
+        private readonly Process _process;
+        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
+        public readonly string Url;
+
+        public StandInServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = "http://127.0.0.1:" + port;
+            var dll = Path.Combine(AppContext.BaseDirectory, "StandInServer.dll");
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port {port} --data \"{DataFolder}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    ServiceClient.Send(ServiceClient.ReqType.Get, Url + ServiceClient.UrlLoginMethod, null);
+                    break;
+                }
+                catch (WebException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            AppSettings.CentralServerUrl = Url;
+        }
+
+        /// <summary>
+        /// Signs in as the seeded user the way the login answer hands out the access key.
+        /// </summary>
+        public string SignIn(string email = "alex@example.com", string password = "field-pass")
+        {
+            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Put, Url + ServiceClient.UrlLogin,
+                new { Email = email, Password = password, DeviceId = Guid.NewGuid() });
+            return AppSettings.AuthenticationGUID = answer.User.AccessKey;
+        }
+
+        public class LoginAnswer
+        {
+            public LoginUser User { get; set; }
+        }
+
+        public class LoginUser
+        {
+            public int UserId { get; set; }
+            public string AccessKey { get; set; }
+        }
+
+        public void Dispose()
+        {
+            try { _process.Kill(); _process.WaitForExit(5000); } catch (InvalidOperationException) { }
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("Server", DisableParallelization = true)]
+    public class ServerCollection : ICollectionFixture<StandInServer>
+    {
+    }
+}
