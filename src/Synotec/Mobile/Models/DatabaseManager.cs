@@ -29,6 +29,7 @@ namespace Synotec.Mobile.Models
                         Directory.CreateDirectory(Path.GetDirectoryName(path));
                         _conn = new SQLiteConnection(path);
                         _conn.CreateTable<Transfer>();
+                        _conn.CreateTable<TaskActivity>();
                         _conn.CreateTable<DSFile>();
                     }
                     return _conn;

@@ -8,6 +8,8 @@ using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.ViewModels;
 using LiteDB;
+using ServiceStack;
+using Serilog;
 using SQLite;
 
 namespace Synotec.Mobile.Models
@@ -58,7 +60,7 @@ namespace Synotec.Mobile.Models
 
         [BsonIgnore]
         [Ignore]
-        public bool IsOverdue => this.Status == TaskStatus.New && this.StartBy < DateTime.Now;
+        public bool IsOverdue => this.Status == TaskStatus.Sent && this.StartBy < DateTime.Now;
 
         /// <summary>
         /// A 24-hour clock with no leading zero on the hour, so 09:05 shows as "9:05" and 14:30 as
@@ -136,7 +138,7 @@ namespace Synotec.Mobile.Models
             // "Active" means New or InProgress. IsFormEntryRequiredForActiveTasks uses the same
             // rule, so keep the two in step.
             using (var dataCollector = DataCollector.Instance)
-                return new EnhancedObservableCollection<Task>(activeOnly ? dataCollector.Tasks.Where(t => t.Status == Synotec.Common.TaskStatus.New || t.Status == Synotec.Common.TaskStatus.InProgress) : dataCollector.Tasks);
+                return new EnhancedObservableCollection<Task>(activeOnly ? dataCollector.Tasks.Where(t => t.Status == Synotec.Common.TaskStatus.Sent || t.Status == Synotec.Common.TaskStatus.InProgress) : dataCollector.Tasks);
         }
 
         public void Create()
@@ -192,11 +194,11 @@ namespace Synotec.Mobile.Models
                          {
                              Id = data.Id,
                              AppUserId = data.AppUserId,
-                             AutoComplete = data.AutoComplete,
+                             AutoComplete = data.AutoComplete ?? true,
                              DisableNotes = data.DisableNotes,
-                             UserCanReassign = data.UserCanReassign,
+                             UserCanReassign = data.UserCanReassign ?? true,
                              UserCanReject = data.UserCanReject,
-                             UserMustClaim = data.UserMustClaim,
+                             UserMustClaim = data.UserMustClaim ?? true,
                              AdditionalInfo = data.AdditionalInfo,
                              Icon = data.Icon,
                              Name = data.Name,
@@ -226,11 +228,11 @@ namespace Synotec.Mobile.Models
                         // UserNotes. Local changes that were never uploaded are replaced. Id is
                         // left unchanged because the lookup matched on it.
                         task.AppUserId = data.AppUserId;
-                        task.AutoComplete = data.AutoComplete;
+                        task.AutoComplete = data.AutoComplete ?? true;
                         task.DisableNotes = data.DisableNotes;
-                        task.UserCanReassign = data.UserCanReassign;
+                        task.UserCanReassign = data.UserCanReassign ?? true;
                         task.UserCanReject = data.UserCanReject;
-                        task.UserMustClaim = data.UserMustClaim;
+                        task.UserMustClaim = data.UserMustClaim ?? true;
                         task.AdditionalInfo = data.AdditionalInfo;
                         task.Icon = data.Icon;
                         task.Name = data.Name;
@@ -256,15 +258,15 @@ namespace Synotec.Mobile.Models
 
                     // Activities already stored are skipped, not refreshed. Only new activity Ids
                     // are imported.
-                    foreach (var actData in data.Activities.Where(a => !dataCollector.TaskActivities.Any(ta => ta.Id == a.Id)))
-                        TaskActivity.FromDownload(actData);
+                    foreach (var actData in data.Activities.Where(a => !dataCollector.TaskActivities.Any(ta => ta.TaskId == data.Id && ta.SeqNo == a.SeqNo)))
+                        TaskActivity.FromDownload(data.Id, actData);
                 }
                 
                 return true;
             }
             catch (Exception e)
             {
-                Logger.LogException(e);
+                Log.Error(e, "Error storing downloaded task");
                 return false;
             }
         }
@@ -275,7 +277,7 @@ namespace Synotec.Mobile.Models
             // the first collector already released.
             var taskActivitiesForEntry = new List<TaskActivity>();
             using (var dataCollector = DataCollector.Instance)
-                taskActivitiesForEntry.AddRange(dataCollector.TaskActivities.Where(ta => ta.FormEntryId == formEntryId));
+                taskActivitiesForEntry.AddRange(dataCollector.TaskActivities.Where(ta => ta.OutcomeId == formEntryId));
 
             foreach (var taskActivity in taskActivitiesForEntry)
             {
@@ -284,7 +286,7 @@ namespace Synotec.Mobile.Models
                     var task = dataCollector.Tasks.FirstOrDefault(t => t.Id == taskActivity.TaskId);
                     // Returns true as soon as one linked task is active. It returns false when no
                     // activity uses the entry or when the linked tasks are missing.
-                    if (task != null && (task.Status == TaskStatus.New || task.Status == TaskStatus.InProgress))
+                    if (task != null && (task.Status == TaskStatus.Sent || task.Status == TaskStatus.InProgress))
                         return true;
                 }
             }

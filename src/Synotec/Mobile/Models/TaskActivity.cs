@@ -1,7 +1,6 @@
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
-using Synotec.Common.Utilities;
 using LiteDB;
 using Newtonsoft.Json;
 using System;
@@ -45,7 +44,7 @@ namespace Synotec.Mobile.Models
                 // Only Process activities have a subtitle; every other type yields null.
                 switch (ActivityType)
                 {
-                    case TaskActivityType.Process:
+                    case TaskActivityType.Instruction:
                         return "???";
                     default:
                         return null;
@@ -58,11 +57,11 @@ namespace Synotec.Mobile.Models
             var s =  $"{SeqNo} {TaskId} {ActivityType} Complete: {CompleteTime}";
             switch (ActivityType)
             {
-                case TaskActivityType.File:
+                case TaskActivityType.ReadDoc:
                     return s +  " - Files downloaded: " + GetFileDownloadStats();
-                case TaskActivityType.Form:
+                case TaskActivityType.FillOutForm:
                     return s +  " " + Details;
-                case TaskActivityType.Process:
+                case TaskActivityType.Instruction:
                     return s +  " " + Details;
                 default:
                     return s;
@@ -92,6 +91,27 @@ namespace Synotec.Mobile.Models
                 return filtered.Where(a => a.ActivityType == type);
 
             return filtered;
+        }
+
+        /// <summary>
+        /// Stores a downloaded activity of the given task.
+        /// </summary>
+        public static TaskActivity FromDownload(Guid taskId, TaskActivityData data)
+        {
+            var activity = new TaskActivity
+            {
+                TaskId = taskId,
+                SeqNo = data.SeqNo,
+                ActivityType = data.ActivityType,
+                Details = data.Details,
+                RelatedId = data.RelatedId,
+                OutcomeId = data.OutcomeId,
+                CompleteTime = data.CompleteTime,
+                IsComplete = data.IsComplete,
+                ETag = data.ETag
+            };
+            activity.Create();
+            return activity;
         }
 
         public void Create()

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using LiteDB;
 using System.Reflection;
 using Synotec.Mobile.UI;
@@ -56,6 +58,11 @@ namespace Synotec.Mobile.Utils
         public static T Get<T>(this LiteDatabase db, object id) where T : new()
         {
             return db.Collection<T>().FindById(new BsonValue(id));
+        }
+
+        public static List<T> GetAll<T>(this LiteDatabase db) where T : new()
+        {
+            return db.Collection<T>().FindAll().ToList();
         }
 
         public static BsonValue Insert<T>(this LiteDatabase db, T record) where T : new()

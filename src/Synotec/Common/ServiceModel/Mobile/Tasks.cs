@@ -63,6 +63,7 @@ namespace Synotec.Common.ServiceModel.Mobile
 		public ScreenData Form {get;set;}
 		public FormEntryData FormEntry {get;set;}
 		public DocDefinitionData Doc {get;set;}
+		public List<TaskFormFolder> Forms {get;set;}
 		public string ETag {get;set;}
 	}
 
