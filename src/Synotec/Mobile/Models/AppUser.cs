@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.Utils;
 using LiteDB;
+using ServiceStack;
 using ServiceStack.Text;
 
 namespace Synotec.Mobile.Models
@@ -327,58 +329,145 @@ namespace Synotec.Mobile.Models
 
         public void Delete()
         {
+            DbHelper.GetUsersConnection().Collection<AppUser>().Delete(Id);
         }
 
+        /// <summary>
+        /// Encrypts the file key and the ids again under the new password.
+        /// </summary>
         public void ApplyNewPassword(string newPassword)
         {
+            Password = newPassword;
+            ConfirmPassword = newPassword;
+            LastPasswordChange = DateTime.Now;
+            Encrypt();
         }
 
         public void SetPnsId(string registrationId)
         {
+            PnsIdPlain = registrationId;
+            PnsIdSecure = Crypto().EncryptString(registrationId);
         }
 
         public void SetUserExternalId(string externalId)
         {
+            UserExternalIdPlain = externalId;
+            UserExternalIdSecure = Crypto().EncryptString(externalId);
+        }
+
+        private CryptoHelper Crypto()
+        {
+            return new CryptoHelper(Password);
+        }
+
+        private void Encrypt()
+        {
+            var crypto = Crypto();
+            Func<string, string> encrypt = plain => plain == null ? null : crypto.EncryptString(plain);
+            FileKey = encrypt(FileKeyPlain);
+            DeviceIdSecure = encrypt(DeviceIdPlain.ToString());
+            PnsIdSecure = encrypt(PnsIdPlain);
+            UserExternalIdSecure = encrypt(UserExternalIdPlain);
         }
 
         #endregion
 
         #region Static Methods
 
+        /// <summary>
+        /// The stored users, the one synced last first. An email or provider narrows the list; with
+        /// a password, only the users it opens are kept, decrypted.
+        /// </summary>
         public static List<AppUser> GetUsersInOrderOfLastSync(string email = null, string password = null, int providerId = 0)
         {
-            return null;
+            var users = DbHelper.GetUsersConnection().Collection<AppUser>().FindAll()
+                .Where(u => (email == null || string.Equals(u.EmailAddress, email, StringComparison.OrdinalIgnoreCase)) && (providerId == 0 || u.ProviderId == providerId))
+                .OrderByDescending(u => u.LastContentCheck).ToList();
+            if (password != null)
+                users = users.Where(u => u.TryDecrypt(new CryptoHelper(password))).ToList();
+            return users;
         }
 
+        /// <summary>
+        /// False when the crypto cannot open this user's file key and ids.
+        /// </summary>
         public bool TryDecrypt(CryptoHelper crypto)
         {
-            return true;
+            try
+            {
+                FileKeyPlain = crypto.DecryptString(FileKey);
+                var deviceId = crypto.DecryptString(DeviceIdSecure);
+                DeviceIdPlain = string.IsNullOrEmpty(deviceId) ? Guid.Empty : Guid.Parse(deviceId);
+                PnsIdPlain = crypto.DecryptString(PnsIdSecure);
+                UserExternalIdPlain = crypto.DecryptString(UserExternalIdSecure);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public static AppUser Get(string email)
         {
-            return null;
+            return GetUsersInOrderOfLastSync(email).FirstOrDefault();
         }
 
         public static int UserCount()
         {
-            return 0;
+            return DbHelper.GetUsersConnection().Collection<AppUser>().Count();
         }
 
         public void FromLoginTx(LoginTxResponse resp)
         {
+            var tx = resp.User;
+            Id = tx.UserId;
+            FirstName = tx.FirstName;
+            LastName = tx.LastName;
+            EmailAddress = tx.Email;
+            LastPasswordChange = tx.LastPasswordChange;
+            ConfigJsv = tx.ConfigJsv;
+            MetaDataJsv = tx.MetaDataJsv;
+            IsDemoUser = tx.IsDemo;
+            if (resp.Provider != null)
+            {
+                ProviderId = resp.Provider.Id;
+                ProviderName = resp.Provider.Name;
+            }
+            if (!string.IsNullOrEmpty(tx.UserExternalId))
+                SetUserExternalId(tx.UserExternalId);
         }
 
         public void FromUserTx(UserTx tx)
         {
+            FirstName = tx.FirstName;
+            LastName = tx.LastName;
+            EmailAddress = tx.Email;
+            LastPasswordChange = tx.LastPasswordChange;
+            MetaDataJsv = tx.MetaDataJsv;
+            if (!string.IsNullOrEmpty(tx.UserExternalId))
+                SetUserExternalId(tx.UserExternalId);
         }
 
+        /// <summary>
+        /// A new user on this device: a new device id and file key, kept encrypted under the password.
+        /// </summary>
         public void Initialise(string password)
         {
+            Password = password;
+            ConfirmPassword = password;
+            CreationDate = DateTime.Now;
+            DeviceIdPlain = Guid.NewGuid();
+            FileKeyPlain = Guid.NewGuid().ToString("N");
+            Encrypt();
         }
 
+        /// <summary>
+        /// Inserts the user, or replaces the stored one with the same Id.
+        /// </summary>
         public void Upsert()
         {
+            DbHelper.GetUsersConnection().Collection<AppUser>().Upsert(this);
         }
 
         #endregion

@@ -23,6 +23,14 @@ namespace Synotec.Mobile.Models
         /// <summary>
         /// Each error message ends with CRLF; returns an empty string when there are none.
         /// </summary>
+        /// <summary>
+        /// Records an error message that concerns the model as a whole.
+        /// </summary>
+        protected void RaiseOnError(string message)
+        {
+            Messages.Add(new ValidationMessage(string.Empty, message, ValidationLevel.Error));
+        }
+
         public string GetAllErrors()
         {
             var text = "";

@@ -7,6 +7,7 @@ using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.Utils;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Utils;
+using Synotec.Mobile.Workers;
 using LiteDB;
 using ServiceStack;
 using SQLite;
@@ -246,8 +247,31 @@ namespace Synotec.Mobile.Models {
 			Db.Delete<Provider> (this, out i, out j);
 		}
 
+		/// <summary>
+		/// Stores the downloaded provider, as a new one or over the one with its Id.
+		/// </summary>
 		public static void FromDownload (ProviderData data)
 		{
+			int i, j;
+			var provider = DbHelper.GetUsersConnection ().Get<Provider> (data.Id);
+			var isNew = provider == null;
+			if (isNew)
+				provider = new Provider { Id = data.Id };
+			provider.Name = data.Name;
+			provider.PrimaryUrl = data.PrimaryUrl;
+			provider.SecondaryUrl = data.SecondaryUrl;
+			provider.TertiaryUrl = data.TertiaryUrl;
+			provider.PublicKey = data.PublicKey;
+			provider.HasLogo = data.HasLogo;
+			provider.HasLetterhead = data.HasLetterhead;
+			provider.ETag = data.ETag;
+			provider.AddOnsJsv = data.AddOnsJsv;
+			provider.MetaDataJsv = data.MetaDataJsv;
+			provider.LastUpdated = DateTime.Now;
+			if (isNew)
+				provider.Create ();
+			else
+				provider.Update ();
 		}
 
 		/// <summary>
@@ -259,8 +283,8 @@ namespace Synotec.Mobile.Models {
 
 			// A tag matches only when its name is exactly "Icon", compared case-sensitively. A
 			// null name never matches.
-			var newIcon = data.EntityTags.Or (null).Find (n => (n.Name ?? "") == "Icon");
-			var oldIcon = this.Config.EntityTags.Or (null).Find (n => (n.Name ?? "") == "Icon");
+			var newIcon = data.CustomIcons.Or (null).Find (n => (n.Name ?? "") == "Icon");
+			var oldIcon = this.Config.CustomIcons.Or (null).Find (n => (n.Name ?? "") == "Icon");
 
 			string iconFileName;
 
@@ -268,19 +292,20 @@ namespace Synotec.Mobile.Models {
 
 			// The icon counts as changed when there was no old Icon tag. An old tag with no new
 			// one counts as unchanged.
-			bool hasIconChanged = oldIcon == null || (newIcon != null && newIcon.Etag.Value != oldIcon.Etag.Value);
+			bool hasIconChanged = oldIcon == null || (newIcon != null && newIcon.ETag != oldIcon.ETag);
 			// A missing local file or a false HasLogo also forces a fetch, even when the tags
 			// agree.
 			if (hasIconChanged || !HasLogo || !System.IO.File.Exists (iconFileName)) {
 				var provHostNames = new HostNames (PrimaryUrl);
-				var iconTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Icon" };
+				var iconTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Icon", TransferType = TransferType.ProviderFile, ProviderId = this.Id, FilePath = iconFileName, ReqType = ServiceClient.ReqType.Get, Priority = fromTransfer?.Priority ?? Transfer.PRIORITY_BG_NORMAL };
 
-				var iconDownloader = new FileDownloader (iconFileName, $"{provHostNames.Transfer}/{iconTransfer.Uri}");
+				iconTransfer.Url = $"{provHostNames.Transfer}/{iconTransfer.Uri}";
+				Transfer.EnqueueIfNew (iconTransfer);
 
 			}
 
-			var newLH = data.EntityTags.Or (null).Find (n => (n.Name ?? "") == "Letterhead");
-			var oldLH = this.Config.EntityTags.Or (null).Find (n => (n.Name ?? "") == "Letterhead");
+			var newLH = data.CustomIcons.Or (null).Find (n => (n.Name ?? "") == "Letterhead");
+			var oldLH = this.Config.CustomIcons.Or (null).Find (n => (n.Name ?? "") == "Letterhead");
 
 			string lhFileName;
 
@@ -288,12 +313,13 @@ namespace Synotec.Mobile.Models {
 
 			// Uses the same rule as the icon: no old tag means changed, and no new tag means
 			// unchanged.
-			bool hasLetterheadChanged = oldLH == null || (newLH != null && newLH.Etag != oldLH.Etag);
+			bool hasLetterheadChanged = oldLH == null || (newLH != null && newLH.ETag != oldLH.ETag);
 			if (hasLetterheadChanged || !HasLetterhead || !System.IO.File.Exists (lhFileName)) {
 				var provHostNames = new HostNames (PrimaryUrl);
-				var lhTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Letterhead" };
+				var lhTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Letterhead", TransferType = TransferType.ProviderFile, ProviderId = this.Id, FilePath = lhFileName, ReqType = ServiceClient.ReqType.Get, Priority = fromTransfer?.Priority ?? Transfer.PRIORITY_BG_NORMAL };
 
-				var lhDownloader = new FileDownloader (lhFileName, $"{provHostNames.Transfer}/{lhTransfer.Uri}");
+				lhTransfer.Url = $"{provHostNames.Transfer}/{lhTransfer.Uri}";
+				Transfer.EnqueueIfNew (lhTransfer);
 
 			}
 

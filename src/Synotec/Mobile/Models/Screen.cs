@@ -6,14 +6,13 @@ using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Common.ServiceModel.Screens.PrintingTemplates;
 using Synotec.Mobile.Abstraction;
+using Synotec.Common.ServiceModel.Forms;
 using Synotec.Mobile.Data;
-using Synotec.Mobile.Managers;
-using Synotec.Mobile.Services;
 using Synotec.Mobile.Utils;
-using Synotec.ServiceModel.Mobile;
 using LiteDB;
-using SQLite.Net.Attributes;
-using JsConfig = Synotec.Shared.ServiceModel.JsConfig;
+using ServiceStack;
+using Serilog;
+using SQLite;
 
 namespace Synotec.Mobile.Models
 {
@@ -25,6 +24,7 @@ namespace Synotec.Mobile.Models
     ///  - creating/storing the entity locally<br/>
     ///  - downloading the application content for the entity
     /// </summary>
+    [Collection("Screen"), Table("Screen")]
     public class Screen : IDisplayable
     {
         protected List<Guid> _dataSourceIds;
@@ -68,6 +68,12 @@ namespace Synotec.Mobile.Models
 
         [Ignore, BsonIgnore]
         public string DataDirectory => Path.Combine(Config.ScreenRootDir, Id.ToString());
+
+        /// <summary>
+        /// The screen's design, as kept in its config file.
+        /// </summary>
+        [Ignore, BsonIgnore]
+        public string Json => File.Exists(ConfigJsvPath) ? File.ReadAllText(ConfigJsvPath) : null;
 
         [BsonIgnore, Ignore]
         public List<Guid> DataSourceIds
@@ -123,13 +129,15 @@ namespace Synotec.Mobile.Models
         /// <summary>
         /// Only forms have a binding source; every other type returns Guid.Empty.
         /// </summary>
-        public Guid GetBindingSourceId() => (ScreenType == ScreenType.Form ? FormType.DataBindingId : default(Guid));
+        public Guid GetBindingSourceId() => (ScreenType == ScreenType.Form ? DataSourceIds.FirstOrDefault() : default(Guid));
 
         public static Dictionary<ScreenType, AppView> ScreenToViewMap = new Dictionary<ScreenType, AppView>()
         {
             { ScreenType.Form, AppView.Form },
             { ScreenType.Detail, AppView.Detail },
             { ScreenType.Listing, AppView.Listing },
+            { ScreenType.IconBoard, AppView.IconBoard },
+            { ScreenType.Mapping, AppView.Mapping },
         };
 
         /// <summary>
@@ -150,7 +158,7 @@ namespace Synotec.Mobile.Models
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                Log.Error(ex, "Error reading screens");
                 return null;
             }
         }
@@ -166,7 +174,7 @@ namespace Synotec.Mobile.Models
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                Log.Error(ex, "Error reading screens");
                 return null;
             }
         }
@@ -180,7 +188,7 @@ namespace Synotec.Mobile.Models
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                Log.Error(ex, "Error reading screens");
                 return null;
             }
 
@@ -201,7 +209,7 @@ namespace Synotec.Mobile.Models
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                Log.Error(ex, "Error reading screens");
                 return new List<T>();
             }
         }
@@ -225,7 +233,7 @@ namespace Synotec.Mobile.Models
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                Log.Error(ex, "Error reading screens");
                 return new List<T>();
             }
         }
@@ -242,7 +250,7 @@ namespace Synotec.Mobile.Models
             // This query has no catch, so database errors reach the caller.
             var icons = AppDB.conn.GetAll<Screen>()
                 .Where(s => !s.MarkedForDeletion && s.VersionNo > 0
-                            && (s.ScreenType == ScreenType.PortalHomeScreen
+                            && (s.ScreenType == ScreenType.IconBoard
                                 || s.ScreenType == ScreenType.Form
                                 || s.ScreenType == ScreenType.FormDescription
                                 || s.ScreenType == ScreenType.Listing
@@ -284,7 +292,7 @@ namespace Synotec.Mobile.Models
         {
             // A portal home screen that comes from an application is left unchanged. The only sign
             // of this is the dialog shown to the user.
-            if (ScreenType == ScreenType.PortalHomeScreen && IsLockedByApplication())
+            if (ScreenType == ScreenType.IconBoard && IsLockedByApplication())
                 return;
 
             // The version is raised on the same row (same Id). No new row is written, so older
@@ -296,10 +304,10 @@ namespace Synotec.Mobile.Models
 
         private bool IsLockedByApplication()
         {
-            var currentPortal = Poba.Get<Screen>(ScreenKey);
-            if (currentPortal.HasPatch(DataSourceIds))
+            var currentPortal = GetLatest<Screen>(ScreenKey);
+            if (currentPortal != null && !currentPortal.AppTemplateName.IsNullOrEmpty())
             {
-                GenericDialog.ShowMessage(Translate.T("This screen can't be edited because it comes from another application."), Translate.T("An application is associated to this screen"));
+                Dialogs.ShowAlert("This screen can't be edited because it comes from another application.", "An application is associated to this screen", "OK");
                 return true;
             }
             return false;
@@ -341,10 +349,13 @@ namespace Synotec.Mobile.Models
                 VersionNo = data.VersionNo,
                 ETag =  data.ETag
             };
-            Logger.Trace("Save Screen, Id={0}", data.Id);
+            Log.Verbose("Save Screen, Id={0}", data.Id);
             // The row is stored before its downloads are queued, so a queued download always
             // refers to a saved screen.
             AppDB.conn.Insert(screen);
+            screen.WriteFile(screen.ConfigJsvPath, data.ConfigJsv);
+            screen.WriteFile(screen.LayoutJsvPath, data.LayoutJsv);
+            screen.WriteFile(screen.ElementsJsvPath, data.ElementsJsv);
             // FormulaParameters.jsv is never downloaded here. All other media files are queued
             // with the caller's priority.
             foreach (var file in screen.MediaFiles.Where(f => f != "FormulaParameters.jsv"))
@@ -352,15 +363,17 @@ namespace Synotec.Mobile.Models
             return screen;
         }
 
+        private void WriteFile(string path, string text)
+        {
+            if (text == null)
+                return;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+        }
+
         public void ScheduleFileDownload(string fileName, int priority)
         {
-            var download = new Download(new DownloadPart
-            {
-                Tag = this,
-                Source = Path.GetFileNameWithoutExtension(fileName),
-                FilenameOnDisk = GetFilePath(fileName)
-            }) { Priority = priority };
-            Downloader.I.Enqueue(download);
+            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, GetFilePath(fileName)), Id, TransferType.ScreenFile, priority, TransferStatus.Pending));
         }
     }
 
