@@ -273,7 +273,7 @@ namespace Synotec.Common
 				}
 
 				// The dictionary is stored as JSON text. LoadTranslations reads stored records
-				// back with DeSerializeFromString into a flat string-to-string map.
+				// back with FromJson into a flat string-to-string map.
 				var finalResult = JsonSerializer.SerializeToString(result);
 				// Only one "Customize.ini" record is kept. A new one is saved when none was found;
 				// otherwise the found record's text is overwritten and saved in place.
@@ -315,7 +315,7 @@ namespace Synotec.Common
 					// the earlier.
 					var name = StoredTranslation.GetNameForTranslation(translation.Id);
 					// Each record's text must deserialise to a flat string-to-string map.
-					var trans = translation.Translation.DeSerializeFromString<Dictionary<string, string>>();
+					var trans = translation.Translation.FromJson<Dictionary<string, string>>();
 					translations[name] = trans;
 				}
 				this.Translations = translations;

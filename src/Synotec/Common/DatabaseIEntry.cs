@@ -170,7 +170,7 @@ namespace Synotec.Common
         {
             // Sorts naming a column outside headers are dropped; with none left the list keeps its
             // order.
-            var validSorts = sortOrder.Where(s => s.ColIndex < headers.Count && s.ColIndex >= 0).ToList();
+            var validSorts = sortOrder.Where(s => s.Header < headers.Count && s.Header >= 0).ToList();
             if (validSorts.Count == 0) return;
 
             // valid sorts only filter/check for the valid sortIndices
@@ -178,30 +178,30 @@ namespace Synotec.Common
             {
                 foreach (var sort in validSorts)
                 {
-                    var dtype = headers[sort.ColIndex].DataType;
+                    var dtype = headers[sort.Header].DataType;
                     int cmp = 0;
                     if (dtype == ItemDataType.Number || dtype == ItemDataType.Duration)
                     {
                         // Unparsable numbers sort as 0.
-                        var xdbl = CommonUtils.ParseDouble(x.Data[sort.ColIndex], 0);
-                        var ydbl = CommonUtils.ParseDouble(y.Data[sort.ColIndex], 0);
+                        var xdbl = Utils.SharedUtils.ParseDoubleSafe(x.Data[sort.Header], 0);
+                        var ydbl = Utils.SharedUtils.ParseDoubleSafe(y.Data[sort.Header], 0);
                         cmp = xdbl.CompareTo(ydbl);
                     }
-                    else if (dtype == ItemDataType.Date)
+                    else if (dtype == ItemDataType.DateTime)
                     {
                         // Unparsable dates fall back to the current time.
-                        DateTime xDate = BaseDateFormatter.GetDate(x.Data[sort.ColIndex], DateTime.Now, dateFormat);
-                        DateTime yDate = BaseDateFormatter.GetDate(y.Data[sort.ColIndex], DateTime.Now, dateFormat);
+                        DateTime xDate = BaseDateFormatter.GetDate(x.Data[sort.Header], DateTime.Now, dateFormat);
+                        DateTime yDate = BaseDateFormatter.GetDate(y.Data[sort.Header], DateTime.Now, dateFormat);
                         cmp = xDate.CompareTo(yDate);
                     }
                     else
                     {
-                        cmp = x.Data[sort.ColIndex].CompareTo(y.Data[sort.ColIndex]);
+                        cmp = x.Data[sort.Header].CompareTo(y.Data[sort.Header]);
                     }
                     // Keys are tried in sortOrder sequence and the first difference decides,
                     // negated for descending. List.Sort is not stable, so rows equal on every key
                     // may swap.
-                    if (cmp != 0) return sort.IsAscending ? cmp : -cmp;
+                    if (cmp != 0) return sort.Type != RowSortType.Desc ? cmp : -cmp;
                 }
                 return 0;
             });
@@ -250,12 +250,12 @@ namespace Synotec.Common
                 foreach (var f in validFilters)
                 {
                     // ok, there is a ds column and a value for filtering. check in the ds for a match
-                    var trimmedValue = i.Data[f.ColumnIndex];
+                    var trimmedValue = i.Data[f.Header];
                     // A row is excluded when its cell in any valid filter column is a previous
                     // answer.
                     if (previousAnswersToFilter?.Contains(trimmedValue) == true) return false;
 
-                    int? filterType = headers[f.ColumnIndex].DataType.ConvertToFilterDataType();
+                    int? filterType = headers[f.Header].DataType.ConvertToFilterDataType();
                     // Columns whose type has no filter type are not filtered.
                     if (filterType == null) continue;
 
@@ -291,7 +291,7 @@ namespace Synotec.Common
 
         public static string CellString(this RowData item, string headerIdx)
         {
-            return item.Data[headerIdx.ToIntValue(0)];
+            return item.Data[Utils.SharedUtils.ParseIntSafe(headerIdx, 0)];
         }
         public static string CellString(this RowData item, int headerIdx)
         {

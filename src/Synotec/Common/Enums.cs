@@ -10,7 +10,8 @@ namespace Synotec.Common
         Okta,
         REST,
         Azure,
-        Ping
+        Ping,
+        AzureAd
     }
 
     /// <summary>
@@ -139,7 +140,8 @@ namespace Synotec.Common
         LongText,
         GeoCoordinate,
         EmailAddress,
-        URL
+        URL,
+        Duration
     }
 
     public enum LoginAuthMethod

@@ -19,6 +19,19 @@ namespace Synotec.Common
         public string DownloadImagesFormula { get; set; }
         public List<ServiceModel.Screens.ScreenDesignDisplayRule> DisplayRules { get; set; }
         public bool? IsPersonalData { get; set; }
+        /// <summary>
+        /// The name of the data-source column this header shows.
+        /// </summary>
+        public string BoundColumn { get; set; }
+        public ServiceModel.Screens.ScreenDesignFontStyle CellStyle { get; set; }
+        public string CellColor { get; set; }
+        /// <summary>
+        /// Tried in order; the first whose Rule holds for a row gives that row's cell Style, Colour
+        /// or Interaction.
+        /// </summary>
+        public List<ServiceModel.Screens.ScreenDesignRules> CellStyleConditions { get; set; }
+        public List<ServiceModel.Screens.ScreenDesignRules> CellColourConditions { get; set; }
+        public List<ServiceModel.Screens.ScreenDesignRules> ChangeInteractionConditions { get; set; }
         public override string ToString()
         {
             return $"{Name}: {DataType} {Format}";

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.ServiceModel;
 using System.Runtime.Serialization;
 
@@ -114,6 +116,51 @@ namespace Synotec.Common
             return null;
         }
 
+        /// <summary>
+        /// Whether a cell value (already normalised for filterType, a FormulaValueType) passes this
+        /// filter: FilterType (a RowFilterType code) against DataValue, or DataValues for in/nin.
+        /// Numbers compare as numbers, dates as normalised text, text ignoring case.
+        /// </summary>
+        public bool IsFilterAcceptable(string colVal, int? filterType)
+        {
+            colVal = colVal ?? "";
+            var isNum = filterType == (int)FormulaValueType.Num;
+            var isDate = filterType == (int)FormulaValueType.Date;
+            Func<string, string> norm = v => isNum ? BaseNumberFormatter.GetNormalizedNumericString(v)
+                : isDate ? BaseDateFormatter.GetNormalizedDate(v) : v;
+            var value = norm(DataValue ?? "");
+            var values = (DataValues ?? (DataValue ?? "").Split(',').ToList()).Select(v => norm(v.Trim())).ToList();
+            Func<int> compare = () => isNum
+                ? BaseNumberFormatter.GetNumeric(colVal, 0).CompareTo(BaseNumberFormatter.GetNumeric(value, 0))
+                : string.Compare(colVal, value, StringComparison.OrdinalIgnoreCase);
+            switch (FilterType)
+            {
+                case RowFilterType.NOT_EQUALS: return compare() != 0;
+                case RowFilterType.LESS_THAN: return compare() < 0;
+                case RowFilterType.LESS_THEN_EQUAL: return compare() <= 0;
+                case RowFilterType.GREATER_THAN: return compare() > 0;
+                case RowFilterType.GREATER_THAN_EQUAL: return compare() >= 0;
+                case RowFilterType.CONTAINS: return colVal.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                case RowFilterType.NOT_CONTAINS: return colVal.IndexOf(value, StringComparison.OrdinalIgnoreCase) < 0;
+                case RowFilterType.IN: return values.Any(v => string.Equals(v, colVal, StringComparison.OrdinalIgnoreCase));
+                case RowFilterType.NOT_IN: return !values.Any(v => string.Equals(v, colVal, StringComparison.OrdinalIgnoreCase));
+                case RowFilterType.STARTS_WITH: return colVal.StartsWith(value, StringComparison.OrdinalIgnoreCase);
+                case RowFilterType.REGEX: return Regex.IsMatch(colVal, DataValue ?? "");
+                default: return compare() == 0;
+            }
+        }
+    }
+
+    public static class RowFormulaExtensions
+    {
+        /// <summary>
+        /// The filters in use that name a column below headerCount and carry a value to filter by.
+        /// </summary>
+        public static List<RowFormula> FacetsGetValidFilters(this List<RowFormula> filters, int headerCount)
+        {
+            return filters.Where(f => f != null && f.InUse && f.Header >= 0 && f.Header < headerCount
+                && (!string.IsNullOrEmpty(f.DataValue) || (f.DataValues != null && f.DataValues.Count > 0))).ToList();
+        }
     }
 
     /// <summary>

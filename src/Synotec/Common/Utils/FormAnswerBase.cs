@@ -18,7 +18,7 @@ namespace Synotec.Common.Utils
         #region Methods
         public bool IsFileAnswer()
         {
-            return FormElementType.File == this.Type || FormElementType.Photo == this.Type || FormElementType.PDF == this.Type;
+            return FormElementType.File == this.Type || FormElementType.Image == this.Type;
         }
         public bool IsInternal()
         {
@@ -81,31 +81,29 @@ namespace Synotec.Common.Utils
             return "";
         }
         
+        /// <summary>
+        /// The address stored in Value (as GeoAddress.ToDataString writes it); null without a value.
+        /// </summary>
         public GeoAddress GetGeoAddress()
         {
-            // Each part is Value with a suffix, so Value g1 gives route g1_route. All parts are
-            // null unless IsLastAnswerInTemplate.
-            return new GeoAddress
-            {
-                route = this.IsLastAnswerInTemplate() ? $"{this.Value}_route" : null,
-                locality = this.IsLastAnswerInTemplate() ? $"{this.Value}_locality" : null,
-                country = this.IsLastAnswerInTemplate() ? $"{this.Value}_country" : null,
-                post_code = this.IsLastAnswerInTemplate() ? $"{this.Value}_post_code" : null
-            };
+            return GeoAddress.FromDataString(this.Value);
         }
+        /// <summary>
+        /// The position stored in Value ("lat lon altitude accuracy"); null without a value.
+        /// </summary>
         public GeoPosition GetGeoPosition()
         {
-            // Speed takes the raw Value, while the other parts add a suffix.
-            return new GeoPosition
-            {
-                speed = this.IsLastAnswerInTemplate() ? this.Value : null,
-                altitude = this.IsLastAnswerInTemplate() ? $"{this.Value}_alt" : null,
-                altitude_accuracy = this.IsLastAnswerInTemplate() ? $"{this.Value}_alt_acc" : null,
-                heading = this.IsLastAnswerInTemplate() ? $"{this.Value}_heading" : null,
-                longitude = this.IsLastAnswerInTemplate() ? $"{this.Value}_long" : null,
-                latitude = this.IsLastAnswerInTemplate() ? $"{this.Value}_lat" : null,
-                accuracy = this.IsLastAnswerInTemplate() ? $"{this.Value}_acc" : null
-            };
+            return this.HasValue() ? new GeoPosition(this.Value) : null;
+        }
+
+        /// <summary>
+        /// The values of the chosen child answers (relevant and with a value), joined by ", ".
+        /// </summary>
+        protected static string GetMultipleAnswerText(List<TAnswer> answers)
+        {
+            if (answers == null)
+                return "";
+            return string.Join(", ", answers.Where(a => a.Irrelevant != true && a.HasValue()).Select(a => a.Value));
         }
 
         public string GetFileName()

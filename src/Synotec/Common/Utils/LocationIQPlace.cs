@@ -10,38 +10,22 @@ namespace Synotec.Common.Utils
     public class LocationIQPlace
     {
         [DataMember(Name = "display_name")]
-        public string DisplayName
-        {
-            get => (string)null;
-            set
-            {
-            }
-        }
+        public string DisplayName { get; set; }
         [DataMember(Name = "address")]
-        public LocationIQAddress Address
-        {
-            get => null;
-            set
-            {
-            }
-        }
+        public LocationIQAddress Address { get; set; }
 
         [DataMember(Name = "lat")]
-        public double Lat
-        {
-            get => (double)0;
-            set
-            {
-            }
-        }
+        public double Lat { get; set; }
 
         [DataMember(Name = "lon")]
-        public double Lon
-        {
-            get => (double)0;
-            set
-            {
-            }
-        }
+        public double Lon { get; set; }
+    }
+
+    /// <summary>
+    /// The parts of a geocoding result's address.
+    /// </summary>
+    [DataContract]
+    public class LocationIQAddress
+    {
     }
 }

@@ -11,33 +11,37 @@ namespace Synotec.Common.Utils
         private double _latitudeDelta, _longitudeDelta;
         public GeoPoint TopLeft
         {
-            get => null;
+            get => _topLeft;
             set
             {
+                _topLeft = value;
             }
         }
 
         public GeoPoint Center
         {
-            get => null;
+            get => _center;
             set
             {
+                _center = value;
             }
         }
 
         public double LatitudeDelta
         {
-            get => (double)0;
+            get => _latitudeDelta;
             set
             {
+                _latitudeDelta = value;
             }
         }
 
         public double LongitudeDelta
         {
-            get => (double)0;
+            get => _longitudeDelta;
             set
             {
+                _longitudeDelta = value;
             }
         }
     }

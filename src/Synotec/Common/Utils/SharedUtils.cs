@@ -334,21 +334,23 @@ namespace Synotec.Common.Utils
         }
 
         /// <summary>
-        /// Returns 0 rather than defaultValue, whatever the input.
+        /// The integer in txt (invariant culture), or defaultValue when it holds none.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int ParseIntSafe(this string txt, int defaultValue)
         {
-            return 0;
+            int val;
+            return int.TryParse(txt?.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out val) ? val : defaultValue;
         }
 
         /// <summary>
-        /// Returns 0 rather than defaultVal, whatever the input.
+        /// The number in txt (invariant culture), or defaultVal when it holds none.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double ParseDoubleSafe(this string txt, double defaultVal = 0)
         {
-            return 0;
+            double val;
+            return double.TryParse(txt?.Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val) ? val : defaultVal;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -673,7 +675,7 @@ namespace Synotec.Common.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double MeterToFoot(double meter, int decimals = 0)
         {
-            return 0;
+            return Math.Round(meter * 3.28084, decimals);
         }
         #endregion
 

@@ -128,10 +128,10 @@ namespace Synotec.Mobile.Presenters
 			// show our loading box
 			this.NavigationService.ShowLoading();
 			// make our login service call
-			var loginReq = new LoginMethodTxRequest
+			var loginReq = new LoginMethodTx
 			{
-				Username = this.Page.EmailBox.Text,
-				ContextId = this.Page.Contexts.SelectedValue?.ToInt() ?? this._appUser.FindDefaultContext(),
+				Email = this.Page.EmailBox.Text,
+				SelectedProviderId = this.Page.Contexts.SelectedValue?.ToInt() ?? this._appUser.FindDefaultContext(),
 				CallbackUrl = this.GetRedirectUri()
 			};
 
@@ -148,12 +148,12 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		public void LoginStep2()
 		{
-			var req = new LoginTxRequest
+			var req = new LoginTx
 			{
-				Username = this.Page.EmailBox.Text,
+				Email = this.Page.EmailBox.Text,
 				Password = this.Page.PasswordBox.Text,
-				ContextId = this.Page.Contexts.SelectedValue.ToInt(),
-				ApiKey = this._appUser.UserAccessKey
+				SelectedProviderId = this.Page.Contexts.SelectedValue.ToInt(),
+				AccessKey = this._appUser.UserAccessKey
 			};
 
 			// call our service
@@ -310,7 +310,7 @@ namespace Synotec.Mobile.Presenters
 			else
 			{
 				// Login setup is rerun only when the access key or the validity date has changed.
-				if (existing.UserAccessKey != result.User.UserAccessKey || existing.ValidTo != result.User.ValidTo)
+				if (existing.UserAccessKey != result.User.AccessKey || existing.ValidTo != result.User.ValidTo)
 				{
 					runLoginBits = true;
 				}
@@ -319,7 +319,7 @@ namespace Synotec.Mobile.Presenters
 				this.UpdateApplication(t =>
 				{
 					// A server login turns off PIN login and drops the stored PIN hash.
-					t.ActiveUser.UserAccessKey = result.User.UserAccessKey;
+					t.ActiveUser.UserAccessKey = result.User.AccessKey;
 					t.ActiveUser.ValidTo = result.User.ValidTo;
 					t.ActiveUser.PinLogin = false;
 					t.ActiveUser.PinHash = null;
@@ -341,7 +341,7 @@ namespace Synotec.Mobile.Presenters
 			{
 				// realm has changed reload app settings
 				this.NavigationService.ShowLoading();
-				var appSettingsRequest = new AppSettingsTxRequest();
+				var appSettingsRequest = new AppSettingsTx();
 				this.CallSaveAsync<AppSettingsTxResponse>(appSettingsRequest,
 					this.AppSettingsCallback,
 					this.AppSettingsError,
@@ -356,7 +356,7 @@ namespace Synotec.Mobile.Presenters
 			{
 				// Runs for new users or changed keys; _clearData comes from the settings hash
 				// check in InitialiseModel.
-				this.DoLoginBits(result.User.UserAccessKey, this._clearData);
+				this.DoLoginBits(result.User.AccessKey, this._clearData);
 			}
 		}
 
@@ -456,12 +456,12 @@ namespace Synotec.Mobile.Presenters
 						// claim is the username and the access token is the ApiKey.
 						this.Page.PasswordBox.Text = "N/A";
 						this.Page.EmailBox.Text = email;
-						var reqTx = new LoginTxRequest()
+						var reqTx = new LoginTx()
 						{
-							Username = profile,
+							Email = profile,
 							Password = this.Page.PasswordBox.Text,
-							ContextId = contextId.ToInt(),
-							ApiKey = loginResult.AccessToken
+							SelectedProviderId = contextId.ToInt(),
+							AccessKey = loginResult.AccessToken
 						};
 
 						// now lets validate against the service

@@ -27,6 +27,15 @@ namespace Synotec.Common.ServiceModel.Mobile
 
         public string MapTileAttribution { get; set; }
 
+        public bool UsePin { get; set; }
+
+        public string DefaultRealm { get; set; }
+
+        /// <summary>
+        /// Hash of the settings; a change tells the program to clear its stored data on login.
+        /// </summary>
+        public string HashCode { get; set; }
+
         /// <summary>
         /// ServiceStack fills this when the service throws; the rest of the response then keeps
         /// defaults, so DemoEnabled and ForgotPasswordEnabled read false.

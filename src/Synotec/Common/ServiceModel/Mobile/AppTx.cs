@@ -50,6 +50,11 @@ namespace Synotec.Common.ServiceModel.Mobile
         public string OidcSession { get; set; }
 
         public int RequestCount { get; set; }
+
+        /// <summary>
+        /// Until when the access key the service answers stays valid.
+        /// </summary>
+        public DateTime ValidTo { get; set; }
     }
 
     /// <summary>
@@ -64,6 +69,12 @@ namespace Synotec.Common.ServiceModel.Mobile
         public LoginTx User { get; set; }
         public ProviderData Provider { get; set; }
         public List<ProviderData> Providers { get; set; }
+
+        /// <summary>
+        /// Set when the login is refused: a content key for the text shown to the user.
+        /// </summary>
+        public string FailReason { get; set; }
+        public string Realm { get; set; }
 
         public ResponseStatus ResponseStatus { get; set; }
     }
@@ -81,6 +92,13 @@ namespace Synotec.Common.ServiceModel.Mobile
         /// Nullable, so an omitted value stays null and can be told apart from an explicit false.
         /// </summary>
         public bool? IsWeb { get; set; }
+
+        public int SelectedProviderId { get; set; }
+
+        /// <summary>
+        /// Where an external (OIDC) login returns to.
+        /// </summary>
+        public string CallbackUrl { get; set; }
     }
 
     public class LoginMethodTxResponse
@@ -88,6 +106,9 @@ namespace Synotec.Common.ServiceModel.Mobile
         public LoginAuthMethod Method { get; set; }
         public OidcConfig OidcConfig { get; set; }
         public string Host { get; set; }
+        public string FailReason { get; set; }
+        public AuthType AuthType { get; set; }
+        public List<ProviderData> Providers { get; set; }
     }
 
     [Route("/mobile/v2/loginreset", "PUT")]

@@ -11,33 +11,33 @@ namespace Synotec.Common.ServiceModel.Screens
     public class DetailDesignControl : ScreenDesignControlBase
     {
         [DataMember(Name = "type")]
-        public DetailDesignControlType Type {	get {return default;} set { } }
+        public DetailDesignControlType Type { get; set; }
 
         [DataMember(Name = "dataSource")]
-        public string DataSource {	get {return default;} set { } }
+        public string DataSource { get; set; }
 
         [DataMember(Name = "label")]
-        public ScreenDesignTranslationText Label {	get {return default;} set { } }
+        public ScreenDesignTranslationText Label { get; set; }
 
         [DataMember(Name = "labelStyle")]
-        public ScreenDesignFontStyle LabelStyle {	get {return default;} set { } }
+        public ScreenDesignFontStyle LabelStyle { get; set; }
 
         [DataMember(Name = "displayIcon")]
-        public string DisplayIcon {	get {return default;} set { } }
+        public string DisplayIcon { get; set; }
 
 
 
         [DataMember(Name = "bgColor")]
-        public string BgColor {	get {return default;} set { } }
+        public string BgColor { get; set; }
 
         [DataMember(Name = "format")]
-        public string Format {	get {return default;} set { } }
+        public string Format { get; set; }
 
         [DataMember(Name = "visibility")]
-        public string Visibility {	get {return default;} set { } }
+        public string Visibility { get; set; }
 
         [DataMember(Name = "rightBtn0")]
-        public ScreenDesignButton RightBtn0 {	get {return default;} set { } }
+        public ScreenDesignButton RightBtn0 { get; set; }
 
         #region Depricated Properties
 
@@ -46,22 +46,22 @@ namespace Synotec.Common.ServiceModel.Screens
         /// only on the property names, never in the stored keys.
         /// </summary>
         [DataMember(Name = "useGroupedStyle")]
-        public bool DeprecatedUseGroupedStyle {	get {return true;} set { } }
+        public bool DeprecatedUseGroupedStyle { get; set; } = true;
 
         [DataMember(Name = "headerBackground")]
-        public string DeprecatedHeaderBackground {	get {return default;} set { } }
+        public string DeprecatedHeaderBackground { get; set; }
 
         [DataMember(Name = "detailText")]
-        public ScreenDesignTranslationText DeprecatedDetailText {	get {return default;} set { } }
+        public ScreenDesignTranslationText DeprecatedDetailText { get; set; }
         
         [DataMember(Name = "dsColumnBind")]
-        public int? DeprecatedDSColumnBind {	get {return default;} set { } }
+        public int? DeprecatedDSColumnBind { get; set; }
 
         [DataMember(Name = "interaction")]
-        public ScreenDesignInteraction DeprecatedInteraction {	get {return default;} set { } }
+        public ScreenDesignInteraction DeprecatedInteraction { get; set; }
 
         [DataMember(Name = "editForm")]
-        public string DeprecatedEditForm {	get {return default;} set { } }
+        public string DeprecatedEditForm { get; set; }
     }
     #endregion
 }

@@ -2,6 +2,7 @@ namespace Synotec.Common.ServiceModel.Screens
 {
     using System.Runtime.Serialization;
     using System.Collections.Generic;
+    using System.Linq;
 
     /// <summary>
     /// Title, controls and metadata are stored under the keys below. The two lookup methods are not
@@ -11,22 +12,29 @@ namespace Synotec.Common.ServiceModel.Screens
     public class FormDesign
     {
         [DataMember(Name = "title")]
-        public string Title { get {return default;} set{} }
+        public string Title { get; set; }
 
         [DataMember(Name = "controls")]
-        public List<FormDesignControl> Controls { get {return default;} set{} }
+        public List<FormDesignControl> Controls { get; set; }
 
         [DataMember(Name = "metadata")]
-        public List<ScreenDesignMeta> Metadata { get {return default;} set { } }
+        public List<ScreenDesignMeta> Metadata { get; set; }
 
+        /// <summary>
+        /// The first title bar control, or null when there is none (or no controls).
+        /// </summary>
         public FormDesignControl GetTitleBar()
         {
-            return default;
+            return Controls?.FirstOrDefault(c => c.Type == FormDesignControlType.titleBar);
         }
 
+        /// <summary>
+        /// Every control in design order as one new list (groups and sections are markers in the
+        /// same list, so nothing is nested); empty when there are no controls.
+        /// </summary>
         public List<FormDesignControl> GetControlsFlattened()
         {
-            return default;
+            return Controls == null ? new List<FormDesignControl>() : new List<FormDesignControl>(Controls);
         }
 
     }

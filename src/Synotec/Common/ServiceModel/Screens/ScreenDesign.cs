@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Synotec.Common.ServiceModel.Screens
+{
+    /// <summary>
+    /// A text shown on a screen design, stored under "text" in the design's payload.
+    /// </summary>
+    [DataContract]
+    public class ScreenDesignTranslationText
+    {
+        [DataMember(Name = "text")]
+        public string Text { get; set; }
+
+        public override string ToString()
+        {
+            return this.Text;
+        }
+    }
+
+    /// <summary>
+    /// One metadata entry of a screen design.
+    /// </summary>
+    [DataContract]
+    public class ScreenDesignMeta
+    {
+    }
+
+    /// <summary>
+    /// Base of the controls in listing, detail, form, icon board and mapping designs.
+    /// </summary>
+    [DataContract]
+    public class ScreenDesignControlBase
+    {
+    }
+
+    /// <summary>
+    /// A condition (formula in Rule) and what it selects for a column when it holds: a style, a
+    /// colour or an interaction.
+    /// </summary>
+    public class ScreenDesignRules
+    {
+        public string Rule { get; set; }
+
+        public ScreenDesignFontStyle Style { get; set; }
+
+        public string Colour { get; set; }
+
+        public ScreenDesignInteraction Interaction { get; set; }
+    }
+}
