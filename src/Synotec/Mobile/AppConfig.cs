@@ -88,6 +88,15 @@ namespace Synotec.Mobile
         public static NavigationBase Navigation { get; } = null;
         public static StylesBase Styles { get; } = null;
 
+        /// <summary>
+        /// The file a photo answer is kept in: the file its value names, else one named by its
+        /// form map and question.
+        /// </summary>
+        public static string PhotoFileName(string id, string value, string formMapId)
+        {
+            return string.IsNullOrEmpty(value) ? $"{formMapId}_{id}.jpg" : System.IO.Path.GetFileName(value);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetProdAPIUrl() { return default(string); }
 

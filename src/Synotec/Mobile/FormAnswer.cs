@@ -10,6 +10,16 @@ namespace Synotec.Mobile
 		private string _questionText;
 		private string _rawValue;
 
+		/// <summary>
+		/// The question this answers.
+		/// </summary>
+		public string ID { get; set; }
+
+		/// <summary>
+		/// The form map the question belongs to.
+		/// </summary>
+		public string FormMapId { get; set; }
+
 		public string QuestionText
 		{
 			get { return _questionText; }
