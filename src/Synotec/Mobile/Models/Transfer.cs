@@ -54,7 +54,7 @@ namespace Synotec.Mobile.Models
         [SQLite.Ignore]
         public string Action { get; set; }
         [SQLite.Ignore]
-        public string Uri => $"{ServiceClient.UrlFiles.TrimStart('/')}/{Entity}File/{Item}-{Action}{ServiceClient.GetServiceClientParams()}";
+        public string Uri => $"{ServiceClient.UrlDownload.TrimStart('/')}{ServiceClient.GetServiceClientParams()}&Type={Entity}File&Filename={Item}-{Action}";
 
         /// <summary>
         /// Queues the transfer to run.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ServiceStack;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.Abstraction;
 
@@ -74,10 +75,15 @@ namespace Synotec.Mobile.Workers
             return missingPart == 0;
         }
 
+        /// <summary>
+        /// Reads a stat written by WriteToDisk from the app root; null when there is none.
+        /// </summary>
         public static FileStat Get(string statFileName, FileSystemBase fileSystem)
         {
-        
-            return null;
+            var path = Path.Combine(fileSystem.AppRoot, statFileName);
+            if (!fileSystem.FileExists(path))
+                return null;
+            return File.ReadAllText(path).FromJson<FileStat>();
         }
 
         public void AssembleFileAndMoveToEntryPath(FileSystemBase fileSystem)
@@ -98,7 +104,7 @@ namespace Synotec.Mobile.Workers
                     {
                         sourceFileStream.CopyTo(targetFileStream);
                     }
-                    fileSystem.DeleteFile(partFilePath);
+                    fileSystem.FileDelete(partFilePath);
                 }
             }
         }
@@ -107,13 +113,14 @@ namespace Synotec.Mobile.Workers
         {
             for (var i = 1; i <= this.Parts; i++)
             {
-                fileSystem.DeleteFile(this.GetPartPath(i));
+                fileSystem.FileDelete(this.GetPartPath(i));
             }
-            fileSystem.DeleteFile(this.GetSelfPath());
+            fileSystem.FileDelete(this.GetSelfPath());
         }
 
         public void WriteToDisk()
         {
+            File.WriteAllText(GetSelfPath(), this.ToJson());
         }
     }
 }

@@ -41,11 +41,13 @@ namespace Synotec.Mobile.Workers
 
         public static void Initialise()
         {
-            
+            Directory.CreateDirectory(UploadingPath);
+            SetUploadUrl();
         }
 
         public static void SetUploadUrl()
         {
+            _uploadUrl = AppSettings.CentralServerUrl + ServiceClient.UrlUpload;
         }
 
         public static bool HasUploads()
@@ -54,31 +56,91 @@ namespace Synotec.Mobile.Workers
             return GetPendingUploadFiles().Any();
         }
 
+        /// <summary>
+        /// The part files ("UploadName.prt.NNNN") still to send, in order.
+        /// </summary>
         public static List<string> GetPendingUploadFiles()
         {
-            return null;
+            if (!Directory.Exists(UploadingPath))
+                return new List<string>();
+            return Directory.GetFiles(UploadingPath, "*.prt.*").OrderBy(f => f).ToList();
         }
 
         public static void UploadAll()
         {
+            IsRunning = true;
+            try
+            {
+                List<string> parts;
+                while ((parts = GetNextUploadFilePaths()).Any())
+                    foreach (var part in parts)
+                        UploadPart(part);
+            }
+            finally
+            {
+                IsRunning = false;
+            }
         }
 
+        /// <summary>
+        /// The parts of the first upload waiting.
+        /// </summary>
         public static List<string> GetNextUploadFilePaths()
         {
-            return null;
+            var pending = GetPendingUploadFiles();
+            if (!pending.Any())
+                return pending;
+            var name = UploadName(pending[0]);
+            return pending.Where(p => UploadName(p) == name).ToList();
+        }
+
+        private static string UploadName(string partPath)
+        {
+            var fileName = Path.GetFileName(partPath);
+            return fileName.Substring(0, fileName.LastIndexOf(".prt.", StringComparison.Ordinal));
         }
 
         public static void UploadPart(string partPath)
         {
+            if (_uploadUrl == null)
+                SetUploadUrl();
+            var partName = Path.GetFileName(partPath);
+            var body = File.ReadAllBytes(partPath);
+            var r = ServiceStack.Text.JsonSerializer.DeserializeFromString<UploadTxResponse>(System.Text.Encoding.UTF8.GetString(
+                ServiceClient.Send(ServiceClient.ReqType.Post, _uploadUrl + "/" + Uri.EscapeDataString(partName) + ServiceClient.GetServiceClientParams(), body)));
+            ProcessPartResponse(r, partName, partPath);
         }
 
+        /// <summary>
+        /// The service took the part: it is removed from the uploads.
+        /// </summary>
         public static void ProcessPartResponse(UploadTxResponse r, string partName, string partPath)
         {
+            if (r == null || !partName.StartsWith(r.UploadName + ".prt.", StringComparison.Ordinal))
+                throw new InvalidOperationException("The service did not take part " + partName);
+            lock (DownloadingFiles)
+                DownloadingFiles[partPath] = DateTime.Now;
+            File.Delete(partPath);
         }
 
+        /// <summary>
+        /// Cuts the file into the parts the service asked for (r.Parts of r.ChunkSize bytes) and
+        /// answers how many were written.
+        /// </summary>
         public static int AddToUploads(string sourcePath, UploadTxResponse r)
         {
-            return 0;
+            Directory.CreateDirectory(UploadingPath);
+            var buffer = new byte[r.ChunkSize];
+            var count = 0;
+            using (var source = File.OpenRead(sourcePath))
+                for (var part = 1; part <= r.Parts; part++)
+                {
+                    var read = source.ReadAtLeast(buffer, buffer.Length, false);
+                    using (var target = File.Create(Path.Combine(UploadingPath, r.UploadName + ".prt." + part.ToString("D4"))))
+                        target.Write(buffer, 0, read);
+                    count++;
+                }
+            return count;
         }
     }
 }

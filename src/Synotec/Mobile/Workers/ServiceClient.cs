@@ -27,7 +27,7 @@ namespace Synotec.Mobile.Workers
         public const string UrlUserContent = "/mobile/v2/usercontent";
         public const string UrlTaskSearch = "/mobile/v2/tasksearch";
         public const string UrlTaskUpdate = "/mobile/v2/taskupdate";
-        public const string UrlTransferDSDownload = "/mobile/v2/datasources?Ids={id}";
+        public const string UrlTransferDSDownload = "/mobile/v2/datasources";
         public const string UrlTransferDSBatchDownload = "/mobile/v2/datasources";
         public const string UrlFormEntry = "/mobile/v2/formentry";
         public const string UrlUpload = "/mobile/v2/upload";
@@ -45,16 +45,16 @@ namespace Synotec.Mobile.Workers
         }
 
         /// <summary>
-        /// GETs the url and hands the answer to the callback; on failure the callback gets null and
-        /// the exception is handed back.
+        /// POSTs to the url (the request's fields in its query) and hands the answer to the
+        /// callback; on failure the callback gets null and the exception is handed back.
         /// </summary>
-        public static void Get<T>(string url, Action<T> callback, out Exception exception)
+        public static void Post<T>(string url, Action<T> callback, out Exception exception)
         {
             exception = null;
             var result = default(T);
             try
             {
-                result = Send<T>(ReqType.Get, url, null);
+                result = Send<T>(ReqType.Post, url, null);
             }
             catch (Exception e)
             {

@@ -27,7 +27,7 @@ namespace Synotec.Mobile.Workers
         public static void DataSourceIfNotExists(Guid dsid, int priority)
         {
             if (DataSource.Get(dsid) == null)
-                Transfer.EnqueueIfNew(Transfer.CreateDataSourceRequest(dsid: dsid, priority: priority));
+                Transfer.EnqueueIfNew(Transfer.CreateDataSourceRequest(id: dsid, priority: priority));
         }
 
         /// <summary>
@@ -62,12 +62,13 @@ namespace Synotec.Mobile.Workers
         {
             // create transfer object
             var transfer = Transfer.CreateFormEntryTransaction(entryId: entry.Id, priority: AppSettings.UploadPriority);
-            transfer.Attemp = AppSettings.MaxTransferRetryCount; // reset attemp count
+            transfer.Attempts = 0; // reset attemp count
             Transfer.Enqueue(transfer);
 
             //  Files
-            if (entry.Attachments.Any() || entry.Documents.Any())
-                TransferScheduler.EntryFileUpload(fileNames: entry.Attachments.Concat(entry.Documents.Values).ToList(), entryId: entry.Id, providerId: entry.ReceiveProvider, dataDirectory: entry.FormAppFile.DataDirectory, priority: AppSettings.UploadPriority);
+            var files = FormEntry.GetFileList(entry.Id);
+            if (files.Any())
+                TransferScheduler.EntryFileUpload(fileNames: files, entryId: entry.Id, providerId: entry.ProviderId, dataDirectory: FormEntry.GetDataDirectory(entry.Id), priority: AppSettings.UploadPriority);
 
             if (TransferWorker.IsSilent && !TransferWorker.IsDisabled)
                 TransferWorker.StartSilent();
@@ -78,7 +79,7 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         public static void EntryFileUpload(List<string> fileNames, Guid entryId, int providerId, string dataDirectory, int priority)
         {
-            Transfer.Enqueue(Transfer.CreateFormEntryFileUpload(fileNames: fileNames, entryId: entryId, providerId: providerId, priority: priority, dataDirectory: dataDirectory, status: TransferStatus.Waiting));
+            Transfer.Enqueue(Transfer.CreateFormEntryFileUpload(fileNames: fileNames, entryId: entryId, providerId: providerId, priority: priority, dataDirectory: dataDirectory, status: TransferStatus.Pending));
         }
 
         /// <summary>
@@ -86,7 +87,7 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         public static void FileDownload(string filePath, Guid relatedId, TransferType type, int priority)
         {
-            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(dataDirectory: AppSettings.DataDirectory, filePath: filePath, relatedId: relatedId, priority: priority, transferType: type, status: TransferStatus.Waiting));
+            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(dataDirectory: AppSettings.DataDirectory, filePath: filePath, relatedId: relatedId, priority: priority, transferType: type, status: TransferStatus.Pending));
         }
 
         /// <summary>
@@ -111,17 +112,15 @@ namespace Synotec.Mobile.Workers
             {
                 var wh = new System.Threading.ManualResetEvent(false);
                 Exception exception = null;
-                var url = AppSettings.CentralServerUrl + ServiceClient.UrlTransferDSDownload.Replace("{id}", datasourceId.ToString()) + ServiceClient.GetServiceClientParams();
-                ServiceClient.Get<DataSourceTxResponse>(url, (r) =>
+                var url = AppSettings.CentralServerUrl + ServiceClient.UrlTransferDSDownload + ServiceClient.GetServiceClientParams() + "&Ids=" + datasourceId;
+                ServiceClient.Post<DataSourceTxResponse>(url, (r) =>
                 {
-                    if (r != null && r.Status == ServiceResponseStatus.Receiving)
+                    if (r != null && r.Updateds != null)
                     {
-                        ds = r.DataSource;
-                        ds.Rows = r.Rows;
-                        ds.Columns = r.Columns;
-
                         // save into the database
-                        PersistenceProvider.AddOrUpdate(ds);
+                        foreach (var data in r.Updateds)
+                            DataSource.FromDownload(data, r.LastUpdated, Transfer.PRIORITY_REALTIME);
+                        ds = DataSource.Get(datasourceId);
                     }
                     wh.Set();
                 }, out exception);
@@ -144,12 +143,15 @@ namespace Synotec.Mobile.Workers
             {
                 if (datasourceIds != null)
                 {
-                    if (datasourceIds.Contains(Metadata.TablesDataSourceId))
-                        dataSourceDictionary.Add(Metadata.TablesDataSourceName, Metadata.TablesDataSource);
-                    if (datasourceIds.Contains(Metadata.ColumnsDataSourceId))
-                        dataSourceDictionary.Add(Metadata.ColumnsDataSourceName, Metadata.ColumnsDataSource);
                     foreach (var datasourceId in datasourceIds)
-                        if (datasourceId != Metadata.TablesDataSourceId && datasourceId != Metadata.ColumnsDataSourceId)
+                        if (AppDataSource.IsAppType(datasourceId))
+                        {
+                            // The program's own sources (drafts, history, open tasks) are built here, not downloaded.
+                            var appDs = new DataSource();
+                            AppDataSource.InitForId(appDs, datasourceId);
+                            dataSourceDictionary.Add(appDs.Name, appDs);
+                        }
+                        else
                         {
                             var ds = DataSource.Get(datasourceId);
                             if (ds != null)
@@ -160,10 +162,9 @@ namespace Synotec.Mobile.Workers
                     var datasourceIdsString = string.Join(",", datasourceIds);
                     Transfer.EnqueueIfNew(new Transfer()
                     {
-                        Id = Guid.NewGuid(),
                         Priority = 1,
                         Url = $"{AppSettings.CentralServerUrl}{ServiceClient.UrlTransferDSBatchDownload}{ServiceClient.GetServiceClientParams()}&ids={datasourceIdsString}",
-                        ReqType = ServiceClient.ReqType.Get,
+                        ReqType = ServiceClient.ReqType.Post,
                         TransferType = TransferType.DataSources
                     });
                     TransferWorker.Start(() =>

@@ -110,29 +110,37 @@ namespace Synotec.Mobile.Workers
                     var cancelToken = cancelTransfer.Token;
                     ThreadPool.QueueUserWorkItem(state =>
                     {
+                        // Transfers left running when the program last stopped are due again; those
+                        // whose retry is not yet due wait for a later run.
+                        Transfer.ResetInProgressToPending();
+                        var notDue = new List<Transfer>();
                         while (!cancelToken.IsCancellationRequested)
                         {
-                            var transfer = Transfer.Next();
+                            var transfer = Transfer.GetNextForProcessing(minPriority);
+                            if (transfer != null && transfer.ScheduleTime > DateTime.Now)
+                            {
+                                notDue.Add(transfer);
+                                continue;
+                            }
                             if (transfer == null)
                             {
+                                foreach (var t in notDue)
+                                {
+                                    t.TransferStatus = TransferStatus.Pending;
+                                    t.Update();
+                                }
                                 cancelTransfer?.Cancel();
-                                if (!IsSilent && Window.Instance != null)
+                                if (!IsSilent && AppConfig.Navigation != null)
                                 {
                                     if (!string.IsNullOrWhiteSpace(ErrorMessage))
                                         MessageProvider.Error(ErrorMessage);
                                     foreach (var ds in DataSource.GetAll())
-                                        if (!TransferRequest.ContainsActiveRequest(ds.ParentId, TransferType.DataSources))
+                                        if (!TransferRequest.ContainsActiveRequest(ds.Id, TransferType.DataSources))
                                             ds.UnlockForAccess();
 
-                                    OnFinish();
-
-                                    Data.Model.SearchPageViewModel.Instance.IsBusy = true;
-                                    Data.Model.FormListPageViewModel.Reload(0);
-                                    Data.Model.SearchPageViewModel.Instance.Search();
-                                    Data.Model.TaskListPageViewModel.Reload();
-
-                                    MessageProvider.ToastLeftTopSync(Window.Language.SYNC_COMPLETED);
+                                    MessageProvider.ToastLeftTopSync(AppStrings.Current.SynchronisationCompleted);
                                 }
+                                OnFinish();
 
                                 ThreadPool.QueueUserWorkItem((p) =>
                                 {
@@ -151,7 +159,7 @@ namespace Synotec.Mobile.Workers
                                         {
                                             LogProvider.WriteLine(BTW.GetErrorMessage(e));
                                             t = 1000 * 10;
-                                            if (System.Windows.Application.Current != null) System.Windows.MessageBox.Show(Window.Language.LOCAL_FILE_CONFLICT);
+                                            MessageProvider.Error(string.Format(AppStrings.Current.CannotOpenFile, AppSettings.DatabaseBackupFile));
                                         }
                                         Thread.Sleep(t);
                                     }
@@ -175,7 +183,7 @@ namespace Synotec.Mobile.Workers
                                         // check mobile internet connection
                                         AsyncBlockRecord.AccessForever(
                                             WarnNetConnection,
-                                            $"{Window.Language.NETWORK_CONNECTION_FAILED} {Window.Language.WARN_NO_INTERNET}");
+                                            string.Format(AppStrings.Current.SynchronisationFailedNoConn, BTW.GetErrorMessage(e)));
 
                                         // no service for user.
                                         // must be mobile
@@ -195,6 +203,10 @@ namespace Synotec.Mobile.Workers
 
                                     HandleDownloadOrUploadException(e, transfer);
                                 }
+                                catch (Exception e) when (e is FormatException || e is InvalidOperationException)
+                                {
+                                    HandleDownloadOrUploadException(e, transfer);
+                                }
                             }
                             catch (QuitTransfersException e)
                             {
@@ -202,7 +214,7 @@ namespace Synotec.Mobile.Workers
                                 {
                                     foreach (var tt in DETAILED_TRANSFER_TYPES)
                                     {
-                                        var transfers = Transfer.GetAll(tt, true).ToList();
+                                        var transfers = Transfer.Get(tt).ToList();
                                         foreach (var t in transfers)
                                         {
                                             OnLoadTransferCancelled(t);
@@ -216,7 +228,6 @@ namespace Synotec.Mobile.Workers
                                             t.Delete();
                                         }
                                     }
-                                    TransferScheduler.CheckAndDownloadDataSource(DataSource.TransferStatsDsId);
                                     ShowDetailedTransferStatsAfterSync();
                                 }
                                 TransfersFailed = true;
@@ -227,7 +238,7 @@ namespace Synotec.Mobile.Workers
                                 TransfersFailed = true;
                                 cancelTransfer?.Cancel();
                                 if (callBack == null || !IsSilent)
-                                    MessageProvider.Error(PersistenceProvider.DB.InvalidOperationException(e));
+                                    MessageProvider.Error(BTW.GetErrorMessage(e));
                             }
                         }
                         IsRunning = false;
@@ -280,9 +291,9 @@ namespace Synotec.Mobile.Workers
                     if (resp is ErrorResponse)
                     {
                         var resp2 = (ErrorResponse)resp;
-                        transfer.Attemp = -1;
+                        transfer.Attempts = AppSettings.MaxTransferRetryCount;
                         transfer.ErrorCode = resp2.ErrorCode;
-                        transfer.ErrorMessage = resp2.ErrorMessage;
+                        transfer.LastError = resp2.ErrorMessage;
                         transfer.Update();
                     }
                 }
@@ -293,7 +304,8 @@ namespace Synotec.Mobile.Workers
             {
                 errorCounter++;
                 ErrorMessage = BTW.GetErrorMessage(e);
-                transfer.Attemp--;
+                transfer.Attempts++;
+                transfer.TransferStatus = transfer.Attempts < AppSettings.MaxTransferRetryCount ? TransferStatus.Pending : TransferStatus.Error;
                 var minute = 60000L;
                 var hour = 60 * minute;
                 var day = 24 * hour;
@@ -303,14 +315,14 @@ namespace Synotec.Mobile.Workers
             }
             else if (e is InvalidOperationException) // includes TransferFileUploadRequestException
             {
-                transfer.Attemp = -1;
+                transfer.TransferStatus = TransferStatus.Error;
                 if (e is TransferFileUploadRequestException && ((TransferFileUploadRequestException)e).ErrorCode == ServiceErrorResponseCode.AuthenticationFailed)
                 {
                     transfer.ErrorCode = ServiceErrorResponseCode.AuthenticationFailed;
                     transfer.Update();
-                    PersistenceProvider.Transfers.DeleteForRelatedEntryId(transfer.RelatedIdx);
+                    Transfer.DeleteByTransferId(transfer.TypeId);
                 }
-                transfer.ErrorMessage = ((InvalidOperationException)e).Message;
+                transfer.LastError = ((InvalidOperationException)e).Message;
                 transfer.Update();
             }
         }
