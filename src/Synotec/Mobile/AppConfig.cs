@@ -1,15 +1,14 @@
+using Synotec.Context.ReStore;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Utils;
-using TinyIoC;
-using TinyMessenger;
 
 namespace Synotec.Mobile
 {
     /// <summary>
     /// Process-wide holder: every screen and service reads and shares the same static values.
     /// </summary>
-    public static class AppConfig
+    public static partial class AppConfig
     {
         public static readonly string AppVersion;
         /// <summary>
@@ -26,7 +25,6 @@ namespace Synotec.Mobile
         /// </summary>
         private static AppSettings _settings;
         private static CryptoHelper _crypto;
-        private static AppRecorder _recorder;
         private static FileSystemBase _fileSystem;
         private static string _language;
         private static bool _useEncryption;
@@ -39,7 +37,12 @@ namespace Synotec.Mobile
         /// keeps its own frame in stack traces.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void Initialise() { }
+        public static void Initialise()
+        {
+            _fileSystem = new Synotec.Win.Abstraction.FileSystem();
+            _settings = AppSettings.GetInstance();
+            _globalValues = new GlobalValues();
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void InitialiseServices() { }
@@ -52,29 +55,14 @@ namespace Synotec.Mobile
         /// <summary>
         /// The private setter means only AppConfig can replace Settings.
         /// </summary>
-        public static AppSettings Settings { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppSettings); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        public static AppSettings Settings { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _settings; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _settings = value; } }
         /// <summary>
         /// Public setter: any caller may replace the shared crypto helper, and every later reader
         /// sees the new instance.
         /// </summary>
-        public static CryptoHelper Crypto { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(CryptoHelper); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
-        /// <summary>
-        /// The container, hub, logger and services below are get-only, so callers cannot swap them
-        /// at runtime.
-        /// </summary>
-        public static TinyIoCContainer IoC { get; } = null;
-        public static ITinyMessengerHub MessengerHub { get; } = null;
-        public static LoggerBase Logger { get; } = null;
-        /// <summary>
-        /// Public setter: any caller may replace the shared recorder.
-        /// </summary>
-        public static AppRecorder Recorder { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppRecorder); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
-        public static DeviceBase DeviceInfo { get; } = null;
-        public static GeoBase Geo { get; } = null;
-        public static UploadServiceBase UploadService { get; } = null;
-        public static DownloadServiceBase DownloadService { get; } = null;
+        public static CryptoHelper Crypto { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _crypto; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { _crypto = value; } }
         public static string FullAppVersion { get; } = null;
-        public static FileSystemBase FileSystem { get; } = null;
+        public static FileSystemBase FileSystem => _fileSystem;
         public static string ProvidersPath { get; } = null;
         public static string ScreensPath { get; } = null;
         public static string TasksPath { get; } = null;
@@ -85,8 +73,6 @@ namespace Synotec.Mobile
         public static string IconsPath { get; } = null;
         public static string TempImageCapturePath { get; } = null;
         public static string TempFileCapturePath { get; } = null;
-        public static NavigationBase Navigation { get; } = null;
-        public static StylesBase Styles { get; } = null;
 
         /// <summary>
         /// The file a photo answer is kept in: the file its value names, else one named by its
@@ -112,34 +98,39 @@ namespace Synotec.Mobile
         /// <summary>
         /// The private setter means outside code cannot change Language directly.
         /// </summary>
-        public static string Language { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(string); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        public static string Language { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _language; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _language = value; } }
         /// <summary>
         /// Public setter: any caller may change this flag for the whole process.
         /// </summary>
-        public static bool UseEncryption { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return true; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
+        public static bool UseEncryption { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _useEncryption; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { _useEncryption = value; } }
 
         /// <summary>
         /// The private setter means outside code changes the current user through SetUser, not by
         /// assigning User.
         /// </summary>
-        public static AppUser User { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppUser); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        public static AppUser User { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _user; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _user = value; } }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void SetUser(AppUser user) { }
+        public static void SetUser(AppUser user) { User = user; }
 
         /// <summary>
         /// The private setter means outside code refreshes the provider through ReloadProvider, not
         /// by assigning Provider.
         /// </summary>
-        public static Provider Provider { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(Provider); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        public static Provider Provider { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _provider; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _provider = value; } }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void ReloadProvider() { }
+        public static void ReloadProvider()
+        {
+            Provider = Provider.Get();
+            XPlatUtils.PersistentValues.CurrentProvider = Provider;
+            GlobalValues.Load();
+        }
 
         /// <summary>
         /// The private setter means only AppConfig can replace GlobalValues.
         /// </summary>
-        public static GlobalValues GlobalValues { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(GlobalValues); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { } }
+        public static GlobalValues GlobalValues { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _globalValues ?? (_globalValues = new GlobalValues()); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _globalValues = value; } }
 
         /// <summary>
         /// The theme colours have no setter, so screens can read them but never change them.

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using Synotec.Common;
 using Synotec.Mobile.Workers;
 using Newtonsoft.Json;
+using Serilog;
 
 namespace Synotec.Mobile
 {
@@ -65,7 +66,7 @@ namespace Synotec.Mobile
 					return new AppSettings();
 				}
 				catch (Exception ex) {
-					Log.Exception("Error Reading App Settings", ex);
+					Log.Error(ex, "Error Reading App Settings");
 					// Read and parse errors are logged and rethrown; a corrupt file raises an
 					// exception rather than falling back to defaults.
 					throw;

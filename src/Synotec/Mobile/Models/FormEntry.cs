@@ -7,7 +7,12 @@ using ServiceStack;
 using ServiceStack.Text;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Web;
+using Synotec.Context.ReStore;
+using LiteDB;
+using Newtonsoft.Json;
 
 namespace Synotec.Mobile.Models
 {
@@ -78,7 +83,7 @@ namespace Synotec.Mobile.Models
         public List<FormStepResult> StepResults
         {
             get {
-                return null;
+                return string.IsNullOrEmpty(StepsJsv) ? null : StepsJsv.FromJsv<List<FormStepResult>>();
             }
         }
 
@@ -87,7 +92,7 @@ namespace Synotec.Mobile.Models
         public FormStepResult Result
         {
             get {
-                return null;
+                return string.IsNullOrEmpty(ResultJsv) ? null : ResultJsv.FromJsv<FormStepResult>();
             }
         }
 
@@ -96,7 +101,7 @@ namespace Synotec.Mobile.Models
         public string DataDirectory
         {
             get {
-                return null;
+                return GetDataDirectory(Id);
             }
         }
 
@@ -105,7 +110,7 @@ namespace Synotec.Mobile.Models
         public string InstanceXmlPath
         {
             get {
-                return null;
+                return GetFilePath(Id, InstanceXmlFile);
             }
         }
 
@@ -114,7 +119,7 @@ namespace Synotec.Mobile.Models
         public string SubmissionXmlPath
         {
             get {
-                return null;
+                return GetFilePath(Id, SubmissionXmlFile);
             }
         }
 
@@ -123,7 +128,7 @@ namespace Synotec.Mobile.Models
         public string GennedTemplatePath
         {
             get {
-                return null;
+                return GetFilePath(Id, GennedTemplateFile);
             }
         }
 
@@ -132,7 +137,8 @@ namespace Synotec.Mobile.Models
         public List<FormAnswer> Answers
         {
             get {
-                return null;
+                var path = GetFilePath(Id, AnswersFile);
+                return File.Exists(path) ? JsonConvert.DeserializeObject<List<FormAnswer>>(File.ReadAllText(path)) : null;
             }
         }
 
@@ -173,91 +179,184 @@ namespace Synotec.Mobile.Models
         }
 
         #region Methods
+        // The files the program itself keeps in an entry's folder; every other file there is media.
+        private const string InstanceXmlFile = "instance.xml";
+        private const string SubmissionXmlFile = "submission.xml";
+        private const string AnswersFile = "answers.json";
+        private const string GennedTemplateFile = "template.html";
+        private static readonly string[] InternalFiles = { InstanceXmlFile, SubmissionXmlFile, AnswersFile, GennedTemplateFile };
+
+        private static ILiteCollection<FormEntry> Entries => DbHelper.GetConnection().Collection<FormEntry>();
+
         public static string GetDataDirectory(Guid entryId)
         {
-            return null;
+            return Path.Combine(XPlatUtils.ReStoreDirectory, "FormEntries", entryId.ToString());
         }
 
         public static string GetFilePath(Guid entryId, string fileName)
         {
-            return null;
+            return Path.Combine(GetDataDirectory(entryId), fileName);
         }
 
         public static string GetFileUrl(Guid entryId, string fileName)
         {
-            return null;
+            return new Uri(GetFilePath(entryId, fileName)).AbsoluteUri;
         }
 
         public static string GetFilePathFromUrl(string url)
         {
-            return null;
+            return new Uri(url).LocalPath;
         }
 
         public static void DeleteIrrelevantMediaFiles(Guid entryId, List<string> relevantFileNames)
         {
+            foreach (var name in GetFileList(entryId).Where(n => !relevantFileNames.Contains(n)))
+                File.Delete(GetFilePath(entryId, name));
         }
 
+        /// <summary>
+        /// The names of the files in the entry's folder; without the program's own files unless
+        /// ignoreInternals is false.
+        /// </summary>
         public static List<string> GetFileList(Guid entryId, bool ignoreInternals = true)
         {
-            return null;
+            var dir = GetDataDirectory(entryId);
+            if (!Directory.Exists(dir))
+                return new List<string>();
+            return Directory.GetFiles(dir).Select(Path.GetFileName)
+                .Where(n => !ignoreInternals || !InternalFiles.Contains(n)).ToList();
         }
 
         public FormEntryData ToDTO()
         {
-            return null;
+            var xmlPath = File.Exists(SubmissionXmlPath) ? SubmissionXmlPath : InstanceXmlPath;
+            return new FormEntryData
+            {
+                Id = Id,
+                ProviderId = ProviderId,
+                FormId = FormId,
+                ScreenKey = ScreenKey,
+                Latitude = Latitude,
+                Longitude = Longitude,
+                StartTime = StartTime,
+                CompleteTime = CompleteTime,
+                XmlData = File.Exists(xmlPath) ? File.ReadAllText(xmlPath) : null,
+                FileNames = GetFileList(Id),
+                EmailTo = EmailTo,
+                StepsJsv = StepsJsv,
+                StepResult = Result,
+                TaskId = TaskId == Guid.Empty ? (Guid?)null : TaskId
+            };
         }
 
         public static FormEntry Get(Guid entryId)
         {
-            return null;
+            var entry = Entries.FindById(entryId);
+            if (entry != null)
+                entry.IsNew = false;
+            return entry;
         }
 
         public static FormEntry New(int providerId, FormScreen defn)
         {
-            return null;
+            return new FormEntry
+            {
+                Id = Guid.NewGuid(),
+                ProviderId = providerId,
+                ScreenKey = defn.ScreenKey,
+                FormId = defn.Id,
+                FormScreen = defn,
+                DisplayTitle = defn.Name,
+                StartTime = DateTime.Now,
+                IsComplete = false
+            };
         }
 
+        /// <summary>
+        /// The entries found, the one saved last first.
+        /// </summary>
+        private static List<FormEntry> Find(System.Linq.Expressions.Expression<Func<FormEntry, bool>> where)
+        {
+            var entries = Entries.Find(where).OrderByDescending(e => e.SavedDateTime).ToList();
+            entries.ForEach(e => e.IsNew = false);
+            return entries;
+        }
 
         public static List<FormEntry> GetEntries(bool isComplete)
         {
-            return null;
+            return Find(e => e.IsComplete == isComplete);
         }
 
 
         public static List<FormEntry> GetEntries(Guid screenKey, bool isComplete)
         {
-            return null;
+            return Find(e => e.ScreenKey == screenKey && e.IsComplete == isComplete);
         }
 
         public static List<FormEntry> GetForFormKey(Guid formKey, bool isComplete)
         {
-            return null;
+            return Find(e => e.ScreenKey == formKey && e.IsComplete == isComplete);
         }
 
         public static List<FormEntry> GetForForm(Guid formId, bool isComplete)
         {
-            return null;
+            return Find(e => e.FormId == formId && e.IsComplete == isComplete);
         }
 
         public static List<FormEntry> GetForTask(Guid taskId, int activitySeqNo)
         {
-            return null;
+            return Find(e => e.TaskId == taskId && e.ActivitySeqNo == activitySeqNo);
         }
         
 
+        /// <summary>
+        /// Stores the entry (new or changed) and makes its folder.
+        /// </summary>
         public void Save()
         {
+            SavedDateTime = DateTime.Now;
+            if (IsComplete && CompleteTime == DateTime.MinValue)
+                CompleteTime = SavedDateTime;
+            Directory.CreateDirectory(DataDirectory);
+            Entries.Upsert(this);
+            IsNew = false;
         }
 
 
         public void Delete(bool clearDataFiles)
         {
+            Entries.Delete(Id);
+            if (clearDataFiles)
+                DataDirectory.DeleteDirectory();
         }
 
 
+        /// <summary>
+        /// Stores a completed entry downloaded from the service, with its instance XML.
+        /// </summary>
         public static FormEntry FromDownload(FormEntryData data, TaskActivity activity)
         {
-            return null;
+            var entry = new FormEntry
+            {
+                Id = data.Id,
+                ProviderId = data.ProviderId,
+                FormId = data.FormId,
+                ScreenKey = data.ScreenKey,
+                Latitude = data.Latitude,
+                Longitude = data.Longitude,
+                StartTime = data.StartTime,
+                CompleteTime = data.CompleteTime,
+                EmailTo = data.EmailTo,
+                StepsJsv = data.StepsJsv,
+                ResultJsv = data.StepResult?.ToJsv(),
+                TaskId = data.TaskId ?? activity?.TaskId ?? Guid.Empty,
+                ActivitySeqNo = activity?.SeqNo ?? 0,
+                IsComplete = true
+            };
+            entry.Save();
+            if (data.XmlData != null)
+                File.WriteAllText(entry.InstanceXmlPath, data.XmlData);
+            return entry;
         }
         #endregion
     }

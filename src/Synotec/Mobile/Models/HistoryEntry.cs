@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
 using LiteDB;
+using Serilog;
 using SQLite;
 
 namespace Synotec.Mobile.Models
@@ -131,14 +132,12 @@ namespace Synotec.Mobile.Models
         public void Save(FormEntry forEntry, int expireDays)
         {
             FormId = forEntry.Id;
-            FormKey = forEntry.FormKey;
-            FormName = forEntry.FormName();
-            FormVersion = forEntry.FormVersion();
-            // Only Meta may be null here; every other link in these chains is dereferenced
-            // directly.
-            FormExternalId = forEntry.Driver.State.Form.Model.Instance_.Meta?.InstanceID;
-            ProviderId = Convert.ToInt32(forEntry.Driver.State.Form.Meta.Location);
-            Icon = forEntry.Icon();
+            FormKey = forEntry.ScreenKey;
+            FormName = forEntry.FormScreen?.Name ?? forEntry.DisplayTitle;
+            FormVersion = forEntry.FormScreen?.VersionNo ?? 0;
+            FormExternalId = forEntry.FormScreen?.ExternalId;
+            ProviderId = forEntry.ProviderId;
+            Icon = forEntry.Icon;
 
             // A new Id whenever answers are present, so each save with answers adds a record
             // instead of overwriting the earlier one.
@@ -168,7 +167,7 @@ namespace Synotec.Mobile.Models
             {
                 // Failures are logged and shown, not rethrown, and the properties set above stay
                 // changed.
-                Debug.LogError(ex);
+                Log.Error(ex, "Error saving history");
                 Dialogs.ShowAlert(ex.Message, "Error saving history", "OK");
             }
         }
@@ -204,11 +203,11 @@ namespace Synotec.Mobile.Models
             // ExpireDate stays MinValue and Id stays empty until Save sets them.
             var h = new HistoryEntry
             {
-                FormId = defn.Form.Meta.Id,
-                FormKey = defn.Form.Meta.Key,
-                FormName = defn.Form.Model.Instance_.Title,
-                FormVersion = Convert.ToInt32(defn.Form.Meta.Version),
-                ProviderId = Convert.ToInt32(defn.Form.Meta.Location),
+                FormId = defn.Id,
+                FormKey = defn.ScreenKey,
+                FormName = defn.Name,
+                FormVersion = defn.VersionNo,
+                ProviderId = defn.ProviderId,
                 StartTime = DateTime.Now,
                 CompleteTime = DateTime.Now
             };
