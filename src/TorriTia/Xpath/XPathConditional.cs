@@ -32,6 +32,8 @@ namespace TorriTia.Xpath
 
         private bool repeatFuncEvaluated;
 
+        private bool containsRepeatFunc;
+
         /// <summary>
         /// The setter is private, so only this class assigns the value and every caller can only
         /// read it.
@@ -39,19 +41,28 @@ namespace TorriTia.Xpath
         public bool ContainsRepeatFunc {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default(bool);
+                if (!repeatFuncEvaluated) {
+                    ContainsRepeatFunc = expr != null && HasRepeatFunc(expr);
+                }
+                return repeatFuncEvaluated && containsRepeatFunc;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             private set {
+                containsRepeatFunc = value;
+                repeatFuncEvaluated = true;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public XPathConditional(string xpath)  {
+            this.xpath_string = xpath;
+            this.expr = XPathParseTool.ParseXPath(xpath);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public XPathConditional(XPathExpression expr)  {
+            this.expr = expr;
+            this.xpath_string = expr.ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -60,22 +71,26 @@ namespace TorriTia.Xpath
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual object EvalRaw(FormInstance model, EvaluationContext evalContext) {
-            return default(object);
+            return XPathExpression.UnpackValue(expr.Eval(model, evalContext));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual bool Eval(FormInstance model, EvaluationContext evalContext) {
-            return default(bool);
+            return XPathExpression.ToBool(expr.Eval(model, evalContext));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string EvalReadable(FormInstance model, EvaluationContext evalContext) {
-            return default(string);
+            return XPathExpression.ToStr(expr.Eval(model, evalContext));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual List<TreeReference> EvalNodeset(FormInstance model, EvaluationContext evalContext) {
-            return default(List<TreeReference>);
+            XPathNodeset ns = expr.Eval(model, evalContext) as XPathNodeset;
+            if (ns == null) {
+                throw new XPathTypeMismatchException("expression is not a node-set: " + xpath_string);
+            }
+            return ns.Nodes;
         }
 
         /// <summary>
@@ -84,11 +99,56 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual List<TreeReference> GetTriggersRecurse(TreeReference contextRef = null) {
-            return default(List<TreeReference>);
+            List<TreeReference> trigs = new List<TreeReference>();
+            CollectTriggers(expr, trigs, contextRef);
+            return trigs;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CollectTriggers(XPathExpression expr, List<TreeReference> trigs, TreeReference contextRef) {
+            if (expr is XPathPathExpr) {
+                XPathPathExpr path = (XPathPathExpr)expr;
+                if (path.initContext != XPathPathExpr.INIT_CONTEXT_EXPR) {
+                    TreeReference r = path.getRef();
+                    if (!r.IsAbsolute() && contextRef != null) {
+                        r = r.Contextualize(contextRef.Clone());
+                    }
+                    if (r != null && !trigs.Contains(r)) {
+                        trigs.Add(r);
+                    }
+                }
+                foreach (XPathStep step in path.steps) {
+                    foreach (XPathExpression p in step.predicates) {
+                        CollectTriggers(p, trigs, contextRef);
+                    }
+                }
+            } else if (expr is XPathBinaryOpExpr) {
+                CollectTriggers(((XPathBinaryOpExpr)expr).a, trigs, contextRef);
+                CollectTriggers(((XPathBinaryOpExpr)expr).b, trigs, contextRef);
+            } else if (expr is XPathNumNegExpr) {
+                CollectTriggers(((XPathNumNegExpr)expr).a, trigs, contextRef);
+            } else if (expr is XPathFilterExpr) {
+                CollectTriggers(((XPathFilterExpr)expr).x, trigs, contextRef);
+            } else if (expr is XPathFuncExpr && ((XPathFuncExpr)expr).Args != null) {
+                foreach (XPathExpression a in ((XPathFuncExpr)expr).Args) {
+                    CollectTriggers(a, trigs, contextRef);
+                }
+            }
+        }
+
+        private static bool HasRepeatFunc(XPathExpression e) {
+            if (e is XPathFuncExpr) {
+                XPathFuncExpr f = (XPathFuncExpr)e;
+                if (f.IsRepeatFunc) return true;
+                foreach (XPathExpression a in f.Args ?? new XPathExpression[0]) {
+                    if (HasRepeatFunc(a)) return true;
+                }
+                return false;
+            }
+            if (e is XPathBinaryOpExpr) {
+                return HasRepeatFunc(((XPathBinaryOpExpr)e).a) || HasRepeatFunc(((XPathBinaryOpExpr)e).b);
+            }
+            return false;
         }
 
         /// <summary>
@@ -97,7 +157,12 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(object o) {
-            return default(bool);
+            XPathConditional other = o as XPathConditional;
+            return other != null && (expr == null ? other.expr == null : expr.Equals(other.expr));
+        }
+
+        public override int GetHashCode() {
+            return xpath_string == null ? 0 : xpath_string.GetHashCode();
         }
 
         /// <summary>
@@ -106,6 +171,8 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void ReadExternal(BinaryReader dataIn, PrototypeFactory pf) {
+            xpath_string = ExtUtil.ReadString(dataIn);
+            expr = XPathParseTool.ParseXPath(xpath_string);
         }
 
         /// <summary>
@@ -114,6 +181,7 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void WriteExternal(BinaryWriter dataOut) {
+            ExtUtil.WriteString(dataOut, xpath_string);
         }
 
         /// <summary>
@@ -121,12 +189,17 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString() {
-            return default(string);
+            return xpath_string;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual List<object> Pivot(FormInstance model, EvaluationContext evalContext) {
-            return default(List<object>);
+            List<object> pivots = new List<object>();
+            object result = expr.Pivot(model, evalContext, pivots, null);
+            if (pivots.Count == 0) {
+                pivots.Add(result);
+            }
+            return pivots;
         }
     }
 }

@@ -5,10 +5,11 @@ using TorriTia.Core.Model;
 using TorriTia.Core.Model.Instance;
 using System.Runtime.CompilerServices;
 using TorriTia.Core.Model.Condition;
+using TorriTia.Xpath.Expr;
 
 namespace TorriTia.Xpath
 {
-    public class XPathNodeset {
+    public partial class XPathNodeset {
         private FormInstance mModel;
 
         private EvaluationContext mEvalContext;
@@ -21,10 +22,11 @@ namespace TorriTia.Xpath
         internal List<TreeReference> Nodes {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default(List<TreeReference>);
+                return nodes;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             private set {
+                nodes = value;
             }
         }
 
@@ -34,6 +36,9 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public XPathNodeset(List<TreeReference> nodes, FormInstance instance, EvaluationContext ec)  {
+            Nodes = nodes ?? new List<TreeReference>();
+            mModel = instance;
+            mEvalContext = ec;
         }
 
         /// <summary>
@@ -41,22 +46,26 @@ namespace TorriTia.Xpath
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static XPathNodeset FromGenericRef(TreeReference genericRef, FormInstance model, EvaluationContext evalContext) {
-            return default(XPathNodeset);
+            return new XPathNodeset(model.ExpandReference(genericRef), model, evalContext);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetDataName() {
-            return default(string);
+            return nodes.Count > 0 ? nodes[0].GetNameLast() : null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual object Unpack() {
-            return default(object);
+            return nodes.Count == 0 ? "" : GetValAt(0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual object[] ToArgList() {
-            return null;
+            object[] args = new object[nodes.Count];
+            for (int i = 0; i < args.Length; i++) {
+                args[i] = GetValAt(i);
+            }
+            return args;
         }
 	
         /// <summary>
@@ -65,12 +74,13 @@ namespace TorriTia.Xpath
         [MethodImpl(MethodImplOptions.NoInlining)]
 	    public virtual object GetValAt(int i)
         {
-            return null;
+            TreeElement node = mModel.ResolveReference(nodes[i]);
+            return node == null ? "" : XPathExpression.AnswerToValue(node.GetValue());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string DescribeNodes() {
-            return default(string);
+            return string.Join(", ", nodes.ConvertAll(n => n.ToString(true)));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace TorriTia.Xpath
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static XPathExpression ParseXPath(string xpath) {
-            return default(XPathExpression);
+            return TorriTia.Xpath.Parser.Parser.Parse(Lexer.Lex(xpath));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -16,7 +16,6 @@ using TorriTia.Xpath;
 using System.Text;
 using Synotec;
 using Synotec.Common;
-using Synotec.Common.Enums;
 
 using NLog;
 using System.Web;
@@ -996,7 +995,7 @@ namespace TorriTia.Xpath.Expr {
             var listOfAnswers = nodeset.cachedNodes.mult.Select(multiplicity =>
             {
                 TreeReference reference = nodeset.cachedNodes[multiplicity];
-                return model.resolveReference(reference)?.getValue();
+                return model.ResolveReference(reference)?.GetValue();
             }).ToList();
 
             return listOfAnswers;

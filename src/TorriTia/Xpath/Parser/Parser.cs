@@ -12,12 +12,20 @@ namespace TorriTia.Xpath.Parser
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static XPathExpression Parse(List<object> tokens) {
-            return default(XPathExpression);
+            ASTNode tree = BuildParseTree(tokens);
+            return tree.Build();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ASTNode BuildParseTree(List<object> tokens) {
-            return default(ASTNode);
+            Cursor c = new Cursor(tokens);
+            XPathExpression e = c.ParseExpr();
+            if (!c.AtEnd) {
+                throw new XPathSyntaxException("unexpected " + c.Peek() + " after expression");
+            }
+            ASTNodeAbstractExpr root = new ASTNodeAbstractExpr(e);
+            VerifyBaseExpr(root);
+            return root;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -77,6 +85,9 @@ namespace TorriTia.Xpath.Parser
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void VerifyBaseExpr(ASTNode node) {
+            if (node.Build() == null) {
+                throw new XPathSyntaxException("empty expression");
+            }
         }
 
         /// <summary>
@@ -84,7 +95,237 @@ namespace TorriTia.Xpath.Parser
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int VectInt(List<object> v,int i)  {
-            return default(int);
+            return (int)v[i];
+        }
+
+        /// <summary>
+        /// Reads the token list by recursive descent, one method per XPath precedence level.
+        /// </summary>
+        private sealed class Cursor {
+            private readonly List<object> tokens;
+            private int pos;
+
+            public Cursor(List<object> tokens) {
+                this.tokens = tokens;
+            }
+
+            public bool AtEnd {
+                get { return pos >= tokens.Count; }
+            }
+
+            public Token Peek(int ahead = 0) {
+                return pos + ahead < tokens.Count ? (Token)tokens[pos + ahead] : null;
+            }
+
+            private bool Is(int type, int ahead = 0) {
+                Token t = Peek(ahead);
+                return t != null && t.type == type;
+            }
+
+            private Token Next() {
+                if (AtEnd) throw new XPathSyntaxException("unexpected end of expression");
+                return (Token)tokens[pos++];
+            }
+
+            private void Expect(int type) {
+                Token t = Next();
+                if (t.type != type) throw new XPathSyntaxException("unexpected " + t);
+            }
+
+            public XPathExpression ParseExpr() {
+                XPathExpression e = ParseAnd();
+                while (Is(Token.Or)) { Next(); e = new XPathBoolExpr(XPathBoolExpr.OR, e, ParseAnd()); }
+                return e;
+            }
+
+            private XPathExpression ParseAnd() {
+                XPathExpression e = ParseEq();
+                while (Is(Token.And)) { Next(); e = new XPathBoolExpr(XPathBoolExpr.AND, e, ParseEq()); }
+                return e;
+            }
+
+            private XPathExpression ParseEq() {
+                XPathExpression e = ParseRel();
+                while (Is(Token.Eq) || Is(Token.Neq)) {
+                    bool eq = Next().type == Token.Eq;
+                    e = new XPathEqExpr(eq, e, ParseRel());
+                }
+                return e;
+            }
+
+            private XPathExpression ParseRel() {
+                XPathExpression e = ParseAdd();
+                while (Is(Token.Lt) || Is(Token.Gt) || Is(Token.Lte) || Is(Token.Gte)) {
+                    int t = Next().type;
+                    int op = t == Token.Lt ? XPathCmpExpr.LT : t == Token.Gt ? XPathCmpExpr.GT : t == Token.Lte ? XPathCmpExpr.LTE : XPathCmpExpr.GTE;
+                    e = new XPathCmpExpr(op, e, ParseAdd());
+                }
+                return e;
+            }
+
+            private XPathExpression ParseAdd() {
+                XPathExpression e = ParseMul();
+                while (Is(Token.Plus) || Is(Token.Minus)) {
+                    int op = Next().type == Token.Plus ? XPathArithExpr.ADD : XPathArithExpr.SUBTRACT;
+                    e = new XPathArithExpr(op, e, ParseMul());
+                }
+                return e;
+            }
+
+            private XPathExpression ParseMul() {
+                XPathExpression e = ParseUnary();
+                while (Is(Token.Mult) || Is(Token.Div) || Is(Token.Mod)) {
+                    int t = Next().type;
+                    int op = t == Token.Mult ? XPathArithExpr.MULTIPLY : t == Token.Div ? XPathArithExpr.DIVIDE : XPathArithExpr.MODULO;
+                    e = new XPathArithExpr(op, e, ParseUnary());
+                }
+                return e;
+            }
+
+            private XPathExpression ParseUnary() {
+                if (Is(Token.Uminus) || Is(Token.Minus)) {
+                    Next();
+                    return new XPathNumNegExpr(ParseUnary());
+                }
+                XPathExpression e = ParsePath();
+                while (Is(Token.Union)) { Next(); e = new XPathUnionExpr(e, ParsePath()); }
+                return e;
+            }
+
+            private bool StartsFilterExpr() {
+                Token t = Peek();
+                if (t == null) return false;
+                if (t.type == Token.Var || t.type == Token.Lparen || t.type == Token.Str || t.type == Token.Num) return true;
+                return t.type == Token.Qname && Is(Token.Lparen, 1) && !IsNodeType((string)t.val);
+            }
+
+            private static bool IsNodeType(string name) {
+                return name == "node" || name == "text";
+            }
+
+            private XPathExpression ParsePath() {
+                if (StartsFilterExpr()) {
+                    XPathExpression primary = ParsePrimary();
+                    List<XPathExpression> preds = ParsePredicates();
+                    XPathFilterExpr filter = new XPathFilterExpr(primary, preds.ToArray());
+                    if (Is(Token.Slash) || Is(Token.DblSlash)) {
+                        List<XPathStep> steps = new List<XPathStep>();
+                        ParseRelativePath(steps, true);
+                        return new XPathPathExpr(filter, steps.ToArray());
+                    }
+                    return preds.Count == 0 ? primary : filter;
+                }
+                if (Is(Token.Slash) || Is(Token.DblSlash)) {
+                    List<XPathStep> steps = new List<XPathStep>();
+                    bool bare = Is(Token.Slash) && !StartsStep(1);
+                    if (bare) {
+                        Next();
+                    } else {
+                        ParseRelativePath(steps, true);
+                    }
+                    return new XPathPathExpr(XPathPathExpr.INIT_CONTEXT_ROOT, steps.ToArray());
+                }
+                List<XPathStep> rel = new List<XPathStep>();
+                ParseRelativePath(rel, false);
+                return new XPathPathExpr(XPathPathExpr.INIT_CONTEXT_RELATIVE, rel.ToArray());
+            }
+
+            private bool StartsStep(int ahead) {
+                Token t = Peek(ahead);
+                if (t == null) return false;
+                return t.type == Token.Qname || t.type == Token.Wildcard || t.type == Token.Nswildcard || t.type == Token.At
+                    || t.type == Token.Dot || t.type == Token.DblDot;
+            }
+
+            private void ParseRelativePath(List<XPathStep> steps, bool leadingSeparator) {
+                if (!leadingSeparator) {
+                    steps.Add(ParseStepTokens());
+                }
+                while (Is(Token.Slash) || Is(Token.DblSlash)) {
+                    if (Next().type == Token.DblSlash) {
+                        steps.Add(new XPathStep(XPathStep.AXIS_DESCENDANT_OR_SELF, null));
+                    }
+                    steps.Add(ParseStepTokens());
+                }
+            }
+
+            private XPathStep ParseStepTokens() {
+                Token t = Next();
+                XPathStep step;
+                switch (t.type) {
+                    case Token.Dot:
+                        return new XPathStep(XPathStep.AXIS_SELF, null);
+                    case Token.DblDot:
+                        return new XPathStep(XPathStep.AXIS_PARENT, null);
+                    case Token.At:
+                        Token a = Next();
+                        step = new XPathStep(XPathStep.AXIS_ATTRIBUTE, a.type == Token.Wildcard ? null : (string)a.val);
+                        break;
+                    case Token.Wildcard:
+                        step = new XPathStep(XPathStep.AXIS_CHILD, null);
+                        break;
+                    case Token.Nswildcard:
+                        step = new XPathStep(XPathStep.AXIS_CHILD, null);
+                        break;
+                    case Token.Qname:
+                        string name = (string)t.val;
+                        if (Is(Token.DblColon)) {
+                            Next();
+                            Token n = Next();
+                            string test = n.type == Token.Wildcard ? null : (string)n.val;
+                            int axis = name == "attribute" ? XPathStep.AXIS_ATTRIBUTE : name == "self" ? XPathStep.AXIS_SELF
+                                : name == "parent" ? XPathStep.AXIS_PARENT : name == "descendant-or-self" ? XPathStep.AXIS_DESCENDANT_OR_SELF
+                                : XPathStep.AXIS_CHILD;
+                            step = new XPathStep(axis, test);
+                        } else if (IsNodeType(name) && Is(Token.Lparen)) {
+                            Next();
+                            Expect(Token.Rparen);
+                            step = new XPathStep(XPathStep.AXIS_CHILD, null);
+                        } else {
+                            step = new XPathStep(XPathStep.AXIS_CHILD, name);
+                        }
+                        break;
+                    default:
+                        throw new XPathSyntaxException("unexpected " + t + " in path");
+                }
+                step.predicates = ParsePredicates().ToArray();
+                return step;
+            }
+
+            private List<XPathExpression> ParsePredicates() {
+                List<XPathExpression> preds = new List<XPathExpression>();
+                while (Is(Token.Lbrack)) {
+                    Next();
+                    preds.Add(ParseExpr());
+                    Expect(Token.Rbrack);
+                }
+                return preds;
+            }
+
+            private XPathExpression ParsePrimary() {
+                Token t = Next();
+                switch (t.type) {
+                    case Token.Var:
+                        return new XPathVariableReference((string)t.val);
+                    case Token.Str:
+                        return new XPathStringLiteral((string)t.val);
+                    case Token.Num:
+                        return new XPathNumericLiteral((double)t.val);
+                    case Token.Lparen:
+                        XPathExpression e = ParseExpr();
+                        Expect(Token.Rparen);
+                        return e;
+                    default:
+                        Expect(Token.Lparen);
+                        List<XPathExpression> args = new List<XPathExpression>();
+                        if (!Is(Token.Rparen)) {
+                            args.Add(ParseExpr());
+                            while (Is(Token.Comma)) { Next(); args.Add(ParseExpr()); }
+                        }
+                        Expect(Token.Rparen);
+                        return new XPathFuncExpr(new XPathQName((string)t.val), args.ToArray());
+                }
+            }
         }
 
         private sealed class ParenNodeFactory : SubNodeFactory {

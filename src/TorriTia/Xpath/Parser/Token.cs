@@ -88,15 +88,18 @@ namespace TorriTia.Xpath.Parser
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Token(int type)  {
+            this.type = type;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Token(int type,object val)  {
+            this.type = type;
+            this.val = val;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString() {
-            return default(string);
+            return val == null ? "[" + type + "]" : "[" + type + ":" + val + "]";
         }
     }
 }

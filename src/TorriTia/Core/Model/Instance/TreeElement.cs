@@ -17,7 +17,7 @@ namespace TorriTia.Core.Model.Instance
 	 * One node in the TorriTia data instance tree.
 	 * A 'complex' element.
 	 */
-	public class TreeElement : Externalizable
+	public partial class TreeElement : Externalizable
 	{
 		#region Fields
 
@@ -61,10 +61,10 @@ namespace TorriTia.Core.Model.Instance
 		private string mPreloadParams;
 
 		// is the element enabled
-		private bool mEnabled;
+		private bool mEnabled = true;
 
 		// is this node marked as "relevant"?
-		private bool mRelevant;
+		private bool mRelevant = true;
 
 		private bool mAbsoluteBlank;
 
@@ -695,7 +695,7 @@ namespace TorriTia.Core.Model.Instance
 
 		public virtual string GetAttributeValue(int index)
 		{
-			return this.m_apAttrs[index].GetValue().uncast().getString();
+			return this.m_apAttrs[index].GetValue().Uncast().GetString();
 		}
 		#endregion
 
@@ -718,7 +718,7 @@ namespace TorriTia.Core.Model.Instance
 		public virtual string GetAttributeValue(string _namespace, string name)
 		{
 			TreeElement te = GetAttribute(_namespace, name);
-			return te == null ? null : te.GetValue().uncast().getString();
+			return te == null ? null : te.GetValue().Uncast().GetString();
 		}
 
 		/// <summary>
@@ -800,23 +800,23 @@ namespace TorriTia.Core.Model.Instance
 			// Fields are read in the exact order WriteExternal writes them. The index is in the
 			// stream only when the children list is. Fields not written, such as the value, parent
 			// links and listeners, come back unset.
-			this.mName = ExternalizableHelper.ReadString(dataIn);
-			this.mMult = ExternalizableHelper.ReadNumeric(dataIn);
-			this.mDataType = ExternalizableHelper.ReadNumeric(dataIn);
-			this.mRequired = ExternalizableHelper.ReadBool(dataIn);
-			this.mRepeatable = ExternalizableHelper.ReadBool(dataIn);
-			this.mRelevant = ExternalizableHelper.ReadBool(dataIn);
-			this.mEnabled = ExternalizableHelper.ReadBool(dataIn);
-			this.mChildren = (ObservableCollection<TreeElement>)ExternalizableHelper.ReadNullable(dataIn, 
+			this.mName = ExtUtil.ReadString(dataIn);
+			this.mMult = ExtUtil.ReadNumeric(dataIn);
+			this.mDataType = ExtUtil.ReadNumeric(dataIn);
+			this.mRequired = ExtUtil.ReadBool(dataIn);
+			this.mRepeatable = ExtUtil.ReadBool(dataIn);
+			this.mRelevant = ExtUtil.ReadBool(dataIn);
+			this.mEnabled = ExtUtil.ReadBool(dataIn);
+			this.mChildren = (ObservableCollection<TreeElement>)ExtUtil.ReadNullable(dataIn, 
 				pf, typeof(ObservableCollection<TreeElement>));
 
 			if (this.mChildren != null) this.mIndexedChildren = 
-				(RangeIndex<TreeElement>)ExternalizableHelper.ReadNullable(dataIn, pf, typeof(RangeIndex<TreeElement>));
+				(RangeIndex<TreeElement>)ExtUtil.ReadNullable(dataIn, pf, typeof(RangeIndex<TreeElement>));
 
-			this.mAbsoluteBlank = ExternalizableHelper.ReadBool(dataIn);
-			this.m_apAttrs = (List<TreeElement>)ExternalizableHelper.ReadNullable(dataIn, 
+			this.mAbsoluteBlank = ExtUtil.ReadBool(dataIn);
+			this.m_apAttrs = (List<TreeElement>)ExtUtil.ReadNullable(dataIn, 
 				pf, typeof(List<TreeElement>));
-			this.mPreloadHandler = ExternalizableHelper.ReadString(dataIn);
+			this.mPreloadHandler = ExtUtil.ReadString(dataIn);
 		}
 
 		/// <summary>
@@ -824,18 +824,18 @@ namespace TorriTia.Core.Model.Instance
 		/// </summary>
 		public virtual void WriteExternal(BinaryWriter dataOut)
 		{
-			ExternalizableHelper.WriteData(this.mName, dataOut);
-			ExternalizableHelper.WriteNumeric(this.mMult, dataOut);
-			ExternalizableHelper.WriteNumeric(this.mDataType, dataOut);
-			ExternalizableHelper.WriteData(this.mRequired, dataOut);
-			ExternalizableHelper.WriteData(this.mRepeatable, dataOut);
-			ExternalizableHelper.WriteData(this.mRelevant, dataOut);
-			ExternalizableHelper.WriteData(this.mEnabled, dataOut);
-			ExternalizableHelper.WriteNullable(this.mChildren, dataOut);
-			if (this.mChildren != null) ExternalizableHelper.WriteNullable(this.mIndexedChildren, dataOut);
-			ExternalizableHelper.WriteData(this.mAbsoluteBlank, dataOut);
-			ExternalizableHelper.WriteNullable(this.m_apAttrs, dataOut);
-			ExternalizableHelper.WriteString(this.mPreloadHandler, dataOut);
+			ExtUtil.WriteData(this.mName, dataOut);
+			ExtUtil.WriteNumeric(this.mMult, dataOut);
+			ExtUtil.WriteNumeric(this.mDataType, dataOut);
+			ExtUtil.WriteData(this.mRequired, dataOut);
+			ExtUtil.WriteData(this.mRepeatable, dataOut);
+			ExtUtil.WriteData(this.mRelevant, dataOut);
+			ExtUtil.WriteData(this.mEnabled, dataOut);
+			ExtUtil.WriteNullable(this.mChildren, dataOut);
+			if (this.mChildren != null) ExtUtil.WriteNullable(this.mIndexedChildren, dataOut);
+			ExtUtil.WriteData(this.mAbsoluteBlank, dataOut);
+			ExtUtil.WriteNullable(this.m_apAttrs, dataOut);
+			ExtUtil.WriteString(this.mPreloadHandler, dataOut);
 		}
 
 		/// <summary>
@@ -1046,7 +1046,7 @@ namespace TorriTia.Core.Model.Instance
 			{
 				IAnswerData data = this.GetValue();
 
-				if (data != null && data.getValue() != null)
+				if (data != null && data.Value != null)
 				{
 					return data.ToString();
 

@@ -495,16 +495,16 @@ namespace TorriTia.Core.Model.Instance
 		/// </summary>
 		public virtual void ReadExternal(System.IO.BinaryReader dataIn, PrototypeFactory pf)
 		{
-			this.mRefLevel = ExternalizableHelper.ReadNumeric(dataIn, 0, 127);
-			this.mMultiplicity = (List<int>)ExternalizableHelper.ReadNullable(dataIn, pf, typeof(List<int>));
-			this.mNames = (List<string>)ExternalizableHelper.ReadNullable(dataIn, pf, typeof(List<string>));
+			this.mRefLevel = ExtUtil.ReadNumeric(dataIn, 0, 127);
+			this.mMultiplicity = (List<int>)ExtUtil.ReadNullable(dataIn, pf, typeof(List<int>));
+			this.mNames = (List<string>)ExtUtil.ReadNullable(dataIn, pf, typeof(List<string>));
 		}
 
 		public virtual void WriteExternal(BinaryWriter dataOut)
 		{
-			ExternalizableHelper.WriteNumeric(this.mRefLevel, 0, 127, dataOut);
-			ExternalizableHelper.WriteNullable(this.mMultiplicity, dataOut);
-			ExternalizableHelper.WriteNullable(this.mNames, dataOut);
+			ExtUtil.WriteNumeric(this.mRefLevel, 0, 127, dataOut);
+			ExtUtil.WriteNullable(this.mMultiplicity, dataOut);
+			ExtUtil.WriteNullable(this.mNames, dataOut);
 		}
 	}
 }

@@ -32,10 +32,17 @@ namespace TorriTia.Xpath.Parser.Ast
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void PrintIndented(string s) {
+            System.Console.WriteLine(new string(' ', indent * 2) + s);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void Print() {
+            PrintIndented(GetType().Name);
+            indent++;
+            foreach (object o in GetChildren()) {
+                Print(o);
+            }
+            indent--;
         }
 
         /// <summary>
@@ -43,6 +50,13 @@ namespace TorriTia.Xpath.Parser.Ast
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void Print(object o) {
+            ASTNode node = o as ASTNode;
+            if (node != null) {
+                node.indent = indent;
+                node.Print();
+            } else {
+                PrintIndented(o == null ? "null" : o.ToString());
+            }
         }
     }
 }
