@@ -2,17 +2,12 @@ using System;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using TorriTia.Core.Model.Instance;
-using TorriTia.Form.Api.Enums;
 using TorriTia.Model.Xform;
-using TorriTia.Util;
 using TorriTia.Form.Api;
 using TorriTia.Model;
-using TorriTia.Utilities;
 using TorriTia.Core.Util;
 using TorriTia.Core.Model.Data.Helper;
-using TorriTia.Model.Data.Helper;
 using Exception = System.Exception;
-using TorriTia.Model.Instance;
 
 namespace ODKCollect.Logic
 {

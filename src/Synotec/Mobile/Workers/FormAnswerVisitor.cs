@@ -2,12 +2,8 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Synotec.Common;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Utility;
-using Synotec.Utility.Enums;
-using Synotec.Utility.StaticUtil;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Instance;
-using TorriTia.Model.Instance;
 using TorriTia.Model.Xform;
 using ODKCollect.Logic;
 

@@ -8,7 +8,6 @@ using Synotec.Mobile.Common.LogConfig;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.KeyValueStore;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Utility;
 using ODKCollect.Logic;
 
 namespace Synotec.Mobile.Workers

@@ -20,20 +20,13 @@ using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using TorriTia.Core.Model.Data.Helper;
 using TorriTia.Core.Model.Instance;
-using TorriTia.Core.Model.Instance.Utils;
 using TorriTia.Core.Util.Externalizable;
-using TorriTia.Core.Util.Xml;
 using TorriTia.Core.Util.Xpath;
-using TorriTia.Core.Model.Utils;
-using TorriTia.Referencing;
 using TorriTia.Xform;
 using TorriTia.Xpath;
 using TorriTia.Xpath.Expr;
 using TorriTia.Xpath.Parser;
-using TorriTia.Common;
-using TorriTia.Core.Services.Properties;
 using TorriTia.Core.Services.Locale;
-using TorriTia.Common;
 using TorriTia.Formmanager;
 
 

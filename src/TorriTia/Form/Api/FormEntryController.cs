@@ -6,7 +6,6 @@ using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using TorriTia.Core.Model.Instance;
 using TorriTia.Core.Model.Condition;
-using TorriTia.Core.Model.Condition.Man;
 using TreeElementImpl = TorriTia.Core.Model.Instance.TreeElement;
 
 namespace TorriTia.Form.Api

@@ -1,13 +1,10 @@
 namespace TorriTia.Form.Api
 {
     using System.Collections.Generic;
-    using TorriTia.Core.Condition;
     using TorriTia.Core.Model;
     using TorriTia.Core.Model.Condition;
     using TorriTia.Core.Model.Data;
-    using TorriTia.Core.Model.Extensions;
     using TorriTia.Core.Model.Instance;
-    using TorriTia.Core.Model.Instance.Utils;
     using TorriTia.Core.Model.Util;
     using TorriTia.Core.Util;
 

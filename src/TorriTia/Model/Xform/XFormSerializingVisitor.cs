@@ -13,21 +13,15 @@ namespace TorriTia.Model.Xform
 	using TorriTia.Core.Model.Data;
 	using TorriTia.Core.Model.Data.Helper;
 	using TorriTia.Core.Model.Instance;
-	using TorriTia.Core.Model.Instance.Utils;
 	using TorriTia.Core.Model.Util.Restorable;
 	using TorriTia.Core.Services.Transport.Payload;
 	using TorriTia.Core.Util;
 	using TorriTia.Core.Util.Externalizable;
-	using TorriTia.Core.Util.Xml;
 	using TorriTia.Core.Util.Xpath;
-	using TorriTia.Core.Model.Utils;
-	using TorriTia.Referencing;
 	using TorriTia.Xform;
 	using TorriTia.Xpath;
 	using TorriTia.Xpath.Expr;
 	using TorriTia.Xpath.Parser;
-	using TorriTia.Common.Messaging;
-    using TorriTia.Common;
 	
 	/// <summary>
 	/// <para>Serializes an instance with respect to the form definition object.</para>

@@ -12,7 +12,6 @@ using TorriTia.Core.Model.Util.Restorable;
 using TorriTia.Core.Services.Transport.Payload;
 using TorriTia.Core.Util;
 using TorriTia.Core.Util.Externalizable;
-using TorriTia.Core.Util.Xml;
 using TorriTia.Core.Util.Xpath;
 using TorriTia.Xpath;
 using TorriTia.Xpath.Expr;

@@ -34,7 +34,37 @@ namespace TorriTia.Model.Xform
 
         public static XPathPathExpr GetPathExpr(String nodeset)
         {
-            return null;
+            XPathExpression path = XPathParseTool.ParseXPath(nodeset);
+            if (!(path is XPathPathExpr))
+            {
+                throw new XPathTypeMismatchException("Expected a path, got: " + nodeset);
+            }
+            return (XPathPathExpr)path;
+        }
+
+        /// <summary>
+        /// The name of the node the reference ends at (its data name).
+        /// </summary>
+        public string Root
+        {
+            get
+            {
+                TreeReference r = TreeRef ?? (xPathAsString != null ? GetPathExpr(xPathAsString).getRef() : null);
+                return r == null || r.Size() == 0 ? null : r.GetNameLast();
+            }
+        }
+
+        /// <summary>
+        /// The reference when the instance holds a node there (or a template for one), else null.
+        /// </summary>
+        public TreeReference GetReference(TorriTia.Core.Model.Instance.FormInstance instance)
+        {
+            TreeReference r = TreeRef ?? (xPathAsString != null ? GetPathExpr(xPathAsString).getRef() : null);
+            if (r == null)
+            {
+                return null;
+            }
+            return instance.ExpandReference(TorriTia.Core.Model.FormDef.Generic(r), true).Count > 0 ? r : null;
         }
 
         /// <summary>
@@ -92,10 +122,14 @@ namespace TorriTia.Model.Xform
 
         public virtual void ReadExternal(System.IO.BinaryReader dataIn, PrototypeFactory pf)
         {
+            xPathAsString = ExtUtil.ReadString(dataIn);
+            refVar = (TreeReference)ExtUtil.ReadNullable(dataIn, pf, typeof(TreeReference));
         }
 
         public virtual void WriteExternal(System.IO.BinaryWriter dataOut)
         {
+            ExtUtil.WriteString(dataOut, xPathAsString);
+            ExtUtil.WriteNullable(dataOut, refVar);
         }
     }
 }

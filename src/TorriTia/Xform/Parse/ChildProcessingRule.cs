@@ -27,6 +27,11 @@ namespace TorriTia.Xform.Parse
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ChildProcessingRule(string name, IElementHandler handler, bool required, bool anyLevel, int multiplicity)
     {
+      this.name = name;
+      this.handler = handler;
+      this.required = required;
+      this.anyLevel = anyLevel;
+      this.multiplicity = multiplicity;
     }
   }
 }

@@ -20,11 +20,16 @@ namespace TorriTia.Xform.Parse
     [MethodImpl(MethodImplOptions.NoInlining)]
     public NodeProcessingRule(string name, bool allowUnknownChildren, bool allowChildText)
     {
+      this.name = name;
+      this.allowUnknownChildren = allowUnknownChildren;
+      this.allowChildText = allowChildText;
+      this.childRules = new Dictionary<object, object>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void AddChild(ChildProcessingRule cpr)
     {
+      childRules[cpr.name] = cpr;
     }
   }
 }

@@ -13,13 +13,17 @@ namespace TorriTia.Xform.Parse
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual SubmissionProfile ParseSubmission(string method, string action, XPathReference refvar, XElement element)
     {
-      return null;
+      return new SubmissionProfile(refvar, method, action, (string)element.Attribute("mediatype") ?? "application/xml");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// The methods that send the instance XML: post, put and form-data-post.
+    /// </summary>
     public virtual bool MatchesCustomMethod(string method)
     {
-      return true;
+      string m = method == null ? "" : method.ToLowerInvariant();
+      return m == "post" || m == "put" || m == "form-data-post";
     }
   }
 }

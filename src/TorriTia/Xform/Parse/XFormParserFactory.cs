@@ -6,18 +6,14 @@ using TorriTia.Core;
 using TorriTia.Core.Model.Data;
 using TorriTia.Core.Model.Data.Helper;
 using TorriTia.Core.Model.Instance;
-using TorriTia.Core.Model.Instance.Utils;
 using TorriTia.Core.Util.Externalizable;
-using TorriTia.Core.Util.Xml;
 using TorriTia.Core.Util.Xpath;
 using TorriTia.Core.Util;
 using TorriTia.Xform;
 
 using TorriTia.Core.Model;
-using TorriTia.Common;
 using TorriTia.Xpath.Expr;
 using TorriTia.Xpath;
-using TorriTia.Referencing;
 using TorriTia.Core.Model.Data.Helper;
 using TorriTia.Core.Model.Instance;
 
@@ -40,14 +36,14 @@ namespace TorriTia.Xform.Parse
         /// </summary>
         public virtual XFormParser GetXFormParser(StreamReader reader)
         {
-            return null;
+            return new XFormParser(reader);
         }
     
 		 
 
         public virtual XFormParser GetXFormParser(XDocument doc)
         {
-            return null;
+            return new XFormParser(doc);
         }
     
 		
@@ -56,7 +52,7 @@ namespace TorriTia.Xform.Parse
         /// </summary>
         public virtual XFormParser GetXFormParser(StreamReader form, StreamReader instance)
         {
-            return null;
+            return new XFormParser(form, instance);
         }
     
 		
@@ -65,7 +61,7 @@ namespace TorriTia.Xform.Parse
         /// </summary>
         public virtual XFormParser GetXFormParser(XDocument form, XDocument instance)
         {
-            return null;
+            return new XFormParser(form, instance);
         }
 	}
 }

@@ -4,9 +4,7 @@ using TorriTia.Core.Model;
 using TorriTia.Core.Model.Condition;
 using TorriTia.Core.Model.Instance;
 using TorriTia.Model.Xform;
-using TorriTia.Xform.Model;
 using TorriTia.Xform.Parse;
-using TorriTia.XForm.Util.XPath;
 using TorriTia.Xpath;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +13,6 @@ using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel;
-using System.ServiceModel.Web;
 using System.Web;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -44,52 +41,75 @@ namespace TorriTia.Xform.Util
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static IXFormParserFactory SetXFormParserFactory(IXFormParserFactory factory)
     {
-      return null;
+      IXFormParserFactory old = parserFactory;
+      parserFactory = factory;
+      return old;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// Parses a form definition from the stream, with the data sources as secondary instances.
+    /// </summary>
     public static FormDef GetFormFromInputStream(Stream stream, Dictionary<string, IDataSource> dataSources, bool runChecks)
     {
-      return null;
+      XFormParser parser = parserFactory.GetXFormParser(new StreamReader(stream));
+      return parser.Parse(dataSources ?? new Dictionary<string, IDataSource>(), runChecks);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static bool ShowUnusedAttributeWarning(XElement e, List<string> usedAtts)
     {
-      return true;
+      return GetUnusedAttributes(e, usedAtts).Count > 0;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<object> GetAttributeList(XElement e)
     {
-      return null;
+      List<object> atts = new List<object>();
+      foreach (XAttribute a in e.Attributes())
+      {
+        if (!a.IsNamespaceDeclaration)
+          atts.Add(a.Name.LocalName);
+      }
+      return atts;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<object> GetUnusedAttributes(XElement e, List<string> usedAtts)
     {
-      return null;
+      List<object> unused = GetAttributeList(e);
+      unused.RemoveAll(a => usedAtts.Contains((string)a));
+      return unused;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string UnusedAttWarning(XElement e, List<string> usedAtts)
     {
-      return null;
+      List<object> unused = GetUnusedAttributes(e, usedAtts);
+      return "Warning: " + unused.Count + " unrecognized attributes found in element <" + e.Name.LocalName + ">: "
+             + string.Join(", ", unused);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static bool IsOutput(XElement e)
     {
-      return true;
+      return e.Name.LocalName == "output";
     }
 
     /// <summary>
     /// Extension on string; swapInPlaceholder stays false unless a caller passes it.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// Absolute paths are shown by their last name ("/data/age" as "age", or "{age}" with
+    /// swapInPlaceholder).
+    /// </summary>
     public static string CleanXPathForDisplay(this string xpathStmt, bool swapInPlaceholder = false)
     {
-      return null;
+      if (xpathStmt == null)
+        return null;
+      return System.Text.RegularExpressions.Regex.Replace(xpathStmt, "(?<![\\w'\"])/(?:[\\w.-]+/)*([\\w.-]+)",
+        m => swapInPlaceholder ? "{" + m.Groups[1].Value + "}" : m.Groups[1].Value);
     }
 
     /// <summary>
@@ -99,30 +119,62 @@ namespace TorriTia.Xform.Util
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static XPathException GetCleanFormEngineException(this XPathReference contextRef, string errMessage, bool isFormulaError = true)
     {
-      return null;
+      return (contextRef == null ? null : contextRef.Root).GetCleanFormEngineException(errMessage, isFormulaError);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static XPathException GetCleanFormEngineException(this TreeReference treeRef, string errMessage, bool isFormulaError = true)
     {
-      return null;
+      return (treeRef == null || treeRef.Size() == 0 ? null : treeRef.GetNameLast()).GetCleanFormEngineException(errMessage, isFormulaError);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// An error naming the field it arose in, its paths shown by name.
+    /// </summary>
     public static XPathException GetCleanFormEngineException(this string dataname, string errMessage, bool isFormulaError = true)
     {
-      return null;
+      string where = dataname == null ? "" : (isFormulaError ? "Error in the formula of " : "Error in ") + dataname + ": ";
+      return new XPathException(where + errMessage.CleanXPathForDisplay());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// Puts each field parameter's value into the instance element of its name (all of them,
+    /// in repeats too).
+    /// </summary>
     public static XElement LoadInstanceWithFieldParams(XElement instanceRoot, List<KeyValue> fieldParams)
     {
-      return null;
+      if (instanceRoot == null || fieldParams == null)
+        return instanceRoot;
+      foreach (KeyValue kv in fieldParams)
+      {
+        if (kv == null || kv.Key == null)
+          continue;
+        foreach (XElement e in instanceRoot.DescendantsAndSelf())
+        {
+          if (e.Name.LocalName == kv.Key && !e.HasElements)
+            e.Value = kv.Val ?? "";
+        }
+      }
+      return instanceRoot;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    /// <summary>
+    /// The main instance's data element of a form document: the first element of the first
+    /// instance with no id.
+    /// </summary>
     public static XElement GetInstanceRoot(XElement root)
     {
+      foreach (XElement e in root.Descendants())
+      {
+        if (e.Name.LocalName == "instance" && e.Attribute("id") == null)
+        {
+          foreach (XElement c in e.Elements())
+            return c;
+        }
+      }
       return null;
     }
   }

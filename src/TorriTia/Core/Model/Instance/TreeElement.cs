@@ -6,7 +6,6 @@ using System.Linq;
 using Synotec.Common;
 using TorriTia.Core.Model.Condition;
 using TorriTia.Core.Model.Data;
-using TorriTia.Core.Model.Instance.Utils;
 using TorriTia.Core.Util.Externalizable;
 
 namespace TorriTia.Core.Model.Instance

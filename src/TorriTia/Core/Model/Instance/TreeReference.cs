@@ -7,7 +7,7 @@ using TorriTia.Core.Util.Externalizable;
 
 namespace TorriTia.Core.Model.Instance
 {
-	public class TreeReference : Externalizable
+	public partial class TreeReference : Externalizable
 	{
 		public const int DEFAULT_MULTIPLICITY = 0;
 
