@@ -141,7 +141,10 @@ namespace Synotec.Common
         GeoCoordinate,
         EmailAddress,
         URL,
-        Duration
+        Duration,
+        Default,
+        Geo,
+        Hierarchy
     }
 
     public enum LoginAuthMethod

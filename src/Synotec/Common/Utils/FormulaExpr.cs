@@ -59,7 +59,7 @@ namespace Synotec.Common.Utils
                     }
                     else if (!f.StartsWith("item"))
                     {
-                        var hdr = headers?.FirstOrDefault(h => h.answer_name == f);
+                        var hdr = headers?.FirstOrDefault(h => h.Name == f);
 
                         if (hdr != null)
                         {

@@ -232,18 +232,4 @@ namespace Synotec.Common.Utils
             return default(Regex);
         }
     }
-
-    /// <summary>
-    /// None is the first member and so the enum's default value (0). A FormulaPlaceholderType left
-    /// unset is therefore None.
-    /// </summary>
-    public enum FormulaPlaceholderType
-    {
-        None,
-        NodeSet,
-        DataName,
-        Col,
-        Data,
-        Eval
-    }
 }

@@ -10,7 +10,7 @@ using TorriTia.Core.Services;
 using TorriTia.Form.Api;
 using TorriTia.Model;
 using ODKCollect.Logic;
-using FormDef = TorriTia.Form.Api.FormDef;
+using FormDef = TorriTia.Core.Model.FormDef;
 
 namespace Synotec.Mobile.Workers
 {

@@ -22,7 +22,7 @@ namespace TorriTia.Core.Model
 	/// and secondary instances. It walks the instance in document order for the entry controller
 	/// and re-evaluates the bindings whenever an answer or a repeat changes.
 	/// </summary>
-	public class FormDef : FormElementBase
+	public class FormDef : FormElementBase, IFormElementStateListener
 	{
 		private FormInstance mainInstance;
 		private FormInstance dataSourceInstance;
@@ -396,11 +396,32 @@ namespace TorriTia.Core.Model
 			}
 		}
 
+		/// <summary>
+		/// Rebuilds the child lookups under the node and has the form told of its answer changes.
+		/// </summary>
 		internal static void Reindex(TreeElement node)
 		{
 			node.EnsureRangeIndexEnabled(true);
+			FormElementBase fe = node as FormElementBase;
+			FormDef form = fe != null ? fe.FindForm() : null;
+			if (form != null)
+				node.RegisterStateObserver(form);
 			for (int i = 0; i < node.GetNumChildren(); i++)
 				Reindex(node.GetChildAt(i));
+		}
+
+		/// <summary>
+		/// While set, answer changes do not re-evaluate the bindings (a saved instance is loading).
+		/// </summary>
+		internal bool Loading { get; set; }
+
+		/// <summary>
+		/// An answer changed: calculations and conditions are evaluated again.
+		/// </summary>
+		public void FormElementStateChanged(TreeElement question, FormElementStateChange changeFlag)
+		{
+			if (changeFlag == FormElementStateChange.DataChanged && !Loading)
+				Recompute();
 		}
 
 		#endregion
@@ -484,7 +505,7 @@ namespace TorriTia.Core.Model
 		/// </summary>
 		public void Recompute()
 		{
-			if (mainInstance == null || recomputing)
+			if (mainInstance == null || recomputing || Loading)
 				return;
 			recomputing = true;
 			try
@@ -514,8 +535,8 @@ namespace TorriTia.Core.Model
 				}
 				foreach (DataBinding b in bindings)
 				{
-					List<Condition> conditions = new List<Condition> { b.Relevancy, b.RequiredCondition, b.ReadonlyCondition };
-					foreach (Condition c in conditions)
+					List<TorriTia.Core.Model.Condition.Condition> conditions = new List<TorriTia.Core.Model.Condition.Condition> { b.Relevancy, b.RequiredCondition, b.ReadonlyCondition };
+					foreach (TorriTia.Core.Model.Condition.Condition c in conditions)
 					{
 						if (c == null)
 							continue;

@@ -255,6 +255,11 @@ namespace TorriTia.Core.Model
 		{
 			AlertStateObservers(FormElementStateChange.RuntimeDataChange);
 		}
+
+		public override int GetFormEntryType()
+		{
+			return FormEntryController.EVENT_QUESTION;
+		}
 	}
 
 	/// <summary>
@@ -273,6 +278,14 @@ namespace TorriTia.Core.Model
 		public List<FormElementBase> GetRefLevelNoChildren()
 		{
 			return new List<FormElementBase> { this };
+		}
+
+		/// <summary>
+		/// A repeat instance (or template) gives the repeat event, any other group the group event.
+		/// </summary>
+		public override int GetFormEntryType()
+		{
+			return Repeatable ? FormEntryController.EVENT_REPEAT : FormEntryController.EVENT_GROUP;
 		}
 	}
 }

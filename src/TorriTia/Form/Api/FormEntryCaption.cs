@@ -26,6 +26,7 @@ using TorriTia.Xform;
 using TorriTia.Xpath;
 using TorriTia.Xpath.Expr;
 using TorriTia.Xpath.Parser;
+using TorriTia.Xform.Parse;
 using TorriTia.Core.Services.Locale;
 using TorriTia.Formmanager;
 
@@ -36,7 +37,7 @@ namespace TorriTia.Form.Api
     /// Builds what a view shows for one form element at one index: caption text, repeat button
     /// texts, hints and label and hint styles. It also acts as a state listener on that element.
     /// </summary>
-    public class FormEntryCaption : IFormElementStateListener
+    public partial class FormEntryCaption : IFormElementStateListener
     {
         protected FormDef form;
         protected FormIndex index;
@@ -66,6 +67,7 @@ namespace TorriTia.Form.Api
         {
             this.form = form;
             this.index = index;
+            this.element = form.GetChild(index);
         }
 
         public void SetForm(FormDef f)
@@ -158,7 +160,7 @@ namespace TorriTia.Form.Api
             get
             {
                 string key = null;
-                if (element is Group)
+                if (element is GroupDef)
                 {
                     key = ":label";
                 }
@@ -175,7 +177,7 @@ namespace TorriTia.Form.Api
                 }
                 else
                 {
-                    var group = element as Group;
+                    var group = element as GroupDef;
                     textform = group != null ? group.AppearanceAttr : null;
                 }
 
@@ -263,9 +265,9 @@ namespace TorriTia.Form.Api
         /// </summary>
         public virtual string GetRepeatText(String typeKey)
         {
-            if (element is Group)
+            if (element is GroupDef)
             {
-                Group group = (Group)element;
+                GroupDef group = (GroupDef)element;
 
                 string repeatText = this.GetRawQuestionText(group.TextID + typeKey);
                 if (repeatText == null || repeatText.TrimEnd(' ').Length == 0)
@@ -275,7 +277,7 @@ namespace TorriTia.Form.Api
 
                 TreeElement node = form.MainInstance.ResolveReference(group.Bind);
 
-                return form.fillTemplateString(repeatText, node.Ref, index);
+                return form.fillTemplateString(repeatText, node.GetRef(), index);
             }
 
 
@@ -294,15 +296,15 @@ namespace TorriTia.Form.Api
                 {
                     return -1;
                 }
-                if (element is Group)
+                if (element is GroupDef)
                 {
-                    Group group = (Group)element;
+                    GroupDef group = (GroupDef)element;
                     InstanceBase instance = form.MainInstance;
                     TreeReference repeatRef = new TreeReference();
                     repeatRef.InstanceName = instance.InstanceName;
                     repeatRef.AddGenericStep(group.ChildID);
 
-                    Vector<TreeReference> repeats = form.MainInstance.Template.expandReference(repeatRef);
+                    Vector<TreeReference> repeats = form.MainInstance.Template.ExpandReference(repeatRef);
                     int repetitions = repeats.Count;
                     return repetitions;
                 }
@@ -325,9 +327,9 @@ namespace TorriTia.Form.Api
         public virtual String GetRepetitionText(bool newrep)
         {
             string typeKey;
-            if (element is Group)
+            if (element is GroupDef)
             {
-                if (form.MainInstance.Template.resolveReference(index.Reference).ChildMultiplicity != 1)
+                if (form.MainInstance.Template.ResolveReference(index.Reference).ChildMultiplicity != 1)
                 {
                     typeKey = ((index.Reference.LastAssociatedMult == TreeReference.INDEX_TEMPLATE) ? "-template" : "-completed");
                 }
@@ -359,15 +361,15 @@ namespace TorriTia.Form.Api
         {
             string txt = null;
 
-            if (element is Group)
+            if (element is GroupDef)
             {
                 TreeElement node = form.MainInstance.ResolveReference(idx.Reference);
                 // Negative multiplicities skip the repeat-specific ids and fall through to the
                 // general lookup.
-                if (node.IsRepeatable && node.Multiplicity >= 0) // avoid the extra logic for indexed repeats
+                if (node.Repeatable && node.Multiplicity >= 0) // avoid the extra logic for indexed repeats
                 {
                     // first try for repeat-level markup
-                    txt = GetRepeatText(key + "[@rep='" + node.GroupMultiplicity + "']" + (node.IsRepeatable ? "[@rep-count='" + node.GetChildMultiplicity(0) + "']" : ""));
+                    txt = GetRepeatText(key + "[@rep='" + node.GroupMultiplicity + "']" + (node.Repeatable ? "[@rep-count='" + node.GetChildMultiplicity(0) + "']" : ""));
 
                     if (txt == null && textOnly)
                     {
@@ -390,11 +392,11 @@ namespace TorriTia.Form.Api
             else if (element is Question)
             {
                 TreeElement node = form.MainInstance.ResolveReference(idx.Reference);
-                if (node.IsRepeatable && node.Multiplicity >= 0) // avoid the extra logic for indexed repeats
+                if (node.Repeatable && node.Multiplicity >= 0) // avoid the extra logic for indexed repeats
                 {
                     //try for children of the specific repeat
                     // loses the distinction between rep-group and rep-set
-                    txt = GetRepeatText(key + "[@rep='*']" + (node.IsRepeatable ? "[@rep-count='" + node.GetChildMultiplicity(0) + "']" : ""));
+                    txt = GetRepeatText(key + "[@rep='*']" + (node.Repeatable ? "[@rep-count='" + node.GetChildMultiplicity(0) + "']" : ""));
                 }
                 // didn't find a rep/output tag combination for this question, so use the default language tag instead
                 if (txt == null)
@@ -411,13 +413,13 @@ namespace TorriTia.Form.Api
             get
             {
                 List<String> retVal = new List<String>();
-                if ((element is Group))
+                if ((element is GroupDef))
                 {
-                    Group group = (Group)element;
+                    GroupDef group = (GroupDef)element;
 
                     for (int i = 0; i < this.NumRepetitions; i++)
                     {
-                        retVal.Add(form.fillTemplateString(GetRawQuestionText(group.TextID + "[@rep='" + i + "']"), form.MainInstance.ResolveReference(group.Bind).Ref, index));
+                        retVal.Add(form.fillTemplateString(GetRawQuestionText(group.TextID + "[@rep='" + i + "']"), form.MainInstance.ResolveReference(group.Bind).GetRef(), index));
                     }
                 }
                 return retVal;
@@ -432,7 +434,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                if ((element is Group))
+                if ((element is GroupDef))
                 {
                     RepeatOptions ro = new RepeatOptions(this);
                     ro.header = GetMkTxt(":header", this.index, false);
@@ -456,7 +458,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                if (form.MainInstance.Template.resolveReference(index.Reference).ChildMultiplicity != 1)
+                if (form.MainInstance.Template.ResolveReference(index.Reference).ChildMultiplicity != 1)
                 {
                     // a textless group/repeat is data only, no appearance
 
@@ -532,7 +534,7 @@ namespace TorriTia.Form.Api
                 var isValid = int.TryParse(sizeStr, out sizeOfLabel);
                 if (isValid)
                 {
-                    style.Size = sizeOfLabel;
+                    style.Size = (ScreenDesignSize)sizeOfLabel;
                 }
 
                 style.Color = GetColorHexFromAttribute(QuestionDesignProperty.LabelFormatColor, null);
@@ -555,7 +557,7 @@ namespace TorriTia.Form.Api
                 var isValid = int.TryParse(sizeStr, out sizeOfHint);
                 if (isValid)
                 {
-                    style.Size = sizeOfHint;
+                    style.Size = (ScreenDesignSize)sizeOfHint;
                 }
 
                 style.Color = GetColorHexFromAttribute(QuestionDesignProperty.HintFormatColor, null);

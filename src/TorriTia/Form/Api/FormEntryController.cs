@@ -154,7 +154,7 @@ namespace TorriTia.Form.Api
             }
             // Required comes from either the question's bind flag or the tree element's own flag.
             // Either one is enough.
-            if (element.IsRequired)
+            if (element.Required)
             {
                 isRequired = true;
             }
@@ -177,7 +177,7 @@ namespace TorriTia.Form.Api
                     return AnswerValidationResult.FailWithConstraint(ValidationResult.CONSTRAINT_VIOLATED, constraint);
                 }
             }
-            else if (data is StringData && String.IsNullOrEmpty(data.getDisplayText()))
+            else if (data is StringData && String.IsNullOrEmpty(data.GetDisplayText()))
             {
                 // case 2: empty string
                 if (isRequired)
@@ -206,7 +206,7 @@ namespace TorriTia.Form.Api
                     && (data is StringData 
                          || data is TorriTia.Core.Model.Data.SelectMultiData 
                          || data is TorriTia.Core.Model.Data.SelectOneData)
-                    && data.getDisplayText().Length == 0
+                    && data.GetDisplayText().Length == 0
                         && !String.IsNullOrEmpty(conToPass))
                 {
                     return AnswerValidationResult.FailWithConstraint(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED,
@@ -223,7 +223,7 @@ namespace TorriTia.Form.Api
         /// </summary>
         public AnswerValidationResult AnswerQuestion(IAnswerData data, bool forceSet = false)
         {
-            return this.AnswerQuestion(this.Model.FormIndex, data, forceSet);
+            return this.AnswerQuestion(this.Model.CurrentIndex, data, forceSet);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace TorriTia.Form.Api
 
         public virtual bool SaveAnswer(IAnswerData data, bool forceSet = false)
         {
-            return SaveAnswer(this.Model.FormIndex, data, forceSet);
+            return SaveAnswer(this.Model.CurrentIndex, data, forceSet);
         }
 
 
@@ -421,7 +421,7 @@ namespace TorriTia.Form.Api
         /// </summary>
         private int TryStepToPrevious(bool descend)
         {
-            FormIndex index = Model.FormIndex;
+            FormIndex index = Model.CurrentIndex;
 
             FormIndex idx = this.GetIndexOutsideGroup(index);
             if (idx.IsEndOfFormIndex)
@@ -433,7 +433,7 @@ namespace TorriTia.Form.Api
                     TreeElementImpl element =
                         this.Model.Form.MainInstance.ResolveReference(repeatIndex.Reference) as TreeElementImpl;
 
-                    if (element != null && element.IsRepeatable)
+                    if (element != null && element.Repeatable)
                     {
                         Model.SetQuestionIndex(repeatIndex.NextLevel, element.GetChildMultiplicity(0));
                     }
@@ -529,7 +529,7 @@ namespace TorriTia.Form.Api
                 throw new Exception("Can't create new repeat if no repeatable group is defined");
             }
 
-            FormIndex index = this.Model.FormIndex;
+            FormIndex index = this.Model.CurrentIndex;
             var node = this.Model.Form.GetChild(index);
 
             var parent = this.Model.Form.GetChild(index);
@@ -556,7 +556,7 @@ namespace TorriTia.Form.Api
         /// <returns>the new FormInstance, or else null if this is not a repeat.</returns>
         public virtual FormIndex DeleteRepeat()
         {
-            FormIndex index = Model.FormIndex;
+            FormIndex index = Model.CurrentIndex;
 
             // Make sure we are actually at a repeat
             FormIndex helperIndex = index;
@@ -568,7 +568,7 @@ namespace TorriTia.Form.Api
                 {
                     break;
                 }
-                if (element.isRepeatable())
+                if (element.Repeatable)
                 {
                     itemSetTemplate = element;
                     break;
@@ -617,7 +617,7 @@ namespace TorriTia.Form.Api
         /// <param name="n">Index of repeat to delete</param>
         public virtual void DeleteRepeat(int n)
         {
-            Model.Form.DeleteRepeat(Model.FormIndex.RepeatParent, n);
+            Model.Form.DeleteRepeat(Model.CurrentIndex.RepeatParent, n);
         }
 
         #region Localization/internationalization methods
@@ -632,7 +632,7 @@ namespace TorriTia.Form.Api
             set
             {
                 Model.Form.Localizer.setLocale(value);
-                JumpToIndex(Model.FormIndex);
+                JumpToIndex(Model.CurrentIndex);
             }
         }
         #endregion

@@ -168,16 +168,16 @@ namespace TorriTia.Form.Api
             // The loop walks forward with IncrementIndex until the index runs out or leaves the
             // form that the starting index belongs to.
             FormIndex index3 = iIndex;
-            for (FormIndex index4 = index3; (index4 != null) && index3.IsInForm(index); index4 = index3)
+            for (FormIndex index4 = index3; (index4 != null) && index3.IsInForm; index4 = index3)
             {
                 TreeElement element3 = this.Form.GetChild(index3);
                 // When an index resolves to no element, the main instance root is used so that the
                 // checks below still have an element to test.
                 if (element3 == null)
                 {
-                    element3 = this.Form.GetMainInstance().Root;
+                    element3 = this.Form.MainInstance.Root;
                 }
-                if (((((element3.GetMult() != -1) || (element3.GetNumChildren() <= 0)) && this.IsIndexInCompoundGroup(index3)) && (!this.IsIndexCompoundXElement(index3) && !this.IsIndexCompoundContainer(index3))) && ((!this.IsIndexCompoundContainer() && (this.IndexIsInRelevantGroup(index) && this.IsIndexRelevant(index))) && ((element2.GetMult() == -1) || !element2.IsRelevant())))
+                if (((((element3.Multiplicity != -1) || (element3.GetNumChildren() <= 0)) && this.IsIndexInCompoundGroup(index3)) && (!this.IsIndexCompoundXElement(index3) && !this.IsIndexCompoundContainer(index3))) && ((!this.IsIndexCompoundContainer() && (this.IndexIsInRelevantGroup(index) && this.IsIndexRelevant(index))) && ((element2.Multiplicity == -1) || !element2.IsRelevant())))
                 {
                     list.Add(this.GetCaptionPrompt(index3));
                 }
@@ -240,7 +240,7 @@ namespace TorriTia.Form.Api
         public bool IsIndexCompoundContainer(FormIndex index)
         {
             TreeElement element = this.Form.GetChild(index);
-            if (element.GetMult() == -1)
+            if (element.Multiplicity == -1)
             {
                 return (element.GetFormEntryType() == 1);
             }
@@ -249,7 +249,7 @@ namespace TorriTia.Form.Api
 
         public bool IsIndexCompoundXElement(FormIndex index)
         {
-            return (this.Form.GetChild(index).GetMult() == -1);
+            return (this.Form.GetChild(index).Multiplicity == -1);
         }
 
         public FormIndex[] CompoundIndices
@@ -271,7 +271,7 @@ namespace TorriTia.Form.Api
             while ((null != next) && next.IsInScope(container))
             {
                 TreeElement element = this.Form.GetChild(next);
-                if (element.GetMult() == -1)
+                if (element.Multiplicity == -1)
                 {
                     list.Add(next);
                 }

@@ -63,7 +63,7 @@ namespace TorriTia.Form.Api
                     return null;
                 }
                 FormIndex index = this.form.GetFormIndexByReference(this.mTreeElement.Parent.GetRef());
-                if (!index.parent().IsBeginningOfFormIndex())
+                if (!index.parent().IsBeginningOfFormIndex)
                 {
                     TreeElement child = this.form.GetChild(index.parent());
                     if (child != null)
@@ -79,7 +79,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                return this.mTreeElement.getControlType();
+                return this.mTreeElement.GetControlType();
             }
         }
 
@@ -87,7 +87,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                return this.mTreeElement.dataType;
+                return this.mTreeElement.DataType;
             }
         }
 
@@ -107,7 +107,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                return this.mTreeElement.getValue();
+                return this.mTreeElement.GetValue();
             }
         }
 
@@ -128,7 +128,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                return this.mTreeElement.isRequired();
+                return this.mTreeElement.Required;
             }
         }
 
@@ -148,7 +148,7 @@ namespace TorriTia.Form.Api
         {
             get
             {
-                return this.mTreeElement.isReadOnly();
+                return this.mTreeElement.IsReadOnly();
             }
         }
     }

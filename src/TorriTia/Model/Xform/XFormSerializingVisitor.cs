@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+using System.Globalization;
+using System.Text;
 using System.Xml.Linq;
 
 namespace TorriTia.Model.Xform
@@ -44,14 +46,15 @@ namespace TorriTia.Model.Xform
 
         public virtual byte[] SerializeInstance(FormInstance model, FormDef formDef)
         {
-            return null;
+            this.schema = formDef;
+            return SerializeInstance(model);
         }
     
 		 
 
         public virtual byte[] SerializeInstance(FormInstance model)
         {
-            return null;
+            return SerializeInstance(model, new XPathReference(TreeReference.RootRef()));
         }
 		
 
@@ -61,13 +64,13 @@ namespace TorriTia.Model.Xform
         /// </summary>
         public virtual  byte[] SerializeInstance(FormInstance model, XPathReference refvar)
         {
-            return null;
+            return Encoding.UTF8.GetBytes(GetSubmissionXml(model, refvar));
         }
 
 
         public virtual IDataPayload CreateSerializedPayload(FormInstance model)
         {
-            return null;
+            return CreateSerializedPayload(model, new XPathReference(TreeReference.RootRef()));
         }
 
         /// <summary>
@@ -76,7 +79,7 @@ namespace TorriTia.Model.Xform
         /// </summary>
         public virtual IDataPayload CreateSerializedPayload(FormInstance model, XPathReference refvar)
         {
-            return null;
+            return new ByteArrayPayload(SerializeInstance(model, refvar), "xml_submission_file", "text/xml");
         }
 
         /// <summary>
@@ -86,7 +89,7 @@ namespace TorriTia.Model.Xform
         /// <returns><see cref="ByteArrayPayload"/> consisting of serialized XML </returns>
         public ByteArrayPayload SerializeXml(string xml)
         {
-            return null;
+            return new ByteArrayPayload(Encoding.UTF8.GetBytes(xml), "xml_submission_file", "text/xml");
         }
     
 		
@@ -99,12 +102,34 @@ namespace TorriTia.Model.Xform
         /// <returns>xml string representation of submission</returns>
         public virtual String GetSubmissionXml(FormInstance model, XPathReference refvar)
         {
-            return null;
+            this.rootRef = refvar != null && refvar.TreeRef != null ? refvar.TreeRef : TreeReference.RootRef();
+            this.dataPointers = new List<Object>();
+            this.theXmlDoc = new XDocument();
+            Visit(model);
+            return theXmlDoc.Root == null ? "" : theXmlDoc.Root.ToString(SaveOptions.DisableFormatting);
         }
 
 			
+        /// <summary>
+        /// Writes the part of the instance at the root reference: the data element when the
+        /// reference is the instance root.
+        /// </summary>
         public virtual void Visit(FormInstance tree)
         {
+            TreeElement start = tree.ResolveReference(rootRef ?? TreeReference.RootRef());
+            if (start != null && start.Parent == null && start.GetNumChildren() > 0)
+            {
+                start = start.GetChildAt(0);
+            }
+            if (theXmlDoc == null)
+            {
+                theXmlDoc = new XDocument();
+            }
+            XElement e = start == null ? null : SerializeNode(start);
+            if (e != null)
+            {
+                theXmlDoc.Add(e);
+            }
         }
 	
 
@@ -118,14 +143,78 @@ namespace TorriTia.Model.Xform
         /// <param name="instanceNode">the instance node.</param>
         public virtual XElement SerializeNode(TreeElement instanceNode)
         {
-            return null;
+            XElement e = new XElement(instanceNode.Name);
+            for (int i = 0; i < instanceNode.GetAttributeCount(); i++)
+            {
+                string ns = instanceNode.GetAttributeNamespace(i);
+                e.SetAttributeValue(ns == null ? XName.Get(instanceNode.GetAttributeName(i)) : XName.Get(instanceNode.GetAttributeName(i), ns),
+                    instanceNode.GetAttributeValue(i));
+            }
+            if (instanceNode.GetNumChildren() > 0)
+            {
+                for (int i = 0; i < instanceNode.GetNumChildren(); i++)
+                {
+                    TreeElement child = instanceNode.GetChildAt(i);
+                    if (child.Multiplicity == TreeReference.INDEX_TEMPLATE)
+                    {
+                        continue;
+                    }
+                    XElement c = SerializeNode(child);
+                    if (c != null)
+                    {
+                        e.Add(c);
+                    }
+                }
+            }
+            else if (instanceNode.GetValue() != null && instanceNode.IsRelevant())
+            {
+                IAnswerData value = instanceNode.GetValue();
+                if (value is PointerAnswerData || value is MultiPointerAnswerData)
+                {
+                    dataPointers.Add(value.Value);
+                }
+                e.Value = SerializeAnswer(value);
+            }
+            return e;
+        }
+
+        /// <summary>
+        /// An answer as submission text: chosen values separated by spaces for selects, numbers
+        /// in invariant form, otherwise the answer's text.
+        /// </summary>
+        internal static string SerializeAnswer(IAnswerData value)
+        {
+            object v = value.Value;
+            if (v is Selection)
+            {
+                return ((Selection)v).GetValue();
+            }
+            if (v is List<Selection>)
+            {
+                List<string> parts = new List<string>();
+                foreach (Selection sel in (List<Selection>)v)
+                {
+                    parts.Add(sel.GetValue());
+                }
+                return string.Join(" ", parts);
+            }
+            if (v is double)
+            {
+                return ((double)v).ToString("R", CultureInfo.InvariantCulture);
+            }
+            if (v is long)
+            {
+                return ((long)v).ToString(CultureInfo.InvariantCulture);
+            }
+            UncastData u = value.Uncast();
+            return u == null ? "" : u.GetString() ?? "";
         }
 
 		 
 
         public virtual IInstanceSerializingVisitor NewInstance()
         {
-            return null;
+            return new XFormSerializingVisitor();
         }
 	}
 }

@@ -44,28 +44,29 @@ namespace TorriTia.Model.Xform
 
             public TreeReference Ref(string xpath)
             {
-                return null;
+                return new XPathReference(XPathReference.GetPathExpr(xpath)).TreeRef;
             }
 
             public IDataPayload SerializeInstance(FormInstance instance)
             {
-                return null;
+                return new XFormSerializingVisitor().CreateSerializedPayload(instance);
             }
 
 
             public FormInstance ParseRestore(byte[] data, Type restorableType)
             {
-                return null;
+                return TorriTia.Xform.Parse.XFormParser.RestoreDataModel(data, restorableType);
             }
 
             public IAnswerData ParseData(string textVal, int dataType, TreeReference refvar, FormDef formDef)
             {
-                return null;
+                TreeElement node = formDef == null ? null : formDef.MainInstance.ResolveReference(refvar);
+                return TorriTia.Xform.Parse.XFormParser.ParseData(textVal, dataType, node);
             }
 
             public string SerializeData(IAnswerData data)
             {
-                return null;
+                return data == null ? null : XFormSerializingVisitor.SerializeAnswer(data);
             }
 
             #endregion
@@ -74,7 +75,7 @@ namespace TorriTia.Model.Xform
 
             public XPathConditional RefToPathExpr(TreeReference refvar)
             {
-                return null;
+                return new XPathConditional(refvar.ToString());
             }
 
             #endregion

@@ -1073,7 +1073,7 @@ namespace TorriTia.Xform.Parse
         /// </summary>
         public static TreeElement BuildInstanceStructure(XElement node, TreeElement parent)
         {
-            return BuildNode(node, parent, null);
+            return BuildNode(node, parent, null, new List<FormElementBase>());
         }
 
         private List<TreeReference> GetRepeatableRefs()
@@ -1435,7 +1435,15 @@ namespace TorriTia.Xform.Parse
             {
                 throw new XFormParseException("The saved instance does not match the form: expected <" + top.Name + ">");
             }
-            LoadInstanceData(xmlInst.Root, top, f);
+            f.Loading = true;
+            try
+            {
+                LoadInstanceData(xmlInst.Root, top, f);
+            }
+            finally
+            {
+                f.Loading = false;
+            }
             FormDef.Renumber(f.MainInstance.Root);
             FormDef.Reindex(f.MainInstance.Root);
             f.Recompute();

@@ -468,7 +468,7 @@ namespace TorriTia.Xpath.Expr {
             if (o is GeoAddress) {
                 return (GeoAddress)o;
             }
-            return new GeoAddress((string) o);
+            return GeoAddress.FromDataString((string) o);
         }
 
         public static List<GeoPosition> ToGeoPositionList(Object o) {

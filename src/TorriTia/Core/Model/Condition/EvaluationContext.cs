@@ -58,6 +58,14 @@ namespace TorriTia.Core.Model.Condition
 
 		public Dictionary<string, object> Store { get; private set; }
 
+		/// <summary>
+		/// Evaluates display formulas in this context.
+		/// </summary>
+		public FormulaEvaluator Evaluator
+		{
+			get { return new FormulaEvaluator(this); }
+		}
+
 		public QuestionDef[] currentQualifiedValues;
 
 		public long currentRepeatCount;

@@ -23,6 +23,10 @@ namespace TorriTia.Core.Model.Data {
             position = new GeoPosition(geoString);
         }
 
+        public GeoPointData(GeoPosition position) : this(position, new GeoAddress())
+        {
+        }
+
         public GeoPointData(GeoPosition position, GeoAddress address)
         {
             this.position = position;

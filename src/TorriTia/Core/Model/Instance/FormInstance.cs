@@ -125,6 +125,61 @@ namespace TorriTia.Core.Model.Instance
 			return node != null ? node.GetValue() : null;
 		}
 
+		/// <summary>
+		/// The first node (not a template) named id, searched under the context node when given,
+		/// else under parent, else in the whole instance; null when there is none.
+		/// </summary>
+		public TreeElement AnswerOfId(string id, TreeReference contextRef, TreeElement parent)
+		{
+			TreeElement start = contextRef != null ? ResolveReference(contextRef) : parent;
+			return FindNamed(start ?? Root, id);
+		}
+
+		private static TreeElement FindNamed(TreeElement node, string id)
+		{
+			if (node == null)
+				return null;
+			for (int i = 0; i < node.GetNumChildren(); i++)
+			{
+				TreeElement c = node.GetChildAt(i);
+				if (c.Multiplicity == TreeReference.INDEX_TEMPLATE)
+					continue;
+				if (c.Name == id)
+					return c;
+				TreeElement f = FindNamed(c, id);
+				if (f != null)
+					return f;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The nodes inside repeat templates, by name: the fields that repeat.
+		/// </summary>
+		public Dictionary<string, TreeElement> TemplateAnswers
+		{
+			get
+			{
+				Dictionary<string, TreeElement> found = new Dictionary<string, TreeElement>();
+				CollectTemplates(Root, false, found);
+				return found;
+			}
+		}
+
+		private static void CollectTemplates(TreeElement node, bool inTemplate, Dictionary<string, TreeElement> found)
+		{
+			if (node == null)
+				return;
+			for (int i = 0; i < node.GetNumChildren(); i++)
+			{
+				TreeElement c = node.GetChildAt(i);
+				bool t = inTemplate || c.Multiplicity == TreeReference.INDEX_TEMPLATE;
+				if (t && c.Name != null && !found.ContainsKey(c.Name))
+					found[c.Name] = c;
+				CollectTemplates(c, t, found);
+			}
+		}
+
 		public void Accept(ITreeVisitor visitor)
 		{
 			if (Root != null)

@@ -196,6 +196,16 @@ namespace TorriTia.Core.Util.Externalizable
 			dataOut.Write(d);
 		}
 
+		public static DateTime ReadDate(BinaryReader dataIn)
+		{
+			return new DateTime(dataIn.ReadInt64());
+		}
+
+		public static void WriteDate(BinaryWriter dataOut, DateTime d)
+		{
+			dataOut.Write(d.Ticks);
+		}
+
 		public static T Read<T>(BinaryReader dataIn)
 		{
 			return (T)Read(dataIn, typeof(T), null);
