@@ -226,13 +226,9 @@ namespace Synotec.Common
 				// Multiline split of the cleaned text. The pieces are trimmed and blank ones are
 				// dropped, so whitespace between tokens never reaches the loop. Inside a quoted
 				// string, a quote preceded by a backslash does not end the string.
-				var parsedTranslation = Regex.Split(cleaning, @"^\""\s*\""$|((?<!\\)""(?:[^""\n]|(?<=\\)"")*?(?<!\\)"")|(?:[^\s,""]|""""|\""\n)+", RegexOptions.Multiline)
+				var parsedTranslation = Regex.Split(cleaning, @"^\""\s*\""$|((?<!\\)""(?:[^""\n]|(?<=\\)"")*?(?<!\\)"")|((?:[^\s,""]|""""|\""\n)+)", RegexOptions.Multiline)
 					.Where(x => x != null && x.Trim().Length > 0)
 					.Select(m => m.Trim()).ToList();
-				// When the split leaves no tokens, for example for an empty or header-only file,
-				// this index throws ArgumentOutOfRangeException. The catch below logs it and
-				// nothing is saved.
-				parsedTranslation[0] = "{ " + parsedTranslation[0] + ",";
 				// False while tokens are being gathered into a key. True when the next token is to
 				// be read as that key's value. The state flips on every ':' token and after every
 				// value.
@@ -258,7 +254,6 @@ namespace Synotec.Common
 							// even when the file ends before a value follows. A repeated key
 							// overwrites the earlier entry.
 							result[builtKey] = "";
-							builtKey = "";
 						}
 					}
 					else
