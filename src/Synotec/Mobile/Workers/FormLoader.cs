@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Mobile.DataSources;
-using Synotec.Mobile.Extensions;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Utility;
-using Synotec.Mobile.Widgets.Abstract;
-using Synotec.Utility.Widgets;
-using TorriTia.Abstraction;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Instance;
 using TorriTia.Core.Services;
 using TorriTia.Form.Api;
 using TorriTia.Model;
 using ODKCollect.Logic;
-using FormDef = TorriTia.Form.Api.FormDef;
+using FormDef = TorriTia.Core.Model.FormDef;
 
 namespace Synotec.Mobile.Workers
 {
