@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using Synotec.Context;
+using Synotec.Context.ReStore;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Utils;
 using Xunit;
 
 namespace Tests.Data
@@ -18,6 +20,8 @@ namespace Tests.Data
         {
             Directory.CreateDirectory(Folder);
             AppInfo.DataFolder = Folder;
+            XPlatUtils.InUserMode = false;
+            XPlatUtils.PersistentValues.CurrentProvider = new Provider { Id = 7, Name = "Test" };
         }
 
         /// <summary>
@@ -26,6 +30,7 @@ namespace Tests.Data
         protected static void Reopen()
         {
             DatabaseManager.Close();
+            DbHelper.ResetConnections();
         }
 
         public virtual void Dispose()

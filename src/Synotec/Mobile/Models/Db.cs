@@ -9,7 +9,7 @@ namespace Synotec.Mobile.Models
     /// The local LiteDB store: providers live in the users database (shared by every provider),
     /// data sources in the current provider's database.
     /// </summary>
-    public class Db
+    public partial class Db
     {
         public static readonly object LockObject = new object();
         private static readonly Db _me = new Db();
@@ -18,8 +18,6 @@ namespace Synotec.Mobile.Models
         {
             return _me;
         }
-
-        public ILiteCollection<DataSource> DataSources => DbHelper.GetConnection().Collection<DataSource>();
 
         /// <summary>
         /// The provider chosen for this session, else the first one stored.

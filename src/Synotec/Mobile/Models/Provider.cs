@@ -21,6 +21,11 @@ namespace Synotec.Mobile.Models {
 	/// </summary>
 	public class Provider
 	{
+		/// <summary>
+		/// The maker's own providers (test and production), each given a default login.
+		/// </summary>
+		public const int DRATAREN_PROVIDERID = 1;
+		public const int DRATAREN_PROD_PROVIDERID = 2;
 
 		private int id;
 

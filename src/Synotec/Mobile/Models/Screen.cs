@@ -373,7 +373,7 @@ namespace Synotec.Mobile.Models
 
         public void ScheduleFileDownload(string fileName, int priority)
         {
-            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, GetFilePath(fileName)), Id, TransferType.ScreenFile, priority, TransferStatus.Pending));
+            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, GetFilePath(fileName)), Id, priority, TransferType.ScreenFile, TransferStatus.Pending));
         }
     }
 

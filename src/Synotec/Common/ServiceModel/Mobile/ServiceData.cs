@@ -49,6 +49,8 @@ namespace Synotec.Common.ServiceModel.Mobile
         [System.Runtime.Serialization.DataMember]
         public string ExternalId { get; set; }
         [System.Runtime.Serialization.DataMember]
+        public string Description { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public DateTime LastUpdated { get; set; }
         [System.Runtime.Serialization.DataMember]
         public string Icon { get; set; }

@@ -192,7 +192,9 @@ namespace Synotec.Common.ServiceModel.Screens
         Listing,
         Detail,
         IconBoard,
-        Mapping
+        Mapping,
+        FormDescription,
+        SharedForm
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -29,6 +30,25 @@ namespace Synotec.Common.ServiceModel.Screens
 	[DataContract]
 	public class IconBoardDesignControl : ScreenDesignControlBase
 	{
+		/// <summary>
+		/// An icon on the board: what it shows, how it looks and the screen (Tag, ScreenKey) or
+		/// item (ID) it opens.
+		/// </summary>
+		public Guid ID { get; set; }
+		public string Name { get; set; }
+		public string IconText { get; set; }
+		public string Icon { get; set; }
+		public string IconFontIcon { get; set; }
+		public int IconSize { get; set; }
+		public string AccentColor { get; set; }
+		public string FontColor { get; set; }
+		public double Width { get; set; }
+		public double Height { get; set; }
+		public int DisplayOrder { get; set; }
+		public Guid ScreenKey { get; set; }
+		public int StorageVersionNo { get; set; }
+		public object Tag { get; set; }
+
 		[DataMember(Name = "type")]
 		public IconBoardControlType Type { get; set; }
 		[DataMember(Name = "autoIcons")]

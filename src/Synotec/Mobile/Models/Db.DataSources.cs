@@ -1,0 +1,10 @@
+using Synotec.Mobile.Utils;
+using LiteDB;
+
+namespace Synotec.Mobile.Models
+{
+    public partial class Db
+    {
+        public ILiteCollection<DataSource> DataSources => DbHelper.GetConnection().Collection<DataSource>();
+    }
+}
