@@ -312,6 +312,7 @@ namespace TorriTia.Core.Model
 			TreeElement parent = repeat.Parent;
 			TreeElement template = null;
 			TreeElement first = null;
+			TreeElement last = null;
 			int count = 0;
 			for (int i = 0; i < parent.GetNumChildren(); i++)
 			{
@@ -323,13 +324,14 @@ namespace TorriTia.Core.Model
 					count++;
 					c.NewRepeat = false;
 					if (first == null) first = c;
+					last = c;
 				}
 			}
 			TreeElement source = template ?? first;
 			TreeElement copy = source.DeepCopy(true);
 			if (template == null)
 				ClearValues(copy);
-			parent.AddChild(copy);
+			parent.AddChildAfter(copy, last ?? template);
 			copy.Multiplicity = count;
 			copy.NewRepeat = true;
 			Renumber(copy);

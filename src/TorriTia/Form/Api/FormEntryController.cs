@@ -144,7 +144,9 @@ namespace TorriTia.Form.Api
                 }
             }
 
-            var isConstraintValid = true;
+            // An empty answer is not tested against the constraint.
+            var isConstraintValid = conToPass == null || data == null || String.IsNullOrEmpty(TorriTia.Model.Xform.XFormSerializingVisitor.SerializeAnswer(data))
+                || this.Model.Form.EvaluateConstraint(element, conToPass, data);
             var isRequired = false;
 
             // check to see if the question itself (in bind) is marked as required

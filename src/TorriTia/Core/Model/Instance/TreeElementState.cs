@@ -113,9 +113,19 @@ namespace TorriTia.Core.Model.Instance
 			return old;
 		}
 
-		internal void SetRelevantFlag(bool relevant)
+		/// <summary>
+		/// Adds a child right after another (at the end when that one is not a child here).
+		/// </summary>
+		internal void AddChildAfter(TreeElement child, TreeElement after)
 		{
-			SetRelevant(relevant);
+			int at = mChildren == null || after == null ? -1 : mChildren.IndexOf(after);
+			if (at < 0)
+			{
+				AddChild(child);
+				return;
+			}
+			child.Parent = this;
+			mChildren.Insert(at + 1, child);
 		}
 	}
 }
