@@ -39,6 +39,11 @@ namespace Synotec.Mobile
 
 		public static int MaxTransferRetryCount { get; set; } = 5;
 
+		/// <summary>
+		/// Minutes between asks for notifications.
+		/// </summary>
+		public static int NotifyPollFrequency { get; set; } = 5;
+
 		public static int UploadPriority { get; set; } = Transfer.PRIORITY_BG_HIGH;
 
 		public static string DataDirectory => AppInfo.DataFolder;

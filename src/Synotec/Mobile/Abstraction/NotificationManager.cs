@@ -1,12 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Synotec.Common;
 using Synotec.Common.ServiceModel;
-using Synotec.Common.ServiceModel.Utility;
-using Synotec.Mobile.Components;
-using Synotec.Mobile.Services;
-using Newtonsoft.Json;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Common.ServiceModel.Mobile.v2;
+using Synotec.Mobile.Workers;
 
 namespace Synotec.Mobile.Abstraction {
 	public class NotificationManager {
@@ -28,6 +28,11 @@ namespace Synotec.Mobile.Abstraction {
 
         private System.Timers.Timer _notificationTimer;
 
+        /// <summary>
+        /// When the service was last asked; it answers the notifications received since.
+        /// </summary>
+        private DateTime _lastChecked;
+
 		public void RestartPolling() {
             // The timer is created and wired once, so repeated restarts never add a second Elapsed
             // handler.
@@ -40,14 +45,13 @@ namespace Synotec.Mobile.Abstraction {
             _notificationTimer.Enabled = false;
 
             if (_minPoll > 0) {
-                PromptManager.TryUpdateBusyMessage("Updating notifications...");
+                LogProvider.WriteLine("Updating notifications...");
                 // Runs one fetch at once, on the calling thread, before the periodic schedule
                 // begins.
                 _notificationTimer_Elapsed(null, null);
 
                 // set frequency based on settings
-                var settings = SessionService.Settings;
-                var freq = settings.NotifyPollFrequency;
+                var freq = AppSettings.NotifyPollFrequency;
                 // The session setting cannot poll faster than the floor. For example, a setting of
                 // 2 with a floor of 5 gives 5 minutes.
                 if (_minPoll > freq)
@@ -71,28 +75,30 @@ namespace Synotec.Mobile.Abstraction {
             // Paused during the fetch so a slow request cannot overlap the next tick.
             _notificationTimer.Enabled = false; // stop the timer
 			try {
-				string url = $"{SessionService.Settings.AppServerUrl}/api/publicpush/notifications/{SessionService.CurrentSession.AppUser.UserId}?mid={SessionService.CurrentSession.ModuleId}";
-                ValidationResult vr = JsonConvert.DeserializeObject<ValidationResult>(SessionService.SessionClient.Get(url));
-				var loc = ModuleSandbox.Current.UIDManager().GetLocalizer();
+				var userId = ServiceAccess.ExtractAccessKey(AppSettings.AuthenticationGUID)?.UserId ?? 0;
+				string url = $"{AppSettings.CentralServerUrl}{ServiceClient.UrlNotifications}{ServiceClient.GetServiceClientParams()}&UserId={userId}&LastChecked={Uri.EscapeDataString(_lastChecked.ToString("o"))}";
+				var vr = ServiceClient.Send<NotificationTxResponse>(ServiceClient.ReqType.Get, url, null);
 
-				if(vr != null && vr.Success) {
-					var notifications = vr.Data.Cast<PushMessageDto>().ToList();
+				if(vr != null && vr.Notifications != null) {
+					_lastChecked = vr.LastChecked;
+					var notifications = vr.Notifications;
+					var log = AppConfig.User.NoticeLog ?? (AppConfig.User.NoticeLog = new List<PushMessageDto>());
 					foreach(var n in notifications) {
-						var bodyText = string.IsNullOrEmpty(n.BodyLocKey) ? n.BodyText : loc.Translate(n.BodyLocKey, SessionService.CurrentSession.IsOffline());
-						Device.ShowNotification(n.Title, bodyText, n.PlaySound, n.TargetUrl, n.ExpirySecs);
+						var bodyText = n.Body;
+						AppConfig.DeviceInfo.ShowNotification(n.Title, bodyText, n.Sound ?? false, n.Url, n.ExpirySecs ?? 5);
 						// remove from current list
-						lock(SessionService.CurrentSession.Notifications) {
+						lock(log) {
 							// Drops any earlier entry with the same title and body, so the list
 							// keeps one copy of each.
-							SessionService.CurrentSession.Notifications.RemoveAll(n2 => n2.Title == n.Title && n2.BodyText == n.BodyText);
+							log.RemoveAll(n2 => n2.Title == n.Title && n2.Body == n.Body);
+							log.Add(n);
 						}
-						SessionService.CurrentSession.Notifications.Add(n);
 					}
 				}
 			}
 			catch(Exception exc)
 			{
-				LogService.Error("Client.enableNotifier().run()", exc, userOverride: SessionService.CurrentSession?.AppUser);
+				LogProvider.WriteLine("Notifications: " + BTW.GetErrorMessage(exc));
 			}
 			// Resumed even after a failed fetch, so one error does not end polling.
 			_notificationTimer.Enabled = true; // restart the timer

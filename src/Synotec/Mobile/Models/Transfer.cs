@@ -130,7 +130,7 @@ namespace Synotec.Mobile.Models
         /// <summary>
         /// Downloads the related item's file filePath (relative to dataDirectory) to the same place here.
         /// </summary>
-        public static Transfer CreateFileDownload(string dataDirectory, string filePath, Guid relatedId, int priority, TransferType transferType, TransferStatus status)
+        public static Transfer CreateFileDownload(string dataDirectory, string filePath, Guid relatedId, TransferType transferType, int priority, TransferStatus status)
         {
             var t = Create(transferType, relatedId, priority, ServiceClient.UrlDownload, ServiceClient.ReqType.Get);
             t.FilePath = System.IO.Path.Combine(dataDirectory, filePath);

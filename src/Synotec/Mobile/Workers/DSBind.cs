@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Synotec.Common;
-using Synotec.Common.Models;
 using Synotec.Common.ServiceModel;
 using Synotec.Mobile.Models;
 

@@ -120,6 +120,7 @@ namespace Synotec.Mobile.Workers
 
         public void WriteToDisk()
         {
+            Directory.CreateDirectory(AppConfig.FileSystem.AppRoot);
             File.WriteAllText(GetSelfPath(), this.ToJson());
         }
     }

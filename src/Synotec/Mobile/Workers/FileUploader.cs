@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Mobile.Providers;
-using Synotec.Mobile.Utility;
-using Synotec.Utility.StaticUtil;
 using Microsoft.VisualBasic.FileIO;
 
 namespace Synotec.Mobile.Workers

@@ -1,4 +1,3 @@
-using Synotec.Common.Models;
 using Synotec.Mobile.Models;
 
 namespace Synotec.Mobile.Workers

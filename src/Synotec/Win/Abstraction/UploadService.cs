@@ -1,4 +1,5 @@
 using Synotec.Common;
+using Synotec.Mobile.Abstraction;
 using System.Threading;
 
 namespace Synotec.Win.Abstraction
