@@ -16,7 +16,6 @@ using TorriTia.Xpath;
 using System.Text;
 using Synotec;
 using Synotec.Common;
-using Synotec.Common.Enums;
 
 using NLog;
 using System.Web;
@@ -128,9 +127,9 @@ namespace TorriTia.Xpath.Expr {
 
         /// <summary>
         /// Replaces the first initialised path argument with a literal holding its reference string
-        /// and sets turnIntoNestedNodeset. A function argument seen before such a path throws in
-        /// the same iteration, so expressionArray is never left with a gap. Later path arguments
-        /// are copied unchanged.
+        /// and sets turnIntoNestedNodeset. A function argument that itself passes on such a path,
+        /// seen before it, throws; other function arguments are kept. Later path arguments are
+        /// copied unchanged.
         /// </summary>
         private void ProcessArgs()
         {
@@ -151,7 +150,8 @@ namespace TorriTia.Xpath.Expr {
                 else if (noPredId == null && args[i] is XPathFuncExpr)
                 {
                     // i.e. one or more prediction function in-lined within the dependent function
-                    foundFunctionWithPredicate = true;
+                    foundFunctionWithPredicate = ((XPathFuncExpr)args[i]).turnIntoNestedNodeset;
+                    expressionArray[i] = args[i];
                 }
 
                 else if (args[i] is XPathLiteralExpr)
@@ -469,7 +469,7 @@ namespace TorriTia.Xpath.Expr {
             if (o is GeoAddress) {
                 return (GeoAddress)o;
             }
-            return new GeoAddress((string) o);
+            return GeoAddress.FromDataString((string) o);
         }
 
         public static List<GeoPosition> ToGeoPositionList(Object o) {
@@ -996,7 +996,7 @@ namespace TorriTia.Xpath.Expr {
             var listOfAnswers = nodeset.cachedNodes.mult.Select(multiplicity =>
             {
                 TreeReference reference = nodeset.cachedNodes[multiplicity];
-                return model.resolveReference(reference)?.getValue();
+                return model.ResolveReference(reference)?.GetValue();
             }).ToList();
 
             return listOfAnswers;
