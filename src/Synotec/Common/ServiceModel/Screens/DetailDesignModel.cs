@@ -403,6 +403,9 @@ namespace Synotec.Common.ServiceModel.Screens
             set { this.metadata = value; }
         }
 
+        [DataMember(Name = "dataSource")]
+        public ScreenDesignDataSource DataSource { get; set; }
+
         public DetailDesignControl GetTitleBar()
         {
             // This returns null when there are no controls or no title bar. If there are several,

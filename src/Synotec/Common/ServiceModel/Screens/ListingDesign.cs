@@ -16,6 +16,9 @@ namespace Synotec.Common.ServiceModel.Screens
 		[DataMember(Name = "metadata")]
 		public List<ScreenDesignMeta> Metadata { get; set; }
 
+		[DataMember(Name = "dataSource")]
+		public ScreenDesignDataSource DataSource { get; set; }
+
 		/// <summary>
 		/// Each getter returns the first control of its type, or null if none; later duplicates are
 		/// ignored.

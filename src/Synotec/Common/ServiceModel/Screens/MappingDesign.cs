@@ -26,6 +26,12 @@ namespace Synotec.Common.ServiceModel.Screens
         /// </summary>
         [DataMember(Name = "metadata")]
         public List<ScreenDesignMeta> Metadata { get; set; }
+
+        /// <summary>
+        /// Gets or sets the data source the design shows, with the columns it uses
+        /// </summary>
+        [DataMember(Name = "dataSource")]
+        public ScreenDesignDataSource DataSource { get; set; }
         
         /// <summary>
         /// Gets the title bar control, if any

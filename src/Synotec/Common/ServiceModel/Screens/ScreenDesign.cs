@@ -11,11 +11,16 @@ namespace Synotec.Common.ServiceModel.Screens
     {
         [DataMember(Name = "text")]
         public string Text { get; set; }
+    }
 
-        public override string ToString()
-        {
-            return this.Text;
-        }
+    /// <summary>
+    /// The data source a listing, detail or mapping design shows: the names of the columns it uses.
+    /// </summary>
+    [DataContract]
+    public class ScreenDesignDataSource
+    {
+        [DataMember(Name = "columns")]
+        public List<string> Columns { get; set; }
     }
 
     /// <summary>
