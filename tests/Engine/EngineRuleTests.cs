@@ -180,5 +180,19 @@ namespace Tests.Engine
             string xml = fc.GetSubmissionXml(new XFormSerializingVisitor());
             Assert.Contains("<child><cname>Al</cname></child><child><cname>Cy</cname></child><meta>", xml);
         }
+
+        [Fact]
+        public void MarkedTemplateStartsRepeatEmptyAndCopiesCarryNoMark()
+        {
+            string form = EngineForms.Survey.Replace("<child><cname/></child>", "<child jr:template=\"\"><cname>none</cname></child>");
+            FormController fc = Load(form);
+            Assert.DoesNotContain("<child", fc.GetSubmissionXml(new XFormSerializingVisitor()));
+
+            fc.JumpToIndex(fc.FormDef.GetIndices(true).Find(i => i.IsRepeatJuncture));
+            fc.NewRepeat();
+
+            string xml = fc.GetSubmissionXml(new XFormSerializingVisitor());
+            Assert.Contains("<child><cname>none</cname></child>", xml);
+        }
     }
 }

@@ -304,8 +304,8 @@ namespace TorriTia.Core.Model
 		#region Repeats
 
 		/// <summary>
-		/// Adds a repeat instance after the last one, copied from the repeat's template (or, with
-		/// no template, from the first instance with its answers cleared).
+		/// Adds a repeat instance after the last one, copied from the repeat's template with its
+		/// default answers (or, with no template, from the first instance without its answers).
 		/// </summary>
 		public TreeElement CreateRepeat(TreeElement repeat)
 		{
@@ -329,8 +329,8 @@ namespace TorriTia.Core.Model
 			}
 			TreeElement source = template ?? first;
 			TreeElement copy = source.DeepCopy(true);
-			if (template == null)
-				ClearValues(copy);
+			if (template != null)
+				CopyValues(template, copy);
 			parent.AddChildAfter(copy, last ?? template);
 			copy.Multiplicity = count;
 			copy.NewRepeat = true;
@@ -369,11 +369,14 @@ namespace TorriTia.Core.Model
 			Recompute();
 		}
 
-		private static void ClearValues(TreeElement node)
+		/// <summary>
+		/// A copy leaves the answers behind; a template's default answers go into its copy.
+		/// </summary>
+		private static void CopyValues(TreeElement from, TreeElement to)
 		{
-			node.SwapValue(null);
-			for (int i = 0; i < node.GetNumChildren(); i++)
-				ClearValues(node.GetChildAt(i));
+			to.SwapValue(from.GetValue() == null ? null : from.GetValue().Clone());
+			for (int i = 0; i < from.GetNumChildren() && i < to.GetNumChildren(); i++)
+				CopyValues(from.GetChildAt(i), to.GetChildAt(i));
 		}
 
 		/// <summary>

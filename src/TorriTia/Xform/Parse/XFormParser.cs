@@ -447,6 +447,8 @@ namespace TorriTia.Xform.Parse
             mainInstance = new FormInstance(top) { Name = instanceXml.Name.LocalName };
             ApplyInstanceAttributes(instanceXml, mainInstance);
             ProcessRepeats(mainInstance, true);
+            VerifyControlBindings(mainInstance);
+            VerifyRepeatMemberBindings(mainInstance);
             VerifyBindings(mainInstance);
             ApplyBindings(mainInstance);
             InferDataTypes(mainInstance);
@@ -464,6 +466,7 @@ namespace TorriTia.Xform.Parse
                 formDef.AddSecondaryInstance(id, new FormInstance(sroot) { InstanceName = id, Name = id });
             }
             VerifyItemsets(mainInstance);
+            VerifyActions(mainInstance);
             formDef.Recompute();
         }
 
@@ -1137,6 +1140,13 @@ namespace TorriTia.Xform.Parse
                     ProcessTemplateNode(template);
                 }
             }
+            if (checkTemplates)
+            {
+                FormInstance templates = CreateTemplateInstance(GetRepeatableRefs(), "templates");
+                CheckTemplates(instance, templates, GetRepeatableRefs());
+                CheckHomogeneity(instance, templates);
+            }
+            StripTemplates(instance, GetRepeatableRefs());
         }
 
         /// <summary>
@@ -1154,38 +1164,123 @@ namespace TorriTia.Xform.Parse
             }
         }
 
+        /// <summary>
+        /// Each action's target must be a node of the instance.
+        /// </summary>
         private void VerifyActions(FormInstance instance)
         {
+            foreach (TreeReference target in actionTargets)
+            {
+                if (instance.ExpandReference(FormDef.Generic(target), true).Count == 0)
+                {
+                    throw new XFormParseException("An action's target " + target + " is not a node of the instance");
+                }
+            }
         }
 
+        /// <summary>
+        /// An instance to hold one template per repeat, keyed by the repeat's path.
+        /// </summary>
         private static FormInstance CreateTemplateInstance(List<TreeReference> repeats, string name)
         {
-            return null;
+            return new FormInstance(new TreeElement()) { Name = name, InstanceName = name };
         }
 
+        /// <summary>
+        /// Collects the template of every repeat into templates.
+        /// </summary>
         private static void CheckTemplates(FormInstance instance, FormInstance templates, List<TreeReference> repeats)
         {
+            CheckTemplate(instance.Root, TreeReference.RootRef(), templates, repeats);
         }
 
         private static void CheckTemplate(TreeElement node, TreeReference reference, FormInstance templates, List<TreeReference> repeats)
         {
+            for (int i = 0; i < node.GetNumChildren(); i++)
+            {
+                TreeElement child = node.GetChildAt(i);
+                TreeReference childRef = reference.ExtendRef(child.Name, TreeReference.INDEX_UNBOUND);
+                if (child.Multiplicity == TreeReference.INDEX_TEMPLATE && repeats.Exists(r => FormDef.Generic(r).Equals(childRef)))
+                {
+                    TreeElement copy = child.DeepCopy(true);
+                    copy.Name = childRef.ToString();
+                    templates.Root.AddChild(copy);
+                }
+                CheckTemplate(child, childRef, templates, repeats);
+            }
         }
 
+        /// <summary>
+        /// Every instance of a repeat must have the shape of its template.
+        /// </summary>
         private static void CheckHomogeneity(FormInstance instance, FormInstance templates)
         {
+            for (int i = 0; i < templates.Root.GetNumChildren(); i++)
+            {
+                TreeElement template = templates.Root.GetChildAt(i);
+                TreeReference repeatRef = new XPathReference(XPathReference.GetPathExpr(template.Name)).TreeRef;
+                foreach (TreeReference r in instance.ExpandReference(repeatRef))
+                {
+                    if (!StructurallyEquivalent(instance.ResolveReference(r), template, false))
+                    {
+                        throw new XFormParseException("Repeat " + template.Name + " has instances of differing structure");
+                    }
+                }
+            }
         }
 
+        /// <summary>
+        /// The same child names in the same order, all the way down (strict: the same
+        /// attributes too).
+        /// </summary>
         private static bool StructurallyEquivalent(TreeElement first, TreeElement second, bool strict)
         {
+            if (first.GetNumChildren() != second.GetNumChildren())
+            {
+                return false;
+            }
+            if (strict && first.GetAttributeCount() != second.GetAttributeCount())
+            {
+                return false;
+            }
+            for (int i = 0; i < first.GetNumChildren(); i++)
+            {
+                TreeElement a = first.GetChildAt(i);
+                TreeElement b = second.GetChildAt(i);
+                if (a.Name != b.Name || !StructurallyEquivalent(a, b, strict))
+                {
+                    return false;
+                }
+            }
             return true;
         }
 
+        /// <summary>
+        /// The templates stay in the instance (new repeats are copied from them) but lose their
+        /// jr:template marks, so copies do not carry them into the submission.
+        /// </summary>
         private static void StripTemplates(FormInstance instance, List<TreeReference> repeats)
         {
+            foreach (TreeReference r in repeats)
+            {
+                foreach (TreeReference t in instance.ExpandReference(FormDef.Generic(r), true))
+                {
+                    TreeElement node = instance.ResolveReference(t);
+                    if (node != null && node.Multiplicity == TreeReference.INDEX_TEMPLATE)
+                    {
+                        ClearTemplateFlags(node);
+                    }
+                }
+            }
         }
 
         private static void ClearTemplateFlags(TreeElement node)
         {
+            node.RemoveAttribute(NSJAVAROSA, "template");
+            for (int i = 0; i < node.GetNumChildren(); i++)
+            {
+                ClearTemplateFlags(node.GetChildAt(i));
+            }
         }
 
         /// <summary>
@@ -1200,20 +1295,74 @@ namespace TorriTia.Xform.Parse
             }
         }
 
+        /// <summary>
+        /// A question must stand for a node without children.
+        /// </summary>
         private void VerifyControlBindings(FormInstance instance)
         {
+            List<string> errors = new List<string>();
+            foreach (FormElementBase control in usedControls)
+            {
+                CollectControlErrors(control, instance, errors);
+            }
+            if (errors.Count > 0)
+            {
+                throw new XFormParseException(string.Join("; ", errors));
+            }
         }
 
+        /// <summary>
+        /// Every control inside a repeat must have its node in the repeat's template too, so new
+        /// repeats hold it.
+        /// </summary>
         private void VerifyRepeatMemberBindings(FormInstance instance)
         {
+            foreach (FormElementBase control in usedControls)
+            {
+                GroupDef repeat = control as GroupDef;
+                if (repeat == null || !repeat.Repeatable)
+                {
+                    continue;
+                }
+                foreach (FormElementBase member in usedControls)
+                {
+                    if (member != repeat && repeat.Bind.IsParentOf(FormDef.Generic(member.Bind), true))
+                    {
+                        VerifyRepeatChildren(member, instance, repeat);
+                    }
+                }
+            }
         }
 
         private static void CollectControlErrors(FormElementBase element, FormInstance instance, List<string> errors)
         {
+            if (!(element is QuestionDef))
+            {
+                return;
+            }
+            foreach (TreeReference r in instance.ExpandReference(FormDef.Generic(element.Bind), true))
+            {
+                if (instance.ResolveReference(r).GetNumChildren() > 0)
+                {
+                    errors.Add("The question for " + element.Bind + " is bound to a node that has children");
+                    return;
+                }
+            }
         }
 
         private void VerifyRepeatChildren(FormElementBase element, FormInstance instance, GroupDef repeat)
         {
+            foreach (TreeReference r in instance.ExpandReference(FormDef.Generic(element.Bind), true))
+            {
+                for (TreeElement n = instance.ResolveReference(r); n != null; n = n.Parent)
+                {
+                    if (n.Multiplicity == TreeReference.INDEX_TEMPLATE)
+                    {
+                        return;
+                    }
+                }
+            }
+            throw new XFormParseException("The control for " + element.Bind + " in repeat " + repeat.Bind + " has no node in the repeat's template");
         }
 
         /// <summary>
@@ -1463,6 +1612,7 @@ namespace TorriTia.Xform.Parse
 
         public static void AddModelPrototype(int type, TreeElement element)
         {
+            prototypes.AddClass(element.GetType());
         }
 
         public static void AddDataType(String type, int dataType)

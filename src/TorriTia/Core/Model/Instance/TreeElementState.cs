@@ -113,6 +113,13 @@ namespace TorriTia.Core.Model.Instance
 			return old;
 		}
 
+		internal void RemoveAttribute(string _namespace, string name)
+		{
+			TreeElement a = GetAttribute(_namespace, name);
+			if (a != null)
+				m_apAttrs.Remove(a);
+		}
+
 		/// <summary>
 		/// Adds a child right after another (at the end when that one is not a child here).
 		/// </summary>
