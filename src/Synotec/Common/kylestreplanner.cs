@@ -200,37 +200,61 @@ namespace Synotec.Common
 
         public static bool IsAppType(Guid id)
         {
-            return true;
+            return id == ENTRY_DRAFTS || id == ENTRY_HISTORY || id == TASKS_OPEN;
         }
 
+        /// <summary>
+        /// Gives ds the identity of the program's own source with this id; any other id leaves it
+        /// unchanged.
+        /// </summary>
         public static void InitForId(IDataSource ds, Guid id)
         {
-
+            if (id == ENTRY_DRAFTS)
+                InitEntryDraftsDataSource(ds);
+            else if (id == ENTRY_HISTORY)
+                InitEntryHistoryDataSource(ds);
+            else if (id == TASKS_OPEN)
+                InitOpenTasksDataSource(ds);
         }
 
         public static bool IsAppType(string externalId)
         {
-            return true;
+            return externalId == ENTRY_DRAFTS_EXID || externalId == ENTRY_HISTORY_EXID || externalId == TASKS_OPEN_EXID;
         }
 
         public static void InitForExternalId(IDataSource ds, string externalId)
         {
+            if (externalId == ENTRY_DRAFTS_EXID)
+                InitEntryDraftsDataSource(ds);
+            else if (externalId == ENTRY_HISTORY_EXID)
+                InitEntryHistoryDataSource(ds);
+            else if (externalId == TASKS_OPEN_EXID)
+                InitOpenTasksDataSource(ds);
+        }
 
+        /// <summary>
+        /// The source is named by its external id, the name forms use for it.
+        /// </summary>
+        private static void Init(IDataSource ds, Guid id, string externalId)
+        {
+            ds.Id = id;
+            ds.ExternalId = externalId;
+            ds.Name = externalId;
         }
 
         private static void InitEntryDraftsDataSource(IDataSource ds)
         {
-
+            Init(ds, ENTRY_DRAFTS, ENTRY_DRAFTS_EXID);
         }
 
         private static void InitEntryHistoryDataSource(IDataSource ds)
         {
-
+            Init(ds, ENTRY_HISTORY, ENTRY_HISTORY_EXID);
         }
 
         private static void InitOpenTasksDataSource(IDataSource ds)
         {
-
+            Init(ds, TASKS_OPEN, TASKS_OPEN_EXID);
         }
     }
 
