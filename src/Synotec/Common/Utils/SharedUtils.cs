@@ -37,15 +37,14 @@ namespace Synotec.Common.Utils
         private static Regex jsTagRegex;
 
         /// <summary>
-        /// Returns null. Standard .NET formatting methods treat a null IFormatProvider as the
-        /// current culture, so results follow the machine's culture.
+        /// The culture dates and numbers are shown in: the machine's culture.
         /// </summary>
         public static CultureInfo FormatCulture
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return null;
+                return CultureInfo.CurrentCulture;
             }
         }
 
@@ -430,9 +429,15 @@ namespace Synotec.Common.Utils
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static RGB ToRGB(string rgbHex)
+        public static RGB ToRGB(this string rgbHex)
         {
-            return null;
+            // "#RRGGBB", or "#AARRGGBB" with the alpha part ignored; null for anything else.
+            var hex = rgbHex?.Trim().TrimStart('#');
+            int argb;
+            if (hex == null || (hex.Length != 6 && hex.Length != 8) ||
+                !int.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out argb))
+                return null;
+            return new RGB((argb >> 16) & 0xFF, (argb >> 8) & 0xFF, argb & 0xFF);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
