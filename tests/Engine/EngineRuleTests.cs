@@ -68,11 +68,13 @@ namespace Tests.Engine
         [InlineData("coalesce(/data/missing, 'none')", "none")]
         [InlineData("instance('codes')/root/c[k = 'b']/n", "Blue")]
         [InlineData("not(true())", "false")]
+        [InlineData("/data/item[v > current()][1]/v", "5")]
         public void XPathExpressionsEvaluate(string expr, string expected)
         {
             FormController fc = Load(Items);
             FormDef def = fc.FormDef;
-            string result = new XPathConditional(expr).EvalReadable(def.MainInstance, def.EvaluationContext.Rebase(TreeReference.RootRef()));
+            TreeReference a = def.MainInstance.ExpandReference(new XPathReference(XPathReference.GetPathExpr("/data/a")).TreeRef)[0];
+            string result = new XPathConditional(expr).EvalReadable(def.MainInstance, def.EvaluationContext.Rebase(a));
             Assert.Equal(expected, result);
         }
 

@@ -25,6 +25,12 @@ namespace Synotec.Mobile.Workers
 
         public FormAnswerVisitor(HistoryEntry hist, FormController fc, string titleDataName)
         {
+            HistoryEntry = hist;
+            Controller = fc;
+            TitleDataName = titleDataName;
+            FileNames = new List<string>();
+            BoundDSs = new List<DSBind>();
+            BoundGlobals = new List<GlobalValBind>();
         }
 
         /// <summary>
@@ -78,7 +84,65 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         public override XElement SerializeNode(TreeElement instanceNode)
         {
-            return null;
+            var element = GetFormElementEx(Controller.FormDef.MainInstance.Root as FormElementBase, instanceNode.GetRef());
+            if (element is GroupDef)
+            {
+                return SerializeGroup(instanceNode);
+            }
+
+            var node = base.SerializeNode(instanceNode);
+            var question = element as QuestionDef;
+            if (question == null)
+            {
+                return node;
+            }
+
+            var type = GetFieldType(question);
+            node.SetAttributeValue("type", type.ToString());
+            var value = node.Value;
+            if (!string.IsNullOrEmpty(value))
+            {
+                if (type == FormElementType.Image || type == FormElementType.File || type == FormElementType.Audio || type == FormElementType.Video)
+                {
+                    FileNames.Add(value);
+                }
+                if (HistoryEntry != null && instanceNode.Name == TitleDataName)
+                {
+                    HistoryEntry.DisplayTitle = value;
+                }
+            }
+            return node;
+        }
+
+        /// <summary>
+        /// A question's field type, from its control and data type.
+        /// </summary>
+        private static FormElementType GetFieldType(QuestionDef question)
+        {
+            if (question.ControlType == Constants.CONTROL_UPLOAD)
+            {
+                var mediaType = question.GetProperty("mediatype") ?? "";
+                return mediaType.StartsWith("audio") ? FormElementType.Audio
+                    : mediaType.StartsWith("video") ? FormElementType.Video
+                    : mediaType.StartsWith("image") ? FormElementType.Image
+                    : FormElementType.File;
+            }
+            switch (question.DataType)
+            {
+                case Constants.DATATYPE_INTEGER: return FormElementType.Integer;
+                case Constants.DATATYPE_LONG: return FormElementType.Long;
+                case Constants.DATATYPE_DECIMAL: return FormElementType.Decimal;
+                case Constants.DATATYPE_DATE: return FormElementType.Date;
+                case Constants.DATATYPE_TIME: return FormElementType.Time;
+                case Constants.DATATYPE_DATE_TIME: return FormElementType.DateTime;
+                case Constants.DATATYPE_CHOICE: return FormElementType.SelectOne;
+                case Constants.DATATYPE_CHOICE_LIST: return FormElementType.SelectMulti;
+                case Constants.DATATYPE_BOOLEAN: return FormElementType.Boolean;
+                case Constants.DATATYPE_GEOPOINT: return FormElementType.GeoPoint;
+                case Constants.DATATYPE_BARCODE: return FormElementType.Barcode;
+                case Constants.DATATYPE_NULL: return FormElementType.Hidden;
+                default: return FormElementType.Text;
+            }
         }
 
         /// <summary>
@@ -86,7 +150,11 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         private XElement SerializeGroup(TreeElement node)
         {
-            return null;
+            var group = (GroupDef)GetFormElementEx(Controller.FormDef.MainInstance.Root as FormElementBase, node.GetRef());
+            var element = base.SerializeNode(node);
+            element.SetAttributeValue("type", (group.Repeatable ? FormElementType.RepeatGroup : FormElementType.Group).ToString());
+            element.SetAttributeValue("group", GetGroupIdStr(group));
+            return element;
         }
 
         /// <summary>
@@ -94,12 +162,32 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         private FormElementBase GetFormElementEx(FormElementBase n, TreeReference reference)
         {
-            return null;
+            TreeElement node = n;
+            for (int i = 0; node != null && i < reference.Size(); i++)
+            {
+                TreeElement next = null;
+                for (int c = 0; c < node.GetNumChildren(); c++)
+                {
+                    var child = node.GetChildAt(c);
+                    if (child.Name == reference.GetName(i) && child.Multiplicity == reference.GetMultiplicity(i))
+                    {
+                        next = child;
+                        break;
+                    }
+                }
+                node = next;
+            }
+            return node as FormElementBase;
         }
 
+        /// <summary>
+        /// The group's layout (its appearance, such as a grid or table) and name, e.g.
+        /// "table:items"; a plain group or repeat is "group" or "repeat".
+        /// </summary>
         private string GetGroupIdStr(GroupDef element)
         {
-            return null;
+            var kind = !string.IsNullOrEmpty(element.AppearanceAttr) ? element.AppearanceAttr : element.Repeatable ? "repeat" : "group";
+            return kind + ":" + element.Name;
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.Xml.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
@@ -8,6 +10,8 @@ using TorriTia.Core.Model;
 using TorriTia.Core.Model.Instance;
 using TorriTia.Core.Services;
 using TorriTia.Form.Api;
+using TorriTia.Xform.Parse;
+using TorriTia.Xform.Util;
 using TorriTia.Model;
 using ODKCollect.Logic;
 using FormDef = TorriTia.Core.Model.FormDef;
@@ -38,7 +42,73 @@ namespace Synotec.Mobile.Workers
             List<FormStepResult> stepResults,
             bool isReadOnlyMode)
         {
-            return null;
+            ErrorMessage = null;
+            DateTime started = DateTime.Now;
+            string templatePath = formdefn.GetFilePath(formdefn.AppTemplatePath);
+            if (!File.Exists(templatePath))
+            {
+                ErrorMessage = "The form's template " + formdefn.AppTemplatePath + " is missing";
+                return null;
+            }
+
+            // The field parameters go into the instance as its starting values.
+            XDocument template = XDocument.Load(templatePath);
+            XFormUtils.LoadInstanceWithFieldParams(XFormUtils.GetInstanceRoot(template.Root), fieldParams);
+
+            var dataSourcesThisForm = new Dictionary<string, IDataSource>();
+            foreach (var id in formdefn.DataSourceIds)
+            {
+                var ds = DataSource.Get(id);
+                if (ds != null && !dataSourcesThisForm.ContainsKey(ds.Name))
+                    dataSourcesThisForm.Add(ds.Name, ds);
+            }
+            SetupLockValues(dataSourcesThisForm);
+
+            FormDef formDef;
+            try
+            {
+                using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(template.ToString())))
+                {
+                    formDef = XFormUtils.GetFormFromInputStream(stream, dataSourcesThisForm, true);
+                }
+            }
+            catch (Exception e)
+            {
+                ErrorMessage = e.Message;
+                return null;
+            }
+
+            // The workflow step the entry is at, for expressions that read $stepindex.
+            _stepIndex = stepResults == null ? 0 : stepResults.Count;
+            formDef.EvaluationContext.setProperty("stepindex", (double)_stepIndex);
+
+            var fec = new FormEntryController(new FormEntryModel(formDef, isReadOnlyMode));
+            if (!string.IsNullOrEmpty(instanceXmlPath) && File.Exists(instanceXmlPath))
+            {
+                if (!ImportData(File.ReadAllText(instanceXmlPath), fec))
+                    return null;
+            }
+            else
+            {
+                SetInstanceId(formDef, entryId);
+            }
+
+            if (TimeExecution)
+                Logger.Log("FormLoader", "Loaded " + formdefn.AppTemplatePath + " in " + (DateTime.Now - started).TotalMilliseconds + " ms");
+            return new FormController(fec);
+        }
+
+        /// <summary>
+        /// A new entry's instance id is the entry's own id.
+        /// </summary>
+        private static void SetInstanceId(FormDef formDef, Guid entryId)
+        {
+            if (entryId == Guid.Empty)
+                return;
+            var meta = formDef.MainInstance.AnswerOfId("meta", null, null);
+            var id = meta == null ? null : formDef.MainInstance.AnswerOfId("instanceID", null, meta);
+            if (id != null)
+                id.SetValue(new TorriTia.Core.Model.Data.StringData("uuid:" + entryId));
         }
 
         /// <summary>
@@ -47,7 +117,16 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         public virtual bool ImportData(string instanceXml, FormEntryController fec)
         {
-            return true;
+            try
+            {
+                XFormParser.LoadXmlInstance(fec.Model.Form, XDocument.Parse(instanceXml));
+                return true;
+            }
+            catch (Exception e)
+            {
+                ErrorMessage = e.Message;
+                return false;
+            }
         }
 
         private void SetupLockValues(Dictionary<string, IDataSource> dataSourcesThisForm)

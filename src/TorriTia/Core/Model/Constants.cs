@@ -52,11 +52,20 @@ namespace TorriTia.Core.Model
 		public const int ChoiceList = Constants.DATATYPE_CHOICE_LIST;
 	}
 
+	/// <summary>
+	/// What changed on a node, as listeners are told it.
+	/// </summary>
 	public enum FormElementStateChange
 	{
 		DataChanged,
 		RequiredStateChanged,
-		RuntimeDataChange
+		RuntimeDataChange,
+		ValueChanged,
+		PageValue,
+		Validation,
+		Visibility,
+		Enabled,
+		All
 	}
 
 	/// <summary>

@@ -208,7 +208,7 @@ namespace TorriTia.Xpath.Expr
 				List<TreeElement> kept = new List<TreeElement>();
 				for (int i = 0; i < nodes.Count; i++)
 				{
-					EvaluationContext ec = evalContext.Rebase(nodes[i].GetRef());
+					EvaluationContext ec = evalContext.ForPredicate(nodes[i].GetRef());
 					ec.ContextPosition = i + 1;
 					object v = p.Eval(instance, ec);
 					if (v is double ? (double)v == i + 1 : ToBool(v))

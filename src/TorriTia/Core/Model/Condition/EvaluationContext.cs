@@ -84,9 +84,21 @@ namespace TorriTia.Core.Model.Condition
 		}
 
 		/// <summary>
-		/// The same context moved to another node.
+		/// The same context moved to another node, where a new evaluation starts: current() is
+		/// that node.
 		/// </summary>
 		public EvaluationContext Rebase(TreeReference contextRef)
+		{
+			EvaluationContext ec = new EvaluationContext(this, contextRef);
+			ec.OriginalContext = contextRef;
+			return ec;
+		}
+
+		/// <summary>
+		/// The context moved to a node a predicate tests; current() stays where the evaluation
+		/// started.
+		/// </summary>
+		public EvaluationContext ForPredicate(TreeReference contextRef)
 		{
 			EvaluationContext ec = new EvaluationContext(this, contextRef);
 			ec.OriginalContext = OriginalContext;
