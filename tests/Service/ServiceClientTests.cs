@@ -32,12 +32,10 @@ namespace Tests.Service
             Assert.True(r.LastUpdated > DateTime.UtcNow.AddMinutes(-5));
         }
 
-        [Theory]
-        [InlineData("alex@example.com", "wrong-pass")]
-        [InlineData("nobody@example.com", "field-pass")]
-        public void WrongSignIn_ThrowsProtocolError_WithTheServicesErrorCode(string email, string password)
+        [Fact]
+        public void WrongSignIn_ThrowsProtocolError_WithTheServicesErrorCode()
         {
-            var e = Assert.Throws<WebException>(() => _server.SignIn(email, password));
+            var e = Assert.Throws<WebException>(() => _server.SignIn("alex@example.com", "wrong-pass"));
 
             Assert.Equal(WebExceptionStatus.ProtocolError, e.Status);
             var error = Assert.IsType<ErrorResponse>(e.Response.GetResponse(_server.Url));

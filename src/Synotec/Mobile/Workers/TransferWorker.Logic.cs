@@ -130,7 +130,7 @@ namespace Synotec.Mobile.Workers
                                     t.Update();
                                 }
                                 cancelTransfer?.Cancel();
-                                if (!IsSilent && AppConfig.Navigation != null)
+                                if (!IsSilent)
                                 {
                                     if (!string.IsNullOrWhiteSpace(ErrorMessage))
                                         MessageProvider.Error(ErrorMessage);
