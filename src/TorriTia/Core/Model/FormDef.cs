@@ -304,14 +304,15 @@ namespace TorriTia.Core.Model
 		#region Repeats
 
 		/// <summary>
-		/// Adds a repeat instance after the last one, copied from the repeat's template (or, with
-		/// no template, from the first instance with its answers cleared).
+		/// Adds a repeat instance after the last one, copied from the repeat's template with its
+		/// default answers (or, with no template, from the first instance without its answers).
 		/// </summary>
 		public TreeElement CreateRepeat(TreeElement repeat)
 		{
 			TreeElement parent = repeat.Parent;
 			TreeElement template = null;
 			TreeElement first = null;
+			TreeElement last = null;
 			int count = 0;
 			for (int i = 0; i < parent.GetNumChildren(); i++)
 			{
@@ -323,13 +324,14 @@ namespace TorriTia.Core.Model
 					count++;
 					c.NewRepeat = false;
 					if (first == null) first = c;
+					last = c;
 				}
 			}
 			TreeElement source = template ?? first;
 			TreeElement copy = source.DeepCopy(true);
-			if (template == null)
-				ClearValues(copy);
-			parent.AddChild(copy);
+			if (template != null)
+				CopyValues(template, copy);
+			parent.AddChildAfter(copy, last ?? template);
 			copy.Multiplicity = count;
 			copy.NewRepeat = true;
 			Renumber(copy);
@@ -367,11 +369,14 @@ namespace TorriTia.Core.Model
 			Recompute();
 		}
 
-		private static void ClearValues(TreeElement node)
+		/// <summary>
+		/// A copy leaves the answers behind; a template's default answers go into its copy.
+		/// </summary>
+		private static void CopyValues(TreeElement from, TreeElement to)
 		{
-			node.SwapValue(null);
-			for (int i = 0; i < node.GetNumChildren(); i++)
-				ClearValues(node.GetChildAt(i));
+			to.SwapValue(from.GetValue() == null ? null : from.GetValue().Clone());
+			for (int i = 0; i < from.GetNumChildren() && i < to.GetNumChildren(); i++)
+				CopyValues(from.GetChildAt(i), to.GetChildAt(i));
 		}
 
 		/// <summary>

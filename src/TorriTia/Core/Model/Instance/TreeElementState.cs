@@ -113,9 +113,26 @@ namespace TorriTia.Core.Model.Instance
 			return old;
 		}
 
-		internal void SetRelevantFlag(bool relevant)
+		internal void RemoveAttribute(string _namespace, string name)
 		{
-			SetRelevant(relevant);
+			TreeElement a = GetAttribute(_namespace, name);
+			if (a != null)
+				m_apAttrs.Remove(a);
+		}
+
+		/// <summary>
+		/// Adds a child right after another (at the end when that one is not a child here).
+		/// </summary>
+		internal void AddChildAfter(TreeElement child, TreeElement after)
+		{
+			int at = mChildren == null || after == null ? -1 : mChildren.IndexOf(after);
+			if (at < 0)
+			{
+				AddChild(child);
+				return;
+			}
+			child.Parent = this;
+			mChildren.Insert(at + 1, child);
 		}
 	}
 }
