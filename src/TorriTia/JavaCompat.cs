@@ -19,7 +19,8 @@ namespace TorriTia
         {
             // As an extension on XElement, this binds only while XElement itself has no instance
             // member with the same name and parameters. An instance member would always win.
-            return default(string);
+            XAttribute a = element.Attribute(attributeName);
+            return a == null ? null : a.Value;
         }
 
         /// <summary>
@@ -30,7 +31,7 @@ namespace TorriTia
         {
             // This is a plain static method, not an extension, so callers must write
             // JavaCompat.Substring(str, index). It never competes with string.Substring.
-            return default(string);
+            return str.Substring(index);
         }
 
         /// <summary>
@@ -39,7 +40,7 @@ namespace TorriTia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Substring(string str, int index, int endIndex)
         {
-            return default(string);
+            return str.Substring(index, endIndex - index);
         }
 
         /// <summary>Puts a key/value pair in the dictionary, or, if an equivalent key already exists in the dictionary, sets its value.</summary>
@@ -51,7 +52,10 @@ namespace TorriTia
         {
             // Declared on IDictionary<T, U>, so it applies to Dictionary<T, U> and to any other
             // implementation.
-            return default(U);
+            U old;
+            d.TryGetValue(key, out old);
+            d[key] = value;
+            return old;
         }
 
         /// <summary>
@@ -61,7 +65,9 @@ namespace TorriTia
         public static T Set<T>(this IList<T> list, int index, T item)
         {
             // Arrays implement IList<T>, so this extension also reaches T[] values.
-            return default(T);
+            T old = list[index];
+            list[index] = item;
+            return old;
         }
 
         /// <summary>
@@ -71,7 +77,7 @@ namespace TorriTia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Type GetType(string className)
         {
-            return default(Type);
+            return Type.GetType(className) ?? typeof(JavaCompat).Assembly.GetType(className);
         }
     }
 }

@@ -196,5 +196,25 @@ namespace Tests.Engine
             string xml = fc.GetSubmissionXml(new XFormSerializingVisitor());
             Assert.Contains("<child><cname>none</cname></child>", xml);
         }
+
+        [Fact]
+        public void QuestionTextFollowsTheLanguageAndFillsOutputs()
+        {
+            string form = EngineForms.Survey
+                .Replace("<instance>", @"<itext>
+      <translation lang=""en"" default=""true()""><text id=""job""><value>Job of <output value=""/data/name""/></value></text></translation>
+      <translation lang=""fr""><text id=""job""><value>Métier de <output value=""/data/name""/></value></text></translation>
+    </itext>
+    <instance>")
+                .Replace("<input ref=\"job\"><label>Job</label>", "<input ref=\"job\"><label ref=\"jr:itext('job')\"/>");
+            FormController fc = Load(form);
+            fc.AnswerQuestion(At(fc, "/data/name"), new StringData("Ann"));
+            FormIndex job = At(fc, "/data/adult/job");
+
+            Assert.Equal(new[] { "en", "fr" }, fc.Languages);
+            Assert.Equal("Job of Ann", fc.GetQuestionPrompt(job).GetQuestionText("job", job.Reference));
+            fc.Language = "fr";
+            Assert.Equal("Métier de Ann", fc.GetQuestionPrompt(job).GetQuestionText("job", job.Reference));
+        }
     }
 }

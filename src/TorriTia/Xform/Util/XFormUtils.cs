@@ -134,7 +134,7 @@ namespace TorriTia.Xform.Util
     /// </summary>
     public static XPathException GetCleanFormEngineException(this string dataname, string errMessage, bool isFormulaError = true)
     {
-      string where = dataname == null ? "" : (isFormulaError ? "Error in the formula of " : "Error in ") + dataname + ": ";
+      string where = dataname == null ? "" : (isFormulaError ? "Error in the formula of " : "Error in ") + dataname.CleanFieldName() + ": ";
       return new XPathException(where + errMessage.CleanXPathForDisplay());
     }
 
