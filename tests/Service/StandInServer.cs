@@ -12,7 +12,7 @@ namespace Tests.Service
 {
     /// <summary>
     /// Starts the stand-in server (stubs/Server, built beside the tests) on 127.0.0.1 at a free
-    /// port with a fresh data folder, and points the program's server URL setting at it.
+    /// port with a fresh data folder.
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
@@ -46,7 +46,15 @@ namespace Tests.Service
                     Thread.Sleep(100);
                 }
             }
-            AppSettings.CentralServerUrl = Url;
+        }
+
+        /// <summary>
+        /// Opens the program's settings in the current data folder and points its server URL here.
+        /// </summary>
+        public void Use()
+        {
+            AppConfig.Initialise();
+            AppConfig.Settings.ApiServiceUrl = Url;
         }
 
         /// <summary>

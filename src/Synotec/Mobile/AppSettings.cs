@@ -4,12 +4,15 @@ using System.Text;
 using System.Xml.Serialization;
 using Synotec.Common;
 using Synotec.Mobile.Workers;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Context;
+using Synotec.Mobile.Models;
 using Newtonsoft.Json;
 using Serilog;
 
 namespace Synotec.Mobile
 {
-	public partial class AppSettings
+	public class AppSettings
 	{
 		public string CurrentTranslation
 		{
@@ -92,6 +95,47 @@ namespace Synotec.Mobile
 		private string _translationETag;
 		private string _apiServiceUrl;
 		private MappingSettings _mapSettings;
+
+		/// <summary>
+		/// The signed-in user's access key (ServiceAccess.MakeAccessKey); every request carries it.
+		/// </summary>
+		public static string AuthenticationGUID { get; set; }
+
+		public static bool IsAuthenticated => !string.IsNullOrEmpty(AuthenticationGUID);
+
+		/// <summary>
+		/// The key names a provider and a user of it.
+		/// </summary>
+		public static bool IsAuthorized => ServiceAccess.ExtractAccessKey(AuthenticationGUID) is AccessKey k && k.ProviderId > 0 && k.UserId > 0;
+
+		public static bool IsSyncUsingTerminal { get; set; }
+
+		/// <summary>
+		/// Address of a terminal that syncs for the device over the local network, if any.
+		/// </summary>
+		public static string MobileIP { get; set; }
+
+		public static string ServerSubdir { get; set; }
+
+		public static int MaxTransferRetryCount { get; set; } = 5;
+
+		/// <summary>
+		/// Minutes between asks for notifications.
+		/// </summary>
+		public static int NotifyPollFrequency { get; set; } = 5;
+
+		public static int UploadPriority { get; set; } = Transfer.PRIORITY_BG_HIGH;
+
+		public static string DataDirectory => AppInfo.DataFolder;
+
+		public static string DatabaseFile => DatabaseManager.Connection.DatabasePath;
+
+		public static string DatabaseBackupFile => DatabaseFile + ".bak";
+
+		public static void ClearLoginCredentials()
+		{
+			AuthenticationGUID = null;
+		}
 	}
 
 	public class MappingSettings

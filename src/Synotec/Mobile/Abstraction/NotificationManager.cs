@@ -76,7 +76,7 @@ namespace Synotec.Mobile.Abstraction {
             _notificationTimer.Enabled = false; // stop the timer
 			try {
 				var userId = ServiceAccess.ExtractAccessKey(AppSettings.AuthenticationGUID)?.UserId ?? 0;
-				string url = $"{AppSettings.CentralServerUrl}{ServiceClient.UrlNotifications}{ServiceClient.GetServiceClientParams()}&UserId={userId}&LastChecked={Uri.EscapeDataString(_lastChecked.ToString("o"))}";
+				string url = $"{AppConfig.Settings.ApiServiceUrl}{ServiceClient.UrlNotifications}{ServiceClient.GetServiceClientParams()}&UserId={userId}&LastChecked={Uri.EscapeDataString(_lastChecked.ToString("o"))}";
 				var vr = ServiceClient.Send<NotificationTxResponse>(ServiceClient.ReqType.Get, url, null);
 
 				if(vr != null && vr.Notifications != null) {

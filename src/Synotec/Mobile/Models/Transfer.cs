@@ -83,7 +83,7 @@ namespace Synotec.Mobile.Models
                 TransferType = type,
                 TypeId = typeId,
                 Priority = priority,
-                Url = AppSettings.CentralServerUrl + path,
+                Url = AppConfig.Settings.ApiServiceUrl + path,
                 ReqType = reqType,
                 ScheduleTime = DateTime.Now
             };

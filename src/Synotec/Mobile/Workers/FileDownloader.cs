@@ -52,7 +52,7 @@ namespace Synotec.Mobile.Workers
 
         public static void SetDownloadUrl()
         {
-            _downloadUrl = AppSettings.CentralServerUrl + ServiceClient.UrlDownload;
+            _downloadUrl = AppConfig.Settings.ApiServiceUrl + ServiceClient.UrlDownload;
         }
 
 

@@ -44,7 +44,7 @@ namespace Synotec.Mobile.Workers
 
         public static void SetUploadUrl()
         {
-            _uploadUrl = AppSettings.CentralServerUrl + ServiceClient.UrlUpload;
+            _uploadUrl = AppConfig.Settings.ApiServiceUrl + ServiceClient.UrlUpload;
         }
 
         public static bool HasUploads()

@@ -112,7 +112,7 @@ namespace Synotec.Mobile.Workers
             {
                 var wh = new System.Threading.ManualResetEvent(false);
                 Exception exception = null;
-                var url = AppSettings.CentralServerUrl + ServiceClient.UrlTransferDSDownload + ServiceClient.GetServiceClientParams() + "&Ids=" + datasourceId;
+                var url = AppConfig.Settings.ApiServiceUrl + ServiceClient.UrlTransferDSDownload + ServiceClient.GetServiceClientParams() + "&Ids=" + datasourceId;
                 ServiceClient.Post<DataSourceTxResponse>(url, (r) =>
                 {
                     if (r != null && r.Updateds != null)
@@ -163,7 +163,7 @@ namespace Synotec.Mobile.Workers
                     Transfer.EnqueueIfNew(new Transfer()
                     {
                         Priority = 1,
-                        Url = $"{AppSettings.CentralServerUrl}{ServiceClient.UrlTransferDSBatchDownload}{ServiceClient.GetServiceClientParams()}&ids={datasourceIdsString}",
+                        Url = $"{AppConfig.Settings.ApiServiceUrl}{ServiceClient.UrlTransferDSBatchDownload}{ServiceClient.GetServiceClientParams()}&ids={datasourceIdsString}",
                         ReqType = ServiceClient.ReqType.Post,
                         TransferType = TransferType.DataSources
                     });

@@ -187,11 +187,11 @@ namespace Synotec.Mobile.Workers
 
                                         // no service for user.
                                         // must be mobile
-                                        if (AppSettings.CentralServerUrl.StartsWith($"http://{AppSettings.MobileIP}"))
+                                        if (AppConfig.Settings.ApiServiceUrl.StartsWith($"http://{AppSettings.MobileIP}"))
                                         {
                                             throw new QuitTransfersException(true);
                                         }
-                                        else if (AppSettings.CentralServerUrl.ToLower().IndexOf($"\\{AppSettings.ServerSubdir}\\") == -1)
+                                        else if (AppConfig.Settings.ApiServiceUrl.ToLower().IndexOf($"\\{AppSettings.ServerSubdir}\\") == -1)
                                         {
                                             AppSettings.IsSyncUsingTerminal = false;
                                             AppSettings.AuthenticationGUID = "f0 00";
@@ -267,7 +267,7 @@ namespace Synotec.Mobile.Workers
             if (transfer.Url.StartsWith("http:"))
                 return transfer.Url;
 
-            return url + (url.EndsWith("/") ? "" : "/") + $"?T=1&U={username}&P={password}" + transfer.Url.Substring(AppSettings.CentralServerUrl.Length + 1);
+            return url + (url.EndsWith("/") ? "" : "/") + $"?T=1&U={username}&P={password}" + transfer.Url.Substring(AppConfig.Settings.ApiServiceUrl.Length + 1);
         }
 
         /// <summary>

@@ -29,5 +29,11 @@ namespace Synotec.Win.Abstraction
         {
             return File.Exists(filePath);
         }
+
+        public override void FileDelete(string filePath)
+        {
+            if (File.Exists(filePath))
+                File.Delete(filePath);
+        }
     }
 }
