@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Synotec.Common;
-using Synotec.Common.ServiceModel.Responses;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.Utils;
 using LiteDB;
+using ServiceStack;
 using ServiceStack.Text;
 using SQLite;
 using NetFX = System.Net;

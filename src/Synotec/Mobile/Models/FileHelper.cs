@@ -46,10 +46,19 @@ namespace Synotec.Mobile.Models
             _root = root;
         }
 
+        /// <summary>
+        /// The records the condition holds for (all when none is given), tested here rather than
+        /// in the store, so any condition can be used.
+        /// </summary>
+        private IEnumerable<T> Find<T>(Expression<Func<T, bool>> where) where T : new()
+        {
+            var items = _db.Collection<T>().FindAll();
+            return where == null ? items : items.Where(where.Compile());
+        }
+
         public List<T> Query<T>(Expression<Func<T, bool>> where, Expression<Func<T, object>> orderBy = null, bool ascending = true) where T : new()
         {
-            var col = _db.Collection<T>();
-            var items = where == null ? col.FindAll() : col.Find(where);
+            var items = Find(where);
             if (orderBy != null)
                 items = ascending ? items.OrderBy(orderBy.Compile()) : items.OrderByDescending(orderBy.Compile());
             return items.ToList();
@@ -57,7 +66,7 @@ namespace Synotec.Mobile.Models
 
         public int Count<T>(Expression<Func<T, bool>> where) where T : new()
         {
-            return where == null ? _db.Collection<T>().Count() : _db.Collection<T>().Count(where);
+            return Find(where).Count();
         }
 
         public void Update<T>(T record) where T : new()
@@ -77,7 +86,9 @@ namespace Synotec.Mobile.Models
 
         public void DeleteMany<T>(Expression<Func<T, bool>> where) where T : new()
         {
-            _db.Collection<T>().DeleteMany(where);
+            var col = _db.Collection<T>();
+            foreach (var record in Find(where).ToList())
+                col.Delete(_db.Mapper.ToDocument(record)["_id"]);
         }
 
         public void CreateDirectory(string path)

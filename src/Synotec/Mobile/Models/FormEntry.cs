@@ -1,7 +1,6 @@
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
-using Synotec.Mobile.Extensions;
 using Synotec.Mobile.Utils;
 using ServiceStack;
 using ServiceStack.Text;

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Common.ServiceModel.Responses;
 using Synotec.Common.ServiceModel.Screens;
-using Synotec.Common.ServiceModel.Xml;
 using Synotec.Mobile.Utils;
 using LiteDB;
 using ServiceStack.Text;
 using SQLite;
-using CommonCode = Synotec.Common.Utils.CommonCode;
 using TextExtensions = Synotec.Common.TextExtensions;
 
 namespace Synotec.Mobile.Models
@@ -48,6 +45,12 @@ namespace Synotec.Mobile.Models
 				return null;
 			}
 		}
+		/// <summary>
+		/// The form's XForm template, as kept among the screen's files.
+		/// </summary>
+		[BsonIgnore][Ignore]
+		public string InstanceXml => File.Exists(GetFilePath(AppTemplatePath)) ? File.ReadAllText(GetFilePath(AppTemplatePath)) : null;
+
 		[BsonIgnore][Ignore]
 		public string RememberedFilesDirectoryPath
 		{

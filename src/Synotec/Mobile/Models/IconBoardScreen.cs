@@ -1,5 +1,4 @@
 using Synotec.Common;
-using Synotec.Common.ServiceModel.Responses;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.Utils;
 using LiteDB;

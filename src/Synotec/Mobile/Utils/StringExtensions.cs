@@ -24,6 +24,14 @@ namespace Synotec.Mobile.Utils
         }
 
         /// <summary>
+        /// True for no list or a list with no items.
+        /// </summary>
+        public static bool IsEmpty<T>(this ICollection<T> list)
+        {
+            return list == null || list.Count == 0;
+        }
+
+        /// <summary>
         /// Deletes the folder at this path with everything in it, if it is there.
         /// </summary>
         public static void DeleteDirectory(this string path)

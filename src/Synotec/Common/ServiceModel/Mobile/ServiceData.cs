@@ -87,6 +87,14 @@ namespace Synotec.Common.ServiceModel.Mobile
     [System.Runtime.Serialization.DataContract]
     public class FormConfig
     {
+        /// <summary>
+        /// The form's design and the elements it is rendered from.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember]
+        public FormDesign Design { get; set; }
+        [System.Runtime.Serialization.DataMember]
+        public System.Collections.Generic.List<FormElement> Elements { get; set; }
+
         [System.Runtime.Serialization.DataMember]
         public string LanguagePref { get; set; } = "EN";
         [System.Runtime.Serialization.DataMember]

@@ -21,6 +21,12 @@ namespace Synotec.Common.ServiceModel.Screens
         public List<ScreenDesignMeta> Metadata { get; set; }
 
         /// <summary>
+        /// Name (without ".xml") of the form's XForm template among the screen's files.
+        /// </summary>
+        [DataMember(Name = "templateName")]
+        public string TemplateName { get; set; }
+
+        /// <summary>
         /// The first title bar control, or null when there is none (or no controls).
         /// </summary>
         public FormDesignControl GetTitleBar()
