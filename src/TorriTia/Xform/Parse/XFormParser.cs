@@ -1426,7 +1426,8 @@ namespace TorriTia.Xform.Parse
                 node.DataType = binding.DataType;
             }
             node.Required = binding.Required;
-            node.ReadOnly = binding.ReadOnly;
+            // a calculated node takes its value from the calculation, not from the user
+            node.ReadOnly = binding.ReadOnly || binding.Calculate != null;
             if (binding.Constraint != null)
             {
                 TreeReference r = FormDef.Generic(node.GetRef());
