@@ -57,7 +57,16 @@ namespace Synotec.Mobile.Workers
                     foreach (var id in dss.Deleteds ?? new List<Guid>())
                         DataSource.Get(id)?.Delete();
                     foreach (var ds in dss.Updateds ?? new List<DataSourceData>())
+                    {
                         DataSource.FromDownload(ds, dss.LastUpdated, transfer.Priority);
+                        // The rows travel with the source; they are stored in its column shards.
+                        var local = DataSource.Get(ds.Id);
+                        if (local != null && ds.ItemsJsv != null)
+                        {
+                            local.ShardRowsToDisk(ds.ItemsJsv.FromJsv<List<List<string>>>().Select(r => new RowData { Data = r }).ToList(), local.AllColumnIndexes);
+                            DataSource.ClearRowCache();
+                        }
+                    }
                     break;
 
                 case TransferType.FormEntry:
