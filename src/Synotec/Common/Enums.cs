@@ -198,7 +198,8 @@ namespace Synotec.Common
         TitleRight,
         SubLeft,
         SubRight,
-        Thumb
+        Thumb,
+        Interaction
     }
 
     /// <summary>

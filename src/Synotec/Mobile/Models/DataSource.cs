@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 
 using Humanizer;
+using ServiceStack;
 using Serilog;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
@@ -249,17 +250,17 @@ namespace Synotec.Mobile.Models
                     IOrderedEnumerable<RowData> sorted = null;
                     foreach (var order in sortOrder)
                     {
-                        var col = order.ColumnIndex;
+                        var col = order.Header;
                         // The key closes over col, which is declared inside the loop, so each sort
                         // level keeps its own column.
-                        Func<RowData, string> key = row => row.Cols[col];
+                        Func<RowData, string> key = row => row.Data[col];
                         // The first sort entry is the primary key and later ones only break ties.
                         // Keys compare as strings with the default comparer, so "10" sorts before
                         // "9".
                         if (sorted == null)
-                            sorted = order.Descending ? rows.OrderByDescending(key) : rows.OrderBy(key);
+                            sorted = order.Type == RowSortType.Desc ? rows.OrderByDescending(key) : rows.OrderBy(key);
                         else
-                            sorted = order.Descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key);
+                            sorted = order.Type == RowSortType.Desc ? sorted.ThenByDescending(key) : sorted.ThenBy(key);
                     }
                     rows = sorted.ToList();
                 }
@@ -285,8 +286,8 @@ namespace Synotec.Mobile.Models
                 // duplicates, the first row's choice is kept.
                 Choices = rows == null
                     ? new List<SelectChoice>()
-                    : rows.Select(row => new SelectChoice(string.Join(" <> ", columns.Select(c => row.Cols[c]))))
-                        .DistinctBy(c => c.Value).ToList();
+                    : rows.Select(row => new SelectChoice(string.Join(" <> ", columns.Select(c => row.Data[c]))))
+                        .DistinctBy(c => c.value).ToList();
             }
         }
 
@@ -299,7 +300,7 @@ namespace Synotec.Mobile.Models
             {
                 if (filters == null || filters.Count == 0 || filters.All(filter => filter.Eval(row)))
                 {
-                    var val = row.Cols[valueColumn];
+                    var val = row.Data[valueColumn];
                     // Keeps the text after the first " <> " separator, matching how LoadChoices
                     // joins several columns. "A <> B" gives "B", and "A <> B <> C" gives "B <> C".
                     var realVal = val != null && val.Contains(" <> ") ? val.Substring(val.IndexOf(" <> ") + 4) : val;
@@ -312,7 +313,7 @@ namespace Synotec.Mobile.Models
                 }
             }
 
-            return res.DistinctBy(r => r.Value).ToList();
+            return res.DistinctBy(r => r.value).ToList();
         }
 
         public HeaderConfig GetHeaderForDisplayAt(RowDisplayPosition displayAt)
@@ -334,7 +335,7 @@ namespace Synotec.Mobile.Models
         public string GetTextForDisplayAt(RowData item, RowDisplayPosition displayAt)
         {
             var idx = GetHeaderIndexForDisplayAt(displayAt);
-            return idx == -1 ? null : item.Cols[idx];
+            return idx == -1 ? null : item.Data[idx];
         }
 
         public int GetHeaderIndexForDisplayAt(RowDisplayPosition displayAt)
@@ -353,19 +354,21 @@ namespace Synotec.Mobile.Models
                 if (_ruleContext != null)
                     return _ruleContext;
 
-                var context = new EvaluationContext();
+                var context = new EvaluationContext(null, null);
+                // Rules name the columns by their header names.
+                context.setProperty(RowRule.HeadersProperty, Headers == null ? new List<string>() : Headers.Select(h => h.Name).ToList());
                 // Both operands are turned into text with ToString and trimmed, so numbers can be
                 // matched. The test is case-sensitive and a null operand throws.
-                context.AddFunction("%%", new Func<object, object, bool>((o, s) =>
+                context.addFunctionHandler("%%", args =>
                 {
-                    return o.ToString().Trim().Contains(s.ToString().Trim());
-                }));
+                    return args[0].ToString().Trim().Contains(args[1].ToString().Trim());
+                });
 
                 // Same trimmed, case-sensitive substring test, but typed to strings only.
-                context.AddFunction("Contains", new Func<string, string, bool>((o, s) =>
+                context.addFunctionHandler("Contains", args =>
                 {
-                    return o.Trim().Contains(s.Trim());
-                }));
+                    return ((string)args[0]).Trim().Contains(((string)args[1]).Trim());
+                });
 
                 return _ruleContext = context;
             }
@@ -447,7 +450,7 @@ namespace Synotec.Mobile.Models
                 : Headers.FirstOrDefault(h => h.DisplayAt == RowDisplayPosition.Title);
             return (titleCell == null)
                 ? null
-                : item.Cols[Headers.IndexOf(titleCell)];
+                : item.Data[Headers.IndexOf(titleCell)];
         }
 
         public ScreenDesignInteraction GetInteractionForRow(RowData row)
@@ -580,7 +583,7 @@ namespace Synotec.Mobile.Models
                 ds.InteractColumn = data.InteractColumn;
                 ds.InteractTarget = data.InteractTarget;
 
-                ds.HeadersJsv = ServiceStackCommon.Serialize(data.Headers) + "\n";
+                ds.HeadersJsv = data.HeadersJsv;
 
                 ds.ETag = data.ETag;
                 ds.LastUpdated = lastUpdated;
@@ -588,7 +591,7 @@ namespace Synotec.Mobile.Models
                 // Only a source with no provider yet takes the creator from the download; later
                 // downloads keep the first value.
                 if (ds.ProviderId == 0)
-                    ds.ProviderId = Conv.Int(data.CreatedByUserId, 0);
+                    ds.ProviderId = Conv.Int(data.ProviderId, 0);
 
                 if (existing == null)
                     ds.Create();
@@ -647,7 +650,7 @@ namespace Synotec.Mobile.Models
                 {
                     strList.Add(c);
                 }
-                rowList.Add(new RowData(strList));
+                rowList.Add(new RowData { Data = strList });
             }
             return rowList;
         }
@@ -694,7 +697,7 @@ namespace Synotec.Mobile.Models
                 var cols = new List<string>();
                 foreach (var colNum in columns)
                 {
-                    cols.Add(r.Cols.Count > colNum ? r.Cols[colNum] : null);
+                    cols.Add(r.Data.Count > colNum ? r.Data[colNum] : null);
                 }
 
                 rowsAsStrings.Add(cols);
@@ -733,12 +736,12 @@ namespace Synotec.Mobile.Models
                     if (rowData == null)
                     {
                         // On first pass we need to create the rows, columns that are not loaded stay empty
-                        rowData = new RowData { Cols = new List<string>(new string[headers.Count]) };
+                        rowData = new RowData { Data = new List<string>(new string[headers.Count]) };
                         allRows.Add(rowData);
                     }
                     // Each stored row is a one-element list. A null or empty entry leaves the cell
                     // null.
-                    rowData.Cols[col] = rowsAsStrings[r] == null ? null : rowsAsStrings[r].FirstOrDefault();
+                    rowData.Data[col] = rowsAsStrings[r] == null ? null : rowsAsStrings[r].FirstOrDefault();
                 }
             }
 
@@ -783,7 +786,7 @@ namespace Synotec.Mobile.Models
 
             // Rows are kept in memory only while some undeleted screen bound to this source has a
             // memory consumption level of 1 or more. Otherwise every load reads the files again.
-            if (rows != null && Screen.GetAll().Any(s => s.DataSourceId == Id && KeepsRowsInMemory(s)))
+            if (rows != null && Screen.GetAll<Screen>().Any(s => s.DataSourceIds.Contains(Id) && KeepsRowsInMemory(s)))
             {
                 lock (RowCache)
                     RowCache[Id] = new CachedRows { Columns = columns, Rows = rows };
@@ -795,7 +798,7 @@ namespace Synotec.Mobile.Models
         #region filters
         public bool AutoDownloadImages(RowData item, int colIdx)
         {
-            var formula = Headers[colIdx].AutoDownloadIf;
+            var formula = Headers[colIdx].DownloadImagesFormula;
             if (String.IsNullOrEmpty(formula))
                 return false;
             var expr = Parser.Parse(formula);
@@ -856,7 +859,7 @@ namespace Synotec.Mobile.Models
 
         private bool KeepsRowsInMemory(Screen screen)
         {
-            return screen != null && screen.MemoryConsumptionLevel >= 1 && !screen.IsDeleted;
+            return screen != null && screen.BaseConfig?.MemoryConsumptionLevel >= 1 && !screen.MarkedForDeletion;
         }
 
         /// <summary>

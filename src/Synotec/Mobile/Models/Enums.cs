@@ -3,7 +3,9 @@ namespace Synotec.Mobile.Models
     public enum DataSourceConnectorType
     {
         None,
-        HostedGet
+        HostedGet,
+        Csv,
+        Json
     }
 
     public enum TransferStatus

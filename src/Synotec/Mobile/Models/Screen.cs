@@ -240,6 +240,14 @@ namespace Synotec.Mobile.Models
 
 
         /// <summary>
+        /// True when a screen not deleted takes its rows from the data source.
+        /// </summary>
+        public static bool IsUsedByAnyScreen(Guid dataSourceId)
+        {
+            return GetAll<Screen>().Any(s => s.DataSourceIds.Contains(dataSourceId));
+        }
+
+        /// <summary>
         /// gettig a list of all screens to be displayed in an icon board - so used bye luncher and form description, also shared forms
         /// </summary>
         /// <param name="excludeId"></param>

@@ -27,6 +27,8 @@ namespace Synotec.Common.ServiceModel.Mobile
         [DataMember]
         public string HeadersJsv { get; set; }
         [DataMember]
+        public int RowCount { get; set; }
+        [DataMember]
         public string ItemsJsv { get; set; }
         [DataMember]
         public string NewItemsJsv { get; set; }

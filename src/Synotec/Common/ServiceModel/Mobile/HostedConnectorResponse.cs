@@ -24,6 +24,23 @@ namespace Synotec.Common.ServiceModel.Mobile
     [DataContract]
     public class HostedConnectorData
     {
+        /// <summary>
+        /// The hosted source's name here and in the cloud, its columns and row count, and the
+        /// connector's settings and last update.
+        /// </summary>
+        [DataMember]
+        public string Name { get; set; }
+        [DataMember]
+        public string CloudName { get; set; }
+        [DataMember]
+        public List<HeaderConfig> Headers { get; set; }
+        [DataMember]
+        public int RowCount { get; set; }
+        [DataMember]
+        public string ConnectorConfig { get; set; }
+        [DataMember]
+        public string LastUpdated { get; set; }
+
         private string _id;
 
         [DataMember]

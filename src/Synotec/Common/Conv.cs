@@ -1,0 +1,17 @@
+using System;
+using System.Globalization;
+
+namespace Synotec.Common
+{
+    public static class Conv
+    {
+        /// <summary>
+        /// The value as a whole number, or the fallback when it is none.
+        /// </summary>
+        public static int Int(object value, int fallback)
+        {
+            int result;
+            return value != null && int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : fallback;
+        }
+    }
+}
