@@ -124,7 +124,7 @@ namespace Synotec.Mobile
 		/// </summary>
 		public static int NotifyPollFrequency { get; set; } = 5;
 
-		public static int UploadPriority { get; set; } = Transfer.PRIORITY_BG_HIGH;
+		public static int UploadPriority { get; set; } = Transfer.PRIORITY_REALTIME;
 
 		public static string DataDirectory => AppInfo.DataFolder;
 
