@@ -216,5 +216,23 @@ namespace Tests.Engine
             fc.Language = "fr";
             Assert.Equal("Métier de Ann", fc.GetQuestionPrompt(job).GetQuestionText("job", job.Reference));
         }
+
+        [Fact]
+        public void DataSourceChoicesFeedItemsetsAndExpressions()
+        {
+            string form = EngineForms.Survey
+                .Replace("<item><label>Red</label><value>r</value></item>", "<itemset nodeset=\"instance('colours')/root/item\"><value ref=\"value\"/><label ref=\"label\"/></itemset>")
+                .Replace("<item><label>Blue</label><value>b</value></item>", "")
+                .Replace("<email/>", "<email/><colour_name/>")
+                .Replace("<bind nodeset=\"/data/email\"", "<bind nodeset=\"/data/colour_name\" type=\"string\" calculate=\"instance('colours')/root/item[value = /data/colour]/label\"/>\n    <bind nodeset=\"/data/email\"");
+            var sources = new Dictionary<string, IDataSource> { { "colours", new TestDataSource("colours", new SelectChoice("g", "Green", 0), new SelectChoice("y", "Yellow", 1)) } };
+            FormDef def = XFormUtils.GetFormFromInputStream(new MemoryStream(Encoding.UTF8.GetBytes(form)), sources, true);
+            FormController fc = new FormController(new FormEntryController(new FormEntryModel(def, false)));
+            FormIndex colour = At(fc, "/data/colour");
+
+            Assert.Equal(new[] { "Green", "Yellow" }, ((QuestionDef)fc.FormDef.GetChild(colour)).Choices.Select(c => c.GetDisplayText()));
+            fc.AnswerQuestion(colour, new SelectOneData(new Selection(((QuestionDef)fc.FormDef.GetChild(colour)).Choices[1])));
+            Assert.Equal("Yellow", fc.Instance.ResolveReference(At(fc, "/data/colour_name").Reference).GetValue().GetDisplayText());
+        }
     }
 }

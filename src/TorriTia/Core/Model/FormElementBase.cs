@@ -193,7 +193,7 @@ namespace TorriTia.Core.Model
 	/// </summary>
 	public class QuestionDef : FormElementBase, IQuestionDef
 	{
-		private List<SelectChoice> choices;
+		private List<SelectChoice> choices = new List<SelectChoice>();
 
 		public int ControlType { get; set; }
 

@@ -465,6 +465,11 @@ namespace TorriTia.Xform.Parse
                 string id = (string)secondary.Attribute("id");
                 formDef.AddSecondaryInstance(id, new FormInstance(sroot) { InstanceName = id, Name = id });
             }
+            // the data sources are there for the itemsets and calculations that read them
+            foreach (var ds in dataSources)
+            {
+                formDef.AddDataSourceInstance(ds.Key, ds.Value);
+            }
             VerifyItemsets(mainInstance);
             VerifyActions(mainInstance);
             formDef.Recompute();

@@ -133,7 +133,10 @@ namespace TorriTia.Xpath.Expr
 			}
 			else if (initContext == INIT_CONTEXT_ROOT)
 			{
-				if (model.Root != null) nodes.Add(model.Root);
+				// an absolute path is in the main instance, even in a predicate over another one
+				if (evalContext != null && evalContext.MainInstance != null)
+					instance = evalContext.MainInstance;
+				if (instance.Root != null) nodes.Add(instance.Root);
 			}
 			else
 			{
