@@ -4,6 +4,9 @@ using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Context.ReStore;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
+using Login = Synotec.Mobile.Utils.Login;
+using DbHelper = Synotec.Mobile.Utils.DbHelper;
+using LiteDbExtensions = Synotec.Mobile.Utils.LiteDbExtensions;
 using Xunit;
 
 namespace Tests.Data
@@ -33,6 +36,26 @@ namespace Tests.Data
             Assert.Equal(1, AppUser.UserCount());
             stored.Delete();
             Assert.Equal(0, AppUser.UserCount());
+        }
+
+        [Fact]
+        public void FreshUsersDatabase_IsSeededOnce_WithALoginAndUserPerBuiltInProvider()
+        {
+            XPlatUtils.AuthProvider = "http://127.0.0.1:1";
+            try
+            {
+                DbHelper.GetUsersConnection();
+                Reopen();
+                var logins = LiteDbExtensions.Collection<Login>(DbHelper.GetUsersConnection()).FindAll().ToList();
+
+                Assert.Equal(new[] { Provider.DRATAREN_PROVIDERID, Provider.DRATAREN_PROD_PROVIDERID }, logins.Select(l => l.ProviderId));
+                Assert.Equal(2, AppUser.UserCount());
+                Assert.All(AppUser.GetUsersInOrderOfLastSync(), u => Assert.Contains(logins, l => l.Id == u.LoginId && l.ProviderId == u.ProviderId));
+            }
+            finally
+            {
+                XPlatUtils.AuthProvider = "";
+            }
         }
 
         [Fact]

@@ -302,10 +302,9 @@ namespace Synotec.Mobile.Models {
 			// agree.
 			if (hasIconChanged || !HasLogo || !System.IO.File.Exists (iconFileName)) {
 				var provHostNames = new HostNames (PrimaryUrl);
-				var iconTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Icon", TransferType = TransferType.ProviderFile, ProviderId = this.Id, FilePath = iconFileName, ReqType = ServiceClient.ReqType.Get, Priority = fromTransfer?.Priority ?? Transfer.PRIORITY_BG_NORMAL };
+				var iconTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Icon" };
 
-				iconTransfer.Url = $"{provHostNames.Transfer}/{iconTransfer.Uri}";
-				Transfer.EnqueueIfNew (iconTransfer);
+				var iconDownloader = new FileDownloader (iconFileName, $"{provHostNames.Transfer}/{iconTransfer.Uri}");
 
 			}
 
@@ -321,10 +320,9 @@ namespace Synotec.Mobile.Models {
 			bool hasLetterheadChanged = oldLH == null || (newLH != null && newLH.ETag != oldLH.ETag);
 			if (hasLetterheadChanged || !HasLetterhead || !System.IO.File.Exists (lhFileName)) {
 				var provHostNames = new HostNames (PrimaryUrl);
-				var lhTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Letterhead", TransferType = TransferType.ProviderFile, ProviderId = this.Id, FilePath = lhFileName, ReqType = ServiceClient.ReqType.Get, Priority = fromTransfer?.Priority ?? Transfer.PRIORITY_BG_NORMAL };
+				var lhTransfer = new Transfer () { Entity = $"Provider", Item = this.Id.ToString (), Action = "Letterhead" };
 
-				lhTransfer.Url = $"{provHostNames.Transfer}/{lhTransfer.Uri}";
-				Transfer.EnqueueIfNew (lhTransfer);
+				var lhDownloader = new FileDownloader (lhFileName, $"{provHostNames.Transfer}/{lhTransfer.Uri}");
 
 			}
 

@@ -77,6 +77,7 @@ namespace Synotec.Mobile.Utils
 						_userDbHandle.Upsert(saner);
 					}
 				}
+				_userDbHandle.GetCollection("__ursrevision").Insert(new BsonDocument { { "Revision", CurrentVersionId } });
 
 			}
 
