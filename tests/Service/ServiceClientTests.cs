@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Net;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
@@ -16,20 +15,6 @@ namespace Tests.Service
         public ServiceClientTests(StandInServer server)
         {
             _server = server;
-        }
-
-        [Fact]
-        public void SignedInRequest_AnswersTheUsersTasks()
-        {
-            _server.SignIn();
-            var r = ServiceClient.Send<TaskSearchResponse>(ServiceClient.ReqType.Post, _server.Url + ServiceClient.UrlTaskSearch,
-                new TaskSearch { AccessKey = AppSettings.AuthenticationGUID });
-
-            var task = Assert.Single(r.NewTasks);
-            Assert.Equal("Inspect pump station 3", task.Name);
-            Assert.Equal(Synotec.Common.TaskStatus.Sent, task.Status);
-            Assert.Equal(task.Id, r.TaskIds.Single());
-            Assert.True(r.LastUpdated > DateTime.UtcNow.AddMinutes(-5));
         }
 
         [Fact]

@@ -127,6 +127,11 @@ namespace Synotec.Mobile.Models
             return t;
         }
 
+        public static Transfer CreateTaskUpdateRequest(Task task)
+        {
+            return Create(TransferType.TaskUpdate, task.Id, PRIORITY_BG_HIGH, ServiceClient.UrlTaskUpdate);
+        }
+
         /// <summary>
         /// Downloads the related item's file filePath (relative to dataDirectory) to the same place here.
         /// </summary>

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using Xunit;
+
+namespace Tests.Service
+{
+    /// <summary>
+    /// The transfer queue run by the program's worker against the stand-in server.
+    /// </summary>
+    [Collection("Server")]
+    public class TransferTests : StoreTest
+    {
+        static readonly Guid FormScreenId = Guid.Parse("5d1c0f3e-8a41-4c2e-9b7a-0c6f1e2d3a41");
+        static readonly Guid ListScreenId = Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01");
+        static readonly Guid TaskId = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
+        static readonly Guid SitesId = Guid.Parse("3a8b2c1d-4e5f-4a6b-8c7d-9e0f1a2b3c01");
+
+        private readonly StandInServer _server;
+
+        public TransferTests(StandInServer server)
+        {
+            _server = server;
+            server.Use();
+            server.SignIn();
+        }
+
+        /// <summary>Runs the queue silently to its end.</summary>
+        private static void RunTransfers()
+        {
+            // A run that has just called back may not have stopped yet.
+            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));
+            using (var done = new ManualResetEventSlim())
+            {
+                TransferWorker.Start(done.Set, 0, true);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "transfers did not finish: " + TransferWorker.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public void Sync_DownloadsUserContentTasksAndDataSources_IntoTheLocalStore()
+        {
+            TransferScheduler.UserContentSearch(Transfer.PRIORITY_BG_HIGH);
+            TransferScheduler.UserTaskSearch(Transfer.PRIORITY_BG_HIGH);
+            TransferScheduler.HostedDataSources(Transfer.PRIORITY_BG_NORMAL);
+            RunTransfers();
+
+            var screens = Screen.GetAll<Screen>();
+            Assert.Equal(new[] { ListScreenId, FormScreenId }.OrderBy(g => g), screens.Select(s => s.Id).OrderBy(g => g));
+            // The form's XForm came down with its screen.
+            var xform = screens.Single(s => s.Id == FormScreenId).GetFilePath("Inspection.xml");
+            Assert.Contains("<select1 ref=\"/inspection/condition\">", File.ReadAllText(xform));
+            Assert.Equal("Inspect pump station 3", Task.Get(TaskId).Name);
+            var sites = DataSource.Get(SitesId);
+            Assert.Equal("Sites", sites.Name);
+            Assert.Equal(new[] { "S1", "S2", "S3" }, sites.Rows.Select(r => r.Data[0]));
+        }
+
+        [Fact]
+        public void CompletedEntry_UploadsWithItsFileInParts_AndTheServerHoldsThem()
+        {
+            var entry = new FormEntry { Id = Guid.NewGuid(), ProviderId = 1, FormId = FormScreenId, IsComplete = true };
+            entry.Save();
+            File.WriteAllText(entry.InstanceXmlPath, "<inspection><site>S1</site><photo>photo.jpg</photo></inspection>");
+            var photo = new byte[150000]; // more than two of the server's parts
+            new Random(1).NextBytes(photo);
+            File.WriteAllBytes(FormEntry.GetFilePath(entry.Id, "photo.jpg"), photo);
+
+            TransferScheduler.EntryUpload(entry);
+            RunTransfers();
+
+            var held = File.ReadAllText(Path.Combine(_server.DataFolder, "formentries", entry.Id + ".json"));
+            Assert.Contains("<site>S1</site>", held);
+            Assert.Contains("photo.jpg", held);
+            Assert.Equal(photo, File.ReadAllBytes(Path.Combine(_server.DataFolder, "files", "FormEntryFileUp", entry.Id.ToString(), "photo.jpg")));
+            Assert.Empty(FileUploader.GetPendingUploadFiles());
+        }
+
+        [Fact]
+        public void FailedTransfers_AreRetriedWhenDue_ThenMarkedFailed_UnlessRefusedOutright()
+        {
+            AppSettings.MaxTransferRetryCount = 2;
+            try
+            {
+                // Nothing listens on port 9 of this machine: each attempt fails to connect.
+                AppConfig.Settings.ApiServiceUrl = "http://127.0.0.1:9";
+                TransferScheduler.UserTaskSearch(Transfer.PRIORITY_BG_HIGH);
+                RunTransfers();
+
+                var t = Transfer.Get(TransferType.UserTaskSearch).Single();
+                Assert.Equal(TransferStatus.Pending, t.TransferStatus);
+                Assert.Equal(1, t.Attempts);
+                Assert.True(t.ScheduleTime > DateTime.Now.AddMinutes(5));
+
+                RunTransfers(); // not due yet: left alone
+                Assert.Equal(1, Transfer.Get(TransferType.UserTaskSearch).Single().Attempts);
+
+                t.ScheduleTime = DateTime.Now.AddSeconds(-1);
+                t.Update();
+                RunTransfers();
+
+                t = Transfer.Get(TransferType.UserTaskSearch).Single();
+                Assert.Equal(TransferStatus.Error, t.TransferStatus);
+                Assert.Equal(2, t.Attempts);
+
+                // An entry no longer on this device can never be sent: failed at once, not retried.
+                AppConfig.Settings.ApiServiceUrl = _server.Url;
+                Transfer.Enqueue(Transfer.CreateFormEntryTransaction(Guid.NewGuid(), Transfer.PRIORITY_BG_HIGH));
+                RunTransfers();
+                var entry = Transfer.Get(TransferType.FormEntry).Single();
+                Assert.Equal(TransferStatus.Error, entry.TransferStatus);
+                Assert.Equal(0, entry.Attempts);
+                Assert.Contains("no longer on this device", entry.LastError);
+            }
+            finally
+            {
+                AppSettings.MaxTransferRetryCount = 5;
+            }
+        }
+    }
+}
