@@ -9,7 +9,7 @@ namespace Synotec.Mobile
 {
 	public class FormulaHelper : FormulaHelperBase<FormAnswer>
 	{
-		protected override List<FormAnswer> FormAnswers => FormEntry.FormAnswers;
+		protected override List<FormAnswer> FormAnswers => FormEntry.Answers;
 
 		protected override IDateTimeFormatter DateTimeFormatter => new DisplayDateTimeFormatter();
 

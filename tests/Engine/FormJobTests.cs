@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ODKCollect.Logic;
+using Synotec.Common;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using TorriTia.Core.Model;
+using TorriTia.Core.Model.Data;
+using TorriTia.Core.Model.Data.Helper;
+using TorriTia.Form.Api;
+using Xunit;
+
+namespace Tests.Engine
+{
+    /// <summary>
+    /// The form job end to end: a form screen's template loaded through FormLoader, stepped,
+    /// answered and checked, a repeat added, the instance saved and loaded back.
+    /// </summary>
+    [Collection("Store")]
+    public class FormJobTests : StoreTest
+    {
+        private static FormScreen MakeScreen()
+        {
+            var screen = new FormScreen();
+            Directory.CreateDirectory(Path.GetDirectoryName(screen.ConfigJsvPath));
+            File.WriteAllText(screen.ConfigJsvPath, "{\"Design\":{\"TemplateName\":\"Survey\"}}");
+            File.WriteAllText(screen.GetFilePath(screen.AppTemplatePath), EngineForms.Survey);
+            return screen;
+        }
+
+        private static string Value(FormController fc, FormIndex index)
+        {
+            var data = fc.GetQuestionPrompt(index).AnswerValue;
+            return data == null ? null : data.GetDisplayText();
+        }
+
+        [Fact]
+        public void FormIsLoadedFilledCheckedSavedAndReloaded()
+        {
+            var screen = MakeScreen();
+            var entryId = Guid.NewGuid();
+            var loader = new FormLoader();
+            var fc = loader.LoadForm(screen, null, new List<KeyValue> { new KeyValue("name", "Ann") }, entryId, null, false);
+            Assert.NotNull(fc);
+
+            // name, filled from the field parameter
+            Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+            Assert.Equal("Ann", Value(fc, fc.FormIndex));
+
+            // age: the constraint fails with its message, then passes
+            fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
+            var age = fc.FormIndex;
+            var bad = fc.AnswerQuestion(new IntegerData(200));
+            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED, bad.Result);
+            Assert.Equal("Age must be 1 to 119", bad.Message);
+            Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(new IntegerData(30)).Result);
+
+            // colour
+            fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
+            var colour = (QuestionDef)fc.FormDef.GetChild(fc.FormIndex);
+            fc.AnswerQuestion(new SelectOneData(new Selection(colour.Choices[1])));
+
+            // email: required
+            fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
+            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED, fc.AnswerQuestion(new StringData("")).Result);
+            Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(new StringData("ann@example.org")).Result);
+
+            // the adult group is relevant at 30, so its question comes next
+            Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+            Assert.Equal("job", fc.FormIndex.Reference.GetNameLast());
+            fc.AnswerQuestion(new StringData("Baker"));
+
+            // one child given, a second added at the repeat prompt
+            fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
+            fc.AnswerQuestion(new StringData("Al"));
+            Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+            fc.NewRepeat();
+            Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+            fc.AnswerQuestion(new StringData("Bo"));
+            Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+            Assert.Equal(FormEntryController.EVENT_END_OF_FORM, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
+
+            // back over the repeat prompt to the last child
+            Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToPreviousEvent());
+            Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToPreviousEvent());
+            Assert.Equal("Bo", Value(fc, fc.FormIndex));
+
+            var xml = fc.GetSubmissionXml(new FormAnswerVisitor(null, fc, "name"));
+            Assert.Contains("<age_months>360</age_months>", xml);
+            Assert.Contains("<child type=\"RepeatGroup\" group=\"repeat:child\"><cname type=\"Text\">Bo</cname></child>", xml);
+            Assert.Contains("<instanceID>uuid:" + entryId + "</instanceID>", xml);
+            var saved = Path.Combine(Folder, "instance.xml");
+            File.WriteAllText(saved, xml);
+
+            var reloaded = new FormLoader().LoadForm(screen, saved, null, entryId, null, false);
+            Assert.Equal("30", Value(reloaded, age));
+            Assert.Equal(xml, reloaded.GetSubmissionXml(new FormAnswerVisitor(null, reloaded, "name")));
+        }
+    }
+}
