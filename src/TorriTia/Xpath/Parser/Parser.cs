@@ -70,17 +70,33 @@ namespace TorriTia.Xpath.Parser
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool IsTerminal(ASTNodeAbstractExpr n) {
-            return default(bool);
+            // A single value token: a number, a string, a variable or a name.
+            if (n.content.Count != 1 || !(n.content[0] is Token)) {
+                return false;
+            }
+            int type = ((Token)n.content[0]).type;
+            return type == Token.Num || type == Token.Str || type == Token.Var || type == Token.Qname;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ASTNodePathStep ParseStep(ASTNodeAbstractExpr n) {
-            return default(ASTNodePathStep);
+            Cursor c = new Cursor(n.content);
+            ASTNodePathStep step = new ASTNodePathStep(c.ParseStepTokens());
+            if (!c.AtEnd) {
+                throw new XPathSyntaxException("unexpected " + c.Peek() + " in path step");
+            }
+            return step;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ASTNodeFilterExpr ParseFilterExpr(ASTNodeAbstractExpr n) {
-            return default(ASTNodeFilterExpr);
+            Cursor c = new Cursor(n.content);
+            XPathExpression primary = c.ParsePrimary();
+            XPathFilterExpr filter = new XPathFilterExpr(primary, c.ParsePredicates().ToArray());
+            if (!c.AtEnd) {
+                throw new XPathSyntaxException("unexpected " + c.Peek() + " in filter expression");
+            }
+            return new ASTNodeFilterExpr(filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -249,7 +265,7 @@ namespace TorriTia.Xpath.Parser
                 }
             }
 
-            private XPathStep ParseStepTokens() {
+            public XPathStep ParseStepTokens() {
                 Token t = Next();
                 XPathStep step;
                 switch (t.type) {
@@ -292,7 +308,7 @@ namespace TorriTia.Xpath.Parser
                 return step;
             }
 
-            private List<XPathExpression> ParsePredicates() {
+            public List<XPathExpression> ParsePredicates() {
                 List<XPathExpression> preds = new List<XPathExpression>();
                 while (Is(Token.Lbrack)) {
                     Next();
@@ -302,7 +318,7 @@ namespace TorriTia.Xpath.Parser
                 return preds;
             }
 
-            private XPathExpression ParsePrimary() {
+            public XPathExpression ParsePrimary() {
                 Token t = Next();
                 switch (t.type) {
                     case Token.Var:
@@ -335,7 +351,8 @@ namespace TorriTia.Xpath.Parser
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override ASTNode NewNode(ASTNodeAbstractExpr node) {
-                return null;
+                // The tokens between the parentheses, as one expression.
+                return BuildParseTree(node.content);
             }
         }
 
@@ -346,7 +363,8 @@ namespace TorriTia.Xpath.Parser
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override ASTNode NewNode(ASTNodeAbstractExpr node) {
-                return null;
+                // The tokens between the brackets: a predicate, itself one expression.
+                return BuildParseTree(node.content);
             }
         }
 
