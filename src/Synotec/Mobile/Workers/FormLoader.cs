@@ -58,11 +58,21 @@ namespace Synotec.Mobile.Workers
             var dataSourcesThisForm = new Dictionary<string, IDataSource>();
             foreach (var id in formdefn.DataSourceIds)
             {
-                var ds = DataSource.Get(id);
+                // The program's own sources (drafts, history, open tasks) are built here; the
+                // others are the downloaded ones held locally.
+                DataSource ds;
+                if (AppDataSource.IsAppType(id))
+                {
+                    ds = new DataSource();
+                    AppDataSource.InitForId(ds, id);
+                }
+                else
+                {
+                    ds = DataSource.Get(id);
+                }
                 if (ds != null && !dataSourcesThisForm.ContainsKey(ds.Name))
                     dataSourcesThisForm.Add(ds.Name, ds);
             }
-            SetupLockValues(dataSourcesThisForm);
 
             FormDef formDef;
             try
