@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Synotec.Context;
 using Synotec.Context.ReStore;
+using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Utils;
 using Xunit;
@@ -22,6 +23,7 @@ namespace Tests.Data
             AppInfo.DataFolder = Folder;
             XPlatUtils.InUserMode = false;
             XPlatUtils.PersistentValues.CurrentProvider = new Provider { Id = 7, Name = "Test" };
+            AppConfig.Initialise();
         }
 
         /// <summary>

@@ -92,7 +92,6 @@ namespace Tests.Data
         [Fact]
         public void Settings_SavedUnderTheAppRoot_ReadBack()
         {
-            AppConfig.Initialise();
             var settings = AppConfig.Settings;
             settings.CurrentTranslation = "fr";
             settings.DemoEnabled = true;

@@ -1,14 +1,12 @@
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using LiteDB;
-using CodeMash.Interfaces;
-using CodeMash.ServiceModel;
 using Plugin.Connectivity;
 using SQLite;
-using SQLiteNetExtensions.Attributes;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile.ViewModels;
 using System;
 using System.Collections.Generic;
-using System.Device.Location;
 using System.IO;
 using System.Linq;
 
@@ -110,7 +108,7 @@ namespace Synotec.Mobile.Models
                 // board. Offline it still shows.
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    if (doc.RelatedFormId != Guid.Empty && (forms != null  &&  forms.Any(x => x.ID == doc.RelatedFormId)))
+                    if (doc.RelatedFormId != Guid.Empty && (forms != null  &&  forms.Any(x => x.Id == doc.RelatedFormId)))
                         continue;
                 }
 
@@ -155,7 +153,7 @@ namespace Synotec.Mobile.Models
             MainViewModel.GetInstance().CD_DocDefinition.Delete(this);
             // The record is removed first. The file goes only when it lies in the docs folder.
             if (IsInDocsFolder())
-                Helpers.DeleteFile(DocFilePath);
+                File.Delete(DocFilePath);
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace Synotec.Mobile.Models
             // is not left on disk.
             if (File.Exists(DocFilePath))
                 File.Delete(DocFilePath);
-            SyncService.Instance.GetFileQueue.Enqueue(priority, new SyncService.FileRequest(SyncService.FileTypes.SyncedDoc, Id, FileName));
-            SyncService.Instance.TryGetFiles();
+            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, DocFilePath), Id, TransferType.DocFile, priority, TransferStatus.Pending));
         }
     }
 }

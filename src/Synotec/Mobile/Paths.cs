@@ -1,0 +1,16 @@
+using System.IO;
+using Synotec.Context.ReStore;
+
+namespace Synotec.Mobile
+{
+    /// <summary>
+    /// The current provider's folders.
+    /// </summary>
+    public static class Paths
+    {
+        public static string Docs(string fileName)
+        {
+            return Path.Combine(XPlatUtils.ReStoreDirectory, "Docs", fileName);
+        }
+    }
+}
