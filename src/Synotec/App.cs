@@ -16,6 +16,7 @@ namespace Synotec
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            Synotec.Mobile.AppConfig.Initialise();
             var shell = new ShellWindow(() => false);
             this.MainWindow = shell;
             shell.Show();

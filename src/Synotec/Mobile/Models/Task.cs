@@ -134,7 +134,7 @@ namespace Synotec.Mobile.Models
 
         public static EnhancedObservableCollection<Task> GetTasks(bool activeOnly)
         {
-            // "Active" means New or InProgress. IsFormEntryRequiredForActiveTasks uses the same
+            // "Active" means Sent or InProgress. IsFormEntryRequiredForActiveTasks uses the same
             // rule, so keep the two in step.
             using (var dataCollector = DataCollector.Instance)
                 return new EnhancedObservableCollection<Task>(activeOnly ? dataCollector.Tasks.Where(t => t.Status == Synotec.Common.TaskStatus.Sent || t.Status == Synotec.Common.TaskStatus.InProgress) : dataCollector.Tasks);
