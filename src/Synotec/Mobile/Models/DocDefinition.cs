@@ -5,6 +5,7 @@ using Plugin.Connectivity;
 using SQLite;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.ViewModels;
+using Synotec.Mobile.Workers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -213,7 +214,7 @@ namespace Synotec.Mobile.Models
             // is not left on disk.
             if (File.Exists(DocFilePath))
                 File.Delete(DocFilePath);
-            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, DocFilePath), Id, TransferType.DocFile, priority, TransferStatus.Pending));
+            TransferScheduler.FileDownload(Path.GetRelativePath(AppSettings.DataDirectory, DocFilePath), Id, TransferType.DocFile, priority);
         }
     }
 }

@@ -6,9 +6,9 @@ using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Common.ServiceModel.Screens.PrintingTemplates;
 using Synotec.Mobile.Abstraction;
-using Synotec.Common.ServiceModel.Forms;
 using Synotec.Mobile.Data;
 using Synotec.Mobile.Utils;
+using Synotec.Mobile.Workers;
 using LiteDB;
 using ServiceStack;
 using Serilog;
@@ -381,7 +381,7 @@ namespace Synotec.Mobile.Models
 
         public void ScheduleFileDownload(string fileName, int priority)
         {
-            Transfer.EnqueueIfNew(Transfer.CreateFileDownload(AppSettings.DataDirectory, Path.GetRelativePath(AppSettings.DataDirectory, GetFilePath(fileName)), Id, TransferType.ScreenFile, priority, TransferStatus.Pending));
+            TransferScheduler.FileDownload(Path.GetRelativePath(AppSettings.DataDirectory, GetFilePath(fileName)), Id, TransferType.ScreenFile, priority);
         }
     }
 
