@@ -5,6 +5,7 @@ using System.Threading;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Utils;
 using Synotec.Mobile.Workers;
 using Tests.Data;
 using Xunit;
@@ -14,7 +15,7 @@ namespace Tests.Service
     /// <summary>
     /// The transfer queue run by the program's worker against the stand-in server.
     /// </summary>
-    [Collection("Server")]
+    [Xunit.Collection("Server")]
     public class TransferTests : StoreTest
     {
         static readonly Guid FormScreenId = Guid.Parse("5d1c0f3e-8a41-4c2e-9b7a-0c6f1e2d3a41");
@@ -56,6 +57,9 @@ namespace Tests.Service
             // The form's XForm came down with its screen.
             var xform = screens.Single(s => s.Id == FormScreenId).GetFilePath("Inspection.xml");
             Assert.Contains("<select1 ref=\"/inspection/condition\">", File.ReadAllText(xform));
+            var provider = DbHelper.GetUsersConnection().Get<Provider>(1);
+            Assert.Equal("Field Services", provider.Name);
+            Assert.True(File.Exists(provider.LogoPath));
             Assert.Equal("Inspect pump station 3", Task.Get(TaskId).Name);
             var sites = DataSource.Get(SitesId);
             Assert.Equal("Sites", sites.Name);

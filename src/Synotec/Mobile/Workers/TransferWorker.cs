@@ -7,6 +7,7 @@ using ServiceStack;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Utils;
 
 namespace Synotec.Mobile.Workers
 {
@@ -31,6 +32,12 @@ namespace Synotec.Mobile.Workers
                         screen.Delete();
                     foreach (var screen in content.NewScreens ?? new List<ScreenData>())
                         Screen.FromDownload(screen, transfer.Priority);
+                    // The provider's record, then its look (with its icon and letterhead files).
+                    if (content.ProviderUpdate != null)
+                        Provider.FromDownload(content.ProviderUpdate);
+                    var provider = DbHelper.GetUsersConnection().Get<Provider>(ServiceAccess.ExtractAccessKey(key).ProviderId);
+                    if (content.AppConfig != null && provider != null)
+                        provider.FromDownload(content.AppConfig, transfer);
                     break;
 
                 case TransferType.UserTaskSearch:
