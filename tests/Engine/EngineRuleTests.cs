@@ -51,6 +51,7 @@ namespace Tests.Engine
         [InlineData("/data/a + /data/b * 2", "11")]
         [InlineData("(/data/a + /data/b) div 2", "3.5")]
         [InlineData("/data/b mod /data/a", "1")]
+        [InlineData("/data/b - /data/a - 1", "0")]
         [InlineData("-/data/a", "-3")]
         [InlineData("/data/a < /data/b and /data/b >= 4", "true")]
         [InlineData("/data/a = 4 or /data/t != 'Ann'", "false")]
