@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Context.ReStore;
 using Synotec.Mobile.Models;
 using Xunit;
 
@@ -49,6 +50,18 @@ namespace Tests.Data
 
             Task.Get(id).Delete();
             Assert.Null(Task.Get(id));
+        }
+
+        [Fact]
+        public void Tasks_AreKeptPerProvider_TheStoreFollowsTheProviderChosen()
+        {
+            Assert.True(Task.FromDownload(Download(Guid.NewGuid(), TaskStatus.Sent, "Seven's"), 1));
+
+            XPlatUtils.PersistentValues.CurrentProvider = new Provider { Id = 8 };
+            Assert.Empty(Task.GetTasks(false));
+
+            XPlatUtils.PersistentValues.CurrentProvider = new Provider { Id = 7 };
+            Assert.Equal("Seven's", Assert.Single(Task.GetTasks(false)).Name);
         }
 
         [Fact]
