@@ -45,9 +45,7 @@ namespace Synotec.Mobile.Utils
 
         public BsonValue Upsert<T>(T record) where T : new()
         {
-            var col = this.Collection<T>();
-            if (!col.Upsert(record))
-                return null;
+            this.Collection<T>().Upsert(record);
             return Mapper.ToDocument(record)["_id"];
         }
 
