@@ -71,7 +71,7 @@ namespace Synotec.Mobile.Models
         [SQLite.Ignore]
         public string Icon
         {
-            get { return null; }
+            get { return FormScreen?.Icon; }
         }
         [SQLite.Ignore]
         [LiteDB.BsonIgnore]
