@@ -90,7 +90,7 @@ namespace Tests.Data
         }
 
         [Fact]
-        public void Settings_SavedUnderTheAppRoot_ReadBack()
+        public void Settings_SavedUnderTheAppRoot_ReadBack_ADamagedFileThrows()
         {
             var settings = AppConfig.Settings;
             settings.CurrentTranslation = "fr";
@@ -103,6 +103,10 @@ namespace Tests.Data
             Assert.True(read.DemoEnabled);
             Assert.Equal("http://127.0.0.1/{0}/{1}/{2}", read.MapSettings.TileUrl);
             Assert.StartsWith(Folder, AppConfig.FileSystem.AppRoot);
+
+            // A damaged file is not taken for defaults.
+            System.IO.File.WriteAllText(System.IO.Path.Combine(AppConfig.FileSystem.AppRoot, ThisApp.Info.CodeName + "_settings.txt"), "{ not json");
+            Assert.ThrowsAny<Exception>(() => AppSettings.GetInstance());
         }
     }
 }
