@@ -38,7 +38,7 @@ namespace Tests.Service
             {
                 try
                 {
-                    ServiceClient.Send(ServiceClient.ReqType.Get, Url + ServiceClient.UrlLoginMethod, null);
+                    ServiceClient.Send(ServiceClient.ReqType.Get, Url + "/mobile/v2/loginmethod", null);
                     break;
                 }
                 catch (WebException)
@@ -62,7 +62,7 @@ namespace Tests.Service
         /// </summary>
         public string SignIn(string email = "alex@example.com", string password = "field-pass")
         {
-            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Put, Url + ServiceClient.UrlLogin,
+            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Put, Url + "/mobile/v2/login",
                 new { Email = email, Password = password, DeviceId = Guid.NewGuid() });
             return AppSettings.AuthenticationGUID = answer.User.AccessKey;
         }

@@ -22,8 +22,6 @@ namespace Synotec.Mobile.Workers
             Put
         }
 
-        public const string UrlLogin = "/mobile/v2/login";
-        public const string UrlLoginMethod = "/mobile/v2/loginmethod";
         public const string UrlUserContent = "/mobile/v2/usercontent";
         public const string UrlTaskSearch = "/mobile/v2/tasksearch";
         public const string UrlTaskUpdate = "/mobile/v2/taskupdate";
@@ -32,8 +30,6 @@ namespace Synotec.Mobile.Workers
         public const string UrlFormEntry = "/mobile/v2/formentry";
         public const string UrlUpload = "/mobile/v2/upload";
         public const string UrlDownload = "/mobile/v2/download";
-        public const string UrlFiles = "/mobile/v2/files";
-        public const string UrlEvents = "/mobile/v2/events";
         public const string UrlNotifications = "/mobile/v2/notifications";
 
         /// <summary>
@@ -117,7 +113,7 @@ namespace Synotec.Mobile.Workers
                     return null;
                 ServiceErrorResponseCode code;
                 Enum.TryParse(status["ErrorCode"], out code);
-                return new ErrorResponse { ErrorCode = code, ErrorMessage = status["Message"], Url = url };
+                return new ErrorResponse { ErrorCode = code, ErrorMessage = status["Message"] };
             }
         }
     }
@@ -135,7 +131,6 @@ namespace Synotec.Mobile.Workers
     {
         public ServiceErrorResponseCode ErrorCode { get; set; }
         public string ErrorMessage { get; set; }
-        public string Url { get; set; }
     }
 
     /// <summary>
