@@ -87,6 +87,34 @@ namespace Tests.Service
         }
 
         [Fact]
+        public void BackgroundServices_FinishUploadsAndDownloadsCutShort()
+        {
+            var id = Guid.NewGuid();
+            var big = new byte[200000]; // four of the server's parts
+            new Random(2).NextBytes(big);
+            var serverFile = Path.Combine(_server.DataFolder, "files", "ScreenFile", id.ToString(), "big.bin");
+            Directory.CreateDirectory(Path.GetDirectoryName(serverFile));
+            File.WriteAllBytes(serverFile, big);
+
+            // A download stopped after its first part, and an upload not yet sent.
+            var dest = Path.Combine(Folder, "big.bin");
+            FileDownloader.AddToDownloads(dest, new DownloadTxResponse { Id = id, Filename = "big.bin", Parts = 4, Bytes = big.Length, Type = TransferType.ScreenFile });
+            FileDownloader.DownloadPart(FileStat.Get(id + ".flat", AppConfig.FileSystem), 1);
+            var source = Path.Combine(Folder, "upload.bin");
+            File.WriteAllBytes(source, big);
+            var slot = ServiceClient.Send<UploadTxResponse>(ServiceClient.ReqType.Post, _server.Url + ServiceClient.UrlUpload + ServiceClient.GetServiceClientParams()
+                + $"&Id={id}&Filename=upload.bin&Bytes={big.Length}&Type=FormEntryFileUp", null);
+            FileUploader.AddToUploads(source, slot);
+
+            new Synotec.Win.Abstraction.DownloadService().Run();
+            new Synotec.Win.Abstraction.UploadService().Run();
+            Assert.True(SpinWait.SpinUntil(() => !FileDownloader.HasDownloads() && !FileUploader.HasUploads(), TimeSpan.FromSeconds(30)));
+
+            Assert.Equal(big, File.ReadAllBytes(dest));
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(_server.DataFolder, "files", "FormEntryFileUp", id.ToString(), "upload.bin")));
+        }
+
+        [Fact]
         public void FailedTransfers_AreRetriedWhenDue_ThenMarkedFailed_UnlessRefusedOutright()
         {
             AppSettings.MaxTransferRetryCount = 2;
