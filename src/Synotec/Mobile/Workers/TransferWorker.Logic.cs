@@ -24,6 +24,7 @@ namespace Synotec.Mobile.Workers
         private static string username;
         private static string password;
         private static CancellationTokenSource cancelTransfer = null;
+        private static bool backupStarted = false;
 
         public static string ErrorMessage { get; set; }
 
@@ -142,6 +143,10 @@ namespace Synotec.Mobile.Workers
                                 }
                                 OnFinish();
 
+                                // The backup loop runs for the life of the program: one is started, not one per run.
+                                if (backupStarted)
+                                    break;
+                                backupStarted = true;
                                 ThreadPool.QueueUserWorkItem((p) =>
                                 {
                                     var t = 1000 * 60 * 2;
