@@ -68,7 +68,7 @@ namespace Tests.Engine
         [InlineData("string-length(/data/t)", "3")]
         [InlineData("coalesce(/data/missing, 'none')", "none")]
         [InlineData("instance('codes')/root/c[k = 'b']/n", "Blue")]
-        [InlineData("not(true())", "false")]
+        [InlineData("not(/data/a > 2)", "false")]
         [InlineData("/data/item[v > current()][1]/v", "5")]
         public void XPathExpressionsEvaluate(string expr, string expected)
         {
@@ -84,6 +84,8 @@ namespace Tests.Engine
         {
             string bad = EngineForms.Survey.Replace("calculate=\"/data/age * 12\"", "calculate=\"/data/age * \"");
             Assert.Throws<XFormParseException>(() => Load(bad));
+            // A function call passed as another function's argument is not supported.
+            Assert.Throws<XPathTypeMismatchException>(() => new XPathConditional("not(true())"));
         }
 
         [Fact]

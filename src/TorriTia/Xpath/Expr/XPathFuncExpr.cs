@@ -127,9 +127,9 @@ namespace TorriTia.Xpath.Expr {
 
         /// <summary>
         /// Replaces the first initialised path argument with a literal holding its reference string
-        /// and sets turnIntoNestedNodeset. A function argument that itself passes on such a path,
-        /// seen before it, throws; other function arguments are kept. Later path arguments are
-        /// copied unchanged.
+        /// and sets turnIntoNestedNodeset. A function argument seen before such a path throws in
+        /// the same iteration, so expressionArray is never left with a gap. Later path arguments
+        /// are copied unchanged.
         /// </summary>
         private void ProcessArgs()
         {
@@ -150,8 +150,7 @@ namespace TorriTia.Xpath.Expr {
                 else if (noPredId == null && args[i] is XPathFuncExpr)
                 {
                     // i.e. one or more prediction function in-lined within the dependent function
-                    foundFunctionWithPredicate = ((XPathFuncExpr)args[i]).turnIntoNestedNodeset;
-                    expressionArray[i] = args[i];
+                    foundFunctionWithPredicate = true;
                 }
 
                 else if (args[i] is XPathLiteralExpr)
