@@ -1,15 +1,5 @@
 namespace Synotec.Common.Utils
 {
-    /// <summary>
-    /// ThisDollar is last; an unset value reads as This.
-    /// </summary>
-    public enum FormulaPlaceholderType
-    {
-        This,
-        Target,
-        ThisDollar
-    }
-
     public enum MeasurementType
     {
         Metric,

@@ -97,13 +97,9 @@ namespace Synotec.Common.Utils
             return "`" + name + "`";
         }
 
-        /// <summary>
-        /// A local name for the placeholder type: this (or this-dollar) for the current row,
-        /// target for the target row.
-        /// </summary>
         public static string BeginDimensionString(string name, FormulaPlaceholderType forType)
         {
-            return BeginDimensionString(forType == FormulaPlaceholderType.Target && name == FormulaUtils.THIS ? FormulaUtils.TARGET : name);
+            return BeginDimensionString(name);
         }
     }
 }

@@ -186,7 +186,7 @@ namespace Synotec.Common.Utils
                 case ItemDataType.DateTime:
                     return string.Format(DTIMEFMT, val);
                 default:
-                    return string.Format(QUOTEFMT, (val ?? "").Replace("'", "\u0027"));
+                    return string.Format(QUOTEFMT, val ?? "");
             }
         }
 
@@ -408,15 +408,31 @@ namespace Synotec.Common.Utils
         {
             switch (forType)
             {
-                case FormulaPlaceholderType.This:
-                    return RegexThis;
-                case FormulaPlaceholderType.Target:
-                    return RegexTarget;
-                case FormulaPlaceholderType.ThisDollar:
-                    return RegexThisDollar;
+                case FormulaPlaceholderType.NodeSet:
+                    return XPathNodeSetRegex;
+                case FormulaPlaceholderType.Col:
+                    return DataNameColIndexRegex;
+                case FormulaPlaceholderType.Data:
+                    return GreedyDataNameRegex;
+                case FormulaPlaceholderType.Eval:
+                    return EvalRegex;
                 default:
                     return DataNameRegex;
             }
         }
+    }
+
+    /// <summary>
+    /// None is the first member and so the enum's default value (0). A FormulaPlaceholderType left
+    /// unset is therefore None.
+    /// </summary>
+    public enum FormulaPlaceholderType
+    {
+        None,
+        NodeSet,
+        DataName,
+        Col,
+        Data,
+        Eval
     }
 }
