@@ -588,7 +588,7 @@ namespace Synotec.Mobile.Models
                 ds.ETag = data.ETag;
                 ds.LastUpdated = lastUpdated;
 
-                // Only a source with no provider yet takes the creator from the download; later
+                // Only a source with no provider yet takes the provider from the download; later
                 // downloads keep the first value.
                 if (ds.ProviderId == 0)
                     ds.ProviderId = Conv.Int(data.ProviderId, 0);

@@ -255,8 +255,8 @@ namespace Synotec.Mobile.Models
                         task.Update();
                     }
 
-                    // Activities already stored are skipped, not refreshed. Only new activity Ids
-                    // are imported.
+                    // Activities already stored are skipped, not refreshed. Only activities with a new
+                    // SeqNo in the task are imported.
                     foreach (var actData in data.Activities.Where(a => !dataCollector.TaskActivities.Any(ta => ta.TaskId == data.Id && ta.SeqNo == a.SeqNo)))
                         TaskActivity.FromDownload(data.Id, actData);
                 }
