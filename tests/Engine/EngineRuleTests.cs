@@ -135,7 +135,7 @@ namespace Tests.Engine
 
             AnswerValidationResult bad = fc.AnswerQuestion(age, new IntegerData(150));
             Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED, bad.Result);
-            Assert.Equal("Age must be 1 to 119", bad.Message);
+            Assert.Equal("Age must be 1 to 119", bad.Constraint.Message);
             Assert.Equal("Age must be 1 to 119", fc.GetQuestionPrompt(age).ConstraintText);
 
             AnswerValidationResult good = fc.AnswerQuestion(age, new IntegerData(40));

@@ -54,7 +54,7 @@ namespace Tests.Engine
             var age = fc.FormIndex;
             var bad = fc.AnswerQuestion(new IntegerData(200));
             Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED, bad.Result);
-            Assert.Equal("Age must be 1 to 119", bad.Message);
+            Assert.Equal("Age must be 1 to 119", bad.Constraint.Message);
             Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(new IntegerData(30)).Result);
 
             // colour

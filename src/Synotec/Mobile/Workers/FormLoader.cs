@@ -43,7 +43,6 @@ namespace Synotec.Mobile.Workers
             bool isReadOnlyMode)
         {
             ErrorMessage = null;
-            DateTime started = DateTime.Now;
             string templatePath = formdefn.GetFilePath(formdefn.AppTemplatePath);
             if (!File.Exists(templatePath))
             {
@@ -102,9 +101,6 @@ namespace Synotec.Mobile.Workers
             {
                 SetInstanceId(formDef, entryId);
             }
-
-            if (TimeExecution)
-                Logger.Log("FormLoader", "Loaded " + formdefn.AppTemplatePath + " in " + (DateTime.Now - started).TotalMilliseconds + " ms");
             return new FormController(fec);
         }
 

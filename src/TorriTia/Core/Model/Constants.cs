@@ -31,25 +31,15 @@ namespace TorriTia.Core.Model
 		public const int CONTROL_SECRET = 5;
 		public const int CONTROL_RANGE = 6;
 		public const int CONTROL_UPLOAD = 7;
-		public const int CONTROL_SUBMIT = 8;
 		public const int CONTROL_TRIGGER = 9;
-		public const int CONTROL_IMAGE_CHOOSE = 20;
-		public const int CONTROL_AUDIO_CAPTURE = 21;
-		public const int CONTROL_VIDEO_CAPTURE = 22;
 	}
 
 	/// <summary>
-	/// The data type codes under the names the entry controller tests against.
+	/// The data type code under the name the entry controller tests against.
 	/// </summary>
 	public static class DataType
 	{
 		public const int Null = Constants.DATATYPE_NULL;
-		public const int Text = Constants.DATATYPE_TEXT;
-		public const int Integer = Constants.DATATYPE_INTEGER;
-		public const int Decimal = Constants.DATATYPE_DECIMAL;
-		public const int Date = Constants.DATATYPE_DATE;
-		public const int Choice = Constants.DATATYPE_CHOICE;
-		public const int ChoiceList = Constants.DATATYPE_CHOICE_LIST;
 	}
 
 	/// <summary>

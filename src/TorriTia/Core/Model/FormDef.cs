@@ -68,11 +68,6 @@ namespace TorriTia.Core.Model
 				dataSourceInstance.Root = new FormElementBase();
 		}
 
-		public FormInstance DataSourceInstance
-		{
-			get { return dataSourceInstance; }
-		}
-
 		/// <summary>
 		/// A data source's choices as a secondary instance: instance('name')/root/item with a
 		/// value and a label per choice.

@@ -9,11 +9,6 @@ namespace TorriTia.Core.Services
 	{
 		private static readonly NLog.Logger log = NLog.LogManager.GetLogger("TorriTia");
 
-		public static void Log(string type, string message)
-		{
-			log.Info("{0}: {1}", type, message);
-		}
-
 		/// <summary>
 		/// Logs a fault the engine cannot go on from, then throws it on.
 		/// </summary>

@@ -12,13 +12,10 @@ namespace TorriTia.Form.Api
 	}
 
 	/// <summary>
-	/// When a form's answers are checked: as each is given, or on leaving the page or form.
+	/// When a form's answers are checked.
 	/// </summary>
 	public enum ValidationMode
 	{
-		OnAnswer,
-		OnPage,
-		OnSave
 	}
 
 	/// <summary>
@@ -35,14 +32,6 @@ namespace TorriTia.Form.Api
 		public ValidationResult Result { get; private set; }
 
 		public Constraint Constraint { get; private set; }
-
-		/// <summary>
-		/// The constraint's message, or null when it has none.
-		/// </summary>
-		public string Message
-		{
-			get { return Constraint != null ? Constraint.Message : null; }
-		}
 
 		public static AnswerValidationResult SuccessResult()
 		{

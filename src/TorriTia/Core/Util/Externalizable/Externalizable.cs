@@ -43,14 +43,6 @@ namespace TorriTia.Core.Util.Externalizable
 				return t;
 			return typeof(PrototypeFactory).Assembly.GetType(name);
 		}
-
-		public virtual object GetInstance(string name)
-		{
-			Type t = GetClass(name);
-			if (t == null)
-				throw new InvalidOperationException("No prototype for " + name);
-			return Activator.CreateInstance(t);
-		}
 	}
 
 	public class PrototypeFactoryDeprecated : PrototypeFactory
@@ -161,29 +153,9 @@ namespace TorriTia.Core.Util.Externalizable
 			dataOut.Write(i);
 		}
 
-		public static void WriteNumeric(BinaryWriter dataOut, int i, int min, int max)
-		{
-			dataOut.Write(i);
-		}
-
 		public static bool ReadBool(BinaryReader dataIn)
 		{
 			return dataIn.ReadBoolean();
-		}
-
-		public static void WriteBool(BinaryWriter dataOut, bool b)
-		{
-			dataOut.Write(b);
-		}
-
-		public static double ReadDecimal(BinaryReader dataIn)
-		{
-			return dataIn.ReadDouble();
-		}
-
-		public static void WriteDecimal(BinaryWriter dataOut, double d)
-		{
-			dataOut.Write(d);
 		}
 
 		public static double ReadDouble(BinaryReader dataIn)
@@ -240,7 +212,7 @@ namespace TorriTia.Core.Util.Externalizable
 
 		public static void WriteNumeric(int i, BinaryWriter dataOut)
 		{
-			dataOut.Write(i);
+			WriteNumeric(dataOut, i);
 		}
 
 		public static void WriteNumeric(int i, int min, int max, BinaryWriter dataOut)
@@ -255,13 +227,7 @@ namespace TorriTia.Core.Util.Externalizable
 
 		public static object Read(BinaryReader dataIn, ExtWrapList wrapper, PrototypeFactory pf)
 		{
-			int count = dataIn.ReadInt32();
-			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(wrapper.ItemType));
-			for (int i = 0; i < count; i++)
-			{
-				list.Add(ReadTagged(dataIn, pf));
-			}
-			return list;
+			return Read(dataIn, typeof(List<>).MakeGenericType(wrapper.ItemType), pf);
 		}
 
 		public static object Read(BinaryReader dataIn, Type type, PrototypeFactory pf)
@@ -296,9 +262,7 @@ namespace TorriTia.Core.Util.Externalizable
 			if (!dataIn.ReadBoolean())
 				return null;
 			string name = dataIn.ReadString();
-			Type t = pf != null ? pf.GetClass(name) : null;
-			if (t == null)
-				t = Type.GetType(name) ?? typeof(ExtUtil).Assembly.GetType(name);
+			Type t = (pf != null ? pf.GetClass(name) : null) ?? Type.GetType(name);
 			return Read(dataIn, t, pf);
 		}
 
@@ -314,12 +278,7 @@ namespace TorriTia.Core.Util.Externalizable
 
 		public static void Write(BinaryWriter dataOut, object o)
 		{
-			if (o is ExtWrapList)
-			{
-				IList l = ((ExtWrapList)o).Val;
-				dataOut.Write(l.Count);
-				foreach (object item in l) WriteTagged(dataOut, item);
-			}
+			if (o is ExtWrapList) Write(dataOut, ((ExtWrapList)o).Val);
 			else if (o is ExtWrapTagged) WriteTagged(dataOut, ((ExtWrapTagged)o).Val);
 			else if (o == null || o is string) WriteString(dataOut, (string)o);
 			else if (o is int) dataOut.Write((int)o);

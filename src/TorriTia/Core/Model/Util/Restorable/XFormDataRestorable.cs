@@ -33,10 +33,5 @@ namespace TorriTia.Core.Model.Util.Restorable
 		{
 			factory = xformyFactory;
 		}
-
-		public static IXFormyFactory XformyFactory
-		{
-			get { return factory; }
-		}
 	}
 }
