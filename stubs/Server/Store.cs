@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -129,7 +128,7 @@ namespace StandInServer
 
     /// <summary>
     /// The access key each request carries: device, provider and user joined by '|', as the login
-    /// answer hands it out. A key sent in base 64 is read too.
+    /// answer hands it out.
     /// </summary>
     public static class AccessKeys
     {
@@ -140,14 +139,7 @@ namespace StandInServer
 
         public static (int ProviderId, int UserId)? Read(string key)
         {
-            if (string.IsNullOrEmpty(key))
-                return null;
-            if (!key.Contains('|'))
-            {
-                try { key = Encoding.UTF8.GetString(Convert.FromBase64String(key)); }
-                catch (FormatException) { return null; }
-            }
-            var parts = key.Split('|');
+            var parts = (key ?? "").Split('|');
             if (parts.Length < 3 || !int.TryParse(parts[1], out var providerId) || !int.TryParse(parts[2], out var userId))
                 return null;
             return (providerId, userId);

@@ -62,8 +62,8 @@ namespace Tests.Service
         /// </summary>
         public string SignIn(string email = "alex@example.com", string password = "field-pass")
         {
-            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Put, Url + "/mobile/v2/login",
-                new { Email = email, Password = password, DeviceId = Guid.NewGuid() });
+            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Get, Url + "/mobile/v2/login?Email=" + Uri.EscapeDataString(email)
+                + "&Password=" + Uri.EscapeDataString(password) + "&DeviceId=" + Guid.NewGuid(), null);
             return AppSettings.AuthenticationGUID = answer.User.AccessKey;
         }
 

@@ -54,6 +54,15 @@ namespace Synotec.Mobile
 			set { _mapSettings = value; }
 		}
 
+		/// <summary>
+		/// Minutes between asks for notifications.
+		/// </summary>
+		public int NotifyPollFrequency
+		{
+			get => _notifyPollFrequency;
+			set => _notifyPollFrequency = value;
+		}
+
 		private static string FileName => ThisApp.Info.CodeName + "_settings.txt";
 
 		public static AppSettings GetInstance()
@@ -95,6 +104,7 @@ namespace Synotec.Mobile
 		private string _translationETag;
 		private string _apiServiceUrl;
 		private MappingSettings _mapSettings;
+		private int _notifyPollFrequency = 5;
 
 		/// <summary>
 		/// The signed-in user's access key (ServiceAccess.MakeAccessKey); every request carries it.
@@ -118,11 +128,6 @@ namespace Synotec.Mobile
 		public static string ServerSubdir { get; set; }
 
 		public static int MaxTransferRetryCount { get; set; } = 5;
-
-		/// <summary>
-		/// Minutes between asks for notifications.
-		/// </summary>
-		public static int NotifyPollFrequency { get; set; } = 5;
 
 		public static int UploadPriority { get; set; } = Transfer.PRIORITY_REALTIME;
 

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Net.Http;
 using Synotec.Common;
 using Synotec.Common.ServiceModel;
-using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Mobile.v2;
 using Synotec.Mobile.Workers;
+using Newtonsoft.Json;
 
 namespace Synotec.Mobile.Abstraction {
 	public class NotificationManager {
@@ -28,11 +28,6 @@ namespace Synotec.Mobile.Abstraction {
 
         private System.Timers.Timer _notificationTimer;
 
-        /// <summary>
-        /// When the service was last asked; it answers the notifications received since.
-        /// </summary>
-        private DateTime _lastChecked;
-
 		public void RestartPolling() {
             // The timer is created and wired once, so repeated restarts never add a second Elapsed
             // handler.
@@ -45,13 +40,14 @@ namespace Synotec.Mobile.Abstraction {
             _notificationTimer.Enabled = false;
 
             if (_minPoll > 0) {
-                LogProvider.WriteLine("Updating notifications...");
+                AppConfig.DeviceInfo.TryUpdateBusyMessage("Updating notifications...");
                 // Runs one fetch at once, on the calling thread, before the periodic schedule
                 // begins.
                 _notificationTimer_Elapsed(null, null);
 
                 // set frequency based on settings
-                var freq = AppSettings.NotifyPollFrequency;
+                var settings = AppConfig.Settings;
+                var freq = settings.NotifyPollFrequency;
                 // The session setting cannot poll faster than the floor. For example, a setting of
                 // 2 with a floor of 5 gives 5 minutes.
                 if (_minPoll > freq)
@@ -75,13 +71,12 @@ namespace Synotec.Mobile.Abstraction {
             // Paused during the fetch so a slow request cannot overlap the next tick.
             _notificationTimer.Enabled = false; // stop the timer
 			try {
-				var userId = ServiceAccess.ExtractAccessKey(AppSettings.AuthenticationGUID)?.UserId ?? 0;
-				string url = $"{AppConfig.Settings.ApiServiceUrl}{ServiceClient.UrlNotifications}{ServiceClient.GetServiceClientParams()}&UserId={userId}&LastChecked={Uri.EscapeDataString(_lastChecked.ToString("o"))}";
-				var vr = ServiceClient.Send<NotificationTxResponse>(ServiceClient.ReqType.Get, url, null);
+				string url = $"{AppConfig.Settings.ApiServiceUrl}{ServiceClient.UrlNotifications}{ServiceClient.GetServiceClientParams()}&UserId={AppConfig.User.Id}&LastChecked={Uri.EscapeDataString(AppConfig.User.LastNoticeCheck.ToString("o"))}";
+                NotificationTxResponse vr = ServiceClient.Send<NotificationTxResponse>(ServiceClient.ReqType.Get, url, null);
 
 				if(vr != null && vr.Notifications != null) {
-					_lastChecked = vr.LastChecked;
-					var notifications = vr.Notifications;
+					AppConfig.User.LastNoticeCheck = vr.LastChecked;
+					var notifications = vr.Notifications.ToList();
 					var log = AppConfig.User.NoticeLog ?? (AppConfig.User.NoticeLog = new List<PushMessageDto>());
 					foreach(var n in notifications) {
 						var bodyText = n.Body;
@@ -91,14 +86,14 @@ namespace Synotec.Mobile.Abstraction {
 							// Drops any earlier entry with the same title and body, so the list
 							// keeps one copy of each.
 							log.RemoveAll(n2 => n2.Title == n.Title && n2.Body == n.Body);
-							log.Add(n);
 						}
+						log.Add(n);
 					}
 				}
 			}
 			catch(Exception exc)
 			{
-				LogProvider.WriteLine("Notifications: " + BTW.GetErrorMessage(exc));
+				AppConfig.Logger.Error("Client.enableNotifier().run()", exc, userOverride: AppConfig.User);
 			}
 			// Resumed even after a failed fetch, so one error does not end polling.
 			_notificationTimer.Enabled = true; // restart the timer

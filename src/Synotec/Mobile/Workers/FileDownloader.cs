@@ -31,8 +31,7 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         public FileDownloader(string destPath, string url)
         {
-            var r = ServiceStack.Text.JsonSerializer.DeserializeFromString<DownloadTxResponse>(
-                System.Text.Encoding.UTF8.GetString(ServiceClient.Send(ServiceClient.ReqType.Get, url + "&Partno=0", null)));
+            var r = ServiceClient.Send<DownloadTxResponse>(ServiceClient.ReqType.Get, url + "&Partno=0", null);
             if (r.Id == Guid.Empty)
                 r.Id = Guid.NewGuid();
             AddToDownloads(destPath, r);

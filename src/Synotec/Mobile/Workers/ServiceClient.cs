@@ -18,8 +18,7 @@ namespace Synotec.Mobile.Workers
         public enum ReqType
         {
             Get,
-            Post,
-            Put
+            Post
         }
 
         public const string UrlUserContent = "/mobile/v2/usercontent";
@@ -79,7 +78,6 @@ namespace Synotec.Mobile.Workers
 #pragma warning restore SYSLIB0014
             req.Method = type.ToString().ToUpperInvariant();
             req.Accept = "application/json";
-            req.Timeout = 100000;
             if (body != null)
             {
                 req.ContentType = contentType;

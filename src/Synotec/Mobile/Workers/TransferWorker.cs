@@ -134,7 +134,7 @@ namespace Synotec.Mobile.Workers
         }
 
         /// <summary>
-        /// The connection failed: the transfer is marked failed, to be queued again on the next sync.
+        /// The connection failed: a form entry's upload is queued again (the transfer itself is deleted).
         /// </summary>
         private static void OnLoadTransferCancelled(Transfer transfer)
         {
