@@ -15,12 +15,12 @@ namespace TorriTia.Core.Utils
 
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static double ToDays(DateTime d)
+        private static double ToDays(DateTime d)
         {
             return (d - Epoch).TotalDays;
         }
 
-        public static DateTime FromDays(double days)
+        private static DateTime FromDays(double days)
         {
             return Epoch.AddDays(days);
         }

@@ -79,7 +79,7 @@ namespace TorriTia.Model.Xform
         /// </summary>
         public virtual IDataPayload CreateSerializedPayload(FormInstance model, XPathReference refvar)
         {
-            return new ByteArrayPayload(SerializeInstance(model, refvar), "xml_submission_file", "text/xml");
+            return new ByteArrayPayload(SerializeInstance(model, refvar));
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace TorriTia.Model.Xform
         /// <returns><see cref="ByteArrayPayload"/> consisting of serialized XML </returns>
         public ByteArrayPayload SerializeXml(string xml)
         {
-            return new ByteArrayPayload(Encoding.UTF8.GetBytes(xml), "xml_submission_file", "text/xml");
+            return new ByteArrayPayload(Encoding.UTF8.GetBytes(xml));
         }
     
 		
