@@ -10,8 +10,7 @@ namespace Synotec.Common
         /// </summary>
         public static int Int(object value, int fallback)
         {
-            int result;
-            return value != null && int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : fallback;
+            return Utils.SharedUtils.ParseIntSafe(Convert.ToString(value, CultureInfo.InvariantCulture), fallback);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Synotec.Common
     /// </summary>
     public static class BaseDateFormatter
     {
-        public const string NormalizedFormat = "yyyy-MM-dd HH:mm:ss";
+        private const string NormalizedFormat = "yyyy-MM-dd HH:mm:ss";
 
         /// <summary>
         /// The date in val, or defaultValue when it is not one.

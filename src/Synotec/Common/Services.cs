@@ -6,10 +6,7 @@ namespace Synotec.Common
 {
     public enum LogLevel
     {
-        Debug,
-        Info,
-        Warning,
-        Error
+        Info
     }
 
     /// <summary>

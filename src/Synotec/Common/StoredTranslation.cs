@@ -35,11 +35,9 @@ namespace Synotec.Common
             return GetById(id)?.Name;
         }
 
-        public static StoredTranslation Save(string translation, string name)
+        public static void Save(string translation, string name)
         {
-            var stored = new StoredTranslation { Name = name, Translation = translation };
-            Save(stored);
-            return stored;
+            Save(new StoredTranslation { Name = name, Translation = translation });
         }
 
         /// <summary>

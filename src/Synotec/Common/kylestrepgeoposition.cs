@@ -31,7 +31,7 @@ namespace Synotec.Common
         /// </summary>
         public GeoPoint(string geoString)
         {
-            var parts = SplitData(geoString);
+            var parts = Utils.CatalogueList.Parse(geoString);
             Latitude = ParsePart(parts, 0);
             Longitude = ParsePart(parts, 1);
         }
@@ -46,15 +46,8 @@ namespace Synotec.Common
         /// </summary>
         public static GeoPoint FromDataString(string geoString)
         {
-            var parts = SplitData(geoString);
-            if (parts.Length < 2 || double.IsNaN(ParsePart(parts, 0)) || double.IsNaN(ParsePart(parts, 1)))
-                return null;
-            return new GeoPoint(ParsePart(parts, 0), ParsePart(parts, 1));
-        }
-
-        internal static string[] SplitData(string geoString)
-        {
-            return (geoString ?? "").Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+            var point = new GeoPoint(geoString);
+            return double.IsNaN(point.Latitude) || double.IsNaN(point.Longitude) ? null : point;
         }
 
         /// <summary>
@@ -95,7 +88,7 @@ namespace Synotec.Common
         /// </summary>
         public GeoPosition(string geoString) : base(geoString)
         {
-            var parts = SplitData(geoString);
+            var parts = Utils.CatalogueList.Parse(geoString);
             Altitude = parts.Length > 2 ? ParsePart(parts, 2) : 0;
             Accuracy = parts.Length > 3 ? ParsePart(parts, 3) : 0;
         }

@@ -149,6 +149,18 @@ namespace Synotec.Common
                 default: return compare() == 0;
             }
         }
+
+        /// <summary>
+        /// Whether the row's cell in this filter's column passes the filter. A cell and a DataValue
+        /// that both read as numbers compare as numbers, others as text ignoring case.
+        /// </summary>
+        public bool Eval(RowData row)
+        {
+            var cell = Header >= 0 && Header < row.Data.Count ? row.Data[Header] ?? "" : "";
+            var isNum = !double.IsNaN(BaseNumberFormatter.GetNumeric(cell, double.NaN)) && !double.IsNaN(BaseNumberFormatter.GetNumeric(DataValue, double.NaN));
+            return isNum ? IsFilterAcceptable(BaseNumberFormatter.GetNormalizedNumericString(cell), (int)FormulaValueType.Num)
+                : IsFilterAcceptable(cell, (int)FormulaValueType.Str);
+        }
     }
 
     public static class RowFormulaExtensions

@@ -4,9 +4,5 @@ namespace ServiceStack.ServiceInterface.ServiceModel
 {
     public class ResponseStatus
     {
-        /// <summary>The service's code for the error (e.g. the exception's type name); null when the call succeeded.</summary>
-        public string ErrorCode { get; set; }
-
-        public string Message { get; set; }
     }
 }

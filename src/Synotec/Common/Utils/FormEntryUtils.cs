@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Synotec.PortableCommon;
 
 namespace Synotec.Common.Utils
 {

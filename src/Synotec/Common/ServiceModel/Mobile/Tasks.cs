@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ServiceStack.ServiceHost;
 using ServiceStack.DataAnnotations;
 using ServiceStack.ServiceInterface.ServiceModel;
+using ServiceStack.ServiceInterface;
 using Synotec;
 namespace Synotec.Common.ServiceModel.Mobile
 {
