@@ -4,5 +4,9 @@ namespace ServiceStack.ServiceInterface.ServiceModel
 {
     public class ResponseStatus
     {
+        /// <summary>The service's code for the error; null when the call succeeded.</summary>
+        public string ErrorCode { get; set; }
+
+        public string Message { get; set; }
     }
 }

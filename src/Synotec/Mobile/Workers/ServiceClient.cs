@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using ServiceStack.Text;
+using ServiceStack.ServiceInterface.ServiceModel;
 using Synotec.Common.ServiceModel.Mobile;
 
 namespace Synotec.Mobile.Workers
@@ -105,12 +106,12 @@ namespace Synotec.Mobile.Workers
             using (var s = response.GetResponseStream())
             using (var reader = new StreamReader(s))
             {
-                var status = JsonObject.Parse(reader.ReadToEnd()).Object("ResponseStatus");
+                var status = JsonObject.Parse(reader.ReadToEnd()).Get<ResponseStatus>("ResponseStatus");
                 if (status == null)
                     return null;
                 ServiceErrorResponseCode code;
-                Enum.TryParse(status["ErrorCode"], out code);
-                return new ErrorResponse { ErrorCode = code, ErrorMessage = status["Message"] };
+                Enum.TryParse(status.ErrorCode, out code);
+                return new ErrorResponse { ErrorCode = code, ErrorMessage = status.Message };
             }
         }
     }
