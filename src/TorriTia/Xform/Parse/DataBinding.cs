@@ -72,34 +72,19 @@ namespace TorriTia.Xform.Parse
 	public interface IXFormParserFactory
 	{
 		XFormParser GetXFormParser(System.IO.StreamReader reader);
-
-		XFormParser GetXFormParser(XDocument doc);
-
-		XFormParser GetXFormParser(System.IO.StreamReader form, System.IO.StreamReader instance);
-
-		XFormParser GetXFormParser(XDocument form, XDocument instance);
 	}
 
 	/// <summary>
-	/// Where and how a filled form is sent, and which part of the instance.
+	/// Which part of the instance a filled form's submission sends.
 	/// </summary>
 	public class SubmissionProfile
 	{
-		public SubmissionProfile(XPathReference reference, string method, string action, string mediaType)
+		public SubmissionProfile(XPathReference reference)
 		{
 			Reference = reference;
-			Method = method;
-			Action = action;
-			MediaType = mediaType;
 		}
 
 		public XPathReference Reference { get; private set; }
-
-		public string Method { get; private set; }
-
-		public string Action { get; private set; }
-
-		public string MediaType { get; private set; }
 	}
 
 	/// <summary>

@@ -13,13 +13,13 @@ namespace TorriTia.Xform.Parse
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual SubmissionProfile ParseSubmission(string method, string action, XPathReference refvar, XElement element)
     {
-      return new SubmissionProfile(refvar, method, action, (string)element.Attribute("mediatype") ?? "application/xml");
+      return new SubmissionProfile(refvar);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     /// <summary>
     /// The methods that send the instance XML: post, put and form-data-post.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual bool MatchesCustomMethod(string method)
     {
       string m = method == null ? "" : method.ToLowerInvariant();

@@ -171,11 +171,6 @@ namespace TorriTia.Core.Model.Condition
 		public TreeReference ContextRef { get; private set; }
 
 		/// <summary>
-		/// The context node's position (from 1) among the nodes a predicate is testing.
-		/// </summary>
-		public int ContextPosition { get; set; }
-
-		/// <summary>
 		/// Evaluates at each node the context reference stands for and applies the result.
 		/// </summary>
 		public void Apply(FormInstance model, EvaluationContext ec, TreeReference nodeRef)
@@ -214,11 +209,6 @@ namespace TorriTia.Core.Model.Condition
 
 		public TreeReference ContextRef { get; private set; }
 
-		/// <summary>
-		/// The context node's position (from 1) among the nodes a predicate is testing.
-		/// </summary>
-		public int ContextPosition { get; set; }
-
 		public object Evaluate(FormInstance model, EvaluationContext ec, TreeReference nodeRef)
 		{
 			return Expr.EvalRaw(model, ec.Rebase(nodeRef));
@@ -231,10 +221,6 @@ namespace TorriTia.Core.Model.Condition
 	/// </summary>
 	public class Constraint
 	{
-		public Constraint()
-		{
-		}
-
 		public Constraint(string expression, string message)
 		{
 			Expression = expression;
