@@ -130,7 +130,7 @@ namespace Synotec.Mobile
         /// <summary>
         /// The private setter means only AppConfig can replace GlobalValues.
         /// </summary>
-        public static GlobalValues GlobalValues { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _globalValues ?? (_globalValues = new GlobalValues()); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _globalValues = value; } }
+        public static GlobalValues GlobalValues { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _globalValues; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _globalValues = value; } }
 
         /// <summary>
         /// The theme colours have no setter, so screens can read them but never change them.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Synotec.Mobile.Workers;
 
 namespace Synotec.Mobile.Models
 {
@@ -37,7 +38,7 @@ namespace Synotec.Mobile.Models
         /// </summary>
         public void QueueRowsDownload(DataSource ds, int priority)
         {
-            Transfer.EnqueueIfNew(Transfer.CreateDataSourceRequest(priority, ds.Id, true));
+            TransferScheduler.HostedDataSources(priority, ds.Id, true);
         }
     }
 }

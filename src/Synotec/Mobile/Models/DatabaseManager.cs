@@ -6,8 +6,8 @@ using SQLite;
 namespace Synotec.Mobile.Models
 {
     /// <summary>
-    /// The current provider's SQL store (sqlite-net) holding the transfer queue, task activities
-    /// and data source files.
+    /// The local SQL store (sqlite-net), shared by the providers, holding the transfer queue, task
+    /// activities and data source files.
     /// </summary>
     public static class DatabaseManager
     {

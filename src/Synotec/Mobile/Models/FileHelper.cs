@@ -86,9 +86,8 @@ namespace Synotec.Mobile.Models
 
         public void DeleteMany<T>(Expression<Func<T, bool>> where) where T : new()
         {
-            var col = _db.Collection<T>();
             foreach (var record in Find(where).ToList())
-                col.Delete(_db.Mapper.ToDocument(record)["_id"]);
+                _db.Delete(record);
         }
 
         public void CreateDirectory(string path)

@@ -294,7 +294,7 @@ namespace Synotec.Mobile.Models
 
         public static List<FormEntry> GetForFormKey(Guid formKey, bool isComplete)
         {
-            return Find(e => e.ScreenKey == formKey && e.IsComplete == isComplete);
+            return GetEntries(formKey, isComplete);
         }
 
         public static List<FormEntry> GetForForm(Guid formId, bool isComplete)

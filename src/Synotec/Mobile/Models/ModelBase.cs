@@ -21,9 +21,6 @@ namespace Synotec.Mobile.Models
         public bool IsValid => Messages.Count == 0 || Messages.FindAll(m => m.Level == ValidationLevel.Error).Count == 0;
 
         /// <summary>
-        /// Each error message ends with CRLF; returns an empty string when there are none.
-        /// </summary>
-        /// <summary>
         /// Records an error message that concerns the model as a whole.
         /// </summary>
         protected void RaiseOnError(string message)
@@ -31,6 +28,9 @@ namespace Synotec.Mobile.Models
             Messages.Add(new ValidationMessage(string.Empty, message, ValidationLevel.Error));
         }
 
+        /// <summary>
+        /// Each error message ends with CRLF; returns an empty string when there are none.
+        /// </summary>
         public string GetAllErrors()
         {
             var text = "";

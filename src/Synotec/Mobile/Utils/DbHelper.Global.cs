@@ -1,6 +1,3 @@
-using System.IO;
-using Synotec.Context.ReStore;
-
 namespace Synotec.Mobile.Utils
 {
 	public static partial class DbHelper
@@ -11,13 +8,11 @@ namespace Synotec.Mobile.Utils
 		public static int CurrentVersionId => Settings.CurrentVersion;
 
 		/// <summary>
-		/// Opens the app database of the current provider; nothing to open while in user mode or
-		/// before a provider is chosen.
+		/// Opens the app database of the current provider (GetConnection opens none while in user
+		/// mode or before a provider is chosen).
 		/// </summary>
 		private static void InitGlobalDb()
 		{
-			if (XPlatUtils.InUserMode || XPlatUtils.PersistentValues.CurrentProvider == null)
-				return;
 			GetConnection();
 		}
 	}

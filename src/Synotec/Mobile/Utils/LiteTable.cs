@@ -21,11 +21,11 @@ namespace Synotec.Mobile.Utils
 
         private ILiteCollection<T> Collection => _db.Collection<T>();
 
-        public void Insert(T record) => Collection.Insert(record);
+        public void Insert(T record) => _db.Insert(record);
 
-        public void Add(T record) => Collection.Insert(record);
+        public void Add(T record) => _db.Insert(record);
 
-        public void Update(T record) => Collection.Update(record);
+        public void Update(T record) => _db.Update(record);
 
         public void Delete(BsonValue id) => Collection.Delete(id);
 
@@ -33,7 +33,7 @@ namespace Synotec.Mobile.Utils
 
         public T Get(BsonValue id) => Collection.FindById(id);
 
-        public List<T> Get() => Collection.FindAll().ToList();
+        public List<T> Get() => _db.GetAll<T>();
 
         public List<T> Get(Expression<Func<T, bool>> predicate) => Collection.Find(predicate).ToList();
 
