@@ -323,8 +323,6 @@ namespace ODKCollect.Logic
 
 		/// <summary>
 		/// The index is optional and defaults to null when the caller has none to pass.
-		/// </summary>
-		/// <summary>
 		/// The prompts at an index: the relevant questions of a field-list group, or the one
 		/// question; none elsewhere.
 		/// </summary>

@@ -162,22 +162,7 @@ namespace Synotec.Mobile.Workers
         /// </summary>
         private FormElementBase GetFormElementEx(FormElementBase n, TreeReference reference)
         {
-            TreeElement node = n;
-            for (int i = 0; node != null && i < reference.Size(); i++)
-            {
-                TreeElement next = null;
-                for (int c = 0; c < node.GetNumChildren(); c++)
-                {
-                    var child = node.GetChildAt(c);
-                    if (child.Name == reference.GetName(i) && child.Multiplicity == reference.GetMultiplicity(i))
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                node = next;
-            }
-            return node as FormElementBase;
+            return new FormInstance(n).ResolveReference(reference) as FormElementBase;
         }
 
         /// <summary>

@@ -559,7 +559,7 @@ namespace TorriTia.Core.Model
 		/// <summary>
 		/// An expression's result as an answer of the node's data type; "" and NaN give no answer.
 		/// </summary>
-		public static IAnswerData ToAnswer(object v, int dataType)
+		private static IAnswerData ToAnswer(object v, int dataType)
 		{
 			if (v == null || "".Equals(v) || (v is double && double.IsNaN((double)v)))
 				return null;

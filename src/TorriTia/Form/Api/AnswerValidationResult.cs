@@ -53,7 +53,7 @@ namespace TorriTia.Form.Api
 
 		public int MaxFractionDigits { get; set; } = 10;
 
-		public int MaxIntegerDigits { get; set; } = 309;
+		public int MaxIntegerDigits { get; set; }
 
 		public string Format(double value, CultureInfo culture)
 		{
