@@ -130,11 +130,11 @@ namespace TorriTia.Xpath.Expr
 		{
 			Add("true", (a, ec) => { Arity("true", a, 0, 0); return true; });
 			Add("false", (a, ec) => { Arity("false", a, 0, 0); return false; });
-			Add("not", (a, ec) => { Arity("not", a, 1, 1); return !Bool(a[0]); });
+			Add("not", (a, ec) => { Arity("not", a, 1, 1); return XPathFuncExpr.BoolNot(Bool(a[0])); });
 			Add("boolean", (a, ec) => { Arity("boolean", a, 1, 1); return Bool(a[0]); });
 			Add("boolean-from-string", (a, ec) => { string s = Str(a[0]); return s == "true" || s == "1"; });
 			Add("number", (a, ec) => { Arity("number", a, 1, 1); return Num(a[0]); });
-			Add("int", (a, ec) => Math.Truncate(Num(a[0])));
+			Add("int", (a, ec) => XPathFuncExpr.ToInt(Num(a[0])));
 			Add("string", (a, ec) => { Arity("string", a, 1, 1); return Str(a[0]); });
 			Add("round", (a, ec) =>
 			{
@@ -149,7 +149,7 @@ namespace TorriTia.Xpath.Expr
 			Add("pow", (a, ec) => Math.Pow(Num(a[0]), Num(a[1])));
 			Add("concat", (a, ec) => string.Concat(Values(a).Select(Str)));
 			Add("join", (a, ec) => string.Join(Str(a[0]), Values(a.Skip(1).ToArray()).Select(Str)));
-			Add("string-length", (a, ec) => (double)Str(a[0]).Length);
+			Add("string-length", (a, ec) => XPathFuncExpr.StringLength(Str(a[0])));
 			Add("contains", (a, ec) => Str(a[0]).Contains(Str(a[1])));
 			Add("starts-with", (a, ec) => Str(a[0]).StartsWith(Str(a[1]), StringComparison.Ordinal));
 			Add("ends-with", (a, ec) => Str(a[0]).EndsWith(Str(a[1]), StringComparison.Ordinal));
@@ -161,7 +161,7 @@ namespace TorriTia.Xpath.Expr
 				int end = a.Length > 2 ? Math.Max(start, Math.Min(s.Length, (int)Num(a[2]))) : s.Length;
 				return s.Substring(start, end - start);
 			});
-			Add("regex", (a, ec) => Regex.IsMatch(Str(a[0]), Str(a[1])));
+			Add("regex", (a, ec) => XPathFuncExpr.RunRegex(Str(a[0]), Str(a[1])));
 			Add("selected", (a, ec) => { Arity("selected", a, 2, 2); return Choices(a[0]).Contains(Str(a[1]).Trim()); });
 			Add("count-selected", (a, ec) => (double)Choices(a[0]).Length);
 			Add("selected-at", (a, ec) =>
