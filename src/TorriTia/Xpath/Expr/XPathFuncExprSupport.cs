@@ -141,10 +141,5 @@ namespace TorriTia.Xpath.Expr
     public class EvaluationResult
     {
         public object value;
-
-        public EvaluationResult(object value)
-        {
-            this.value = value;
-        }
     }
 }
