@@ -3,7 +3,6 @@ using Synotec.Common.ServiceModel.Screens;
 using LiteDB;
 using Plugin.Connectivity;
 using SQLite;
-using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.ViewModels;
 using Synotec.Mobile.Workers;
 using System;

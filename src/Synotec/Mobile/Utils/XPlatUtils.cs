@@ -1,5 +1,4 @@
 using System.IO;
-using Synotec.Context;
 using Synotec.Mobile.Models;
 
 namespace Synotec.Context.ReStore
