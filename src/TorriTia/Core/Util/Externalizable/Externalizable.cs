@@ -137,7 +137,7 @@ namespace TorriTia.Core.Util.Externalizable
 
 		public static int ReadNumeric(BinaryReader dataIn)
 		{
-			return dataIn.ReadInt32();
+			return ReadInt(dataIn);
 		}
 
 		/// <summary>
@@ -145,7 +145,7 @@ namespace TorriTia.Core.Util.Externalizable
 		/// </summary>
 		public static int ReadNumeric(BinaryReader dataIn, int min, int max)
 		{
-			return dataIn.ReadInt32();
+			return ReadInt(dataIn);
 		}
 
 		public static void WriteNumeric(BinaryWriter dataOut, int i)
