@@ -46,10 +46,10 @@ namespace TorriTia.Xform.Util
       return old;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     /// <summary>
     /// Parses a form definition from the stream, with the data sources as secondary instances.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static FormDef GetFormFromInputStream(Stream stream, Dictionary<string, IDataSource> dataSources, bool runChecks)
     {
       XFormParser parser = parserFactory.GetXFormParser(new StreamReader(stream));
@@ -98,12 +98,10 @@ namespace TorriTia.Xform.Util
 
     /// <summary>
     /// Extension on string; swapInPlaceholder stays false unless a caller passes it.
-    /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    /// <summary>
     /// Absolute paths are shown by their last name ("/data/age" as "age", or "{age}" with
     /// swapInPlaceholder).
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string CleanXPathForDisplay(this string xpathStmt, bool swapInPlaceholder = false)
     {
       if (xpathStmt == null)
@@ -128,21 +126,21 @@ namespace TorriTia.Xform.Util
       return (treeRef == null || treeRef.Size() == 0 ? null : treeRef.GetNameLast()).GetCleanFormEngineException(errMessage, isFormulaError);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     /// <summary>
     /// An error naming the field it arose in, its paths shown by name.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static XPathException GetCleanFormEngineException(this string dataname, string errMessage, bool isFormulaError = true)
     {
       string where = dataname == null ? "" : (isFormulaError ? "Error in the formula of " : "Error in ") + dataname.CleanFieldName() + ": ";
       return new XPathException(where + errMessage.CleanXPathForDisplay());
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     /// <summary>
     /// Puts each field parameter's value into the instance element of its name (all of them,
     /// in repeats too).
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static XElement LoadInstanceWithFieldParams(XElement instanceRoot, List<KeyValue> fieldParams)
     {
       if (instanceRoot == null || fieldParams == null)
@@ -160,11 +158,11 @@ namespace TorriTia.Xform.Util
       return instanceRoot;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     /// <summary>
     /// The main instance's data element of a form document: the first element of the first
     /// instance with no id.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static XElement GetInstanceRoot(XElement root)
     {
       foreach (XElement e in root.Descendants())
