@@ -28,6 +28,15 @@ namespace Tests.Service
         }
 
         [Fact]
+        public void PutOnlyRoute_IsCalledWithTheVerbItsRouteGives()
+        {
+            var reset = ServiceClient.Send<LoginResetTxResponse>(ServiceClient.ReqType.Post, _server.Url + "/mobile/v2/loginreset", new LoginResetTx { Email = "alex@example.com" });
+
+            Assert.True(reset.Success);
+            Assert.Equal("A password reset has been sent to alex@example.com", reset.Message);
+        }
+
+        [Fact]
         public void AccessKey_RoundTrips()
         {
             var device = Guid.NewGuid();

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using ServiceStack.Text;
+using ServiceStack.ServiceHost;
 using ServiceStack.ServiceInterface.ServiceModel;
 using Synotec.Common.ServiceModel.Mobile;
 
@@ -18,7 +20,8 @@ namespace Synotec.Mobile.Workers
         public enum ReqType
         {
             Get,
-            Post
+            Post,
+            Put
         }
 
         public const string UrlUserContent = "/mobile/v2/usercontent";
@@ -59,10 +62,14 @@ namespace Synotec.Mobile.Workers
         }
 
         /// <summary>
-        /// Sends the request DTO as the JSON body (POST/PUT) and reads the answer as T.
+        /// Sends the request DTO as the JSON body (POST/PUT) and reads the answer as T. The verb is
+        /// the one asked for when the DTO's route takes it, else the first its route gives.
         /// </summary>
         public static T Send<T>(ReqType type, string url, object request)
         {
+            var verbs = request?.GetType().GetCustomAttributes(typeof(RouteAttribute), true).Cast<RouteAttribute>().FirstOrDefault()?.Verbs;
+            if (verbs != null && !verbs.ToUpperInvariant().Contains(type.ToString().ToUpperInvariant()))
+                type = (ReqType)Enum.Parse(typeof(ReqType), verbs.Split(',')[0].Trim(), true);
             var body = request == null ? null : Encoding.UTF8.GetBytes(JsonSerializer.SerializeToString(request, request.GetType()));
             var text = Encoding.UTF8.GetString(Send(type, url, body, "application/json"));
             return JsonSerializer.DeserializeFromString<T>(text);
