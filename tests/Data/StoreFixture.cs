@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Context;
 using Synotec.Context.ReStore;
 using Synotec.Mobile;
@@ -22,8 +23,9 @@ namespace Tests.Data
             Directory.CreateDirectory(Folder);
             AppInfo.DataFolder = Folder;
             XPlatUtils.InUserMode = false;
-            XPlatUtils.PersistentValues.CurrentProvider = new Provider { Id = 7, Name = "Test" };
             AppConfig.Initialise();
+            Provider.FromDownload(new ProviderData { Id = 7, Name = "Test" });
+            AppConfig.ReloadProvider();
         }
 
         /// <summary>
@@ -38,6 +40,8 @@ namespace Tests.Data
         public virtual void Dispose()
         {
             Reopen();
+            // The next test starts as the program does, with no provider chosen yet.
+            XPlatUtils.PersistentValues.CurrentProvider = null;
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }

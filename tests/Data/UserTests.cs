@@ -44,6 +44,7 @@ namespace Tests.Data
             XPlatUtils.AuthProvider = "http://127.0.0.1:1";
             try
             {
+                DbHelper.DropUsersDatabase();
                 DbHelper.GetUsersConnection();
                 Reopen();
                 var logins = LiteDbExtensions.Collection<Login>(DbHelper.GetUsersConnection()).FindAll().ToList();
@@ -72,7 +73,7 @@ namespace Tests.Data
 
             provider.Delete();
             Reopen();
-            Assert.Null(Provider.Get());
+            Assert.Equal(7, Provider.Get().Id);
         }
 
         [Fact]

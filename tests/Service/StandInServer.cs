@@ -4,7 +4,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
+using Synotec.Mobile.Models;
 using Synotec.Mobile.Workers;
 using Xunit;
 
@@ -58,24 +60,19 @@ namespace Tests.Service
         }
 
         /// <summary>
-        /// Signs in as the seeded user the way the login answer hands out the access key.
+        /// Signs in as a seeded user the way the program does: a new user on this device sends its
+        /// device id in a LoginTx, takes the answer and becomes the current user; the access key the
+        /// answer hands out goes with each later request.
         /// </summary>
         public string SignIn(string email = "alex@example.com", string password = "field-pass")
         {
-            var answer = ServiceClient.Send<LoginAnswer>(ServiceClient.ReqType.Get, Url + "/mobile/v2/login?Email=" + Uri.EscapeDataString(email)
-                + "&Password=" + Uri.EscapeDataString(password) + "&DeviceId=" + Guid.NewGuid(), null);
+            var user = new AppUser();
+            user.Initialise(password);
+            var answer = ServiceClient.Send<LoginTxResponse>(ServiceClient.ReqType.Put, Url + "/mobile/v2/login",
+                new LoginTx { Email = email, Password = password, DeviceId = user.DeviceIdPlain });
+            user.FromLoginTx(answer);
+            AppConfig.SetUser(user);
             return AppSettings.AuthenticationGUID = answer.User.AccessKey;
-        }
-
-        public class LoginAnswer
-        {
-            public LoginUser User { get; set; }
-        }
-
-        public class LoginUser
-        {
-            public int UserId { get; set; }
-            public string AccessKey { get; set; }
         }
 
         public void Dispose()
