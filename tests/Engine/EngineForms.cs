@@ -7,7 +7,7 @@ namespace Tests.Engine
     internal static class EngineForms
     {
         public const string Survey = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"" xmlns:jr=""http://openrosa.org/javarosa"">
-  <h:head><h:title>Survey</h:title></h:head>
+  <h:head><h:title>Survey</h:title>
   <model>
     <instance>
       <data id=""survey"">
@@ -30,7 +30,7 @@ namespace Tests.Engine
     <bind nodeset=""/data/age_months"" type=""int"" calculate=""/data/age * 12""/>
     <bind nodeset=""/data/child/cname"" type=""string""/>
     <bind nodeset=""/data/meta/instanceID"" type=""string"" jr:preload=""uid""/>
-  </model>
+  </model></h:head>
   <h:body>
     <input ref=""/data/name""><label>Name</label></input>
     <input ref=""/data/age""><label>Age</label></input>

@@ -316,10 +316,10 @@ namespace TorriTia.Xform.Parse
             // Find all binary 'selectone' choice providers
             SelectAnswerFilterUtility.FindQuickSelectChoiceProviders(formDef);
 
-            // The root must have an XForms model child; otherwise Element returns null and
-            // Elements() throws. The name test uses the full expanded name, so any element whose
-            // local name ends in "action" matches, whatever its namespace.
-            foreach (XElement e in formDoc.Root.Element("{http://www.w3.org/2002/xforms}model").Elements())
+            // The XForms model is found under the root or inside h:head. The name test uses the
+            // full expanded name, so any element whose local name ends in "action" matches,
+            // whatever its namespace.
+            foreach (XElement e in formDoc.Root.Descendants("{http://www.w3.org/2002/xforms}model").First().Elements())
             {
                 if (!e.Name.ToString().EndsWith("action"))
                 {
