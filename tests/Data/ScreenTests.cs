@@ -20,14 +20,14 @@ namespace Tests.Data
             var data = new ScreenData
             {
                 Id = Guid.NewGuid(), ScreenKey = key, ScreenType = ScreenType.Listing, Name = "Orders", VersionNo = 3, ProviderId = 7,
-                ConfigJsv = "{\"x\":1}", MediaFileJsv = new List<string> { "logo.png", "FormulaParameters.jsv" }.ToJsv()
+                ConfigJsv = "{Title:Orders}", MediaFileJsv = new List<string> { "logo.png", "FormulaParameters.jsv" }.ToJsv()
             };
             Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
             Reopen();
 
             var screen = Screen.GetLatest<ListingScreen>(key);
             Assert.Equal(3, screen.VersionNo);
-            Assert.Equal("{\"x\":1}", screen.Json);
+            Assert.Equal("Orders", screen.Layout.Title);
             Assert.Single(Screen.GetAll<Screen>(ScreenType.Listing));
             Assert.Empty(Screen.GetAll<Screen>(ScreenType.Form));
             Assert.Equal("logo.png", Path.GetFileName(Assert.Single(Transfer.Get(TransferType.ScreenFile)).FilePath));

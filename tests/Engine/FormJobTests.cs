@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using ODKCollect.Logic;
 using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Workers;
 using Tests.Data;
@@ -21,11 +23,11 @@ namespace Tests.Engine
     [Collection("Store")]
     public class FormJobTests : StoreTest
     {
+        /// <summary>A form screen stored as its download stores it: the service's config is JSV.</summary>
         private static FormScreen MakeScreen()
         {
-            var screen = new FormScreen();
-            Directory.CreateDirectory(Path.GetDirectoryName(screen.ConfigJsvPath));
-            File.WriteAllText(screen.ConfigJsvPath, "{\"Design\":{\"TemplateName\":\"Survey\"}}");
+            var screen = Screen.FromDownload(new ScreenData { Id = Guid.NewGuid(), ScreenType = ScreenType.Form, ConfigJsv = "{Design:{TemplateName:Survey}}" },
+                Transfer.PRIORITY_BG_NORMAL).To<FormScreen>();
             File.WriteAllText(screen.GetFilePath(screen.AppTemplatePath), EngineForms.Survey);
             return screen;
         }

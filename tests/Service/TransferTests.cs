@@ -54,9 +54,9 @@ namespace Tests.Service
 
             var screens = Screen.GetAll<Screen>();
             Assert.Equal(new[] { ListScreenId, FormScreenId }.OrderBy(g => g), screens.Select(s => s.Id).OrderBy(g => g));
-            // The form's XForm came down with its screen.
-            var xform = screens.Single(s => s.Id == FormScreenId).GetFilePath("Inspection.xml");
-            Assert.Contains("<select1 ref=\"/inspection/condition\">", File.ReadAllText(xform));
+            // The form's XForm came down with its screen, and the screen opens it as downloaded.
+            var form = screens.Single(s => s.Id == FormScreenId).To<FormScreen>();
+            Assert.Equal("Site Inspection", new FormLoader().LoadForm(form, null, null, Guid.NewGuid(), null, false).FormDef.Title);
             var provider = DbHelper.GetUsersConnection().Get<Provider>(1);
             Assert.Equal("Field Services", provider.Name);
             Assert.True(File.Exists(provider.LogoPath));

@@ -70,10 +70,19 @@ namespace Synotec.Mobile.Models
         public string DataDirectory => Path.Combine(Config.ScreenRootDir, Id.ToString());
 
         /// <summary>
-        /// The screen's design, as kept in its config file.
+        /// The screen's design as JSON, converted from the JSV its config file keeps.
         /// </summary>
         [Ignore, BsonIgnore]
-        public string Json => File.Exists(ConfigJsvPath) ? File.ReadAllText(ConfigJsvPath) : null;
+        public string Json
+        {
+            get
+            {
+                if (!File.Exists(ConfigJsvPath))
+                    return null;
+                using (ServiceStack.Text.JsConfig.With(new ServiceStack.Text.Config { ConvertObjectTypesIntoStringDictionary = true }))
+                    return File.ReadAllText(ConfigJsvPath).FromJsv<object>().ToJson();
+            }
+        }
 
         [BsonIgnore, Ignore]
         public List<Guid> DataSourceIds
