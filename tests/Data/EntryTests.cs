@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
+using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Xunit;
 
@@ -28,8 +29,12 @@ namespace Tests.Data
             Assert.False(stored.IsNew);
             stored.IsComplete = true;
             stored.Save();
+            var user = new AppUser { Id = 3 };
+            user.Initialise("secret");
+            AppConfig.SetUser(user);
 
             var dto = Assert.Single(FormEntry.GetForForm(form.Id, true)).ToDTO();
+            Assert.Equal((3, user.DeviceIdPlain), (dto.UserId, dto.DeviceId));
             Assert.Equal("<data/>", dto.XmlData);
             Assert.Equal(new[] { "photo.jpg" }, dto.FileNames);
 

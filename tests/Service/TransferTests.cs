@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
@@ -82,6 +83,7 @@ namespace Tests.Service
             var held = File.ReadAllText(Path.Combine(_server.DataFolder, "formentries", entry.Id + ".json"));
             Assert.Contains("<site>S1</site>", held);
             Assert.Contains("photo.jpg", held);
+            Assert.Equal(AppConfig.User.DeviceIdPlain, Guid.Parse((string)JsonNode.Parse(held)["DeviceId"]));
             Assert.Equal(photo, File.ReadAllBytes(Path.Combine(_server.DataFolder, "files", "FormEntryFileUp", entry.Id.ToString(), "photo.jpg")));
             Assert.Empty(FileUploader.GetPendingUploadFiles());
         }

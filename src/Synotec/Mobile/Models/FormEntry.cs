@@ -235,6 +235,8 @@ namespace Synotec.Mobile.Models
                 ProviderId = ProviderId,
                 FormId = FormId,
                 ScreenKey = ScreenKey,
+                DeviceId = AppConfig.User.DeviceIdPlain,
+                UserId = AppConfig.User.Id,
                 Latitude = Latitude,
                 Longitude = Longitude,
                 StartTime = StartTime,
