@@ -68,7 +68,7 @@ namespace Tests.Service
         }
 
         [Fact]
-        public void CompletedEntry_UploadsWithItsFileInParts_AndTheServerHoldsThem()
+        public void CompletedEntry_UploadsWithItsFilesInParts_AndTheServerHoldsThem()
         {
             var entry = new FormEntry { Id = Guid.NewGuid(), ProviderId = 1, FormId = FormScreenId, IsComplete = true };
             entry.Save();
@@ -76,6 +76,7 @@ namespace Tests.Service
             var photo = new byte[150000]; // more than two of the server's parts
             new Random(1).NextBytes(photo);
             File.WriteAllBytes(FormEntry.GetFilePath(entry.Id, "photo.jpg"), photo);
+            File.WriteAllBytes(FormEntry.GetFilePath(entry.Id, "empty.txt"), new byte[0]);
 
             TransferScheduler.EntryUpload(entry);
             RunTransfers();
@@ -85,6 +86,7 @@ namespace Tests.Service
             Assert.Contains("photo.jpg", held);
             Assert.Equal(AppConfig.User.DeviceIdPlain, Guid.Parse((string)JsonNode.Parse(held)["DeviceId"]));
             Assert.Equal(photo, File.ReadAllBytes(Path.Combine(_server.DataFolder, "files", "FormEntryFileUp", entry.Id.ToString(), "photo.jpg")));
+            Assert.Empty(File.ReadAllBytes(Path.Combine(_server.DataFolder, "files", "FormEntryFileUp", entry.Id.ToString(), "empty.txt")));
             Assert.Empty(FileUploader.GetPendingUploadFiles());
         }
 
