@@ -8,6 +8,10 @@ using Synotec.Mobile.Models;
 using Synotec.Mobile.Utils;
 using Xunit;
 
+// The store and server collections share the program's static state (the signed-in user, the
+// data folder), so collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Data
 {
     /// <summary>
@@ -24,6 +28,8 @@ namespace Tests.Data
             AppInfo.DataFolder = Folder;
             XPlatUtils.InUserMode = false;
             AppConfig.Initialise();
+            // As the program starts: nobody signed in.
+            AppConfig.SetUser(null);
             Provider.FromDownload(new ProviderData { Id = 7, Name = "Test" });
             AppConfig.ReloadProvider();
         }
@@ -39,6 +45,9 @@ namespace Tests.Data
 
         public virtual void Dispose()
         {
+            // A transfer run the test started (queueing starts one when signed in) ends before
+            // its store goes.
+            System.Threading.SpinWait.SpinUntil(() => !Synotec.Mobile.Workers.TransferWorker.IsRunning, TimeSpan.FromSeconds(30));
             Reopen();
             // The next test starts as the program does, with no provider chosen yet.
             XPlatUtils.PersistentValues.CurrentProvider = null;

@@ -43,6 +43,15 @@ public class MethodResult
     }
 
     /// <summary>
+    /// MethodResult constructor.
+    /// </summary>
+    /// <param name="success">Did the method succeed.</param>
+    /// <param name="message">Informational message.</param>
+    public MethodResult(bool success, string message) : this(message, !success)
+    {
+    }
+
+    /// <summary>
     /// Informational message.
     /// </summary>
     [DataMember]

@@ -14,21 +14,24 @@ namespace Synotec.Mobile
         private static AppRecorder _recorder;
 
         /// <summary>
-        /// The container, hub, logger and services below are get-only, so callers cannot swap them
-        /// at runtime.
+        /// Set once by App at start (AppnMain → App.OnStartup), then shared by every screen.
         /// </summary>
-        public static TinyIoCContainer IoC { get; } = null;
-        public static ITinyMessengerHub MessengerHub { get; } = null;
-        public static LoggerBase Logger { get; } = null;
+        public static TinyIoCContainer IoC { get; set; }
+        public static ITinyMessengerHub MessengerHub { get; set; }
+        public static LoggerBase Logger { get; set; }
         /// <summary>
         /// Public setter: any caller may replace the shared recorder.
         /// </summary>
-        public static AppRecorder Recorder { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return default(AppRecorder); } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { } }
-        public static DeviceBase DeviceInfo { get; } = null;
-        public static GeoBase Geo { get; } = null;
-        public static UploadServiceBase UploadService { get; } = null;
-        public static DownloadServiceBase DownloadService { get; } = null;
-        public static NavigationBase Navigation { get; } = null;
-        public static StylesBase Styles { get; } = null;
+        public static AppRecorder Recorder { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _recorder; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { _recorder = value; } }
+        public static DeviceBase DeviceInfo { get; set; }
+        public static GeoBase Geo { get; set; }
+        public static UploadServiceBase UploadService { get; set; }
+        public static DownloadServiceBase DownloadService { get; set; }
+        public static NavigationBase Navigation { get; set; }
+        public static StylesBase Styles { get; set; }
+        /// <summary>
+        /// The UI context (ContextWin on the desktop) presenters fall back to.
+        /// </summary>
+        public static IContext Context { get; set; }
     }
 }

@@ -63,6 +63,26 @@ namespace Synotec.Mobile
 			set => _notifyPollFrequency = value;
 		}
 
+		/// <summary>
+		/// From the service's app settings: PIN sign-in, the default realm and the settings' hash.
+		/// </summary>
+		public bool UsePin { get; set; }
+
+		public string DefaultRealm { get; set; }
+
+		public string HashCode { get; set; }
+
+		/// <summary>
+		/// The settings' hash when the stored data was last fetched whole.
+		/// </summary>
+		public string DataHashCode { get; set; }
+
+		/// <summary>
+		/// Base address of the geocoding service (Nominatim's search and reverse requests); the
+		/// stand-in server answers them under /geo.
+		/// </summary>
+		public string GeocodeUrl { get; set; }
+
 		private static string FileName => ThisApp.Info.CodeName + "_settings.txt";
 
 		public static AppSettings GetInstance()

@@ -12,5 +12,13 @@ namespace Synotec.Mobile
         {
             return Path.Combine(XPlatUtils.ReStoreDirectory, "Docs", fileName);
         }
+
+        /// <summary>
+        /// Where the sketch screen writes its drawings before they are handed to their widget.
+        /// </summary>
+        public static string TempSketches
+        {
+            get { return Path.Combine(XPlatUtils.ReStoreDirectory, "Temp", "Sketches"); }
+        }
     }
 }

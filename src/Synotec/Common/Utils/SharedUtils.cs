@@ -28,6 +28,10 @@ namespace Synotec.Common.Utils
         }
 
         public static List<string> PersonalBuiltIns;
+        /// <summary>
+        /// App-wide setting: when set, date pickers offer a plain text box instead of their inline picker.
+        /// </summary>
+        public static bool AppHideInlinePickers;
         private static CultureInfo formatCulture;
         private static Dictionary<string, int> urlParamOrderMatches;
         private static Regex engUsToRegex;

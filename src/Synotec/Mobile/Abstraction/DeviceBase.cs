@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Synotec.Common;
-using Synotec.Mobile.Abstraction.NamedServices;
-using Synotec.Mobile.Services;
 
 namespace Synotec.Mobile.Abstraction {
     /// <summary>
@@ -28,6 +26,12 @@ namespace Synotec.Mobile.Abstraction {
         public bool MouseOnly { get; set; } = true;
 
         /// <summary>
+        /// The device has a scanner of its own (a handheld's trigger); a desktop scans through
+        /// the barcode screen.
+        /// </summary>
+        public virtual bool HasOwnBarcodeScanner { get => false; }
+
+        /// <summary>
         /// Gets the height of the screen.
         /// </summary>
         /// <value>The height of the screen.</value>
@@ -43,7 +47,7 @@ namespace Synotec.Mobile.Abstraction {
         /// Gets a value indicating whether this instance is wide.
         /// </summary>
         /// <value><c>true</c> if this instance is wide; otherwise, <c>false</c>.</value>
-        public bool IsWide { get { return Device.IsWide; } }
+        public bool IsWide { get { return IsTablet || IsLandscape; } }
 
         /// <summary>
         /// Gets a value indicating whether this instance has SD card.
@@ -140,7 +144,7 @@ namespace Synotec.Mobile.Abstraction {
         {
             try
             {
-                BusyService.Busy.UpdateBusyMessage_Safe(message);
+                AppConfig.Navigation?.CurrentPresenter?.UpdateBusy(message);
             }
             catch (Exception e)
             {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using Synotec.Common;
-using Synotec.Mobile.Abstraction.NamedServices;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Services;
 
 namespace Synotec.Mobile.Abstraction {
 
@@ -58,6 +56,62 @@ namespace Synotec.Mobile.Abstraction {
 
         private Timer _warmupTimer;
         private Timer _updateTimer;
+        private int _timeoutSecs;
+
+        /// <summary>
+        /// The text shown while a location is captured.
+        /// </summary>
+        public const string BUSY_LOCATION_TITLE = "Getting location...";
+
+        /// <summary>
+        /// "None" when the device has no GPS.
+        /// </summary>
+        public string AvailableProvider => HasGPS ? "GPS" : "None";
+
+        /// <summary>
+        /// Each tick of the warm-up or update timer: the capture ends once a reading is as accurate
+        /// as asked (or of unknown accuracy), or once the timeout has passed.
+        /// </summary>
+        private void GeoServiceBase_Elapsed(object sender, ElapsedEventArgs e) {
+            if(!IsCapturing) {
+                (sender as Timer)?.Stop();
+                return;
+            }
+            var timedOut = (DateTime.Now - StartTime).TotalSeconds >= _timeoutSecs;
+            if(timedOut || (LastPosition != null && (LastPosition.Accuracy == -1 || LastPosition.Accuracy <= DesiredAccuracy))) {
+                _warmupTimer?.Stop();
+                _updateTimer?.Stop();
+                RaiseLocationCapturedAndStop();
+            }
+        }
+
+        protected void LogException(string message, Exception e) {
+            AppConfig.Logger?.Error(message, e);
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread of the given context (at once when there is none).
+        /// </summary>
+        protected void InvokeOnMainThread(IContext context, Action action) {
+            if(context == null)
+                action();
+            else
+                context.QueueOnUiThread(action);
+        }
+
+        protected void InvokeOnMainThreadAsync(IContext context, Action action) {
+            InvokeOnMainThread(context, action);
+        }
+
+        /// <summary>
+        /// Keeps the last position in the app's stored values under the given key.
+        /// </summary>
+        private void SaveLastPosition(string key) {
+            if(AppConfig.GlobalValues == null || LastPosition == null)
+                return;
+            AppConfig.GlobalValues[key] = ServiceStack.Text.TypeSerializer.SerializeToString(LastPosition);
+            AppConfig.GlobalValues.Save();
+        }
 
         GeoPosition _lastPosition;
 
@@ -135,6 +189,7 @@ namespace Synotec.Mobile.Abstraction {
 
             DesiredAccuracy = accuracyInMetres;
             FastAcquisition = fastAcquisition;
+            _timeoutSecs = timeoutSecs;
 
             // Starts before the timers so readings collect during the warm-up.
             StartListening();
@@ -145,7 +200,7 @@ namespace Synotec.Mobile.Abstraction {
 
             // Heading captures skip the on-screen prompt and start the warm-up timer at once.
             if(IsHeading == false) {
-                var pr = PresenterDispatcher.GetCurrentPresenter();
+                var pr = AppConfig.Navigation?.CurrentPresenter;
                 if(pr == null) {
                     // we're not displaying any screen, so we can't show a prompt for the location.
                     // in this case we'll fallback to the old way of capturing.
@@ -156,11 +211,10 @@ namespace Synotec.Mobile.Abstraction {
                 else {
                     // With a screen showing, warm-up begins only after the location prompt calls
                     // back.
-                    pr.Info(BusyService.BUSY_LOCATION_TITLE, ctrl => {
-                        _warmupTimer = new Timer { Interval = (_warmup * 1000), AutoReset = true };
-                        _warmupTimer.Elapsed += GeoServiceBase_Elapsed;
-                        _warmupTimer.Start();
-                    });
+                    pr.ShowInfoMessage(BUSY_LOCATION_TITLE);
+                    _warmupTimer = new Timer { Interval = (_warmup * 1000), AutoReset = true };
+                    _warmupTimer.Elapsed += GeoServiceBase_Elapsed;
+                    _warmupTimer.Start();
                 }
             }
             else {
@@ -172,11 +226,11 @@ namespace Synotec.Mobile.Abstraction {
 
             _updateTimer = new Timer { Interval = UPDATEWAITSECS * 1000, AutoReset = false };
             _updateTimer.Elapsed += GeoServiceBase_Elapsed;
-            var pr2 = PresenterDispatcher.GetCurrentPresenter();
+            var pr2 = AppConfig.Navigation?.CurrentPresenter;
             // The update timer starts only when no screen is showing; otherwise the busy
             // information display is shown instead.
             if(pr2 != null) {
-                BusyService.Busy.ShowInformation(this.UpdateBusyWithProgress, BusyService.BUSY_LOCATION_TITLE);
+                pr2.SetBusy(this.UpdateBusyWithProgress, BUSY_LOCATION_TITLE);
             }
             else {
                 _updateTimer.Start();
@@ -227,7 +281,7 @@ namespace Synotec.Mobile.Abstraction {
         public void SetLastPosition(GeoPosition p0) {
             LastPosition = p0;
             // Stored under the runtime type name, so a subclass saves under its own name.
-            SessionService.Save(this.GetType().Name, LastPosition);
+            SaveLastPosition(this.GetType().Name);
         }
 
         /// <summary>		
@@ -238,8 +292,9 @@ namespace Synotec.Mobile.Abstraction {
             Console.WriteLine("GeoBase Stopped Listening");
 
             // Busy is stopped only if this capture asked to show progress.
-            if(BusyService.Busy.IsBusy && UpdateBusyWithProgress) {
-                BusyService.Busy.StopBusy();
+            var pr = AppConfig.Navigation?.CurrentPresenter;
+            if(pr != null && pr.IsBusy && UpdateBusyWithProgress) {
+                pr.SetBusy(false, null);
             }
         }
 
@@ -262,7 +317,7 @@ namespace Synotec.Mobile.Abstraction {
 
         public virtual void OnAppExit() {
             // Always saved under the key "GeoBase", whatever the subclass.
-            SessionService.Save(nameof(GeoBase), LastPosition);
+            SaveLastPosition(nameof(GeoBase));
         }
 
         /// <summary>		

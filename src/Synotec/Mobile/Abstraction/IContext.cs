@@ -10,5 +10,19 @@ namespace Synotec.Mobile.Abstraction
         object Context { get; }
 
         void QueueOnUiThread(Action action);
+
+        /// <summary>
+        /// The app's services as presenters reach them through their context; each is the one
+        /// AppConfig holds.
+        /// </summary>
+        NavigationBase Navigation { get; }
+
+        LoggerBase Logger { get; }
+
+        GeoBase Geolocation { get; }
+
+        GeoBase Geocoder { get; }
+
+        DeviceBase Device { get; }
     }
 }

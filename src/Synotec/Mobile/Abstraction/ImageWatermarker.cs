@@ -27,7 +27,7 @@ namespace Synotec.Mobile.Abstraction {
 
         private ScreenDesignFontStyle _style;
         public ScreenDesignFontStyle Style {
-            get { return _style ?? ScreenDesignFontStyle.Default; }
+            get { return _style ?? new ScreenDesignFontStyle(); }
             set { _style = value; }
         }
 

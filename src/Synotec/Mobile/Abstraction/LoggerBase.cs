@@ -1,15 +1,57 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
-using Synotec.Mobile.Services;
-using Synotec.Mobile.Models.Messages;
+using System.Threading.Tasks;
 using Synotec.Common;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Extensions;
+using Synotec.Mobile.Utils;
 
 namespace Synotec.Mobile.Abstraction {
     public abstract class LoggerBase {
 
+        /// <summary>
+        /// Where the session's lines are written (under the app's root when relative); empty
+        /// keeps them in the cache only.
+        /// </summary>
+        protected string LocalStoreFilePath { get; set; }
+
+        /// <summary>
+        /// The write of the cached lines that is running, if any.
+        /// </summary>
+        protected System.Threading.Tasks.Task _writeTask = System.Threading.Tasks.Task.CompletedTask;
+
+        private readonly List<string> _cache = new List<string>();
+
+        /// <summary>
+        /// An information message: written as a debug message.
+        /// </summary>
+        public virtual void Info(string message, [CallerMemberName]string location = "") {
+            Debug(message, location);
+        }
+
         public virtual void Debug(string message, [CallerMemberName]string location = "") {
+            lock(_cache) {
+                _cache.Add(string.Format("{0:u} {1}|{2}", DateTime.Now, location, message));
+            }
+            System.Diagnostics.Debug.WriteLine(location + "|" + message);
+        }
+
+        /// <summary>
+        /// Appends the cached lines to LocalStoreFilePath on a worker task and empties the cache.
+        /// </summary>
+        protected void WriteCache() {
+            string[] lines;
+            lock(_cache) {
+                lines = _cache.ToArray();
+                _cache.Clear();
+            }
+            var path = LocalStoreFilePath;
+            if(string.IsNullOrEmpty(path) || lines.Length == 0)
+                return;
+            if(!Path.IsPathRooted(path) && AppConfig.FileSystem != null)
+                path = Path.Combine(AppConfig.FileSystem.AppRoot, path);
+            _writeTask = System.Threading.Tasks.Task.Run(() => File.AppendAllLines(path, lines));
         }
 
         /// <summary>
@@ -18,49 +60,41 @@ namespace Synotec.Mobile.Abstraction {
         /// </summary>
         public virtual void Error(string message, AppUser userOverride = null, bool alwaysUploadError = false,[CallerMemberName]string location = "")
         {
-            var e = new LogMessage(location + "|" + message);
+            var e = location + "|" + message;
             // use the user override OR current session if its non-null 
             // IMPORTANT :: if you force a user override you must set LocalOnly to TRUE to avoid cross-user scenario entirely
             // for instance, right now this setting is only used on Login, when you have a user and session
             // pushing an error upload.. but it is the LOGIN users session that gets the offline messages upload
-            var usr = userOverride ?? SessionService.CurrentSession?.AppUser;
-            SessionService.OfflineMessageUploader.WriteErrorMessage(e, usr);
+            var usr = userOverride ?? AppConfig.User;
+            Services.Log(LogLevel.Info, e);
 
             if(!alwaysUploadError &&
-                (SessionService.WifiConnected == false ||
-                SessionService.IsOfflineMaybe == true ||
-                usr == null ||
-                usr.IsSingleSignOn)) {
+                (AppConfig.DeviceInfo?.HasInternetConn(AppConfig.Context) != true ||
+                usr == null)) {
                 Debug(message, location: location);
             }
             else {
-                if(SessionService.OfflineMessageUploader.IsUploading == false) {
-                    SessionService.OfflineMessageUploader.Run();
-                }
+                AppConfig.UploadService?.Run();
             }
         }
 
         public virtual void Error(Exception e, AppUser userOverride = null, bool alwaysUploadError = false, [CallerMemberName]string location = "")
         {
-            var ex = new LogMessage(e);
+            var ex = e;
             // use the user override OR current session if its non-null 
             // IMPORTANT :: if you force a user override you must set LocalOnly to TRUE to avoid cross-user scenario entirely
             // for instance, right now this setting is only used on Login, when you have a user and session
             // pushing an error upload.. but it is the LOGIN users session that gets the offline messages upload
-            var usr = userOverride ?? SessionService.CurrentSession?.AppUser;
-            SessionService.OfflineMessageUploader.WriteErrorMessage(ex, usr);
+            var usr = userOverride ?? AppConfig.User;
+            CrashLog.Write(ex);
 
             if(!alwaysUploadError &&
-                (SessionService.WifiConnected == false ||
-                SessionService.IsOfflineMaybe == true ||
-                usr == null ||
-                usr.IsSingleSignOn)) {
+                (AppConfig.DeviceInfo?.HasInternetConn(AppConfig.Context) != true ||
+                usr == null)) {
                 OutputToDebug(location, ex);
             }
             else {
-                if(SessionService.OfflineMessageUploader.IsUploading == false) {
-                    SessionService.OfflineMessageUploader.Run();
-                }
+                AppConfig.UploadService?.Run();
             }
         }
 
@@ -70,23 +104,21 @@ namespace Synotec.Mobile.Abstraction {
         /// <param name="errorLocation">The eError location.</param>
         /// <param name="e">The e.</param>
         public virtual void Error(string errorLocation, Exception e, AppUser userOverride = null, bool alwaysUploadError = false) {
-            var ex = new LogMessage(e);
+            var ex = e;
             // use the user override OR current session if its non-null 
             // IMPORTANT :: if you force a user override you must set LocalOnly to TRUE to avoid cross-user scenario entirely
             // for instance, right now this setting is only used on Login, when you have a user and session
             // pushing an error upload.. but it is the LOGIN users session that gets the offline messages upload
-            var usr = userOverride ?? SessionService.CurrentSession?.AppUser;
-            SessionService.OfflineMessageUploader.WriteErrorMessage(ex, usr);
+            var usr = userOverride ?? AppConfig.User;
+            CrashLog.Write(ex);
 
             if(!alwaysUploadError &&
-                (SessionService.WifiConnected == false ||
-                SessionService.IsOfflineMaybe == true ||
-                usr == null ||
-                usr.IsSingleSignOn)) {
+                (AppConfig.DeviceInfo?.HasInternetConn(AppConfig.Context) != true ||
+                usr == null)) {
                 OutputToDebug(errorLocation, ex);
             }
             else {
-                SessionService.OfflineMessageUploader.Run();
+                AppConfig.UploadService?.Run();
             }
 
         }
@@ -94,18 +126,18 @@ namespace Synotec.Mobile.Abstraction {
         public void OutputToDebug(object errorLocation, Exception e)
         {
 #if DEBUG
-            var export = e.ToExportableError();
+            var export = e;
             
                 
-                Device.DebugMethod(string.Format("--- START(LOCATION) --- [ {0} ] - START(MSGS) --- {1} --- END(MSGS) --- END(LOCATION) ---",
+                System.Diagnostics.Debug.WriteLine(string.Format("--- START(LOCATION) --- [ {0} ] - START(MSGS) --- {1} --- END(MSGS) --- END(LOCATION) ---",
                     errorLocation,
                     export.Message
                     ));
 
             // making this a switchable function
-            if (SessionService.Settings.DevMode)
+            if (System.Diagnostics.Debugger.IsAttached)
             {
-                Device.DebugMethod(string.Format("--- STACK(LOCATION) --- [ {0} ] - START(STACK) --- {1} --- END(STACK) --- Location: {0} ---",
+                System.Diagnostics.Debug.WriteLine(string.Format("--- STACK(LOCATION) --- [ {0} ] - START(STACK) --- {1} --- END(STACK) --- Location: {0} ---",
                     errorLocation,
                     export.StackTrace
                 ));

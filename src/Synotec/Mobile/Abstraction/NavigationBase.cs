@@ -4,16 +4,12 @@ using System.Linq;
 using System.Net;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
-using Synotec.Common.ServiceModel.Services;
-using Synotec.Common.ServiceModel.Tasks;
-using Synotec.Common.ServiceModel.Users;
-using Synotec.Mobile.DataAccess;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.UI;
 using TorriTia.Core.Model.Condition;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Mobile.Views;
+using Synotec.Mobile.Workers;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.IO;
@@ -88,12 +84,12 @@ namespace Synotec.Mobile.Abstraction
         /// Register a view that will be used in our navigation.
         /// Typically called by a consumer of this library.
         /// </summary>
-        public void RegisterView(AppView view, Type viewType)
+        public void RegisterView(AppView view, Type viewType, Type presenterType = null)
         {
             // Removing before adding keeps at most one mapping per AppView, so registering a view
-            // again replaces its type.
+            // again replaces its types.
             ViewMap.RemoveAll(v => v.AppView == view);
-            ViewMap.Add(new ViewMapping { AppView = view, ViewType = viewType });
+            ViewMap.Add(new ViewMapping { AppView = view, ViewType = viewType, PresenterType = presenterType });
         }
 
         /// <summary>
@@ -108,8 +104,8 @@ namespace Synotec.Mobile.Abstraction
         /// <param name="parameters"></param>
         public void Start(object[] parameters)
         {
-            // Starts as an existing user with the login steps enabled.
-            OpenStartScreen(false, true, context, parameters);
+            // Starts with the login steps enabled, as a new user unless one is signed in.
+            OpenStartScreen(AppConfig.User == null, true, context, parameters);
 		}
 
         public void Navigate(AppView toView, object[] parameters, Action<bool> result = null)
@@ -216,7 +212,7 @@ namespace Synotec.Mobile.Abstraction
             if (!string.IsNullOrWhiteSpace(alertMessage))
                 SystemMessages.AddWarning(alertMessage);
 
-            Navigate(AppView.LoginScreen, DefaultParameters);
+            Navigate(AppView.Login, DefaultParameters);
         }
 
         private EvaluationContext ConditionContext
@@ -226,57 +222,63 @@ namespace Synotec.Mobile.Abstraction
 
         /// <summary>
         /// On a form, result gets the continue flag when the entry is presented and null when it is
-        /// cancelled. On a task, it gets the flag when the task completes. The early returns never
-        /// call result.
+        /// cancelled. On a task, a screen or an address handed to the system, it gets the flag once
+        /// the screen is opened. The early returns never call result.
         /// </summary>
         public void NavigateInteractionAsync(ScreenDesignInteraction interaction, string title, Action<string> result)
         {
-            // ensure the interaction has a screen to display
+            // ensure the interaction has a screen, entry, task or address to go to (a dialog may
+            // use the form that is showing)
+            if (interaction.InteractionType != InteractionType.Dialog && string.IsNullOrWhiteSpace(interaction.InteractValue)) return;
 
-            if ((interaction.Type == InteractionMode.View || interaction.Type == InteractionMode.Edit || interaction.Type == InteractionMode.Add) 
-                && interaction.ScreenKey == new Guid()) return;
-
-            // ensure the interaction has a task to do that type with
-            if (interaction.Type == InteractionMode.TaskStart && interaction.TaskKey == new Guid()) return;
-
-            // get our continueflag and screenkey
+            // get our continueflag
             var continueFlag = GetContinueFlag(interaction, title);
 
-            switch (interaction.Type)
+            switch (interaction.InteractionType)
             {
-                case InteractionMode.View:
-                case InteractionMode.Edit:
-                case InteractionMode.Add:
-                case InteractionMode.Dialog:
+                case InteractionType.OpenScreen:
+                case InteractionType.OpenEntry:
+                case InteractionType.Dialog:
                     {
-                        // An empty ScreenKey gets here only for Dialog. In that case
-                        // CurrentPresenter must be an IFormPresenter, and its screen id is used.
-                        var screenKey = interaction.ScreenKey == new Guid() ? ((IFormPresenter)CurrentPresenter).Definition.Screen.Id : interaction.ScreenKey;
-
-                        // get our screen and push it onto our queue
-                        var screen = screenKey == new Guid() ? CurrentPresenter.CurrentPage.Screens[0] : context.Designer.GetScreen(screenKey);
-
-                        // An unknown screen key ends the interaction without calling result.
-                        if (screen == null) return;
-
-                        // setup our entry
-                        var entry = new FormEntry(screen, true);
-                        entry.PopulateHiddenFields();
-
-                        // if doing an edit, populate the entry on this screen
-                        if (interaction.Type == InteractionMode.Edit)
+                        // An entry is opened as it is saved; a screen key opens its screen (a
+                        // form opens a new entry). A dialog without a key of its own uses the
+                        // form of the current presenter.
+                        FormEntry entry = null;
+                        Guid key;
+                        Guid.TryParse(interaction.InteractValue, out key);
+                        if (interaction.InteractionType == InteractionType.OpenEntry)
                         {
-                            entry.Populate(CurrentPresenter.Data);
+                            entry = FormEntry.Get(key);
+                            // An unknown entry ends the interaction without calling result.
+                            if (entry == null) return;
+                            entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
                         }
-                        else if (interaction.Type == InteractionMode.Add)
+                        else
                         {
-                            entry.Populate(CurrentPresenter.Data, false, false);
+                            // get our screen
+                            var screen = key != Guid.Empty ? Screen.GetLatest<Screen>(key) : null;
+                            var formScreen = screen == null ? (CurrentPresenter?.CurrentEntry as FormEntry)?.FormScreen
+                                           : screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
+
+                            // An unknown screen key ends the interaction without calling result.
+                            if (screen == null && formScreen == null) return;
+
+                            // a screen that is not a form is simply shown
+                            if (formScreen == null)
+                            {
+                                Navigate(screen.AppView, new object[] { screen.Id, null });
+                                result(continueFlag);
+                                return;
+                            }
+
+                            // setup our entry
+                            entry = FormEntry.New(formScreen.ProviderId, formScreen);
                         }
 
                         // create our presneter
 
-                        var formPR = new FormPR(new FormPRParams(entry.Definition, interaction.CustomScreenAction == null ? AppView.FormEntry : AppView.Dialog, interaction.CustomScreenAction));
-                        formPR.EntryPresented += (key) =>
+                        var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, interaction.InteractionType == InteractionType.Dialog ? interaction : null));
+                        formPR.EntryPresented += (id) =>
                         {
                             result(continueFlag);
                         };
@@ -288,32 +290,53 @@ namespace Synotec.Mobile.Abstraction
 
                         int screenIndex = -1;
 
-                        // if this is a dialog and we're adding having just 1 screen,
-                        // do a validation so it works like a normal dialog does
-                        if (interaction.Type == InteractionMode.Dialog && interaction.ScreenKey == new Guid() &&
-                            entry.NextTopLevelScreen == -1)
+                        // if this is a dialog, start it at its first page so it works like a
+                        // normal dialog does
+                        if (interaction.InteractionType == InteractionType.Dialog)
                         {
                             screenIndex = 0;
                         }
 
-                        formPR.ResumeEditing(screenIndex, false, true);
+                        formPR.ResumeEditing(screenIndex, false, interaction.InteractionType == InteractionType.Dialog);
                         break;
                     }
-                case InteractionMode.TaskStart:
+                case InteractionType.OpenTask:
                     {
-                        var task = context.Definitions.GetTaskDefinition(interaction.TaskKey);
-                        if (task == null) return;
-
-                        // Unlike OpenTask, no current entry is passed to the task.
-                        var mapping = new TaskMapping(context.TaskFactory, task, null, CurrentPresenter.Data.Copy());
-                        mapping.TaskCompleted += new EventHandler((s, e) =>
-                        {
-                            result(continueFlag);
-                        });
+                        Guid taskId;
+                        if (!Guid.TryParse(interaction.InteractValue, out taskId) || Models.Task.Get(taskId) == null) return;
 
                         // handle our back navigation
-                        Navigate(AppView.TaskRunner, new object[] { mapping });
+                        Navigate(AppView.TaskDetail, new object[] { taskId });
+                        result(continueFlag);
 
+                        break;
+                    }
+                case InteractionType.Dialer:
+                    OpenDialer(interaction.InteractValue);
+                    result(continueFlag);
+                    break;
+                case InteractionType.OpenWeb:
+                case InteractionType.OpenURLInApp:
+                    OpenWeb(interaction.InteractValue);
+                    result(continueFlag);
+                    break;
+                case InteractionType.CreateSMS:
+                    OpenNewSMS(interaction.InteractValue);
+                    result(continueFlag);
+                    break;
+                case InteractionType.CreateEmail:
+                    OpenNewEmail(interaction.InteractValue);
+                    result(continueFlag);
+                    break;
+                case InteractionType.OpenDoc:
+                    OpenDocAsync(interaction.InteractValue, result);
+                    break;
+                case InteractionType.PrintFormEntry:
+                    {
+                        Guid entryId;
+                        if (!Guid.TryParse(interaction.InteractValue, out entryId)) return;
+                        PrintFormEntry(entryId);
+                        result(continueFlag);
                         break;
                     }
             }
@@ -323,7 +346,7 @@ namespace Synotec.Mobile.Abstraction
         private string GetContinueFlag(ScreenDesignInteraction interaction, string title)
         {
             // A null, empty or whitespace ContinueFlag falls back to the title.
-            return (string.IsNullOrWhiteSpace(interaction.ContinueFlag) ? title : interaction.ContinueFlag);
+            return (string.IsNullOrWhiteSpace(interaction.ReloadDatanames) ? title : interaction.ReloadDatanames);
         }
 
         /// <summary>
@@ -348,7 +371,7 @@ namespace Synotec.Mobile.Abstraction
 			// the payload starts at index 24.
 			var ext = markerIndex + ".formdesigner/".Length;
 			var enc = url.Substring(ext);
-			var dec = Utilities.UrlDeEncode(enc);
+			var dec = Uri.UnescapeDataString(enc);
 			// A payload that is not valid base64 makes Convert.FromBase64String throw
 			// FormatException, so ResetToLaunch is not reached.
 			var bytes = Convert.FromBase64String(dec);
@@ -362,16 +385,16 @@ namespace Synotec.Mobile.Abstraction
 			// every existing rule. Five or more segments add no rule.
 			switch (urlBits.Count()) {
 				case 1:  // default                    
-					context.Definitions.LaunchRoutingRules.Insert(0, new LaunchRuleData { MatchTypePipe = urlBits[0], MatchValuePipe = "*", RouteTo = AppView.FormsList });
+					LaunchRoutingRules.Insert(0, new LaunchRuleData { IncomingValue = urlBits[0], InteractValue = "*", InteractTarget = AppView.IconBoard.ToString() });
 					break;
 				case 2:  // base url
-					context.Definitions.LaunchRoutingRules.Insert(0, new LaunchRuleData { MatchTypePipe = urlBits[0], MatchValuePipe = urlBits[1], RouteTo = AppView.LocationList });
+					LaunchRoutingRules.Insert(0, new LaunchRuleData { IncomingValue = urlBits[0], InteractValue = urlBits[1], InteractTarget = AppView.Mapping.ToString() });
 					break;
 				case 3:  // single screen	
-					context.Definitions.LaunchRoutingRules.Insert(0, new LaunchRuleData { MatchTypePipe = urlBits[0], MatchValuePipe = urlBits[1], MatchValue2Pipe = urlBits[2], RouteTo = AppView.CollectionList });
+					LaunchRoutingRules.Insert(0, new LaunchRuleData { IncomingValue = urlBits[0], InteractValue = urlBits[1] + "/" + urlBits[2], InteractTarget = AppView.Listing.ToString() });
 					break;
 				case 4:  // collection screen
-					context.Definitions.LaunchRoutingRules.Insert(0, new LaunchRuleData { MatchTypePipe = urlBits[0], MatchValuePipe = urlBits[1], MatchValue2Pipe = urlBits[2], MatchValue3Pipe = urlBits[3], RouteTo = AppView.Entry });
+					LaunchRoutingRules.Insert(0, new LaunchRuleData { IncomingValue = urlBits[0], InteractValue = urlBits[1] + "/" + urlBits[2] + "/" + urlBits[3], InteractTarget = AppView.Form.ToString() });
 					break;
 				default:
 					break;
@@ -391,37 +414,38 @@ namespace Synotec.Mobile.Abstraction
 	        populateContext(context);
 
 			// are we configured?
-			var projectsInstalled = context.Projects.ProjectsInstalled();
-			// With no projects installed, FirstScreen is shown before any launch value or login is
-			// looked at.
+			var projectsInstalled = Provider.Get() != null;
+			// With no provider installed, the sign-in screen (which sets one up) is shown before
+			// any launch value or login is looked at.
 			if (!projectsInstalled) {
-				Navigate(AppView.FirstScreen, parameters);
+				Navigate(AppView.Login, parameters);
 				return;
 			}			
 
 			// continue where we left off?
-			var launch = context.Conf.MobileAppStore().GetString(MobileAppValues.LaunchAppKey);
-			// A stored launch value is removed, so it applies to one start only. When present,
-			// FormsList opens without initializing the designer.
+			string launch = null;
+			AppConfig.GlobalValues?.TryGetValue(LaunchAppKey, out launch);
+			// A stored launch value is removed, so it applies to one start only. When present, the
+			// start screen opens without the login steps.
 			if (!string.IsNullOrEmpty(launch)) {
-                context.Conf.MobileAppStore().Remove(MobileAppValues.LaunchAppKey);
+                AppConfig.GlobalValues.Remove(LaunchAppKey);
+                AppConfig.GlobalValues.Save();
                 launch = "*";
 
-				if (launch == "*") {
-					Navigate(AppView.FormsList, parameters);
+				if (launch == "*" && AppConfig.User != null) {
+					OpenUserStartScreen(parameters);
 					return;
 				}
 			}			
 
 			// is this a new user?
 			if (isNewUser) {
-				Navigate(AppView.LoginScreen, parameters);
+				Navigate(AppView.Login, parameters);
 				return;
 			}			
 
 			// everything is setup and we have data - display.
-			context.Designer.Initialize();
-			Navigate(AppView.FormsList, parameters);
+			OpenUserStartScreen(parameters);
 		}
 
 
@@ -431,20 +455,22 @@ namespace Synotec.Mobile.Abstraction
         /// </summary>
         public string OpenEntry(Guid entryId)
         {
-            var entry = context.Definitions.GetFormEntry(entryId);
+            var entry = FormEntry.Get(entryId);
             if (entry == null)
             {
                 SystemMessages.AddError(LocalizationKeys.UnableToOpenEntry.GetString());
                 return "Unable to open entry";
             }
 
-            if (!entry.CanEdit)
+            // An entry whose form is no longer here cannot be shown.
+            entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
+            if (entry.FormScreen == null)
             {
                 SystemMessages.AddWarning(LocalizationKeys.CannotView.GetString());
                 return LocalizationKeys.CannotView.GetString();
             }
 
-            var formPR = new FormPR(new FormPRParams(entry.Definition, AppView.FormEntry, null));
+            var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, null));
             formPR.ActiveEntry = entry;
             formPR.ResumeEditing(-1, false, false);
 
@@ -453,21 +479,8 @@ namespace Synotec.Mobile.Abstraction
 
         public string PrintFormEntry(Guid entryId)
         {
-
-            var screen = new WebViewScreen();
-            screen.ActInstructions = LocalizationKeys.CompleteEntryPrintHelp.GetString();
-
-            // The Guid is appended in its default 36-character hyphenated form. The base must not
-            // end in "/", or the path gets a double slash.
-            var url = context.Conf.SyncUrlBase();
-            url += "/entryprint.aspx?i=";
-            url += entryId;
-
-            screen.Url = url;
-
-
-            var pr = new ScreenPR<WebViewScreen>(screen, AppView.WebViewScreen);
-            Navigate(AppView.WebViewScreen, new object[] { pr });
+            // The print screen fills the form's printing template from the entry's answers.
+            Navigate(AppView.FormEntryPrint, new object[] { entryId });
             return null;
         }
 
@@ -477,14 +490,15 @@ namespace Synotec.Mobile.Abstraction
         /// </summary>
         private void RestartEntry(FormEntry entry)
         {
-            var formPR = new FormPR(new FormPRParams(entry.Definition, AppView.FormEntry, null));
+            var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, null));
             formPR.EntryPresented += (key) =>
             {
-                entry.WorkingXml = EntryData.DefaultXml;
-                entry.Screen = null;
-                entry.ScreenData = null;
+                if (File.Exists(entry.InstanceXmlPath))
+                    File.Delete(entry.InstanceXmlPath);
+                entry.StepsJsv = null;
+                entry.ResultJsv = null;
                 formPR.ActiveEntry = entry;
-                context.DataStore.UpdateEntry(entry);
+                entry.Save();
                 formPR.ResumeEditing(-1, false, false);
             };
             formPR.StartEntry();
@@ -503,7 +517,7 @@ namespace Synotec.Mobile.Abstraction
 
         public string OpenTask(Guid taskId)
         {
-            var task = context.Definitions.GetTaskDefinition(taskId);
+            var task = Models.Task.Get(taskId);
             if (task == null)
             {
                 SystemMessages.AddError(LocalizationKeys.UnableToOpenTask.GetString());
@@ -512,86 +526,47 @@ namespace Synotec.Mobile.Abstraction
 
             // handle our back navigation
 
-            var mapping = new TaskMapping(context.TaskFactory, task, this.CurrentPresenter.CurrentEntry, CurrentPresenter.Data.Copy());
-            Navigate(AppView.TaskRunner, new object[] { mapping });
+            Navigate(AppView.TaskDetail, new object[] { taskId });
 
             return null;
         }
 
         public string OpenScreen(Guid screenKey, string keyValue)
         {
-            var formDef = context.Definitions.GetFormDefinitionByScreenKey(screenKey);
-            if (formDef == null)
+            var screen = Screen.GetLatest<Screen>(screenKey);
+            if (screen == null)
             {
                 SystemMessages.AddError(LocalizationKeys.UnableToOpenScreen.GetString());
                 return "Unable to open screen";
             }
 
-            var masterScreen = formDef.GetScreen(DataAccessConstants.ROOT_FORM_SCREEN_NAME);
-            if (masterScreen == null)
+            // A form screen with the id of one of its entries opens that entry; otherwise a form
+            // opens a new entry.
+            if (screen.ScreenType == ScreenType.Form)
             {
-                SystemMessages.AddError(LocalizationKeys.UnableToOpenScreen.GetString());
-                return "Unable to open screen";
+                Guid entryId;
+                if (Guid.TryParse(keyValue, out entryId))
+                {
+                    var related = FormEntry.Get(entryId);
+                    if (related == null || related.ScreenKey != screen.ScreenKey)
+                    {
+                        SystemMessages.AddError(LocalizationKeys.UnableToOpenScreen.GetString());
+                        return "Unable to open screen";
+                    }
+                    OpenRelatedEntry(entryId);
+                    return null;
+                }
+                return OpenForm(screenKey, null);
             }
 
-            // look for the source value
-            var sourceValue = !string.IsNullOrWhiteSpace(keyValue)
-                             ? keyValue
-                             : CurrentPresenter.Data.First(DataAccessConstants.SOURCE_VALUE_KEY).Value.Value;
-
-            // search for our related entries
-            var searchResult = context.DataStore.SearchFormEntries(new [] { masterScreen.Name }, new []
-                                                                       {
-                                                                           new QuestionData {Type = QuestionData.TYPE_TEXTVALUE,
-                                                                               TopScreenKey = masterScreen.ScreenKey,
-                                                                               Position = masterScreen.Position,
-                                                                               Value = sourceValue,
-                                                                           },
-                                                                       }, formDef.FormKey != new Guid()
-                ? new [] { new SortData { TopScreenKey = masterScreen.ScreenKey, Position = masterScreen.Position, QuestionType = QuestionData.TYPE_FIELD_UPDATED_DATETIME, OrderBy = SortOrder.Descending } }
-                : new [] { new SortData { TopScreenKey = masterScreen.ScreenKey, Position = masterScreen.Position, QuestionType = QuestionData.TYPE_DATETIME, OrderBy = SortOrder.Descending, TypeParam = DataAccessConstants.DATETIME_PARAMETER_DOCUMENT_ID } }
-            , 0, 2);
-
-            if (searchResult.Count == 0)
-            {
-                SystemMessages.AddError(LocalizationKeys.UnableToOpenScreen.GetString());
-                return "Unable to open screen";
-            }
-
-            // More than one match counts as a failure, but it is queued as a warning rather than
-            // an error.
-            if (searchResult.Count != 1)
-            {
-                SystemMessages.AddWarning(LocalizationKeys.UnableToOpenScreen.GetString());
-                return "Unable to open screen";
-            }
-
-            if (searchResult[0].FormDefinitionKey != formDef.FormKey)
-            {
-                SystemMessages.AddError(LocalizationKeys.UnableToOpenScreen.GetString());
-                return "Unable to open screen";
-            }
-
-            OpenRelatedEntry(searchResult[0].Key);
+            // Any other screen is shown with the key value it is opened for.
+            Navigate(screen.AppView, new object[] { screen.Id, keyValue });
 
             return null;
         }
 
         private void OpenRelatedEntry(Guid entryId)
         {
-            var actionInteractions = context.Definitions.GetActionInteractions(CurrentPresenter.Data);
-            if (actionInteractions != null && actionInteractions.Count > 0)
-            {
-                foreach (var interaction in actionInteractions)
-                {
-                    this.NavigateInteractionAsync(interaction,
-                                                  context.Definitions.GetFormDefinition(interaction.TaskKey).Name,
-                                                  flag => OnInteractionCompleted(entryId));
-                }
-            }
-
-            // OpenEntry runs right after the interactions are started, without waiting for any of
-            // them to finish.
             OpenEntry(entryId);
         }
 
@@ -602,34 +577,25 @@ namespace Synotec.Mobile.Abstraction
         public string OpenForm(Guid screenKey, List<KeyValue> fieldParams)
         {
             // get our screen and form definitions
-            var screen = context.Designer.GetScreen(screenKey);
+            var screen = Screen.GetLatest<Screen>(screenKey);
             if (screen == null) return GENERIC_ERROR;
-            var definition = context.Definitions.GetFormDefinition(screen.FormId);
+            var definition = screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
             if (definition == null) return GENERIC_ERROR;
 
             // setup our entry
-            var entry = context.DataStore.AddFormEntry(definition, null, true, false, false, false);
-            entry.PopulateHiddenFields();
+            var entry = FormEntry.New(definition.ProviderId, definition);
 
-			if (fieldParams != null) {
-				foreach (var kv in fieldParams) {
-					// look for our question and fill in value if we find some
-					var question = context.Data.QuestionCache.SingleOrDefault(q => q.ParamKey() == kv.Key);
-					if (question != null) {
-						entry.Data.First(question.PositionParam()).Value.Value = kv.Value;
-					}
-				}
-			}
-
-            // create our presenter
-            var insertData = new FormPRParams(definition, AppView.FormEntry, null);
+            // create our presenter; the form fills its fields from the parameters by their
+            // data names
+            var insertData = new FormPRParams(definition, AppView.Form, null);
+            insertData.FieldParams = fieldParams;
 
             var formPR = new FormPR(insertData);
             // Once the entry is completed, the app moves to EntrySaved and hands over this
             // presenter.
             formPR.EntryCompleted += () =>
             {
-                this.Navigate(AppView.EntrySaved, new object[] { formPR });
+                this.Navigate(AppView.SavedEntries, new object[] { entry.Id });
             };
             formPR.ActiveEntry = entry;
             formPR.ResumeEditing(-1, false, false);
@@ -638,26 +604,25 @@ namespace Synotec.Mobile.Abstraction
         }
 
 		public void OpenFileAsync(string filePath, Action<string> result) {
-            // Passes an empty Guid and TransferType.None.
-            OpenFileAsync(filePath, new Guid(), TransferType.None, result);
+            // Passes an empty Guid and the first TransferType.
+            OpenFileAsync(filePath, new Guid(), default(TransferType), result);
         }
 
         public void OpenFileAsync(string filePath, Guid relatedId, TransferType type, Action<string> result)
         {
             // make sure we have a place to save it
-            var ret = context.Conf.DownloadFolder;
-            var outPath = context.Conf.Storage.GetTempStorageFolder(ret);
+            var outPath = Path.Combine(AppConfig.FileSystem.TempFilesRoot ?? Path.GetTempPath(), "Downloads");
+            Directory.CreateDirectory(outPath);
             // For "/files/report.pdf", the request goes to SyncUrlBase plus that path and the file
             // is saved as "report.pdf" in the temp folder.
             var outFile = Path.Combine(outPath, Path.GetFileName(filePath));
-            var http = new MonoClient();
-			var conf = new HttpConf(context);
+            var http = new HttpClient();
 			// The form content is built on the calling thread; only the request runs on the worker
 			// task.
-			var content = new FormUrlEncodedContent(conf.Parameters);
+			var content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("AccessKey", AppSettings.AuthenticationGUID ?? ""), new KeyValuePair<string, string>("Id", relatedId.ToString()) });
 
-            Task.Factory.StartNew(() => {
-                var response = http.PostAsync(context.Conf.SyncUrlBase() + filePath, content);
+            System.Threading.Tasks.Task.Factory.StartNew(() => {
+                var response = http.PostAsync(AppConfig.Settings.ApiServiceUrl + filePath, content);
                 // Waiting on Result blocks the worker task, not the caller. On success, result is
                 // not called and the file is opened instead.
                 if (response.Result.StatusCode == HttpStatusCode.OK)
@@ -670,7 +635,7 @@ namespace Synotec.Mobile.Abstraction
                         fs.Close();
                     }
 
-                    context.Conf.Storage.OpenFile(outFile);
+                    OpenWeb(outFile);
                 }
                 else
                 {
@@ -683,8 +648,8 @@ namespace Synotec.Mobile.Abstraction
         public void OpenDocAsync(string docId, Action<string> result)
         {
 
-            var uri = context.Conf.SyncUrlBase()
-                        + "/doc.aspx?i="
+            var uri = "/mobile/v2/files"
+                        + "/" + TransferType.DocFile + "/"
                         + docId;
 
             OpenFileAsync(uri, result);
@@ -695,34 +660,25 @@ namespace Synotec.Mobile.Abstraction
         #region Demo Stuff...
         private void StartDemo()
         {
-            var task = new Task(RunDemo);
+            var task = new System.Threading.Tasks.Task(RunDemo);
             task.Start();
         }
 
         private void DemoLogin()
         {
-            var loginModel = context.PIM.CurrentLogin;
-            loginModel.Password = "-";
-
             var pass = false;
 
             try
             {
-                var loginservicefunc = context.Factory.GetLoginServiceInterface;
-                var lila = loginservicefunc.Login(loginModel, context.Conf.ApplicationKey);
-
-                if (lila.Success)
+                // The demo signs in on the sign-in screen with the demo user; it is allowed only
+                // where the styles allow it.
+                if (AppConfig.Styles != null && AppConfig.Styles.DemoAllowed)
                 {
                     pass = true;
-                    // FormsList is opened before DemoStart, so DemoStart is the last screen shown.
+                    // The sign-in screen is opened as the demo's start.
                     // The return skips the failure messages.
-                    Navigate(AppView.FormsList, DefaultParameters);
-                    Navigate(AppView.DemoStart, DefaultParameters);
+                    Navigate(AppView.Login, DefaultParameters);
                     return;
-                }
-                else
-                {
-                    SystemMessages.AddError(lila.Error);
                 }
             }
             catch (WebException ex)

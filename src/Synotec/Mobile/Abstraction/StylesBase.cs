@@ -48,7 +48,7 @@ namespace Synotec.Mobile.Abstraction
         /// <summary>
         /// Defaults to AccessBlue unless a subclass overrides it.
         /// </summary>
-        public virtual AppTheme UI_Theme { get { return AppTheme.AccessBlue; } }
+        public virtual AppTheme UI_Theme { get { return AppTheme.Classic; } }
 
         /// <summary>
         /// There are no default font sizes; every concrete subclass must supply all three.

@@ -24,5 +24,13 @@ namespace Synotec.Mobile.Abstraction
         /// our AppView.
         /// </summary>
         public Type ViewType { get; set; }
+
+        /// <summary>
+        /// The display type to create for this AppView.
+        /// </summary>
+        public Type ChooseView()
+        {
+            return ViewType;
+        }
     }
 }

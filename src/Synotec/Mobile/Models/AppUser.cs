@@ -313,6 +313,48 @@ namespace Synotec.Mobile.Models
         /// </summary>
         public bool? ShowScrollbars { get { return _showScrollbars; } set { _showScrollbars = value; } }
 
+        /// <summary>
+        /// The service the user signed in to, until when its access key is valid, and the PIN the
+        /// user signs in with instead of the password (hashed).
+        /// </summary>
+        public string InstanceUrl { get; set; }
+
+        public DateTime ValidTo { get; set; }
+
+        public bool PinLogin { get; set; }
+
+        public string PinHash { get; set; }
+
+        /// <summary>
+        /// The user's group, area of work and job title as the service sends them (groups, meta
+        /// data), whether the password has expired (meta data "PwdExpired"), and the hashes the
+        /// settings screen keeps of the password and email.
+        /// </summary>
+        [SQLite.Ignore, BsonIgnore]
+        public string Group => UserGroups?.FirstOrDefault()?.Val;
+
+        [SQLite.Ignore, BsonIgnore]
+        public string AreaOfWork => MetaData?.FirstOrDefault(k => k.Key == "AreaOfWork")?.Val;
+
+        [SQLite.Ignore, BsonIgnore]
+        public string JobTitle => MetaData?.FirstOrDefault(k => k.Key == "JobTitle")?.Val;
+
+        [SQLite.Ignore, BsonIgnore]
+        public bool PwdExpired => MetaData?.FirstOrDefault(k => k.Key == "PwdExpired")?.Val == "true";
+
+        [SQLite.Ignore, BsonIgnore]
+        public string Email => EmailAddress;
+
+        [SQLite.Ignore, BsonIgnore]
+        public string Username => EmailAddress;
+
+        [SQLite.Ignore, BsonIgnore]
+        public string Name => $"{FirstName} {LastName}".Trim();
+
+        public string PasswordHash { get; set; }
+
+        public string EmailHash { get; set; }
+
         #endregion
 
         #region Public Methods

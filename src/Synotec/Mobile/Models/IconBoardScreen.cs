@@ -32,5 +32,13 @@ namespace Synotec.Mobile.Models
 			}
 		}
 
+		/// <summary>
+		/// How many tiles a row of the board holds, in landscape and in portrait.
+		/// </summary>
+		[BsonIgnore][Ignore]
+		public int MaxIconsLandscape { get; set; } = 5;
+		[BsonIgnore][Ignore]
+		public int MaxIconsPortrait { get; set; } = 3;
+
 	}
 }

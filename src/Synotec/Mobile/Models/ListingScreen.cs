@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.Utils;
@@ -32,6 +33,45 @@ namespace Synotec.Mobile.Models
 				return ctx;
 			}
 		}
+
+		/// <summary>
+		/// The design's control of the given type; null when the design has none.
+		/// </summary>
+		public ListingDesignControl GetControl(ListingDesignControlType type)
+		{
+			return Layout?.Controls?.FirstOrDefault(c => c.Type == type);
+		}
+
+		/// <summary>
+		/// The design of the nav bar: the title bar control.
+		/// </summary>
+		[Ignore][BsonIgnore]
+		public ListingDesignControl NavBarDesign => GetControl(ListingDesignControlType.titleBar);
+
+		/// <summary>
+		/// The search box shows unless the filter bar turns it off.
+		/// </summary>
+		[Ignore][BsonIgnore]
+		public bool SearchVisible {
+			get {
+				var filterBar = GetControl(ListingDesignControlType.filterBar);
+				return filterBar == null || filterBar.ShowSearch != false;
+			}
+		}
+
+		/// <summary>
+		/// The sort of the listing's rows, worked out by the listing when it loads.
+		/// </summary>
+		[Ignore][BsonIgnore]
+		public List<RowSortOrder> DefaultSortField { get; set; }
+
+		/// <summary>
+		/// Extra space around each row, and dividers between the rows.
+		/// </summary>
+		[Ignore][BsonIgnore]
+		public bool ShowExtraSpace { get; set; }
+		[Ignore][BsonIgnore]
+		public bool ShowDividers { get; set; } = true;
 
 		/// <summary>
 		/// Maps data source column names to header positions by exact, case-sensitive equality. A

@@ -6,6 +6,7 @@ using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.ViewModels;
+using Synotec.Mobile.Workers;
 using LiteDB;
 using ServiceStack;
 using Serilog;
@@ -56,6 +57,84 @@ namespace Synotec.Mobile.Models
         [Ignore]
         [BsonIgnore]
         public List<TaskFileData> Files => this.FilesJsv?.FromJsv<List<TaskFileData>>();
+
+        private int _assignedUserId;
+
+        /// <summary>
+        /// The device user holding the task: the one who claimed it here, else (the service lists
+        /// only the user's own tasks and unassigned ones) the signed-in user for a task that
+        /// carries an AppUserId; 0 while nobody holds it.
+        /// </summary>
+        public int AssignedUserId
+        {
+            get { return _assignedUserId != 0 || this.AppUserId == Guid.Empty ? _assignedUserId : AppConfig.User?.Id ?? 0; }
+            set { _assignedUserId = value; }
+        }
+
+        [Ignore]
+        [BsonIgnore]
+        public int OrganisationId => this.ProviderId;
+
+        /// <summary>
+        /// What the task screens show and keep of a task besides its service data: when it was
+        /// claimed, updated and by whom, and whether it has left the user's list.
+        /// </summary>
+        public DateTime? ClaimedOn { get; set; }
+
+        public DateTime UpdatedOn { get; set; }
+
+        public bool Deleted { get; set; }
+
+        public string AssignedUsername { get; set; }
+
+        public string ClaimedByUsername { get; set; }
+
+        public string CreatedByUsername { get; set; }
+
+        [Ignore]
+        [BsonIgnore]
+        public string Description => this.AdditionalInfo;
+
+        [Ignore]
+        [BsonIgnore]
+        public DateTime CreatedOn => this.StartBy;
+
+        private List<TaskActivity> _taskActivities;
+
+        [Ignore]
+        [BsonIgnore]
+        public List<TaskActivity> TaskActivities
+        {
+            get { return _taskActivities ?? this.Activities; }
+            set { _taskActivities = value; }
+        }
+
+        [Ignore]
+        [BsonIgnore]
+        public List<TaskActivity> Activities => TaskActivity.GetActivities(this.Id);
+
+        /// <summary>
+        /// The task's files: those the service holds (ServerUri set) and those picked here, kept in
+        /// the task's data directory until they are sent.
+        /// </summary>
+        [Ignore]
+        [BsonIgnore]
+        public List<TaskUploadFile> UploadFiles
+        {
+            get
+            {
+                var files = (this.Files ?? new List<TaskFileData>()).Select(f => new TaskUploadFile
+                {
+                    Name = f.Name,
+                    LocalPath = this.GetFilePath(f.Name),
+                    ServerUri = ServiceClient.UrlDownload + "?Id=" + this.Id + "&Type=" + TransferType.TaskFile + "&Filename=" + Uri.EscapeDataString(f.Name)
+                }).ToList();
+                if (Directory.Exists(this.DataDirectory))
+                    files.AddRange(Directory.GetFiles(this.DataDirectory).Select(f => Path.GetFileName(f)).Where(n => files.All(f => f.Name != n))
+                        .Select(n => new TaskUploadFile { Name = n, LocalPath = this.GetFilePath(n) }));
+                return files;
+            }
+        }
 
         [BsonIgnore]
         [Ignore]
@@ -123,6 +202,17 @@ namespace Synotec.Mobile.Models
         public override string ToString()
         {
             return this.Name;
+        }
+
+        /// <summary>
+        /// Copies the picked file into the task's data directory and queues it for upload.
+        /// </summary>
+        public void QueueUpload(string pickedPath)
+        {
+            Directory.CreateDirectory(this.DataDirectory);
+            var name = Path.GetFileName(pickedPath);
+            File.Copy(pickedPath, this.GetFilePath(name), true);
+            TransferScheduler.EntryFileUpload(new List<string> { name }, this.Id, this.ProviderId, this.DataDirectory, AppSettings.UploadPriority);
         }
 
         public static Task Get(Guid taskId)
@@ -331,5 +421,16 @@ namespace Synotec.Mobile.Models
                 StartTime = this.StartTime
             };
         }
+    }
+
+    /// <summary>
+    /// A file of a task: its name, where it is kept here and, once the service holds it, where
+    /// it is fetched from.
+    /// </summary>
+    public class TaskUploadFile
+    {
+        public string Name { get; set; }
+        public string LocalPath { get; set; }
+        public string ServerUri { get; set; }
     }
 }

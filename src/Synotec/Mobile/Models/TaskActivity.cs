@@ -35,6 +35,61 @@ namespace Synotec.Mobile.Models
         [SQLite.Ignore]
         public bool IsComplete { get; set; } = true;
 
+        /// <summary>
+        /// The names the task screens use for this activity's id, completion, form and source.
+        /// </summary>
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public int ActivityId => Id;
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public bool Completed
+        {
+            get { return IsComplete; }
+            set { IsComplete = value; }
+        }
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public DateTime CompletedDate
+        {
+            get { return CompleteTime; }
+            set { CompleteTime = value; }
+        }
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public string FormName => Details;
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public Guid SourceGuid => RelatedId;
+
+        /// <summary>
+        /// Notes the user wrote on the activity, and the values its form was opened with.
+        /// </summary>
+        public string Headers { get; set; }
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public string FormValues { get; set; }
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public bool HasFields => ActivityType == TaskActivityType.FillOutForm;
+
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public bool IsRequired => ActivityType == TaskActivityType.FillOutForm;
+
+        /// <summary>
+        /// A form activity of a task done at a place takes the device's position first.
+        /// </summary>
+        [SQLite.Ignore]
+        [BsonIgnore]
+        public bool HasQuestionsWithLocations => HasFields && Task.Get(TaskId) is Task t && (t.CompleteAtLat != 0 || t.CompleteAtLon != 0);
+
         [SQLite.Ignore]
         [BsonIgnore]
         public string Subtitle

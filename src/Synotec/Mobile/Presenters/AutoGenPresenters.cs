@@ -38,14 +38,14 @@ namespace Synotec.Mobile.Presenters
                 var lbNoFormMessage = new VLabel();
                 lbNoFormMessage.Name = "lbNoFormMessage";
                 lbNoFormMessage.Text = "No form found";
-                lbNoFormMessage.IsVisible = false;
+                lbNoFormMessage.Visible = false;
                 this.Children.Add(lbNoFormMessage);
             }
             {
                 var containerLayout8 = new VLayout();
                 containerLayout8.Name = "ContainerLayout_8";
                 containerLayout8.Margin = 10;
-                containerLayout8.Background = "#FFFFFF";
+                containerLayout8.BgColor = "#FFFFFF";
                 this.Children.Add(containerLayout8);
                      {
                         // Header row. The name has weight 4 and the logo 2.5, so they share the
@@ -104,14 +104,14 @@ namespace Synotec.Mobile.Presenters
                 var containerLayout200 = new VLayout();
                 containerLayout200.Name = "ContainerLayout_200";
                 containerLayout200.Margin = 10;
-                containerLayout200.Background = "#E8EDF0";
+                containerLayout200.BgColor = "#E8EDF0";
                 containerLayout200.BorderRadius = 20;
                 this.Children.Add(containerLayout200);
                      {
                         var horizontalLayout214 = new VLayout { Orientation = VLayoutOrientation.Horizontal }; containerLayout200.Children.Add(horizontalLayout214);
                         // Size 54 matches the Width 54 of the form icon in this row.
                         horizontalLayout214.Size = 54;
-                        horizontalLayout214.Background = "#E8EDF0";
+                        horizontalLayout214.BgColor = "#E8EDF0";
                         horizontalLayout214.BorderRadius = 20;
                          {
                             // This is a local, not the ProviderLogo property. It always shows the
@@ -119,7 +119,7 @@ namespace Synotec.Mobile.Presenters
                             var ProviderLogo1 = new VImage();
                             ProviderLogo1.Name = "ProviderLogo1";
                             ProviderLogo1.LocalResource = "Synotec.Mobile.form.png";
-                            ProviderLogo1.Background = "#E8EDF0";
+                            ProviderLogo1.BgColor = "#E8EDF0";
                             ProviderLogo1.Width = 54;
                             ProviderLogo1.FitMode = VFitMode.MaintainAspectRatio;
                             horizontalLayout214.Children.Add(ProviderLogo1);
@@ -133,7 +133,7 @@ namespace Synotec.Mobile.Presenters
                             var containerLayout216 = new VLayout();
                             containerLayout216.Name = "ContainerLayout_216";
                             containerLayout216.Margin = 10;
-                            containerLayout216.Background = "#E8EDF0";
+                            containerLayout216.BgColor = "#E8EDF0";
                             containerLayout216.BorderRadius = 20;
                             containerLayout216_Scroller.Children.Add(containerLayout216);
                                  {
@@ -314,14 +314,14 @@ namespace Synotec.Mobile.Presenters
                 lbNoFormMessage.Name = "lbNoFormMessage";
                 lbNoFormMessage.Margin = 10;
                 lbNoFormMessage.Text = "No form is completed.";
-                lbNoFormMessage.IsVisible = false;
+                lbNoFormMessage.Visible = false;
                 this.Children.Add(lbNoFormMessage);
             }
             {
                 var containerLayout326 = new VLayout();
                 containerLayout326.Name = "ContainerLayout_326";
                 containerLayout326.Margin = 10;
-                containerLayout326.Background = "#FFFFFF";
+                containerLayout326.BgColor = "#FFFFFF";
                 this.Children.Add(containerLayout326);
                      {
                         var horizontalLayut327 = new VLayout { Orientation = VLayoutOrientation.Horizontal }; containerLayout326.Children.Add(horizontalLayut327);
@@ -380,9 +380,9 @@ namespace Synotec.Mobile.Presenters
                                 UploadAndPrintBtn = new VButton();
                                 UploadAndPrintBtn.Name = "UploadAndPrintBtn";
                                 // Starts hidden, while Upload is visible from the start. This
-                                // button appears only once something sets IsVisible to true.
+                                // button appears only once something sets Visible to true.
                                 UploadAndPrintBtn.Text = "Upload and Mint QR";
-                                UploadAndPrintBtn.IsVisible = false;
+                                UploadAndPrintBtn.Visible = false;
                                 verticalLayut316.Children.Add(UploadAndPrintBtn);
                             }
                         }
@@ -401,6 +401,10 @@ namespace Synotec.Mobile.Presenters
     {
         public FormWidgetHostHeaderVView Header { get; set; }
         public VDynamicLayout<FormWidgets.FormVWidget> Widgets { get; set; }
+        /// <summary>
+        /// The form page this host shows; detaching it releases the page's widget presenters.
+        /// </summary>
+        public FormPageItem Presenter { get; set; }
         public override void Detach()
         {
             // The presenter is detached first, while the view is still attached. The ?. skips this
@@ -445,7 +449,7 @@ namespace Synotec.Mobile.Presenters
                     DeleteRepeatBtn = new VButton();
                     DeleteRepeatBtn.Name = "DeleteRepeatBtn";
                     DeleteRepeatBtn.TextPosition = VLabelTextPosition.Left;
-                    DeleteRepeatBtn.Size = 80;
+                    DeleteRepeatBtn.Width = 80;
                     DeleteRepeatBtn.BorderRadius = 16;
                     DeleteRepeatBtn.Margin = 20;
                     horizontalLayout345.Children.Add(DeleteRepeatBtn);
@@ -469,9 +473,8 @@ namespace Synotec.Mobile.Presenters
                 // Fixed heading and description. Only InvalidList holds the entries.
                 Header = new VListItem();
                 Header.Name = "Header";
-                Header.Title = "Validation";
-                Header.Description = "The following items were not completed.";
-                Header.Options = VListItemOptions.Header;
+                Header.TitleLeft.Text = "Validation";
+                Header.SubLeft.Text = "The following items were not completed.";
                 this.Children.Add(Header);
             }
             {

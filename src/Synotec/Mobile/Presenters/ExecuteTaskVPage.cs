@@ -1,22 +1,7 @@
-using Synotec.Services.Client;
-using Synotec.Services.Models;
-using Synotec.Mobile.Core;
-using Synotec.Mobile.Common;
-using Synotec.Mobile.Managers;
-using Synotec.Services.Models.Payloads;
+using System;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.UI;
-using Synotec.Services.Models.Validations;
-using Synotec.Services.Models.Widgets;
-using Synotec.Mobile.Common.Services;
-using Synotec.Services.Models.Payloads.SAPPayloads;
 using System.Windows;
-using Synotec.Services.Common.Extensions;
-using Synotec.Services.Constants;
-using Synotec.Services.Factories;
-using Synotec.Services.Models.Payloads.TaskPayloads;
-using Synotec.Services.Models.Payloads.SAPPayloads.FPM.FIORI;
-using Synotec.Mobile.UI.Validations;
 using System.Web;
 
 namespace Synotec.Mobile.Presenters
@@ -25,7 +10,7 @@ namespace Synotec.Mobile.Presenters
     /// Details page for one task. Row order in Content is the top-to-bottom order on screen, so
     /// moving a control means moving its row, not its property.
     /// </summary>
-    public class TaskDetailsVPage : VPage
+    public partial class TaskDetailsVPage : VPage
     {
         public TaskDetailsHeaderVLayout TaskHeader { get; set; }
         public AccepRejectHeaderVLayout AccepRejectHeader { get; set; }
@@ -43,39 +28,49 @@ namespace Synotec.Mobile.Presenters
         public VLabel NotesLabel { get; set; }
         public VTextBox Notes { get; set; }
 
+        /// <summary>
+        /// Set by the presenter: what the reassign link does when clicked.
+        /// </summary>
+        public Action ReassignTapped { get; set; }
+
+        private void BtnReassign_Clicked()
+        {
+            ReassignTapped?.Invoke();
+        }
+
         public TaskDetailsVPage()
         {
             {
                 TaskHeader = new TaskDetailsHeaderVLayout();
-                // Claim, accept/reject and reassign sections all start hidden through HideUI. Each
-                // appears only once something sets HideUI to false, so any new task state must
-                // show its section explicitly.
-                ClaimHeader = new ClaimHeaderVLayout() { HideUI = true };
-                AccepRejectHeader = new AccepRejectHeaderVLayout() { HideUI = true };
+                // Claim, accept/reject and reassign sections all start hidden. Each appears only
+                // once something makes it visible, so any new task state must show its section
+                // explicitly.
+                ClaimHeader = new ClaimHeaderVLayout() { Visible = false };
+                AccepRejectHeader = new AccepRejectHeaderVLayout() { Visible = false };
                 // Unlike the three header sections, the reassign link is visible from the start.
                 // It is the only control on this page wired to a click handler at construction.
-                ReassignLink = new VButton(BtnReassign_Clicked) { Key = "Details_Reassign", Color = VColor.Petroil, WidthType = VSizeType.WrapHorizontal };
-                ReassignHeader = new ReassignHeaderVLayout() { HideUI = true };
+                ReassignLink = new VButton { Tapped = e => BtnReassign_Clicked(), Name = "Details_Reassign", FontColor = VColor.Petroil, WidthType = VSizeType.WrapHorizontal };
+                ReassignHeader = new ReassignHeaderVLayout() { Visible = false };
 
-                CompleteAt = new VLabel() { Key = "Details_CompleteAt", Color = VColor.Silver, Alignment = HorizontalAlignment.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill };
-                PerformWithin = new VLabel() { Key = "Details_PerformWithin", Color = VColor.Silver, Alignment = HorizontalAlignment.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill };
+                CompleteAt = new VLabel() { Name = "Details_CompleteAt", FontColor = VColor.Silver, HorizontalAlign = VHorizontalAlign.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill };
+                PerformWithin = new VLabel() { Name = "Details_PerformWithin", FontColor = VColor.Silver, HorizontalAlign = VHorizontalAlign.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill };
 
-                Activities = new VDynamicLayout<TaskDetailsVActivity>() { Header = "Details_Operations", VerticalMargin = 10 };
+                Activities = new VDynamicLayout<TaskDetailsVActivity>() { Name = "Details_Operations", VerticalMargin = 10 };
 
-                AdditionalInfo = new VLabel() { Key = "Details_AdditionalInfo", Color = VColor.Silver, Alignment = HorizontalAlignment.Center, FontSize = 14, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill, VerticalMargin = 10 };
+                AdditionalInfo = new VLabel() { Name = "Details_AdditionalInfo", FontColor = VColor.Silver, HorizontalAlign = VHorizontalAlign.Center, FontSize = 14, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill, VerticalMargin = 10 };
 
                 // Notes label and text box both start hidden and are separate controls. Showing
                 // only one leaves either a box with no caption or a caption with no box.
-                NotesLabel = new VLabel() { Key = "Details_Notes", Color = VColor.Petroil, Alignment = HorizontalAlignment.Left, FontSize = 14, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill, VerticalMargin = 10, Hidden = true };
+                NotesLabel = new VLabel() { Name = "Details_Notes", FontColor = VColor.Petroil, HorizontalAlign = VHorizontalAlign.Left, FontSize = 14, FontStyle = VFontStyle.Bold, HeightType= VSizeType.WrapVertical, WidthType= VSizeType.Fill, VerticalMargin = 10, Visible = false };
                 // With an empty placeholder, the box shows no hint text while blank.
-                Notes = new VTextBox() { Placeholder = "", BorderColor = VColor.Petroil, BorderSize = 1, InputType = VTextBoxType.MultiLine, Color = VColor.Pale, Alignment = HorizontalAlignment.Stretch, HeightType = VSizeType.Fill, WidthType = VSizeType.Fill, FontSize=14, Hidden = true };
+                Notes = new VTextBox() { Placeholder = "", Lines = 3, FontColor = VColor.Pale, HorizontalAlign = VHorizontalAlign.Stretch, HeightType = VSizeType.Fill, WidthType = VSizeType.Fill, FontSize=14, Visible = false };
 
                 // Each control gets its own single-column row, eleven rows in all. The grid fills
                 // the width and wraps to its content vertically.
                 Content = new VGridLayout
                 {
-                    Width = VSizeType.Fill,
-                    Height = VSizeType.WrapVertical,
+                    WidthType = VSizeType.Fill,
+                    HeightType = VSizeType.WrapVertical,
 
                     Rows = new VRow[]
                     {
@@ -96,7 +91,7 @@ namespace Synotec.Mobile.Presenters
                         new VRow(new VColumn(NotesLabel)),
                         new VRow(new VColumn(Notes))
                     }
-                }.WithMargin();
+                };
             }
         }        
     }
@@ -114,18 +109,18 @@ namespace Synotec.Mobile.Presenters
         public TaskDetailsHeaderVLayout()
         {
             {
-                Icon = new VImage { HeightWidth = 56, Image = VImages.Details, VerticalMargin = 5 };
-                Name = new VLabel() { Key = "Name", Color = VColor.White, Alignment = HorizontalAlignment.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType = VSizeType.Fill };
-                Description = new VLabel() { Key = "Description", Color = VColor.Silver, Alignment = HorizontalAlignment.Left, FontSize = 12, FontStyle = VFontStyle.Normal, HeightType = VSizeType.Fill };
+                Icon = new VImage { Size = 56, Icon = "Details", VerticalMargin = 5 };
+                Name = new VLabel() { Name = "Name", FontColor = VColor.White, HorizontalAlign = VHorizontalAlign.Left, FontSize = 15, FontStyle = VFontStyle.Bold, HeightType = VSizeType.Fill };
+                Description = new VLabel() { Name = "Description", FontColor = VColor.Silver, HorizontalAlign = VHorizontalAlign.Left, FontSize = 12, FontStyle = VFontStyle.Normal, HeightType = VSizeType.Fill };
 
-                Content = new VGridLayout
+                Children.Add(new VGridLayout
                 {
                     Columns = new VColumn[]
                     {
                         new VColumn(Icon),
                         new VColumn(new VLayout(Name, Description)) { Width = VSizeType.Fill, HorizontalMargin = 15 }
                     }
-                };
+                });
             }
         }
     }
@@ -137,14 +132,14 @@ namespace Synotec.Mobile.Presenters
         public ClaimHeaderVLayout()
         {
             {
-                // Created without a click handler, unlike ReassignLink.
-                Claim = new VButton { Key = "Details_Claim", WidthType = VSizeType.Fill, Alignment = HorizontalAlignment.Center, Color = VColor.Petroil };
+                // Created without a tap handler, unlike ReassignLink.
+                Claim = new VButton { Name = "Details_Claim", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Petroil };
 
-                Content = new VStackLayout
+                Children.Add(new VStackLayout
                 {
                     Margin = new VMargin(5),
                     Children = { Claim }
-                };
+                });
             }
         }
     }
@@ -158,16 +153,16 @@ namespace Synotec.Mobile.Presenters
         public AccepRejectHeaderVLayout()
         {
             {
-                Accept  = new VButton { Key = "Details_Accept", WidthType = VSizeType.Fill, Alignment = HorizontalAlignment.Center, Color = VColor.Petroil };
-                Reject = new VButton { Key = "Details_Reject", WidthType = VSizeType.Fill, Alignment = HorizontalAlignment.Center, Color = VColor.Pomegranate };
+                Accept  = new VButton { Name = "Details_Accept", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Petroil };
+                Reject = new VButton { Name = "Details_Reject", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Pomegranate };
                 // The placeholder here is literal text, not a Key like the buttons carry.
-                RejectReason = new VTextBox { Alignment = HorizontalAlignment.Stretch, WidthType = VSizeType.Fill, Placeholder = "Please specify a reason for your rejection", BorderColor = VColor.Pumpkin, BorderSize = 1, InputType = VTextBoxType.MultiLine, Color = VColor.Pale, HeightType = VSizeType.Fill };
+                RejectReason = new VTextBox { HorizontalAlign = VHorizontalAlign.Stretch, WidthType = VSizeType.Fill, Placeholder = "Please specify a reason for your rejection", Lines = 3, FontColor = VColor.Pale, HeightType = VSizeType.Fill };
                 
-                Content = new VStackLayout
+                Children.Add(new VStackLayout
                 {
                     Margin = new VMargin(5),
                     Children = { Accept, Reject, RejectReason }
-                };
+                });
             }
         }
     }
@@ -185,16 +180,16 @@ namespace Synotec.Mobile.Presenters
         public ReassignHeaderVLayout()
         {
             {
-                ReassignLabel = new VLabel() { Key = "Details_ReassignMsg", Color = VColor.White, Alignment = HorizontalAlignment.Left, FontSize = 13, FontStyle = VFontStyle.Bold };
-                ReassignUsers = new VPicker { Width = VSizeType.Fill, Alignment = HorizontalAlignment.Left, Color = VColor.Pale, BackgroundColor = VColor.Asbestos };
-                ReassignCancel = new VButton { Key = "Details_ReassignCancel", WidthType = VSizeType.Fill, Alignment = HorizontalAlignment.Center, Color = VColor.Pomegranate };
-                ReassignApply = new VButton { Key = "Details_ReassignApply", WidthType = VSizeType.Fill, Alignment = HorizontalAlignment.Center, Color = VColor.Petroil };
+                ReassignLabel = new VLabel() { Name = "Details_ReassignMsg", FontColor = VColor.White, HorizontalAlign = VHorizontalAlign.Left, FontSize = 13, FontStyle = VFontStyle.Bold };
+                ReassignUsers = new VPicker { WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Left, FontColor = VColor.Pale, BgColor = VColor.Asbestos };
+                ReassignCancel = new VButton { Name = "Details_ReassignCancel", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Pomegranate };
+                ReassignApply = new VButton { Name = "Details_ReassignApply", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Petroil };
 
-                Content = new VStackLayout
+                Children.Add(new VStackLayout
                 {
                     Margin = new VMargin(5),
                     Children = { ReassignLabel, ReassignUsers, ReassignCancel, ReassignApply }
-                };
+                });
             }
         }
     }
@@ -213,23 +208,22 @@ namespace Synotec.Mobile.Presenters
         public TaskDetailsVActivity()
         {
             {
-                Details = new VLabel { HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill, FontSize = 12, Color = VColor.White, FontStyle = VFontStyle.Bold };
-                Subtitle = new VLabel { HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill, FontSize = 11, Color = VColor.Iceberg };
+                Details = new VLabel { HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill, FontSize = 12, FontColor = VColor.White, FontStyle = VFontStyle.Bold };
+                Subtitle = new VLabel { HeightType = VSizeType.WrapVertical, WidthType = VSizeType.Fill, FontSize = 11, FontColor = VColor.Iceberg };
 
-                Icon = new VImage { HeightWidth = 36, Image = VImages.Details, VerticalMargin = 5 };
+                Icon = new VImage { Size = 36, Icon = "Details", VerticalMargin = 5 };
                 // Fixed width keeps the checkbox at 36 units instead of stretching with the Fill
-                // column it sits in. Checked and Unchecked give the image for each state.
+                // column it sits in.
                 Checkbox = new VCheckBox
                 {
-                    Alignment = HorizontalAlignment.Center,
+                    HorizontalAlign = VHorizontalAlign.Center,
                     WidthType = VSizeType.Fixed,
-                    HeightWidth = 36,
-                    VerticalMargin = 5,
-                    Checked = VImages.Checked,
-                    Unchecked = VImages.Check
+                    Width = 36,
+                    Height = 36,
+                    VerticalMargin = 5
                 };
 
-                Content = new VGridLayout
+                Children.Add(new VGridLayout
                 {
                     WidthType = VSizeType.Fill,
                     Columns = new VColumn[]
@@ -237,7 +231,7 @@ namespace Synotec.Mobile.Presenters
                         new VColumn(Icon),
                         new VColumn(new VLayout(Details, Subtitle, Checkbox)) { WidthType = VSizeType.Fill }
                     }
-                };
+                });
             }
         }
     }

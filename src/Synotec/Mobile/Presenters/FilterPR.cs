@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.UI;
-using Synotec.Mobile.Helpers;
 using Synotec.Common;
 using Synotec.Resources;
 
 namespace Synotec.Mobile.Presenters
 {
     /// <summary>
-    /// Presenter for the filter page. Each row of Page.FilterStack is a VLayout whose child 0 is
-    /// the VFilterLine and child 2 is the value control. FilterLines[i] belongs to FilterStack row
-    /// i, so both lists must stay the same length and in the same order.
+    /// Presenter for the filter page. Each row of Page.FilterLines is a VFilterLine (header
+    /// picker, type picker, value picker or value box, remove button). FilterLines[i] belongs to
+    /// Page.FilterLines row i, so both lists must stay the same length and in the same order.
     /// </summary>
     public class FilterPR : PagePresenterBase<DataSource, FilterVPage>
     {
@@ -21,25 +20,159 @@ namespace Synotec.Mobile.Presenters
         #region Constructors.
         public FilterPR() { } 
         #endregion
+
+        /// <summary>
+        /// Raised each time a line is added to the page's filter lines; the page shows the newest.
+        /// </summary>
+        public event Action<VDynamicLayout<VFilterLine>> OnFilterLayoutChanged;
+
+        /// <summary>
+        /// Apply needs a data source; clear needs a line to clear.
+        /// </summary>
+        public bool CanApplyFilter => TheDS != null && TheDS.Headers != null;
+
+        public bool CanClearFilter => FilterLines != null && FilterLines.Count > 0;
+
+        /// <summary>
+        /// The data source filtered (the model).
+        /// </summary>
+        public DataSource TheDS => Model;
+
+        /// <summary>
+        /// The filter lines being edited, one per page row.
+        /// </summary>
+        public List<RowFormula> Lines => FilterLines;
         
         #region Method overrides.
+        /// <summary>
+        /// Parameters: the data source to filter and the listing's current lines (copied, so the
+        /// listing keeps its own until the filter is applied); without lines, those kept with the
+        /// data source.
+        /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
+            parameters = parameters ?? new object[0];
+            Model = parameters.OfType<DataSource>().FirstOrDefault() ?? new DataSource();
+            _dataSourceId = Model.Id;
+            AllHeaders = Model.Headers ?? new List<HeaderConfig>();
+            var lines = parameters.OfType<List<RowFormula>>().FirstOrDefault() ?? (Model.Headers == null ? new List<RowFormula>() : Model.ReadFilters());
+            FilterLines = lines.Select(Copy).ToList();
+            _filters = new Dictionary<string, string>();
+            _selectedOptions = new Dictionary<Guid, DataSource>();
+            Page = new FilterVPage();
+            Title = "Filter " + Model.Name;
         }
 
         protected override void InitialisePage()
         {
+            Page.AddBtn.Text = "Add";
+            Page.ApplyBtn.Text = "Apply";
+            Page.ClearBtn.Text = "Clear";
+            Page.AddBtn.Tapped = v => AddFilterLine();
+            Page.ApplyBtn.Tapped = v => ApplyFilter();
+            Page.ClearBtn.Tapped = v => ClearFilter();
+            DrawFilterLines();
         }
         #endregion
 
+        /// <summary>
+        /// Builds one page row per filter line.
+        /// </summary>
+        public void DrawFilterLines()
+        {
+            Page.FilterLines.Clear();
+            for (int i = 0; i < FilterLines.Count; i++)
+                AddPageLine(i);
+        }
+
+        private void AddPageLine(int idx)
+        {
+            var line = new VFilterLine
+            {
+                HeaderPckr = new VPicker(),
+                TypePckr = new VPicker(),
+                ValuePckr = new VMultiPicker(),
+                ValueBox = new VTextBox(),
+                RemoveBtn = new VButton(),
+                Index = idx
+            };
+            line.HeaderPckr.Parent = line;
+            line.TypePckr.Parent = line;
+            line.ValuePckr.Parent = line;
+            line.ValueBox.Parent = line;
+            line.HeaderPckr.Items = GetHeaderItems(idx);
+            line.HeaderPckr.SelectedIndex = GetHeaderSelectedIndex(idx);
+            line.HeaderPckr.SelectionChanged = HeaderChanged;
+            line.TypePckr.SelectionChanged = TypeChanged;
+            line.ValuePckr.SelectionChanged = ValuePickerChanged;
+            line.ValueBox.TextChanged = ValueBoxChanged;
+            line.RemoveBtn.Text = "X";
+            line.RemoveBtn.Tapped = v => RemoveFilterLine(Page.FilterLines.IndexOf(line));
+            Page.FilterLines.Add(line);
+            DrawFilterLineItemTexts(idx);
+            OnFilterLayoutChanged?.Invoke(Page.FilterLines);
+        }
+
+        /// <summary>
+        /// A new line on the first filterable column.
+        /// </summary>
+        public void AddFilterLine()
+        {
+            var first = FilterableHeaders().FirstOrDefault();
+            if (first == null) return;
+            FilterLines.Add(new RowFormula { Header = AllHeaders.IndexOf(first), HeaderName = first.Name, HeaderType = first.DataType, FilterType = SupportedTypes(first)[0], DataValue = "", InUse = true });
+            AddPageLine(FilterLines.Count - 1);
+        }
+
+        public void RemoveFilterLine(int idx)
+        {
+            if (idx < 0 || idx >= FilterLines.Count) return;
+            FilterLines.RemoveAt(idx);
+            DrawFilterLines();
+        }
+
+        /// <summary>
+        /// Publishes the lines that carry a value as the data source's filter state (on), then
+        /// leaves the screen; the listing applies it.
+        /// </summary>
+        public void ApplyFilter()
+        {
+            foreach (var f in FilterLines)
+                f.InUse = !string.IsNullOrEmpty(f.DataValue) || (f.DataValues != null && f.DataValues.Count > 0);
+            Publish(new FilterState { DataSourceId = _dataSourceId, Filters = FilterLines.ToList(), On = true });
+            ExitPage();
+        }
+
+        /// <summary>
+        /// Drops every line and publishes the filter as off.
+        /// </summary>
+        public void ClearFilter()
+        {
+            FilterLines.Clear();
+            DrawFilterLines();
+            Publish(new FilterState { DataSourceId = _dataSourceId, Filters = new List<RowFormula>(), On = false });
+        }
+
+        private static void Publish(FilterState state)
+        {
+            AppConfig.MessengerHub?.Publish(state);
+        }
+
         #region Handle visual interactions - VPicker events
         /// <summary>
-        /// Returns the VFilterLine of row a. Each step uses an "as" cast, so a row laid out
-        /// differently gives null rather than a cast exception.
+        /// Returns the VFilterLine of row a, or null past the last row.
         /// </summary>
         private VFilterLine FilterLine(int a)
         {
-            return ((((Page.FilterStack.Children[a]) as VLayout).Children[0]) as VFilterLine);
+            return a >= 0 && a < Page.FilterLines.Count ? Page.FilterLines[a] : null;
+        }
+
+        /// <summary>
+        /// The row of the line holding the picker or box.
+        /// </summary>
+        private int IndexOfLine(VElement control)
+        {
+            return Page.FilterLines.Children.FindIndex(l => l == control.Parent || l.HeaderPckr == control || l.TypePckr == control || l.ValuePckr == control || l.ValueBox == control);
         }
 
         /// <summary>
@@ -68,48 +201,39 @@ namespace Synotec.Mobile.Presenters
             if (h == null)
                 return -1;
 
-            var hIdx = TheDS.Headers.IndexOf(h);
+            var hIdx = FilterableHeaders().IndexOf(h);
             return hIdx;
         }
 
         /// <summary>
-        /// The row index is the position of the picker's grandparent, the row VLayout, in the
-        /// stack.
+        /// The row index is the position of the picker's line in the page's lines.
         /// </summary>
         public void HeaderChanged(VPicker vpckr)
         {
-            var idx = Page.FilterStack.IndexOf(vpckr.Parent.Parent);
-            var h = TheDS.Headers[vpckr.SelectedItems[0]];
-            // h0 is resolved before IDSH is overwritten, so it holds the header the line had
+            var idx = IndexOfLine(vpckr);
+            if (idx < 0 || vpckr.SelectedIndex < 0) return;
+            var h = FilterableHeaders()[vpckr.SelectedIndex];
+            // h0 is resolved before the header is overwritten, so it holds the header the line had
             // before this change.
             var h0 = this.GetDSHeaderForFilter(idx);
 
-            // PreviousIDSH changes only when a header was already set, so the first choice leaves
-            // it as it was.
-            if (FilterLines[idx].IDSH != null)
-                FilterLines[idx].PreviousIDSH = FilterLines[idx].IDSH;
-            FilterLines[idx].IDSH = h;
+            // PrevDataValue keeps the previous value only when a header was already set, so the
+            // first choice leaves it as it was.
+            if (h0 != null)
+                FilterLines[idx].PrevDataValue = FilterLines[idx].DataValue;
+            FilterLines[idx].Header = AllHeaders.IndexOf(h);
+            FilterLines[idx].HeaderName = h.Name;
+            FilterLines[idx].HeaderType = h.DataType;
             
             // Reselecting the same header keeps the operator and values. A new header resets the
-            // operator to the first entry of its comma-separated SupportedTypes and clears both
-            // values.
+            // operator to the first of its supported types and clears the values.
             if (h0 != h)
             {
-                FilterLines[idx].Operator = Common.Array.ParseString<ItemDataFilterType>(h.SupportedTypes.Split(',')[0])[0];
-                FilterLines[idx].Value = "";
-                FilterLines[idx].Value2 = "";
-
-                // Visibility, resize and text updates are grouped between BeginUpdate and
-                // EndUpdate.
-                Page.FilterStack.BeginUpdate();
-
-                (Page.FilterStack.Children[idx] as VLayout).Children[2].IsVisible = FilterNeedsValue(idx);
-                (Page.FilterStack.Children[idx] as VLayout).Children[2].Resize();
-                (Page.FilterStack.Children[idx] as VLayout).ChildrenNeedResizing = true;
+                FilterLines[idx].FilterType = SupportedTypes(h)[0];
+                FilterLines[idx].DataValue = "";
+                FilterLines[idx].DataValues = null;
 
                 DrawFilterLineItemTexts(idx);
-
-                Page.FilterStack.EndUpdate();
             }
             // Focus advances even when the header did not change.
             FBAfter(idx);
@@ -117,19 +241,27 @@ namespace Synotec.Mobile.Presenters
 
         public List<VPickerItem> GetHeaderItems(int idx)
         {
-            // Position is the header's index in TheDS.Headers, the same index
+            // Index is the header's position among the filterable headers, the same index
             // GetHeaderSelectedIndex returns.
-            return this.TheDS.Headers.Where(h => h.HINDEX == -1 || (TheDS.Headers.FirstOrDefault(th => th.HINDEX == h.HINDEX) == null)).Select(h2 => new VPickerItem() { ID = h2.ID.ToString(), Position = this.TheDS.Headers.IndexOf(h2), Value = h2.HTITL }).ToList();
+            var headers = FilterableHeaders();
+            return headers.Select(h2 => new VPickerItem() { ID = AllHeaders.IndexOf(h2).ToString(), Index = headers.IndexOf(h2), Text = h2.Name }).ToList();
+        }
+
+        /// <summary>
+        /// The columns a filter can use: those not set to DisableFilter.
+        /// </summary>
+        private List<HeaderConfig> FilterableHeaders()
+        {
+            return AllHeaders.Where(h => !h.DisableFilter).ToList();
         }
 
         // Type picker.
         public int GetTypeSelectedIndex(int idx)
         {
             var h = GetDSHeaderForFilter(idx);
-            if (idx > -1 && h != null && (FilterLines[idx].Value != "" || FilterLines[idx].Value2 != ""))
+            if (idx > -1 && h != null)
             {
-                List<ItemDataFilterType> types = h.SupportedTypes.Split(',').Select(s => Enum.Parse(typeof(ItemDataFilterType), s)).Cast<ItemDataFilterType>().ToList();
-                var ti = types.IndexOf(FilterLines[idx].Operator);
+                var ti = SupportedTypes(h).IndexOf(FilterLines[idx].FilterType);
                 return ti;
             }
 
@@ -137,63 +269,81 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// The selected index is taken into the comma-split SupportedTypes. Any operator change,
-        /// even to the same operator, clears Value and Value2.
+        /// The operators a column's type supports (RowFilterType codes): numbers and dates
+        /// compare, text also matches parts and patterns.
+        /// </summary>
+        public static List<string> SupportedTypes(HeaderConfig h)
+        {
+            switch (h.DataType)
+            {
+                case ItemDataType.Number:
+                case ItemDataType.Duration:
+                case ItemDataType.DateTime:
+                    return new List<string> { RowFilterType.EQUALS, RowFilterType.NOT_EQUALS, RowFilterType.LESS_THAN, RowFilterType.LESS_THEN_EQUAL, RowFilterType.GREATER_THAN, RowFilterType.GREATER_THAN_EQUAL, RowFilterType.IN, RowFilterType.NOT_IN };
+                default:
+                    return new List<string> { RowFilterType.EQUALS, RowFilterType.NOT_EQUALS, RowFilterType.CONTAINS, RowFilterType.NOT_CONTAINS, RowFilterType.STARTS_WITH, RowFilterType.IN, RowFilterType.NOT_IN, RowFilterType.REGEX };
+            }
+        }
+
+        /// <summary>
+        /// The selected index is taken into the header's supported types. Any operator change,
+        /// even to the same operator, clears the values.
         /// </summary>
         public void TypeChanged(VPicker vpckr)
         {
-            var idx = Page.FilterStack.IndexOf(vpckr.Parent.Parent);
+            var idx = IndexOfLine(vpckr);
             var h = GetDSHeaderForFilter(idx);
-            var opType = (ItemDataFilterType)Enum.Parse(typeof(ItemDataFilterType), h.SupportedTypes.Split(',')[vpckr.SelectedItems[0]]);
-            FilterLines[idx].Operator = opType;
-            FilterLines[idx].Value = "";
-            FilterLines[idx].Value2 = "";
-
-            Page.FilterStack.BeginUpdate();
-
-            (Page.FilterStack.Children[idx] as VLayout).Children[2].IsVisible = FilterNeedsValue(idx);
-            (Page.FilterStack.Children[idx] as VLayout).Children[2].Resize();
-            (Page.FilterStack.Children[idx] as VLayout).ChildrenNeedResizing = true;
+            if (h == null || vpckr.SelectedIndex < 0) return;
+            var opType = SupportedTypes(h)[vpckr.SelectedIndex];
+            FilterLines[idx].FilterType = opType;
+            FilterLines[idx].DataValue = "";
+            FilterLines[idx].DataValues = null;
 
             DrawFilterLineItemTexts(idx);
 
-            Page.FilterStack.EndUpdate();
             FBAfter(idx);
         }
 
         /// <summary>
-        /// Lists each operator whose name occurs in SupportedTypes, in enum declaration order. ID
-        /// is the operator's integer value.
+        /// Lists each operator of the header in order, its text the operator's display name. ID is
+        /// the operator's code.
         /// </summary>
         public List<VPickerItem> GetTypeItems(int idx)
         {
             List<VPickerItem> vpis = new List<VPickerItem>();
             var h = GetDSHeaderForFilter(idx);
+            if (h == null) return vpis;
 
-            Enum.GetValues(typeof(ItemDataFilterType))
-                .OfType<ItemDataFilterType>()
-                .Where(type => h.SupportedTypes.Contains(type.ToString())).ToList()
-                .ForEach(v => vpis.Add(new VPickerItem() { ID = ((int)v).ToString(), Value = v.ToString() }));
+            SupportedTypes(h).ForEach(v => vpis.Add(new VPickerItem() { ID = v, Index = vpis.Count, Text = RowFilterType.DisplayNames[v] }));
 
             return vpis;
         }
 
         // Value picker.
+        /// <summary>
+        /// Values are chosen from a list for equality and in/not in; other operators take typed
+        /// text.
+        /// </summary>
         public bool ValuePickerVisible(int idx)
         {
             var h = GetDSHeaderForFilter(idx);
             if (idx == -1 || h == null)
                 return false;
 
-            if (FilterLines[idx].Operator == ItemDataFilterType.Between)
-                return true;
-
-            return !(h == null || h.TypeEnum == ItemDataType.Boolean || h.TypeEnum == ItemDataType.Date || FilterLines[idx].Operator == ItemDataFilterType.IsNull || FilterLines[idx].Operator == ItemDataFilterType.NotNull);
+            var op = FilterLines[idx].FilterType;
+            return op == RowFilterType.EQUALS || op == RowFilterType.NOT_EQUALS || op == RowFilterType.IN || op == RowFilterType.NOT_IN;
         }
 
         /// <summary>
-        /// With no header, the value type defaults to String. A LinkFromView column takes integer
-        /// values when the operator is Between, or when it links to a data source by ID.
+        /// Every operator compares against a value.
+        /// </summary>
+        public bool FilterNeedsValue(int idx)
+        {
+            return GetDSHeaderForFilter(idx) != null;
+        }
+
+        /// <summary>
+        /// With no header, the value type defaults to String.
         /// </summary>
         public ItemDataType GetValueType(int idx)
         {
@@ -201,21 +351,11 @@ namespace Synotec.Mobile.Presenters
             if (idx == -1 || h == null)
                 return ItemDataType.String;
 
-            if (h.Type == ItemDataType.LinkFromView)
-            {
-                if (FilterLines[idx].Operator == ItemDataFilterType.Between)
-                    return ItemDataType.Integer;
-
-                if (h.TypeEnum == ItemDataType.LinkFromView && (h as HeaderView).PreValue == PreValue.DataSource && (h as HeaderView).DataSourceUseId == true)
-                    return ItemDataType.Integer;
-            }
-
-            return h.TypeEnum;
+            return h.DataType;
         }
 
         /// <summary>
-        /// Boolean and Date values are returned as stored, which is the picker ID, for example
-        /// "true" or "Date.Today".
+        /// The value shown: several values (in/not in) joined with ", ".
         /// </summary>
         public string GetValueSelectedText(int idx)
         {
@@ -229,38 +369,28 @@ namespace Synotec.Mobile.Presenters
             if (h == null)
                 return "";
 
-            if (h.TypeEnum == ItemDataType.Boolean)
-                return FilterLines[idx].Value;
-            else if (h.TypeEnum == ItemDataType.Date)
-                return FilterLines[idx].Value;
+            var f = FilterLines[idx];
+            if (f.DataValues != null && f.DataValues.Count > 0)
+                return string.Join(", ", f.DataValues);
 
-            // For ID-keyed links, Value holds a row ID. The text shown comes from the parent data
-            // source's primary display column, and Value must match an existing row ID.
-            if (h.Type == ItemDataType.LinkFromView && (h as HeaderView).PreValue == PreValue.DataSource && (h as HeaderView).DataSourceUseId == true)
-            {
-                var ds = ApplicationModel.AllDataSources.Where(d => d.ID == Common.RAZ.ParseString<Guid>(EVControl<VPicker>(Page.FilterStack, idx).SelectedItems[0])).FirstOrDefault();
-                if (ds == null)
-                    return "";
-
-                var pHdrDS = ApplicationModel.AllDataSources.Where(d => d.IsParentDataSource == true && (d.ID == h.Value || d.DataSourceID == h.Value)).First();
-                var opts = ds.Data.Select(r => new VPickerItem() { Value = r.Values[pHdrDS.Headers.IndexOf(pHdrDS.Headers.Where(h2 => h2.HTITL == pHdrDS.PrimaryDisplayHeader).First())], ID = r.ID.ToString() });
-                return opts.Where(o => o.ID == FilterLines[idx].Value).First().Value;
-            }
-
-            return FilterLines[idx].Value;
+            return f.DataValue ?? "";
         }
 
         /// <summary>
-        /// First throws InvalidOperationException when no data source has the given ID.
+        /// The data source linked by ID; null when there is none.
         /// </summary>
         private DataSource FormOption(Guid a)
         {
-            return ApplicationModel.AllDataSources.Where(d => d.ID == a).First();
+            DataSource ds;
+            if (!_selectedOptions.TryGetValue(a, out ds))
+                _selectedOptions[a] = ds = DataSource.Get(a);
+            return ds;
         }
 
         /// <summary>
-        /// Each list begins with a "Select" entry whose ID is empty, meaning no value chosen. Types
-        /// not handled here return null rather than an empty list.
+        /// The choices for a line's value: a column linked to another data source lists that
+        /// source's titles; a date column offers yesterday, today and tomorrow first; then the
+        /// column's distinct values in the data source.
         /// </summary>
         public List<VPickerItem> GetValueItems(int idx)
         {
@@ -268,170 +398,121 @@ namespace Synotec.Mobile.Presenters
             if (h == null)
                 return new List<VPickerItem>();
 
-            if (h.TypeEnum == ItemDataType.Boolean)
-                return new List<VPickerItem>() {
-                    new VPickerItem() { Value = Strings.Select, ID = "" },
-                    new VPickerItem() { Value = Strings.True, ID = "true" },
-                    new VPickerItem() { Value = Strings.False, ID = "false" }
-                };
-            else if (h.TypeEnum == ItemDataType.Date)
-                return new List<VPickerItem>()
-                {
-                    new VPickerItem() { Value = Strings.Select, ID = "" },
-                    new VPickerItem() { Value = Strings.Yesterday, ID = "Date.Yesterday" },
-                    new VPickerItem() { Value = Strings.Today, ID = "Date.Today" },
-                    new VPickerItem() { Value = Strings.Tomorrow, ID = "Date.Tomorrow" },
-                    new VPickerItem() { Value = Strings.LastWeek, ID = "Date.LastWeek" },
-                    new VPickerItem() { Value = Strings.ThisWeek, ID = "Date.ThisWeek" },
-                    new VPickerItem() { Value = Strings.NextWeek, ID = "Date.NextWeek" },
-                    new VPickerItem() { Value = Strings.LastMonth, ID = "Date.LastMonth" },
-                    new VPickerItem() { Value = Strings.ThisMonth, ID = "Date.ThisMonth" },
-                    new VPickerItem() { Value = Strings.NextMonth, ID = "Date.NextMonth" },
-                };            
-            else if (h.Type == ItemDataType.LinkFolder)
+            var values = new List<KeyValuePair<string, string>>();
+            if (h.RefId != null && FormOption(h.RefId.Value) != null)
             {
-                // The linked data source is the one whose DataSourceID equals this data source's
-                // ID.
-                var ds = ApplicationModel.AllDataSources.Where(d => d.DataSourceID == this.TheDS.ID).First();  // Get linked datasource.
-                var opts = ds.ToPickerModel();
-
-                opts.Insert(0, new VPickerItem() { Value = Strings.Select, ID = "" });
-                return opts;
+                var ds = FormOption(h.RefId.Value);  // Get linked datasource.
+                values.AddRange((ds.Rows ?? new List<RowData>()).Select(r => new KeyValuePair<string, string>(ds.GetDefaultTitleText(r) ?? r.Data.FirstOrDefault(), ds.GetDefaultTitleText(r) ?? r.Data.FirstOrDefault())));
             }
-            else if (h.Type == ItemDataType.LinkFromView)
+            else
             {
-                if ((h as HeaderView).PreValue == PreValue.DataSource)
+                if (h.DataType == ItemDataType.DateTime)
                 {
-                    DataSource ds = ApplicationModel.AllDataSources.Where(d => d.Name == h.ValueSource || d.ID == h.Value).First();
-                    var opts = ds.ToPickerModel((h as HeaderView).DataSourceUseId == true);
-
-                    opts.Insert(0, new VPickerItem() { Value = Strings.Select, ID = "" });
-                    return opts;
+                    var format = TheDS.GetDateFormat() ?? "yyyy-MM-dd";
+                    values.Add(new KeyValuePair<string, string>(Strings.Yesterday, DateTime.Today.AddDays(-1).ToString(format)));
+                    values.Add(new KeyValuePair<string, string>(Strings.Today, DateTime.Today.ToString(format)));
+                    values.Add(new KeyValuePair<string, string>(Strings.Tomorrow, DateTime.Today.AddDays(1).ToString(format)));
                 }
-                else if ((h as HeaderView).PreValue == PreValue.DataSourceVertical)
-                {
-                    DataSource ds = ApplicationModel.AllDataSources.Where(d => d.Name == h.ValueSource || d.ID == h.Value).First();
-
-                    string column = (h as HeaderView).PreValueDatasourceVerticalColumn;
-
-                    // Find index of settings column.
-                    int colIdx = ApplicationModel.AllDataSources.Where(d => d.DataSourceID == ds.ID && d.DataSourceType == DataSourceType.Settings).ElementAt(0).Headers.IndexOf(ds.Headers.FirstOrDefault(c => c.HINDEX == ds.Headers.IndexOf(ds.Headers.FirstOrDefault(h2 => h2.HTITL == column))));
-
-                    // Rows are listed in RVINT order. ID and Value are both the cell text, so the
-                    // text itself is stored as the filter value.
-                    Func<RowData, int> cmp = r => r.RVINT;
-
-                    var model = ds.Data.OrderBy(cmp).Select(r => new VPickerItem() { ID = r.Values[colIdx], Value = r.Values[colIdx] }).ToList();
-                    model.Insert(0, new VPickerItem() { Value = Strings.Select, ID = "" });
-
-                    return model;
-                }
+                var col = AllHeaders.IndexOf(h);
+                values.AddRange((TheDS.Rows ?? new List<RowData>()).Where(r => col < r.Data.Count && !string.IsNullOrEmpty(r.Data[col]))
+                    .Select(r => r.Data[col]).Distinct().OrderBy(v => v).Select(v => new KeyValuePair<string, string>(v, v)));
             }
-            return null;
+            var model = values.GroupBy(v => v.Value).Select(g => g.First()).Select((v, i) => new VPickerItem() { Text = v.Key, ID = v.Value, Index = i + 1 }).ToList();
+            model.Insert(0, new VPickerItem() { Text = Strings.Select, ID = "", Index = 0 });
+            return model;
         }
 
         /// <summary>
-        /// Maps the selected GUID strings to row indexes in TheDS.Rows. An ID with no matching row
-        /// gives -1.
+        /// The IDs of the chosen items, the "Select" entry (empty ID) left out.
         /// </summary>
-        private List<int> SelectedRowIndexes(int a)
+        private List<string> SelectedValues(VMultiPicker picker)
         {
-            return (EVControl<VMultiPicker>(Page.FilterStack, a).SelectedItems.Select(s => (TheDS.Rows.FindIndex(r => r.ID == Common.RAZ.ParseString<Guid>(s))))).ToList();
-        }
-
-        /// <summary>
-        /// Returns the selected rows in TheDS.Rows order, not in selection order. b is set only for
-        /// LinkFromView headers with a DataSource pre-value and is null otherwise.
-        /// </summary>
-        private List<RowData> SelectedRows(int a, out DataSource b)
-        {
-            var h = GetDSHeaderForFilter(a);
-            var headerIndex = this.TheDS.Headers.IndexOf(h);
-
-            var selectedIndexes = EVControl<VMultiPicker>(Page.FilterStack, a).SelectedItems.Select(s => (TheDS.Rows.FindIndex(r => r.ID == Common.RAZ.ParseString<Guid>(s))));
-            var selecteds = this.TheDS.Rows.Where(r => selectedIndexes.Contains(this.TheDS.Rows.IndexOf(r))).ToList();
-
-            DataSource ds = null;
-            if (h.Type == ItemDataType.LinkFromView)
-            {
-                var viewDSHeader = (h as HeaderView);
-                if (viewDSHeader.PreValue == PreValue.DataSource)
-                    ds = ApplicationModel.AllDataSources.Where(d => d.ID == viewDSHeader.Value).First();
-            }
-
-            b = ds;
-            return selecteds;
+            var items = picker.Items ?? new List<VPickerItem>();
+            return picker.SelectedIndices.Where(i => i >= 0 && i < items.Count).Select(i => items[i].ID).Where(v => !string.IsNullOrEmpty(v)).ToList();
         }
 
         public void ValuePickerChanged(VMultiPicker vpckr)
         {
-            var idx = Page.FilterStack.IndexOf(vpckr.Parent.Parent);
-            var h = GetDSHeaderForFilter(idx);
+            var idx = IndexOfLine(vpckr);
+            if (idx < 0) return;
+            var selecteds = SelectedValues(vpckr);
+            var op = FilterLines[idx].FilterType;
 
-            // The link branch covers only EqualTo and Between on LinkFromView headers. All other
-            // cases take the else branch.
-            if (System.Array.IndexOf(new ItemDataFilterType[] { ItemDataFilterType.EqualTo, ItemDataFilterType.Between }, FilterLines[idx].Operator) != -1 && h.Type == ItemDataType.LinkFromView)
+            // An empty selection clears the value. In and not in take every chosen value; the
+            // other operators the first.
+            if (selecteds.Count == 0)
             {
-                var hv = (h as HeaderView);
-                DataSource ds;
-                var selecteds = SelectedRows(idx, out ds);
-
-                if (System.Array.IndexOf(new PreValue[]{ PreValue.DataSource }, hv.PreValue) != -1)
-                {
-                    // Narrows the selection to the first selected row. This needs at least one row
-                    // selected.
-                    EVControl<VMultiPicker>(Page.FilterStack, idx).SelectedItems.Clear();
-                    EVControl<VMultiPicker>(Page.FilterStack, idx).SelectedItems.Add(selecteds[0].ID.ToString());
-
-                    var pDS = ApplicationModel.AllDataSources.Where(d => d.IsParentDataSource == true && (d.ID == hv.Value || d.DataSourceID == hv.Value)).First();
-                    var pDSHeader = pDS.Headers.Where(h2 => h2.HTITL == pDS.PrimaryDisplayHeader).First();
-                    var pDSHeaderIndex = pDS.Headers.IndexOf(pDSHeader);
-
-                    // Value becomes that row's cell at the parent's primary display header index.
-                    FilterLines[idx].Value = selecteds[0][pDSHeaderIndex];
-                    DrawFilterLineItemTexts(idx);
-                }
+                FilterLines[idx].DataValue = "";
+                FilterLines[idx].DataValues = null;
+            }
+            else if (op == RowFilterType.IN || op == RowFilterType.NOT_IN)
+            {
+                FilterLines[idx].DataValues = selecteds;
+                FilterLines[idx].DataValue = string.Join(",", selecteds);
             }
             else
             {
-                var selectedIndexes = EVControl<VMultiPicker>(Page.FilterStack, idx).SelectedItems.Select(s => (TheDS.Rows.FindIndex(r => r.ID == Common.RAZ.ParseString<Guid>(s))));
-                var selecteds = this.TheDS.Rows.Where(r => selectedIndexes.Contains(this.TheDS.Rows.IndexOf(r))).ToList();
-
-                // An empty selection clears only Value. Value2 is kept and the texts are not
-                // redrawn.
-                if (selecteds.Count() == 0)
-                    FilterLines[idx].Value = "";
-                else
-                {
-                    FilterLines[idx].Value = selecteds[0][TheDS.Headers.IndexOf(h)];
-
-                    // Between takes Value from the first selected row and Value2 from the second,
-                    // both in data-source row order, so it needs two selections.
-                    if (System.Array.IndexOf(new ItemDataFilterType[] { ItemDataFilterType.Between }, FilterLines[idx].Operator) != -1)
-                        FilterLines[idx].Value2 = selecteds[1][TheDS.Headers.IndexOf(h)];
-
-                    DrawFilterLineItemTexts(idx);
-                }
+                FilterLines[idx].DataValue = selecteds[0];
+                FilterLines[idx].DataValues = null;
             }
+            FilterLines[idx].InUse = selecteds.Count > 0;
+            _filters[FilterLines[idx].HeaderName ?? idx.ToString()] = FilterLines[idx].DataValue;
 
             FBAfter(idx);
+        }
+
+        public void ValueBoxChanged(VTextBox box)
+        {
+            var idx = IndexOfLine(box);
+            if (idx < 0) return;
+            FilterLines[idx].DataValue = box.Text ?? "";
+            FilterLines[idx].DataValues = null;
+            FilterLines[idx].InUse = !string.IsNullOrEmpty(box.Text);
+        }
+
+        /// <summary>
+        /// Shows the line's header, operator and value, and which value control it uses.
+        /// </summary>
+        private void DrawFilterLineItemTexts(int idx)
+        {
+            var line = FilterLine(idx);
+            if (line == null) return;
+            line.HeaderPckr.SelectedIndex = GetHeaderSelectedIndex(idx);
+            line.TypePckr.Items = GetTypeItems(idx);
+            line.TypePckr.SelectedIndex = GetTypeSelectedIndex(idx);
+            var pick = ValuePickerVisible(idx);
+            line.ValuePckr.Visible = pick;
+            line.ValueBox.Visible = !pick && FilterNeedsValue(idx);
+            if (pick)
+            {
+                var items = GetValueItems(idx);
+                var chosen = FilterLines[idx].DataValues ?? new List<string> { FilterLines[idx].DataValue };
+                line.ValuePckr.Items = items;
+                line.ValuePckr.SelectedIndices = items.Where(i => !string.IsNullOrEmpty(i.ID) && chosen.Contains(i.ID)).Select(i => i.Index).ToList();
+            }
+            else
+            {
+                line.ValueBox.Text = GetValueSelectedText(idx);
+            }
         }
         #endregion
 
         /// <summary>
-        /// Resolves the stored IDSH against the headers offered in the picker. If IDSH is not among
-        /// them, it falls back to an offered header with the same title and an HINDEX other than
-        /// -1. Returns null when IDSH is unset or nothing matches.
+        /// The header the line filters on; null when its column is not among the filterable
+        /// headers.
         /// </summary>
         public HeaderConfig GetDSHeaderForFilter(int idx)
         {
-            var dsh = FilterLines[idx].IDSH;
+            if (idx < 0 || idx >= FilterLines.Count)
+                return null;
+            var col = FilterLines[idx].Header;
+            var dsh = col >= 0 && col < AllHeaders.Count ? AllHeaders[col] : null;
             if (dsh != null)
             {
-                var hs = TheDS.Headers.Where(h => h.HINDEX == -1 || TheDS.Headers.FirstOrDefault(th => th.HINDEX == h.HINDEX) == null).ToList();
+                var hs = FilterableHeaders();
                 if (hs.Contains(dsh) == false)
                 {
-                    var ho = hs.Where(h => h.HINDEX != -1 && h.HTITL == dsh.HTITL).FirstOrDefault();
+                    var ho = hs.Where(h => h.Name == dsh.Name).FirstOrDefault();
                     if (ho != null)
                         return ho;
                 }
@@ -441,9 +522,17 @@ namespace Synotec.Mobile.Presenters
             return null;
         }
 
+        private static RowFormula Copy(RowFormula f)
+        {
+            return new RowFormula { Header = f.Header, HeaderName = f.HeaderName, HeaderType = f.HeaderType, FilterType = f.FilterType, DataName = f.DataName, DataValue = f.DataValue, PrevDataValue = f.PrevDataValue, InUse = f.InUse, DataValues = f.DataValues?.ToList() };
+        }
+
         #region Release
         public override void Release()
         {
+            OnFilterLayoutChanged = null;
+            _selectedOptions?.Clear();
+            base.Release();
         }
         #endregion
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TinyMessenger;
 using Synotec.Common;
 
@@ -14,5 +15,23 @@ namespace Synotec.Mobile.Presenters
         public object Sender { get; private set; }
         public Guid DataSourceId { get; set; }
         public List<RowFormula> Filters { get; set; }
+
+        /// <summary>
+        /// The filter lines as the listing applies them (the same list as Filters).
+        /// </summary>
+        public List<RowFormula> State { get { return Filters; } }
+
+        /// <summary>
+        /// Whether the filter is switched on; off shows every row whatever the lines say.
+        /// </summary>
+        public bool On { get; set; }
+
+        /// <summary>
+        /// True when nothing is filtered out: the filter is off or no line is in use.
+        /// </summary>
+        public bool IsAllSelected
+        {
+            get { return !On || Filters == null || !Filters.Any(f => f != null && f.InUse); }
+        }
     }
 }

@@ -153,5 +153,14 @@ namespace Synotec.Mobile.Presenters
                 indexField = value;
             }
         }
+
+        /// <summary>
+        /// Puts the focus on the line's value: the picker when it shows, else the box.
+        /// </summary>
+        public void FocusValuePicker()
+        {
+            if (ValuePckr.Visible) ValuePckr.Focus();
+            else ValueBox.Focus();
+        }
     }
 }

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Workers;
 using Synotec.Common;
-using Synotec.Resources;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -21,50 +26,121 @@ namespace Synotec.Mobile.Presenters
         public string GeneratedTemplate { get; set; }
 
         private bool _isInit { get; set; }
+        /// <summary>
+        /// When the print last started; a resume after it logs the print once.
+        /// </summary>
+        private DateTimeOffset? _htmlPrintStarted;
+        /// <summary>
+        /// Where the filled template is written for the printer: the entry's template.html, or a
+        /// temporary file for a history entry.
+        /// </summary>
+        public string GeneratedTemplatePath { get; private set; }
+        /// <summary>
+        /// The print has been started (the printer loads the template itself).
+        /// </summary>
+        public bool PrintStarted => _htmlPrintStarted != null;
         #endregion
 
         protected override void InitialiseModel(object[] parameters)
         {
-            // parameters[0] must be a string or the cast throws. With no parameters,
-            // GeneratedTemplate stays null.
-            if (parameters != null && parameters.Length != 0)
-                this.GeneratedTemplate = (string)parameters[0];
+            // The first parameter is the generated template itself, or the form entry (or its
+            // id) or history entry whose answers fill the template.
+            var param = parameters != null && parameters.Length != 0 ? parameters[0] : null;
+            if (param is Guid)
+                param = FormEntry.Get((Guid)param) ?? (object)HistoryEntry.Get((Guid)param);
+            var template = ReadTemplate();
+            if (param is string)
+                this.GeneratedTemplate = (string)param;
+            else if (param is FormEntry entry)
+            {
+                Model = entry;
+                entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
+                GeneratedTemplatePath = entry.GennedTemplatePath;
+                GeneratedTemplate = FillTemplate(template, entry.FormScreen?.Name ?? entry.DisplayTitle, entry.FormScreen?.VersionNo ?? 0,
+                    entry.StartTime, entry.CompleteTime, entry.Answers);
+            }
+            else if (param is HistoryEntry hist)
+            {
+                GeneratedTemplate = FillTemplate(template, hist.FormName, hist.FormVersion, hist.StartTime, hist.CompleteTime, hist.Answers);
+            }
+            GeneratedTemplatePath = GeneratedTemplatePath ?? Path.Combine(Path.GetTempPath(), "FormEntryPrint-" + Guid.NewGuid().ToString("N") + ".html");
+            Page = new PrintVPage { HtmlPrinter = new VHtmlPrinter() };
+        }
+
+        /// <summary>
+        /// The print template (FormEntryPrint.html) shipped with the program.
+        /// </summary>
+        public static string ReadTemplate()
+        {
+            using (var stream = typeof(FormEntryPrintPR).Assembly.GetManifestResourceStream(typeof(FormEntryPrintPR).Namespace + ".FormEntryPrint.html"))
+            using (var reader = new StreamReader(stream))
+                return reader.ReadToEnd();
+        }
+
+        /// <summary>
+        /// The template with its fields filled: provider, form name and version, who completed
+        /// it and when, and one row per answer (groups' answers in order, irrelevant ones left out).
+        /// </summary>
+        public static string FillTemplate(string template, string formName, int formVersion, DateTime startTime, DateTime completeTime, List<FormAnswer> answers)
+        {
+            var formatter = new DisplayDateTimeFormatter();
+            var rows = new StringBuilder();
+            foreach (var answer in Flatten(answers).Where(a => a.IsUsableField() && a.Irrelevant != true))
+                rows.AppendLine("<tr><th>" + WebUtility.HtmlEncode(answer.QuestionText ?? answer.Name) + "</th><td>" + WebUtility.HtmlEncode(answer.GetAnswerText(formatter)) + "</td></tr>");
+            var user = AppConfig.User;
+            return template
+                .Replace("{{JobName}}", WebUtility.HtmlEncode(formName))
+                .Replace("{{ProviderName}}", WebUtility.HtmlEncode(Synotec.Context.ReStore.XPlatUtils.PersistentValues.CurrentProvider?.Name))
+                .Replace("{{FormName}}", WebUtility.HtmlEncode(formName))
+                .Replace("{{FormVersion}}", "v" + formVersion)
+                .Replace("{{CompletedBy}}", WebUtility.HtmlEncode(user == null ? "" : user.FirstName + " " + user.LastName))
+                .Replace("{{StartedAt}}", formatter.ToShortDateTime(startTime, false))
+                .Replace("{{CompletedAt}}", completeTime == DateTime.MinValue ? "" : formatter.ToShortDateTime(completeTime, false))
+                .Replace("{{Answers}}", rows.ToString());
+        }
+
+        internal static IEnumerable<FormAnswer> Flatten(List<FormAnswer> answers)
+        {
+            foreach (var a in answers ?? new List<FormAnswer>())
+            {
+                if (a.Answers == null)
+                    yield return a;
+                else
+                    foreach (var inner in Flatten(a.Answers))
+                        yield return inner;
+            }
         }
 
         protected override void InitialisePage()
         {
-            // work directly with the native web view to make sure the interface has been built
-            if (Page.HtmlPrinter.NativeWebView == null)
-                Page.HtmlPrinter.BuildInterface();
+            this.JobName = AppConfig.AppName + " " + AppStrings.Current.Print;
 
-            this.JobName = ApplicationModel.AppName + " " + Strings.Print;
-
-            _ = Synotec.Mobile.Device.ThreadingHelper.StartAndAwaitBackgroundTask(() =>
+            _ = System.Threading.Tasks.Task.Run(() =>
             {              
-                // Temp files are deleted before the new content is stored, so only this job's file
-                // remains.
-                Device.TempFileManager.DeleteAllTempFiles();
-
-                Device.TempFileManager.StoreHtmlContent(this.JobName, this.GeneratedTemplate);
-                Device.TempFileManager.FileStoredHtmlContentSaved += (fname) =>
+                // The template is written to its file, which the printer loads and prints.
+                File.WriteAllText(GeneratedTemplatePath, this.GeneratedTemplate ?? "");
+            }).ContinueWith(t => ScreenRun(() =>
                 {
                     // The timestamp is set just before Print. OnResume treats a non-null value as
                     // a print that has been started.
-                    ApplicationModel.HtmlPrintStarted = DateTimeOffset.Now;
-                    Page.HtmlPrinter.Print(Device.TempFileManager.RetrieveStoredHtmlContent(fname), this.JobName);
-                };
-            });
+                    _htmlPrintStarted = DateTimeOffset.Now;
+                    Page.HtmlPrinter.JobName = this.JobName;
+                    Page.HtmlPrinter.GeneratedTemplate = this.GeneratedTemplate;
+                    Page.HtmlPrinter.GeneratedTemplatePath = GeneratedTemplatePath;
+                    Page.HtmlPrinter.Print();
+                }));
 
         }
 
         #region PagePresenterBase overrides
         public override void OnResume()
         {
+            base.OnResume();
             // Logs Printed once, then clears the flag so later resumes do not log again.
-            if (ApplicationModel.HtmlPrintStarted != null)
+            if (_htmlPrintStarted != null)
             {
-                this.LogAction(ApplicationModel.Logons.LogAction.Printed);
-                ApplicationModel.HtmlPrintStarted = null;
+                LogProvider.WriteLine(JobName + ": printed, started " + _htmlPrintStarted);
+                _htmlPrintStarted = null;
             } 
         }
         #endregion

@@ -5,7 +5,7 @@ using Synotec.Mobile;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Models;
 using Synotec.Common;
-using Synotec.Resources;
+using Synotec.Mobile.Abstraction;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -16,40 +16,38 @@ namespace Synotec.Mobile.Presenters
     }
 
     /// <summary>
-    /// Lists AllDataViewingEntries, newest first.
+    /// Lists the history entries (the completed entries sent), newest first; expired ones are
+    /// dropped first.
     /// </summary>
     public class HistoryPR : PagePresenterBase<List<HistoryEntry>, HistoryVPage>
     {
-        public HistoryPR() : base(true) { }
+        public HistoryPR() : base() { }
 
         protected override void InitialiseModel(object[] parameters)
         {
-            PageData = ApplicationModel.History;
+            HistoryEntry.DeleteExpired();
+            Model = HistoryEntry.GetEntries();
+            Page = new HistoryVPage { ClearAllBtn = new VButton(), EntryList = new VListView() };
         }
 
         protected override void InitialisePage()
         {
-            this.Title = Strings.Forms_Recent;
+            this.Title = AppStrings.Current.History;
 
-            Page.ClearAllBtn.OnTapped += v => this.ShowClearHistoryDialog();
+            Page.ClearAllBtn.Text = AppStrings.Current.ClearAll;
+            Page.ClearAllBtn.Tapped = v => this.ShowClearHistoryDialog();
 
-            Page.EntryList.GetItem = GetEntryItem;
-            Page.EntryList.ItemTemplate = new VRecentFormEntry();
-            Page.EntryList.OnItemTapped = ItemTapped;
+            Page.EntryList.GetItemFn = GetEntryItem;
+            Page.EntryList.ItemTapped = ItemTapped;
 
-            // The placeholder is hidden only when entries exist. Ordering does not change Count.
-            if (ApplicationModel.AllDataViewingEntries.OrderByDescending(de => de.DateTimeCreated).Count() > 0)
-                Page.EntryList.Placeholder.IsVisible = false;
-            this.Page.EntryList.Count = ApplicationModel.AllDataViewingEntries.OrderByDescending(de => de.DateTimeCreated).Count();
+            // The placeholder shows only when there are no entries.
+            Page.EntryList.EmptyLabel = AppStrings.Current.NoResults;
+            this.Page.EntryList.SetModel(Model.OrderByDescending(de => de.CompleteTime).ToList());
         }
 
         protected override void SetNavBar()
         {
-            SetNavBarStandard(Title, "E36305", "Find");
-
-            NavBar.BtnTapped += delegate (int btnIndex) {
-                NavBtnTapped(btnIndex);
-            };
+            NavBar.Title.Text = Title;
         }
 
         protected override void NavBtnTapped(int btnIndex)
@@ -61,21 +59,21 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private VListItem GetEntryItem(int a)
         {
-            return new HistoryEntryInfo() { TheEntry = ApplicationModel.AllDataViewingEntries.OrderByDescending(de => de.DateTimeCreated).ElementAt(a) };
+            return new VRecentFormEntry() { TheEntry = Model.OrderByDescending(de => de.CompleteTime).ElementAt(a) };
         }
 
         public void ItemTapped(VListView v, int position)
         {
             // Uses the same ordering as GetEntryItem so the tapped row maps to the same entry.
-            // Navigation goes through the first WelcomePR, and ElementAt(0) throws if none is
-            // registered.
-            var entryInfo = ApplicationModel.AllDataViewingEntries.OrderByDescending(d => d.DateTimeCreated).ElementAt(position);
-            ApplicationModel.PagePresenters.Values.Where(p => p is WelcomePR).ElementAt(0).GoTo("FilledFormActionsPR", entryInfo);
+            var entryInfo = Model.OrderByDescending(d => d.CompleteTime).ElementAt(position);
+            AppConfig.Navigation.Navigate(AppView.HistoryEntry, new object[] { entryInfo });
         }
 
         public override void OnResume()
         {
-            Page.EntryList.RefreshAll();
+            base.OnResume();
+            Model = HistoryEntry.GetEntries();
+            Page.EntryList.SetModel(Model.OrderByDescending(de => de.CompleteTime).ToList());
         }
 
         /// <summary>
@@ -83,14 +81,20 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         public void ShowClearHistoryDialog()
         {
-            Page.Device.PresentAlertOrSheet(Strings.Clear_History_, Strings.Forms_H, new List<Triplet<string, VAlertActionStyle, Action>>() {
-                new Triplet<string, VAlertActionStyle, Action>(Strings.Cancel, VAlertActionStyle.Cancel, (Action)(() => { })),
-                new Triplet<string, VAlertActionStyle, Action>(Strings.Clear, VAlertActionStyle.Destructive, (Action)(() =>
-                {
-                    ApplicationModel.AllDataViewingEntries.Clear();
-                    Page.EntryList.RefreshAll();
-                }))
-            });
+            Page.Dialog.Title = AppStrings.Current.ClearHistory;
+            Page.Dialog.Message = AppStrings.Current.History;
+            Page.Dialog.Option1 = AppStrings.Current.Cancel;
+            Page.Dialog.Option2 = AppStrings.Current.Clear;
+            Page.Dialog.Option3 = "";
+            Page.Dialog.OptionSelected = option =>
+            {
+                if (option != 1)
+                    return;
+                HistoryEntry.DeleteAll();
+                Model.Clear();
+                Page.EntryList.SetModel(Model);
+            };
+            Page.Dialog.Show();
         }
     }
 }

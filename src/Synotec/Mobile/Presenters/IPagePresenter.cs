@@ -34,5 +34,24 @@ namespace Synotec.Mobile.Presenters
         void Release();
 
         bool OnIncomingAppLink(string url);
+
+        /// <summary>
+        /// Called by navigation when the screen is popped off its stack.
+        /// </summary>
+        void ExitScreen();
+
+        object NavParameters { get; set; }
+
+        object Data { get; }
+
+        object CurrentPage { get; }
+
+        object CurrentEntry { get; }
+
+        VPage Page { get; }
+
+        bool IsExiting { get; set; }
+
+        void ScreenRun(System.Action action);
     }
 }

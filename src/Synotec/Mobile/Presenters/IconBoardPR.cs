@@ -1,5 +1,6 @@
-using Synotec.Common.Localisation;
 using Synotec.Common.ServiceModel.Screens;
+using Synotec.Common;
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.UI;
 using System;
@@ -34,18 +35,91 @@ namespace Synotec.Mobile.Presenters
         private List<IconBoardDesignControl> trayIcons;
 
         private int maxBadgeLength;
+        private TinyMessenger.TinyMessageSubscriptionToken dataChangedToken;
+
+        /// <summary>
+        /// Raised with the rows of tiles whenever they are rebuilt, and with the tray when a tray
+        /// icon is added; the page lays them out.
+        /// </summary>
+        public event Action<VDynamicLayout<VDynamicLayout<VBadgeButton>>> OnTilesLayoutChanged;
+        public event Action<VDynamicLayout<VBadgeButton>> OnTrayLayoutChanged;
 
         public IconBoardPR()
         {
         }
 
+        /// <summary>
+        /// Whether the board's page is shown; a hidden board is not laid out.
+        /// </summary>
+        public bool IsVisible => this.Page != null && this.Page.IsVisible;
+
+        /// <summary>
+        /// The program's log, where the taps are traced.
+        /// </summary>
+        private LoggerBase Logger => AppConfig.Logger;
+
+        /// <summary>
+        /// The board is the screen whose key (a Guid) or stored screen is the first parameter;
+        /// without one, the signed-in user's start screen, else a board of all the user's screens.
+        /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
+            LoadModel(parameters);
+            Page = new IconBoardVPage();
+            Page.TasksLayout.Icon = Page.TasksLayout.Icon ?? new VImage();
+            Page.TasksLayout.Title = Page.TasksLayout.Title ?? new VLabel();
+            Page.TasksLayout.Details = Page.TasksLayout.Details ?? new VLabel();
+        }
+
+        /// <summary>
+        /// The model part of InitialiseModel: the board's screen.
+        /// </summary>
+        protected void LoadModel(object[] parameters)
+        {
+            var screen = parameters?.OfType<IconBoardScreen>().FirstOrDefault();
+            if (screen == null)
+            {
+                var key = parameters?.OfType<Guid>().FirstOrDefault() ?? Guid.Empty;
+                if (key == Guid.Empty)
+                    key = AppConfig.User?.StartScreenKey ?? Guid.Empty;
+                screen = key == Guid.Empty ? null : (Screen.Get<IconBoardScreen>(key) ?? Screen.GetLatest<IconBoardScreen>(key));
+                // A start screen of another kind is not a board: the board of all screens shows.
+                if (screen != null && screen.ScreenType != ScreenType.IconBoard)
+                    screen = null;
+            }
+            Model = screen ?? new IconBoardScreen { Name = "Home", ScreenType = ScreenType.IconBoard };
+            _evalContext = _evalContext ?? new TorriTia.Core.Model.Condition.EvaluationContext(null, null);
+            Title = Model.Layout?.Title ?? Model.Name;
         }
 
         protected override void InitialisePage()
         {
-            
+            // Badges longer than this are cut so the tiles line up.
+            maxBadgeLength = 4;
+            BuildUI();
+            RefreshUI();
+            // Badges and visibility formulas may read data sources: a finished update refreshes
+            // the board until the page stops monitoring.
+            if (AppConfig.MessengerHub != null && dataChangedToken == null)
+                dataChangedToken = AppConfig.MessengerHub.Subscribe<DSUpdateEndMessage>(m => { if (m.Source is DataSource) ScreenRun(() => { BuildUI(); RefreshUI(); }); });
+        }
+
+        /// <summary>
+        /// Lays the board out again, raising the layout events for a page that has just attached.
+        /// </summary>
+        public void RefreshLayout()
+        {
+            BuildUI();
+            RefreshUI();
+        }
+
+        /// <summary>
+        /// Called by the page when it is detached: data updates no longer rebuild the board.
+        /// </summary>
+        public void StopLayoutMonitoring()
+        {
+            MessagingCenterExtensions.Unsubscribe(dataChangedToken);
+            dataChangedToken = null;
         }
 
 
@@ -64,9 +138,17 @@ namespace Synotec.Mobile.Presenters
 
         public override void OnResume()
         {
+            base.OnResume();
+            RenderTasksLayout();
         }
         private void RenderTasksLayout()
         {
+            // The strip under the tiles tells how many tasks are waiting; hidden when none.
+            var tasks = Task.GetTasks(true);
+            var count = tasks == null ? 0 : tasks.Count;
+            this.View.TasksLayout.Visible = count > 0;
+            this.View.TasksLayout.Title.Text = "Tasks";
+            this.View.TasksLayout.Details.Text = count + (count == 1 ? " task" : " tasks");
         }
 
         #region Design Access
@@ -100,9 +182,12 @@ namespace Synotec.Mobile.Presenters
         private void BuildUI()
         {
             // get all the main icons that need to be displayed sorted by position
-            this.icons = this.Model.Icons.Where(p => p.ParentParameterName == "" || p.ParentParameterName == null ).OrderByDescending(x => x.Position).ToList();
+            // (icons of equal position keep the design's order)
+            var tiles = VisibleIcons(IconBoardControlType.iconItem);
+            this.icons = tiles.OrderByDescending(x => x.DisplayOrder).ThenByDescending(x => tiles.IndexOf(x)).ToList();
             // get all the background icons
-            this.trayIcons = this.Model.Icons.Where(p => p.ParentParameterName == "tray" ).OrderByDescending(x => x.Position).ToList();
+            var tray = VisibleIcons(IconBoardControlType.trayItem);
+            this.trayIcons = tray.OrderByDescending(x => x.DisplayOrder).ThenByDescending(x => tray.IndexOf(x)).ToList();
 
             // create an list of icons for every row
             // icons will need to be sorted into the correct rows depending on how many
@@ -121,11 +206,19 @@ namespace Synotec.Mobile.Presenters
             for (currentRow = 0; currentRow < numRows; currentRow++)
             {
                 // Rows start empty here and are filled by RefreshUI.
-                var rowLayout = new VDynamicLayout<VBadgeButton>(new VLayout() {});
+                var rowLayout = new VDynamicLayout<VBadgeButton>();
                 this.View.IconRows.Add(rowLayout);
             }
 
             this.View.IconRows.Refresh();
+
+            // The tray holds its icons in one row, in ascending Position order.
+            this.View.TrayIcons.Clear();
+            foreach (var trayIcon in Enumerable.Reverse(this.trayIcons))
+            {
+                this.View.TrayIcons.Add(CreateBadgeButton(trayIcon, TrayIconTapped));
+                OnTrayLayoutChanged?.Invoke(this.View.TrayIcons);
+            }
         }
 
         private void RefreshUI()
@@ -149,34 +242,13 @@ namespace Synotec.Mobile.Presenters
                     var icon = this.icons[listIndex];
                     // Relies on BuildUI having made enough rows for the same MaxIconsPerRow;
                     // ElementAt throws if currentRow passes the row count.
-                    var row = this.View.IconRows.ElementAt(currentRow).Value;
+                    var row = this.View.IconRows[currentRow];
                     
                     // avoid creating the same icon
-                    var existingButton = (VBadgeButton)row.FindChild(icon.Image);
+                    var existingButton = row.FirstOrDefault(b => b.Image == IconImage(icon));
                     if (existingButton == null)
                     {
-                        var badgeButton = new VBadgeButton()
-                        {
-                            Text = icon.Text,
-                            Image = icon.Image,
-                            IconPosition = icon.ImagePosition ?? Synotec.Common.ServiceModel.Screens.ButtonPosition.Top,
-                            Tapped = IconTapped
-                        };
-
-                        row.Add(badgeButton);
-
-                        // if another badge character is amongst the elements we need a number of spaces to line
-                        // it up with the ones without the badge character
-                        if (icon.Badge != null)
-                        {
-                            // user has specified too many character, limit it
-                            if (icon.Badge.Length > maxBadgeLength)
-                            {
-                                icon.Badge = icon.Badge.Substring(0, maxBadgeLength-1);
-                            }
-
-                            badgeButton.SetBadge(icon.Badge, icon.BadgeBackground, icon.BadgeForeground);
-                        }
+                        row.Add(CreateBadgeButton(icon, IconTapped));
                     }
 
                     listIndex--;
@@ -186,7 +258,114 @@ namespace Synotec.Mobile.Presenters
             }
 
             this.View.IconRows.Refresh();
+            OnTilesLayoutChanged?.Invoke(this.View.IconRows);
             RenderTasksLayout();
+        }
+
+        private VBadgeButton CreateBadgeButton(IconBoardDesignControl icon, Action<VVisualElement> tapped)
+        {
+            var badgeButton = new VBadgeButton()
+            {
+                Text = IconText(icon),
+                Image = IconImage(icon),
+                Tapped = tapped
+            };
+
+            // if another badge character is amongst the elements we need a number of spaces to line
+            // it up with the ones without the badge character
+            var badge = BadgeText(icon);
+            if (badge != null)
+            {
+                // user has specified too many character, limit it
+                if (badge.Length > maxBadgeLength)
+                {
+                    badge = badge.Substring(0, maxBadgeLength-1);
+                }
+
+                badgeButton.BadgeText = badge;
+                badgeButton.BadgeBgColor = icon.BadgeBtn?.BgColor;
+                badgeButton.BadgeFontColor = icon.BadgeBtn?.Style?.Color;
+            }
+            return badgeButton;
+        }
+
+        #endregion
+
+        #region Design Access
+        /// <summary>
+        /// The icons of one kind (tiles or tray) whose visibility formula holds. A design icon with
+        /// AutoIcons stands for every screen the user has (but this board), each opening its screen.
+        /// </summary>
+        public List<IconBoardDesignControl> VisibleIcons(IconBoardControlType type)
+        {
+            var controls = Model?.Layout?.Controls;
+            if (controls == null)
+            {
+                // No design: the board of all the user's screens.
+                return type == IconBoardControlType.iconItem ? Screen.GetAllAsIcons(Model?.ScreenKey ?? Guid.Empty) : new List<IconBoardDesignControl>();
+            }
+            var res = new List<IconBoardDesignControl>();
+            foreach (var control in controls.Where(c => c.Type == type))
+            {
+                if (!EvalBoolean(control.IconBtn?.Visibility))
+                    continue;
+                if (control.AutoIcons)
+                    res.AddRange(Screen.GetAllAsIcons(Model.ScreenKey));
+                else
+                    res.Add(control);
+            }
+            return res;
+        }
+
+        public string IconText(IconBoardDesignControl icon)
+        {
+            return icon.IconBtn != null ? icon.IconBtn.GetTitleText(_evalContext) : (icon.IconText ?? AreaManagerText(icon.DeprecatedIconTitle));
+        }
+
+        public string IconImage(IconBoardDesignControl icon)
+        {
+            return icon.Image;
+        }
+
+        /// <summary>
+        /// The badge is the badge button's title, evaluated; null when there is none or it is empty.
+        /// </summary>
+        public string BadgeText(IconBoardDesignControl icon)
+        {
+            if (icon.BadgeBtn == null || !EvalBoolean(icon.BadgeBtn.Visibility))
+                return null;
+            var text = icon.BadgeBtn.GetTitleText(_evalContext);
+            return string.IsNullOrEmpty(text) ? null : text;
+        }
+
+        private string AreaManagerText(ScreenDesignTranslationText text)
+        {
+            return Synotec.Common.Managers.AreaManager.ParseContent(_evalContext, null, null, text);
+        }
+
+        /// <summary>
+        /// What a tap on the icon does: its button's interaction, else the old design's
+        /// interaction, else (an icon standing for a screen) opening that screen.
+        /// </summary>
+        public ScreenDesignInteraction ParseNextScreen(IconBoardDesignControl icon)
+        {
+            var interaction = icon.IconBtn?.Interaction ?? icon.DeprecatedInteraction;
+            if (interaction != null && interaction.InteractionType != InteractionType.None)
+                return interaction;
+            if (icon.ScreenKey != Guid.Empty)
+                return new ScreenDesignInteraction { InteractionType = InteractionType.OpenScreen, InteractValue = icon.ScreenKey.ToString() };
+            return null;
+        }
+
+        /// <summary>
+        /// An empty formula holds; otherwise the formula must evaluate to true.
+        /// </summary>
+        protected override bool EvalBoolean(string formula)
+        {
+            if (string.IsNullOrWhiteSpace(formula))
+                return true;
+            _evalContext = _evalContext ?? new TorriTia.Core.Model.Condition.EvaluationContext(null, null);
+            return true.Equals(Parser.Parse(formula).Eval(_evalContext, new RowData { Data = new List<string>() }));
         }
 
         #endregion
@@ -202,7 +381,7 @@ namespace Synotec.Mobile.Presenters
             var selectedIcon = this.icons.LastOrDefault( p => p.Image == btn.Image);
             // Captured at tap time so the closure parses the next screen from this flake, not
             // whichever is current when it runs.
-            var callingScreen = App.FlakesManager.CurrentFlake;
+            var callingScreen = AppConfig.Navigation?.CurrentPresenter;
 
             Logger.Log("You have pressed on an icon with the name " + selectedIcon.Image);
 
@@ -211,7 +390,7 @@ namespace Synotec.Mobile.Presenters
             var btnEvents = new Action<VVisualElement>(o =>
             {
                 Logger.Log("In the clicked event for navigatting this is the Action onClose for Parameter");
-                if (Navigator.IsFormsPage(o.CurrentPage))
+                if (callingScreen != null && callingScreen.CurrentPage != null)
                 {
                     Logger.Log("The object : " + o.ID + " has pressed the action -> navigate ");
                 }
@@ -219,29 +398,30 @@ namespace Synotec.Mobile.Presenters
                 {
                     if(selectedIcon != null)
                     {
-                        var nextScreen = selectedIcon.ParseNextScreen(callingScreen);
-                        this.Navigator.PreloadThenNavigateTo(nextScreen);
+                        var nextScreen = ParseNextScreen(selectedIcon);
+                        if (nextScreen != null)
+                            RunInteraction(nextScreen, btn.Text, btn.Text);
                     }
                 }
 
                 });
 
-            this.Model.OnScreenDismiss(Screen.OnClosedAction.Navigate, btnEvents);
+            btnEvents(v);
         }
 
         public void TrayIconTapped(VVisualElement v)
         {
             var btn = (VButton)v;
 
-            var callingScreen = App.FlakesManager.CurrentFlake;
+            var callingScreen = AppConfig.Navigation?.CurrentPresenter;
             // This searches all model icons, not just the tray list.
-            var selectedIcon = this.Model.Icons.LastOrDefault(p => p.Image == btn.Image);
+            var selectedIcon = this.trayIcons.LastOrDefault(p => IconImage(p) == btn.Image);
             Logger.Log("You have pressed on an icon with the name " + selectedIcon.Image);
 
             var btnEvents = new Action<VVisualElement>(o =>
             {
                 Logger.Log("In the clicked event for navigatting this is the Action onClose for Parameter");
-                if (Navigator.IsFormsPage(o.CurrentPage))
+                if (callingScreen != null && callingScreen.CurrentPage != null)
                 {
                     Logger.Log("The object : " + o.ID + " has pressed the action -> navigate ");
                 }
@@ -249,14 +429,15 @@ namespace Synotec.Mobile.Presenters
                 {
                     if (selectedIcon != null)
                     {
-                        var nextScreen = selectedIcon.ParseNextScreen(callingScreen);
-                        this.Navigator.PreloadThenNavigateTo(nextScreen);
+                        var nextScreen = ParseNextScreen(selectedIcon);
+                        if (nextScreen != null)
+                            RunInteraction(nextScreen, btn.Text, btn.Text);
                     }
                 }
 
             });
 
-            this.Model.OnScreenDismiss(Screen.OnClosedAction.Navigate, btnEvents);
+            btnEvents(v);
         }
 
         #endregion

@@ -3,7 +3,6 @@ using System.Linq;
 using Synotec.Mobile;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Repository;
 using Synotec.Mobile.UI;
 using TinyMessenger;
 using System.Linq.Expressions;
@@ -32,12 +31,28 @@ namespace Synotec.Mobile.Presenters
             {
                 // ExternalRootDirectory is joined by plain concatenation, so it must end with a
                 // separator.
-                return ((ApplicationModel.ImageDisplayPagePath == null || File.Exists(ApplicationModel.ExternalRootDirectory + "images/" + ApplicationModel.ImageDisplayPagePath)));
+                return ((ImagePath == null || File.Exists(ExternalRootDirectory + "images/" + ImagePath)));
             }
         }
+
+        /// <summary>
+        /// The folder whose "images/" holds the images shown (the program's data folder).
+        /// </summary>
+        public string ExternalRootDirectory
+        {
+            get { return AppSettings.DataDirectory + Path.DirectorySeparatorChar; }
+        }
         #endregion
+
+        /// <summary>
+        /// The first parameter is the path of the image to show, under the data folder's
+        /// "images/".
+        /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
+            Model = new Object();
+            ImagePath = parameters?.OfType<string>().FirstOrDefault();
+            Page = new ImageDisplayVPage();
         }
 
         /// <summary>
@@ -47,11 +62,11 @@ namespace Synotec.Mobile.Presenters
         {
             // If the app wants to display an image, but hasn't given us a path to get it from, show a 'not found' image.
             if (!IsImageValid)
-                Page.Image.ResourceName = "icons/image_not_found.png";
-            else if (ApplicationModel.ImageDisplayPagePath == null)
-                Page.Image.ResourceName = "icons/image_not_found.png";
+                Page.Image.Path = "icons/image_not_found.png";
+            else if (ImagePath == null)
+                Page.Image.Path = "icons/image_not_found.png";
             else
-                Page.Image.AbsoluteFilePath = ApplicationModel.ExternalRootDirectory + "images/" + ApplicationModel.ImageDisplayPagePath;
+                Page.Image.Path = ExternalRootDirectory + "images/" + ImagePath;
 
             this.Title = Strings.Display_Image;
         }

@@ -3,21 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using Synotec.Common;
-using Synotec.Common.ServiceModel.Control;
-using Synotec.Common.ServiceModel.Layouts;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.Models;
-using Synotec.Mobile.Services;
-using Synotec.Mobile.Services.Data;
-using Synotec.Mobile.Services.Interfaces;
 using Synotec.Mobile.UI;
-using Synotec.Mobile.Utilities;
-using Synotec.Mobile.Presenters.List;
 using HelperKit;
-using Shared;
 using TinyMessenger;
 using Xamarin.Forms;
-using WrapLayout = Synotec.Mobile.UI.WrapLayout;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -66,25 +57,14 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         public override void Release(){
             if (IsReleased) return;
-            if (Model.Controls == null || Model.Controls.Count <= 0){
-                Page.Background = (Color) ColorUtility.Parse(CurrentColors.BackgroundColor);
-            }
+            IsReleased = true;
             ClearRows();
             ClearFilters();
-            ClearHeader();
             page.ListEmptyView = null;
-            page.ListHeaderView = null;
             UpdateActivity(false);
-            if (Model.DataOperations != null){
-                if (Model.DataOperations.BeforeListItemTap != null) Model.DataOperations.BeforeListItemTap.Dispose();
-                if (Model.DataOperations.AfterListItemTap != null) Model.DataOperations.AfterListItemTap.Dispose();
-            }
-            // Dispose runs while the reference is still held. Assigning null then goes through the
-            // setter, which detaches OnDataSourceChanged and clears the cached sort formulas.
-            if (DataSource != null) DataSource.Dispose();
+            // Assigning null goes through the setter, which clears the cached sort formulas.
             DataSource = null;
-            if (InteractionSource != null) InteractionSource.InteractionEnded -= OnInteractionEnded;
-            if (RefreshSubscription != null) RefreshSubscription.Dispose();
+            if (_refreshTimer != null) _refreshTimer.Dispose();
             SyncSortOrder();
             // Each token must be handed to Unsubscribe before its field is cleared below. Clearing
             // it first would leave the subscription live with no handle to remove it.
@@ -98,70 +78,54 @@ namespace Synotec.Mobile.Presenters
             if (_sortFormula != null) _sortFormula = null;
             if (_selectedRow != null) _selectedRow = null;
             if (_refreshTimer != null) _refreshTimer = null;
+            base.Release();
         }
 
         /// <summary>
-        /// PreviousScreen is the first presenter found among the parameters, or null if none. All
+        /// PrevPresenter is the first presenter found among the parameters, if any. All
         /// presenters are stripped before the model sees them: [presenter, "a", 3] gives the model
         /// ["a", 3].
         /// </summary>
         protected override void InitialiseModel(object[] parameters){
-            ScreenModel = new ListingScreen(this);
-            PreviousScreen = (ScreenPresenterBase) parameters.FirstOrDefault(a=>a is ScreenPresenterBase);
-            parameters = parameters.Where(a =>!(a is ScreenPresenterBase)).ToArray();
-            Model.InitFromParameters(parameters);
+            parameters = parameters ?? new object[0];
+            PrevPresenter = (IPagePresenter) parameters.FirstOrDefault(a=>a is IPagePresenter) ?? PrevPresenter;
+            parameters = parameters.Where(a =>!(a is IPagePresenter)).ToArray();
+            InitFromParameters(parameters);
+            if (Page == null) Page = new ListingVPage();
         }
 
         /// <summary>
-        /// The keyboard Changed handler is kept in Changed so DetachKeyboard can remove it. It
-        /// creates the bottom spacer lazily, so Changing only toggles visibility after the first
-        /// Changed.
+        /// Wires the search box, the list and the filter button, subscribes to the data source
+        /// and filter messages on the hub, then loads the rows.
         /// </summary>
         protected override void InitialisePage(){
-            Changed = a =>
-                {
-                    if (BottomSpacer == null) BottomSpacer = new VPage.BottomContainer();
-                    BottomSpacer.Height = a;
-                    page.BottomContainer = BottomSpacer;
-                };
-            page.Keyboard.Changed += Changed;
-            page.Keyboard.Changing += (bool changing) =>{
-                if (BottomSpacer != null){
-                    BottomSpacer.Visible = changing ? "True" : "False";
-                    page.BottomContainer = BottomSpacer;
-                }
-            };
             _maxResultsReached = false;
             _isUserInteracting = false;
-            base.InitialisePage();
-            page.Parent = PreviousScreen;
-            ContentBox = new VBox() { Spacing = 0, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill };
             UpdateActivity();
-            // Assigning through the property hooks Changed and syncs the sort order.
-            DataSource = new DataSource(this, (IEnumerable<DataItem>) Model.Items, Model.DataSetName, Model.Filter, Model.NullRowVisible);
-            DataSource.Override = Model.Override;
             UpdateTitle();
+            Page.SearchBox.Visible = SearchVisible;
             if (Model.SearchVisible){
-                Page.SearchBar.Enabled = Model.SearchEnabled;
-                Page.SearchBar.Visible = "True";
+                Page.SearchBox.Enabled = true;
                 // Both events are wired, so the search runs on every edit and again after typing
                 // pauses.
-                Page.SearchBar.TextChanged += OnSearchTextChanged;
-                Page.SearchBar.AfterTextChangePaused += OnSearchTextChanged;
+                Page.SearchBox.TextChanged += OnSearchBoxChanged;
+                Page.SearchBox.AfterTextChange += OnSearchBoxChanged;
             }
-            page.BindableLayout.ItemSpacing = 0;
-            page.ListView.ItemClick += ItemTapped;
-            page.SwipeController = new SwipeController((View) page.ListView );
-            page.SwipeController.Swipe += (a, d) => { OnSwipe(a, d); };
+            Page.ItemsList.GetItemFn = CreateListItem;
+            Page.ItemsList.ItemTapped = ItemTapped;
             BuildFilterBar();
-            page.AddHeader();
-            page.ListHeaderView = page.CreateHeaderView();
+            if (AppConfig.MessengerHub != null){
+                _updateStartToken = AppConfig.MessengerHub.Subscribe<DSUpdateStartMessage>(OnUpdateStart);
+                _updateEndToken = AppConfig.MessengerHub.Subscribe<DSUpdateEndMessage>(OnUpdateEnd);
+                _filterStateToken = AppConfig.MessengerHub.Subscribe<FilterState>(OnFilterStateChanged);
+            }
             // Set last, because Reload ignores calls until this point.
             isLoaded = true;
+            Load();
         }
 
         protected override ScreenDesignControlBase GetNavBarDesign() {
-            ScreenDesignControlBase design = base.GetNavBarDesign();
+            ScreenDesignControlBase design = null;
             if ((design == null) && ScreenModel != null){
                 design = ScreenModel.NavBarDesign;
             }
@@ -178,74 +142,46 @@ namespace Synotec.Mobile.Presenters
             UpdateActivity(false);
             _maxResultsReached = false;
             if (DataSource != null){
-                DataSource.ReSort(false);
-                if (DataSource.Override != null) DataSource.Override = DataSource.Override;
+                SyncSortOrder();
             }
             Load();
             return true;
         }
 
         /// <summary>
-        /// The list layout is created only on the first call. Its style key is built from the model
-        /// id, so id 12 gives "List_Row_12".
+        /// Loads the rows in the background: the load is announced on the hub
+        /// (DSUpdateStartMessage, then DSUpdateEndMessage with the rows), and OnUpdateEnd shows
+        /// them.
         /// </summary>
         public void Load(){
-            base.Load();
-            page.BindableLayout = page.BindableLayout == null ? new VList{ StyleKey = "List_Row_" + this.Model.Id } : page.BindableLayout;
             if (DataSource != null){
-                DataSource.AfterChanged += (a, b) => 
-                    {
-                        _filteredCount = FilteredListing.Count;
-                        // Once the maximum result count has been reached, a change only stops the
-                        // activity indicator. Rows keep their content until Reload clears the
-                        // flag.
-                        if (_maxResultsReached) {
-                            page.ActivityIndicator.Running = false;
-                            return;
-                        }
-                        LastChangeSource = a;
-                        RefreshRows();
-                    };
                 // Derived only when no default exists. An empty list from GetDefaultSortField
                 // counts as set and is not recomputed.
                 if (this.Model.DefaultSortField == null) {
                     this.Model.DefaultSortField = GetDefaultSortField();
                 }
                 ApplyDataSource( updateRows:true, sort:false);
-                if(DataSource.Override != null){
-                    FilterPanel.ApplyOverride(DataSource.Override);
-                }
             }
         }
 
         /// <summary>
-        /// Collects Sort-type interactions from BeforeListItemTap in their order. When an
-        /// interaction has no field, its evaluated result is used as a string field. The Value
-        /// "Desc" (compared with SameText) makes the sort descending. Formulas already in the list
-        /// are skipped, and the result is empty, never null, when there are no data operations.
+        /// The sort of the rows: the design's order-by column (descending when its Type is Desc,
+        /// compared with SameText), else the data source's own sort order. Columns already in the
+        /// list are skipped, and the result is empty, never null, when nothing sorts.
         /// </summary>
-        private List<RowFormula> GetDefaultSortField() { 
-            List<RowFormula> values = new List<RowFormula>();
-            if (Model.DataOperations != null){
-                SortableList<DataOperationInteraction> beforeListItemTap = Model.DataOperations.BeforeListItemTap;
-                int Length = (beforeListItemTap != null) ? beforeListItemTap.Length : 0;
-                if (Length > 0){
-                    for (int i = 0; i < Length; i++){
-                        DataOperationInteraction interaction = beforeListItemTap.Data[i];
-                        if (interaction.OperationType != DataOperationType.Sort) continue;
-                        RowFormula formula;
-                        if (interaction.Field == null){
-                            InteractionEvaluator targetVal = new InteractionEvaluator((Base) interaction.Model, this);
-                            formula = BuildFieldSyntax(targetVal.Evaluate(false), Literal.String);
-                        }
-                        else{
-                            formula = BuildFieldSyntax(interaction.Field, interaction.FieldType);
-                        }
-                        if (formula == null) continue;
-                        formula.Desc = HelperKit.StringValue.SameText(interaction.Value, "Desc");
-                        if (!values.Contains(formula)) {
-                            values.Add(formula);
-                        }
+        private List<RowSortOrder> GetDefaultSortField() { 
+            List<RowSortOrder> values = new List<RowSortOrder>();
+            var orderBind = RowLine != null ? RowLine.DSOrderBind : null;
+            if (orderBind == null && FilterBar != null) orderBind = FilterBar.DSOrderBind;
+            if (orderBind != null && orderBind.Type != RowSortType.None){
+                values.Add(new RowSortOrder { Header = orderBind.Header, Type = HelperKit.StringValue.SameText(orderBind.Type.ToString(), "Desc") ? RowSortType.Desc : RowSortType.Asc });
+            }
+            // The field, not the property: reading the property syncs the sort order, which
+            // comes here.
+            if (_dataSource != null && _dataSource.SortOrder != null){
+                foreach (var order in _dataSource.SortOrder){
+                    if (!values.Any(v => v.Header == order.Header)) {
+                        values.Add(order);
                     }
                 }
             }
@@ -253,53 +189,49 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Filter interactions are consumed here and return null, so nothing further handles them.
-        /// The filter name is set only when it evaluates to non-null, while every parameter is
-        /// pushed to the data source regardless. Other interactions return their prepared
-        /// parameters.
+        /// A refresh interaction is consumed here and returns null, so nothing further handles it:
+        /// the rows are loaded again. Other interactions return their prepared parameters, the
+        /// value taken from the tapped row's bound column when the design binds one.
         /// </summary>
         protected override ScreenDesignInteraction PrepareInteraction(ScreenDesignInteraction interaction, string value) {
-            InteractionEvaluator evaluator = new InteractionEvaluator(interaction, this);
-            ScreenDesignInteraction parameters = evaluator.Prepare(value);
-            if (HelperKit.StringValue.SameText(interaction.OperationType, "Filter")){
-                string filterName = evaluator.Evaluate(interaction.Field, false);
-                if (filterName != null){
-                    DataSource.SetParameter("Filter", filterName);
-                }
-                foreach (string key in interaction.GetParametersOfTypeAll())
-                    DataSource.SetParameter(key, evaluator.Evaluate(parameters.Parameters[key]));
+            if (interaction == null) return null;
+            if (HelperKit.StringValue.SameText(interaction.InteractionType.ToString(), "RefreshScreen")){
+                Reload(false, true);
                 return null;
             }
+            ScreenDesignInteraction parameters = new ScreenDesignInteraction { InteractionType = interaction.InteractionType, InteractScreen = interaction.InteractScreen, InteractValue = interaction.InteractValue, InteractValueBind = interaction.InteractValueBind, ReloadDatanames = interaction.ReloadDatanames };
+            var bind = interaction.InteractValueBind;
+            if (_selectedRow != null && bind >= 0 && bind < _selectedRow.Data.Count)
+                parameters.InteractValue = _selectedRow.Data[bind.Value];
+            else if (string.IsNullOrEmpty(parameters.InteractValue))
+                parameters.InteractValue = value;
             return parameters;
         }
 
         public override void OnResume(){
+            base.OnResume();
             UpdateTitle();
         }
 
         /// <summary>
         /// The getter returns null without syncing when there is no source, and otherwise syncs the
         /// sort order before returning it. The setter ignores the same instance. On a new one it
-        /// moves the Changed handler and clears cached sort formulas, and it calls SyncSortOrder
-        /// while the field still holds the previous source.
+        /// clears cached sort formulas, and the sort order is taken from the new source.
         /// </summary>
         public DataSource DataSource {
             get { if (_dataSource == null) return null;
                 SyncSortOrder();
                 return _dataSource; } 
             set { if (_dataSource == value) return;
-                if (_dataSource != null) _dataSource.Changed -= OnDataSourceChanged;
                 if (_sortFormulas != null) {
                     _sortFormulas.Clear();
                 }
                 _sortFormula = null;
-                if (value != null){
-                    value.Changed += OnDataSourceChanged;
-                    SyncSortOrder();
-                }
 
                 _dataSource = value;
-                RaisePropertyChanged("DataSource", true);
+                if (value != null){
+                    SyncSortOrder();
+                }
             }
         }
 
@@ -411,7 +343,7 @@ namespace Synotec.Mobile.Presenters
         }
 
         public List<RowData> FilteredRows {
-            get { return _filteredRows; }
+            get { return _filteredRows ?? (_filteredRows = new List<RowData>()); }
             private set { if (_filteredRows == value) return; _filteredRows = value; }
         }
 
@@ -429,7 +361,7 @@ namespace Synotec.Mobile.Presenters
             OpenRow(position);
         }
 
-        private string SearchText {
+        public string SearchText {
             get { return _searchText; }
             set { _searchText = value; }
         }
@@ -441,10 +373,14 @@ namespace Synotec.Mobile.Presenters
         private VListItem CreateListItem(int a){
             VListItem v = new VListItem();
             if (Model.ShowExtraSpace){
-                v.Padding = new Thickness(0, 10, 0, 10);
+                Thickness padding = new Thickness(0, 10, 0, 10);
+                v.Padding = new VMargin((int)padding.Top, (int)padding.Right, (int)padding.Bottom, (int)padding.Left);
             }
             if (Model.ShowDividers){
-                v.BackgroundColor = CurrentColors.ListDividerColorParsed;
+                v.BgColor = CurrentColors.ListDividerColor;
+            }
+            if (a >= 0 && a < ShownRows.Count){
+                BindRow(v, ShownRows[a]);
             }
 
             return v;
@@ -491,34 +427,42 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Only handles messages from this presenter. Hiding the list is posted to the main thread,
-        /// but the empty view is cleared immediately on the calling thread.
+        /// Only handles messages from this presenter or about its data source. Hiding the list is
+        /// posted to the UI thread, but the empty view is cleared immediately on the calling
+        /// thread.
         /// </summary>
         private void OnUpdateStart(DSUpdateStartMessage a) {
-            if (a.Source != this) return;
-            Device.BeginInvokeOnMainThread(() =>{ SetListVisible(false); });
+            if (a.Source != this && !IsOwnDataSource(a.Source)) return;
+            ScreenRun(() =>{ SetListVisible(false); });
             page.ListEmptyView = null;
         }
 
         /// <summary>
-        /// Only handles messages from this presenter. LoadedCallback fires once and is then
+        /// An update of its data source (a sync) reloads the rows. Otherwise only handles messages
+        /// from this presenter. LoadedCallback fires once and is then
         /// cleared, before the result is applied. The list is shown again even on error. When an
         /// error carries an exception, a dialog appears and OnReloaded is skipped. An error with no
         /// exception still reaches OnReloaded.
         /// </summary>
         private void OnUpdateEnd(DSUpdateEndMessage a) {
+            // A sync that updated this screen's data source loads the rows again.
+            if (a.Source != this && IsOwnDataSource(a.Source)) {
+                ScreenRun(() => Reload(false, true));
+                return;
+            }
             if (a.Source != this) return;
             if (LoadedCallback != null) {
                 LoadedCallback(this, new EventArgs());
                 LoadedCallback = null;
             }
             ApplyResult(a.Result);
-            Device.BeginInvokeOnMainThread(()=>{ SetListVisible(true); });
+            ScreenRun(()=>{ SetListVisible(true); });
             if (a.Error && a.Exception != null){
-                Device.BeginInvokeOnMainThread(() => Dialog.ErrorA("Sorry", a.Exception.Message, "Ok", () => { }));
+                UpdateActivity(false);
+                ScreenRun(() => ShowAlert(a.Exception.Message));
                 return;
             }
-            base.OnReloaded();
+            OnReloaded();
         }
 
         /// <summary>
@@ -526,7 +470,7 @@ namespace Synotec.Mobile.Presenters
         /// applied.
         /// </summary>
         private void OnFilterStateChanged(FilterState a) {
-            if (a != null){
+            if (a != null && (DataSource == null || a.DataSourceId == Guid.Empty || a.DataSourceId == DataSource.Id)){
                 ApplyFilterState(a.State, a.On, new Action(() =>{
                                                                     ApplyFilters(false);
                                                                 }));
@@ -534,22 +478,16 @@ namespace Synotec.Mobile.Presenters
         }
 
         private void OnSearchBoxChanged(VTextBox a) {
+            SearchText = a.Text;
             ApplySearch();
         }
 
         /// <summary>
-        /// Does nothing without an element or a row template. Binding and template application run
-        /// on the main thread.
+        /// Does nothing without an element or a row. Binding runs on the UI thread.
         /// </summary>
-        private void BindElement(VVisualElement a) { if (a == null || this.RowTemplate == null) return;
-                            Device.BeginInvokeOnMainThread(() =>{
-                                                                var obj = (VListItem) a.ContainerItem;
-                                                                if (obj != null){
-                                                                    obj.Tag = a.ListItem.Tag;
-                                                                    a.Tag = obj;
-                                                                    a.BindingContext = ((DataItem) a.Tag).DataObject;
-                                                                }
-                                                                ApplyTemplate(a.FirstVisualElement, this.RowTemplate);
+        private void BindElement(VListItem a, RowData row) { if (a == null || row == null) return;
+                            ScreenRun(() =>{
+                                                                BindRow(a, row);
                                                             });
         }
 
@@ -562,30 +500,11 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Afterwards Changed is null and DetachKeyboard does nothing, so detaching has to happen
-        /// before this runs.
+        /// New-row marking applies only without a custom sort and with no sort columns. A row
+        /// counts as new when "~~LastAccess" equals "~New~", and a null row never does.
         /// </summary>
-        private void OnKeyboardDisposed(Object a) {
-            if (KeyboardWatcher != null){
-                KeyboardWatcher.Dispose();
-                KeyboardWatcher = null;
-            }
-            Changed = null;
-        }
-
-        private void DetachKeyboard() {
-            if (page != null && Changed != null){
-                page.Keyboard.Changed -= Changed;
-            }
-        }
-
-        /// <summary>
-        /// New-row marking applies only without a custom sort and with no BeforeListItemTap
-        /// operations. A row counts as new when "~~LastAccess" equals "~New~", and a null row never
-        /// does.
-        /// </summary>
-        private bool IsNewRow(RowData a) { bool r1 = !_hasCustomSort && (Model.DataOperations == null || Model.DataOperations.BeforeListItemTap == null || Model.DataOperations.BeforeListItemTap.Length <= 0);
-                       if (r1 && a != null && HelperKit.StringValue.SameText(a["~~LastAccess"], "~New~")) {
+        private bool IsNewRow(RowData a) { bool r1 = !_hasCustomSort && (DefaultSortField == null || DefaultSortField.Count <= 0);
+                       if (r1 && a != null && HelperKit.StringValue.SameText(CellOf(a, "~~LastAccess"), "~New~")) {
                            return true;
                        }
                        return false;

@@ -1,10 +1,8 @@
 using Synotec.Mobile.Presenters;
 using TorriTia.Core;
 using Synotec.Mobile.UI;
-using TorriTia.Core.Logging;
 using Synotec.Mobile.Models;
 using Synotec.Common.ServiceModel.Screens;
-using Synotec.Common.ServiceModel.Api;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -18,6 +16,14 @@ namespace Synotec.Mobile.Presenters
         public VButton FilterBtn { get; set; }
         public VListView ItemsList { get; set; }
         public VLabel MoreInfo { get; set; }
+
+        /// <summary>
+        /// What the list shows when it has no rows: the list's empty label.
+        /// </summary>
+        public string ListEmptyView {
+            get { return ItemsList?.EmptyLabel; }
+            set { if (ItemsList != null) ItemsList.EmptyLabel = value; }
+        }
     }
 
 }

@@ -1,8 +1,10 @@
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Common.ServiceModel.Shared;
 using Synotec.Mobile.Data;
 using Synotec.Mobile.Http;
+using Synotec.Mobile.Workers;
+using Synotec.Mobile.Abstraction;
+using Synotec.Common.Utils;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.UI;
 using IdentityModel.OidcClient;
@@ -11,6 +13,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Security.Claims;
+using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
+using ServiceStack;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -36,14 +41,17 @@ namespace Synotec.Mobile.Presenters
 		#region Protected Methods
 		protected override void InitialiseModel(object[] parameters)
 		{
-			var appSettings = (AppSettingsTxResponse)App.Current.AppSettings;
+			this.Page = new LoginVPage();
+			this.Model = AppConfig.User ?? new AppUser();
+			this._appUser = this.Model;
+			var appSettings = AppConfig.Settings;
 			// Only an explicit true enables PIN login; missing settings leave it off.
 			this._usePin = appSettings?.UsePin == true;
 			this._realm = appSettings?.DefaultRealm;
 			// Data is cleared when the stored settings hash differs from the hash of the current
 			// profile's settings.
-			this._clearData = appSettings?.HashCode != AppSettingsExtensions.HashCodeSettings(User.GetConnectionDetails().Profile);
-			if (this._usePin && this.User.PinLogin)
+			this._clearData = appSettings?.HashCode != appSettings?.DataHashCode;
+			if (this._usePin && this._appUser.PinLogin)
 			{
 				// don't clear data if using a pin login
 				this._clearData = false;
@@ -54,15 +62,25 @@ namespace Synotec.Mobile.Presenters
 		{
 			// &= can only hide a picker: one already hidden stays hidden, and one with a single
 			// item or none is hidden.
-			this.Page.Translations.IsVisible &= this.Page.Translations.Items.Count > 1;
-			this.Page.Contexts.IsVisible &= this.Page.Contexts.Items.Count > 1;
-			this.Page.PasswordBox.IgnoreChanges = true;
+			var strings = AppStrings.Current;
+			if (strings != null)
+			{
+				this.Page.Translations.ApplyItemsSource(strings.GetTranslationNames().Select(n => new VPickerItem { Text = n }).ToList());
+				this.Page.Translations.SelectionChanged = p => strings.SetTranslation(p.SelectedIndex);
+			}
+			this.Page.Contexts.ApplyItemsSource((this._providers ?? new List<ProviderData>()).Select(p => new VPickerItem { Text = p.Name }).ToList());
+			this.Page.Translations.Visible &= this.Page.Translations.Items.Count() > 1;
+			this.Page.Contexts.Visible &= this.Page.Contexts.Items.Count() > 1;
+			this.Page.EmailBox.Text = this._appUser.EmailAddress;
+			this.Page.LoginBtn.Tapped = e => this.LoginTapped(null);
+			this.Page.DemoBtn.Tapped = e => this.DemoTapped(null);
+			this.Page.ForgotPasswordBtn.Tapped = e => this.ForgotPasswordTapped();
 		}
 
 		protected override void InitialiseNavBar()
 		{
 			// Hidden before the base call, so base setup runs with the bar already hidden.
-			this.Page.NavigationBar.IsVisible = false;
+			this.Page.NavBar.Visible = false;
 			base.InitialiseNavBar();
 		}
 
@@ -72,9 +90,9 @@ namespace Synotec.Mobile.Presenters
 
 		public override void OnResume()
 		{
-			// With PIN login enabled, resuming always goes to the PIN page and skips the base
-			// resume.
-			if (this._usePin)
+			// With PIN login enabled for a user with a PIN, resuming goes to the PIN page and skips
+			// the base resume.
+			if (this._usePin && this._appUser.PinLogin)
 			{
 				GotoPage<PinLoginPR>(false);
 				return;
@@ -90,7 +108,7 @@ namespace Synotec.Mobile.Presenters
 		{
 			// DisplayBox returns the chosen option's index: 0 is Customer, 1 is Sales Rep. Any
 			// other value leaves both boxes unchanged.
-			var b = this.NavigationService.DisplayBox("Make Selection", "Login to demo using:", "Customer", "Sales Rep");
+			this.NavigationService.DisplayBox("Make Selection", "Login to demo using:", b => {
 			if (b == 0)
 			{
 				this.Page.EmailBox.Text = "demo_customer@demo.example";
@@ -101,6 +119,7 @@ namespace Synotec.Mobile.Presenters
 				this.Page.EmailBox.Text = "demo_rep@demo.example";
 				this.Page.PasswordBox.Text = "DEMO_PASSWORD";
 			}
+			}, "Customer", "Sales Rep");
 		}
 
 		public void LoginTapped(object parameter)
@@ -131,9 +150,10 @@ namespace Synotec.Mobile.Presenters
 			var loginReq = new LoginMethodTx
 			{
 				Email = this.Page.EmailBox.Text,
-				SelectedProviderId = this.Page.Contexts.SelectedValue?.ToInt() ?? this._appUser.FindDefaultContext(),
+				SelectedProviderId = this.SelectedContext(),
 				CallbackUrl = this.GetRedirectUri()
 			};
+			this._selectedContextId = loginReq.SelectedProviderId;
 
 			Execute(
 				() => this.CallSaveAsync<LoginMethodTxResponse>(loginReq,
@@ -152,8 +172,9 @@ namespace Synotec.Mobile.Presenters
 			{
 				Email = this.Page.EmailBox.Text,
 				Password = this.Page.PasswordBox.Text,
-				SelectedProviderId = this.Page.Contexts.SelectedValue.ToInt(),
-				AccessKey = this._appUser.UserAccessKey
+				SelectedProviderId = this.SelectedContext(),
+				DeviceId = this._appUser.DeviceIdPlain,
+				AccessKey = AppSettings.AuthenticationGUID
 			};
 
 			// call our service
@@ -173,11 +194,24 @@ namespace Synotec.Mobile.Presenters
 			}
 			else
 			{
-				// A red border two wide marks the email box as the field to correct.
-				this.Page.EmailBox.Border.BorderColor = "Red";
-				this.Page.EmailBox.BorderWidth = "2";
+				// A red box marks the email box as the field to correct.
+				this.Page.EmailBox.BgColor = "Red";
 				this.NavigationService.ShowMessage(Port.PORTAL_NAME, "You must enter a valid email address before you can log in");
 			}
+		}
+
+		/// <summary>
+		/// Asks the service to send the user a password reset (loginreset); its message is shown.
+		/// </summary>
+		private void ForgotPassword(string email)
+		{
+			this.NavigationService.ShowLoading();
+			var req = new LoginResetTx { Email = email, ProviderId = this.SelectedContext() };
+			Execute(
+				() => this.CallSaveAsync<LoginResetTxResponse>(req,
+					r => this.NavigationService.ShowMessageAsync(AppConfig.AppName, r.Message),
+					(r, ex) => this.NavigationService.ShowMessageAsync(AppConfig.AppName, r?.Message ?? "There are connection issues with the server"),
+					() => this.NavigationService.HideLoading()), execptionHandler: this.LoginHttpException);
 		}
 
 		/// <summary>
@@ -208,39 +242,36 @@ namespace Synotec.Mobile.Presenters
 
 			// Providers are stored before the SAML check, so they are kept even when no external
 			// flow starts.
-			this.UpdateApplication(t =>
-			{
-				t.Providers = result.Providers;
-			});
+			this._providers = result.Providers;
 
 			// External login needs SAML and a provider list; if that or device support is missing,
 			// this method does nothing more.
-			var samlLogin = result.AuthType == AuthType.Saml && result.Providers != null;
+			// The direct method signs in with the password (LoginStep2).
+			var samlLogin = result.Method == LoginAuthMethod.Oidc && result.OidcConfig != null;
 
-			if (CrossOidcClient.IsSupported() && samlLogin)
+			if (!samlLogin)
 			{
-				// loop through all of the providers to find one that's auto discovery is available and this device is supported by
-				var authProviders = from p in result.Providers
-									where p.AutoAuthenticateMobile == true && SystemInfo.Platform.ToStringInvariant().EqualsCaseInsensitive(p.MobilePlatformSupported)
-									select p;
-				// A provider must allow mobile auto-authentication and name this platform,
-				// compared ignoring case; the first match is used.
-				if (authProviders.Any())
+				this.LoginStep2();
+			}
+			else if (CrossOidcClient.IsSupported())
+			{
+				// The provider named by the service's OIDC configuration signs the user in.
+				var first = result.OidcConfig;
+				if (!string.IsNullOrEmpty(first.Authority))
 				{
-					this._providers = result.Providers;
-					this._authType = result.AuthType;
-					var first = authProviders.First();
+					this._authType = first.AuthType;
+					this._authority = first.Authority;
 
 					// initialise our client
-					this._oidcClient = CrossOidcClient.Create(this.DefaultHttpOptions, first.ProviderId.ToValueString(), first.ProviderSecret, response: ResponseMode.Query);
+					this._oidcClient = CrossOidcClient.Create(this.DefaultHttpOptions, first.ClientId, first.ClientSecret, response: ResponseMode.Query);
 
 					// The returned state is kept in _state because ProcessResponseAsync needs this
 					// same state when the provider redirects back through OnIncomingAppLink.
-					this._state = await this._oidcClient.PrepareLoginAsync(extraParameters: new
+					this._state = await this._oidcClient.PrepareLoginAsync(extraParameters: new Dictionary<string, string>
 					{
-						scope_username = this.Page.EmailBox.Text,
-						scope_context_id = this.SelectedContextId
-					}.ToNameValueCollection());
+						["scope_username"] = this.Page.EmailBox.Text,
+						["scope_context_id"] = this.SelectedContextId.ToString()
+					});
 
 					// The login result comes back later as an app link, not through this method.
 					CrossAuthentication.OpenUrl(this._state.StartUrl, this.GetRedirectUri());
@@ -262,6 +293,11 @@ namespace Synotec.Mobile.Presenters
 		/// <param name="ex">Exception</param>
 		private void LoginMethodError(LoginMethodTxResponse result, Exception ex)
 		{
+			if (result?.FailReason != null)
+			{
+				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				return;
+			}
 			this.NavigationService.ShowMessageAsync(null, "There are connection issues with the server (Login Method)");
 		}
 		#endregion
@@ -271,10 +307,18 @@ namespace Synotec.Mobile.Presenters
 		private void AppSettingsCallback(AppSettingsTxResponse result)
 		{
 			this.NavigationService.HideLoading();
-			this.UpdateApplication(t =>
+			var settings = AppConfig.Settings;
+			settings.DemoEnabled = result.DemoEnabled;
+			settings.ForgotPasswordEnabled = result.ForgotPasswordEnabled;
+			if (result.NewTranslationJsv != null)
 			{
-				t.AppSettings = result;
-			});
+				AppStrings.Current?.StoreTranslationJsv(result.NewTranslationJsv);
+			}
+			settings.TranslationETag = result.TranslationETag ?? settings.TranslationETag;
+			settings.UsePin = result.UsePin;
+			settings.DefaultRealm = result.DefaultRealm;
+			settings.HashCode = result.HashCode;
+			settings.Save();
 			this.IsModelReady = true;
 			this.NavigationService.ShowMessageAsync(null, "This user must reset their password");
 		}
@@ -292,56 +336,15 @@ namespace Synotec.Mobile.Presenters
 				return;
 			}
 
-			bool runLoginBits = false;
-			// A stored user matches only on both Id and instance URL, so the same Id on another
-			// instance is added as a new user.
-			AppUser existing = this.User.Users.FirstOrDefault(t => t.Id == result.User.Id && t.InstanceUrl == Port.ManagerBaseUri);
-			if (existing == null)
-			{
-				runLoginBits = true;
-				// add new user
-				this.UpdateApplication(t =>
-				{
-					t.Users.Add(result.User);
-					t.BaseUri = Port.ManagerBaseUri;
-					t.UseHistory.Clear();
-				});
-			}
-			else
-			{
-				// Login setup is rerun only when the access key or the validity date has changed.
-				if (existing.UserAccessKey != result.User.AccessKey || existing.ValidTo != result.User.ValidTo)
-				{
-					runLoginBits = true;
-				}
-
-				// update exisiting user
-				this.UpdateApplication(t =>
-				{
-					// A server login turns off PIN login and drops the stored PIN hash.
-					t.ActiveUser.UserAccessKey = result.User.AccessKey;
-					t.ActiveUser.ValidTo = result.User.ValidTo;
-					t.ActiveUser.PinLogin = false;
-					t.ActiveUser.PinHash = null;
-					// specifics that come back from server need to be updated on this user
-					t.ActiveUser.UserType = result.User.UserType;
-					t.ActiveUser.UserData = result.User.UserData;
-					t.ActiveUser.ExResponses = result.User.ExResponses;
-					t.ActiveUser.ExJunctions = result.User.ExJunctions;
-					t.ActiveUser.Roles = result.User.Roles;
-					t.ActiveUser.Claims = result.User.Claims;
-					t.ActiveUser.BaseUri = result.User.BaseUri;
-					t.ActiveUser.InstanceUrl = Port.ManagerBaseUri;
-				});
-			}
-
+			bool runLoginBits = StoreUser(result, this.Page.PasswordBox.Text);
+			this._appUser = AppConfig.User;
 			// Realm comparison ignores case. On a change, IsModelReady is set only once the
 			// settings arrive in AppSettingsCallback.
 			if (result.Realm.EqualsCaseInsensitive(this._realm) is false)
 			{
 				// realm has changed reload app settings
 				this.NavigationService.ShowLoading();
-				var appSettingsRequest = new AppSettingsTx();
+				var appSettingsRequest = new AppSettingsTx { TranslationsTag = AppConfig.Settings.TranslationETag };
 				this.CallSaveAsync<AppSettingsTxResponse>(appSettingsRequest,
 					this.AppSettingsCallback,
 					this.AppSettingsError,
@@ -358,10 +361,70 @@ namespace Synotec.Mobile.Presenters
 				// check in InitialiseModel.
 				this.DoLoginBits(result.User.AccessKey, this._clearData);
 			}
+			else
+			{
+				this.PostRunLoginBits(false);
+			}
+		}
+
+		/// <summary>
+		/// Stores the signed-in user (a new one added, a known one updated), makes it the
+		/// signed-in user with the service's access key, and tells whether the login steps run.
+		/// </summary>
+		public static bool StoreUser(LoginTxResponse result, string password)
+		{
+			bool runLoginBits = false;
+			// A stored user matches only on both Id and instance URL, so the same Id on another
+			// instance is added as a new user.
+			AppUser existing = AppUser.GetUsersInOrderOfLastSync(result.User.Email, password).FirstOrDefault(t => t.Id == result.User.UserId && t.InstanceUrl == AppConfig.Settings.ApiServiceUrl);
+			if (existing == null)
+			{
+				runLoginBits = true;
+				// add new user
+				UpdateApplication(new AppUser(), t =>
+				{
+					t.Initialise(password);
+					t.FromLoginTx(result);
+					t.InstanceUrl = AppConfig.Settings.ApiServiceUrl;
+					t.ValidTo = result.User.ValidTo;
+				});
+			}
+			else
+			{
+				// Login setup is rerun only when the access key or the validity date has changed.
+				if (AppSettings.AuthenticationGUID != result.User.AccessKey || existing.ValidTo != result.User.ValidTo)
+				{
+					runLoginBits = true;
+				}
+
+				// update exisiting user
+				UpdateApplication(existing, t =>
+				{
+					// A server login turns off PIN login and drops the stored PIN hash.
+					t.PinLogin = false;
+					t.PinHash = null;
+					// specifics that come back from server need to be updated on this user; its
+					// secured values stay under the password it signed in with
+					t.Password = password;
+					t.FromLoginTx(result);
+					t.InstanceUrl = AppConfig.Settings.ApiServiceUrl;
+					t.ValidTo = result.User.ValidTo;
+				});
+			}
+
+			AppSettings.AuthenticationGUID = result.User.AccessKey;
+			return runLoginBits;
 		}
 
 		private void LoginError(LoginTxResponse result, Exception ex)
 		{
+			// A refused login answers with the reason; only a call that got no answer is a
+			// connection issue.
+			if (result?.FailReason != null)
+			{
+				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				return;
+			}
 			this.NavigationService.ShowMessageAsync("Login Error", "There are connection issues with the server");
 		}
 
@@ -461,7 +524,8 @@ namespace Synotec.Mobile.Presenters
 							Email = profile,
 							Password = this.Page.PasswordBox.Text,
 							SelectedProviderId = contextId.ToInt(),
-							AccessKey = loginResult.AccessToken
+							AccessKey = loginResult.AccessToken,
+							OidcSession = loginResult.IdentityToken
 						};
 
 						// now lets validate against the service
@@ -475,5 +539,392 @@ namespace Synotec.Mobile.Presenters
 		}
 
 		#endregion
+
+		#region Presenter Helpers
+
+		/// <summary>
+		/// The navigation, logger and content calls of this page are this presenter's own
+		/// helpers below.
+		/// </summary>
+		private LoginPR NavigationService => this;
+		private LoginPR logger => this;
+		private LoginPR _contentManager => this;
+
+		private bool IsModelReady
+		{
+			set { this.IsReady = value; }
+		}
+
+		private string GetString(string key)
+		{
+			return this.ContentString(key);
+		}
+
+		private void ShowMessage(string title, string message)
+		{
+			this.ShowMessageAsync(title, message);
+		}
+
+		/// <summary>
+		/// The portal's provider is read again once the login steps have run.
+		/// </summary>
+		private void ReloadPortal()
+		{
+			AppConfig.ReloadProvider();
+		}
+
+
+		private string _authority;
+		private string _viewError;
+
+		/// <summary>
+		/// The OIDC client's options: the provider named by the service, returning to this app.
+		/// </summary>
+		private OidcClientOptions DefaultHttpOptions => new OidcClientOptions
+		{
+			Authority = this._authority,
+			RedirectUri = this.GetRedirectUri(),
+			Scope = "openid profile email",
+			LoadProfile = true
+		};
+
+		/// <summary>
+		/// The app link the provider's page returns to.
+		/// </summary>
+		private string GetRedirectUri()
+		{
+			return $"{AppConfig.AppCode}://login";
+		}
+
+		/// <summary>
+		/// The authority of the app links that carry a sign-in answer.
+		/// </summary>
+		private Uri GetAuthority()
+		{
+			return new Uri(this.GetRedirectUri());
+		}
+
+		/// <summary>
+		/// The address a sign-in starts again from: with reset, without the answer's query.
+		/// </summary>
+		private string CreateResetUrl(string url, bool reset)
+		{
+			return reset ? url.Split('?')[0] : url;
+		}
+
+		/// <summary>
+		/// The text for a content key; the key itself when no translation holds it.
+		/// </summary>
+		private int SelectedContext()
+		{
+			var index = this.Page.Contexts.SelectedIndex;
+			return this._providers != null && index >= 0 && index < this._providers.Count ? this._providers[index].Id : this._appUser.ProviderId;
+		}
+
+		private string ContentString(string key)
+		{
+			string text = null;
+			try
+			{
+				AppStrings.Current?.GetAllStrings()?.TryGetValue(key, out text);
+			}
+			catch (KeyNotFoundException)
+			{
+			}
+			return string.IsNullOrEmpty(text) ? key : text;
+		}
+
+		private void LogError(string message, params object[] args)
+		{
+			Serilog.Log.Error(message, args);
+		}
+
+		/// <summary>
+		/// Email and password are required before anything is sent.
+		/// </summary>
+		private void ValidateView()
+		{
+			this._viewError = RequiredFieldMissing(this.Page.EmailBox.Text, this.Page.PasswordBox.Text);
+		}
+
+		/// <summary>
+		/// The message for the first empty field of email and password; null when both are given.
+		/// </summary>
+		public static string RequiredFieldMissing(string email, string password)
+		{
+			return string.IsNullOrWhiteSpace(email) ? "You must enter your email address"
+				: string.IsNullOrEmpty(password) ? "You must enter your password"
+				: null;
+		}
+
+		private bool IsViewValid()
+		{
+			if (this._viewError != null)
+			{
+				this.ShowMessageAsync(AppConfig.AppName, this._viewError);
+			}
+			return this._viewError == null;
+		}
+
+		private void ShowLoading(string message = null)
+		{
+			this.Page.LoadingIndicator.Message = message ?? "Logging in...";
+			this.Page.LoadingIndicator.Show();
+		}
+
+		private void HideLoading(int delay = 0)
+		{
+			this.Page.LoadingIndicator.Dismiss();
+		}
+
+		private void ShowMessageAsync(string title, string message)
+		{
+			Dialogs.ShowAlert(message, title ?? AppConfig.AppName, "OK");
+		}
+
+		/// <summary>
+		/// Offers the options; the chosen one's index reaches selected.
+		/// </summary>
+		private void DisplayBox(string title, string message, Action<int> selected, string option1, string option2)
+		{
+			this.Page.Dialog.Title = title;
+			this.Page.Dialog.Message = message;
+			this.Page.Dialog.Option1 = option1;
+			this.Page.Dialog.Option2 = option2;
+			this.Page.Dialog.OptionSelected = selected;
+			this.Page.Dialog.Show();
+		}
+
+		/// <summary>
+		/// Applies the change to the user, stores it and makes it the signed-in user.
+		/// </summary>
+		private static void UpdateApplication(AppUser user, Action<AppUser> change)
+		{
+			change(user);
+			user.Upsert();
+			AppConfig.SetUser(user);
+		}
+
+		/// <summary>
+		/// Runs the action, handing a failure to the handler.
+		/// </summary>
+		private async void Execute(Func<Task> action, Action<Exception> execptionHandler)
+		{
+			try
+			{
+				await action();
+			}
+			catch (Exception ex)
+			{
+				execptionHandler(ex);
+			}
+		}
+
+		/// <summary>
+		/// Sends the request off the calling thread; the answer goes to callback, or to error with
+		/// the service's answer (when it gave one) for a call that failed, then always runs.
+		/// </summary>
+		private async Task CallSaveAsync<TResp>(object request, Action<TResp> callback, Action<TResp, Exception> error, Action always)
+		{
+			Exception exception = null;
+			var response = await Task.Run(() => CallService<TResp>(request, out exception));
+			try
+			{
+				if (exception == null)
+				{
+					callback(response);
+				}
+				else
+				{
+					error(response, exception);
+				}
+			}
+			finally
+			{
+				always?.Invoke();
+			}
+		}
+
+		/// <summary>
+		/// Calls the service at the request's route (ServiceClient takes the route's verb; a
+		/// GET-only route carries the request's fields in the query). A refused call answers the
+		/// service's answer (or default) and hands the failure back.
+		/// </summary>
+		public static TResp CallService<TResp>(object request, out Exception exception)
+		{
+			exception = null;
+			var route = (ServiceStack.ServiceHost.RouteAttribute)request.GetType().GetCustomAttributes(typeof(ServiceStack.ServiceHost.RouteAttribute), true).First();
+			var url = AppConfig.Settings.ApiServiceUrl + route.Path + ServiceClient.GetServiceClientParams();
+			try
+			{
+				if (string.Equals(route.Verbs, "GET", StringComparison.OrdinalIgnoreCase))
+				{
+					foreach (var p in request.GetType().GetProperties().Where(p => p.Name != "AccessKey"))
+					{
+						var value = p.GetValue(request);
+						if (value != null)
+						{
+							url += "&" + p.Name + "=" + Uri.EscapeDataString(value is DateTime d ? d.ToString("o") : value.ToString());
+						}
+					}
+					return ServiceClient.Send<TResp>(ServiceClient.ReqType.Get, url, null);
+				}
+				return ServiceClient.Send<TResp>(ServiceClient.ReqType.Put, url, request);
+			}
+			catch (WebException e) when (e.Response != null)
+			{
+				exception = e;
+				using (var reader = new System.IO.StreamReader(e.Response.GetResponseStream()))
+				{
+					return ServiceStack.Text.JsonSerializer.DeserializeFromString<TResp>(reader.ReadToEnd());
+				}
+			}
+			catch (Exception e)
+			{
+				exception = e;
+				return default(TResp);
+			}
+		}
+
+		/// <summary>
+		/// The first sync of the signed-in user: content, tasks and data sources queued as
+		/// transfers and run, and the notification poll started. When settings changed since the
+		/// stored data was fetched, the content is fetched whole again.
+		/// </summary>
+		private void DoLoginBits(string accessKey, bool clearData)
+		{
+			try
+			{
+				QueueFirstSync(accessKey, clearData);
+				AppConfig.DeviceInfo?.RestartNotificationPolling();
+				// A run already going takes the queued transfers too, so the portal opens at once.
+				if (TransferWorker.IsRunning)
+				{
+					this.QueueOnUi(() => this.PostRunLoginBits(true));
+				}
+				else
+				{
+					TransferWorker.Start(() => this.QueueOnUi(() => this.PostRunLoginBits(true)), Transfer.PRIORITY_BG_LOW);
+				}
+			}
+			catch (Exception ex)
+			{
+				this.LogError("Login bits failed {0}", ex.Message);
+				this.RunLoginBitsFailed();
+			}
+		}
+
+		/// <summary>
+		/// Queues the first sync of the signed-in user: content, tasks and data sources.
+		/// </summary>
+		public static void QueueFirstSync(string accessKey, bool clearData)
+		{
+			AppSettings.AuthenticationGUID = accessKey;
+			if (clearData)
+			{
+				AppConfig.User.LastContentCheck = DateTime.MinValue;
+				AppConfig.User.LastTaskCheck = DateTime.MinValue;
+				AppConfig.User.Upsert();
+				AppConfig.Settings.DataHashCode = AppConfig.Settings.HashCode;
+				AppConfig.Settings.Save();
+			}
+			TransferScheduler.UserContentSearch(Transfer.PRIORITY_REALTIME);
+			TransferScheduler.UserTaskSearch(Transfer.PRIORITY_REALTIME);
+			TransferScheduler.AllDataSourceUpdates();
+		}
+
+		private void QueueOnUi(Action action)
+		{
+			if (this.Context != null)
+			{
+				this.Context.QueueOnUiThread(action);
+			}
+			else
+			{
+				action();
+			}
+		}
+
+		/// <summary>
+		/// Opens the signed-in user's start screen; without one stored here, the icon board.
+		/// </summary>
+		private void GotoPortal()
+		{
+			var startKey = AppConfig.User.StartScreenKey;
+			if (startKey != Guid.Empty && Screen.GetLatest<Screen>(startKey) != null)
+			{
+				AppConfig.Navigation.OpenScreen(startKey, null);
+				return;
+			}
+			AppConfig.Navigation.Navigate(AppView.IconBoard, new object[0]);
+		}
+
+		/// <summary>
+		/// Shows the page of the presenter T, handed to the navigation as the view's presenter.
+		/// </summary>
+		private void GotoPage<T>(bool addToStack) where T : IPagePresenter, new()
+		{
+			var mapping = AppConfig.Navigation.ViewMap.FirstOrDefault(m => m.PresenterType == typeof(T));
+			AppConfig.Navigation.Navigate(mapping?.AppView ?? AppView.Login, new object[] { new T(), addToStack });
+		}
+
+		#endregion
+	}
+
+	/// <summary>
+	/// The email check of the sign-in page.
+	/// </summary>
+	public static class Validation
+	{
+		public static bool IsValidEmail(string email)
+		{
+			return SharedUtils.IsValidEmail(email);
+		}
+	}
+
+	/// <summary>
+	/// The portal's name, as the sign-in messages show it.
+	/// </summary>
+	public static class Port
+	{
+		public const string PORTAL_NAME = AppConfig.AppName;
+	}
+
+	/// <summary>
+	/// Text and task checks the sign-in steps use.
+	/// </summary>
+	public static class LoginExtensions
+	{
+		public static bool EqualsCaseInsensitive(this string text, string other)
+		{
+			return string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
+		}
+
+		public static bool StartsWithCaseInsensitive(this string text, string start)
+		{
+			return text.StartsWith(start, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// The text after the first marker; all of it when the marker is not there.
+		/// </summary>
+		public static string KeepAfter(this string text, string marker)
+		{
+			var i = text.IndexOf(marker, StringComparison.Ordinal);
+			return i < 0 ? text : text.Substring(i + marker.Length);
+		}
+
+		/// <summary>
+		/// A task that failed or has not completed.
+		/// </summary>
+		public static bool IsFailedOrNotSuccess(this Task task)
+		{
+			return task.IsFaulted || !task.IsCompleted;
+		}
+
+		public static string Format(this Exception e)
+		{
+			return e?.GetBaseException().Message;
+		}
 	}
 }

@@ -19,5 +19,22 @@ namespace Synotec.Mobile.Presenters
 		public VPicker Translations { get; set; }
 		public VPicker Contexts { get; set; }
 		#endregion
+
+		/// <summary>
+		/// Every control exists from the start, so the presenter can set it up before the page
+		/// is attached.
+		/// </summary>
+		public LoginVPage()
+		{
+			LoginLogo = new VImage();
+			EmailBox = new VTextBox();
+			PasswordBox = new VPasswordBox();
+			LoginBtn = new VButton();
+			UserBtn = new VButton();
+			DemoBtn = new VButton();
+			ForgotPasswordBtn = new VButton();
+			Translations = new VPicker();
+			Contexts = new VPicker();
+		}
 	}
 }

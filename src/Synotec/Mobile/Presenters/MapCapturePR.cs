@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.UI;
@@ -52,7 +54,7 @@ namespace Synotec.Mobile.Presenters {
             // InvalidCastException. The second parameter is optional, with Street passed as the
             // fallback.
             GeoWidgets = (List<GeoPointWidgetPR>)parameters[0];
-            MapType = (GeoMapType)parameters.GetIfExist(1, (GeoMapType.Street));
+            MapType = (GeoMapType)(parameters.Length > 1 ? parameters[1] : (GeoMapType.Standard));
 
             Model = 
               new object();
@@ -62,6 +64,7 @@ namespace Synotec.Mobile.Presenters {
 
         protected override void InitialisePage() {
             Page.Map.MapType = MapType;
+            Page.Map.Annotations = new VDynamicLayout<VMapAnnotation>();
 
             // Several layout values depend on whether AvailableProvider equals "None". They are
             // evaluated once here, so a provider appearing later doesn't change this layout.
@@ -262,36 +265,38 @@ namespace Synotec.Mobile.Presenters {
                 (Page.VwList)
               }, true);
 
-            // All four map type buttons share one handler. BtnWeb is hooked through its tap
-            // gesture recognizer rather than a Tap event.
-            Page.BtnStreet.Tap += OnMapTyped_Tapped;
-            Page.BtnAerial.Tap += OnMapTyped_Tapped;
-            Page.BtnHybrid.Tap += OnMapTyped_Tapped;
-            Page.BtnWeb.SingleTapGestureRecognizer.Tapped += OnMapTyped_Tapped;
-            Page.LblMapType.Tap += OnMapType_Tapped;
-            Page.SelectLocationBtn.Tap += OnMapSelect;
+            // All four map type buttons share one handler.
+            Page.BtnStreet.Tapped += v => OnMapTyped_Tapped();
+            Page.BtnAerial.Tapped += v => OnMapTyped_Tapped();
+            Page.BtnHybrid.Tapped += v => OnMapTyped_Tapped();
+            Page.BtnWeb.Tapped += v => OnMapTyped_Tapped();
+            Page.LblMapType.Tapped += v => OnMapType_Tapped();
+            Page.SelectLocationBtn.Tapped += v => OnMapSelect();
             // Keeps the arrow image in step with the menu's visibility.
             Page.VwMenu.AppearanceChanged += OnMenu_BtnChange;
+            // A long press moves the pin there; a searched address moves it to the place found.
+            Page.Map.LongPressed = v => MovePin(v.Selected);
+            Page.SearchComplete.EditEnded = () => SearchAddress(Page.SearchComplete.Text);
+            Page.SearchComplete.Placeholder = AppStrings.Current?.Search;
+            Page.SelectLocationBtn.Text = AppStrings.Current?.SaveLocation;
+            CurrentWidgetIndex = 0;
         }
 
         protected override void InitialiseNavBar() {
             // The base version is not called. EditorToNext is set true here whether or not the nav
             // bar view is visible, where the base sets it false.
-            Page.NavigationBar.BackButton.IsVisible = false;
+            Page.NavBar.BackBtn.Visible = false;
             EditorToNext = true;
             // Without a location provider there is no forward button, so widgets can't be advanced
             // through it.
-            Page.NavigationBar.RightButton.IsVisible = Context.Geolocation.AvailableProvider != "None";
-            Page.NavigationBar.RightButton.ImagePath = new string[] { "Images/btn_right.png",
+            Page.NavBar.RightBtn0.Visible = Context.Geolocation.AvailableProvider != "None";
+            Page.NavBar.RightBtn0.Icon = new string[] { "Images/btn_right.png",
                 "icon-next",
                 "ios7-arrow-forward",
                 "ios7-arrow-forward",
                 "ios7-arrow-forward"
-            };
-            Page.NavigationBar.RightButton.ImageColor = Page.NavigationBar.BarTextColor;
-            Page.NavigationBar.RightButton.AdjustStatusBarAccordingly = true;
-            Page.NavigationBar.LeftButton.AdjustStatusBarAccordingly = true;
-            Page.NavigationBar.TopPaddingVertical = 20;
+            }[0];
+            Page.NavBar.RightBtn0.IconTint = Page.NavBar.Title.FontColor;
         }
 
         protected override void NavBtnTapped(int btnIndex) {
@@ -326,16 +331,16 @@ namespace Synotec.Mobile.Presenters {
         private void OnMapTyped_Tapped() {
             // The map control's visibility follows whether the current map is the web view. The
             // menu then follows the map control, and search is hidden whenever the menu is.
-            var isWebMap = Page.Map.Map.Equals(Page.VwWeb);
+            var isWebMap = Page.Map.Equals(Page.VwWeb);
             Page.VwMapControl.ToggleVisibility(isWebMap);
-            Page.VwMenu.IsVisible = IsShown(Page.VwMapControl);
+            Page.VwMenu.Visible = IsShown(Page.VwMapControl);
             // This check comes after the copy from the map control, so with no provider the menu
             // stays hidden.
             if (Context.Geolocation.AvailableProvider == "None") {
-                Page.VwMenu.IsVisible = false;
+                Page.VwMenu.Visible = false;
             }
-            if (Page.VwMenu.IsVisible == false) {
-                Page.VwSearch.IsVisible = false;
+            if (Page.VwMenu.Visible == false) {
+                Page.VwSearch.Visible = false;
             }
         }
 
@@ -347,7 +352,7 @@ namespace Synotec.Mobile.Presenters {
             // instead, but only while that pin is shown.
             var pos = Page.Map.Center;
             // Only removable pins are reused or created, so other annotations are left alone.
-            var pin = Page.Map.Annotations.FindFirst(h => IsRemovablePin(h));
+            var pin = Page.Map.Annotations.FirstOrDefault(h => IsRemovablePin(h));
             if (pin == null) {
                 pin = new VMapAnnotation(pos) {
                     IsRemoveable = true,
@@ -359,32 +364,36 @@ namespace Synotec.Mobile.Presenters {
                 // A hidden pin keeps its old Position and the centre is used instead; the pin is
                 // then made visible.
                 pos = IsShown(pin) ? pin.Position : pos;
-                pin.IsVisible = true;
+                pin.Visible = true;
             }
             // Picking a point always hides the menu and the search view.
-            Context.Screen.RunInGui(() => {
-                Page.VwDeleteSingle.ToggleVisibility(Page.VwDeleteSingle.CanDelete || Page.VwClickHint.IsVisible == false);
+            ScreenRun(() => {
+                // The screen may have been left (past the last widget) before this runs.
+                if (Page == null) return;
+                Page.VwDeleteSingle.ToggleVisibility(Page.VwDeleteSingle.CanDelete || Page.VwClickHint.Visible == false);
                 Page.VwClickHint.ToggleVisibility();
-                Page.VwMenu.IsVisible = false;
-                Page.VwSearch.IsVisible = false;
+                Page.VwMenu.Visible = false;
+                Page.VwSearch.Visible = false;
+                Page.Map.Annotations.OnChildrenChanged();
             });
             // The point is fixed here, before the background work, so later map movement doesn't
             // change what gets geocoded.
-            var point = new GeoPoint(pos);
+            var point = new GeoPosition(pos.Latitude, pos.Longitude) { Accuracy = AccuracyAt(pos) };
             SetBusy(true, null);
             String placeName = null;
-            // placeName is written by the first delegate and read only in the completion delegate.
-            // The busy popup covers the lookup.
-            Context.Threading.RunInParallel(() => {
-                placeName = Context.Geocoder.GeocodeLocation(point);
-            }, () => {
+            // placeName is written by the geocoder's answer and read in the delegate run on the
+            // screen. The busy popup covers the lookup.
+            SelectPoint(point, address => {
+                placeName = address == null ? null : address.GetDisplayText(true);
                 SetBusy(false, "Loading...");
-                Context.Screen.RunInGui(() => {
-                    string location = point + ", " + point;
+                ScreenRun(() => {
+                    // The screen may have been left while the address was looked up.
+                    if (Page == null) return;
+                    string location = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}, {1:0.000000} (±{2:0} m)", point.Latitude, point.Longitude, point.Accuracy);
                     Page.LblLocation.Text = location;
                     // A null or empty geocoder result shows as an empty place label.
                     Page.LblPlace.Text = String.IsNullOrEmpty(placeName) ? "" : placeName;
-                    Page.SearchComplete.SearchText = location;
+                    Page.SearchComplete.Text = location;
                     SetNavBar();
                 });
             });
@@ -392,7 +401,7 @@ namespace Synotec.Mobile.Presenters {
 
         private void OnMenu_BtnChange() {
             // The arrow image reflects whether the menu is showing.
-            Page.ImgUpArrow.ImagePath = Page.VwMenu.IsVisible == false
+            Page.ImgUpArrow.Path = Page.VwMenu.Visible == false
               ? "Images/arrow_up_up.png"
               : "Images/arrow_up_down.png";
         }
@@ -402,8 +411,172 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         public override void Release() {
             // The web view is used before base.Release(), because the base sets Page to null.
-            Page.VwWeb.Reload();
+            Page.VwWeb.Detach();
             base.Release();
+        }
+
+        /// <summary>
+        /// The point the pin marks, with the accuracy of the position fix when the pin is on it
+        /// (null until a point is chosen).
+        /// </summary>
+        public GeoPosition SelectedPosition { get; private set; }
+
+        /// <summary>
+        /// The address the geocoder gave for SelectedPosition (null when none came back).
+        /// </summary>
+        public GeoAddress Address { get; private set; }
+
+        /// <summary>
+        /// The answer handed to the geo-point widget: "latitude longitude altitude accuracy" of
+        /// the chosen point (null before one is chosen).
+        /// </summary>
+        public string Answer {
+            get {
+                var p = SelectedPosition;
+                return p == null ? null : string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", p.Latitude, p.Longitude, p.Altitude, p.Accuracy);
+            }
+        }
+
+        /// <summary>
+        /// The point becomes the chosen one and its address is asked of the geocoder; once it is
+        /// back (null when none was found) it is kept as Address and handed to shown, unless
+        /// another point was chosen meanwhile.
+        /// </summary>
+        public void SelectPoint(GeoPosition point, Action<GeoAddress> shown) {
+            SelectedPosition = point;
+            Address = null;
+            Context.Geocoder.ReverseGeocode(Context, point, address => {
+                if (SelectedPosition != point) return;
+                Address = address;
+                shown(address);
+            });
+        }
+
+        /// <summary>
+        /// The position fix the map was last centred on.
+        /// </summary>
+        private GeoPosition _fix;
+
+        /// <summary>
+        /// Shows the widget at index: its question as the title, and the map centred on its
+        /// position, else on the current position while FindCurrentLocation is set. Past the last
+        /// widget the screen is left.
+        /// </summary>
+        private void SetWidget(int index) {
+            if (Page == null) return;
+            if (index >= GeoWidgets.Count) {
+                ExitPage();
+                return;
+            }
+            var widget = GeoWidgets[index];
+            Page.WidgetTitle.Text = widget.GetTitle();
+            SelectedPosition = null;
+            Address = null;
+            if (widget.Position != null) {
+                CentreOn(widget.Position);
+            }
+            else if (FindCurrentLocation && Context.Geolocation != null) {
+                FindCurrentLocation = false;
+                Context.Geolocation.CaptureLocation(p => ScreenRun(() => {
+                    if (Page == null || p == null) return;
+                    _fix = p;
+                    CentreOn(p);
+                    HandleLongPress(Page.Map);
+                }), 30, widget.Accuracy);
+            }
+        }
+
+        private void CentreOn(GeoPoint point) {
+            Page.Map.Center = new GeoPoint(point.Latitude, point.Longitude);
+            // The pin of an earlier widget goes with the centre.
+            var pin = Page.Map.Annotations.FirstOrDefault(h => IsRemovablePin(h));
+            if (pin != null) pin.Position = Page.Map.Center;
+            Page.Map.Annotations.OnChildrenChanged();
+        }
+
+        /// <summary>
+        /// The fix's accuracy when the point is the fix itself, else none (a point picked by hand).
+        /// </summary>
+        private double AccuracyAt(GeoPoint point) {
+            return _fix != null && _fix.Latitude == point.Latitude && _fix.Longitude == point.Longitude ? _fix.Accuracy : 0;
+        }
+
+        /// <summary>
+        /// Moves the pin (and the map's centre) to the point and looks up its address.
+        /// </summary>
+        public void MovePin(GeoPoint point) {
+            if (point == null) return;
+            Page.Map.Center = point;
+            var pin = Page.Map.Annotations.FirstOrDefault(h => IsRemovablePin(h));
+            if (pin != null) pin.Position = point;
+            HandleLongPress(Page.Map);
+        }
+
+        /// <summary>
+        /// Looks the address up and moves the pin to the first place found.
+        /// </summary>
+        public void SearchAddress(string text) {
+            // The search box also shows the chosen point's coordinates; those are not searched.
+            if (String.IsNullOrWhiteSpace(text) || text == Page.LblLocation.Text) return;
+            SetBusy(true, null);
+            Context.Geocoder.Geocode(Context, text, found => {
+                SetBusy(false, null);
+                ScreenRun(() => {
+                    if (Page == null) return;
+                    if (found == null || found.Count == 0) {
+                        ShowInfoMessage(text + ": " + AppStrings.Current?.NoResults);
+                        return;
+                    }
+                    MovePin(found[0]);
+                });
+            });
+        }
+
+        /// <summary>
+        /// Hands the chosen point (and its address) to the current widget as its answer:
+        /// "latitude longitude altitude accuracy".
+        /// </summary>
+        private void OnMapSelect() {
+            if (SelectedPosition == null || CurrentWidgetIndex >= GeoWidgets.Count) return;
+            CurrentWidget.SetBinaryData(Answer);
+            if (Address != null) CurrentWidget.SetAddressData(Address);
+            Page.VwMenu.Visible = false;
+            SetNavBar();
+        }
+
+        /// <summary>
+        /// The map type label opens or closes the map type menu.
+        /// </summary>
+        private void OnMapType_Tapped() {
+            Page.VwMenu.ToggleVisibility();
+        }
+
+        private bool IsRemovablePin(VMapAnnotation annotation) {
+            return annotation.IsRemoveable;
+        }
+
+        private bool IsOpen(VVisualElement view) {
+            return view.Visible;
+        }
+
+        private bool IsShown(VVisualElement view) {
+            return view.Visible;
+        }
+
+        /// <summary>
+        /// The right (forward) button: a point chosen is handed back first, then the next widget.
+        /// </summary>
+        protected override void NavigateForward() {
+            OnMapSelect();
+            NavBtnTapped(3);
+        }
+
+        /// <summary>
+        /// Forward shows while a point is chosen for a widget still to be answered.
+        /// </summary>
+        protected override void SetNavBar() {
+            if (Page == null) return;
+            Page.NavBar.RightBtn0.Visible = Context.Geolocation.AvailableProvider != "None" && SelectedPosition != null && CurrentWidgetIndex < GeoWidgets.Count;
         }
     }
 

@@ -2,12 +2,13 @@ using System;
 using System.Linq;
 using System.Globalization;
 using System.Collections.Generic;
-using System.ServiceModel;
 using System.Net;
 using System.Text;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.UI;
+using Synotec.Mobile.Workers;
 
 
 namespace Synotec.Mobile.Presenters {
@@ -20,6 +21,15 @@ namespace Synotec.Mobile.Presenters {
         /// Map View (Control Interface)
         /// </summary>
         public VMapView Map { get; set; }
+
+        /// <summary>
+        /// The map and the nav bar under the names the presenter uses (not joined to the page
+        /// again).
+        /// </summary>
+        [IgnoreState]
+        public VMapView VwMap => Map;
+
+        public MapDisplayNavBar NavigationBar => NavBar == null ? null : new MapDisplayNavBar(NavBar);
     }
 
     /// <summary>
@@ -37,6 +47,17 @@ namespace Synotec.Mobile.Presenters {
         private string routingAddress;
 
         /// <summary>
+        /// Raised when the positions or the route to show change; the page draws them.
+        /// </summary>
+        public event Action<VDynamicLayout<VMapAnnotation>> OnAnnotationsChanged;
+        public event Action<List<GeoPoint>> OnRouteChanged;
+
+        /// <summary>
+        /// Set while a route is shown: the right nav button then opens directions.
+        /// </summary>
+        public bool RouteToDirections { get; set; }
+
+        /// <summary>
         /// Initialise, override
         /// </summary>
         /// <param name="parameters"></param>
@@ -44,29 +65,31 @@ namespace Synotec.Mobile.Presenters {
             Model = new object();
             Page = new MapDisplayVPage();
             captureFromCamera = false;
-            // Exactly two parameters means a single GeoPosition and a map type, with no camera and
-            // no routing. Any other count expects a List<GeoPosition>, the map type and the camera
-            // flag, with an optional routing address as a fourth item; fewer than three throws
-            // IndexOutOfRangeException.
-            if (parameters.Length == 2) {
+            parameters = parameters ?? new object[0];
+            // A single GeoPosition (with a map type) shows that position. Otherwise the first
+            // parameter is a List<GeoPosition> (or MapDisplayParameters), then optionally the map
+            // type, the camera flag and a routing type as a fourth item.
+            if (parameters.Length >= 1 && parameters[0] is GeoPosition) {
                 GeoPosition position = (GeoPosition)parameters[0];
-                mapType = (GeoMapType)parameters[1];
+                mapType = parameters.Length > 1 ? (GeoMapType)parameters[1] : default(GeoMapType);
                 positions = new List<GeoPosition> { 
                     position
                 };
             }
             else {
-                List<GeoPosition> addresses = (List<GeoPosition>)parameters[0];
-                mapType = (GeoMapType)parameters[1];
-                captureFromCamera = (bool)parameters[2];
+                var display = parameters.Length > 0 ? parameters[0] as MapDisplayParameters : null;
+                List<GeoPosition> addresses = (display != null ? display.Points : (parameters.Length > 0 ? (List<GeoPosition>)parameters[0] : null)) ?? new List<GeoPosition>();
+                if (display != null && display.ScreenTitle != null) Title = display.ScreenTitle;
+                mapType = parameters.Length > 1 ? (GeoMapType)parameters[1] : default(GeoMapType);
+                captureFromCamera = parameters.Length > 2 && (bool)parameters[2];
                 // This local shadows the field until it is copied two steps below.
                 string routingAddress = null;
                 if (parameters.Length == 4) {
                     routingAddress = (string)parameters[3];
                 }
                 this.routingAddress = routingAddress;
-                // Both nav buttons show only for routing without the camera. With two parameters
-                // they keep the page's defaults.
+                // Both nav buttons show only for routing without the camera. With fewer
+                // parameters they keep the page's defaults.
                 Page.NavigationBar.LeftButton.IsVisible = ((routingAddress != null) && (captureFromCamera == false));
                 Page.NavigationBar.RightButton.IsVisible = ((routingAddress != null) && (captureFromCamera == false));
                 positions = addresses;
@@ -90,101 +113,52 @@ namespace Synotec.Mobile.Presenters {
                 return;
             }
             hasResumed = true;
-            // A camera launch with no positions takes a photo and shows the media item's location.
-            // When no path comes back, the page navigates back and IsReady is still set below.
+            // A camera launch with no positions shows where the device is (its GPS position).
+            // When no position comes back, the page navigates back and IsReady is still set below.
             if (captureFromCamera
               && (positions.Count == 0)) {
-                IResampleOperation operation = Context.Screen.Resample(ContentSize.Medium).InBackground().FlipIf(false, false);
-                string path = Context.Camera.TakePhoto(new IResampleOperation[] { 
-                    operation
-                });
-                if (path != null) {
-                    var mediaItem = Context.Media.AddToMediaLibrary(path, MediaType.Photo);
-                    var r = new List<GeoPosition> { 
-                        mediaItem.Location
-                    };
-                    Context.Screen.RunInGui(() => {
-                        this.ShowPositions(r);
+                if (AppConfig.Geo != null && AppConfig.Geo.HasGPS) {
+                    AppConfig.Geo.CaptureLocation(position => {
+                        if (position != null) {
+                            var r = new List<GeoPosition> { 
+                                position
+                            };
+                            ScreenRun(() => {
+                                this.ShowPositions(r);
+                            });
+                            return;
+                        }
+                        ScreenRun(() => {
+                            AppConfig.Navigation.GoBack();
+                        });
                     });
-                    return;
                 }
-                Context.Screen.RunInGui(() => {
-                    Context.Navigation.Back();
-                });
+                else {
+                    ScreenRun(() => {
+                        AppConfig.Navigation.GoBack();
+                    });
+                }
             }
             else {
                 var r = positions;
-                // Routing sends positions in batches of up to 234 per background call, each batch
-                // re-queuing the rest, then posts them all at once. For 500 positions that is 234,
-                // 234 and 32: three calls and one post.
+                // Routing asks the service's maprouting for the way between each position and the
+                // next, in the background, then shows the positions and the whole route at once.
                 if (routingAddress != null) {
-                    r = new List<GeoPosition>();
-                    StringBuilder sb = new StringBuilder();
-                    Context.Threading.InvokeInBackground(ThreadPool.Balanced, () => {
-                        // The caller's culture is copied onto each worker, so positions are
-                        // formatted the same way in every batch.
-                        CultureInfo info = CrossGlobal.ThreadCulture;
-                        // k lives across batches through the closure; i restarts at 0 in each
-                        // batch.
-                        int k = 0;
-                        Action processRow = null;
-                        processRow = () => {
-                            CrossGlobal.ThreadCulture = info;
-                            int i = 0;
-                            while ((k < this.positions.Count)
-                              && (i < 234)) {
-                                r.Add(this.positions[k]);
-                                // Each position is followed by ':', so the body is "p1:p2:...:".
-                                // Trim() removes only whitespace, so the trailing colon is sent.
-                                sb.Append((this.positions[k] + ":"));
-                                k += 1;
-                                i += 1;
-                            }
-                            if (k < this.positions.Count) {
-                                Context.Threading.InvokeInBackground(ThreadPool.Balanced, processRow);
-                            }
-                            else {
-                                IWebClient httpClient = null;
-                                Context.Screen.RunInGui(() => {
-                                    httpClient = Context.Http.CreateNew().IfNotSilentThen(new Action<IWebClient>(h => {
-                                        h.DisplayAlertOnError = true;
-                                        h.DisplayResponseAlertMethod = new Func<IWebClient, WebResponse, WebException, bool>(h.DisplayResponseAlert);
-                                        h.CachePath = null;
-                                        h.DisplayBusyPopup = true;
-                                        if (h.DisplayBusyPopup) {
-                                            h.BusyPopupMessage = Page.Title;
-                                        }
-                                    }));
-                                });
-                                httpClient.Post(new Uri(Context.Service.BaseUri, ("grid/Routing/" + routingAddress)), sb.ToString().Trim().Encode(), h => {
-                                    var routeResult = h.ReadResponseContent();
-                                    // Gone-match and unauthorised responses end silently here. Any
-                                    // other error goes back and shows the alert.
-                                    if (routeResult.StatusCode != ResponseStatusCode.MATCH_GONE_ERROR) {
-                                        if (routeResult.StatusCode != ResponseStatusCode.UNAUTHORISED) {
-                                            if (routeResult.Error != null) {
-                                                Context.Screen.RunInGui(() => {
-                                                    Context.Navigation.Back();
-                                                    ShowAlert(routeResult.Error);
-                                                });
-                                            }
-                                            else {
-                                                // The response data must hold at least two
-                                                // ':'-separated points, start then end. Fewer throws
-                                                // IndexOutOfRangeException inside the callback.
-                                                string[] addrs = routeResult.Data.Split(':');
-                                                var routeFrom = new GeoPoint(addrs[0]);
-                                                var routeTo = new GeoPoint(addrs[1]);
-                                                ScreenRun(() => {
-                                                    ShowRoute(Page.Map, routeFrom, routeTo);
-                                                });
-                                            }
-                                        }
-                                    }
-                                });
-                            }
-                        };
-                        processRow();
+                    System.Threading.Tasks.Task.Run(() => {
+                        try {
+                            var wayPoints = RequestRoute(this.positions, routingAddress);
+                            ScreenRun(() => {
+                                ShowPositions(r);
+                                ShowRoute(Page.Map, wayPoints);
+                            });
+                        }
+                        catch (Exception e) {
+                            // Any error goes back and shows the alert.
+                            ScreenRun(() => {
+                                AppConfig.Navigation.GoBack();
+                                ShowAlert(e.Message);
+                            });
+                        }
                     });
                 }
                 else {
@@ -235,10 +209,9 @@ namespace Synotec.Mobile.Presenters {
             }
             var route = Page.VwMap.FindFirst(a => a is VMapRoute).Cast<VMapRoute>();
             if (route != null) {
-                // Route pins are ordered by each annotation's integer "Sequence" value before they
-                // go into the render parameters.
+                // Route pins are ordered by each stop's Index (its sequence on the route).
                 VMapAnnotationList sortedLocations = new VMapAnnotationList(from h in route.Annotations
-                  orderby h["Sequence"].Cast<int>()
+                  orderby h.Index
                   select h);
                 var pins = sortedLocations.Select(i => i.Position).ToList();
                 Querystring staticMap = Page.Map.GetRenderParameters();
@@ -254,7 +227,7 @@ namespace Synotec.Mobile.Presenters {
             }
             else if (RouteToDirections) {
                 // Without a route, a pending RouteToDirections is cleared, the forward arrow is
-                // restored at the width SetNavBar uses, and route annotations are removed.
+                // restored at the width SetNavBar uses, and the route is removed.
                 RouteToDirections = false;
                 Page.NavigationBar.RightButton.ImagePath = new [] {
                     "Images/btn_right.png", 
@@ -265,7 +238,73 @@ namespace Synotec.Mobile.Presenters {
                 };
                 Page.NavigationBar.RightButton.Visual.WidthRequest = 44;
                 Page.VwMap.Annotations.RemoveType(typeof(VMapRoute));
+                OnRouteChanged?.Invoke(null);
             }
+        }
+
+        /// <summary>
+        /// The nav bar's right button: directions along the route shown.
+        /// </summary>
+        protected override void NavigateForward() {
+            NavBtnTapped(1);
+        }
+
+        /// <summary>
+        /// Shows the positions as the map's annotations, the map centred on the first.
+        /// </summary>
+        public void ShowPositions(List<GeoPosition> r) {
+            if (Page.Map.Annotations == null) Page.Map.Annotations = new VDynamicLayout<VMapAnnotation>();
+            Page.Map.Annotations.Clear();
+            int index = 0;
+            foreach (var position in r ?? new List<GeoPosition>()) {
+                var annotation = new VMapAnnotation(position) { Index = index++ };
+                annotation.Title = new VLabel { Text = position.Title };
+                annotation.Subtitle = new VLabel { Text = position.Subtitle };
+                Page.Map.Annotations.Add(annotation);
+            }
+            if (Page.Map.Annotations.Count > 0)
+                Page.Map.Center = Page.Map.Annotations[0].Position;
+            OnAnnotationsChanged?.Invoke(Page.Map.Annotations);
+            SetNavBar();
+        }
+
+        /// <summary>
+        /// Draws the route's way points on the map, and keeps the route (its stops, the positions
+        /// shown) among the map's annotations; the right button then gives directions.
+        /// </summary>
+        public void ShowRoute(VMapView map, List<GeoPoint> wayPoints) {
+            RouteToDirections = wayPoints != null;
+            if (map.Annotations != null && wayPoints != null) {
+                map.Annotations.Children.RemoveAll(a => a is VMapRoute);
+                map.Annotations.Add(new VMapRoute { Annotations = new VMapAnnotationList(map.Annotations.Children.ToList()) });
+            }
+            if (map.IsAttached && wayPoints != null)
+                map.ShowRoute(wayPoints);
+            OnRouteChanged?.Invoke(wayPoints);
+            SetNavBar();
+        }
+
+        /// <summary>
+        /// The way along the positions, leg by leg, from the service's map routing (its address a
+        /// setting); routeType names the way of travel (MapRouteType), the car's fastest way
+        /// when it names none.
+        /// </summary>
+        public static List<GeoPoint> RequestRoute(List<GeoPosition> points, string routeType) {
+            MapRouteType type;
+            if (!Enum.TryParse(routeType, true, out type)) type = MapRouteType.CarFastest;
+            var wayPoints = new List<GeoPoint>();
+            for (int k = 0; k + 1 < points.Count; k++) {
+                var url = AppConfig.Settings.ApiServiceUrl + "/mobile/v2/maprouting" + ServiceClient.GetServiceClientParams()
+                    + "&RouteType=" + type
+                    + "&SourceGeoString=" + Uri.EscapeDataString(points[k].ToLatLonString(','))
+                    + "&DestinationGeoString=" + Uri.EscapeDataString(points[k + 1].ToLatLonString(','));
+                var leg = ServiceClient.Send<MapRoutingResponse>(ServiceClient.ReqType.Get, url, null);
+                if (leg == null || !leg.HasRoute || leg.RouteWayPoints == null)
+                    throw new InvalidOperationException("No route found");
+                // A leg's first point is the previous leg's last.
+                wayPoints.AddRange(wayPoints.Count == 0 ? leg.RouteWayPoints : leg.RouteWayPoints.Skip(1));
+            }
+            return wayPoints;
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Abstraction;
 using Synotec.Common;
@@ -30,6 +31,13 @@ namespace Synotec.Mobile.Presenters {
         }
 
         /// <summary>
+        /// A presenter with its nav bar title set from the start.
+        /// </summary>
+        protected PagePresenterBase(string title) {
+            Title = title;
+        }
+
+        /// <summary>
         /// Initialise the presenter and attach to content page
         /// </summary>
         /// <param name="parameters">Optional parameters passed on by creating presenter, can be retrieved in sub class via parameters array</param>
@@ -38,38 +46,138 @@ namespace Synotec.Mobile.Presenters {
             // uses.
             InitialiseModel(parameters);
             // A Context set before Initialise is kept. Only a missing one falls back to
-            // CrossGlobal.Context.
+            // AppConfig.Context.
             if (Context == null) {
-                Context = CrossGlobal.Context;
-                Page.Context = Context;
+                Context = AppConfig.Context;
             }
-            Page.Context = Context;
-            if (PrevPresenter != null) {
-                Context.Navigation.PagePresenter = (PrevPresenter.Page);
+            // The presenter shown before this one (the one on top of the navigation stack) is the
+            // one back returns to.
+            if (PrevPresenter == null && Context?.Navigation?.CurrentPresenter != this) {
+                PrevPresenter = Context?.Navigation?.CurrentPresenter;
             }
             // On a fresh presenter IsBusy is false and the message is null, so this returns early
             // without touching the popup.
             SetBusy(false, null);
-            // Nav bar taps and the screen's back action both route to BackUIHandler.
-            Page.NavigationBar.OnNavBtnTapped = () => {
-                BackUIHandler();
-            };
-            Context.Screen.OnBack = () => {
-                BackUIHandler();
-            };
-            Page.NavigationBar.OnRightBtnTapped = () => {
-                NavigateForward();
-            };
-            Page.NavigationBar.OnLeftBtnTapped = () => {
-                NavBackBtnTapped();
-            };
-            // The page stays hidden while InitialisePage lays it out. The nav bar is set up after
-            // the layout, and the page becomes current last.
-            Page.IsVisible = false;
+            // The nav bar's back button routes to BackUIHandler, its right button forward and its
+            // left button to NavBackBtnTapped.
+            if (Page.NavBar != null) {
+                if (Page.NavBar.BackBtn != null) Page.NavBar.BackBtn.Tapped = v => {
+                    BackUIHandler();
+                };
+                if (Page.NavBar.RightBtn0 != null) Page.NavBar.RightBtn0.Tapped = v => {
+                    NavigateForward();
+                };
+                if (Page.NavBar.LeftBtn0 != null) Page.NavBar.LeftBtn0.Tapped = v => {
+                    NavBackBtnTapped();
+                };
+            }
+            // The nav bar is set up after the layout, and the page becomes current last.
             InitialisePage();
             InitialiseNavBar();
-            Context.Navigation.Current = Page;
+            if (Context?.Navigation != null) {
+                Context.Navigation.CurrentView = Page;
+            }
         }
+
+        /// <summary>
+        /// The back button: leaves this screen.
+        /// </summary>
+        protected virtual void BackUIHandler() {
+            NavBackBtnTapped();
+        }
+
+        /// <summary>
+        /// The nav bar's right button; a screen that goes forward overrides it.
+        /// </summary>
+        protected virtual void NavigateForward() {
+        }
+
+        /// <summary>
+        /// Leaves this screen: navigation pops it and shows the one before.
+        /// </summary>
+        public void ExitPage() {
+            var navigation = Context?.Navigation ?? AppConfig.Navigation;
+            if (navigation != null && navigation.CurrentPresenter == this) {
+                navigation.GoBack();
+            }
+            else {
+                ExitScreen();
+            }
+        }
+
+        /// <summary>
+        /// Called by navigation when this screen is popped: it is marked exiting and released.
+        /// </summary>
+        public virtual void ExitScreen() {
+            IsExiting = true;
+            Release();
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread (at once when there is no UI context).
+        /// </summary>
+        public void ScreenRun(Action action) {
+            if (Context == null) {
+                action();
+                return;
+            }
+            Context.QueueOnUiThread(action);
+        }
+
+        /// <summary>
+        /// The parameters the screen was last navigated from with.
+        /// </summary>
+        public object NavParameters {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// The screen's data (a form's answers); none by default.
+        /// </summary>
+        public virtual object Data {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The page of the screen that is showing (a form's current page); none by default.
+        /// </summary>
+        public virtual object CurrentPage {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The entry the screen works on; none by default.
+        /// </summary>
+        public virtual object CurrentEntry {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The page, as presenters name it (View) and through the interface.
+        /// </summary>
+        protected V View {
+            get { return Page; }
+        }
+
+        VPage IPagePresenter.Page {
+            get { return Page; }
+        }
+
+        /// <summary>
+        /// The page's nav bar.
+        /// </summary>
+        protected VNavBar NavBar {
+            get { return Page?.NavBar; }
+        }
+
+        /// <summary>
+        /// Set false while the nav bar's back button is hidden.
+        /// </summary>
+        protected bool EditorToNext {
+            get;
+            set;
+        } = true;
 
         /// <summary>
         /// called when the screen is navigated
@@ -126,9 +234,13 @@ namespace Synotec.Mobile.Presenters {
         /// Initialise content's header bar,with title, back button etc
         /// </summary>
         protected virtual void InitialiseNavBar() {
-            // Acts only when the nav bar view is visible; otherwise EditorToNext keeps its value.
-            if (Page.VwNavigationBar.IsVisible) {
-                Page.NavigationBar.BackButton.IsVisible = false;
+            // Acts only when the nav bar is visible; otherwise EditorToNext keeps its value. The
+            // back button shows only when there is a screen to go back to.
+            if (Page.NavBar != null && Page.NavBar.Visible) {
+                if (Page.NavBar.BackBtn != null)
+                    Page.NavBar.BackBtn.Visible = PrevPresenter != null;
+                if (Page.NavBar.Title != null && Title != null)
+                    Page.NavBar.Title.Text = Title;
                 EditorToNext = false;
             }
         }
@@ -198,23 +310,18 @@ namespace Synotec.Mobile.Presenters {
             IsBusy = isBusy;
             ScreenRun(() => {
                 if (isBusy) {
-                    // With no BusyPopup nothing is shown, but IsBusy still changes.
-                    if (Page.BusyPopup != null) {
-                        Page.BusyPopup.IsCancellable = canBeUserCancelled;
-                        Page.BusyPopup.IsBusy = false;
-                        Page.BusyPopup.WidthRequest = 90;
-                        Page.BusyPopup.IsBusy = true;
-                        Page.BusyPopup.BusyText = busyMessage;
-                        Page.BusyPopup.FastIsVisible = true;
-                        // The page stack is locked while the popup shows and unlocked when it
-                        // hides.
-                        Page.IsStackLocked = true;
+                    // With no LoadingIndicator nothing is shown, but IsBusy still changes.
+                    if (Page?.LoadingIndicator != null) {
+                        Page.LoadingIndicator.CanUserCancel = canBeUserCancelled;
+                        Page.LoadingIndicator.Title = busyMessage;
+                        Page.LoadingIndicator.Message = busyMessage;
+                        Page.LoadingIndicator.UpdateUI();
+                        Page.LoadingIndicator.Show();
                     }
                 }
                 else {
-                    if (Page.BusyPopup != null) {
-                        Page.BusyPopup.FastIsVisible = false;
-                        Page.IsStackLocked = false;
+                    if (Page?.LoadingIndicator != null) {
+                        Page.LoadingIndicator.Dismiss();
                     }
                 }
             });
@@ -228,10 +335,8 @@ namespace Synotec.Mobile.Presenters {
         /// <param name="isParallel"></param>
         public void SetBusy(bool isBusy, string busyMessage, bool isParallel)  {
             // The standard caption is appended after "://n", so the message is never null from
-            // here on. Unlike the other overload, this one reads Page.BusyPopup without a null
-            // check.
-            busyMessage = ((busyMessage + ("://n" + CrossGlobal.Localise("strings.standardbusytextcaption"))));
-            Page.BusyPopup.SetBusyProgressRange(0.1, 0.9);
+            // here on.
+            busyMessage = ((busyMessage + ("://n" + "Please wait...")));
             if (!isParallel) {
                 SetBusy(isBusy, busyMessage, false, false);
                 return;
@@ -251,13 +356,14 @@ namespace Synotec.Mobile.Presenters {
         public void UpdateBusy(string appendMessage) {
             ScreenRun(() => {
                 if (appendMessage != null) {
-                    // Needs Page.BusyPopup. The text is the original message, then "://n", then
-                    // the appended part; null restores the original message.
-                    Page.BusyPopup.BusyText = IsBusyOriginalMessage + "://n" + appendMessage;
+                    // Needs Page.LoadingIndicator. The text is the original message, then "://n",
+                    // then the appended part; null restores the original message.
+                    Page.LoadingIndicator.Title = IsBusyOriginalMessage + "://n" + appendMessage;
                 }
                 else {
-                    Page.BusyPopup.BusyText = IsBusyOriginalMessage;
+                    Page.LoadingIndicator.Title = IsBusyOriginalMessage;
                 }
+                Page.LoadingIndicator.UpdateUI();
             });
         }
 
@@ -266,9 +372,15 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         /// <param name="alertMessage"></param>
         public void ShowAlert(string alertMessage) {
-            // Uses CrossGlobal.Context rather than this presenter's Context, so an overridden
-            // Context isn't used here.
-            CrossGlobal.Context.Screen.ShowMessageBox("pop", alertMessage, null, null, "Ok");
+            // Shown in the page's dialog box through the shell, with one "Ok" option.
+            ScreenRun(() => {
+                if (Page?.Dialog == null)
+                    return;
+                Page.Dialog.Title = "pop";
+                Page.Dialog.Message = alertMessage;
+                Page.Dialog.Option1 = "Ok";
+                Page.Dialog.Show();
+            });
         }
 
         /// <summary>
@@ -276,24 +388,22 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         /// <param name="message"></param>
         public void ShowInfoMessage(string message, bool persistPastDetach = false)  {
-            Context.Screen.RunInGui(() => {
-                Page.VwTransientInfoMessageLabel.Text = message;
-                Page.VwTransientInfoMessage.ScrollToTop(false);
-                Page.VwTransientInfoMessage.IsVisible = true;
+            ScreenRun(() => {
+                if (Page?.Toast == null)
+                    return;
+                Page.Toast.Message = message;
+                // Unless asked to persist, the toast goes when the page is detached.
+                Page.Toast.PersistPastDetach = persistPastDetach;
+                Page.Toast.Duration = 3000;
+                Page.Toast.Show();
                 var message2 = message;
-                // Unless asked to persist, a detached page has its detach request cleared.
-                if ((persistPastDetach == false)
-                  && Page.IsDetached) {
-                    Page.IsDetachedRequest = false;
-                }
-                Context.Threading.Delay(3000);
-                Context.Screen.RunInGui(() => {
-                    // Hidden only if the label still shows this message, so an older timer doesn't
+                Task.Delay(3000).ContinueWith(t => ScreenRun(() => {
+                    // Hidden only if the toast still shows this message, so an older timer doesn't
                     // hide a newer message.
-                    if (Page.VwTransientInfoMessageLabel.Text == message2) {
-                        Page.VwTransientInfoMessage.IsVisible = false;
+                    if (Page?.Toast != null && Page.Toast.Message == message2) {
+                        Page.Toast.Dismiss();
                     }
-                });
+                }));
             });
         }
 
@@ -319,16 +429,17 @@ namespace Synotec.Mobile.Presenters {
         protected void SetExit() {
             if (PrevPresenter != null) {
                 var prevVPage = (PrevPresenter.Page);
+                var navigation = Context?.Navigation;
                 // The previous presenter is marked IsExiting while its page is made current.
                 // PrevPresenter is null during the switch and restored afterwards.
                 PrevPresenter.IsExiting = true;
                 PrevPresenter.ScreenRun(delegate {
                     IPagePresenter prevPrevPresenter = PrevPresenter;
                     PrevPresenter = null;
-                    Context.Screen.Current = (prevVPage);
+                    if (navigation != null) navigation.CurrentView = (prevVPage);
                     PrevPresenter = prevPrevPresenter;
                     PrevPresenter.IsExiting = false;
-                    if (prevVPage.IsVisible) {
+                    if (prevVPage != null && prevVPage.IsAttached) {
                         return;
                     }
                     SetExit();
@@ -353,9 +464,9 @@ namespace Synotec.Mobile.Presenters {
             ScreenRun(() => {
                 // Hidden directly as well, because SetBusy can return early without touching the
                 // popup.
-                Page.BusyPopup.FastIsVisible = false;
+                Page?.LoadingIndicator?.Dismiss();
             });
-            Context.Logger.Log("Critical Error: " + message, e);
+            Context.Logger.Error("Critical Error: " + message, e);
         }
 
         /// <summary>
@@ -373,10 +484,10 @@ namespace Synotec.Mobile.Presenters {
                 // Page is copied to a local because it is set to null below before the queued
                 // dispose runs, first on a background call and then on the GUI thread.
                 var page = Page;
-                Context.Threading.InvokeInBackground(() => {
-                    Context.Screen.RunInGui(() => {
-                        page.BusyPopup.FastIsVisible = false;
-                        page.Dispose();
+                Task.Run(() => {
+                    ScreenRun(() => {
+                        page.LoadingIndicator?.Dismiss();
+                        page.Detach();
                     });
                 });
                 Page = null;
@@ -384,12 +495,12 @@ namespace Synotec.Mobile.Presenters {
             if (Model != null) {
                 // Only VControls inside enumerable bind properties of M are disposed; other
                 // property values are left alone.
-                foreach (var p in typeof(M).GetAllBindProperties()) {
+                foreach (var p in typeof(M).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0)) {
                     var value = p.GetValue(Model, null);
                     if (value is IEnumerable<VControl>) {
                         value = value as IEnumerable<VControl>;
                         foreach (var v in ((IEnumerable<VControl>)value)) {
-                            v.Dispose();
+                            v.Detach();
                         }
                     }
                 }

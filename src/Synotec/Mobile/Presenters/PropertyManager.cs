@@ -6,6 +6,14 @@ using Synotec.Common;
 namespace Synotec.Mobile.Presenters
 {
   /// <summary>
+  /// Marks a property PropertyManager binds (public get and set).
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Property)]
+  public class Bind : Attribute
+  {
+  }
+
+  /// <summary>
   /// Provides functionality to manage type properties at runtime.
   /// </summary>
   public static class PropertyManager

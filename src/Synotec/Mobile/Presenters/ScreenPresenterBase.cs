@@ -22,6 +22,19 @@ namespace Synotec.Mobile.Presenters
 
         protected DateTime _lastRefresh;
 
+        /// <summary>
+        /// The text a designer gives a button to leave it unset.
+        /// </summary>
+        protected const string DesignNoneText = "(none)";
+
+        /// <summary>
+        /// The signed-in user.
+        /// </summary>
+        protected AppUser ActiveUser
+        {
+            get { return AppConfig.User; }
+        }
+
         protected abstract ScreenDesignControlBase GetNavBarDesign();
 
 
@@ -34,8 +47,9 @@ namespace Synotec.Mobile.Presenters
         /// <param name="parameters">Parameters.</param>
         protected override void InitialiseModel(object[] parameters)
         {
-
-
+            // Navigation opens a screen with its id first (then the key value it is opened for).
+            if (parameters != null && parameters.Length > 0 && parameters[0] is Guid)
+                Model = Screen.Get<M>((Guid)parameters[0]);
         }
 
         /// <summary>
@@ -75,7 +89,7 @@ namespace Synotec.Mobile.Presenters
         {
             get
             {
-                return Model.Key;
+                return Model.ScreenKey;
             }
         }
 
@@ -88,7 +102,7 @@ namespace Synotec.Mobile.Presenters
             {
                 // This is true only when the active user's configured start screen key equals this
                 // screen's model key.
-                return ActiveUser.StartScreen == Model.Key;
+                return ActiveUser.StartScreenKey == Model.ScreenKey;
             }
         }
 
@@ -143,23 +157,26 @@ namespace Synotec.Mobile.Presenters
 
             // A button with empty text, or with the DesignNoneText placeholder, counts as unset
             // and does nothing.
-            if (String.IsNullOrEmpty(btn.ButtonText) || btn.ButtonText == DesignNoneText)
+            if (String.IsNullOrEmpty(btn.Title?.Text) || btn.Title.Text == DesignNoneText)
                 return;
 
-            // The interaction depends on both the button's action and the active user. A null
-            // Model or no matching interaction ends the call silently.
-            var interaction = Model?.GetInteractionForAction(btn.Action, ActiveUser.Key);
+            // The interaction is the button's own. A null Model or no interaction ends the call
+            // silently.
+            var interaction = Model == null ? null : btn.Interaction;
 
             if (interaction == null)
                 return;
 
             // The button text is passed as both the value and the title of the interaction.
-            RunInteraction(interaction, btn.ButtonText, btn.ButtonText, result);
+            RunInteraction(interaction, btn.Title.Text, btn.Title.Text, result);
         }
 
         protected void RunInteraction(ScreenDesignInteraction interaction, string value, string title, Action<string> result = null)
         {
-           
+            // A prepared interaction of null was consumed by the screen itself.
+            var prepared = PrepareInteraction(interaction, value);
+            if (prepared != null)
+                AppConfig.Navigation.NavigateInteractionAsync(prepared, title, result ?? (flag => { }));
         }
 
         /// <summary>
@@ -169,8 +186,8 @@ namespace Synotec.Mobile.Presenters
         /// <param name="value">Value.</param>
         protected virtual ScreenDesignInteraction PrepareInteraction(ScreenDesignInteraction interaction, string value)
         {
-
-            return null;
+            // Unchanged by default; screens that bind a row's value override this.
+            return interaction;
         }
 
         protected virtual bool EvalBoolean(string formula)

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Synotec.Mobile.UI;
-using Synotec.Mobile.Sync;
+using Synotec.Mobile.Workers;
 using System.Windows;
 using Synotec.Mobile.Models;
+using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Mobile.JSON;
+using Synotec.Mobile.Abstraction;
 using System.Threading;
 namespace Synotec.Mobile.Presenters
 {
@@ -40,6 +41,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
+            this.Page = new SettingsVPage();
             try
             {
                 this.User = UserManager.CurrentUser;
@@ -51,16 +53,15 @@ namespace Synotec.Mobile.Presenters
                 this._OriginalPwd = this.User.PasswordHash;
                 try
                 {
-                    // Only a null result or the "UTD" and "NE" codes stamp today's check date and
-                    // copy the current content version onto the user. Any other result leaves both
-                    // as they were.
+                    // Only a null result or the "UTD" and "NE" codes stamp today's check date on the
+                    // page and on the user. Any other result leaves both as they were.
                     if (stat == null || stat == "UTD" || stat == "NE")
                     {
-                        // A UTC date formatted with DateTimeFormat_yyyy_MM_dd, so it is the UTC
-                        // day rather than the local one.
+                        // A UTC date formatted as yyyy-MM-dd, so it is the UTC day rather than the
+                        // local one.
                         this.LastContentCheck = DateTime.UtcNow.ToString(DateTimes.DateTimeFormat_yyyy_MM_dd);
-                        UserManager.CurrentUser.ContentVersion = UserManager.CurrentContentVersion;
-                        this.CurrentDataContext = UserManager.CurrentUser;
+                        AppConfig.User.LastContentCheck = DateTime.UtcNow;
+                        this.User = AppConfig.User;
                         UserManager.Save();
                     }
 
@@ -77,7 +78,30 @@ namespace Synotec.Mobile.Presenters
 
         protected override void InitialisePage()
         {
-            
+            // The signed-in user, the options and the buttons marked IgnoreEvents are joined here.
+            View.Company.Text = AppConfig.Provider?.Name;
+            View.FirstName.Text = this.User?.FirstName;
+            View.LastName.Text = this.User?.LastName;
+            View.Email.Text = this.User?.EmailAddress;
+            View.TxtEmail.Text = this.User?.EmailAddress;
+            View.CbGroup.SelectedText = this.User?.Group;
+            View.TxtSecretAns.Text = UserManager.Answer;
+            View.ShowScrollbars.IsChecked = this.User?.ShowScrollbars ?? AppConfig.ShowScrollbarsDefault;
+            View.RememberAnswers.IsChecked = this.User?.RememberAnswers == true;
+            View.ShowScrollbars.CheckedChange = this.ShowScrollbarsChecked;
+            View.RememberAnswers.CheckedChange = this.RememberAnswerChecked;
+            View.AppVersionLabel.Text = AppConfig.AppVersion;
+            View.ChangePasswordBtn.Tapped = e => this.ChangePasswordTapped(null);
+            View.ForceSyncBtn.Tapped = e => this.ForceSyncTapped(null);
+            View.LogOutBtn.Tapped = e => this.LogOutTapped();
+            View.AppRecordingBtn.Tapped = e => this.AppRecordingTapped();
+            var strings = AppStrings.Current;
+            if (strings != null)
+            {
+                View.LanguagePicker.ApplyItemsSource(strings.GetTranslationNames().Select(n => new VPickerItem { Text = n }).ToList());
+                View.LanguagePicker.SelectedIndex = strings.GetLanguageIndex();
+                View.LanguagePicker.SelectionChanged = this.LanguagePicked;
+            }
         }
 
         public override void OnResume()
@@ -123,28 +147,26 @@ namespace Synotec.Mobile.Presenters
 
         protected void ShowScrollbarsChecked(VCheckBox cb)
         {
-            // IsChecked is nullable. The setting stores it as is, but the next line reads .Value,
-            // so it expects a set value.
-            GeneralAppSettings.UseFixedScrollBarTheme = cb.IsChecked;
-            _MainPR.View.HoverTheme = (cb.IsChecked.Value) ? AppTheming.FixedScrollBarTheme : AppTheming.MobileScrollBarTheme;
+            // The user's choice is stored with the user.
+            AppConfig.User.ShowScrollbars = cb.IsChecked;
+            AppConfig.User.Upsert();
         }
 
         /// <summary>
-        /// Only an explicit true stores the current PointID. False or null clears it to 0. The
-        /// change is saved at once.
+        /// Only an explicit true keeps the answers. The change is saved at once.
         /// </summary>
         public void RememberAnswerChecked(VCheckBox cb)
         {
             //change the last used point in the settings
-            UserManager.CurrentUser.LastUsedPoint = cb.IsChecked == true ? GeneralAppSettings.PointID : 0;
+            AppConfig.User.RememberAnswers = cb.IsChecked == true;
             UserManager.Save();
         }
 
         public void ChangePasswordTapped(object parameter)
         {
-            // LoginPR is given the result callback followed by the value 1.
+            // The sign-in screen is given the result callback followed by the value 1.
             // HandleChangePasswordResult runs when it calls back.
-            MainPR.Instance.LaunchModal<LoginPR>(new object[] { new Action(this.HandleChangePasswordResult), 1 });
+            AppConfig.Navigation.Navigate(AppView.Login, new object[] { new Action(this.HandleChangePasswordResult), 1 });
         }
         #endregion
 
@@ -166,22 +188,19 @@ namespace Synotec.Mobile.Presenters
             {
                 try
                 {
-                    this._MainPR.SyncManager.PackAndUploadDataAsync(true, true);
+                    // Failed transfers are due again; the queue runs to its end.
+                    Transfer.ResetErrorsToPending();
+                    using (var done = new ManualResetEventSlim())
+                    {
+                        TransferWorker.Start(done.Set, 0, true);
+                        done.Wait();
+                    }
+                    if (TransferWorker.TransfersFailed)
+                    {
+                        throw new InvalidOperationException(TransferWorker.ErrorMessage);
+                    }
                     this.UploadStatus = "Force upload done.";
                     MainPR.Instance.HideLoading();
-                    //Also update the appmeta for point state and tags that are not on server-side. 
-                    if (this._AppMeta != null)
-                    {
-                        // Each stored tag has its pending edit pushed, then the collection is
-                        // written back so the saved meta matches.
-                        var tags = CollectionUtils.ToCollection<MetaPointTag>(this._AppMeta.Value);
-                        foreach (var item in tags)
-                        {
-                            item.PushTagEdit();
-                        }
-                        this._AppMeta.Value = JSONUtils.Serialise<ICollection<MetaPointTag>>(tags);
-                        this._AppMeta.Save();
-                    }
 
                     string uploadQueuedTxt = "";
                     var queuedCt = DataManager.Instance.CountOutstanding;
@@ -237,9 +256,9 @@ namespace Synotec.Mobile.Presenters
                 this._User.LastName != this._View.TxtLastName.Text ||
                 string.IsNullOrEmpty(UserManager.Answer) != string.IsNullOrEmpty(this._View.TxtSecretAns.Text) ||
                 this._User.Email.ToLowerInvariant() != this._View.TxtEmail.Text.Trim().ToLowerInvariant() ||
-                this._User.Group != this._View.CbGroup.Text ||
-                this._User.AreaOfWork != this._View.CbArea.Text ||
-                this._User.JobTitle != this._View.CbJobDesc.Text;
+                this._User.Group != this._View.CbGroup.SelectedText ||
+                this._User.AreaOfWork != this._View.CbArea.SelectedText ||
+                this._User.JobTitle != this._View.CbJobDesc.SelectedText;
         }
 
         private void ResetSettings(VTextBox a)
@@ -290,10 +309,9 @@ namespace Synotec.Mobile.Presenters
                new Func<bool>(() =>
                {
                    //if email is trial, cannot assign new email, hence return true.
-                   var model = File.ReadFromString<RegisterUserTxModel>(this._OriginalPwd);
-                   // An email unchanged from the one parsed from the snapshot passes even if it is
-                   // a trial address.
-                   if (model != null && model.Email == this._View.TxtEmail.Text)
+                   var model = this.User;
+                   // An email unchanged from the stored one passes even if it is a trial address.
+                   if (model != null && model.EmailAddress == this._View.TxtEmail.Text)
                    {
                        return true;
                    }
@@ -316,9 +334,9 @@ namespace Synotec.Mobile.Presenters
                 list.Add(new VPickerItem { Text = "" });
             }
 
-            foreach (var item in LoginConstants.SEC_QUES_BANK)
+            foreach (var item in SecretQuestions)
             {
-                list.Add(new VPickerItem { Text = item.Item2 });
+                list.Add(new VPickerItem { Text = item.Val });
             }
 
             a.ApplyItemsSource(list);
@@ -326,14 +344,14 @@ namespace Synotec.Mobile.Presenters
 
         private string ProcessNewQuestionComboValue(VLabel c)
         {
-            // Maps the shown question text back to its key in SEC_QUES_BANK. Text not found in the
-            // bank, including "[NULL]", gives "".
+            // Maps the shown question text back to its key in the question list. Text not found
+            // there, including "[NULL]", gives "".
             var val = this.GendNull(c);
-            foreach (var item in LoginConstants.SEC_QUES_BANK)
+            foreach (var item in SecretQuestions)
             {
-                if (item.Item2 == val)
+                if (item.Val == val)
                 {
-                    return item.Item1;
+                    return item.Key;
                 }
             }
 
@@ -376,7 +394,7 @@ namespace Synotec.Mobile.Presenters
             {
                 // The hash uses the trimmed, lower-cased email, so case and surrounding spaces
                 // don't change it.
-                UserManager.CurrentUser.EmailHash = CryptoUtils.LowerCaseMD5Hash(File.ReadFromString<RegisterUserTxModel>(this._OriginalPwd).Email.Trim().ToLowerInvariant());
+                AppConfig.User.EmailHash = LowerCaseMD5Hash(this.User.EmailAddress.Trim().ToLowerInvariant());
             }
             catch
             {
@@ -386,6 +404,170 @@ namespace Synotec.Mobile.Presenters
             MainPR.Instance.HideLoading();
         }
         #endregion
+
+        #region Settings Actions
+        private SettingsVPage _View => this.View;
+
+        /// <summary>
+        /// The signed-in user and the calls that keep it: stored here, refreshed by a content
+        /// sync; the secret answer is in its meta data.
+        /// </summary>
+        private static class UserManager
+        {
+            public static AppUser CurrentUser => AppConfig.User;
+
+            public static string Answer => AppConfig.User?.MetaData?.FirstOrDefault(k => k.Key == "SecretAnswer")?.Val;
+
+            public static void Save()
+            {
+                AppConfig.User.Upsert();
+            }
+
+            /// <summary>
+            /// Asks for the user's content (settings, screens, start screen) to be synced; the
+            /// sync runs in the background, so nothing is reported here.
+            /// </summary>
+            public static string FetchUserSettings()
+            {
+                TransferScheduler.UserContentSearch(Transfer.PRIORITY_REALTIME);
+                TransferWorker.Start(null, Transfer.PRIORITY_REALTIME, true);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The busy indicator and the screens of the presenter shown now.
+        /// </summary>
+        private class MainPR
+        {
+            public static MainPR Instance { get; } = new MainPR();
+
+            public void ShowLoading(string message)
+            {
+                AppConfig.Navigation.CurrentPresenter?.SetBusy(true, message);
+            }
+
+            public void HideLoading()
+            {
+                AppConfig.Navigation.CurrentPresenter?.SetBusy(false, null);
+            }
+
+            /// <summary>
+            /// Shows the screen registered for the presenter T.
+            /// </summary>
+            public void LaunchModal<T>(object[] parameters)
+            {
+                var mapping = AppConfig.Navigation.ViewMap.FirstOrDefault(m => m.PresenterType == typeof(T));
+                AppConfig.Navigation.Navigate(mapping?.AppView ?? AppView.Login, parameters);
+            }
+        }
+
+        private static class DialogHost
+        {
+            public static void InformationDialog(string title, string message)
+            {
+                Dialogs.ShowAlert(message, title, "OK");
+            }
+
+            public static void WarningDialog(string title, string message)
+            {
+                Dialogs.ShowAlert(message, title, "OK");
+            }
+        }
+
+        /// <summary>
+        /// The connection, the transfers still to send and the user's stored dates.
+        /// </summary>
+        private class DataManager
+        {
+            public static DataManager Instance { get; } = new DataManager();
+
+            public bool IsConnected => AppConfig.DeviceInfo.HasInternetConn(AppConfig.Context);
+
+            public int CountOutstanding => DatabaseManager.Query<Transfer>("select * from Transfer where transferStatus != ?", TransferStatus.Transferred).Count;
+
+            public string GetAppMeta(string name)
+            {
+                return name == "LastContentCheck" ? AppConfig.User?.LastContentCheck.ToString(DateTimes.DateTimeFormat_yyyy_MM_dd) : null;
+            }
+        }
+
+        private static class DateTimes
+        {
+            public const string DateTimeFormat_yyyy_MM_dd = "yyyy-MM-dd";
+        }
+
+        /// <summary>
+        /// The secret question bank: the keys and texts the service sends in the user's meta data
+        /// under "SecretQuestion".
+        /// </summary>
+        private List<KeyValue> SecretQuestions => (AppConfig.User?.MetaData ?? new List<KeyValue>()).Where(k => k.Key != null && k.Key.StartsWith("SecretQuestion")).ToList();
+
+        private void SetAndNotify<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string name = "")
+        {
+            field = value;
+            // The upload status is shown on the page as it changes.
+            if (name == nameof(UploadStatus) && this.Page != null)
+            {
+                this.Context.QueueOnUiThread(() => this.View.UploadStatus.Text = (object)value as string);
+            }
+        }
+
+        private static string LowerCaseMD5Hash(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+        }
+
+        private void LanguagePicked(VPicker picker)
+        {
+            AppStrings.Current.SetTranslation(picker.SelectedIndex);
+            AppStrings.Current.SaveState(AppStrings.Current.GetLanguage());
+            AppConfig.Settings.CurrentTranslation = AppStrings.Current.GetLanguage();
+            AppConfig.Settings.Save();
+        }
+
+        /// <summary>
+        /// Starts recording what the screens do, or stops it and keeps the recording in a file of
+        /// the name given beside the button.
+        /// </summary>
+        private void AppRecordingTapped()
+        {
+            var recorder = AppConfig.Recorder;
+            if (!recorder.Recording)
+            {
+                recorder.Clear();
+                recorder.Recording = true;
+                this.View.AppRecordingBtn.Text = "Stop recording";
+                return;
+            }
+            recorder.Recording = false;
+            var name = string.IsNullOrWhiteSpace(this.View.AppRecordingName.Text) ? DateTime.Now.ToString("yyyyMMdd-HHmmss") : this.View.AppRecordingName.Text.Trim();
+            System.IO.Directory.CreateDirectory(AppConfig.FileSystem.AppRecordingRoot);
+            System.IO.File.WriteAllLines(System.IO.Path.Combine(AppConfig.FileSystem.AppRecordingRoot, name + ".txt"), recorder.Entries);
+            this.View.AppRecordingBtn.Text = "Start recording";
+            DialogHost.InformationDialog("App Recording", "The recording was saved as " + name + ".");
+        }
+
+        /// <summary>
+        /// Back to the sign-in screen; the user's access key is dropped.
+        /// </summary>
+        private void LogOutTapped()
+        {
+            AppSettings.ClearLoginCredentials();
+            AppConfig.Navigation.LogOut(null);
+        }
+        #endregion
     }
-    
+
+    public static class SettingsTextExtensions
+    {
+        /// <summary>
+        /// The text with its {0}, {1}... filled in.
+        /// </summary>
+        public static string FormatMe(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+    }
 }

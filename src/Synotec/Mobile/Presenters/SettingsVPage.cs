@@ -79,6 +79,20 @@ namespace Synotec.Mobile.Presenters
         VTextBox appRecordingName = new VTextBox();
         
         VButton appRecordingBtn = new VButton();
+
+        /// <summary>
+        /// The user's details as the profile edits them: email, group, area, job and the secret
+        /// answer.
+        /// </summary>
+        VTextBox txtEmail = new VTextBox();
+
+        VPicker cbGroup = new VPicker();
+
+        VPicker cbArea = new VPicker();
+
+        VPicker cbJobDesc = new VPicker();
+
+        VTextBox txtSecretAns = new VTextBox();
         
         public VLabel YourDetailsHeader
         {
@@ -444,6 +458,78 @@ namespace Synotec.Mobile.Presenters
             set
             {
                 appRecordingBtn = value;
+            }
+        }
+
+        /// <summary>
+        /// The first and last name as the profile compares them: the labels above.
+        /// </summary>
+        public VLabel TxtFirstName => firstName;
+
+        public VLabel TxtLastName => lastName;
+
+        public VTextBox TxtEmail
+        {
+            get
+            {
+                return txtEmail;
+            }
+
+            set
+            {
+                txtEmail = value;
+            }
+        }
+
+        public VPicker CbGroup
+        {
+            get
+            {
+                return cbGroup;
+            }
+
+            set
+            {
+                cbGroup = value;
+            }
+        }
+
+        public VPicker CbArea
+        {
+            get
+            {
+                return cbArea;
+            }
+
+            set
+            {
+                cbArea = value;
+            }
+        }
+
+        public VPicker CbJobDesc
+        {
+            get
+            {
+                return cbJobDesc;
+            }
+
+            set
+            {
+                cbJobDesc = value;
+            }
+        }
+
+        public VTextBox TxtSecretAns
+        {
+            get
+            {
+                return txtSecretAns;
+            }
+
+            set
+            {
+                txtSecretAns = value;
             }
         }
     }

@@ -1,7 +1,10 @@
+using Synotec.Common;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
+using Synotec.Win.Utils;
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 
@@ -31,11 +34,60 @@ namespace Synotec.Mobile.Presenters
 
         public SketchVPage() : base()
         {
-            this.Style.Layer = 999;
         }
     }
 
     public class VColorSelect : VLayout { }
+
+    /// <summary>
+    /// Checks on the answers' files.
+    /// </summary>
+    public static class FormValidators
+    {
+        /// <summary>
+        /// An existing file of a picture type (jpg, jpeg, png, bmp, gif).
+        /// </summary>
+        public static bool IsImagePath(string path)
+        {
+            return !string.IsNullOrEmpty(path) && File.Exists(path)
+                && new[] { ".jpg", ".jpeg", ".png", ".bmp", ".gif" }.Contains(Path.GetExtension(path).ToLowerInvariant());
+        }
+    }
+
+    /// <summary>
+    /// The sketch's files as bytes, and a text annotation written into a picture.
+    /// </summary>
+    public static class SketchFileExtensions
+    {
+        public static byte[] GetFileAsByteArray(this string path)
+        {
+            return File.ReadAllBytes(path);
+        }
+
+        public static void CreateFile(this byte[] data, string path)
+        {
+            File.WriteAllBytes(path, data);
+        }
+
+        /// <summary>
+        /// The picture with the text written at its top left corner (on a light box), in the
+        /// picture's own format.
+        /// </summary>
+        public static byte[] AddAnnotation(this byte[] picture, string text)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            try
+            {
+                picture.CreateFile(path);
+                new WinImageWatermarker { TextFn = () => text, Alignment = Synotec.Common.ServiceModel.Screens.ScreenDesignAlignment.TopLeft }.ApplyToFile(path);
+                return path.GetFileAsByteArray();
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
     /// <summary>
     /// Presenter for the sketch page. It draws on a canvas, adds text annotations to the image of
     /// the bound binary widget and writes results to temp files under Paths.TempSketches.
@@ -54,8 +106,13 @@ namespace Synotec.Mobile.Presenters
         {
         }
 
+        /// <summary>
+        /// parameters[0] is the widget the sketch is for; the drawing is handed back to it.
+        /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
+            _BinPR = parameters[0] as IBinaryWidgetPR;
+            Page = new SketchVPage();
         }
 
         protected override void InitialisePage()
@@ -69,11 +126,59 @@ namespace Synotec.Mobile.Presenters
             // Every VColorSelect child acts as a colour swatch, and tapping it sets the brush.
             this.BindToTapEventsByChild<VColorSelect>(w =>
             {
-                w.ApplyTap(SetColor);
+                w.Tapped = SetColor;
             });
             
             //For all annotation widgets
-            _View.AnnoImages.Item.ApplyTap(AnnotateImageSelected);
+            View.AnnoImages.ChildrenChanged = l => l.ToList().ForEach(i => i.Tapped = v => AnnotateImageSelected(i.Path, i.Name));
+
+            // The widget's picture, if it has one, is drawn over.
+            var original = _BinPR?._OriginalData;
+            if (original != null)
+            {
+                var bgPath = Path.Combine(Paths.TempSketches, Guid.NewGuid().ToString("N") + ".bg");
+                original.CreateFile(bgPath);
+                View.DrawArea.DrawBgPath = bgPath;
+            }
+            View.AnnoImages.Width = ImgResizeTo;
+            View.AnnoImages.Height = ImgResizeTo;
+            Title = _BinPR?.GetTitle();
+            View.SketchTitle.Text = _BinPR?.GetTitle();
+            View.ColorBtn.Text = AppStrings.Current?.Color;
+            View.AnnoBtn.Text = AppStrings.Current?.Annotate;
+            View.ClearBtn.Text = AppStrings.Current?.Clear;
+            View.ColorBtn.Tapped = v => View.DrawArea.PickColor(AppStrings.Current?.Color, View.DrawArea.StrokeColor);
+            View.AnnoBtn.Tapped = TriggerAnnotation;
+            View.ClearBtn.Tapped = v => ClearSketch(View.DrawArea);
+            View.NavBar.RightBtn0.Text = AppStrings.Current?.Done;
+            View.NavBar.RightBtn0.Visible = true;
+        }
+
+        /// <summary>
+        /// Every child of the page's layout of type T is bound.
+        /// </summary>
+        private void BindToTapEventsByChild<T>(Action<T> bind) where T : VElement
+        {
+            var layouts = new System.Collections.Generic.Stack<VLayout>();
+            if (View.Content != null) layouts.Push(View.Content);
+            while (layouts.Count > 0)
+            {
+                foreach (var child in layouts.Pop().Children)
+                {
+                    if (child is T) bind((T)child);
+                    if (child is VLayout) layouts.Push((VLayout)child);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The nav bar's right button (done): the drawing is saved and handed back, then the screen
+        /// is left.
+        /// </summary>
+        protected override void NavigateForward()
+        {
+            HandleResult(null);
+            ExitPage();
         }
 
         /// <summary>
@@ -85,7 +190,7 @@ namespace Synotec.Mobile.Presenters
         {
             try
             {
-                _View.DrawArea.UnhookTouchEvents();
+                View.DrawArea.Enabled = false;
                 var b = this._BinPR._OriginalData;
                 if (FormValidators.IsImagePath(arg1))
                 {
@@ -99,14 +204,14 @@ namespace Synotec.Mobile.Presenters
                     // Each annotation gets a fresh path, so an earlier file isn't overwritten.
                     ResetPath();
                     annotatedBytes.CreateFile(this._SketchPath);
-                    MainPR.Instance.ShowLoading("Adding Annotation");
+                    SetBusy(true, "Adding Annotation");
                     _BinPR.UpdateImg(this._SketchPath, "png");
-                    MainPR.Instance.HideLoading();
+                    SetBusy(false, null);
                 });
             }
             catch (Exception ew)
             {
-                DialogHost.WarningDialog("Add Annotation", "Failed to add annotation, " + ew.Message);
+                ShowAlert("Failed to add annotation, " + ew.Message);
             }
         }
 
@@ -114,46 +219,52 @@ namespace Synotec.Mobile.Presenters
         {
             // Picking a colour switches the canvas to signature mode and uses the swatch's
             // background as the brush.
-            _View.DrawArea.CanvasMode = DrawCanvasMode.Signature;
-            _View.DrawArea.Brush = o.Style.Background;
+            View.DrawArea.Enabled = true;
+            View.DrawArea.StrokeColor = o.BgColor;
         }
 
         private void ResetPath()
         {
-            this._SketchPath = Path.Combine(Paths.TempSketches, _FileUtils.TempFilePath());
+            this._SketchPath = Path.Combine(Paths.TempSketches, Guid.NewGuid().ToString("N") + ".jpg");
         }
 
         private void ClearSketch(VDrawCanvas a)
         {
-            // Removes any loaded background image as well as the strokes.
-            _View.DrawArea.UpdateFromFile(null);
-            this._View.DrawArea.ClearSignatures();
+            // Removes the strokes and an annotation not yet placed; the picture drawn over stays.
+            View.DrawArea.CancelAnnotation();
+            this.View.DrawArea.Clear();
         }
 
+        /// <summary>
+        /// Saves the drawing (over imgPath when given) to the sketch path and hands it to the
+        /// widget.
+        /// </summary>
         public void HandleResult(string imgPath)
         {
             try
             {
-                _View.DrawArea.UpdateFromFile(imgPath);
-                _View.DrawArea.SaveToFile(this._SketchPath, 90);
+                View.DrawArea.DrawBgPath = imgPath;
+                // An annotation still being placed is put on the picture first.
+                View.DrawArea.CommitAnnotation();
+                View.DrawArea.SaveImage(this._SketchPath);
                 _BinPR.UpdateImg(this._SketchPath, "png");
             }
             catch (Exception ex)
             {
-                DialogHost.WarningDialog("Image Load", "Sketch load error: " + ex.Message);
+                ShowAlert("Sketch load error: " + ex.Message);
             }
             // Touch is unhooked whether or not the load succeeded.
-            this._View.DrawArea.UnhookTouchEvents();
+            this.View.DrawArea.Enabled = false;
         }
 
         public override void Release()
         {
-            if (this._View.DrawArea != null)
+            if (this.View?.DrawArea != null)
             {
-                this._View.DrawArea.UnhookTouchEvents();
+                this.View.DrawArea.Enabled = false;
 
             }
-            this.ReleaseViewControl();
+            base.Release();
             // Only the latest sketch path is deleted. A missing file is skipped.
             if (File.Exists(this._SketchPath))
             {
@@ -163,8 +274,8 @@ namespace Synotec.Mobile.Presenters
 
         private void DeleteAnno(VVisualElement a)
         {
-            _AnnotationsEngine.DeleteAnno(this._BinPR.PointAnnotations, a.Resource.ToString());
-            this._BinPR.RefreshAnnotations();
+            // The annotation not yet placed on the picture is dropped.
+            View.DrawArea.CancelAnnotation();
         }
 
         private void ProcessBrush(VVisualElement a)
@@ -174,40 +285,24 @@ namespace Synotec.Mobile.Presenters
 
         private void ZoomEditor(VVisualElement a)
         {
-            _View.DrawArea.ZoomDrawCanvasNative();
+            // The desktop canvas zooms an annotation itself (Ctrl and the mouse wheel).
         }
 
         private void TriggerAnnotation(VVisualElement a)
         {
-            // An image shown in the editor takes precedence over the original bytes. Its bytes are
-            // kept in Meta.
-            var src = this._BinPR._OriginalData;
-            if (this._BinPR.EditorDrawer.MainImgView.Source != null)
-            {
-                src = (byte[])this._BinPR.EditorDrawer.MainImgView.Meta;
-            }
-
-            SketchVPage.GetUIContext<SketchPR>().LaunchModalNative<AnnotationFormPR>(new object[] { src, (Action<string>)((s) => OnAnnotationResult(s)) });
+            // The annotation's text is asked for in the shell's input dialog.
+            View.InputDialog.Title = AppStrings.Current?.Annotate;
+            View.InputDialog.OptionSelected = (Action<string>)((s) => OnAnnotationResult(s));
+            View.InputDialog.Show();
         }
 
         private void OnAnnotationResult(string txt)
         {
             // A null or empty result adds nothing and leaves the hint visible.
-            if (txt.IsNullOrEmpty()) { return; }
+            if (string.IsNullOrEmpty(txt)) { return; }
 
             //Add annotation to photo
-            this._View.AnnotateHint.IsVisible = false;
-            #region UX
-            var origForeground = _View.AnnoBtn.Style.Foreground;
-            // The button foreground fades to BlueLightBrush and back, taking 750 each way.
-            VAnimations.LinearColourChange(_View.AnnoBtn, origForeground, new Func<VVisualElement, UIBrush>(e => e.Style.Foreground),
-                this.GetTheme("BlueLightBrush"), 750, (v) =>
-                {
-                    VAnimations.LinearColourChange(_View.AnnoBtn, v as UIBrush,
-                new Func<VVisualElement, UIBrush>(e => e.Style.Foreground),
-                origForeground, 750);
-                });
-            #endregion
+            this.View.AnnotateHint.Visible = false;
 
 
             ThreadPool.QueueUserWorkItem((s) =>
@@ -216,27 +311,30 @@ namespace Synotec.Mobile.Presenters
                 {
                     byte[] annotatedBytes = null;
                     var b = this._BinPR._OriginalData;
-                    // Only in Edit mode with an image shown are the editor's bytes used.
-                    if (_View.DrawArea.CanvasMode == DrawCanvasMode.Edit &&
-                    this._BinPR.EditorDrawer.MainImgView.Source != null)
+                    // The picture shown on the canvas (an earlier annotation) is used over the
+                    // original bytes.
+                    if (View.DrawArea.DrawBgPath != null)
                     {
-                        b = (byte[])this._BinPR.EditorDrawer.MainImgView.Meta;
+                        b = View.DrawArea.DrawBgPath.GetFileAsByteArray();
                     }
 
-                    // The list change and image update touch UI state, so they are posted to the
-                    // canvas's thread.
-                    _View.DrawArea.Post(() =>
+                    // The image update touches UI state, so it is posted to the screen's thread.
+                    ScreenRun(() =>
                     {
+                        // With no picture under the drawing, the text is placed on the canvas.
+                        if (b == null) { View.DrawArea.AddAnnotationText(new VLabel { Text = txt }); return; }
                         annotatedBytes = b.AddAnnotation(txt);
                         #region the part that needs to ui thread                              
-                        this._BinPR.PointAnnotations.Add(new Models.PointAnnotation { Point = new AppPoint(), Text = txt });
-                        this._BinPR.UpdateImg(annotatedBytes);
+                        ResetPath();
+                        annotatedBytes.CreateFile(this._SketchPath);
+                        View.DrawArea.DrawBgPath = this._SketchPath;
+                        ResetPath();
                         #endregion
                     });
                 }
                 catch (Exception ew)
                 {
-                    DialogHost.WarningDialog("Add Annotation", "Failed to add annotation, " + ew.Message);
+                    ShowAlert("Failed to add annotation, " + ew.Message);
                 }
             });
         }

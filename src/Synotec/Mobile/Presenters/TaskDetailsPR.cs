@@ -7,13 +7,12 @@ namespace Synotec.Mobile.Presenters
 
     using Common;
     using Common.ServiceModel.Mobile;
-    using Common.ServiceModel.Mobile.v1_7_1;
 
     using Models;
 
     using UI;
 
-    using TaskStatus = Common.ServiceModel.Mobile.TaskStatus;
+    using TaskStatus = TaskDetailsStatus;
 
     /// <summary>
     /// Presenter for one task's detail page. It shows the task's status, who it is assigned to and
@@ -38,6 +37,9 @@ namespace Synotec.Mobile.Presenters
 
         protected override void InitialiseModel(object[] parameters)
         {
+            _id = (Guid)parameters[0];
+            Page = new TaskDetailsVPage();
+            JoinPage();
             View.ProgressSpinner.Show("Getting task from database");
             Model = TaskManager.GetTask(_id, false);
             Activities = TaskManager.GetTaskActivities(_id);
@@ -87,7 +89,7 @@ namespace Synotec.Mobile.Presenters
                         _users = new List<KeyValue>();
                         foreach (var vu in users)
                         {
-                            _users.Add(new KeyValue {Display = vu.Name, Value = Convert.ToString(vu.Id)});
+                            _users.Add(new KeyValue(Convert.ToString(vu.Id), vu.Name));
                         }
                         View.RestrictedSectionSegmentOne.AddDropdownMenuItems(_users, true);
                         // Preselects the logged-in user. The id is turned into a string to match
@@ -488,6 +490,7 @@ namespace Synotec.Mobile.Presenters
         protected override void SetNavBar()
         {
             base.SetNavBar();
+            _navButtons = 0;
             AddNavBarButton("ic_list");
             if (Model.Status == TaskStatus.Accepted)
             {
@@ -633,13 +636,13 @@ namespace Synotec.Mobile.Presenters
             {
                 // A user whose Value is "0" becomes the "Default" item. Every other user keeps its
                 // id as the field value.
-                if (i.Value != "0")
+                if (i.Key != "0")
                 {
-                    items.Add(new VPickerItem {Display = i.Display, FieldValue = Convert.ToString(i.Value)});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val});
                 }
                 else
                 {
-                    items.Add(new VPickerItem {Display = i.Display, FieldValue = "Default"});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val});
                 }
             }
 
@@ -682,7 +685,7 @@ namespace Synotec.Mobile.Presenters
             }
 
             // The scroll position is recorded only while the box has focus.
-            if (textBox.HasFocus)
+            if (textBox.IsAttached)
             {
                 _lastScrollPosition = View.StackScroller.ScrollPosition;
             }
@@ -690,7 +693,7 @@ namespace Synotec.Mobile.Presenters
 
         private void TextBoxFocused(VTextBox textBox)
         {
-            if (textBox.HasFocus)
+            if (textBox.IsAttached)
             {
                 _lastScrollPosition = View.StackScroller.ScrollPosition;
             }
@@ -837,5 +840,150 @@ namespace Synotec.Mobile.Presenters
 
             if (exception != null) Error(exception);
         }
+
+        #region Task Details Parts
+
+        private Guid _id;
+
+        /// <summary>
+        /// The alignments the activity rows and the nav bar name.
+        /// </summary>
+        private static class Constants
+        {
+            public const int AlignLeft = 0;
+            public const int AlignRight = 1;
+            public const int Trailing = 2;
+            public const int AlignItemsStretch = 3;
+            public const int AlignItemsCenter = 4;
+        }
+
+        private int _navButtons;
+
+        /// <summary>
+        /// Raised with the activity rows each time one is added, so the page shows it.
+        /// </summary>
+        public event Action<VDynamicLayout<TaskDetailsVActivity>> OnActivityLayoutChanged;
+
+        /// <summary>
+        /// The page's buttons and rows reach this presenter.
+        /// </summary>
+        private void JoinPage()
+        {
+            View.TaskList.RowAdded = a => OnActivityLayoutChanged?.Invoke(a);
+            View.AccepRejectHeader.Accept.Tapped = e => Accept();
+            View.AccepRejectHeader.Reject.Tapped = e => Reject();
+            View.ReassignTapped = ReassignLink;
+            View.ReassignHeader.ReassignCancel.Tapped = e => ReassignCancel();
+            View.ReassignHeader.ReassignApply.Tapped = e => ApplyReassign();
+        }
+
+        /// <summary>
+        /// The nav bar as this page uses it: shown or hidden, its left button apart from the
+        /// others.
+        /// </summary>
+        private new TaskNavBar NavBar => new TaskNavBar(Page.NavBar);
+
+        public class TaskNavBar
+        {
+            private readonly VNavBar _bar;
+
+            public TaskNavBar(VNavBar bar)
+            {
+                _bar = bar;
+            }
+
+            public bool ShowNavBar
+            {
+                set { _bar.Visible = value; }
+            }
+
+            public TaskNavBar Layout => this;
+
+            public int ChildIndexToId(int index)
+            {
+                return index == 0 ? Constants.AlignLeft : Constants.AlignRight;
+            }
+        }
+
+        /// <summary>
+        /// The first button goes left on the nav bar, the next ones right; a tap reaches
+        /// NavBtnTapped with the button's index.
+        /// </summary>
+        private void AddNavBarButton(string icon)
+        {
+            var index = _navButtons++;
+            var btn = index == 0 ? Page.NavBar.LeftBtn0 : index == 1 ? Page.NavBar.RightBtn0 : Page.NavBar.RightBtn1;
+            btn.Icon = icon;
+            btn.Visible = true;
+            btn.Tapped = e => NavBtnTapped(index);
+        }
+
+        /// <summary>
+        /// A tapped row starts its activity; a row whose activity has just been completed shows
+        /// it done.
+        /// </summary>
+        private void ActivityTapped(TaskActivityList list, int position)
+        {
+            if (_currentActivity != null && Activities.IndexOf(_currentActivity) == position && _currentActivity.Completed)
+            {
+                View.Activities[position].Checkbox.IsChecked = true;
+                return;
+            }
+            ActivitySelected(position);
+        }
+
+        private void Error(Exception e)
+        {
+            Serilog.Log.Error(e, "Task {0}", _id);
+            DialogSpinner.Show(e.Message);
+        }
+
+        /// <summary>
+        /// Stops what the page has running for an activity: a GPS fix being taken.
+        /// </summary>
+        private void QuitAllTasks()
+        {
+            if (AppConfig.Geo != null && AppConfig.Geo.IsCapturing)
+            {
+                AppConfig.Geo.StopListening();
+            }
+        }
+
+        /// <summary>
+        /// The quit dialog's Ok: the task's page is left; what is not saved is lost.
+        /// </summary>
+        private void QuitTaskOG()
+        {
+            NavBar.ShowNavBar = true;
+            QuitAllTasks();
+            PageManager.Pop();
+        }
+
+        /// <summary>
+        /// The session is no longer valid: back to the sign-in, the user's key dropped.
+        /// </summary>
+        private void Logout()
+        {
+            AppSettings.ClearLoginCredentials();
+            AppConfig.Navigation.LogOut(null);
+        }
+
+        /// <summary>
+        /// The service refused the user: sign in again.
+        /// </summary>
+        private void TimeoutVerify()
+        {
+            PageManager.Stack(PageNames.LoginTimeout);
+        }
+
+        /// <summary>
+        /// Opens the task's files.
+        /// </summary>
+        public void TaskFilesTapped()
+        {
+            AppConfig.Navigation.Navigate(Abstraction.AppView.TaskFiles, new object[] { _id });
+        }
+
+        #endregion
     }
 }

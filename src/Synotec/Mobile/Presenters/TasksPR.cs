@@ -4,17 +4,18 @@ namespace Synotec.Mobile.Presenters
     using System.Linq;
 
     using Common;
-    using Common.ServiceModel.Mobile.v1_7;
+    using Abstraction;
+    using Workers;
 
     using Models;
 
     using UI;
 
-    using TaskStatus = Common.ServiceModel.Mobile.TaskStatus;
+    using TaskStatus = TaskDetailsStatus;
 
     /// <summary>
-    /// Presenter for the task list. It shows the non-deleted tasks from AppState and opens a task's
-    /// details page when its row is tapped.
+    /// Presenter for the task list. It shows the stored tasks not yet rejected or completed, grouped
+    /// by status, and opens a task's details page when its row is tapped.
     /// </summary>
     public class TasksPR : PagePresenterBase<List<Task>, TasksVPage>
     {
@@ -22,22 +23,32 @@ namespace Synotec.Mobile.Presenters
 
         protected override void InitialiseModel(object[] parameters)
         {
-            // Deleted tasks are filtered out here, so marking a task deleted removes it from the
-            // list.
-            Model = AppState.Tasks.Where(t => !t.Deleted).ToList();
+            if (Page == null)
+            {
+                Page = new TasksVPage();
+            }
+            Model = ListedTasks();
+        }
+
+        /// <summary>
+        /// The stored tasks the list shows. Deleted, rejected and completed tasks are filtered out
+        /// here, so marking a task deleted, rejecting or finishing it removes it from the list; the
+        /// rest are grouped by status.
+        /// </summary>
+        public static List<Task> ListedTasks()
+        {
+            return Task.GetTasks(false).Where(t => !t.Deleted && t.Status != Common.TaskStatus.Rejected && t.Status != Common.TaskStatus.Completed).OrderBy(t => t.Status).ToList();
         }
 
         protected override void InitialisePage()
         {
-            // Cleared first so a refresh rebuilds the rows instead of appending to them. A null
-            // Model leaves the list empty.
-            View.TaskList.ClearItems();
+            // The model is set again so a refresh rebuilds the rows instead of appending to them.
+            // A null Model leaves the list empty.
+            View.TaskList.GetItemFn = TaskLayout;
+            View.TaskList.ItemTapped = TaskItemTapped;
             if (Model != null)
             {
-                for (int i = 0; i < Model.Count; i++)
-                {
-                    View.TaskList.AddItem(TaskLayout(i));
-                }
+                View.TaskList.SetModel(Model);
             }
 
         }
@@ -45,7 +56,32 @@ namespace Synotec.Mobile.Presenters
         private VListItem TaskLayout(int index)
         {          
             Task t = Model[index];
-            return new VoatmanOverflowTaskList(this, t);
+            var item = new VListItem();
+            item.TitleLeft.Text = t.Name;
+            item.SubLeft.Text = t.StartByText;
+            item.TitleRight.Text = t.Status.ToString();
+            item.SubRight.Text = t.IsOverdue ? "Overdue" : t.CompleteByText;
+            return item;
+        }
+
+        private int _navButtons;
+
+        private void Pop()
+        {
+            ExitPage();
+        }
+
+        /// <summary>
+        /// The first button goes left on the nav bar, the next ones right; a tap reaches
+        /// NavBtnTapped with the button's index.
+        /// </summary>
+        private void AddNavBarButton(string icon)
+        {
+            var index = _navButtons++;
+            var btn = index == 0 ? NavBar.LeftBtn0 : index == 1 ? NavBar.RightBtn0 : NavBar.RightBtn1;
+            btn.Icon = icon;
+            btn.Visible = true;
+            btn.Tapped = e => NavBtnTapped(index);
         }
 
         #region Event Handlers
@@ -53,19 +89,21 @@ namespace Synotec.Mobile.Presenters
         protected override void SetNavBar()
         {
             base.SetNavBar();
+            _navButtons = 0;
             AddNavBarButton("ic_arrow_back_left");
             AddNavBarButton("ic_refresh");
         }
 
         protected override void NavBtnTapped(int btnIndex)
         {
-            switch (NavBar.Layout.ChildIndexToId(btnIndex))
+            switch (btnIndex)
             {
-                case Constants.AlignLeft:
+                case 0:
                     Pop();
                     break;
-                case Constants.AlignRight:
-                    // Refresh reuses OnResume, which reloads from storage before rebuilding.
+                case 1:
+                    // Refresh reuses OnResume, which syncs the tasks and reloads from storage before
+            // rebuilding.
                     OnResume();
                     break;
             }
@@ -74,8 +112,15 @@ namespace Synotec.Mobile.Presenters
         public override void OnResume()
         {
             // Replaces AppState.Tasks with the stored active tasks before the model and rows are
-            // rebuilt.
+            // rebuilt, and again once a sync of the user's tasks has run.
             AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
+            base.OnResume();
+            TransferScheduler.UserTaskSearch(Transfer.PRIORITY_REALTIME);
+            TransferWorker.Start(() => Context.QueueOnUiThread(() =>
+            {
+                InitialiseModel(null);
+                InitialisePage();
+            }), Transfer.PRIORITY_REALTIME);
             InitialiseModel(null);
             InitialisePage();
         }
@@ -88,19 +133,19 @@ namespace Synotec.Mobile.Presenters
             Task t = Model[position];
             if (t.Status == TaskStatus.Unclaimed)
             {
-                v.Items[position].FlipCell(PageManager.Stack(PageNames.TaskDetails, t.Id), 1000);
+                AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }
             else if (t.Status == TaskStatus.Claimed && t.AssignedUserId == AppState.LoggedInUser.Id)
             {
-                v.Items[position].FlipCell(PageManager.Stack(PageNames.TaskDetails, t.Id), 1000);
+                AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }
             else if (t.Status == TaskStatus.Claimed && t.AssignedUserId > 0)
             {
-                v.Items[position].FlipCell(PageManager.Stack(PageNames.TaskDetails, t.Id), 1000);
+                AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }
             else if (t.Status == TaskStatus.Accepted)
             {
-                v.Items[position].FlipCell(PageManager.Stack(PageNames.TaskDetails, t.Id), 1000);
+                AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }
         }
     }

@@ -11,8 +11,8 @@ namespace Synotec.Mobile.Presenters
 
         public TasksVPage() : base("Tasks")
         {
-            TaskList = Layout.AddListView();
-            TaskList.BackColor = new VColour("#ffffff");
+            TaskList = new VListView();
+            TaskList.BgColor = "#ffffff";
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using System.ServiceModel;
+using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 
@@ -13,12 +13,32 @@ namespace Synotec.Mobile.Presenters {
         /// Web View (Control Interface)
         /// </summary>
         public Synotec.Mobile.UI.VWebView WebView { get; set; }
+
+        /// <summary>
+        /// The web page's title, shown in the nav bar and the busy popup.
+        /// </summary>
+        public string Title { get; set; }
+
+        /// <summary>
+        /// The web view's events, history and address, as the presenter names them.
+        /// </summary>
+        public WebDisplayView VwWeb => WebView == null ? null : new WebDisplayView(WebView);
+
+        /// <summary>
+        /// Lays a control out on the page; with fill it takes the page's whole width and height.
+        /// The layout values (the mobile layout's flags, sizes and margins) have no part on the
+        /// desktop, where the page's XAML places the control.
+        /// </summary>
+        public void AddControl(WebDisplayView control, object[] layout, bool fill) {
+            if (fill)
+                control.Fill();
+        }
     }
 
     /// <summary>
     /// Overriden version of Web Display PR
     /// </summary>
-    public class WebDisplayPR : PagePresenterBase<object, Synotec.Mobile.UI.VPage> {
+    public class WebDisplayPR : PagePresenterBase<object, WebDisplayVPage> {
         private string webAddress;
         private bool pageLoading;
 
@@ -42,12 +62,12 @@ namespace Synotec.Mobile.Presenters {
                 pageLoading = value;
                 if (pageLoading) {
                     Context.Screen.RunInGui(() => {
-                        SetBusy(false, null);
+                        SetBusy(true, Page.Title);
                     });
                 }
                 else {
                     Context.Screen.RunInGui(() => {
-                        SetBusy(true, Page.Title);
+                        SetBusy(false, null);
                         SetNavBar();
                     });
                 }
@@ -59,15 +79,19 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         /// <param name="parameters"></param>
         protected override void InitialiseModel(object[] parameters) {
-            // Parameters are ignored; the address is supplied through WebAddress.
+            // The first text parameter is the address (a web address or a local HTML file); it
+            // can also be supplied later through WebAddress.
             Model = new object();
             Page = new WebDisplayVPage();
+            webAddress = parameters?.OfType<string>().FirstOrDefault() ?? webAddress;
         }
 
         /// <summary>
         /// Initialise UI layout, override to specify UI layout
         /// </summary>
         protected override void InitialisePage() {
+            // The web view is the page's WebView element (joined by name when the page is
+            // attached).
             Page.AddControl(
               Page.VwWeb,
               new object[] { 
@@ -87,12 +111,25 @@ namespace Synotec.Mobile.Presenters {
             Page.VwWeb.LoadFinished += OnPageLoadFinished;
             Page.VwWeb.TitleChanged += OnTitleChanged;
             Page.VwWeb.LoadingProgress += OnLoadingProgressChanged;
-            // Regaining focus during a load shows the busy popup again with the page title.
-            WindowStatus.IsFocused.AddBinding(isFocused => {
-                if (isFocused && isPageLoading) {
-                    SetBusy(true, Page.Title);
-                }
-            });
+        }
+
+        /// <summary>
+        /// Called when the window regains focus: during a load the busy popup shows again with
+        /// the page title.
+        /// </summary>
+        public void OnFocused() {
+            if (isPageLoading) {
+                SetBusy(true, Page.Title);
+            }
+        }
+
+        /// <summary>
+        /// Refresh the nav bar: its title is the web page's title.
+        /// </summary>
+        protected override void SetNavBar() {
+            var title = Page?.Title ?? Title;
+            if (Page?.NavBar?.Title != null && title != null)
+                Page.NavBar.Title.Text = title;
         }
 
         /// <summary>
@@ -125,7 +162,7 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         public void OnPageLoadStarted() {
             Context.Screen.RunInGui(() => {
-                ShowInfoMessage(CrossGlobal.Localise("widget.webdisplay.loadingmessage"), false);
+                ShowInfoMessage(Synotec.Resources.Strings.WebDisplay_Loading, false);
             });
             isPageLoading = true;
         }
@@ -159,7 +196,7 @@ namespace Synotec.Mobile.Presenters {
             // popup. Other percentages are ignored.
             if (percentage == 0) {
                 Context.Screen.RunInGui(() => {
-                    ShowInfoMessage(CrossGlobal.Localise("widget.webdisplay.loadingmessage"), false);
+                    ShowInfoMessage(Synotec.Resources.Strings.WebDisplay_Loading, false);
                     if (IsBusy == false) {
                         SetBusy(true, Page.Title);
                     }

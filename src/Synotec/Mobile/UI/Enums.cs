@@ -1,17 +1,28 @@
 namespace Synotec.Mobile.UI
 {
+    /// <summary>
+    /// Left and Right turn a page; Row and Column say how a table's pages run.
+    /// </summary>
     public enum PageDirection
     {
         None,
         Left,
-        Right
+        Right,
+        Row,
+        Column
     }
 
+    /// <summary>
+    /// Small, Medium and Large are the text styles of the screen designs' font sizes.
+    /// </summary>
     public enum VFontStyle
     {
         Normal,
         Bold,
-        Italic
+        Italic,
+        Small,
+        Medium,
+        Large
     }
 
     public enum VInputFormat
@@ -21,7 +32,9 @@ namespace Synotec.Mobile.UI
         LocalPhone,
         InternationalPhone,
         WebAddress,
-        Custom
+        Custom,
+        SSN,
+        Currency
     }
 
     /// <summary>
@@ -40,6 +53,57 @@ namespace Synotec.Mobile.UI
     {
         Left,
         Right,
-        Fade
+        Fade,
+        None
+    }
+
+    /// <summary>
+    /// How an element is sized along one axis.
+    /// </summary>
+    public enum VSizeType
+    {
+        Fill,
+        WrapHorizontal,
+        WrapVertical,
+        Fixed
+    }
+
+    public enum VVerticalAlign
+    {
+        Stretch,
+        Top,
+        Center,
+        Bottom
+    }
+
+    public enum VHorizontalAlign
+    {
+        Stretch,
+        Left,
+        Center,
+        Right
+    }
+
+    public enum VLayoutOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+
+    /// <summary>
+    /// How an image fits its box.
+    /// </summary>
+    public enum VFitMode
+    {
+        Fill,
+        Center,
+        MaintainAspectRatio
+    }
+
+    public enum VAlertActionStyle
+    {
+        Default,
+        Cancel,
+        Destructive
     }
 }

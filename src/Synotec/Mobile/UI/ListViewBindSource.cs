@@ -1,5 +1,4 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Drawing;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -18,6 +17,11 @@ namespace Synotec.Mobile.UI
     public class ListViewBindSource : IList<ListViewBindSource.ListViewBindItem>, IDisposable
     {
         private VListView mList;
+
+        /// <summary>
+        /// Rows already built, by position, so a row is made from its VListItem once.
+        /// </summary>
+        private ConcurrentDictionary<int, ListViewBindItem> mItems = new ConcurrentDictionary<int, ListViewBindItem>();
 
         /// <summary>
         /// Keeps a reference to the given VListView instead of copying its rows.
@@ -39,12 +43,16 @@ namespace Synotec.Mobile.UI
 
         public bool Contains(ListViewBindItem value)
         {
-            return true;
+            return IndexOf(value) != -1;
         }
 
+        /// <summary>
+        /// A row's position, or -1 for a row that is not one of this list's.
+        /// </summary>
         public int IndexOf(ListViewBindItem value)
         {
-            return 0;
+            ListViewBindItem item;
+            return value != null && mItems.TryGetValue(value.Index, out item) && item == value ? value.Index : -1;
         }
 
         public void Insert(int index, ListViewBindItem value)
@@ -68,7 +76,7 @@ namespace Synotec.Mobile.UI
 
         public bool Remove(ListViewBindItem value)
         {
-            return true;
+            return false;
         }
 
         public void RemoveAt(int index)
@@ -79,7 +87,7 @@ namespace Synotec.Mobile.UI
         {
             get
             {
-                return null;
+                return mItems.GetOrAdd(index, i => new ListViewBindItem(mList.GetItemFn(i), i));
             }
             set
             {
@@ -92,11 +100,13 @@ namespace Synotec.Mobile.UI
 
         public void CopyTo(ListViewBindItem[] array, int index)
         {
+            for (int i = 0; i < Count; i++)
+                array[index + i] = this[i];
         }
 
         public int Count
         {
-            get { return 0; }
+            get { return mList.GetItemCount(); }
         }
 
         public bool IsSynchronized
@@ -106,7 +116,7 @@ namespace Synotec.Mobile.UI
 
         public object SyncRoot
         {
-            get { return null; }
+            get { return this; }
         }
 
         #endregion
@@ -115,12 +125,12 @@ namespace Synotec.Mobile.UI
 
         public IEnumerator<ListViewBindItem> GetEnumerator()
         {
-            return null;
+            return new ListViewBindSourceEnumerator(mList.GetEnumerator());
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return null;
+            return GetEnumerator();
         }
 
         #endregion
@@ -142,21 +152,22 @@ namespace Synotec.Mobile.UI
 
             public bool MoveNext()
             {
-                return true;
+                return mEnumerator.MoveNext();
             }
 
             public void Reset()
             {
+                mEnumerator.Reset();
             }
 
             public ListViewBindItem Current
             {
-                get { return null; }
+                get { return new ListViewBindItem(mEnumerator.Current, mEnumerator.CurrentIndex); }
             }
 
             object IEnumerator.Current
             {
-                get { return null; }
+                get { return Current; }
             }
 
             #endregion
@@ -180,15 +191,28 @@ namespace Synotec.Mobile.UI
             private BitmapImage mThumbBitmap;
             private BitmapImage mThumbRightBitmap;
 
-            public ListViewBindItem(VListItem vItem, int index) { }
+            public ListViewBindItem(VListItem vItem, int index)
+            {
+                mVListItem = vItem;
+                mRealIndex = index;
+
+                // Thumbnails show only when their image has a path; the titles take the spare
+                // width on the left and what they need on the right.
+                mThumbBitmap = BitmapOf(vItem.Thumb);
+                mThumbRightBitmap = BitmapOf(vItem.ThumbRight);
+                mThumbWidth = mThumbBitmap == null ? new GridLength(0) : GridLength.Auto;
+                mThumbRightWidth = mThumbRightBitmap == null ? new GridLength(0) : GridLength.Auto;
+                mLeftWidth = new GridLength(1, GridUnitType.Star);
+                mRightWidth = GridLength.Auto;
+            }
 
             /// <summary>
             /// The setter is private, so only the item itself can change its position.
             /// </summary>
             public int Index
             {
-                get { return 0; }
-                private set { }
+                get { return mRealIndex; }
+                private set { mRealIndex = value; }
             }
 
             /// <summary>
@@ -197,31 +221,31 @@ namespace Synotec.Mobile.UI
             /// </summary>
             public GridLength LeftWidth
             {
-                get { return new GridLength(); }
-                set { }
+                get { return mLeftWidth; }
+                set { mLeftWidth = value; }
             }
 
             public GridLength RightWidth
             {
-                get { return new GridLength(); }
-                set { }
+                get { return mRightWidth; }
+                set { mRightWidth = value; }
             }
 
             public GridLength ThumbWidth
             {
-                get { return new GridLength(); }
-                set { }
+                get { return mThumbWidth; }
+                set { mThumbWidth = value; }
             }
 
             public GridLength ThumbRightWidth
             {
-                get { return new GridLength(); }
-                set { }
+                get { return mThumbRightWidth; }
+                set { mThumbRightWidth = value; }
             }
 
             public System.Windows.Media.SolidColorBrush Background
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.BgColor); }
             }
 
             /// <summary>
@@ -230,24 +254,24 @@ namespace Synotec.Mobile.UI
             /// </summary>
             public Visibility ThumbVisibility
             {
-                get { return new Visibility(); }
+                get { return mThumbBitmap == null ? Visibility.Collapsed : Visibility.Visible; }
             }
 
             public BitmapImage ThumbBitmap
             {
-                get { return null; }
-                set { }
+                get { return mThumbBitmap; }
+                set { mThumbBitmap = value; }
             }
 
             public Visibility ThumbRightVisibility
             {
-                get { return new Visibility(); }
+                get { return mThumbRightBitmap == null ? Visibility.Collapsed : Visibility.Visible; }
             }
 
             public BitmapImage ThumbRightBitmap
             {
-                get { return null; }
-                set { }
+                get { return mThumbRightBitmap; }
+                set { mThumbRightBitmap = value; }
             }
 
             /// <summary>
@@ -256,32 +280,32 @@ namespace Synotec.Mobile.UI
             /// </summary>
             public Visibility ThumbBoxVisibility
             {
-                get { return new Visibility(); }
+                get { return VisibilityOf(mVListItem.ThumbBox); }
             }
 
             public string ThumbBoxText
             {
-                get { return null; }
+                get { return mVListItem.ThumbBox?.Text; }
             }
 
             public SolidColorBrush ThumbBoxColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.ThumbBox?.FontColor); }
             }
 
             public FontStyle ThumbBoxFontStyle
             {
-                get { return new FontStyle(); }
+                get { return (mVListItem.ThumbBox?.FontStyle).ToFontStyle(); }
             }
 
             public FontWeight ThumbBoxFontWeight
             {
-                get { return new FontWeight(); }
+                get { return (mVListItem.ThumbBox?.FontStyle).ToFontWeight(); }
             }
 
             public SolidColorBrush ThumbBoxBgColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.ThumbBox?.BgColor); }
             }
 
             /// <summary>
@@ -291,102 +315,124 @@ namespace Synotec.Mobile.UI
             /// </summary>
             public Visibility TitleLeftVisibility
             {
-                get { return new Visibility(); }
+                get { return VisibilityOf(mVListItem.TitleLeft); }
             }
 
             public string TitleLeftText
             {
-                get { return null; }
+                get { return mVListItem.TitleLeft?.Text; }
             }
 
             public SolidColorBrush TitleLeftColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.TitleLeft?.FontColor); }
             }
 
             public FontStyle TitleLeftFontStyle
             {
-                get { return new FontStyle(); }
+                get { return (mVListItem.TitleLeft?.FontStyle).ToFontStyle(); }
             }
 
             public FontWeight TitleLeftFontWeight
             {
-                get { return new FontWeight(); }
+                get { return (mVListItem.TitleLeft?.FontStyle).ToFontWeight(); }
             }
 
             public Visibility TitleRightVisibility
             {
-                get { return new Visibility(); }
+                get { return VisibilityOf(mVListItem.TitleRight); }
             }
 
             public string TitleRightText
             {
-                get { return null; }
+                get { return mVListItem.TitleRight?.Text; }
             }
 
             public SolidColorBrush TitleRightColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.TitleRight?.FontColor); }
             }
 
             public FontStyle TitleRightFontStyle
             {
-                get { return new FontStyle(); }
+                get { return (mVListItem.TitleRight?.FontStyle).ToFontStyle(); }
             }
 
             public FontWeight TitleRightFontWeight
             {
-                get { return new FontWeight(); }
+                get { return (mVListItem.TitleRight?.FontStyle).ToFontWeight(); }
             }
 
             public Visibility SubLeftVisibility
             {
-                get { return new Visibility(); }
+                get { return VisibilityOf(mVListItem.SubLeft); }
             }
 
             public string SubLeftText
             {
-                get { return null; }
+                get { return mVListItem.SubLeft?.Text; }
             }
 
             public SolidColorBrush SubLeftColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.SubLeft?.FontColor); }
             }
 
             public FontStyle SubLeftFontStyle
             {
-                get { return new FontStyle(); }
+                get { return (mVListItem.SubLeft?.FontStyle).ToFontStyle(); }
             }
 
             public FontWeight SubLeftFontWeight
             {
-                get { return new FontWeight(); }
+                get { return (mVListItem.SubLeft?.FontStyle).ToFontWeight(); }
             }
 
             public Visibility SubRightVisibility
             {
-                get { return new Visibility(); }
+                get { return VisibilityOf(mVListItem.SubRight); }
             }
 
             public string SubRightText
             {
-                get { return null; }
+                get { return mVListItem.SubRight?.Text; }
             }
 
             public SolidColorBrush SubRightColor
             {
-                get { return null; }
+                get { return BrushOf(mVListItem.SubRight?.FontColor); }
             }
 
             public FontStyle SubRightFontStyle
             {
-                get { return new FontStyle(); }
+                get { return (mVListItem.SubRight?.FontStyle).ToFontStyle(); }
             }
 
             public FontWeight SubRightFontWeight
             {
-                get { return new FontWeight(); }
+                get { return (mVListItem.SubRight?.FontStyle).ToFontWeight(); }
+            }
+
+            /// <summary>
+            /// A text part shows when it exists, is visible and has text.
+            /// </summary>
+            private static Visibility VisibilityOf(VLabel label)
+            {
+                return label != null && label.Visible && !string.IsNullOrEmpty(label.Text) ? Visibility.Visible : Visibility.Collapsed;
+            }
+
+            /// <summary>
+            /// A colour name or "#RRGGBB"/"#AARRGGBB" text as a brush; none gives null, so the
+            /// template's own colour applies.
+            /// </summary>
+            private static SolidColorBrush BrushOf(string color)
+            {
+                return string.IsNullOrEmpty(color) ? null : new BrushConverter().ConvertFromString(color) as SolidColorBrush;
+            }
+
+            private static BitmapImage BitmapOf(VImage image)
+            {
+                return image == null || string.IsNullOrEmpty(image.Path) ? null : image.ToBitmap();
             }
         }
 

@@ -34,14 +34,14 @@ namespace Synotec.Mobile.UI
 
         #region ScreenDesignButton api
         /// <summary>
-        /// VSpacing takes top, right, bottom, left in that order.
+        /// VMargin takes top, right, bottom, left in that order.
         /// </summary>
         public static VButton ToVButton(this ScreenDesignButton sbtn, VSize size, int index = 0)
         {
             var vbtn = new VButton()
             {
-                Margin = new VSpacing(sbtn.MarginTop, sbtn.MarginRight, sbtn.MarginBottom, sbtn.MarginLeft),
-                Padding = new VSpacing(sbtn.PaddingTop, sbtn.PaddingRight, sbtn.PaddingBottom, sbtn.PaddingLeft),
+                Margin = new VMargin(sbtn.MarginTop, sbtn.MarginRight, sbtn.MarginBottom, sbtn.MarginLeft),
+                Padding = new VMargin(sbtn.PaddingTop, sbtn.PaddingRight, sbtn.PaddingBottom, sbtn.PaddingLeft),
                 FillParent = sbtn.FillParent,
                 Image = sbtn.IconBase64,
                 ImageRight = sbtn.IconRight
@@ -63,8 +63,8 @@ namespace Synotec.Mobile.UI
         {
             vbtn.IsLink = false;
             vbtn.LinkUrl = null;
-            vbtn.BackgroundColour = sbtn.BackgroundColour;
-            vbtn.FontColour = sbtn.FontColour;
+            vbtn.BgColor = sbtn.BackgroundColour;
+            vbtn.FontColor = sbtn.FontColour;
             // The standard radius is used only when no explicit radius is given (0) and the
             // standard one is positive.
             vbtn.StandardBorderRadius = (sbtn.BorderRadius == 0 && sbtn.StandardBorderRadius > 0);
@@ -77,16 +77,16 @@ namespace Synotec.Mobile.UI
 
             // The first button (index 0) is always visible, whatever its font style.
             var isfirst = index == 0;
-            // Sizes other than Standard and Small keep font, label and visibility as they were.
+            // Sizes other than Medium and Small keep font, label and visibility as they were.
             switch (size)
             {
-                case VSize.Standard:
+                case VSize.Medium:
                     {
-                        vbtn.Font = sbtn.StandardFontStyle.ToVTextStyle();
+                        vbtn.FontStyle = sbtn.StandardFontStyle.ToVTextStyle();
                         // ToTextSize without arguments returns 0 for every style, so only the font
                         // style varies here.
                         vbtn.FontSize = sbtn.StandardFontStyle.ToTextSize();
-                        vbtn.Label.Strings = [sbtn.ButtonTitle];
+                        vbtn.Text = sbtn.ButtonTitle;
                         // Other buttons are hidden when the standard style is None or Hidden.
                         vbtn.Visible = isfirst || (sbtn.StandardFontStyle != ScreenDesignFontStyle.None && sbtn.StandardFontStyle != ScreenDesignFontStyle.Hidden);
 
@@ -97,9 +97,9 @@ namespace Synotec.Mobile.UI
                     {
                         // A None small style falls back to the standard font style, and an empty
                         // SmallTitle falls back to ButtonTitle.
-                        vbtn.Font = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToVTextStyle();
+                        vbtn.FontStyle = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToVTextStyle();
                         vbtn.FontSize = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToTextSize();
-                        vbtn.Label.Strings = string.IsNullOrEmpty(sbtn.SmallTitle) ? [sbtn.ButtonTitle] : [sbtn.SmallTitle];
+                        vbtn.Text = string.IsNullOrEmpty(sbtn.SmallTitle) ? sbtn.ButtonTitle : sbtn.SmallTitle;
                         // Only None hides a small button; Hidden still shows it.
                         vbtn.Visible = isfirst || sbtn.SmallFontStyle != ScreenDesignFontStyle.None;
                         break;
@@ -182,56 +182,56 @@ namespace Synotec.Mobile.UI
             // is -1 it is passed on, so LargeNavy with mediumSize -1 gives (int)(-1.33) = -1.
             if (mediumSize == -1 && offset == -1)
             {
-                label.Font = style.ToVTextStyle();
+                label.FontStyle = style.ToVTextStyle();
                 label.FontSize = style.ToTextSize();
             }
             else
             {
-                label.Font = style.ToVTextStyle();
+                label.FontStyle = style.ToVTextStyle();
                 label.FontSize = style.ToTextSize(mediumSize, offset);
             }
 
-            // Styles not listed, such as None and Hidden, leave TextColour unchanged. FontBold is
-            // only ever set to true here, never reset.
+            // Styles not listed, such as None and Hidden, leave FontColor unchanged. Bold is only
+            // ever set here, never reset.
             switch (style)
             {
                 case ScreenDesignFontStyle.NormalNavy:
                 case ScreenDesignFontStyle.MediumNavy:
                 case ScreenDesignFontStyle.LargeNavy:
-                    label.TextColour = Colour.DarkBlue;
+                    label.FontColor = VColor.DarkBlue;
                     break;
 
                 case ScreenDesignFontStyle.LargeWhite:
-                    label.TextColour = Colour.White;
+                    label.FontColor = VColor.White;
                     break;
 
                 case ScreenDesignFontStyle.LargeNavyBold:
-                    label.TextColour = Colour.DarkBlue;
-                    label.FontBold = true;
+                    label.FontColor = VColor.DarkBlue;
+                    label.FontStyle = VFontStyle.Bold;
                     break;
 
                 case ScreenDesignFontStyle.SmallBlue:
-                    label.TextColour = Colour.Blue;
+                    label.FontColor = VColor.Blue;
                     break;
 
                 case ScreenDesignFontStyle.SmallDarkRed:
-                    label.TextColour = Colour.DarkRed;
+                    label.FontColor = VColor.DarkRed;
                     break;
 
                 case ScreenDesignFontStyle.SmallGrey:
-                    label.TextColour = Colour.Grey;
+                    label.FontColor = VColor.Grey;
                     break;
 
                 case ScreenDesignFontStyle.MediumDarkGrey:
-                    label.TextColour = Colour.DarkGrey;
+                    label.FontColor = VColor.DarkGrey;
                     break;
 
                 case ScreenDesignFontStyle.MediumRed:
-                    label.TextColour = Colour.IntenzeRed;
+                    label.FontColor = VColor.IntenzeRed;
                     break;
                     
                 case ScreenDesignFontStyle.MediumOrange:                    
-                    label.TextColour = Colour.LightBrown;
+                    label.FontColor = VColor.LightBrown;
                     break;
             }
         }

@@ -83,6 +83,10 @@ namespace Synotec.Mobile.UI
                 return state;
             }
         }
+        /// <summary>
+        /// The key events and state are recorded under: the hash of PathString.
+        /// </summary>
+        public int HashCode => PathString.GetHashCode();
         public string PathPropertyTypeString => sPropertyType;
         public string PathInstanceTypeString => sElement.GetType().Name;
 
@@ -189,7 +193,7 @@ namespace Synotec.Mobile.UI
             // An empty name is only logged; the path is still built.
             if (string.IsNullOrEmpty(path.sPropertyName))
             {
-                Log.WriteLine($"ERR: UiPath.CreateIndexed {parentElement}");
+                AppConfig.Logger?.Debug($"ERR: UiPath.CreateIndexed {parentElement}");
             }
             // sElement is a new instance from TypeFactory, not the child itself. An abstract type
             // cannot be created, so the frameless list's ScreenMappingName is used as the type
@@ -214,7 +218,7 @@ namespace Synotec.Mobile.UI
         /// Null when the element or its parent is missing; that ends the walks in PathString and
         /// IgnoreEvents.
         /// </summary>
-        private UIPath Owner => sElement?.Parent?.Path;
+        private UIPath Owner => sElement?.Parent?.UIPath;
         #endregion
     }
 }

@@ -4,12 +4,13 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Runtime.CompilerServices;
 using Synotec.Win.UI;
+using Synotec.Win.UI.Utils;
 using Synotec.Win.UI.Controls;
 
 namespace Synotec.Mobile.UI
 {
     /// <summary>
-    /// Adds a badge to a button. Attach comes from VButton. ToNative returns null unless the
+    /// Adds a badge to a button. Attach is VButton's plus the badge. ToNative returns null unless the
     /// attached element is a BadgeButton, and every badge setter then throws.
     /// </summary>
     public class VBadgeButton : VButton
@@ -93,9 +94,25 @@ namespace Synotec.Mobile.UI
         #endregion
 
         #region Public Methods
-        public BadgeButton ToNative()
+        public new BadgeButton ToNative()
         {
             return _control as BadgeButton;
+        }
+
+        /// <summary>
+        /// As VButton, then the badge settings made before Attach reach a BadgeButton.
+        /// </summary>
+        public override void Attach(FrameworkElement element)
+        {
+            base.Attach(element);
+
+            if (ToNative() != null)
+            {
+                if (_badgeBgColor != null) SetNativeProperty(nameof(BadgeBgColor));
+                if (_badgeFontColor != null) SetNativeProperty(nameof(BadgeFontColor));
+                SetNativeProperty(nameof(BadgeFontStyle));
+                SetNativeProperty(nameof(BadgeText));
+            }
         }
         #endregion
 
@@ -106,14 +123,22 @@ namespace Synotec.Mobile.UI
 
             if (_control != null)
             {
-                // Colours and style pass through unconverted, null included, so BadgeButton does
-                // its own conversion.
-                if (propertyName == "BadgeBgColor") ToNative().BadgeBgColor = _badgeBgColor;
+                // Colours become brushes and the style a weight and slant, as VControl does for
+                // the button's own font.
+                if (propertyName == "BadgeBgColor") ToNative().BadgeBackground = ConvertUtil.ToWindowsBrush(_badgeBgColor);
                 // Text goes through the getter, so BadgeTextFn is applied. The other badge values
-                // push the raw fields and ignore their delegates.
-                if (propertyName == "BadgeText") ToNative().BadgeText = BadgeText;
-                if (propertyName == "BadgeFontColor") ToNative().BadgeFontColor = _badgeFontColor;
-                if (propertyName == "BadgeFontStyle") ToNative().BadgeFontStyle = _badgeFontStyle;
+                // push the raw fields and ignore their delegates. The badge shows only with text.
+                if (propertyName == "BadgeText")
+                {
+                    ToNative().BadgeText = BadgeText;
+                    ToNative().BadgeVisibility = string.IsNullOrEmpty(BadgeText) ? Visibility.Collapsed : Visibility.Visible;
+                }
+                if (propertyName == "BadgeFontColor") ToNative().BadgeForeground = ConvertUtil.ToWindowsBrush(_badgeFontColor);
+                if (propertyName == "BadgeFontStyle")
+                {
+                    ToNative().BadgeFontStyle = _badgeFontStyle == VFontStyle.Italic ? FontStyles.Italic : FontStyles.Normal;
+                    ToNative().BadgeFontWeight = _badgeFontStyle == VFontStyle.Bold ? FontWeights.Bold : FontWeights.Normal;
+                }
             }
 
             return true;

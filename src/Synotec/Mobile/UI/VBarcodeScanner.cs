@@ -13,6 +13,10 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VBarcodeScanner : VVisualElement
     {
+        // Names CallNative answers to.
+        enum SupportedEvents { OnBarCodeReceived, OnFailedScanAttempt }
+        enum BarCodeMethodes { StartScanning, StopScanning }
+
         // Properties
         string _ScanResult;
 
@@ -24,12 +28,12 @@ namespace Synotec.Mobile.UI
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // While attached, the native scanner is the source. The cached field only answers
-                // while released or not attached.
+                // The scanner reports each result through its event; the cached field holds the
+                // last one.
                 if(IsReleased || !(NativeElement is BarcodeScanner))
                     return _ScanResult;
 
-                return ((BarcodeScanner)NativeElement).ScanResult;
+                return _ScanResult;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set 
@@ -39,7 +43,7 @@ namespace Synotec.Mobile.UI
                 if (IsReleased || !(NativeElement is BarcodeScanner))
                     return;
 
-                ((BarcodeScanner)NativeElement).ScanResult = _ScanResult = value;
+                _ScanResult = value;
             }
         }
 
@@ -57,7 +61,7 @@ namespace Synotec.Mobile.UI
                if(IsReleased || !(NativeElement is BarcodeScanner))
                     return _ScanError;
 
-                return ((BarcodeScanner)NativeElement).ScanError;
+                return _ScanError;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -65,13 +69,13 @@ namespace Synotec.Mobile.UI
                 if (IsReleased || !(NativeElement is BarcodeScanner))
                     return;
 
-                ((BarcodeScanner)NativeElement).ScanError = _ScanError = value; 
+                _ScanError = value; 
             }
 
         }
 
         List<BarcodeFormat> _SupportedFormats;
-        // The native BarcodeScanner does not support restricting formats, so the list is only kept locally
+        // Handed to the native scanner when scanning starts; null leaves every format on.
         public List<BarcodeFormat> SupportedFormats
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -96,7 +100,7 @@ namespace Synotec.Mobile.UI
         }
 
         /// <summary>
-        /// Kept only in this class and never passed to the native scanner here. As with
+        /// Handed to the native scanner with SupportedFormats when scanning starts. As with
         /// SupportedFormats, set it after Attach.
         /// </summary>
         int[] _AllowedLengths;
@@ -137,7 +141,7 @@ namespace Synotec.Mobile.UI
         {
             if (!IsReleased && NativeElement is BarcodeScanner)
             {
-                ((BarcodeScanner)NativeElement).StartScanning();
+                ((BarcodeScanner)NativeElement).StartScanning(_SupportedFormats, _AllowedLengths);
             }
         }
 
@@ -203,7 +207,7 @@ namespace Synotec.Mobile.UI
         /// </summary>
         /// <returns>The native.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public BarcodeScanner ToNative()
+        public new BarcodeScanner ToNative()
         {
           return (BarcodeScanner)NativeElement ;
         }
@@ -223,8 +227,8 @@ namespace Synotec.Mobile.UI
                 if (aEl == null) throw new Exception("'BarcodeScanner' cannot be derived from referenced native element");
 
                 // Registers local events to handlers
-                aEl.BarcodeReceived += OnBarCodeReceived;
-                aEl.FailedScanAttempt += OnFailedScanAttempt;
+                aEl.ScanOccurred += OnBarCodeReceived;
+                aEl.ErrorOccurred += OnFailedScanAttempt;
                 // Raised after both handlers are registered, so scan events can reach this widget
                 // from then on.
                 RaiseAttached(element);
@@ -286,7 +290,7 @@ namespace Synotec.Mobile.UI
                     switch (method)
                     {
                         case BarCodeMethodes.StartScanning:
-                            ((BarcodeScanner)NativeElement).StartScanning();
+                            ((BarcodeScanner)NativeElement).StartScanning(_SupportedFormats, _AllowedLengths);
                             return true;
                         case BarCodeMethodes.StopScanning:
                             ((BarcodeScanner)NativeElement).StopScanning();
@@ -306,9 +310,9 @@ namespace Synotec.Mobile.UI
                 if (aElement != null)
                 {
                     // Removes local event handlers
-                    aElement.BarcodeReceived -= OnBarCodeReceived;
+                    aElement.ScanOccurred -= OnBarCodeReceived;
                     // Undoes both subscriptions made in Attach before announcing the detach.
-                    aElement.FailedScanAttempt -= OnFailedScanAttempt;
+                    aElement.ErrorOccurred -= OnFailedScanAttempt;
 
                     RaiseDetached();
                 }

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using WpfColor = System.Windows.Media.Color;
 using WpfColors = System.Windows.Media.Colors;
 
-using Synotec.Win.Models;
 using Synotec.Win.UI.Controls;
 using Synotec.Win.UI;
 
@@ -25,6 +24,14 @@ namespace Synotec.Mobile.UI
         private int _iconSize;
         private VSize _size;
         #endregion
+
+        public VButton()
+        {
+        }
+
+        public VButton(TextType textType) : base(textType)
+        {
+        }
 
         #region Properties
         public string Icon
@@ -92,6 +99,37 @@ namespace Synotec.Mobile.UI
             }
         }
         public Func<VButton, VSize> SizeFn { get; set; }
+
+        /// <summary>
+        /// Design values a screen design gives a button (ScreenDesignUtils). Image and ImageRight
+        /// are the left and right icons; the radius reaches the native corner rounding.
+        /// </summary>
+        public string Image { get; set; }
+        public string ImageRight { get; set; }
+        public int ImageRightOffset { get; set; }
+        public int ImageRightSize { get; set; }
+        public bool StandardBorderRadius { get; set; }
+        public bool HasBorder { get; set; }
+        public bool IsLink { get; set; }
+        public string LinkUrl { get; set; }
+
+        private VLabelTextPosition _textPosition;
+        /// <summary>
+        /// Where the text stands against the icon: beside it (Left, Right) or over/under it (Top,
+        /// Bottom).
+        /// </summary>
+        public VLabelTextPosition TextPosition
+        {
+            get { return _textPosition; }
+            set { if (_textPosition != value) { _textPosition = value; SetNativeProperty(); } }
+        }
+
+        private int _borderRadius;
+        public int BorderRadius
+        {
+            get { return _borderRadius; }
+            set { if (_borderRadius != value) { _borderRadius = value; SetNativeProperty(); } }
+        }
         #endregion
 
         #region Public Methods
@@ -102,6 +140,8 @@ namespace Synotec.Mobile.UI
 
         public override void Attach(FrameworkElement element)
         {
+            base.Attach(element);
+
             // Any element that is not an IconButton leaves _control null, so property changes
             // never reach the native side.
             _control = element as IconButton;
@@ -110,6 +150,15 @@ namespace Synotec.Mobile.UI
             {
                 // A click raises Released before Tapped.
                 ToNative().Click += (a, b) => { FireReleased(); FireTapped(); };
+
+                // Icon settings made before Attach reach the button now, the tint before the icon
+                // (see SetNativeProperty).
+                SetNativeProperty(nameof(IconTint));
+                SetNativeProperty(nameof(IconSize));
+                SetNativeProperty(nameof(Icon));
+                SetNativeProperty(nameof(Size));
+                if (_borderRadius > 0) SetNativeProperty(nameof(BorderRadius));
+                SetNativeProperty(nameof(TextPosition));
             }
         }
         #endregion
@@ -125,13 +174,15 @@ namespace Synotec.Mobile.UI
                 // The image key is the icon name plus ".tint", for example Icon "save" with
                 // IconTint "white" gives "save.white". It is built only when Icon changes, so
                 // IconTint must be set before Icon for the tinted image to be chosen.
-                if (propertyName == "Icon" && !string.IsNullOrEmpty(_icon)) ToNative().IconImage =
+                if (propertyName == "Icon" && !string.IsNullOrEmpty(_icon)) ToNative().IconSource =
                         ResourceUtil.GetImage(_icon + (_iconTint == null ? string.Empty : "." + _iconTint));
                 // Zero or negative sizes are ignored and the native size stays as it was.
-                if (propertyName == "IconSize" && _iconSize > 0) ToNative().IconSize = _iconSize;
+                if (propertyName == "IconSize" && _iconSize > 0) ToNative().IconDimension = _iconSize;
                 if (propertyName == "IconTint" && !string.IsNullOrEmpty(_iconTint)) ToNative().IconTint = ConvertUtil.ToWindowsBrush(_iconTint);
                 // A null size is skipped. Otherwise the model size is converted by explicit cast.
                 if (propertyName == "Size" && _size != null) ToNative().Size = (WindowsSize)_size;
+                if (propertyName == "BorderRadius") ToNative().CornerRadius = new CornerRadius(_borderRadius);
+                if (propertyName == "TextPosition") ToNative().IconOrientation = _textPosition == VLabelTextPosition.Top || _textPosition == VLabelTextPosition.Bottom ? Orientation.Vertical : Orientation.Horizontal;
             }
 
             return true;

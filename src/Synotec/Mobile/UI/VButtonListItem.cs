@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Synotec.Mobile.Drawing;
+using Synotec.Win.UI.Controls;
 
 namespace Synotec.Mobile.UI
 {
@@ -10,17 +10,23 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VButtonListItem : VListItem
     {
-        private VButton mButton;
+        private VButton mButton = new VButton();
 
+        /// <summary>
+        /// The base row with the button in a last column, across both rows.
+        /// </summary>
         protected override Grid CreateNative()
         {
-            return null;
+            var grid = base.CreateNative();
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+            AddPart(grid, mButton, new IconButton(), grid.ColumnDefinitions.Count - 1, 0, 2);
+            return grid;
         }
 
         public VButton Button
         {
             get { return mButton; }
-            set { }
+            set { mButton = value; }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using Synotec.Win.UI.Controls;
 using Synotec.Win.UI;
+using Synotec.Mobile.Utils;
 
 namespace Synotec.Mobile.UI
 {
@@ -47,10 +48,13 @@ namespace Synotec.Mobile.UI
 
         public override void Attach(FrameworkElement element)
         {
+            base.Attach(element);
             _control = element as IconCheckBox;
 
             if (_control != null)
             {
+                // The box takes the value set before Attach before it reports changes.
+                ToNative().IsChecked = _isChecked;
                 ToNative().Checked += WpfCheckBox_Checked;
                 // Both events copy the native state into IsChecked. The write-back carries the
                 // same value, so it raises no further Checked event.
@@ -65,6 +69,7 @@ namespace Synotec.Mobile.UI
         {
             // Throws if the native box is in the indeterminate (null) state.
             IsChecked = ToNative().IsChecked.Value;
+            OnCheckedChange(IsChecked);
         }
 
         public override void Detach()
@@ -76,6 +81,8 @@ namespace Synotec.Mobile.UI
         #region Main Methods
         protected override bool SetNativeProperty([CallerMemberName] string propertyName = "")
         {
+            // Names shared by every control (Enabled, Visible, fonts) go to the base first.
+            base.SetNativeProperty(propertyName);
             if (propertyName == "IsChecked" && _control != null) ToNative().IsChecked = _isChecked;
 
             return true;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Synotec.Win.Models;
 using Synotec.Win.UI.Controls;
 using Synotec.Win.UI;
 using Synotec.Win.UI.Utils;
@@ -10,7 +9,8 @@ using System.Runtime.CompilerServices;
 namespace Synotec.Mobile.UI
 {
     /// <summary>
-    /// Base class for controls. Each property has a backing field and an optional *Fn delegate. The
+    /// Base class for controls. The DataChanged callback is kept out of recorded state. Each
+    /// property has a backing field and an optional *Fn delegate. The
     /// getter evaluates the delegate and stores its result in the field. The setter writes only on
     /// change, and the property name reaches SetNativeProperty through CallerMemberName.
     /// </summary>
@@ -30,9 +30,15 @@ namespace Synotec.Mobile.UI
         protected VFontStyle _FontStyle;
         #endregion
 
+        /// <summary>
+        /// The name of an icon shown over the control (e.g. a warning), or "clear" for none.
+        /// </summary>
+        public string Watermark { get; set; }
+
         #region Public Methods
         public override void Attach(FrameworkElement element)
         {
+            base.Attach(element);
             _control = element as Control;
 
             if (_control != null)
@@ -47,10 +53,10 @@ namespace Synotec.Mobile.UI
         protected override bool SetNativeProperty([CallerMemberName] string propertyName = "")
         {
             // Before Attach, changes only update the fields. Nothing here replays them when a
-            // control is attached later.
-            if (_control == null) return true;
+            // control is attached later. An element that is not a Control gets the base's part.
+            if (_control == null) return base.SetNativeProperty(propertyName);
 
-            if (propertyName == "Enabled") _control.IsEnabled = _Enabled;
+            if (propertyName == "Enabled") _control.IsEnabled = Enabled;
             if (propertyName == "FontColor") _control.Foreground = ConvertUtil.ToWindowsBrush(_FontColor);
             if (propertyName == "FontSize") _control.FontSize = _FontSize;
             if (propertyName == "FontStyle")
@@ -60,7 +66,8 @@ namespace Synotec.Mobile.UI
                 _control.FontWeight = _FontStyle == VFontStyle.Bold ? FontWeights.Bold : FontWeights.Normal;
             }
 
-            return true;
+            // Names not handled here (Visible, Width, Height) go to the base.
+            return base.SetNativeProperty(propertyName);
         }
 
         protected override bool CallNative(object[] parameters, [CallerMemberName] string methodName = "")
@@ -85,6 +92,14 @@ namespace Synotec.Mobile.UI
         {
             // CallerMemberName supplies "Focus". The parameters are unused.
             CallNative(null);
+        }
+
+        /// <summary>
+        /// A value changed on the native control; DataChanged hears of it.
+        /// </summary>
+        protected void FireValueChanged(object newValue)
+        {
+            DataChanged?.Invoke();
         }
         #endregion
 
@@ -130,6 +145,9 @@ namespace Synotec.Mobile.UI
             set { if (_FontStyle != value) { _FontStyle = value; SetNativeProperty(); } }
         }
         public Func<VControl, VFontStyle> FontStyleFn { get; set; }
+
+        [IgnoreState]
+        public Action DataChanged { get; set; }
         #endregion
     }
 }

@@ -24,11 +24,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(bool);
+        return this.DisplayInline_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.DisplayInline_ != value)
+        {
+          this.DisplayInline_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -38,11 +43,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(string);
+        return this.DisplayFormat_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.DisplayFormat_ != value)
+        {
+          this.DisplayFormat_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -52,11 +62,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.DateTime);
+        return this.Minimum_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Minimum_ != value)
+        {
+          this.Minimum_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -66,11 +81,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.DateTime);
+        return this.Maximum_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Maximum_ != value)
+        {
+          this.Maximum_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -81,11 +101,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(string);
+        return this.Placeholder_ = this.PlaceholderFn_ == null ? this.Placeholder_ : this.PlaceholderFn_(this);
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Placeholder_ != value)
+        {
+          this.Placeholder_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -94,11 +119,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDatePicker, string>);
+        return this.PlaceholderFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.PlaceholderFn_ = value;
       }
     }
 
@@ -108,11 +134,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.DateTime);
+        return this.Selected_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Selected_ != value)
+        {
+          this.Selected_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -122,11 +153,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.Action<VDatePicker>);
+        return this.DateChanged_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.DateChanged_ = value;
       }
     }
 
@@ -143,8 +175,40 @@ namespace Synotec.Mobile.UI
       }
     }
 
+    public bool IsDataValueWhenReadOnly { get; set; }
+
+    public string DataValue { get; set; }
+
+    /// <summary>
+    /// The element's path on its page (empty until the path is set).
+    /// </summary>
+    public string RoutePath
+    {
+      get
+      {
+        return this.UIPath == null ? null : this.UIPath.PathString;
+      }
+    }
+
+    private bool IsTabStop_;
+    public bool IsTabStop
+    {
+      get
+      {
+        return this.IsTabStop_;
+      }
+      set
+      {
+        this.IsTabStop_ = value;
+        if (this._control != null)
+        {
+          this._control.IsTabStop = value;
+        }
+      }
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public System.Windows.Controls.Control ToNative()
+    public new System.Windows.Controls.Control ToNative()
     {
       // A non-inline picker uses the base native control. When inline, this returns no control,
       // and SetNativeProperty then searches the base control by name.
@@ -159,6 +223,8 @@ namespace Synotec.Mobile.UI
     public override void Attach(System.Windows.FrameworkElement
     element)
     {
+      base.Attach(element);
+
       var native = (System.Windows.Controls.Control)base.ToNative();
       if (native != null)
       {
@@ -238,14 +304,16 @@ namespace Synotec.Mobile.UI
     string
     propertyName = "")
     {
-      if (this.Attached == false)
+      // Names shared by every control (Enabled, Visible, fonts) go to the base first.
+      base.SetNativeProperty(propertyName);
+      if (this.IsAttached == false)
       {
         return false;
       }
       
       // If the cast result is null, the selector is searched by name inside the base native
       // control.
-      var native = (Synotec.Win.UI.Controls.DateSelectControl)this.ToNative();
+      var native = this.ToNative() as Synotec.Win.UI.Controls.DateSelectControl;
       if (native == null)
       {
         native = Synotec.Win.ViewHelpers.GetFirstLevelControl<Synotec.Win.UI.Controls.DateSelectControl>((System.Windows.Controls.Control)base.ToNative(), "DatePickerView");
@@ -260,29 +328,27 @@ namespace Synotec.Mobile.UI
         var ft = native.FindChild<Synotec.Win.UI.Controls.DateSelectControl>("DatePickerView");
         if (ft != null)
         {
-          // The outer divider's -380 top and bottom margins are cancelled by the inner panel's
+          // The outer border's -380 top and bottom margins are cancelled by the inner panel's
           // +380. The panel stays in place while the border reaches 380 units beyond it on each
           // side.
-          ft.Content = this.Page.Navigator.Backend.RenderControl<System.Windows.Controls.Border> (new Synotec.Mobile.UI.VDivider
+          ft.Content = new System.Windows.Controls.Border
           {
-            HorizontalAlignment = VHorizontalAlignment.Stretch, 
-            MarginTop = -380, 
-            VerticalContentAlignment = VVerticalAlignment.Center, 
-            MarginBottom = -380, 
-            Content = new Synotec.Mobile.UI.VStackPanel
+            HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
+            VerticalAlignment = System.Windows.VerticalAlignment.Center,
+            Margin = new Thickness(0, -380, 0, -380),
+            Child = new System.Windows.Controls.StackPanel
                     {
-                      HorizontalAlignment = VHorizontalAlignment.Center, 
-                      MarginTop = 380, 
-                      MarginBottom = 380, 
-                      Children = 
+                      HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
+                      Margin = new Thickness(0, 380, 0, 380),
+                      Children =
                       {
-                        new Synotec.Mobile.UI.VDivider
+                        new System.Windows.Controls.Border
                         {
-                          MarginTop = 5
+                          Margin = new Thickness(0, 5, 0, 0)
                         }
                       }
-                    }}
-         );
+                    }
+          };
         }
       }
 

@@ -29,7 +29,7 @@ namespace Synotec.Mobile.UI
             {
                 return _IsShowing;
             }
-            private set
+            protected set
             {
                 _IsShowing = value;
             }

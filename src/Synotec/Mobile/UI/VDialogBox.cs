@@ -2,6 +2,7 @@ using Synotec.Mobile.UI.Objects;
 using Synotec.Win.UI.Controls;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
+using Synotec.Mobile.Utils;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -42,18 +43,19 @@ namespace Synotec.Mobile.UI
         {
             // Options are passed in reverse storage order: _Option2, then _Option1, then _Option0.
             Task<MessageDialogResult> t =
-                (_shell as MetroWindow).ShowDialogMulty(_Title, Message,
+                _shell.ShowDialogMulty(_Title, Message,
                 MessageDialogStyle.AffirmativeAndNegativeAndSingleAuxiliary, _cancelTask, _Option2, _Option1, _Option0);
 
 
 
-            // No scheduler or continuation options are given, so this runs even when the task
-            // faults, and OptionSelected may run off the UI thread. t.Result rethrows the fault
-            // wrapped in an AggregateException.
+            // No continuation options are given, so this runs even when the task faults; it runs
+            // on the UI thread that showed the dialog, and the dialog counts as closed again.
+            // t.Result rethrows the fault wrapped in an AggregateException.
             t.ContinueWith((a) =>
             {
+                IsShowing = false;
                 OnOptionSelected(GetOption(t.Result));
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
 
 
 
@@ -94,6 +96,9 @@ namespace Synotec.Mobile.UI
 
         protected override void DismissNative()
         {
+            // Cancelling closes the open dialog (as Canceled); the next show gets a new source.
+            _cancelTask.Cancel();
+            _cancelTask = new CancellationTokenSource();
         }
 
 

@@ -18,16 +18,17 @@ namespace Synotec.Mobile.UI
   {
     private int Height_;
     private Func<VDivider, int> HeightFn_;
-    public int Height
+    public new int Height
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.HeightFn_ == null ? this.Height_ : (this.Height_ = this.HeightFn_(this));
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.SetProperty(ref this.Height_, value);
       }
     }
 
@@ -36,11 +37,17 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDivider, int>);
+        return this.HeightFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.HeightFn_ = value;
+        if (value != null)
+        {
+          this.Height_ = value(this);
+        }
+        this.SetNativeProperty();
       }
     }
 
@@ -51,11 +58,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MarginTopFn_ == null ? this.MarginTop_ : (this.MarginTop_ = this.MarginTopFn_(this));
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.SetProperty(ref this.MarginTop_, value);
       }
     }
 
@@ -64,11 +72,17 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDivider, int>);
+        return this.MarginTopFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.MarginTopFn_ = value;
+        if (value != null)
+        {
+          this.MarginTop_ = value(this);
+        }
+        this.SetNativeProperty();
       }
     }
 
@@ -79,11 +93,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MarginLeftFn_ == null ? this.MarginLeft_ : (this.MarginLeft_ = this.MarginLeftFn_(this));
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.SetProperty(ref this.MarginLeft_, value);
       }
     }
 
@@ -92,11 +107,17 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDivider, int>);
+        return this.MarginLeftFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.MarginLeftFn_ = value;
+        if (value != null)
+        {
+          this.MarginLeft_ = value(this);
+        }
+        this.SetNativeProperty();
       }
     }
 
@@ -107,11 +128,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MarginRightFn_ == null ? this.MarginRight_ : (this.MarginRight_ = this.MarginRightFn_(this));
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.SetProperty(ref this.MarginRight_, value);
       }
     }
 
@@ -120,11 +142,17 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDivider, int>);
+        return this.MarginRightFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.MarginRightFn_ = value;
+        if (value != null)
+        {
+          this.MarginRight_ = value(this);
+        }
+        this.SetNativeProperty();
       }
     }
 
@@ -135,11 +163,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MarginBottomFn_ == null ? this.MarginBottom_ : (this.MarginBottom_ = this.MarginBottomFn_(this));
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.SetProperty(ref this.MarginBottom_, value);
       }
     }
 
@@ -148,24 +177,39 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VDivider, int>);
+        return this.MarginBottomFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.MarginBottomFn_ = value;
+        if (value != null)
+        {
+          this.MarginBottom_ = value(this);
+        }
+        this.SetNativeProperty();
       }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public System.Windows.Controls.Border ToNative()
+    public new System.Windows.Controls.Border ToNative()
     {
-      return default(System.Windows.Controls.Border);
+      return this._element as System.Windows.Controls.Border;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Attach(System.Windows.FrameworkElement
     element)
     {
+      base.Attach(element);
+      if (this.ToNative() == null)
+      {
+        return;
+      }
+
+      this.ToNative().MouseUp += this.OnNativeMouseUp;
+      this.SetNativeProperty(nameof(this.Height));
+      this.SetNativeProperty(nameof(this.MarginTop));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -173,6 +217,7 @@ namespace Synotec.Mobile.UI
     sender, System.Windows.Input.MouseButtonEventArgs
     e)
     {
+      this.FireTapped();
     }
 
     /// <summary>
@@ -184,7 +229,7 @@ namespace Synotec.Mobile.UI
     string
     propertyName = "")
     {
-      if (this.Attached == false)
+      if (this.IsAttached == false)
       {
         return false;
       }
@@ -217,6 +262,10 @@ namespace Synotec.Mobile.UI
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Detach()
     {
+      if (this.ToNative() != null)
+      {
+        this.ToNative().MouseUp -= this.OnNativeMouseUp;
+      }
       base.Detach();
     }
 

@@ -13,6 +13,11 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VDrawCanvas : VVisualElement
     {
+        // Names SetNativeProperty and CallNative answer to.
+        enum Properties { StrokeColor, DrawBgPath, Icon, Enabled, ColorChanged, DrawingUpdated }
+        enum SupportedEvents { OnDrawingUpdated, OnColorChanged }
+        enum DrawCanvasMethods { Add, Clear, SaveImage }
+
         // Properties
 
         bool _IsAnnotating = false;
@@ -31,7 +36,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _IsAnnotating;
 
-    			return ((DrawCanvas)NativeElement).IsAnnotating;
+    			return ((DrawCanvas)NativeElement).CurrentAnnotation != null;
 			}
 			// The setter never writes the cached field, so it only has an effect while a
 			// DrawCanvas is attached and not released.
@@ -45,7 +50,7 @@ namespace Synotec.Mobile.UI
     			// is the way to drop it.
     			if( value )
     			{
-        			((DrawCanvas)NativeElement).StartAnnotation();
+        			((DrawCanvas)NativeElement).StartAnnotation(ImageOf(_Icon));
     			}
     			else
     			{
@@ -68,7 +73,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _StrokeColor;
 
-					return ((DrawCanvas)NativeElement).StrokeColor;
+					return ((DrawCanvas)NativeElement).StrokeColor.ToString();
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -76,10 +81,13 @@ namespace Synotec.Mobile.UI
 				if (IsReleased)
 					return;
 
-				// Null is ignored, so the native color cannot be cleared through this property.
+				// Null is ignored, so the native color cannot be cleared through this property. A
+				// value set before Attach is kept and reaches the canvas on Attach.
 				if(value != null)
 				{
-    				((DrawCanvas)NativeElement).StrokeColor = value;
+					_StrokeColor = value;
+					if (NativeElement is DrawCanvas)
+    					((DrawCanvas)NativeElement).StrokeColor = ColorOf(value);
 				}
 			}
         }
@@ -99,7 +107,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _DrawBgPath;
 
-					return ((DrawCanvas)NativeElement).DrawBgPath;
+					return _DrawBgPath;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -109,7 +117,9 @@ namespace Synotec.Mobile.UI
 
 				if(value != null)
 				{
-                	((DrawCanvas)NativeElement).DrawBgPath = value;
+					_DrawBgPath = value;
+					if (NativeElement is DrawCanvas)
+                		((DrawCanvas)NativeElement).DrawBackground = BrushOf(value);
 				}
 			}
         }
@@ -132,7 +142,7 @@ namespace Synotec.Mobile.UI
 				// While attached this returns a new delegate that reads the native path, not the
 				// function that was assigned. A reference comparison with the assigned function
 				// therefore fails.
-				return x=>((DrawCanvas)NativeElement).DrawBgPath;
+				return x=>_DrawBgPath;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -164,7 +174,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _Icon;
 
-				return ((DrawCanvas)NativeElement).Icon;
+				return _Icon;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -172,13 +182,9 @@ namespace Synotec.Mobile.UI
 				if (IsReleased)
 					return;
 
-				// Null is stored locally but not pushed, so the native icon keeps its previous
-				// value.
+				// The canvas has no icon of its own: the icon is kept here, and IsAnnotating
+				// places it on the canvas as the annotation.
 				_Icon = value;
-                if(_Icon != null)
-                {
-                	((DrawCanvas)NativeElement).Icon = _Icon;
-				}
 			}
         }
 
@@ -196,7 +202,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _IconFn;
 
-				return x=>((DrawCanvas)NativeElement).Icon;
+				return x=>_Icon;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -235,7 +241,8 @@ namespace Synotec.Mobile.UI
 					return;
 
 				 _Enabled = value;
-                 ((DrawCanvas)NativeElement).IsEnabled = _Enabled;
+                 if (NativeElement is DrawCanvas)
+                     ((DrawCanvas)NativeElement).IsEnabled = _Enabled;
            }
         }
 
@@ -320,11 +327,35 @@ namespace Synotec.Mobile.UI
         }
 
         /// <summary>
+        /// A colour name or "#AARRGGBB" text as a WPF colour.
+        /// </summary>
+        static System.Windows.Media.Color ColorOf(string color)
+        {
+            return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
+        }
+
+        /// <summary>
+        /// The picture at path as a background brush; no path gives no brush.
+        /// </summary>
+        static System.Windows.Media.Brush BrushOf(string path)
+        {
+            return path == null ? null : new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute)));
+        }
+
+        /// <summary>
+        /// The picture at path as an annotation to place on the canvas.
+        /// </summary>
+        static System.Windows.Controls.Image ImageOf(string path)
+        {
+            return new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute)) };
+        }
+
+        /// <summary>
         /// Gets the internal, native instance being wrapped.
         /// </summary>
         /// <returns>The native.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public DrawCanvas ToNative()
+        public new DrawCanvas ToNative()
         {
             return (DrawCanvas)NativeElement;
         }
@@ -343,19 +374,18 @@ namespace Synotec.Mobile.UI
 				var aEl = NativeElement as DrawCanvas;
       			if (aEl == null ) throw new Exception("'DrawCanvas' cannot be derived from referenced native element"); 
 
-				aEl.StrokeColor = StrokeColor;
+				aEl.StrokeColor = ColorOf(_StrokeColor);
 				// The fields are used here because NativeElement is already assigned, so the
 				// properties would read back from the native element.
-				aEl.DrawBgPath = _DrawBgPath;
-				aEl.Icon = _Icon;
+				aEl.DrawBackground = BrushOf(_DrawBgPath);
 				// Enabled if either source says so. With _Enabled false and a function returning
 				// true, the canvas is enabled. With the default _Enabled true, the function cannot
 				// disable it.
 				aEl.IsEnabled = _Enabled || (_EnabledFn != null && _EnabledFn(this));
 
                 // Registers local events to handlers
-                aEl.DrawingUpdated += OnDrawingUpdated;
-                aEl.ColorChanged += OnColorChanged;
+                aEl.DrawUpdate += OnDrawingUpdated;
+                aEl.StrokeColorChanged += OnColorChanged;
 
                 // Raised after the handlers are registered, so listeners to the attach
                 // notification already receive drawing and color events.
@@ -379,7 +409,7 @@ namespace Synotec.Mobile.UI
            if (AvoidLoopCall("OnColorChanged")) return;
            // Stored before the callback so ColorChanged handlers see the new color through
            // StrokeColor.
-           StrokeColor = args.Color;
+           StrokeColor = args.Color.ToString();
            OnColorChanged(StrokeColor);
            ExitAvoidLoopCall("OnColorChanged");
         }
@@ -417,16 +447,16 @@ namespace Synotec.Mobile.UI
                 {
                     switch (method)
                     {
-                        // The parameters array is not used, since the native call takes no
-                        // arguments.
+                        // Add places the icon; SaveImage takes the target path as its first
+                        // parameter.
                         case DrawCanvasMethods.Add:
-                            ((DrawCanvas)NativeElement).AddAnnotationImage();
+                            ((DrawCanvas)NativeElement).StartAnnotation(ImageOf(_Icon));
                             return true;
                         case DrawCanvasMethods.Clear:
-                            ((DrawCanvas)NativeElement).Clear();
+                            ((DrawCanvas)NativeElement).ClearCanvas();
                             return true;
                         case DrawCanvasMethods.SaveImage:
-                            ((DrawCanvas)NativeElement).SaveImage();
+                            ((DrawCanvas)NativeElement).SaveImage((string)parameters[0]);
                             return true;
                     }
                 }
@@ -449,23 +479,19 @@ namespace Synotec.Mobile.UI
                             // counts as handled.
                             if (StrokeColor != null && !AvoidLoopCall(propertyName))
                             {
-                                aEl.StrokeColor = StrokeColor;
+                                aEl.StrokeColor = ColorOf(StrokeColor);
                                 ExitAvoidLoopCall(propertyName);
                             }
                             return true;
                         case Properties.DrawBgPath:
                             if (DrawBgPath != null && !AvoidLoopCall(propertyName))
                             {
-                                aEl.DrawBgPath = DrawBgPath;
+                                aEl.DrawBackground = BrushOf(DrawBgPath);
                                 ExitAvoidLoopCall(propertyName);
                             }
                             return true;
                         case Properties.Icon:
-                            if (Icon != null && !AvoidLoopCall(propertyName))
-                            {
-                                aEl.Icon = Icon;
-                                ExitAvoidLoopCall(propertyName);
-                            }
+                            // Kept on this side (see Icon); nothing to push.
                             return true;
                         case Properties.Enabled:
                             if (!AvoidLoopCall(propertyName))
@@ -477,14 +503,14 @@ namespace Synotec.Mobile.UI
                         case Properties.ColorChanged:
                             if (ColorChanged != null && !AvoidLoopCall(propertyName))
                             {
-                                aEl.ColorChanged += this.OnColorChanged;
+                                aEl.StrokeColorChanged += this.OnColorChanged;
                                 ExitAvoidLoopCall(propertyName);
                             }
                             return true;
                         case Properties.DrawingUpdated:
                             if (DrawingUpdated != null && !AvoidLoopCall(propertyName))
                             {
-                                aEl.DrawingUpdated += this.OnDrawingUpdated;
+                                aEl.DrawUpdate += this.OnDrawingUpdated;
                                 ExitAvoidLoopCall(propertyName); 
                             }
                             return true;
@@ -508,19 +534,19 @@ namespace Synotec.Mobile.UI
                 {
                     // Provider functions are evaluated again on detach. Unlike the setters, this
                     // also writes a null result to the native element.
-                    aElement.Icon = _IconFn == null ? _Icon : _IconFn(this);
-                    aElement.DrawBgPath = _DrawBgPathFn == null ? _DrawBgPath : _DrawBgPathFn(this);
+                    _Icon = _IconFn == null ? _Icon : _IconFn(this);
+                    aElement.DrawBackground = BrushOf(_DrawBgPathFn == null ? _DrawBgPath : _DrawBgPathFn(this));
 
                     if (StrokeColor != null)
                     {
-                        aElement.StrokeColor = StrokeColor;
+                        aElement.StrokeColor = ColorOf(StrokeColor);
                     }
 
                     // Removes local event handlers
-                    aElement.DrawingUpdated -= this.OnDrawingUpdated;
+                    aElement.DrawUpdate -= this.OnDrawingUpdated;
                     // Mirrors the subscriptions made in Attach. NativeElement itself stays
                     // assigned.
-                    aElement.ColorChanged -= this.OnColorChanged;
+                    aElement.StrokeColorChanged -= this.OnColorChanged;
 
                     // Raised only when a DrawCanvas was attached. A detach without one is silent.
                     RaiseDetached();
@@ -536,6 +562,10 @@ namespace Synotec.Mobile.UI
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PickColor(string title, string selectedColor)
         {
+            if (!IsReleased && NativeElement is DrawCanvas)
+            {
+                ((DrawCanvas)NativeElement).PickColor(title, ColorOf(selectedColor));
+            }
         }
 
         /// <summary>
@@ -547,7 +577,7 @@ namespace Synotec.Mobile.UI
             // Does nothing while released or not attached, like the other command methods.
             if (!IsReleased && NativeElement is DrawCanvas)
             {
-                ((DrawCanvas)NativeElement).Clear();
+                ((DrawCanvas)NativeElement).ClearCanvas();
             }
         }
 
@@ -560,7 +590,7 @@ namespace Synotec.Mobile.UI
         {
             if (!IsReleased && NativeElement is DrawCanvas)
             {
-                ((DrawCanvas)NativeElement).AddAnnotationImage();
+                ((DrawCanvas)NativeElement).StartAnnotation(new System.Windows.Controls.Image { Source = anno.ToBitmap() });
             }
         }
 
@@ -571,6 +601,10 @@ namespace Synotec.Mobile.UI
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddAnnotationText(VLabel text)
         {
+            if (!IsReleased && NativeElement is DrawCanvas)
+            {
+                ((DrawCanvas)NativeElement).StartAnnotation(new System.Windows.Controls.TextBlock { Text = text.Text });
+            }
         }
 
         /// <summary>
@@ -607,7 +641,7 @@ namespace Synotec.Mobile.UI
         {
             if (!IsReleased && NativeElement is DrawCanvas)
             {
-               ((DrawCanvas)NativeElement).SaveImage();
+               ((DrawCanvas)NativeElement).SaveImage(toPath, fromPath);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Synotec.Mobile.UI
     /// List-backed layout. Changes are flagged only once attached, and UpdateUI then resends the
     /// child order to native.
     /// </summary>
-    public class VDynamicLayout<T> : VLayout, IEnumerable<T> where T : VVisualElement
+    public class VDynamicLayout<T> : VLayout, IEnumerable<T> where T : VElement
     {
         protected List<T> _children;
 
@@ -23,6 +23,30 @@ namespace Synotec.Mobile.UI
         public VDynamicLayout(int capacity)
         {
             _children = new List<T>(capacity);
+        }
+
+        public VDynamicLayout(string name) : this()
+        {
+            Name = name;
+        }
+
+        /// <summary>
+        /// The children, in order; the same list Add and Remove change.
+        /// </summary>
+        new public List<T> Children
+        {
+            get
+            {
+                return _children;
+            }
+        }
+
+        public System.Type ChildrenType
+        {
+            get
+            {
+                return typeof(T);
+            }
         }
 
         public T this[int index]

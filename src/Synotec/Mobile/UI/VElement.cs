@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Web.Script.Serialization;
 
 namespace Synotec.Mobile.UI
 {
@@ -34,7 +33,7 @@ namespace Synotec.Mobile.UI
 
         /// <summary>
         /// eventName defaults to the calling member's name. Value-type parameters are passed as
-        /// they are, other objects go as JSON from JavaScriptSerializer, and null becomes the
+        /// they are, other objects go as JSON from JavaScriptConversionHelper, and null becomes the
         /// NO_PARAM text.
         /// </summary>
         protected void RecordUIEvent<TParameter>(TParameter parameter, [System.Runtime.CompilerServices.CallerMemberName] string eventName = "UNKNOWN")
@@ -48,7 +47,7 @@ namespace Synotec.Mobile.UI
 
             var argumentInfo = new UIControlStateEventInfo(this);
             argumentInfo.PropertyName = eventName;
-            argumentInfo.PropertyState = UIControlStateEventInfo.PropertyState.EventInvoked;
+            argumentInfo.ControlState = UIControlStateEventInfo.PropertyState.EventInvoked;
 
             if (parameter != null)
             {
@@ -59,8 +58,7 @@ namespace Synotec.Mobile.UI
                 }
                 else
                 {
-                    var serializer = new JavaScriptSerializer();
-                    argumentInfo.Parameter = serializer.Serialize(parameter);
+                    argumentInfo.Parameter = JavaScriptConversionHelper.SerialiseObject(parameter);
                 }
             }
             else
@@ -111,7 +109,73 @@ namespace Synotec.Mobile.UI
 
         public virtual void UpdatePath(VElement parent)
         {
-            _path = new UIPath(parent);
+            Parent = parent;
+            _path = UIPath.CreateRoot(this);
+        }
+
+        /// <summary>
+        /// The element this one was placed in (its layout or page); UIPath walks up through it.
+        /// </summary>
+        [IgnoreState]
+        public VElement Parent { get; set; }
+
+        /// <summary>
+        /// The page this element was attached with.
+        /// </summary>
+        [IgnoreState]
+        public VPage Page { get; set; }
+
+        /// <summary>
+        /// The name of the property that holds this element on its page or layout.
+        /// </summary>
+        [IgnoreState]
+        public string ScreenMappingName { get; set; }
+
+        [IgnoreState]
+        public string ScreenMappingTypeString
+        {
+            get { return GetType().Name; }
+        }
+
+        /// <summary>
+        /// Hook for property changes; when null they go straight to OnPropertySet.
+        /// </summary>
+        [IgnoreState]
+        public Action<string, bool> PropertySet { get; set; }
+
+        protected void OnPropertySet(string propertyName, bool skipNativeSetProperty)
+        {
+            if (!skipNativeSetProperty)
+                SetNativeProperty(propertyName);
+        }
+
+        /// <summary>
+        /// Stores value in field when it differs (or when force is set) and passes the change on.
+        /// Returns whether the field was set.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, bool force = false, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")
+        {
+            if (!force && EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            (PropertySet ?? OnPropertySet)(propertyName, false);
+            return true;
+        }
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            SetNativeProperty(propertyName);
+        }
+
+        protected void InvokeActionIfExists(Action action)
+        {
+            action?.Invoke();
+        }
+
+        protected void InvokeActionIfExists<T>(Action<T> action, T arg)
+        {
+            action?.Invoke(arg);
         }
 
         private bool _isAttached = false;

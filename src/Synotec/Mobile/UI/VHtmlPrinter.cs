@@ -1,5 +1,4 @@
-using Synotec.Common.Services;
-using Synotec.Mobile.Services;
+using Synotec.Common;
 using Synotec.Win.Services;
 using Synotec.Win.UI.Controls;
 using System;
@@ -23,7 +22,7 @@ namespace Synotec.Mobile.UI
         /// <summary>
         /// Default is the local app path, the platform separator, then "template.html".
         /// </summary>
-        string _GeneratedTemplatePath = ServiceContainer.GetService<IEnviromentService>().GetLocalPath() + (ServiceContainer.GetService<IEnviromentService>().GetPathSeparator() + "template.html");
+        string _GeneratedTemplatePath = AppConfig.FileSystem.AppRoot + (System.IO.Path.DirectorySeparatorChar + "template.html");
         public string GeneratedTemplatePath
         {
             get { return _GeneratedTemplatePath; }
@@ -94,17 +93,17 @@ namespace Synotec.Mobile.UI
         }
         public VHtmlPrinter()
         {
-            Element = new WebBrowser();
-            Element.AttachVElement(this);
+            NativeElement = new WebBrowser();
+            NativeElement.AttachVElement(this);
 
-            var ww = (WebBrowser)Element;
+            var ww = (WebBrowser)NativeElement;
             ww.Margin = new Thickness(0);
 
         }
         public override void Attach(FrameworkElement element)
         {
-            Element = element;
-            var n = (WebBrowser)Element;
+            NativeElement = element;
+            var n = (WebBrowser)NativeElement;
 
         }
         #region Events
@@ -117,29 +116,31 @@ namespace Synotec.Mobile.UI
 
             // Cancelling clears the flag that ends the progress loop, stops the engine, then
             // raises CancelOccured.
-            var progressView = ServiceContainer.GetService<IProgressService>().Show(AppStrings.Printing.Format(JobName), () =>
+            Action cancel = () =>
             {
                 _IsPrinting = false;
                 engine.Stop();
                 OnCancelOccured();
-            });
+            };
+            // The page's busy dialog shows the job while it prints; the user may close it.
+            var progressView = Page.LoadingIndicator;
+            progressView.Title = JobName;
+            progressView.CanUserCancel = true;
+            progressView.Show();
 
 
-            // Animates the progress until _IsPrinting goes false, through finish, cancel or a
-            // Print exception. The progress runs 1/9, 2/9 … 8/9, then 0, one step per 100 ms.
+            // Waits until _IsPrinting goes false, through finish, cancel or a Print exception,
+            // checking every 100 ms. The user closing the busy dialog is a cancel.
             var thr = new Thread(() =>
             {
-                var ii = 0;
                 while (_IsPrinting)
                 {
-                    ii++;
-                    if (ii == 9) ii = 0;
-                    progressView.SetProgress(0, (Single)ii / (Single)9);
+                    if (progressView.IsShowing == false) cancel();
                     Thread.Sleep(100);
                 }
                 // Hiding goes through the UI thread. OnPrintOccured then runs on this worker
                 // thread, so its handlers must marshal UI work themselves.
-                BlockObserver.OnUiThread(() => { ServiceContainer.GetService<IProgressService>().Hide(progressView); });
+                AppConfig.Context.QueueOnUiThread(() => { progressView.Dismiss(); });
                 OnPrintOccured();
             });
             // When the engine is busy nothing prints and the thread is never started.

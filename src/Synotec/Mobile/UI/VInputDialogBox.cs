@@ -2,6 +2,7 @@ using Synotec.Mobile.UI.Objects;
 using Synotec.Win.UI.Controls;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
+using Synotec.Mobile.Utils;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -41,24 +42,26 @@ namespace Synotec.Mobile.UI
 
 
         /// <summary>
-        /// The arguments are OK text, Cancel text, then placeholder, with the same shared
-        /// CancellationTokenSource on every show.
+        /// The arguments are OK text, Cancel text, then placeholder, with the shared
+        /// CancellationTokenSource that Dismiss cancels and replaces.
         /// </summary>
         protected override bool ShowNative()
         {
             Task<string> t =
-                (_shell as MetroWindow).ShowDialogTextInput(_Title, Message,
+                _shell.ShowDialogTextInput(_Title, Message,
                 _Option0, _Option1, _PlaceHolderText, _cancelTask);
 
 
 
-            // The handler receives the task's string result. Reading t.Result rethrows any fault
-            // from the dialog as an AggregateException.
+            // The handler receives the task's string result on the UI thread that showed the
+            // dialog, which counts as closed again. Reading t.Result rethrows any fault from the
+            // dialog as an AggregateException.
             t.ContinueWith((a) =>
             {
+                IsShowing = false;
                 if (_DialogBoxActionCommand != null)
                     _DialogBoxActionCommand(t.Result);
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
 
 
 
@@ -67,6 +70,9 @@ namespace Synotec.Mobile.UI
 
         protected override void DismissNative()
         {
+            // Cancelling closes the open dialog (null); the next show gets a new source.
+            _cancelTask.Cancel();
+            _cancelTask = new CancellationTokenSource();
         }
 
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using Synotec.Win.UI;
+using Synotec.Win.UI.Utils;
 
 namespace Synotec.Mobile.UI
 {
@@ -22,26 +23,70 @@ namespace Synotec.Mobile.UI
             set { if (_text != value) { _text = value; SetNativeProperty(); } }
         }
         public Func<VLabel, string> TextFn { get; set; }
+        public TextType TextType { get; private set; }
+        /// <summary>
+        /// Horizontal placement: left, middle or right.
+        /// </summary>
+        public Synotec.Common.CxHAlignment HAlign
+        {
+            get { return HorizontalAlign == VHorizontalAlign.Center ? Synotec.Common.CxHAlignment.Middle : HorizontalAlign == VHorizontalAlign.Right ? Synotec.Common.CxHAlignment.Right : Synotec.Common.CxHAlignment.Left; }
+            set { HorizontalAlign = value == Synotec.Common.CxHAlignment.Middle ? VHorizontalAlign.Center : value == Synotec.Common.CxHAlignment.Right ? VHorizontalAlign.Right : VHorizontalAlign.Left; }
+        }
+        /// <summary>
+        /// The text colour as a brush; a solid brush sets FontColor.
+        /// </summary>
+        public System.Windows.Media.Brush Foreground
+        {
+            get { return FontColor == null ? null : ConvertUtil.ToWindowsBrush(FontColor); }
+            set { FontColor = (value as System.Windows.Media.SolidColorBrush)?.Color.ToString(); }
+        }
         #endregion
+
+        public VLabel()
+        {
+        }
+
+        /// <summary>
+        /// A label of the given text style: a title is bold.
+        /// </summary>
+        public VLabel(TextType textType)
+        {
+            TextType = textType;
+            if (textType == TextType.Title)
+                FontStyle = VFontStyle.Bold;
+        }
 
         #region Public Methods
         public TextBlock ToNative()
         {
             ContentControl content = _control as ContentControl;
-            // Returns null unless the control is a ContentControl holding a TextBlock. Text
-            // changes are then skipped.
-            return content == null ? null : content.Content as TextBlock;
+            // A TextBlock (as pages name their labels) is the label itself. Otherwise returns
+            // null unless the control is a ContentControl holding a TextBlock. Text changes are
+            // then skipped.
+            return content == null ? _element as TextBlock : content.Content as TextBlock;
         }
 
         public override void Attach(FrameworkElement element)
         {
-            _control = element as Control;
+            // VControl's Attach keeps the element (a TextBlock or a control) and its hooks.
+            base.Attach(element);
 
             if (_control != null)
             {
-                // This replaces VControl.Attach, so labels get no right-button Released hook.
                 _control.MouseDoubleClick += (a, b) => FireDoubleTapped();
             }
+
+            // A content control (a button) gets a TextBlock to carry the text, keeping any text
+            // it already shows.
+            ContentControl content = _control as ContentControl;
+            if (content != null && !(content.Content is TextBlock))
+                content.Content = new TextBlock() { Text = content.Content as string };
+
+            // Text and font set before Attach reach the native label now.
+            if (Text != null) SetNativeProperty(nameof(Text));
+            if (FontColor != null) SetNativeProperty(nameof(FontColor));
+            if (FontSize > 0) SetNativeProperty(nameof(FontSize));
+            SetNativeProperty(nameof(FontStyle));
         }
         #endregion
 
@@ -50,10 +95,17 @@ namespace Synotec.Mobile.UI
         {
             base.SetNativeProperty(propertyName);
 
-            if (_control != null)
+            // Text is read through the getter, so TextFn applies.
+            if (propertyName == "Text" && ToNative() != null) ToNative().Text = Text;
+
+            // A TextBlock is no Control, so the font settings VControl gives controls are given
+            // to it here.
+            TextBlock block = _element as TextBlock;
+            if (block != null)
             {
-                // Text is read through the getter, so TextFn applies.
-                if (propertyName == "Text" && ToNative() != null) ToNative().Text = Text;
+                if (propertyName == "FontColor") block.Foreground = ConvertUtil.ToWindowsBrush(FontColor);
+                if (propertyName == "FontSize" && FontSize > 0) block.FontSize = FontSize;
+                if (propertyName == "FontStyle") block.ApplyFontStyle(FontStyle);
             }
 
             return true;

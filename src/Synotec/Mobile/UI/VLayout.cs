@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
@@ -17,6 +18,86 @@ namespace Synotec.Mobile.UI
         protected Panel _panel;
         #endregion
 
+        /// <summary>
+        /// Fully transparent, "#AARRGGBB": the background of elements that set none.
+        /// </summary>
+        public const string Transparent = "#00000000";
+
+        #region Constructors
+        public VLayout()
+        {
+        }
+
+        public VLayout(params VElement[] children)
+        {
+            Children.AddRange(children);
+        }
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// The elements placed in this layout, in order.
+        /// </summary>
+        [IgnoreState]
+        /// <summary>
+        /// The layout is busy with a slow action (its controls are disabled meanwhile).
+        /// </summary>
+        public bool IsBusy { get; private set; }
+
+        /// <summary>
+        /// Marks the layout busy or not: while busy its controls are disabled, unless
+        /// keepEnabled (the action can be stopped from them).
+        /// </summary>
+        public void UpdateBusy(bool busy, bool keepEnabled = true)
+        {
+            IsBusy = busy;
+            foreach (var child in Children)
+            {
+                if (child is VControl control)
+                    control.Enabled = !busy || keepEnabled;
+                else if (child is VLayout layout)
+                    layout.UpdateBusy(busy, keepEnabled);
+            }
+        }
+
+        /// <summary>
+        /// Adds the child at the end and returns it.
+        /// </summary>
+        public T AddChildView<T>(T child) where T : VElement
+        {
+            Children.Add(child);
+            child.Parent = this;
+            return child;
+        }
+
+        /// <summary>
+        /// The first child (at any depth) of type T that matches, or null.
+        /// </summary>
+        public T FindChildView<T>(System.Func<T, bool> match) where T : VElement
+        {
+            foreach (var child in Children)
+            {
+                if (child is T t && match(t))
+                    return t;
+                var found = (child as VLayout)?.FindChildView(match);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        public List<VElement> Children { get; } = new List<VElement>();
+
+        public VLayoutOrientation Orientation { get; set; }
+
+        public int BorderRadius { get; set; }
+
+        /// <summary>
+        /// Fixed size along the parent layout's orientation; 0 lets the children size it.
+        /// </summary>
+        public int Size { get; set; }
+        #endregion
+
         #region Public Methods
         public Grid ToNative()
         {
@@ -26,6 +107,7 @@ namespace Synotec.Mobile.UI
 
         public override void Attach(FrameworkElement element)
         {
+            base.Attach(element);
             _panel = element as Panel;
 
             if (_panel != null)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Synotec.Mobile.Utils;
 
 namespace Synotec.Mobile.UI
 {
@@ -52,15 +53,19 @@ namespace Synotec.Mobile.UI
             _listView.Visibility = Visibility.Hidden;
 
             _listView.ScrollChanged += _listView_ScrollChanged;
-            _listView.MouseDown += _listView_MouseDown;
-            
+            // Items take the mouse-down for selection, so the tap is read as the button comes up,
+            // once the item is selected.
+            _listView.PreviewMouseUp += _listView_MouseDown;
+
+            // A model set before Attach is handed on now.
+            if (_itemsSourceA != null) SetModel(_itemsSourceA);
+
         }
 
         private void _listView_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            // Direct cast, so the event sender must be a VirtualizingWrapPanel; anything else
-            // throws InvalidCastException.
-            var tmp = ((global::Synotec.Win.UI.VExtensions.VirtualizingWrapPanel)sender).GetScrollOffset();
+            // The list's vertical scroll offset.
+            var tmp = e.VerticalOffset;
 
             // Fires the throttler only for moves of more than 1. From 100, an offset of 101 is
             // ignored and 102 fires. The stored value is updated every time, so a run of one-unit
@@ -129,7 +134,8 @@ namespace Synotec.Mobile.UI
                     _listView.EmptyIcon = EmptyIcon?.ToNative();
                     break;
                 default:
-                    return false;
+                    // Names shared by every control (Enabled, Visible, fonts) go to the base.
+                    return base.SetNativeProperty(propertyName);
             }
 
 
@@ -145,9 +151,8 @@ namespace Synotec.Mobile.UI
         private VImage cacheNativeEmptyIcon = null;
 
         /// <summary>
-        /// The model is stored even when detached, but the control gets a source only here. Attach
-        /// builds none, so a model set before Attach is not shown until SetModel runs again.
-        /// GetItemFn is passed as it is now, so changing it later also needs another SetModel.
+        /// The model is stored even when detached, and the control gets a source here or, for a
+        /// model set before Attach, when Attach hands it on. The list then shows (UpdateUI).
         /// </summary>
         public void SetModel (IList model)
         {
@@ -155,13 +160,12 @@ namespace Synotec.Mobile.UI
 
             if (_listView == null) return;
 
-            var src = new Win.UI.SystemObjects.ListAdapter(_itemsSourceA, GetItemFn);
+            var src = new ListViewBindSource(this);
 
-            var crossItemsControl = new Win.UI.SystemObjects.CrossItemsControl();
-            crossItemsControl.ItemsSource = src;
+            _listView.ItemsSource = src; 
+            _listView.DataContext = src;
 
-            _listView.ItemsSource = crossItemsControl; 
-            _listView.DataContext = crossItemsControl;
+            UpdateUI();
         }
         
 

@@ -4,7 +4,6 @@ using MahApps.Metro.Controls.Dialogs;
 using WpfColor = System.Windows.Media.Color;
 using WpfColors = System.Windows.Media.Colors;
 
-using Synotec.Win.Models;
 using Synotec.Win.UI.Controls;
 using Synotec.Win.UI.Views;
 using Synotec.Win.UI;
@@ -49,7 +48,8 @@ namespace Synotec.Mobile.UI
             if (_shell != null)
             {
                 // Once the controller arrives, the dialog is shown again if the native side is
-                // already marked as showing. Reading Result rethrows if the fetch task faulted.
+                // already marked as showing; a controller that is ready arrives at once, on this
+                // thread. Reading Result rethrows if the fetch task faulted.
                 _shell.GetNormalDialogAsync().ContinueWith(a =>
                 {
                     _normalDialog = a.Result;
@@ -58,12 +58,17 @@ namespace Synotec.Mobile.UI
                     {
                         ShowNative();
                     }
-                });
+                }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
             }
         }
         #endregion
 
         #region Main Methods
+        private void ShowLoadingDialog()
+        {
+            _shell.ShowLoadingDialog();
+        }
+
         protected override bool ShowNative()
         {
             if (_normalDialog != null)

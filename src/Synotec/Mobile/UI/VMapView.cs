@@ -8,7 +8,7 @@ using GMap.NET;
 using GMap.NET.WindowsPresentation;
 using Synotec.Common;
 using Synotec.Common.Utils;
-using Synotec.Common.Services;
+using System.Windows.Media;
 
 namespace Synotec.Mobile.UI
 {
@@ -18,7 +18,7 @@ namespace Synotec.Mobile.UI
 	/// </summary>
 	public class VMapView : VVisualElement
     {
-		GeoMapType _MapType = GeoMapType.Street;
+		GeoMapType _MapType = GeoMapType.Standard;
 		public GeoMapType MapType
 		{
 			get { return _MapType; }
@@ -127,9 +127,9 @@ namespace Synotec.Mobile.UI
 			InvokeActionIfExists(PopupTapped, this);
 		}
 
-		public MapView ToNative()
+		public new MapView ToNative()
 		{
-			return (MapView)Element;
+			return (MapView)NativeElement;
 		}
 
 		/// <summary>
@@ -138,10 +138,10 @@ namespace Synotec.Mobile.UI
 		/// </summary>
 		public override void Attach(FrameworkElement element)
 		{
-			Element = element;
-			var n = (MapView)Element;
+			NativeElement = element;
+			var n = (MapView)NativeElement;
 			n.LongPressed += Map_LongPressed;
-			n.SelectionChanged += Map_SelectionChanged;
+			n.MarkerSelected += Map_SelectionChanged;
 			n.PopupTapped += Map_PopupTapped;
 		}
 
@@ -175,8 +175,8 @@ namespace Synotec.Mobile.UI
 		}
 
 		/// <summary>
-		/// The only supported name is "ShowRoute". ApiZoom takes the way points and ApplyZoom
-		/// follows it, in that order. Any other name throws NotSupportedException.
+		/// The only supported name is "ShowRoute": the map draws the way points as its route. Any
+		/// other name throws NotSupportedException.
 		/// </summary>
 		protected override bool CallNative(object[] parameters, [System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
 		{
@@ -184,8 +184,7 @@ namespace Synotec.Mobile.UI
 			{
 				case "ShowRoute":
 					var wayPoints = (List<GeoPoint>)parameters[0];
-					ToNative().ApiZoom(wayPoints);
-					ToNative().ApplyZoom();
+					ToNative().ShowRoute(wayPoints);
 					return true;
 			}
 			throw new NotSupportedException("Unknown Native method");
@@ -204,7 +203,7 @@ namespace Synotec.Mobile.UI
 			if (GetDataContext() != null)
 			{
 				ToNative().LongPressed -= Map_LongPressed;
-				ToNative().SelectionChanged -= Map_SelectionChanged;
+				ToNative().MarkerSelected -= Map_SelectionChanged;
 				ToNative().PopupTapped -= Map_PopupTapped;
 			}
 		}
@@ -217,9 +216,26 @@ namespace Synotec.Mobile.UI
 	/// </summary>
 	public class VMapAnnotation : VVisualElement, ILatLng
 	{
-		public GMapMarker ToNative()
+		GMapMarker _Marker;
+
+		public VMapAnnotation()
 		{
-			return (GMapMarker)Element;
+		}
+
+		/// <summary>
+		/// An annotation at the given point.
+		/// </summary>
+		public VMapAnnotation(GeoPoint position)
+		{
+			Position = position;
+		}
+
+		/// <summary>
+		/// The map marker this annotation is drawn as (null until attached).
+		/// </summary>
+		public new GMapMarker ToNative()
+		{
+			return _Marker;
 		}
 		VLabel _Title;
 		public VLabel Title
@@ -247,11 +263,42 @@ namespace Synotec.Mobile.UI
 		public int Index { get; set; }
 		public bool Selected { get; set; }
 
+		/// <summary>
+		/// Latitude and Longitude as one point.
+		/// </summary>
+		public GeoPoint Position
+		{
+			get { return new GeoPoint { Latitude = Latitude, Longitude = Longitude }; }
+			set { Latitude = value.Latitude; Longitude = value.Longitude; }
+		}
+
+		/// <summary>
+		/// Drawing of the marker (MapCircleAnnotation): fill and text colours, size, outline and
+		/// arrow pens, and whether a tap selects it.
+		/// </summary>
+		public Color Color { get; set; }
+		public Color Color2 { get; set; }
+		public double Diameter { get; set; }
+		public Brush Fill { get; set; }
+		public Brush Stroke { get; set; }
+		public Brush StrokeArrow { get; set; }
+		public bool IsTapEnabled { get; set; }
+
+		/// <summary>
+		/// A pin the user places (and may remove or move), as the map capture screen's pin.
+		/// </summary>
+		public bool IsRemoveable { get; set; }
+		public bool IsDraggable { get; set; }
+
+		/// <summary>
+		/// The element is the marker's shape, a MapCircleAnnotation, and its marker is the native map
+		/// object.
+		/// </summary>
 		public override void Attach(FrameworkElement element)
 		{
-			Element = element;
-			var n = (GMapMarker)Element;
-
+			NativeElement = element;
+			var n = (MapCircleAnnotation)NativeElement;
+			_Marker = n._gMarker;
 		}
 
 		protected override bool SetNativeProperty([System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")

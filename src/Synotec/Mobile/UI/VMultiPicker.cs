@@ -56,6 +56,8 @@ namespace Synotec.Mobile.UI
             pickerView.AllowSelectNone = AllowUnselected;
             pickerView.SelectButtonText = SelectButtonText;
             pickerView.ItemsSource = Items;
+            // The selection made before Attach, before the event is wired.
+            if (cacheNativeSelected != null) pickerView.SelectedItemIndices = cacheNativeSelected;
 
             pickerView.SelectedItemChanged += PickerView_SelectedItemChanged;
         }
@@ -139,7 +141,8 @@ namespace Synotec.Mobile.UI
                     pickerView.SelectedItemIndices = SelectedIndices;
                     break;
                 default:
-                    return false;
+                    // Names shared by every control (Enabled, Visible, fonts) go to the base.
+                    return base.SetNativeProperty(propertyName);
             }
 
             return true;
@@ -170,6 +173,16 @@ namespace Synotec.Mobile.UI
             OnPropertyChanged("SelectedIndices");
 
             if (SelectionChanged != null) SelectionChanged(this);
+        }
+
+        /// <summary>
+        /// True when both lists hold the same indices in the same order (two nulls are equal).
+        /// </summary>
+        private static bool CompareLists(List<int> first, List<int> second)
+        {
+            if (first == null || second == null) return first == second;
+
+            return System.Linq.Enumerable.SequenceEqual(first, second);
         }
     }
 }

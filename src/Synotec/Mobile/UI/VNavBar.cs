@@ -46,11 +46,18 @@ namespace Synotec.Mobile.UI
         {
             _shell = shell;
 
+            // The shell joins the bar to its NavBar row (title, image, buttons) and shows it
+            // again when its page comes back.
+            if (_shell != null)
+                _shell.ShowNavBar(this);
+
             // Every Attach replaces IconBg with a new VView.
             IconBg = new VView()
             {
                 BgColor = "#00FF00",
             };
+
+            UpdateUI();
         }
 
 
@@ -69,6 +76,16 @@ namespace Synotec.Mobile.UI
                 _element.Visibility = System.Windows.Visibility.Collapsed;
             else
                 _element.Visibility = System.Windows.Visibility.Visible;
+
+            // NavTitle is a TextBlock, which a VLabel cannot drive, so the title text goes here.
+            if (_shell != null)
+                _shell.NavTitle.Text = Title.Text;
+
+            foreach (var btn in new[] { btnBack, btnLeft1, btnRight1, btnRight2 })
+            {
+                if (btn?.ToNative() != null)
+                    btn.ToNative().Visibility = btn.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            }
 
             UpdateBg();
 
@@ -106,6 +123,13 @@ namespace Synotec.Mobile.UI
         }
 
 
+
+        /// <summary>
+        /// The bar's background area, coloured with the bar.
+        /// </summary>
+        public VView MainArea { get; } = new VView();
+
+        public VView IconBg { get; set; }
 
         public VLabel Title
         {

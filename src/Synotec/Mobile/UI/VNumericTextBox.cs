@@ -15,11 +15,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MaxDecimalFragments_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.MaxDecimalFragments_ = value;
       }
     }
 

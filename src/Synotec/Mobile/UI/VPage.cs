@@ -1,8 +1,13 @@
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.UI.Objects;
 using Synotec.Win.Pages;
+using Synotec.Win.UI.Controls;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows;
 
 namespace Synotec.Mobile.UI
 {
@@ -156,7 +161,7 @@ namespace Synotec.Mobile.UI
                 return _Content;
             }
 
-            private set
+            protected set
             {
                 _Content = value;
             }
@@ -214,6 +219,25 @@ namespace Synotec.Mobile.UI
             //set internal page to passed-in page...
             _shell = page;
 
+            //join each V element of this page to the page element
+            //named after its property (x:Name in the page's XAML)...
+            Join(this, page, new HashSet<VElement>());
+
+            //the nav bar, dialogs, loading indicator and toast
+            //are shown by the shell window...
+            var shell = Application.Current?.MainWindow as ShellWindow;
+            if (shell != null)
+            {
+                NavBar?.Attach(shell);
+                LoadingIndicator.Attach(shell);
+                Toast.Attach(shell);
+                Dialog.Attach(shell);
+                InputDialog.Attach(shell);
+            }
+
+            VPageRoot.Instance.Current = this;
+            IsAttached = true;
+
             //set VPage's 'PropertySet' hook to layout's
             //'PropertySet' so that all property operations
             //on pages are invoked automatically...
@@ -226,6 +250,32 @@ namespace Synotec.Mobile.UI
         }
 
 
+
+        /// <summary>
+        /// Attaches each V element property of holder to the page element of the same name, then
+        /// does the same inside each layout among them (layouts hold named elements too).
+        /// </summary>
+        private void Join(VElement holder, ShelledPageBase page, HashSet<VElement> joined)
+        {
+            foreach (var property in VPropertyManager.GetPropertiesOfType(holder, typeof(VVisualElement)))
+            {
+                var element = property.GetValue(holder) as VVisualElement;
+                if (element == null || element is VNavBar || property.GetCustomAttribute<IgnoreStateAttribute>() != null || !joined.Add(element))
+                    continue;
+
+                // An element already on that page element stays as it is, so attaching the page
+                // again (back to it) only re-attaches the shell parts.
+                var native = page.FindName(property.Name) as FrameworkElement;
+                if (native != null && element.ToNative() != native)
+                {
+                    element.Page = this;
+                    element.Attach(native);
+                }
+
+                if (element is VLayout)
+                    Join(element, page, joined);
+            }
+        }
 
         protected override bool CallNative(object[] parameters, [CallerMemberName] string methodName = "")
         {
@@ -257,6 +307,84 @@ namespace Synotec.Mobile.UI
 
             GC.Toast = new VToast();
             Toast = GC.Toast;
+
+            Dialog = new VDialogBox();
+            InputDialog = new VInputDialogBox();
+            NavBar = new VNavBar()
+            {
+                Title = new VLabel(),
+                TitleImage = new VImage(),
+                BackBtn = new VButton(),
+                LeftBtn0 = new VButton(),
+                RightBtn0 = new VButton(),
+                RightBtn1 = new VButton()
+            };
+
+            UIPath = UIPath.CreateRoot(this);
+            CreateElements();
+        }
+
+        /// <summary>
+        /// Sets the nav bar title.
+        /// </summary>
+        public VPage(string title) : this()
+        {
+            NavBar.Title.Text = title;
+        }
+
+        /// <summary>
+        /// Gives each V element property that a page subclass leaves empty a new element of its
+        /// type, so presenters can set them up before the page is attached.
+        /// </summary>
+        private void CreateElements()
+        {
+            foreach (var property in VPropertyManager.GetPropertiesOfType(this, typeof(VElement)))
+            {
+                var type = property.PropertyType;
+                if (property.GetSetMethod() == null || property.GetCustomAttribute<IgnoreStateAttribute>() != null || type.IsAbstract || typeof(VPage).IsAssignableFrom(type)
+                    || type.GetConstructor(Type.EmptyTypes) == null || property.GetValue(this) != null)
+                    continue;
+
+                var element = (VElement)Activator.CreateInstance(type);
+                element.ScreenMappingName = property.Name;
+                element.Page = this;
+                element.UpdatePath(this);
+                property.SetValue(this, element);
+            }
+        }
+
+        /// <summary>
+        /// The app context the presenter gave this page.
+        /// </summary>
+        [IgnoreState]
+        public IContext Context { get; set; }
+
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>
+        /// The attached page's size; 0 before Attach.
+        /// </summary>
+        public double Width
+        {
+            get { return _shell == null ? 0 : _shell.ActualWidth; }
+        }
+
+        public double Height
+        {
+            get { return _shell == null ? 0 : _shell.ActualHeight; }
+        }
+
+        /// <summary>
+        /// The text box being edited on this page.
+        /// </summary>
+        [IgnoreState]
+        public VTextBox ActiveEditor { get; set; }
+
+        /// <summary>
+        /// The area at the bottom of a page.
+        /// </summary>
+        public class BottomContainer : VLayout
+        {
         }
 
         /// <summary>
@@ -268,6 +396,7 @@ namespace Synotec.Mobile.UI
         {
             // Navigation goes through the VPageRoot singleton rather than this page's shell, so it
             // does not depend on this page being attached.
+            Content = newView;
             VPageRoot.Instance.NavigateToLayout(newView, animation);
         }
 
@@ -285,6 +414,7 @@ namespace Synotec.Mobile.UI
 
             //to detach a page, just set its shell to null...
             _shell = null;
+            IsAttached = false;
         }
     }
 }

@@ -17,19 +17,31 @@ namespace Synotec.Mobile.UI
     [MethodImpl(MethodImplOptions.NoInlining)]
     public new System.Windows.Controls.PasswordBox ToNative()
     {
-      return default(System.Windows.Controls.PasswordBox);
+      return this._control as System.Windows.Controls.PasswordBox;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Attach(System.Windows.FrameworkElement
     element)
     {
+      // The base finds no TextBox here and wires nothing of its own.
+      base.Attach(element);
+
+      var native = this.ToNative();
+      if (native != null)
+      {
+        native.PasswordChanged += this.OnNativePasswordChanged;
+      }
     }
 
+    /// <summary>
+    /// The typed password becomes Text, and TextChanged handlers are told.
+    /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnNativePasswordChanged(object sender, System.Windows.RoutedEventArgs
     e)
     {
+      this.OnTextChange(this.ToNative().Password);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -47,7 +59,7 @@ namespace Synotec.Mobile.UI
     string
     propertyName = "")
     {
-      if (this.Attached == false)
+      if (this.IsAttached == false)
       {
         return false;
       }

@@ -60,6 +60,8 @@ namespace Synotec.Mobile.UI
             pickerView.AllowSelectNone = AllowUnselected;
             pickerView.SelectButtonText = SelectButtonText;
             pickerView.ItemsSource = Items;
+            // The selection made before Attach, before the events are wired.
+            pickerView.SelectedIndex = cacheNativeSelected;
 
             pickerView.PickerLostFocus += PickerView_PickerLostFocus;
             pickerView.SelectedItemChanged += PickerView_SelectedItemChanged;
@@ -151,7 +153,8 @@ namespace Synotec.Mobile.UI
                     pickerView.SelectedIndex = SelectedIndex;
                     break;
                 default:
-                    return false;
+                    // Names shared by every control (Enabled, Visible, fonts) go to the base.
+                    return base.SetNativeProperty(propertyName);
             }
 
             return true;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -6,8 +8,10 @@ namespace Synotec.Mobile.UI
     #region VPickerBase
     /// <summary>
     /// Базовый класс для пикеров
+    /// Each value has a Fn counterpart that takes the picker. Items is kept out of recorded state,
+    /// while Placeholder and SelectedText are strings and are sent.
     /// </summary>
-    public abstract class VPickerBase : VControl
+    public abstract partial class VPickerBase : VControl
     {
         #region Native Value
 
@@ -17,10 +21,10 @@ namespace Synotec.Mobile.UI
         /// </summary>
         private bool cacheNativeSeparatorLine = false;
         /// <summary>
-        /// Starts as an empty array rather than null, so Attach hands the control an empty list
+        /// Starts as an empty list rather than null, so Attach hands the control an empty list
         /// until Items is set.
         /// </summary>
-        private VPickerItem[] cacheNativeItems = new VPickerItem[0];
+        private List<VPickerItem> cacheNativeItems = new List<VPickerItem>();
         private string cacheNativeSelectButtonText = string.Empty;
         private string cacheNativeTitle = string.Empty;
         private string cacheNativePlaceholder = string.Empty;
@@ -42,10 +46,21 @@ namespace Synotec.Mobile.UI
         /// <summary>
         /// Коллекция с элементами
         /// </summary>
-        public VPickerItem[] Items
+        [IgnoreState]
+        public List<VPickerItem> Items
         {
-            get { return cacheNativeItems; }
+            get { return ItemsFn == null ? cacheNativeItems : ItemsFn(this); }
             set { this.SetField(x => x.cacheNativeItems, value); }
+        }
+
+        public Func<VPickerBase, List<VPickerItem>> ItemsFn { get; set; }
+
+        /// <summary>
+        /// Sets the picker's items from a list built by the caller.
+        /// </summary>
+        public void ApplyItemsSource(List<VPickerItem> items)
+        {
+            Items = items;
         }
 
         /// <summary>
@@ -71,9 +86,21 @@ namespace Synotec.Mobile.UI
         /// </summary>
         public string Placeholder
         {
-            get { return cacheNativePlaceholder; }
+            get { return PlaceholderFn == null ? cacheNativePlaceholder : PlaceholderFn(this); }
             set { this.SetField(x => x.cacheNativePlaceholder, value, string.Empty); }
         }
+
+        public Func<VPickerBase, string> PlaceholderFn { get; set; }
+
+        private string cacheNativeSelectedText;
+
+        public string SelectedText
+        {
+            get { return SelectedTextFn == null ? cacheNativeSelectedText : SelectedTextFn(this); }
+            set { cacheNativeSelectedText = value; }
+        }
+
+        public Func<VPickerBase, string> SelectedTextFn { get; set; }
 
         /// <summary>
         /// Псевдоним для Placeholder, нужен для поддержки приложений iOS

@@ -24,9 +24,21 @@ namespace Synotec.Mobile.UI
             // Public and non-public instance properties are read. Indexers such as this[int] are
             // dropped because GetValue on them needs index arguments.
             var properties = type.GetTypeInfo().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            ComponentProperties[type] = properties.Where(p => p.GetIndexParameters().Length == 0).ToDictionary(a => a.Name);
+            // A property hidden with 'new' under another type shows up twice; the most derived
+            // declaration is kept.
+            ComponentProperties[type] = properties.Where(p => p.GetIndexParameters().Length == 0)
+                .GroupBy(a => a.Name)
+                .ToDictionary(g => g.Key, g => g.OrderByDescending(a => InheritanceDepth(a.DeclaringType)).First());
 
             return ComponentProperties[type];
+        }
+
+        private static int InheritanceDepth(Type type)
+        {
+            int depth = 0;
+            for (; type != null; type = type.BaseType)
+                depth++;
+            return depth;
         }
 
         public static IEnumerable<PropertyInfo> GetPropertiesOfType(object instance, Type ofType)

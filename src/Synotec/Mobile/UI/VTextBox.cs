@@ -24,11 +24,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(string);
+        return this.Text_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Text_ != value)
+        {
+          this.Text_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -38,11 +43,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.Action<VTextBox>);
+        return this.TextChanged_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.TextChanged_ = value;
       }
     }
 
@@ -64,11 +70,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.Action);
+        return this.EditStarted_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.EditStarted_ = value;
       }
     }
 
@@ -76,7 +83,7 @@ namespace Synotec.Mobile.UI
     public void OnEditStarted()
     {
       // Capture the previous editor before this box replaces it.
-      VInput editing = this.Page.ActiveEditor;
+      VTextBox editing = this.Page.ActiveEditor;
       this.Page.ActiveEditor = this;
       if (editing != null)
       {
@@ -96,11 +103,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(System.Action);
+        return this.EditEnded_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.EditEnded_ = value;
       }
     }
 
@@ -122,11 +130,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(string);
+        return this.Placeholder_ = this.PlaceholderFn_ == null ? this.Placeholder_ : this.PlaceholderFn_(this);
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Placeholder_ != value)
+        {
+          this.Placeholder_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -135,11 +148,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VTextBox, string>);
+        return this.PlaceholderFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.PlaceholderFn_ = value;
       }
     }
 
@@ -150,11 +164,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(VInputFormat);
+        return this.InputFormat_ = this.InputFormatFn_ == null ? this.InputFormat_ : this.InputFormatFn_(this);
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.InputFormat_ != value)
+        {
+          this.InputFormat_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -163,11 +182,12 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(Func<VTextBox, VInputFormat>);
+        return this.InputFormatFn_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        this.InputFormatFn_ = value;
       }
     }
 
@@ -177,11 +197,16 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.Lines_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.Lines_ != value)
+        {
+          this.Lines_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
@@ -191,24 +216,117 @@ namespace Synotec.Mobile.UI
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        return default(int);
+        return this.MaxLength_;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
+        if (this.MaxLength_ != value)
+        {
+          this.MaxLength_ = value;
+          this.SetNativeProperty();
+        }
+      }
+    }
+
+    private bool IsReadOnly_;
+    /// <summary>
+    /// A read-only box shows its text but starts no edit and reports no typing.
+    /// </summary>
+    public bool IsReadOnly
+    {
+      get
+      {
+        return this.IsReadOnly_;
+      }
+      set
+      {
+        if (this.IsReadOnly_ != value)
+        {
+          this.IsReadOnly_ = value;
+          this.SetNativeProperty();
+        }
+      }
+    }
+
+    /// <summary>
+    /// A box with a Tapped handler is tappable and shows a hand cursor.
+    /// </summary>
+    public bool CanTap
+    {
+      get
+      {
+        return this.Tapped != null;
+      }
+    }
+
+    /// <summary>
+    /// Raised after every native text change, read-only boxes included.
+    /// </summary>
+    public System.Action<VTextBox> AfterTextChange { get; set; }
+
+    public bool IsDataValueWhenReadOnly { get; set; }
+
+    public string DataValue { get; set; }
+
+    /// <summary>
+    /// The element's path on its page (empty until the path is set).
+    /// </summary>
+    public string RoutePath
+    {
+      get
+      {
+        return this.UIPath == null ? null : this.UIPath.PathString;
+      }
+    }
+
+    private bool IsTabStop_;
+    public bool IsTabStop
+    {
+      get
+      {
+        return this.IsTabStop_;
+      }
+      set
+      {
+        if (this.IsTabStop_ != value)
+        {
+          this.IsTabStop_ = value;
+          this.SetNativeProperty();
+        }
       }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public System.Windows.Controls.TextBox ToNative()
     {
-      return default(System.Windows.Controls.TextBox);
+      return this._control as System.Windows.Controls.TextBox;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Attach(System.Windows.FrameworkElement
     element)
     {
+      base.Attach(element);
+
+      var native = this.ToNative();
+      if (native == null)
+      {
+        return;
+      }
+
+      // Values set before Attach reach the box before its events are wired, so they raise no
+      // change of their own.
+      this.SetNativeProperty(nameof(Text));
+      this.SetNativeProperty(nameof(Lines));
+      this.SetNativeProperty(nameof(MaxLength));
+      this.SetNativeProperty(nameof(IsReadOnly));
+      this.SetNativeProperty(nameof(IsTabStop));
+
+      native.PreviewMouseUp += this.OnNativeMouseUp;
+      native.GotFocus += this.OnNativeGotFocus;
+      native.LostFocus += this.OnNativeLostFocus;
+      native.TextChanged += this.OnNativeTextChanged;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -257,7 +375,7 @@ namespace Synotec.Mobile.UI
         // selected.
         var start = tb.CaretIndex;
         var end = start + tb.Text.Length;
-        if (this.InputFormat_== VInputFormat.PhoneNumber)
+        if (this.InputFormat_== VInputFormat.LocalPhone)
         {
           Synotec.Win.UI.Controls.TextBoxHelper.SetValue(tb, Synotec.Shared.PhoneNumberHelper.Normalize(tb.Text));
         }
@@ -297,7 +415,9 @@ namespace Synotec.Mobile.UI
     string
     propertyName = "")
     {
-      if (this.Attached == false)
+      // Names shared by every control (Enabled, Visible, fonts) go to the base first.
+      base.SetNativeProperty(propertyName);
+      if (this.IsAttached == false)
       {
         return false;
       }
@@ -328,16 +448,26 @@ namespace Synotec.Mobile.UI
         native.MaxLength = this.MaxLength_;
       }
 
+      if (propertyName == "IsReadOnly")
+      {
+        native.IsReadOnly = this.IsReadOnly_;
+      }
+
+      if (propertyName == "IsTabStop")
+      {
+        native.IsTabStop = this.IsTabStop_;
+      }
+
       return true;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public VTextBox()
     {
-      // Defaults: empty placeholder, Normal format and a tab stop. DataValue is taken from
+      // Defaults: empty placeholder, no format (None) and a tab stop. DataValue is taken from
       // RoutePath.
       this.Placeholder = "";
-      this.InputFormat = VInputFormat.Normal;
+      this.InputFormat = VInputFormat.None;
       this.IsDataValueWhenReadOnly = false;
       this.DataValue = this.RoutePath;
       this.IsTabStop = true;

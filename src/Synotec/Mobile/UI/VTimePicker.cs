@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace Synotec.Mobile.UI
 {
     /// <summary>
-    /// Wraps the native TimePicker. Settings live in the cache fields so they can be set before
+    /// Wraps the native TouchTimePicker. Settings live in the cache fields so they can be set before
     /// Attach. Attach copies them to the control, and while attached, later changes go through
     /// SetNativeProperty.
     /// </summary>
@@ -74,7 +74,7 @@ namespace Synotec.Mobile.UI
         #endregion
 
         #region UIComponents
-        private global::Synotec.Win.UI.Controls.TimePicker _timePicker = null;
+        private global::Synotec.Win.UI.Controls.TouchTimePicker _timePicker = null;
 
         /// <summary>
         /// Constructor
@@ -99,19 +99,18 @@ namespace Synotec.Mobile.UI
         {
             base.Attach(element);
 
-            _timePicker = element as global::Synotec.Win.UI.Controls.TimePicker;
+            _timePicker = element as global::Synotec.Win.UI.Controls.TouchTimePicker;
             if (_timePicker == null) return;
 
             // Same mapping as in SetNativeProperty, so a new property has to be added in both
-            // places. PlaceholderFn is pushed in neither.
-            _timePicker.IsInlineLabel = cacheNativeDisplayInline;
-            _timePicker.DisplayFormat = cacheNativeDisplay24Hour ? global::Synotec.Win.UI.Controls.TimePicker.DisplayTimeFormatType.Format24Hour : global::Synotec.Win.UI.Controls.TimePicker.DisplayTimeFormatType.Format12Hour;
-            _timePicker.DisplayFormatString = cacheNativeDisplayFormat;
-            _timePicker.MinuteIncrement = cacheNativeMinuteInterval;
-            _timePicker.Placeholder = this.cacheNativePlaceholder;
-            _timePicker.Time = Selected;
+            // places. PlaceholderFn is pushed in neither; the touch picker has no inline-label or
+            // placeholder setting, so DisplayInline and Placeholder stay on this side.
+            _timePicker.Display24Hour = cacheNativeDisplay24Hour;
+            _timePicker.DisplayFormat = cacheNativeDisplayFormat;
+            _timePicker.MinuteInterval = cacheNativeMinuteInterval;
+            _timePicker.SelectedTime = Selected.TimeOfDay;
 
-            _timePicker.TimeSelectedChangedEvent += _timePicker_TimeSelectedChangedEvent;
+            _timePicker.SelectedTimeChanged += _timePicker_TimeSelectedChangedEvent;
         }
 
         private void _timePicker_TimeSelectedChangedEvent(object sender, global::Synotec.Win.UI.Controls.TimeSelectedChangedRoutedEventArgs e)
@@ -119,7 +118,7 @@ namespace Synotec.Mobile.UI
             // Only the time of day is kept, placed on default(DateTime). A pick of 14:30 on any
             // day gives default(DateTime) plus 14:30:00.
             DateTime currentTime = default(DateTime);
-            currentTime = currentTime.Add(e.NewTime.TimeOfDay);
+            currentTime = currentTime.Add(e.NewTime);
 
             Selected = currentTime;
 
@@ -144,30 +143,25 @@ namespace Synotec.Mobile.UI
             // Attach.
             if (_timePicker == null) return false;
 
-            // propertyName must match a property name exactly. PlaceholderFn and TimeChanged have
-            // no case and return false.
+            // propertyName must match a property name exactly. DisplayInline, Placeholder,
+            // PlaceholderFn and TimeChanged have no case and return false.
             switch (propertyName)
             {
-                case "DisplayInline":
-                    _timePicker.IsInlineLabel = cacheNativeDisplayInline;
-                    break;
                 case "Display24Hour":
-                    _timePicker.DisplayFormat = cacheNativeDisplay24Hour ? global::Synotec.Win.UI.Controls.TimePicker.DisplayTimeFormatType.Format24Hour : global::Synotec.Win.UI.Controls.TimePicker.DisplayTimeFormatType.Format12Hour;
+                    _timePicker.Display24Hour = cacheNativeDisplay24Hour;
                     break;
                 case "DisplayFormat":
-                    _timePicker.DisplayFormatString = cacheNativeDisplayFormat;
+                    _timePicker.DisplayFormat = cacheNativeDisplayFormat;
                     break;
                 case "MinuteInterval":
-                    _timePicker.MinuteIncrement = cacheNativeMinuteInterval;
-                    break;
-                case "Placeholder":
-                    _timePicker.Placeholder = cacheNativePlaceholder;
+                    _timePicker.MinuteInterval = cacheNativeMinuteInterval;
                     break;
                 case "Selected":
-                    _timePicker.Time = cacheNativeSelected;
+                    _timePicker.SelectedTime = cacheNativeSelected.TimeOfDay;
                     break;
                 default:
-                    return false;
+                    // Names shared by every control (Enabled, Visible, fonts) go to the base.
+                    return base.SetNativeProperty(propertyName);
             }
 
             return true;

@@ -11,8 +11,6 @@ using System.Windows.Media;
 using WpfColor = System.Windows.Media.Color;
 using WpfColors = System.Windows.Media.Colors;
 
-using Synotec.Win.Models;
-using Synotec.Core;
 using Synotec.Win.UI.Controls;
 using Synotec.Win.UI.Views;
 using Synotec.Win.UI;
@@ -27,6 +25,11 @@ namespace Synotec.Mobile.UI
     public class VToast : VDialog
     {
         #region Private Members
+        // The flyout slides in at the bottom of the shell, HEIGHT by WIDTH units.
+        private const string POSITION = "Bottom";
+        private const int HEIGHT = 80;
+        private const int WIDTH = 480;
+
         private ShellWindow _shell;
         private Flyout _flyout;
         private TextBlock tbMessage;
@@ -90,6 +93,15 @@ namespace Synotec.Mobile.UI
                 }
             }
         }
+
+        /// <summary>
+        /// Closes the toast; persistPastDetach is kept for the next Detach.
+        /// </summary>
+        public void Dismiss(bool persistPastDetach)
+        {
+            PersistPastDetach = persistPastDetach;
+            Dismiss();
+        }
         #endregion
 
         #region Main Methods
@@ -114,7 +126,7 @@ namespace Synotec.Mobile.UI
                     }
                 }
 
-                tbMessage.Text = Data;
+                tbMessage.Text = Message;
 
                 _flyout.Position = ConvertUtil.ToWindowsPlacement(POSITION);
 
@@ -160,7 +172,7 @@ namespace Synotec.Mobile.UI
                         ).ContinueWith(a =>
                     {
                         Dismiss();
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
 
@@ -185,7 +197,7 @@ namespace Synotec.Mobile.UI
         {
             if (_flyout != null)
             {
-                tbMessage.Text = Data;
+                tbMessage.Text = Message;
 
                 _flyout.Position = ConvertUtil.ToWindowsPlacement(POSITION);
 

@@ -1,5 +1,7 @@
 using Synotec.Mobile.UI.Objects;
+using Synotec.Mobile.Utils;
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -197,16 +199,19 @@ namespace Synotec.Mobile.UI
             );
 
             //input-owning element could exist and be attached
-            //to some visual control or not. if it is, do a clean 
-            //detach first...
-            if (_element != null)
+            //to some other visual control or not. if it is, do a clean 
+            //detach first (attaching to the same control again keeps it)...
+            if (_element != null && _element != element)
                 Detach();
 
             //set internal-visible control to incomming one...
             _element = element;
+            RaiseAttached(element);
 
             //set some of the default properties to get started...
             SetProperty(ref _BgColor, _BgColor, true);
+            //a visibility set before attach shows now...
+            _element.Visibility = Visible ? Visibility.Visible : Visibility.Collapsed;
 
             //if this element isn't a page, i.e. it is some child element...
             if (!(this is VPage))
@@ -244,6 +249,10 @@ namespace Synotec.Mobile.UI
                     _element.Height = Height == 0 ? Double.NaN : Height;
                     break;
 
+                case "Visible":
+                    _element.Visibility = Visible ? Visibility.Visible : Visibility.Collapsed;
+                    break;
+
                 //delegate remaining properties to VElement's SetNativeProperty...
                 default:
                     return base.SetNativeProperty(propertyName);
@@ -278,9 +287,164 @@ namespace Synotec.Mobile.UI
             //clear this's internal visible element property...
             //this automatically allows garbage collection to happen...
             _element = null;
+            IsReleased = true;
+            RaiseDetached();
         }
 
 
+
+        /// <summary>
+        /// A tap from the native control; taps closer together than the throttle timeout count
+        /// once.
+        /// </summary>
+        /// <summary>
+        /// The element leaves its native control for good.
+        /// </summary>
+        public virtual void Release() => Detach();
+
+        public void FireTapped()
+        {
+            if (tappedThrottler == null)
+                OnTapped();
+            else
+                tappedThrottler.Invoke(null);
+        }
+
+        public void FireReleased()
+        {
+            Released?.Invoke(this);
+        }
+
+        public void FireDoubleTapped()
+        {
+            DoubleTapped?.Invoke(this);
+        }
+
+        public Action<VVisualElement> Released { get; set; }
+
+        public Action<VVisualElement> DoubleTapped { get; set; }
+
+        protected FrameworkElement NativeElement
+        {
+            get { return _element; }
+            set { _element = value; }
+        }
+
+        public FrameworkElement ToNative()
+        {
+            return _element;
+        }
+
+        /// <summary>
+        /// True once Detach has dropped the native element.
+        /// </summary>
+        [IgnoreState]
+        public bool IsReleased { get; protected set; }
+
+        private readonly HashSet<string> _loopCalls = new HashSet<string>();
+
+        /// <summary>
+        /// True when key is already entered (a change coming back from the native side); otherwise
+        /// enters it and returns false.
+        /// </summary>
+        protected bool AvoidLoopCall(string key)
+        {
+            lock (_loopCalls)
+                return !_loopCalls.Add(key);
+        }
+
+        protected void ExitAvoidLoopCall(string key)
+        {
+            lock (_loopCalls)
+                _loopCalls.Remove(key);
+        }
+
+        protected void RaiseAttached(FrameworkElement element)
+        {
+            IsAttached = true;
+            IsReleased = false;
+        }
+
+        protected void RaiseDetached()
+        {
+            IsAttached = false;
+        }
+
+        protected object GetDataContext()
+        {
+            return _element?.DataContext;
+        }
+
+        int _Width;
+
+        /// <summary>
+        /// Width in device-independent units; 0 lets the layout size the element.
+        /// </summary>
+        public int Width
+        {
+            get { return _Width; }
+            set { SetProperty(ref _Width, value); }
+        }
+
+        int _Height;
+
+        public int Height
+        {
+            get { return _Height; }
+            set { SetProperty(ref _Height, value); }
+        }
+
+        [IgnoreState]
+        public string Name { get; set; }
+
+        [IgnoreState]
+        public VMargin Margin { get; set; } = new VMargin(0);
+
+        [IgnoreState]
+        public VMargin Padding { get; set; } = new VMargin(0);
+
+        public bool FillParent { get; set; }
+
+        public VSizeType WidthType { get; set; } = VSizeType.Fill;
+
+        public VSizeType HeightType { get; set; } = VSizeType.WrapVertical;
+
+        /// <summary>
+        /// Left and right margin together.
+        /// </summary>
+        public int HorizontalMargin
+        {
+            get { return Margin.Left; }
+            set { Margin = new VMargin(Margin.Top, value, Margin.Bottom, value); }
+        }
+
+        /// <summary>
+        /// Top and bottom margin together.
+        /// </summary>
+        public int VerticalMargin
+        {
+            get { return Margin.Top; }
+            set { Margin = new VMargin(value, Margin.Right, value, Margin.Left); }
+        }
+
+        public VHorizontalAlign HorizontalAlign { get; set; } = VHorizontalAlign.Stretch;
+
+        public VVerticalAlign VerticalAlign { get; set; } = VVerticalAlign.Stretch;
+
+        /// <summary>
+        /// Share of a horizontal layout's width, against the weights of the other children.
+        /// </summary>
+        public float HorizontalLayoutWeight { get; set; }
+
+        public double ParentWidth
+        {
+            get { return (_element?.Parent as FrameworkElement)?.ActualWidth ?? 0; }
+        }
+
+        public double ParentHeight
+        {
+            get { return (_element?.Parent as FrameworkElement)?.ActualHeight ?? 0; }
+        }
 
         /// <summary>
         /// <para>

@@ -10,6 +10,11 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VWebView : VVisualElement
     {
+        // Names SetNativeProperty and CallNative answer to.
+        enum Properties { WebAddress, CanShowBusyOverlay }
+        enum SupportedEvents { OnLoadFailed, OnLoadStarted, OnLoadCompleted, OnLoadProgressChanged, OnTitleChanged }
+        enum WebMethodes { CanGoBack, GoBack }
+
         // Properties
         string _WebAddress;
 
@@ -42,8 +47,8 @@ namespace Synotec.Mobile.UI
 
 				_WebAddress = value;
                 // Null is stored but not sent, so the page already in the native view stays
-                // loaded.
-                if(_WebAddress != null)
+                // loaded. Before Attach the address is only stored; Attach sends it.
+                if(_WebAddress != null && NativeElement is WebView)
                 {
                 	((WebView)NativeElement).WebAddress = _WebAddress;
 				}
@@ -193,7 +198,7 @@ namespace Synotec.Mobile.UI
         /// </summary>
         /// <returns>The native.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public WebView ToNative()
+        public new WebView ToNative()
         {
             return (WebView)NativeElement;
         }
@@ -221,13 +226,13 @@ namespace Synotec.Mobile.UI
                 }
 
                 //Registers local event to handler
-                aEl.LoadFailed += OnLoadFailed;
-                aEl.LoadStarted += OnPageLoadstarted;
-                aEl.LoadCompleted += OnPageLoadCompleted;
+                aEl.OnPageLoadFailed += OnLoadFailed;
+                aEl.OnPageLoadStarted += OnPageLoadstarted;
+                aEl.OnPageLoadFinished += OnPageLoadCompleted;
                 // Progress and title events go straight to the public callbacks, without the
                 // AvoidLoopCall guard used for the load events.
-                aEl.LoadProgressChanged += OnLoadingProgressChanged;
-                aEl.TitleChanged += OnTitleChanged;
+                aEl.OnLoadingProgressChanged += OnLoadingProgressChanged;
+                aEl.OnTitleChanged += OnTitleChanged;
 
                 // Raised only after all five subscriptions are in place.
                 RaiseAttached(element);

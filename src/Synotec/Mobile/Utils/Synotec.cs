@@ -99,6 +99,9 @@ namespace Synotec.Mobile.Utils
 	{
 		public class PropertyState
 		{
+			public static readonly PropertyState PropertyChanged = new PropertyState() { Name = nameof(PropertyChanged) };
+			public static readonly PropertyState EventInvoked = new PropertyState() { Name = nameof(EventInvoked) };
+
 			public string Name { get; set; }
 			public ObjectInfo ObjectInfo { get; set; }
 
@@ -113,6 +116,26 @@ namespace Synotec.Mobile.Utils
 		public string ElementPathPropertyTypes { get; set; }
 		public string ElementPathInstanceTypes { get; set; }
 		public PropertyState[] Properties { get; set; }
+
+		/// <summary>
+		/// What VElement records: the property or event name, the state (PropertyChanged or
+		/// EventInvoked), the event's parameter and the element's state values as text.
+		/// </summary>
+		public string PropertyName { get; set; }
+		public PropertyState ControlState { get; set; }
+		public object Parameter { get; set; }
+		public System.Collections.Generic.Dictionary<string, string> PropertyValuesStringified { get; set; }
+
+		public UIControlStateEventInfo()
+		{
+		}
+
+		public UIControlStateEventInfo(VElement element)
+		{
+			ElementPath = element.UIPath?.PathString;
+			ElementPathPropertyTypes = element.UIPath?.PathPropertyTypeString;
+			ElementPathInstanceTypes = element.UIPath?.PathInstanceTypeString;
+		}
 
 		public static PropertyState CreateProperty(VElement element, PropertyInfo prop)
 		{

@@ -38,6 +38,16 @@ namespace Synotec.Mobile.Workers
                     var provider = DbHelper.GetUsersConnection().Get<Provider>(ServiceAccess.ExtractAccessKey(key).ProviderId);
                     if (content.AppConfig != null && provider != null)
                         provider.FromDownload(content.AppConfig, transfer);
+                    // What the answer says of the signed-in user: its start screen, meta data and groups.
+                    var user = AppConfig.User;
+                    if (user != null)
+                    {
+                        user.StartScreenKey = content.StartScreenKey;
+                        user.MetaDataJsv = content.MetaDataJsv ?? user.MetaDataJsv;
+                        user.UserGroupsJsv = content.UserGroupsJsv ?? user.UserGroupsJsv;
+                        user.LastContentCheck = DateTime.Now;
+                        user.Upsert();
+                    }
                     break;
 
                 case TransferType.UserTaskSearch:
@@ -72,6 +82,7 @@ namespace Synotec.Mobile.Workers
                         {
                             local.ShardRowsToDisk(ds.ItemsJsv.FromJsv<List<List<string>>>().Select(r => new RowData { Data = r }).ToList(), local.AllColumnIndexes);
                             DataSource.ClearRowCache();
+                            AppConfig.MessengerHub?.Publish(new Synotec.Mobile.Presenters.DSUpdateEndMessage { Sender = transfer, Source = local });
                         }
                     }
                     break;

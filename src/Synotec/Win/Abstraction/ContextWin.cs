@@ -20,6 +20,16 @@ namespace Synotec.Win.Abstraction
             get { return null; }
         }
 
+        public NavigationBase Navigation => Mobile.AppConfig.Navigation;
+
+        public LoggerBase Logger => Mobile.AppConfig.Logger;
+
+        public GeoBase Geolocation => Mobile.AppConfig.Geo;
+
+        public GeoBase Geocoder => Mobile.AppConfig.Geo;
+
+        public DeviceBase Device => Mobile.AppConfig.DeviceInfo;
+
         public void QueueOnUiThread(Action action)
         {
             // BeginInvoke queues and returns at once, so the action runs after this call returns.

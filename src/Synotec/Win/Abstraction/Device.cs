@@ -2,8 +2,6 @@ using System;
 using Synotec.Mobile;
 using Synotec.Mobile.Abstraction;
 using Synotec.Common;
-using System.Management;
-using Synotec.Mobile.Abstraction.NFC;
 using System.Windows;
 
 namespace Synotec.Win.Abstraction
@@ -101,7 +99,7 @@ namespace Synotec.Win.Abstraction
         {
             // The window is created inside the queued action because a WPF window belongs to the
             // thread that creates it, and this method may be called off the UI thread.
-            App.Device.QueueOnUiThread(() =>
+            AppConfig.Context.QueueOnUiThread(() =>
             {
                 MyNotificationManager.WndNotification win = new MyNotificationManager.WndNotification();
                 win.Title = title;
@@ -122,9 +120,8 @@ namespace Synotec.Win.Abstraction
 
         public override Guid GetDeviceId()
         {
-            // DeviceId must be a valid GUID string; a null value or a malformed one makes the Guid
-            // constructor throw.
-            return new Guid(Settings.Current.DeviceId);
+            // The signed-in user's device id; none before sign-in.
+            return AppConfig.User?.DeviceIdPlain ?? Guid.Empty;
         }
 
         public override bool IsTablet

@@ -8,6 +8,8 @@ using Synotec.Mobile;
 using Synotec.Mobile.Abstraction;
 using Synotec.Common;
 using System.Collections.Generic;
+using System.Net.Http;
+using Serilog;
 
 namespace Synotec.Win.Abstraction   
 {
@@ -58,7 +60,7 @@ namespace Synotec.Win.Abstraction
         {
             // The address is percent-encoded so that spaces and ampersands stay inside q, e.g. "1
             // Main St & 2nd" becomes "1%20Main%20St%20%26%202nd".
-            string url = "http://nominatim.openstreetmap.org/search/?format=xml&q=" + Uri.EscapeDataString(addressText) + "&addressdetails=1";
+            string url = AppConfig.Settings.GeocodeUrl + "/search/?format=xml&q=" + Uri.EscapeDataString(addressText) + "&addressdetails=1";
 
             var httpClient = new HttpClient();
             var httpTask = httpClient.Get(url);
@@ -102,20 +104,21 @@ namespace Synotec.Win.Abstraction
         
         public override void ReverseGeocode(IContext context, GeoPosition pos, Action<GeoAddress> callback)
         {
-            // Reverse geo-encoding at: http://wiki.openstreetmap.org/wiki/Nominatim#Reverse_Geocoding_.2F_Address_lookup
-            string url = "http://nominatim.openstreetmap.org/reverse?format=xml&lat=" +
+            // Reverse geo-encoding as Nominatim answers it (format=xml), at the geocoding address the
+            // settings name.
+            string url = AppConfig.Settings.GeocodeUrl + "/reverse?format=xml&lat=" +
                 pos.Latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "&addressdetails=1";
 
             var httpClient = new HttpClient();
             var httpTask = httpClient.Get(url);
 
-            // A network failure gives NaN coordinates and no text, while a parse failure or a
-            // missing address keeps the given position with placeholder text.
+            // A network failure gives no address, while a parse failure or a missing address gives
+            // placeholder text.
             httpTask.Catch(exc =>
             {
                 LogException("Error requesting geocode data.", exc);
                 InvokeOnMainThread(context, () =>
-                    callback(new GeoAddress(Double.NaN, Double.NaN, null)));
+                    callback(null));
                 return;
             });
 
@@ -128,24 +131,17 @@ namespace Synotec.Win.Abstraction
                     if (geoData.Address != null)
                     {
                         InvokeOnMainThread(context, () => callback(
-                            new GeoAddress(
-                                pos.Latitude,
-                                pos.Longitude,
-                                geoData.Address.TopAddressComponent)));
+                            geoData.Address.ToGeoAddress()));
                     }
                     else
-                        InvokeOnMainThread(context, () => callback(new GeoAddress(
-                            pos.Latitude,
-                            pos.Longitude,
-                            "[Reverse Geocode Not Available]")));
+                        InvokeOnMainThread(context, () => callback(new GeoAddress {
+                            ThoroughFare = "[Reverse Geocode Not Available]" }));
                 }
                 catch (Exception exc)
                 {
                     LogException("Error parsing OSM geocode response", exc);
-                    InvokeOnMainThread(context, () => callback(
-                        new GeoAddress(pos.Latitude,
-                            pos.Longitude,
-                            "[Reverse Geocode Not Available]")));
+                    InvokeOnMainThread(context, () => callback(new GeoAddress {
+                        ThoroughFare = "[Reverse Geocode Not Available]" }));
                 }
             });
         }

@@ -26,7 +26,7 @@ namespace Synotec.Win.Abstraction
         void WaitForWriteAndClose()
         {
             // Polls every 10 ms until the write task is no longer running.
-            while (_writeTask.Status == TaskStatus.Running)
+            while (_writeTask.Status == System.Threading.Tasks.TaskStatus.Running)
                 System.Threading.Thread.Sleep(10);
 
             // Do this after write has stopped to ensure accuracy

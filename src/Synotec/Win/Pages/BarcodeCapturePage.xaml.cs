@@ -8,18 +8,24 @@ namespace Synotec.Win.Pages
 {
 	public partial class BarcodeCapturePage : ShelledPageBase
 	{
-        public BarcodeCapturePR Presenter { get { return (BarcodeCapturePR)this.PagePresenter; } }
+        public new BarcodeCapturePR Presenter { get { return (BarcodeCapturePR)base.Presenter; } }
     
 
        
         /// <summary>
-        /// Hides the scanner's own title and sends scans straight to the presenter.
+        /// Sends scans straight to the presenter.
         /// </summary>
         protected override void AttachPage()
         {
-            this.Scanner.PageTitle.Visibility = Visibility.Collapsed;
+            this.Presenter.Page.Scanner.ScanOccurred += this.Presenter.HandleResult;
+        }
 
-            this.Scanner.BarcodeScanned += this.Presenter.DidScanBarcode;
+        /// <summary>
+        /// Once the page is shown (the scanner's camera parts made), scanning starts.
+        /// </summary>
+        protected override void OnPageLoaded(object sender, RoutedEventArgs e)
+        {
+            this.Presenter.OnResume();
         }
 
         /// <summary>
@@ -28,7 +34,7 @@ namespace Synotec.Win.Pages
         /// </summary>
         public override void DetachPage()
         {
-            this.Scanner.BarcodeScanned -= this.Presenter.DidScanBarcode;
+            this.Presenter.Page.Scanner.ScanOccurred -= this.Presenter.HandleResult;
 
             base.DetachPage();
         }

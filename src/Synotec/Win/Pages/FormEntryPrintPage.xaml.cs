@@ -1,5 +1,3 @@
-using Synotec.Mobile.SQL.Entity;
-using Synotec.Mobile.Services;
 using Synotec.Win.UI.Controls;
 
 
@@ -18,14 +16,19 @@ namespace Synotec.Win.Pages {
         /// <summary>
         /// Null when the navigation parameter is not a FormEntryPrintPR.
         /// </summary>
-        public Mobile.Presenters.FormEntryPrintPR Presenter {
+        public new Mobile.Presenters.FormEntryPrintPR Presenter {
             get {
-                return this.PageNavigator.NavigationParameter as Mobile.Presenters.FormEntryPrintPR;
+                return base.Presenter as Mobile.Presenters.FormEntryPrintPR;
             }
         }
 
+        /// <summary>
+        /// Shows the filled template until the print starts (the printer then loads it itself).
+        /// </summary>
         public override void PageWillAppear() {
-            this.HtmlPrinter.Navigate($"file:///{PageUtilsService.GetPageFilePath("FormEntryPrint.html")}");
+            if (Presenter == null || Presenter.PrintStarted || !System.IO.File.Exists(Presenter.GeneratedTemplatePath))
+                return;
+            this.HtmlPrinter.Navigate($"file:///{Presenter.GeneratedTemplatePath}");
         }
     }
 }

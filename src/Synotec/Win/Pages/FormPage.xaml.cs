@@ -1,5 +1,8 @@
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.UI;
+using Synotec.Win.Pages.FormWidgets;
+using Synotec.Win.UI.Controls;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,12 +19,26 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
+        /// The native view of each kind of form page.
+        /// </summary>
+        static FormPage()
+        {
+            FormPR.NativeViewBuilder = v =>
+                v is FormStartVView ? new FormStart((FormStartVView)v)
+                : v is FormEndVView ? new FormEnd((FormEndVView)v)
+                : v is FormValidationVView ? new FormValidation((FormValidationVView)v)
+                : v is FormWidgetHostVView ? (UserControl)new FormWidgetHost((FormWidgetHostVView)v)
+                : null;
+        }
+
+        /// <summary>
         /// Setting this replaces whatever the container shows, and null leaves it empty.
         /// </summary>
         UserControl PageContent
         {
             set
             {
+                (_pageContent as System.IDisposable)?.Dispose();
                 Container.Children.Clear();
                 if (value != null)
                 {
@@ -47,6 +64,36 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
+        /// The page's tabs and the page the form is at are shown now and whenever the presenter
+        /// changes them.
+        /// </summary>
+        protected override void AttachPage()
+        {
+            var tabs = Presenter.Page.PagesTab;
+            if (tabs != null)
+            {
+                PagesTab.Children.Clear();
+                PagesTab.ColumnDefinitions.Clear();
+                PagesTab.RowDefinitions.Clear();
+                var all = tabs.Children.ToList();
+                tabs.Children.Clear();
+                foreach (var tab in all)
+                {
+                    tabs.Children.Add(tab);
+                    DisplayTabLayout(tabs);
+                }
+                tabs.ChildrenChanged = v => DisplayTabLayout((VDynamicLayout<VButton>)v);
+            }
+            Presenter.Page.ContentChanged = () => Dispatcher.Invoke(() =>
+            {
+                SetSelectedPage();
+                ToggleScrollbar();
+            });
+            SetSelectedPage();
+            ToggleScrollbar();
+        }
+
+        /// <summary>
         /// Each new tab is placed by item count and adds a column definition. With 3 items it goes
         /// to column 3 % 2 = 1, row 3 / 2 = 1.
         /// </summary>
@@ -54,13 +101,17 @@ namespace Synotec.Win.Pages
         {
             const int COL_NO = 2;
 
-            view.LastItemOrDefault.Margin = GetThickness(5);
-            view.LastItemOrDefault.TileSize = new Size(85, 48);
-            var col = view.Items.Count % COL_NO;
-            var row = view.Items.Count / COL_NO;
+            // The newest tab's button is made here and joined to it.
+            var tab = view.Children.LastOrDefault();
+            if (tab == null)
+                return;
+            var button = new IconButton { Margin = GetThickness(5), Width = 85, Height = 48 };
+            tab.Attach(button);
+            var col = view.Children.Count % COL_NO;
+            var row = view.Children.Count / COL_NO;
             PagesTab.ColumnDefinitions.Add(new ColumnDefinition());
             var container = new Grid();
-            container.Children.Add(view.LastItemOrDefault);
+            container.Children.Add(button);
             PagesTab.Children.Add(container);
 
             Grid.SetColumn(container, col);

@@ -11,6 +11,11 @@ namespace Synotec.Win.Pages
         /// <summary>
         /// Typed view of the shared presenter; the cast throws on a mismatched type.
         /// </summary>
-        public HistoryPR Presenter { get { return (HistoryPR)this.PagePresenter; } }
+        public new HistoryPR Presenter { get { return (HistoryPR)base.Presenter; } }
+
+        public HistoryPage()
+        {
+            InitializeComponent();
+        }
     }
 }

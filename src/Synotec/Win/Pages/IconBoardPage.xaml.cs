@@ -1,5 +1,6 @@
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.UI;
+using Synotec.Win.UI.Controls;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,15 +24,17 @@ namespace Synotec.Win.Pages
             base.AttachPage();
             Presenter.OnTilesLayoutChanged += DisplayTiles;
             Presenter.OnTrayLayoutChanged += DisplayTray;
+            // The board was laid out before this page attached: lay it out again for the page.
+            Presenter.RefreshLayout();
         }
 
         /// <summary>
-        /// Builds one horizontal stack per tile row. Each call adds new rows without removing those
-        /// added earlier.
+        /// Builds one horizontal stack per tile row; each call replaces the rows shown before.
         /// </summary>
         void DisplayTiles(VDynamicLayout<VDynamicLayout<VBadgeButton>> tiles)
         {
-            foreach (var row in tiles.Items)
+            IconRows.Children.Clear();
+            foreach (var row in tiles.Children)
             {
                 var stackPnl = new StackPanel();
                 stackPnl.Orientation = Orientation.Horizontal;
@@ -39,17 +42,22 @@ namespace Synotec.Win.Pages
                 // Tile width is the column width minus the row height, so 400 wide and 100 high
                 // gives 300. Before layout both are 0.
                 double taskColumnWidth = IconRows.ColumnDefinitions[0].ActualWidth - IconRows.RowDefinitions[0].ActualHeight;
-                foreach (var column in row.Items)
+                foreach (var column in row.Children)
                 {
-                    column.Margin = GetThickness(10);
-                    column.TileSize = new Size(taskColumnWidth, IconRows.RowDefinitions[0].ActualHeight);
-                    stackPnl.Children.Add(column);
+                    var tile = NativeTile(column);
+                    tile.Margin = GetThickness(10);
+                    if (taskColumnWidth > 0)
+                    {
+                        tile.Width = taskColumnWidth;
+                        tile.Height = IconRows.RowDefinitions[0].ActualHeight;
+                    }
+                    stackPnl.Children.Add(tile);
                 }
 
-                // Tiles whose TextRowNumber differs from the row's highest are set to it. Max
-                // skips nulls, and an empty row gives null rather than an exception.
-                int? maxTextRow = row.Items.Max(r => r.TextRowNumber);
-                foreach (var column in row.Items.Where(r => r.TextRowNumber != maxTextRow)) column.TextRowNumber = maxTextRow ?? -1;
+                // Tiles whose text takes fewer lines than the row's longest are given its height,
+                // so the texts of a row line up. An empty row has nothing to line up.
+                double? maxTextRow = row.Children.Select(r => (double?)NativeTile(r).MinHeight).Max();
+                foreach (var column in row.Children.Where(r => NativeTile(r).MinHeight != maxTextRow)) NativeTile(column).MinHeight = maxTextRow ?? 0;
 
                 IconRows.Children.Add(stackPnl);
             }
@@ -60,9 +68,22 @@ namespace Synotec.Win.Pages
         /// </summary>
         void DisplayTray(VDynamicLayout<VBadgeButton> view)
         {
-            view.LastItemOrDefault.Margin = GetThickness(5);
-            view.LastItemOrDefault.TileSize = new Size(view.Dimension / 2, view.Dimension / 2);
-            TrayIcons.Children.Add(view.LastItemOrDefault);
+            var tile = NativeTile(view.Children.LastOrDefault());
+            if (view.Count == 1) TrayIcons.Children.Clear();
+            tile.Margin = GetThickness(5);
+            double dimension = TrayIcons.ActualHeight > 0 ? TrayIcons.ActualHeight : 96;
+            tile.Width = dimension / 2;
+            tile.Height = dimension / 2;
+            TrayIcons.Children.Add(tile);
+        }
+
+        /// <summary>
+        /// The tile's native button, made and attached on first use.
+        /// </summary>
+        static BadgeButton NativeTile(VBadgeButton button)
+        {
+            if (button.ToNative() == null) button.Attach(new BadgeButton());
+            return button.ToNative();
         }
 
         /// <summary>

@@ -14,11 +14,11 @@ namespace Synotec.Win.Pages {
         }
 
         /// <summary>
-        /// The as-cast yields null when the navigation parameter is of another type.
+        /// The as-cast yields null when the page's presenter is of another type.
         /// </summary>
-        public Mobile.Presenters.ImageDisplayPR Presenter {
+        public new Mobile.Presenters.ImageDisplayPR Presenter {
             get {
-                return this.PageNavigator.NavigationParameter as Mobile.Presenters.ImageDisplayPR;
+                return base.Presenter as Mobile.Presenters.ImageDisplayPR;
             }
         }
     }

@@ -15,11 +15,37 @@ namespace Synotec.Win.Pages
 {
 	public partial class MapDisplayPage : ShelledPageBase
 	{
-        public MapDisplayPR Presenter { get { return (MapDisplayPR)this.PagePresenter; } }
+        public new MapDisplayPR Presenter { get { return (MapDisplayPR)base.Presenter; } }
 
+        public MapDisplayPage()
+        {
+            InitializeComponent();
+        }
         
         protected override void AttachPage()
         {
+            Presenter.OnAnnotationsChanged += SetAnnotations;
+            Presenter.OnRouteChanged += ShowRoute;
+        }
+
+        public override void DetachPage()
+        {
+            Presenter.OnAnnotationsChanged -= SetAnnotations;
+            Presenter.OnRouteChanged -= ShowRoute;
+        }
+
+        /// <summary>
+        /// Once the map's template is applied, the positions shown so far are drawn.
+        /// </summary>
+        protected override void OnPageLoaded(object sender, RoutedEventArgs e)
+        {
+            if (Presenter.Page?.Map.Annotations != null)
+                SetAnnotations(Presenter.Page.Map.Annotations);
+        }
+
+        void ShowRoute(System.Collections.Generic.List<Synotec.Common.GeoPoint> wayPoints)
+        {
+            this.Map.ShowRoute(wayPoints ?? new System.Collections.Generic.List<Synotec.Common.GeoPoint>());
         }
 
         /// <summary>
@@ -28,10 +54,12 @@ namespace Synotec.Win.Pages
         /// </summary>
         public void SetAnnotations(VDynamicLayout<VMapAnnotation> annos)
         {
-            this.Map.Markers.Clear();
-            foreach(var marker in annos.ViewModel.Annotations.Select(anno => new GMapMarker(new PointLatLng(anno.Coordinates.Latitude, anno.Coordinates.Longitude)) { Tag = anno })) {
-                this.Map.Markers.Add(marker);
+            if (this.Map.Map == null) return;
+            this.Map.Map.Markers.Clear();
+            foreach(var marker in annos.Children.Where(anno => !(anno is VMapRoute)).Select(anno => new GMapMarker(new PointLatLng(anno.Latitude, anno.Longitude)) { Tag = anno })) {
+                this.Map.Map.Markers.Add(marker);
             }
+            if (annos.Count > 0) this.Map.Map.Position = new PointLatLng(annos[0].Latitude, annos[0].Longitude);
         }
         
     }

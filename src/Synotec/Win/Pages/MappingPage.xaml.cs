@@ -13,12 +13,32 @@ namespace Synotec.Win.Pages
 {
 	public partial class MappingPage : ScreenPageBase
 	{
-        public MappingPR Presenter { get { return (MappingPR)this.PagePresenter; } }
+        public new MappingPR Presenter { get { return (MappingPR)base.Presenter; } }
+
+        public MappingPage()
+        {
+            InitializeComponent();
+        }
 
         protected override void AttachPage()
         {
             // MoreInfo starts collapsed on every attach.
             this.MoreInfo.Visibility = Visibility.Collapsed;
+            Presenter.OnPinsChanged += SetAnnotations;
+        }
+
+        public override void DetachPage()
+        {
+            Presenter.OnPinsChanged -= SetAnnotations;
+        }
+
+        /// <summary>
+        /// Once the map's template is applied, the markers shown so far are drawn.
+        /// </summary>
+        protected override void OnPageLoaded(object sender, RoutedEventArgs e)
+        {
+            if (Presenter.Page?.Map.Annotations != null)
+                SetAnnotations(Presenter.Page.Map.Annotations);
         }
 
         /// <summary>
@@ -27,9 +47,10 @@ namespace Synotec.Win.Pages
         /// </summary>
         public void SetAnnotations(VDynamicLayout<VMapAnnotation> annos)
         {
-            this.Map.Markers.Clear();
-            foreach(var anno in annos.ViewModel.Annotations) {
-                this.Map.Markers.Add(new GMapMarker(new PointLatLng(anno.Coordinates.Latitude, anno.Coordinates.Longitude)) { 
+            if (this.Map.Map == null) return;
+            this.Map.Map.Markers.Clear();
+            foreach(var anno in annos.Children) {
+                this.Map.Map.Markers.Add(new GMapMarker(new PointLatLng(anno.Latitude, anno.Longitude)) { 
                     Tag = anno
                 });
             }

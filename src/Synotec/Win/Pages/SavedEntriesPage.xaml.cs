@@ -12,7 +12,12 @@ namespace Synotec.Win.Pages
         /// <summary>
         /// Typed view of the shared presenter; the cast throws on a mismatched type.
         /// </summary>
-        public SavedEntriesPR Presenter { get { return (SavedEntriesPR)this.PagePresenter; } }
+        public new SavedEntriesPR Presenter { get { return (SavedEntriesPR)base.Presenter; } }
+
+        public SavedEntriesPage()
+        {
+            InitializeComponent();
+        }
 
     }
 }

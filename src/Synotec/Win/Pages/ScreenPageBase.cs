@@ -1,11 +1,8 @@
-using Synotec.Mobile.Extensions;
 using Synotec.Mobile.Presenters;
-using Synotec.Win.Extensions;
 using Synotec.Win.UI.Converters;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
 using System.Windows.Controls;
-using static Synotec.Mobile.Extensions.StreamExtensions;
 
 namespace Synotec.Win.Pages
 {

@@ -17,5 +17,17 @@ namespace Synotec.Win.Pages
             InitializeComponent();
             Move_L(1);
         }
+
+        /// <summary>
+        /// The files the user picks are handed to the presenter, which queues them for upload.
+        /// </summary>
+        private void AddFileBtn_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
+            if (dialog.ShowDialog() == true)
+            {
+                Presenter.FilesPicked(dialog.FileNames);
+            }
+        }
     }
 }

@@ -49,6 +49,11 @@ namespace Synotec.Common.ServiceModel.Screens
 		public int StorageVersionNo { get; set; }
 		public object Tag { get; set; }
 
+		/// <summary>
+		/// The image the icon shows: its button's icon, else its own, else the old design's.
+		/// </summary>
+		public string Image { get { return IconBtn?.Icon ?? Icon ?? DeprecatedDisplayIcon; } }
+
 		[DataMember(Name = "type")]
 		public IconBoardControlType Type { get; set; }
 		[DataMember(Name = "autoIcons")]

@@ -15,6 +15,16 @@ namespace Synotec.Common.ServiceModel.Screens
         public ListingDesignControlType Type { get; set; }
 
         /// <summary>
+        /// The control types under the names the listing asks for them.
+        /// </summary>
+        public static class ControlTypes
+        {
+            public const ListingDesignControlType TitleBar = ListingDesignControlType.titleBar;
+            public const ListingDesignControlType FilterBar = ListingDesignControlType.filterBar;
+            public const ListingDesignControlType RowLine = ListingDesignControlType.rowLine;
+        }
+
+        /// <summary>
         /// Gets or sets the data source of the control
         /// </summary>
         [DataMember(Name = "dataSource")]

@@ -1,6 +1,4 @@
-using Synotec.Mobile.Models.Forms;
 using Synotec.Mobile.Utils;
-using Synotec.Mobile.Presenters.FormViews;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Presenters.FormWidgets

@@ -1,9 +1,8 @@
-using Synotec.Mobile.Main;
-using Synotec.Mobile.Presenters.FormPages;
 using Synotec.Mobile.UI;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -18,9 +17,39 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
             base.InitialiseView();
 
-            var sp = VStack.AddChildView(new VStackPanel(_v as IIdable));
-            sp.AddHandlers(ButtonTapped);
+            // One button per event; the result label shows the event last raised.
+            _v.Buttons = new VDynamicLayout<VButton>();
+            var evts = EventSet;
+            for (var i = 0; i < evts.Count; i++)
+            {
+                var btn = new VButton { Text = ButtonText(i), Index = i, Tapped = ButtonTapped };
+                btn.Visible = ButtonVisible(i);
+                btn.Enabled = !IsReadOnly;
+                _v.Buttons.Add(btn);
+            }
+            _v.Result = new VLabel { TextFn = ResultText };
+            _v.Result.Visible = ResultVisible(_v.Result);
+            VStack.Children.Add(_v.Buttons);
+            VStack.Children.Add(_v.Result);
         }
+
+        /// <summary>
+        /// The events the action offers: the question's choices, or one event named by the
+        /// question itself.
+        /// </summary>
+        public List<string> EventSet
+        {
+            get
+            {
+                var choices = (Element.FormElement as QuestionDef)?.Choices;
+                return choices != null && choices.Count > 0 ? choices.Select(c => c.GetDisplayText()).ToList() : new List<string> { Element.QuestionText };
+            }
+        }
+
+        /// <summary>
+        /// The events raised so far (all are offered while none is).
+        /// </summary>
+        public List<int> PopulatedEvents { get; } = new List<int>();
 
         #region IGetsExternalData
         /// <summary>
@@ -41,27 +70,32 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public string ButtonText(int position)
         {
-            var evts = _v.EventSet;
+            var evts = EventSet;
             return evts[position];
         }
 
         public bool ButtonVisible(int position)
         {
-            var evts = _v.EventSet;
+            var evts = EventSet;
             // Positions at or beyond the event count are hidden. When no events are populated,
             // every defined position shows.
             if (evts.Count <= position)
                 return false;
             else
-                return _v.PopulatedEvents.Count == 0 || _v.PopulatedEvents.Contains(position);
+                return PopulatedEvents.Count == 0 || PopulatedEvents.Contains(position);
         }
 
         public void ButtonTapped(VVisualElement v)
         {
-            // The tapped view's tag holds the event position as text, and int.Parse throws if it
-            // is not numeric.
-            var idx = int.Parse((v as IIdable).ViewTag);
-            VFormMain.RaiseFormElementChange(_v, FormElementStateChange.ValueChanged, idx.ToString());
+            // The tapped button's index is the event position; the event becomes the answer.
+            var idx = ((VControl)v).Index;
+            if (IsReadOnly)
+                return;
+            if (!PopulatedEvents.Contains(idx))
+                PopulatedEvents.Add(idx);
+            Answer = ButtonText(idx);
+            SaveAnswer();
+            _v.Result.Text = ResultText(_v.Result);
 
         }
 
@@ -73,15 +107,17 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void ClearAnswer()
         {
+            PopulatedEvents.Clear();
+            base.ClearAnswer();
         }
         public override IAnswerData GetAnswer()
         {
-            return null;
+            return Answer == null ? null : new StringData(Answer);
         }
 
         private string ResultText(VLabel a)
         {
-            return null;
+            return Answer ?? Element.AnswerValue?.GetDisplayText();
         }
 
         private bool ResultControlVisible(VControl a)

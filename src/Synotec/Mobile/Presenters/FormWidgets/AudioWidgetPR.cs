@@ -44,6 +44,16 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 Text = Localisations.UpdateText(_v, PlayStop_Text),
                 OnTapped = PlayTapped
             });
+            _v.CaptureBtn = recordBtn;
+            _v.PlayBtn = playbackBtn;
+            _v.ChooseBtn = VStack.FindChildView<VChooseButton>(e => true);
+            BackgroundRecorder.Instance().RecordingStateChanged += OnRecordingStateChanged;
+        }
+
+        public override void Release()
+        {
+            BackgroundRecorder.Instance().RecordingStateChanged -= OnRecordingStateChanged;
+            base.Release();
         }
         public string CaptureStop_Text { get => "#Form_AudioWidget_Capture"; }
         public string PlayStop_Text { get => "#Form_AudioWidget_Play"; }
@@ -254,7 +264,11 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             SetValue(a ? StateChange.VALID : StateChange.INVALID, _v.GetKeyName("validity"));
         }
         void OnRecordingStateChanged(bool a)
-        { }
+        {
+            // This widget's recording started (no valid value until it stops) or stopped.
+            if (_FileName != null && BackgroundRecorder.Instance().PendingFile == _FileName)
+                SetValidity(!a);
+        }
 
         void OnEditingChanged(bool a)
         {

@@ -4,6 +4,8 @@ using TorriTia.Core;
 using TorriTia.Core.Model;
 using Synotec.Mobile.Main;
 using System.Windows;
+using Synotec.Common;
+using Synotec.Mobile.Abstraction;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -19,6 +21,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
             var hs = VStack;
             var qref = _v.Reference;
+            _v.ScanMessage = Answer == null ? AppStrings.Current?.ScanBarcode : AppStrings.Current?.ReplaceBarcode;
 
             // ScanTapped finds this label by the name "btn_text_label".
             var label = hs.AddChildView(new VLabel(TextType.Title)
@@ -32,21 +35,23 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             var btn = hs.AddChildView(new VButtonA(qref)
             {
                 IconPath = "ico_tool_barcode_scan",
-                IconWidth = BarcodeVWidget.ICON_WIDTH,
-                IconHeight = BarcodeVWidget.ICON_HEIGHT,
+                IconWidth = BarcodeBaseVWidget.ICON_WIDTH,
+                IconHeight = BarcodeBaseVWidget.ICON_HEIGHT,
                 Text = _v.ScanMessage,
                 Name = "btn_scan",
                 Visible = true,
                 HAlign = Synotec.Common.CxHAlignment.Middle
             });
             btn.OnTapped = ScanTapped;
+            btn.Visible = !IsReadOnly;
+            _v.ScanBtn = btn;
 
         }
         public void ScanTapped(object parameter)
         {
             // Only devices with their own scanner get the prompt update. All devices still go on
             // to the focus step.
-            if (AppPresenter.ActiveDevice.HasOwnBarcodeScanner)
+            if (Parent.ActiveDevice.HasOwnBarcodeScanner)
             {
                 VLabel label = VStack.FindChildView<VLabel>(e => e.Name == "btn_text_label");
                 if (label != null)
@@ -55,7 +60,21 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             // Focus moves only if a child named "btn_next" exists in the stack.
             var p = VStack.FindChildView<VButtonA>(e => e.Name == "btn_next");
             if (p != null)
-                p.RequestFocus();
+                p.Focus();
+            // The barcode screen hands the scanned code to HandleBarCodeResult.
+            if (IsReadOnly || Parent.ActiveDevice.HasOwnBarcodeScanner)
+                return;
+            IsWaitingForData = true;
+            var config = BarcodeConfig.Default;
+            config.FieldName = GetTitle();
+            AppConfig.Navigation.Navigate(AppView.BarcodeCapture, new object[] { config, HandleBarCodeDelegate });
+        }
+
+        public override void HandleBarCodeResult(string scannedCode)
+        {
+            base.HandleBarCodeResult(scannedCode);
+            _v.ScanMessage = Answer == null ? AppStrings.Current?.ScanBarcode : AppStrings.Current?.ReplaceBarcode;
+            _v.ScanBtn.Text = _v.ScanMessage;
         }
 
         private string ScanMessageText(VLabel a)

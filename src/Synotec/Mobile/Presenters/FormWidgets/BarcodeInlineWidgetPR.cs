@@ -1,5 +1,4 @@
 using Synotec.Mobile.UI;
-using TorriTia.Core;
 using TorriTia.Core.Model;
 using System;
 
@@ -12,21 +11,24 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     {
         protected override void InitialiseView()
         {
-            // base.InitialiseView is not called, so the base capture label is never added; the
-            // scanner view is the only child.
-            var hs = VStack.AddChildView(new VBarcodeScanner(_v) { DataContext = _v });
-            hs.BarcodeControl.BarcodeScanned += rf_OnBarcodeResult;
+            // The scanner sits in the form itself, under the result label.
+            base.InitialiseView();
+            // The native barcode widget shows both looks: a scan button or this scanner.
+            _v.KeyPath = typeof(BarcodeBaseVWidget).Namespace + ".BarcodeCapture";
+            _v.Scanner = new VBarcodeScanner { ScanOccurred = HandleScannerResult };
+            _v.Scanner.Visible = CameraVisible(_v.Scanner);
+            VStack.Children.Add(_v.Scanner);
         }
 
         private bool CameraVisible(VVisualElement a)
         {
-            return _v.DeviceHasCamera;
+            return !IsReadOnly;
         }
 
         private void HandleScannerResult(VBarcodeScanner a)
         {
-            // Routes a scanner result through the scan-event handler, with the widget as sender.
-            rf_OnBarcodeResult(_v, new EventArgs());
+            // Routes a scanner result through the scan handler.
+            HandleBarCodeResult(a.ScanResult);
         }
     }
 }

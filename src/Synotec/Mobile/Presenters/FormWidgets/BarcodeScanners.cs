@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using ZXing;
-using ZXing.Mobile;
 using Synotec.Mobile.UI;
 using System.Collections.Generic;
 
@@ -11,9 +10,16 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 	/// </summary>
 	public class BarcodeBaseVWidget : BinaryVWidget
 	{
+		public const int ICON_WIDTH = 32;
+		public const int ICON_HEIGHT = 32;
 		private VLabel result;
 
 		public VLabel Result { get => result; set => result = value; }
+		/// <summary>The code scanned; DefaultValue is what clearing restores.</summary>
+		public string ScannedString { get; set; }
+		public string DefaultValue { get; set; }
+		/// <summary>The prompt to scan shows.</summary>
+		public bool ShowCaptureMessage { get; set; }
 
 		public BarcodeBaseVWidget() : base()
 		{
@@ -28,6 +34,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 		private VButton scanBtn;
 
 		public VButton ScanBtn { get => scanBtn; set => scanBtn = value; }
+		/// <summary>
+		/// The text of the scan button and, on a device with its own scanner, of the prompt.
+		/// </summary>
+		public string ScanMessage { get; set; }
 
 		public BarcodeCaptureVWidget() : base()
 		{
@@ -58,7 +68,15 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
 				public BarcodeConfig(List<BarcodeFormat> supportedFormats, int? minLength)
 				{
+					SupportedFormats = supportedFormats;
+					// A minimum length is passed on as the one length allowed.
+					AllowedLengths = minLength.HasValue ? new[] { minLength.Value } : null;
 				}
+
+		/// <summary>
+		/// The question the scan is for, shown as the scanner's title.
+		/// </summary>
+		public string FieldName { get; set; }
 				/// <summary>
 				/// Builds a new list on each call, so changes made by one caller never reach
 				/// another.

@@ -1,8 +1,10 @@
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Local;
 using Synotec.Mobile.Main;
 using Synotec.Mobile.UI;
 using TorriTia.Core;
 using TorriTia.Core.Model;
+using TorriTia.Core.Model.Data;
 using System;
 using System.ComponentModel;
 
@@ -13,7 +15,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     /// file.
     /// </summary>
     public class BarcodeWidgetBasePR<V> : BinaryWidgetPR<V>
-        where V : BarcodeBaseVWidget
+        where V : BarcodeBaseVWidget, new()
     {
         protected override void InitialiseView()
         {
@@ -24,6 +26,11 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             var dlibc = new VLabelBarcodeCapture(qref, this as IBinaryWidgetPR);
 
             VStack.AddChildView(dlibc);
+            // The result label shows the scanned text.
+            dlibc.TextFn = ScannedText;
+            _v.Result = dlibc;
+            Answer = Element.AnswerValue?.GetDisplayText();
+            _v.ScannedString = Answer;
         }
         private string ScannedText(VLabel a)
         {
@@ -53,20 +60,30 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public virtual void HandleBarCodeResult(string scannedCode)
         {
+            IsWaitingForData = false;
+            // A cancelled scan brings no code and changes nothing.
+            if (string.IsNullOrEmpty(scannedCode))
+                return;
+            Answer = scannedCode;
             _v.ScannedString = scannedCode;
             NotifyDataChange();
 
+            SaveAnswer();
+            _v.Result.Text = ScannedText(_v.Result);
+            UpdateBinaryUI();
         }
         public override void ClearAnswer()
         {
             // Clearing restores the default value rather than an empty string.
             _v.ScannedString = _v.DefaultValue;
             NotifyDataChange();
+            base.ClearAnswer();
+            _v.Result.Text = "";
         }
         public override IAnswerData GetAnswer()
         {
-            // Returns no answer data, replacing the file answer built by the base class.
-            return null;
+            // The scanned text, replacing the file answer built by the base class.
+            return string.IsNullOrEmpty(Answer) ? null : new StringData(Answer);
         }
         public override void SetBinaryData(string result)
         {
@@ -79,6 +96,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             {
                 // The capture message is hidden whenever a visibility change arrives.
                 _v.ShowCaptureMessage = false;
+            }
+            if (changeFlag == FormElementStateChange.PageValue)
+            {
+                // A value set by the form's logic shows.
+                Answer = Element.AnswerValue?.GetDisplayText();
+                _v.ScannedString = Answer;
+                _v.Result.Text = ScannedText(_v.Result);
             }
         }
 

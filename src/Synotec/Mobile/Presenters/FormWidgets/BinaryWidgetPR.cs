@@ -1,10 +1,14 @@
 using Synotec.Common;
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Main;
+using Synotec.Mobile.Models;
+using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.UI;
 using TorriTia.Core;
 using TorriTia.Core.Model;
-using TorriTia.Core.Model.Audits;
 using TorriTia.Core.Model.Data;
+using TorriTia.Core.Model.DataTypes;
+using System;
 using System.ComponentModel;
 using System.IO;
 
@@ -12,33 +16,39 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
     /// Base for fields whose answer is a file. BinaryData holds the file name relative to
-    /// FileBasePath, or NONE.
+    /// FileBasePath (the entry's folder), or null.
     /// </summary>
-    public abstract class BinaryWidgetPR<V> : FormWidgetPresenter<V>, IBinaryWidgetPR, IGetsExternalData
-        where V : BinaryVWidget
+    public abstract class BinaryWidgetPR<V> : FormWidgetPresenter<V>, IBinaryWidgetPR, IGetsExternalData, IFileSourcePR
+        where V : BinaryVWidget, new()
     {
         public override void Initialise()
         {
             base.Initialise();
-            // Read-only fields and an empty base path never subscribe.
-            if (!_v.ReadOnly && !string.IsNullOrEmpty(FileBasePath))
+            // A file picked for this question (EF_FILE_SELECTED) becomes its answer; its file is
+            // fetched through this widget.
+            MyVApplication.Instance().StateChanged += HandleAppState;
+            MyVApplication.RegisterDownloader(Reference, Download);
+            Released += () =>
             {
-                int fp;
-                // A numeric FileBasePath is read as a form value index. The UI refreshes when the
-                // value at that index with this widget's name (case-insensitive) changes.
-                if (IsNumeric(FileBasePath, out fp))
-                {
-                    _v.Page.Form.FormData.OnFormValueChange += (r, n) =>
-                    {
-                        if (r == fp && string.Compare(n, _v.Name, true) == 0)
-                        {
-                            UpdateBinaryUI();
-                        }
-                    };
-                }
-            }
+                MyVApplication.Instance().StateChanged -= HandleAppState;
+                MyVApplication.UnregisterDownloader(Reference);
+            };
+            UpdateBinaryUI();
         }
-        protected virtual bool CanClear { get => true; }
+
+        /// <summary>
+        /// The widget's frame and its clear button (hidden on read-only fields), before the
+        /// widget adds its own controls.
+        /// </summary>
+        protected override void InitialiseView()
+        {
+            base.InitialiseView();
+            _v.BinaryReference = new BinaryReference(Element);
+            _v.ClearBtn = new VButton { Text = AppStrings.Current?.ClearAnswer, Tapped = v => ClearAnswer() };
+            _v.ClearBtn.Visible = !_v.ReadOnly && CanClear && BinaryData != null;
+            _v.Children.Add(_v.ClearBtn);
+        }
+        protected override bool CanClear { get => true; }
         public bool IsWaitingForData { get; set; }
         /// <summary> If true (default), remove the source file once the copy is made. This saves space because the data is copied into application. </summary>
         public bool DeleteSourceFile { get; protected set; } = true;
@@ -47,24 +57,141 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public int MaxFileSizeMB { get; protected set; } = 0;
         /// <summary>
+        /// The entry's folder, where the form's files are kept.
+        /// </summary>
+        public string FileBasePath { get => Parent.ActiveEntry.DataDirectory + Path.DirectorySeparatorChar; }
+        /// <summary>
+        /// The stored file name: the engine's answer, or the one just captured.
+        /// </summary>
+        public string BinaryData { get => Answer?.BinaryValue ?? Element.AnswerValue?.GetDisplayText(); }
+        public string BinaryPath { get => BinaryData == VFormData.NONE ? VFormData.NONE : FileBasePath + BinaryData; }
+        public bool ForceCapture { get => true; }
+        public virtual bool CopyToGallery { get => true; }
+        public string TargetUrl { get => BinaryData == VFormData.NONE ? null : BinaryData; }
+        /// <summary>
+        /// A numeric base path names a form value the file is fetched from.
+        /// </summary>
+        public bool CaptureFromUrl { get => IsNumeric(FileBasePath); }
+        /// <summary>
         /// Null when no binary data is set; otherwise the pending path joined with the stored name.
         /// </summary>
         public string BackgroundBinaryPath { get => TargetUrl == null ?  null : PendingBinaryPath + TargetUrl; }
-        public string BinaryPath { get => _v.BinaryData == VFormData.NONE ? VFormData.NONE : FileBasePath + _v.BinaryData; }
-        public bool ForceCapture { get => true; }
-        public virtual bool CopyToGallery { get => true; }
-        public string TargetUrl { get => _v.BinaryData == VFormData.NONE ? null : _v.BinaryData; }
-        public bool CaptureFromUrl { get => IsNumeric(FileBasePath); }
+        /// <summary>
+        /// Where a file is written while it is recorded or fetched.
+        /// </summary>
+        public string PendingBinaryPath { get => CxPaths.PATH_TEMP_SOURCE_DATA; }
+        /// <summary>
+        /// What the question accepts.
+        /// </summary>
+        protected BinaryReference _bfqw { get => _v?.BinaryReference ?? new BinaryReference(Element); }
+        /// <summary>
+        /// The file a recording is written to, before it becomes the answer.
+        /// </summary>
+        protected string _FileName;
+
+        protected virtual void SetFile(string filePath)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            _FileName = filePath;
+            BackgroundRecorder.Instance().PendingFile = filePath;
+        }
+
+        /// <summary>
+        /// The file name of a path or address.
+        /// </summary>
+        protected string fileName(string path)
+        {
+            return path == null ? null : Path.GetFileName(path);
+        }
+
+        private SelectionListReturnDelegate _pendingSource;
+
+        /// <summary>
+        /// Gets a file from the camera or a folder (on the capture or select screen for the
+        /// question's media type); the file is handed to callback, or, without one, becomes the
+        /// answer.
+        /// </summary>
+        public void HandleDataSourceResult(bool camera, SelectionListReturnDelegate callback)
+        {
+            if (IsReadOnly)
+                return;
+            _pendingSource = callback;
+            // A picked file stays where it is; a camera's capture is moved.
+            DeleteSourceFile = camera;
+            var media = _bfqw.BinaryFileTypes.Length > 0 ? _bfqw.BinaryFileTypes[0] : "";
+            Capture(camera ? AppView.ExtImageCapture
+                : media.StartsWith("image") ? AppView.ExtImageSelect
+                : media.StartsWith("audio") ? AppView.ExtAudioSelect
+                : media.StartsWith("video") ? AppView.ExtVideoSelect
+                : AppView.ExtFileSelect);
+        }
+
+        /// <summary>
+        /// A widget's own camera button ("btn_camera") captures through the camera.
+        /// </summary>
+        protected void HandleTapped(object parameter)
+        {
+            if ((parameter as VVisualElement)?.Name == "btn_camera")
+                HandleDataSourceResult(true, null);
+        }
+
+        private void HandleAppState(string key, object value)
+        {
+            var data = value as AbstractSourceData;
+            if (key == CxStrings.EF_FILE_SELECTED && data != null && Equals(data.Reference?.ToString(), Reference?.ToString()))
+                SetBinaryData(data.FilePath);
+        }
+
+        /// <summary>
+        /// Queues the download of the question's file (or of the file at url) from the service
+        /// to the entry's folder.
+        /// </summary>
+        protected virtual bool Download(string url)
+        {
+            var fn = Path.GetFileName(url ?? BinaryData);
+            if (string.IsNullOrEmpty(fn) || Parent?.ActiveEntry == null)
+                return false;
+            if (!File.Exists(FileBasePath + fn))
+            {
+                Transfer.EnqueueIfNew(Transfer.CreateFileDownload(Parent.ActiveEntry.DataDirectory, fn, Parent.ActiveEntry.Id, TransferType.FormEntryFileDown, Transfer.PRIORITY_REALTIME, TransferStatus.Pending));
+                Synotec.Mobile.Workers.TransferWorker.StartSilent();
+            }
+            return true;
+        }
+
+        public string GetTitle()
+        {
+            return Element.QuestionText;
+        }
 
         public override void ClearAnswer()
         {
             // Resets the stored value but leaves the file on disk; DeleteBinary removes it.
-            _v.ClearValue(VEditableData.MaxLengthProperty);
-            _v.EditableValue = 0;
+            base.ClearAnswer();
             UpdateBinaryUI();
         }
 
-        protected virtual void UpdateBinaryUI() { }
+        /// <summary>
+        /// A recorded (pending) file that has been written becomes the answer when the value
+        /// changes.
+        /// </summary>
+        public override void RefreshWidget(TorriTia.Core.Model.FormElementStateChange changeFlag)
+        {
+            base.RefreshWidget(changeFlag);
+            if (changeFlag == TorriTia.Core.Model.FormElementStateChange.ValueChanged && _FileName != null && File.Exists(_FileName))
+            {
+                var file = _FileName;
+                _FileName = null;
+                DeleteSourceFile = true;
+                SetBinaryData(file);
+            }
+        }
+
+        protected virtual void UpdateBinaryUI()
+        {
+            if (_v?.ClearBtn != null)
+                _v.ClearBtn.Visible = !_v.ReadOnly && CanClear && BinaryData != null;
+        }
         protected void DeleteBinary()
         {
             if (File.Exists(BinaryPath))
@@ -74,41 +201,85 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
         public override IAnswerData GetAnswer()
         {
+            if (BinaryData == null)
+                return null;
             return new FileData(Reference)
             {
-                Value = _v.BinaryData
+                Value = BinaryData
             };
         }
 
-        protected virtual void SetFile(string filePath)
+        /// <summary>
+        /// The capture screen for this widget is opened; it hands the captured file back through
+        /// SetBinaryData.
+        /// </summary>
+        protected void Capture(AppView captureView)
         {
-            _FileName = filePath;
+            if (IsReadOnly)
+                return;
+            IsWaitingForData = true;
+            AppConfig.Navigation.Navigate(captureView, new object[] { this });
         }
 
-        /// <summary> Updates the File info block according to the data set in file name and size, and loads a preview </summary>
-        /// <param name="result"></param>
+        /// <summary> Copies the captured file into the entry's folder, makes it the answer and
+        /// updates the widget </summary>
+        /// <param name="result">the captured file's path</param>
         public virtual void SetBinaryData(string result)
         {
-            var r = IsFileTooLarge(result);
-            if (r.Success)
+            IsWaitingForData = false;
+            // A file asked for through HandleDataSourceResult goes to its callback first.
+            var source = _pendingSource;
+            _pendingSource = null;
+            if (source != null && !string.IsNullOrEmpty(result))
             {
-                // The waiting flag and stored data change at once, while the form value is set 200
-                // ms later.
-                IsWaitingForData = false;
+                source(new VPopupList.PopupFileParams { fileimportdata = new AbstractSourceData { FilePath = result } });
+                return;
+            }
+            var name = StoreBinary(result);
+            if (name != null)
+            {
+                Answer = new AnswerData { BinaryValue = name };
 
-                _v.BinaryData = result;
-
-                VForm.InvokeAfterDelay(200, () =>
+                Parent.ScreenRun(() =>
                 {
-                    SetValue(result, VAlignment.None, _v.Name);
+                    SaveAnswer();
                     UpdateBinaryUI();
                 });
             }
-            else
+        }
+
+        /// <summary>
+        /// Copies (or moves) the captured file into the entry's folder; returns its stored name,
+        /// or null when there is no file or it is too large (the user is told).
+        /// </summary>
+        protected string StoreBinary(string result)
+        {
+            if (string.IsNullOrEmpty(result) || !File.Exists(result))
+                return null;
+            var r = IsFileTooLarge(result);
+            if (r.Success)
             {
-                // A file that is too large leaves BinaryData and the waiting flag unchanged.
-                VErrorMessage.Error(_v, r.Message);
+                lock (_binaryLock)
+                {
+                    Directory.CreateDirectory(FileBasePath);
+                    var name = Element.DataName + "-" + DateTime.Now.ToString("yyyyMMddHHmmss") + Path.GetExtension(result);
+                    if (DeleteSourceFile)
+                        File.Move(result, FileBasePath + name, true);
+                    else
+                        File.Copy(result, FileBasePath + name, true);
+                    return name;
+                }
             }
+            // A file that is too large is not kept, and the user is told.
+            VErrorMessage.Error(_v, r.Message);
+            return null;
+        }
+
+        public byte[] _OriginalData { get => BinaryPath != null && File.Exists(BinaryPath) ? File.ReadAllBytes(BinaryPath) : null; }
+
+        public void UpdateImg(string path, string ext)
+        {
+            SetBinaryData(path);
         }
 
         protected MethodResult IsFileTooLarge(string result)
@@ -141,6 +312,17 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         #region private
         private void HandleElementLoaded(VVisualElement a)
         {
+        }
+
+        private static bool IsNumeric(string value)
+        {
+            int number;
+            return IsNumeric(value, out number);
+        }
+
+        private static bool IsNumeric(string value, out int number)
+        {
+            return int.TryParse(value?.TrimEnd(Path.DirectorySeparatorChar), out number);
         }
         #endregion
     }

@@ -1,4 +1,3 @@
-using Synotec.Mobile.Models.Forms;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Presenters.FormWidgets

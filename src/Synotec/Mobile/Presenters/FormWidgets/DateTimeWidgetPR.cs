@@ -4,8 +4,6 @@ using TorriTia.Core.Model.Data;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.UI;
 using Synotec.Mobile;
-using Synotec.Mobile.Logging;
-using Synotec.Mobile.Properties;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -24,9 +22,41 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         protected override void InitialiseView()
         {
             base.InitialiseView();
-            // Both pickers are disabled whenever the question has scan elements.
-            View.DateControl.IsEnabled = NumOfScanElements() == 0;
-            View.TimeControl.IsEnabled = NumOfScanElements() == 0;
+            View.Date = new VDatePicker { DateChanged = HandleDateChanged };
+            View.Time = new VTimePicker { TimeChanged = HandleTimeChanged, MinuteInterval = MinuteInterval };
+            View.DisplayText = new VLabel();
+            AddPickers();
+            // The pickers show the stored answer.
+            DateTime stored;
+            if (Element.AnswerValue != null && DateTime.TryParse(Element.AnswerValue.GetDisplayText(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out stored))
+            {
+                View.Date.Selected = stored.Date;
+                View.Time.Selected = stored;
+                View.DisplayText.Text = Element.AnswerValue.GetDisplayText();
+            }
+            // Both pickers are disabled while the question is read-only.
+            View.Date.Enabled = !IsReadOnly;
+            View.Time.Enabled = !IsReadOnly;
+        }
+
+        /// <summary>
+        /// Date and time; the date-only and time-only widgets show one of them.
+        /// </summary>
+        protected virtual void AddPickers()
+        {
+            View.Children.Add(View.Date);
+            View.Children.Add(View.Time);
+            View.Children.Add(View.DisplayText);
+        }
+
+        /// <summary>
+        /// The answer goes to the engine, and the label shows it.
+        /// </summary>
+        protected void ValueChanged()
+        {
+            SetAnswer();
+            View.DisplayText.Text = Answer;
+            SaveAnswer();
         }
 
         /// <summary>
@@ -38,9 +68,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             // Combines the picked date with the picked time of day, then clamps the result to
             // MinimumDate.
-            var val = GetNextAcceptableDateTime(View.DateControl.SelectedDate.Date.Add(View.TimeControl.SelectedTime.TimeOfDay));
+            var val = GetNextAcceptableDateTime(View.Date.Selected.Date.Add(View.Time.Selected.TimeOfDay));
 
-            if (val != View.DateControl.SelectedDate)
+            if (val != View.Date.Selected)
             {
                 SetSelectedDateTime(val);
             }
@@ -53,9 +83,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public void HandleTimeChanged(VTimePicker v)
         {
             // Unlike a date change, a write-back from a time change also rounds the minutes up.
-            var val = GetNextAcceptableDateTime(View.DateControl.SelectedDate.Date.Add(View.TimeControl.SelectedTime.TimeOfDay));
+            var val = GetNextAcceptableDateTime(View.Date.Selected.Date.Add(View.Time.Selected.TimeOfDay));
 
-            if (val != View.TimeControl.SelectedTime)
+            if (val != View.Time.Selected)
             {
                 SetSelectedDateTime(val, true);
             }
@@ -80,7 +110,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected void SetSelectedDateTime(DateTime value, bool handleInvalidMinutes = false)
         {
-            View.DateControl.SelectedDate = value.Date;
+            View.Date.Selected = value.Date;
             if (handleInvalidMinutes)
             {
                 // Rounds up to the next step. With a step of 15, minute 7 becomes 15 and minute 53
@@ -91,14 +121,14 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     value = value.AddMinutes(MinuteInterval - remainder);
                 }
             }
-            View.TimeControl.SelectedTime = value;
+            View.Time.Selected = value;
             ValueChanged();
         }
 
         protected virtual void SetAnswer()
         {
-            // Fourteen digits, with the hour on a 24-hour clock.
-            Answer = GetSelected().ToString("yyyyMMddHHmmss");
+            // ISO 8601, as answers are stored, with the hour on a 24-hour clock.
+            Answer = GetSelected().ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override void ClearAnswer()
@@ -107,19 +137,22 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             //without this, the value would show as selected, but not be populated in the model 
             //until provider changed to some other value, resulting in neither the MinimumDate or
             //the Empty date value imposed by the question being active
-            View.DateControl.SelectedDate = MinimumDate.Date;
+            View.Date.Selected = MinimumDate.Date;
+            base.ClearAnswer();
         }
 
         //Drop the milliseconds to make it easier to compare
         public DateTime GetSelected()
         {
             // The rebuilt value has Kind Unspecified, whatever kind the picker held.
-            DateTime lmp = View.DateControl.SelectedDate.Date.Add(View.TimeControl.SelectedTime.TimeOfDay);
+            DateTime lmp = View.Date.Selected.Date.Add(View.Time.Selected.TimeOfDay);
             return new DateTime(lmp.Year, lmp.Month, lmp.Day, lmp.Hour, lmp.Minute, lmp.Second);
         }
 
         public override IAnswerData GetAnswer()
         {
+            if (Answer == null)
+                return null;
             return new DateTimeAnswerData
             {
                 ColumnIndex = getColumnIndex(),
@@ -134,20 +167,15 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             if ((changeFlag == FormElementStateChange.All || changeFlag == FormElementStateChange.Visibility)
                 && View == null)
             {
-                // The view is created on the first All or Visibility refresh. It must be created,
-                // then initialised, before InitialiseView touches its controls.
-                View = ViewFactory.CreateFormWidget(Interaction);
-                View.Initialise();
+                // The view is created on the first All or Visibility refresh.
                 InitialiseView();
             }
 
             if (changeFlag == FormElementStateChange.PageValue || changeFlag == FormElementStateChange.Validation)
             {
-                SetUIAfterValueChange(View);
-                // Unlike InitialiseView, this also disables the pickers when the question is
-                // read-only.
-                View.DateControl.IsEnabled = NumOfScanElements() == 0 && !IsReadOnly;
-                View.TimeControl.IsEnabled = NumOfScanElements() == 0 && !IsReadOnly;
+                View.DisplayText.Text = Element.AnswerValue?.GetDisplayText();
+                View.Date.Enabled = !IsReadOnly;
+                View.Time.Enabled = !IsReadOnly;
             }
         }
     }

@@ -51,6 +51,11 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
             // The file-button row and the camera button share one tap handler.
             hs.OnTapped += HandleTapped;
+            hs.AddHandlers(ChooseTapped).AddHandlers(ViewTapped);
+            _v.ChooseBtn = hs.ChooseBtn;
+            _v.ViewBtn = hs.ViewBtn;
+            _v.ChooseBtn.Visible = !IsReadOnly;
+            RefreshWidget(FormElementStateChange.All);
         }
         /// <summary> Updates the File info block according to the data set in file name and size, and loads a preview </summary>
         /// <param name="result"></param>
@@ -62,6 +67,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
             base.RefreshWidget(changeFlag);
+            _v.ViewBtn.Visible = BinaryData != null;
+            UpdateBinaryUI();
             if (StateChange.IsVisible(changeFlag))
             {
                 _v.ShowFileMessage = true;
@@ -77,6 +84,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     // A missing or zero-length file counts as broken and overrides the validation
                     // icon.
                     var isValid = fileinfo.Exists && fileinfo.Length > 0;
+                    // A downloaded entry's file is fetched.
+                    if (!isValid)
+                        FetchAnswerFromTargetUrl();
                     VisitVControls(_v, e =>
                     {
                         if (e is VUploadButton || e is VViewButton)
@@ -132,7 +142,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             // Without a target URL, the background path joined with the base path is used and only
             // its file name is kept.
-            var url = targetUrl ?? (BackgroundBinaryPath + FileBasePath);
+            var url = targetUrl ?? (BackgroundBinaryPath ?? FileBasePath);
             var fn = fileName(url);
             var dlpath = FileBasePath + fn;
             var dlref = _v.Reference;

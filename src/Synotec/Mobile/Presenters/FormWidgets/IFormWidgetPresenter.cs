@@ -1,3 +1,4 @@
+using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using TorriTia.Form.Api;
 using TorriTia.Formmanager.View;
@@ -17,5 +18,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         FormEntryPrompt Model { get; }
 
         IAnswerData GetAnswer();
+
+        void RefreshWidget(FormElementStateChange changeFlag);
     }
 }

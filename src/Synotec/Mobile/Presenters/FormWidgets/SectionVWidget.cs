@@ -1,6 +1,4 @@
 using Synotec.Mobile.UI;
-using Synotec.Data.Models;
-using Synotec.Mobile.Business;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {

@@ -1,13 +1,10 @@
 using System;
-using Synotec.Mobile.Framework.RestSharp;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Utility;
-using GalaSoft.MvvmLight.Messaging;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
-using TorriTia.Core.Service.Model;
 using Xamarin.Forms;
-using EventManager = Synotec.Mobile.Utility.EventManager;
+using System.IO;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -19,7 +16,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     {
         protected override void InitialiseView()
         {
+            base.InitialiseView();
+            View.SignatureCanvas = new VDrawCanvas { Enabled = !IsReadOnly, DrawBgPath = File.Exists(BinaryPath) ? BinaryPath : null };
+            View.Children.Add(View.SignatureCanvas);
+            SignatureDrawingPR = new SignatureDrawingPR(View.SignatureCanvas);
             SignatureDrawingPR.UpdatedCmd = UpdatedCmd;
+            if (BinaryData != null)
+                SignatureDrawingPR.Answer = new AnswerData { BinaryValue = BinaryData };
 
             // Whether we can fetch the image or we must use the runstate
 
@@ -29,6 +32,24 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             {
                 this.InitialiseRunState("Signature", this.View.BindingName, true);
             }
+        }
+
+        /// <summary>
+        /// The canvas the signature is drawn on.
+        /// </summary>
+        public SignatureDrawingPR SignatureDrawingPR { get; private set; }
+
+        /// <summary>
+        /// Called after each stroke on the canvas.
+        /// </summary>
+        Action<VVisualElement> UpdatedCmd { get => HandleDrawingUpdated; }
+
+        /// <summary>
+        /// Where the drawn signature is saved before it becomes the answer.
+        /// </summary>
+        public string SignatureSavePath
+        {
+            get { return Path.Combine(Path.GetTempPath(), Element.DataName + "-signature.png"); }
         }
 
         protected override bool DisplayHorizontal
@@ -94,6 +115,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected override void UpdateBinaryUI()
         {
+            base.UpdateBinaryUI();
             NotifyPropertyChanged("IsDynamicImage");
             NotifyPropertyChanged("SignatureImageVisible");
             NotifyPropertyChanged("SignatureFileName");
@@ -118,7 +140,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public override void SetBinaryData(string result)
         {
-            Logger.Info("Response Result:" + result);
+            Logger?.Info("Response Result:" + result);
+            result = StoreBinary(result);
+            if (result == null)
+                return;
             this.Answer = new AnswerData { BinaryValue = result };
             this.ClearValidationState();
             this.Validate(false);

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Timers;
 using Synotec.Common;
-using Synotec.Mobile.Framework.RestSharp;
-using Synotec.Mobile.Services;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Utility;
 using TorriTia.Core.Model;
@@ -11,14 +9,9 @@ using TorriTia.Core.Model.Data;
 using ServiceStack.Text;
 using Xamarin.Forms;
 using ImageTools;
-using ImageTools.Devices;
 using ImageTools.IO.Gif;
-using ImageTools.IO.Png;
-using CommonServiceLocator;
-using GalaSoft.MvvmLight.Messaging;
-using Form = Synotec.Common.ServiceModel.Screens.Screen;
+using Form = Synotec.Mobile.Models.Screen;
 using ServiceStack;
-using TorriTia.Core.Service.Model;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -30,6 +23,18 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     {
         protected override void InitialiseView()
         {
+            base.InitialiseView();
+            View.CaptureBtn = new VButton { Text = AppStrings.Current?.CaptureDrawing, Tapped = CaptureTapped, Visible = !IsReadOnly };
+            View.InfoText = new VLabel { Text = AppStrings.Current?.SketchHint };
+            View.Image = new VImage { Tapped = ImageTapped, PathFn = ImagePath, VisibleFn = v => ImageVisible };
+            View.Children.Add(View.CaptureBtn);
+            View.Children.Add(View.InfoText);
+            View.Children.Add(View.Image);
+            // A sketch draws over the picture taken.
+            View.CropImage = true;
+            var dynamicImage = Element.FormElement?.GetProperty("dynamic-image");
+            if (!string.IsNullOrEmpty(dynamicImage))
+                View.DynamicMapSourceRequest = new DynamicSourceRequest(dynamicImage);
             CaptureImageVisible = this.FormStateManager.FormManager.IsVisible(View.CaptureMap);
             View.ImageVisible = this.FormStateManager.FormManager.IsVisible(View.ImageMap);
 
@@ -65,6 +70,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 // Clear image
                 View.ImageVisible = false;
             }
+            base.ClearAnswer();
         }
 
         DateTime? lastRefresh = null;
@@ -150,6 +156,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
             // The answer is replaced and re-validated first. Run state is persisted last, so the
             // snapshot holds the new answer.
+            result = StoreBinary(result);
+            if (result == null)
+                return;
             this.Answer = new AnswerData { BinaryValue = result };
             this.ClearValidationState();
             this.Validate(false);
@@ -161,6 +170,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         protected override void UpdateBinaryUI()
         {
             this.Logger.Info("UpdateBinaryUI");
+            base.UpdateBinaryUI();
 
             NotifyPropertyChanged("IsDynamicImage");
             NotifyPropertyChanged("ImageUri");
@@ -285,6 +295,43 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public override IAnswerData GetAnswer()
         {
             return this.Answer;
+        }
+
+        /// <summary>
+        /// The capture control is shown.
+        /// </summary>
+        public bool CaptureImageVisible { get; set; }
+        public string FilePath { get => BinaryPath; }
+        public bool HasBinary { get => BinaryData != null; }
+        public string ImageFilePath { get => HasBinary ? BinaryPath : View?.DynamicImageContent; }
+        public string FallbackImagePath { get => View?.DynamicImageContent; }
+        public VVisualElement CaptureMap { get => View?.CaptureMap; }
+        public DynamicSourceRequest DynamicMapSourceRequest { get => View?.DynamicMapSourceRequest; }
+
+        /// <summary>
+        /// The form's picture for the question: its source's path or address ("" when none).
+        /// </summary>
+        object UpdateDynamicMapSourceAsObject(DynamicSourceRequest request)
+        {
+            return request?.Source ?? "";
+        }
+
+        void HandleImageCaptured(object sender, string path)
+        {
+            // A picture to be cropped becomes the answer once cropped.
+            if (View != null && !View.CropImage && path != null)
+                SetBinaryData(path);
+        }
+
+        void HandleImageCropped(object sender, string path)
+        {
+            if (path != null)
+                SetBinaryData(path);
+        }
+
+        void HandleCropping(object sender, bool cropping)
+        {
+            IsWaitingForData = cropping;
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)

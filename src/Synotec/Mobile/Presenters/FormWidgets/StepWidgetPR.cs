@@ -5,11 +5,9 @@ using System.Linq;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 
+using TorriTia.Core.Model.Data.Helper;
 using Synotec.Common;
 using Synotec.Mobile.UI;
-using Synotec.Mobile.Services;
-using Synotec.Mobile.Services.Data;
-using Synotec.Mobile.Resources;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -19,84 +17,95 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     /// </summary>
     public class StepWidgetPR : FormWidgetPresenter<StepVWidget>
     {      
-        public bool IsCurrentStep
+        /// <summary>
+        /// The question's choices, one step each.
+        /// </summary>
+        public List<SelectChoice> Steps
         {
             get
             {
-                return View.IsCurrentStep;
+                return (Element.FormElement as QuestionDef)?.Choices ?? new List<SelectChoice>();
             }
         }
 
         public string SelectedBtnText { get; private set; }
-        public int SelectedIndex { get; private set; }  
-        
+        public int SelectedIndex { get; private set; } = -1;
+
         protected override void InitialiseView()
         {
-            // All step views are hidden first, so only the step chosen through CurrentStep is left
-            // showing.
-            HideAllSteps();
-            CurrentStep = View.StepIndex;
-        }    
-
-        private void HideAllSteps()
-        {
-            foreach (var v in View.StepViews)
-            {
-                v.IsVisible = false;
-            }
+            base.InitialiseView();
+            View.OptionBtns = new VDynamicLayout<VButton>();
+            View.Children.Add(View.OptionBtns);
+            var value = Element.AnswerValue?.GetDisplayText();
+            SelectedIndex = Steps.FindIndex(c => c.value == value);
+            ShowSteps();
         }
 
         /// <summary>
-        /// The element passed in is ignored; every element shows only while this widget is the
-        /// current step.
+        /// One button per step; the selected one is bold.
         /// </summary>
-        protected override bool IsVisible(VVisualElement v) { 
-            return View.IsCurrentStep;
+        private void ShowSteps()
+        {
+            View.OptionBtns.Clear();
+            for (var i = 0; i < Steps.Count; i++)
+            {
+                var btn = new VButton { Text = Steps[i].GetDisplayText(), Index = i, Tapped = BtnTapped };
+                btn.FontStyle = i == SelectedIndex ? VFontStyle.Bold : VFontStyle.Normal;
+                btn.Enabled = !IsReadOnly;
+                View.OptionBtns.Add(btn);
+            }
+            View.OptionBtns.OnChildrenChanged();
         }
-        
+
+        private void HideAllSteps()
+        {
+            SelectedIndex = -1;
+            SelectedBtnText = null;
+            ShowSteps();
+        }
+
         public virtual void BtnTapped(VVisualElement ele)
         {
-            var v = View.StepViews.FirstOrDefault(x => x.Equals(ele));
+            if (IsReadOnly)
+                return;
+            SelectedIndex = ((VControl)ele).Index;
+            SelectedBtnText = Steps[SelectedIndex].GetDisplayText();
 
-            // Skip logic runs before CurrentStep moves, so the answer is stored and logic is
-            // updated before the next step is shown.
-            FollowSkipLogic(v);
-            
-            CurrentStep = v.StepIndex;
+            FollowSkipLogic();
+
+            ShowSteps();
         }
 
-        private void FollowSkipLogic(StepView ele)
+        /// <summary>
+        /// The step chosen is the answer; the engine's relevance rules decide what follows.
+        /// </summary>
+        private void FollowSkipLogic()
         {
-            // A null answer means nothing is stored and logic is not re-run.
-            var answer = View.GetAnswerFromSelected(ele);
-
-            if (answer != null)
-            {
-                SetValue(answer);
-                // Only this widget's own element index is passed to the logic update.
-                UpdateLogic(new HashSet<Int32> { View.Element.Index });
-            }
+            SaveAnswer();
         }
 
         public override void ClearAnswer()
         {
-            // Only hides the step views; stored answers are not reset here.
+            // Hides the step choice and clears the stored answer.
             HideAllSteps();
+            base.ClearAnswer();
         }
 
         public override IAnswerData GetAnswer()
         {
-            var ans = new FormAnswer();
-            foreach (var v in View.StepViews) {
-                // Each step view gives one entry, keyed by its element.
-                ans.Answers.Add(v.Element, v.GetAnswer());
-            }
-
-            return ans as IAnswerData;            
+            if (SelectedIndex < 0)
+                return null;
+            return new SelectOneData(new Selection(Steps[SelectedIndex]));
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
+            if (changeFlag == FormElementStateChange.PageValue)
+            {
+                var value = Element.AnswerValue?.GetDisplayText();
+                SelectedIndex = Steps.FindIndex(c => c.value == value);
+                ShowSteps();
+            }
         }
     }
 }

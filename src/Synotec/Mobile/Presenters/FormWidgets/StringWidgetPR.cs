@@ -6,14 +6,12 @@ using Synotec.Mobile.UI;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using Synotec.Common;
-using Synotec.Mobile.Services.Data;
-using Synotec.Mobile.Services;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// Presenter for a text question. It turns typed text into an integer, decimal, currency or
-    /// boolean answer by data type, and greys its label when disabled.
+    /// Presenter for a text question. It turns typed text into an integer, decimal or text answer
+    /// by data type, and greys its label when read-only.
     /// </summary>
     public class StringWidgetPR : FormWidgetPresenter<StringVWidget>
     {
@@ -21,57 +19,44 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         private VTextBox displayText;
         private VLabel errorMessages;
         private bool hasAnswer = false;
-        private bool useBlueText = false;
+        private bool editing = false;
+        private VLabel QuestionLabel;
         
         protected override void InitialiseView()
         {
-            displayLabel = View.FindName<VLabel>("txtLabel");
-
-            useBlueText = DisplayQuestionnaire.UseBlueText;
-            if (View.WidgetView.FindName<VLabel>("lblBarcode") != null)
-            {
-                var barcode = View.WidgetView.FindName<VLabel>("lblBarcode");
-                // The barcode label only gets the questionnaire barcode when the element has a
-                // barcode scan question; otherwise it is blanked.
-                barcode.Text = Element.BarcodeScanQuestion.IsPresent() ? DisplayQuestionnaire.Barcode : "";
-                barcode.Decorators.Add(theme.GetDetailLabelStyle());
-            }
+            // Integer and decimal questions get their own V-widget, so the native widget that
+            // shows them filters the keys typed.
+            if (_v == null)
+                View = Element.DataType == Constants.DATATYPE_INTEGER || Element.DataType == Constants.DATATYPE_LONG ? new IntegerVWidget()
+                    : Element.DataType == Constants.DATATYPE_DECIMAL || Element.DataType == Constants.DATATYPE_DOUBLE ? new DecimalVWidget()
+                    : new StringVWidget();
+            base.InitialiseView();
+            displayLabel = View.TitleText;
 
             if (displayLabel != null)
             {
-                displayLabel.Text = Element.DisplayName;
-                displayLabel.TextDecorators.Add(theme.GetPromptTextStyle());
+                displayLabel.Text = Element.QuestionText;
             }
-            errorMessages = View.FindName<VLabel>("lblCorrectError");
-            errorMessages.IsVisible = false;
-            errorMessages.Decorators.Add(theme.GetDetailLabelStyle());
-            displayText = View.FindName<VTextBox>("tbDisplayText");
+            errorMessages = View.HelpText;
+            errorMessages.Visible = false;
+            displayText = View.Answer = new VTextBox();
+            View.Children.Add(displayText);
             this.QuestionLabel = displayLabel;
 
-            if (errorMessages != null)
+            if (displayText != null)
             {
-                // Prompt and answer options are joined by a space and trimmed, so a null prompt
-                // with options "1-10" gives "1-10" with no leading space.
-                errorMessages.Text = (Element.Prompt.EmptyIfNull() + " " + Element.GetAnswerOptionsAsString()).Trim();
-                errorMessages.IsVisible = true;
-                errorMessages.Decorators.Add(theme.GetInfoLabelStyle());
-            }
-            else if(displayText != null)
-            {
-                // The text box is seeded from the stored answer only when there is no error label.
-                displayText.Text = (string)Element.Answer.SafeGetValue();
+                // The text box is seeded from the stored answer.
+                displayText.Text = Element.AnswerValue == null ? "" : Element.AnswerValue.GetDisplayText();
                 // Recorded once here; OnEditStarted uses it to decide whether to drop the
                 // placeholder.
-                hasAnswer = Element.HasAnswer;
+                hasAnswer = Element.AnswerValue != null;
 
-                displayText.FormatType = Element.AnswerFormat;
-
-                // Only the Password scan option masks the input.
-                if (Element.BarcodeScanQuestion.HasValue &&
-                    Element.BarcodeScanQuestion.Value == FormAnswerScanOption.Password)
-                {
-                    displayText.IsPassword = true;
-                }
+                displayText.InputFormat = GetInputFormat();
+                displayText.Lines = GetLines();
+                displayText.Placeholder = GetAnswerHint();
+                displayText.Enabled = !IsReadOnly;
+                displayText.EditStarted = OnEditStarted;
+                displayText.EditEnded = OnEditEnded;
             }
         }
 
@@ -81,84 +66,45 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             var hint = "";
 
-            // The hint is always empty at this point, so the prompt and options fallback always
-            // applies.
+            // The question's constraint message tells what an answer must be.
             if (String.IsNullOrWhiteSpace(hint))
             {
-                hint = (Element.Prompt.EmptyIfNull() + " " + Element.GetAnswerOptionsAsString()).Trim();
+                hint = (Element.ConstraintText ?? "").Trim();
             }
 
-            // Password scan questions show the mask instead of the prompt.
-            if (Element is BarcodeScanQuestionDef &&
-                (Element as BarcodeScanQuestionDef).FormAnswerScanOption == FormAnswerScanOption.Password)
+            // Numbers get the hint for their kind when the question has none.
+            if (hint == "" && AppStrings.Current != null)
             {
-                hint = PasswordMask;
+                if (View is IntegerVWidget)
+                    hint = AppStrings.Current.IntegerHint;
+                else if (View is DecimalVWidget)
+                    hint = AppStrings.Current.DecimalHint;
             }
 
             return hint;
         }
 
         /// <summary>
-        /// Only Email, Integer, Decimal and NumbersList map to a special input format; every other
-        /// format, Currency included, gets None.
+        /// The appearance names the kind of text: an email, a phone number or a web address;
+        /// every other text gets None.
         /// </summary>
         protected VInputFormat GetInputFormat()
         {
             var format = VInputFormat.None;
 
-            switch (Element.AnswerFormat)
+            switch (Appearance)
             {
-                case FormAnswerFormat.Text:
+                case "email":
+                    format = VInputFormat.EmailAddress;
                     break;
-                case FormAnswerFormat.Email:
-                    format = VInputFormat.Email;
+                case "phone":
+                    format = VInputFormat.LocalPhone;
                     break;
-                case FormAnswerFormat.Name:
+                case "intlphone":
+                    format = VInputFormat.InternationalPhone;
                     break;
-                case FormAnswerFormat.PhoneNumber:
-                    break;
-                case FormAnswerFormat.Url:
-                    break;
-                case FormAnswerFormat.IpAddress:
-                    break;
-                case FormAnswerFormat.Country:
-                    break;
-                case FormAnswerFormat.Password:
-                    break;
-                case FormAnswerFormat.Date:
-                    break;
-                case FormAnswerFormat.Individual:
-                    break;
-                case FormAnswerFormat.Integer:
-                    format = VInputFormat.Integer;
-                    break;
-                case FormAnswerFormat.Decimal:
-                    format = VInputFormat.Decimal;
-                    break;
-                case FormAnswerFormat.Currency:
-                    break;
-                case FormAnswerFormat.QrCode:
-                    break;
-                case FormAnswerFormat.Barcode:
-                    break;
-                case FormAnswerFormat.NumbersList:
-                    format = VInputFormat.NumbersList;
-                    break;
-                case FormAnswerFormat.EmailList:
-                    break;
-                case FormAnswerFormat.Guid:
-                    break;
-                case FormAnswerFormat.Image:
-                    break;
-                case FormAnswerFormat.Audio:
-                    break;
-                case FormAnswerFormat.RemindMe:
-                    break;
-                case FormAnswerFormat.DialNumber:
-                    break;
-                case FormAnswerFormat.SendMail:
-                    break;
-                case FormAnswerFormat.OpenUrl:
+                case "url":
+                    format = VInputFormat.WebAddress;
                     break;
                 default:
                     break;
@@ -168,17 +114,16 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// Text, QrCode and Barcode answers get 4 lines; every other format gets 0.
+        /// Text and barcode answers get 4 lines; every other type gets 0.
         /// </summary>
         protected int GetLines()
         {
             var lines = 0;
 
-            switch (Element.AnswerFormat)
+            switch (Element.DataType)
             {
-                case FormAnswerFormat.Text:
-                case FormAnswerFormat.QrCode:
-                case FormAnswerFormat.Barcode:
+                case Constants.DATATYPE_TEXT:
+                case Constants.DATATYPE_BARCODE:
                     lines = 4;
                     break;
                 default:
@@ -191,59 +136,43 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void ClearAnswer()
         {
-        }
-
-        public override IAnswerData GetAnswer()
-        {
-            // Returns the raw view text whatever the data type; typed conversion only happens in
-            // SetAnswer.
-            return new StringAnswerData(View.Text);
+            displayText.Text = "";
+            base.ClearAnswer();
         }
 
         /// <summary>
-        /// A failed TryParse leaves the type's default in the answer, so "abc" stores 0 for Integer
-        /// and 0m for Decimal or Currency.
+        /// The typed text as the question's type of answer; empty text is no answer. A number
+        /// that does not parse goes to the engine as text, so its constraint reports it.
         /// </summary>
-        protected void SetAnswer(VTextBox v)
+        public override IAnswerData GetAnswer()
         {
-            switch (Element.AnswerDataType)
+            var text = displayText.Text;
+            if (string.IsNullOrEmpty(text))
+                return null;
+            switch (Element.DataType)
             {
-                case FormDataType.Integer:
-                    int answeri;
-                    int.TryParse(v.Text, out answeri);
-                    Element.Answer = answeri;
+                case Constants.DATATYPE_INTEGER:
+                case Constants.DATATYPE_LONG:
+                    long answeri;
+                    if (long.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out answeri))
+                        return new IntegerData(answeri);
                     break;
-                case FormDataType.Decimal:
-                    Decimal answerd;
-                    // Every "." becomes the user culture's decimal separator before parsing. With
-                    // a "," culture, "3.5" parses as 3.5, but "1.000" becomes "1,000" and parses
-                    // as 1000 because NumberStyles.Number allows group separators.
-                    Decimal.TryParse(v.Text.Replace(".", DisplayQuestionnaire.UserCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, DisplayQuestionnaire.UserCulture, out answerd);
-                    Element.Answer = answerd;
-                    break;
-                case FormDataType.Boolean:
-                    bool answert;
-                    // Boolean.TryParse accepts only "True" or "False", case-insensitively, so
-                    // "yes" stores false.
-                    Boolean.TryParse(v.Text, out answert);
-                    Element.Answer = answert;
-                    break;
-                case FormDataType.Currency:
-                    Decimal answerc;
-                    Decimal.TryParse(v.Text.Replace(".", DisplayQuestionnaire.UserCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, DisplayQuestionnaire.UserCulture, out answerc);
-                    Element.Answer = answerc;
-                    break;
-                default:
-                    Element.Answer = v.Text;
+                case Constants.DATATYPE_DECIMAL:
+                case Constants.DATATYPE_DOUBLE:
+                    double answerd;
+                    // Every "." becomes the user culture's decimal separator before parsing.
+                    if (double.TryParse(text.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, CultureInfo.CurrentCulture, out answerd))
+                        return new DecimalData(answerd);
                     break;
             }
-
+            return new StringData(text);
         }
 
         public void OnEditStarted()
         {
             // Read-only widgets keep their placeholder.
-            if (View.IsReadOnly) return;
+            if (IsReadOnly) return;
+            editing = true;
 
             // The placeholder is cleared on editing only when the question had no answer at
             // initialisation.
@@ -255,23 +184,30 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public void OnEditEnded()
         {
-            // Finishing an edit re-runs logic for this element only.
-            UpdateLogic(new HashSet<Int32> { Element.Index });
+            // Finishing an edit sends the answer to the engine, which re-runs the form's logic; a
+            // failed check shows under the question.
+            editing = false;
+            var message = SaveAnswer();
+            errorMessages.Visible = message != null;
         }
 
         public override void FocusWidget()
         {
-            View.FocusWidget();
+            displayText.Focus();
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
-            // Only the Enabled flag is handled. The label is black when enabled and grey
-            // (128,128,128) when disabled.
-            if (changeFlag.HasFlag((FormElementStateChange.Enabled)))
+            // A calculated or changed value shows again; the label is black when enabled and grey
+            // when read-only.
+            if (changeFlag == FormElementStateChange.PageValue && !editing)
             {
-                View.IsEnabled = Element.IsEnabled;
-                QuestionLabel.TextColor = Element.IsEnabled ? new RGB(0, 0, 0) : new RGB(128, 128, 128); 
+                displayText.Text = Element.AnswerValue == null ? "" : Element.AnswerValue.GetDisplayText();
+            }
+            if (changeFlag == FormElementStateChange.Enabled || changeFlag == FormElementStateChange.PageValue)
+            {
+                displayText.Enabled = !IsReadOnly;
+                QuestionLabel.FontColor = !IsReadOnly ? "#000000" : "#808080";
             }
         }
     }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Synotec.Mobile.UI;
-using Synotec.Data.Models;
-using Synotec.Mobile.Business;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {

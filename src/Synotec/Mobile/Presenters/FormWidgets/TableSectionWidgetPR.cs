@@ -124,7 +124,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 var PageingView = View.FindName<VView>("PageingView");
                 // int.Parse throws for a non-numeric PAGE_SIZE; the default is 5.
                 PageSize = int.Parse(attr.SafeGetValue("PAGE_SIZE", "5"));
-                PageingView.IsVisible = true;                
+                PageingView.Visible = true;                
 
                 _searchBtn = View.FindName<VButton>("searchbutton");
                 _searchBtn.Id = DisplayQuestionnaire.GenerateElementId("SearchButton", Element.Prefix, Element.Index);
@@ -146,8 +146,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 _nextBtn.WithClass(attr.SafeGetValue("NEXT_BUTTON_COLOUR", "submit_button_next"));
                 // No rows are loaded yet, so LastPage is -1 here and the next button starts
                 // hidden.
-                _previousBtn.IsVisible = CurrentPage > 0;
-                _nextBtn.IsVisible = CurrentPage < LastPage;
+                _previousBtn.Visible = CurrentPage > 0;
+                _nextBtn.Visible = CurrentPage < LastPage;
                 _previousBtn.Text = "Previous";
                 _nextBtn.Text = "Next";
                 View.FindName<VLabel>("pageslabel").WithClass(attr.SafeGetValue("PAGE_COUNT_COLOUR", "page_count"));

@@ -4,21 +4,19 @@ using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.UI;
 using Synotec.Mobile;
-using Synotec.Mobile.Logging;
-using Synotec.Mobile.Properties;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// Time-only variant. The answer is six digits (hours, minutes, seconds) and the date is
+    /// Time-only variant. The answer is the time (hours:minutes:seconds) and the date is
     /// dropped.
     /// </summary>
     public class TimeWidgetPR : DateTimeWidgetPR
     {
-        protected override void InitialiseView()
+        protected override void AddPickers()
         {
-            base.InitialiseView();
-            LogActivity(ActivityType.WidgetLoaded, widgetId);
+            View.Children.Add(View.Time);
+            View.Children.Add(View.DisplayText);
         }
 
         /// <summary>
@@ -37,16 +35,18 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 }
             }
 
-            View.TimeControl.SelectedTime = value;
+            View.Time.Selected = value;
         }
 
         protected override void SetAnswer()
         {
-            Answer = GetSelected().ToString("HHmmss");
+            Answer = GetSelected().ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override IAnswerData GetAnswer()
         {
+            if (Answer == null)
+                return null;
             return new TimeAnswerData
             {
                 ColumnIndex = getColumnIndex(),
@@ -62,7 +62,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             //without this, the value would show as selected, but not be populated in the model 
             //until provider changed to some other value, resulting in neither the MinimumDate or
             //the Empty date value imposed by the question being active
-            View.TimeControl.SelectedTime = MinimumDate;
+            View.Time.Selected = MinimumDate;
+            Answer = null;
+            Parent.Answer(Element.FormIndex, null);
         }
     }
 }

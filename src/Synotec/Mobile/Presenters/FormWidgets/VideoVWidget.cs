@@ -1,4 +1,3 @@
-using Synotec.Mobile.Domain;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Presenters.FormWidgets

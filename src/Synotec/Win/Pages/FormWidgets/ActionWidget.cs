@@ -11,7 +11,12 @@ namespace Synotec.Win.Pages.FormWidgets
     {
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var action = (ActionVWidget)vWidget;
+            // One button per event, then the result.
+            foreach (var button in action.Buttons.Children)
+                AddButton(button);
+            AddLabel(action.Result);
         }
         public ActionWidget()
         {

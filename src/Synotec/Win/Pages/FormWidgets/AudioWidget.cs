@@ -1,7 +1,5 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.UI.Helpers;
 using System.Windows.Controls;
 
 namespace Synotec.Win.Pages.FormWidgets
@@ -18,7 +16,12 @@ namespace Synotec.Win.Pages.FormWidgets
 		}
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var audio = (AudioVWidget)vWidget;
+            AddButton(audio.CaptureBtn);
+            AddButton(audio.ChooseBtn);
+            AddButton(audio.PlayBtn);
+            AddButton(audio.ClearBtn);
         }
     }
 }

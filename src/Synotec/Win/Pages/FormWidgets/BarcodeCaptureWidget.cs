@@ -1,8 +1,9 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.UI.Helpers;
+using System.Linq;
 using System.Windows.Controls;
+using Synotec.Win.UI.Controls;
+using Synotec.Mobile.UI;
 
 namespace Synotec.Win.Pages.FormWidgets
 {
@@ -15,9 +16,36 @@ namespace Synotec.Win.Pages.FormWidgets
         {
             
         }
+        private VBarcodeScanner _scanner;
+
+        /// <summary>
+        /// An inline scanner stops when its page is left.
+        /// </summary>
+        public override void OnDetach()
+        {
+            _scanner?.StopScanning();
+        }
+
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var barcode = (BarcodeBaseVWidget)vWidget;
+            // The hint label the presenter adds, then the scanned text and the scan button, or
+            // the scanner itself for an inline scan.
+            foreach (var label in barcode.Children.OfType<VLabel>().Where(l => !(l is VButton) && l != barcode.Result && l != barcode.TitleText && l != barcode.HelpText))
+                AddLabel(label);
+            AddLabel(barcode.Result);
+            var inline = barcode as BarcodeInlineVWidget;
+            if (inline != null)
+            {
+                var scanner = new BarcodeScanner { Height = 240, MinWidth = 320 };
+                AddToHorizontalLayout(scanner);
+                inline.Scanner.Attach(scanner);
+                inline.Scanner.StartScanning();
+                _scanner = inline.Scanner;
+            }
+            AddButton((barcode as BarcodeCaptureVWidget)?.ScanBtn);
+            AddButton(barcode.ClearBtn);
         }
     }
 }

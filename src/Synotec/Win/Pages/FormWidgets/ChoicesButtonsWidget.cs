@@ -1,11 +1,8 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
-using Synotec.Win.Codes.FormWidgets;
 using Synotec.Win.UI;
 using Synotec.Win.UI.Controls;
-using Synotec.Win.UI.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -20,11 +17,24 @@ namespace Synotec.Win.Pages.FormWidgets
         private StackPanel itemsLayout;
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var choices = (ChoiceVWidget)vWidget;
+            itemsLayout = new StackPanel { Orientation = Orientation.Vertical };
+            AddToHorizontalLayout(itemsLayout);
+            choices.OptionBtns.ChildrenChanged = OnVButtonItemsChanged;
+            OnVButtonItemsChanged(choices.OptionBtns);
+            AddButton(choices.BarcodeBtn);
         }
         private void OnVButtonItemsChanged(VDynamicLayout<VButton> a)
         {
-            
+            // The buttons are made again for the current options.
+            itemsLayout.Children.Clear();
+            foreach (var vButton in a.Children)
+            {
+                var button = new IconButton { Margin = new Thickness(0, 3, 0, 3), MinHeight = 40, HorizontalAlignment = HorizontalAlignment.Stretch };
+                itemsLayout.Children.Add(button);
+                vButton.Attach(button);
+            }
         }
         public ChoicesButtonsWidget()
         {

@@ -1,8 +1,7 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.UI.Helpers;
 using System.Windows.Controls;
+using Synotec.Win.UI.Controls;
 
 namespace Synotec.Win.Pages.FormWidgets
 {
@@ -13,7 +12,12 @@ namespace Synotec.Win.Pages.FormWidgets
     {
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var choices = (ChoiceVWidget)vWidget;
+            var picker = new PickerView { MinWidth = 240, HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
+            AddToHorizontalLayout(picker);
+            choices.DropDown.Attach(picker);
+            AddButton(choices.BarcodeBtn);
         }
         public ChoicesDropDownWidget()
         {

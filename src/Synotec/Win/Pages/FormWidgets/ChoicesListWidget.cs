@@ -1,10 +1,8 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
 using Synotec.Win.UI;
-using Synotec.Win.UI.Helpers;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,11 +18,27 @@ namespace Synotec.Win.Pages.FormWidgets
         private Grid items;
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-            
+            base.ConfigAndAttach(vWidget);
+            var choices = (ChoiceVWidget)vWidget;
+            items = new Grid();
+            AddToHorizontalLayout(items);
+            choices.ChoiceList.ChildrenChanged = OnVCheckBoxItemsChanged;
+            OnVCheckBoxItemsChanged(choices.ChoiceList);
+            AddButton(choices.BarcodeBtn);
         }
         private void OnVCheckBoxItemsChanged(VDynamicLayout<VCheckBoxListItem> a)
         {
-            
+            // One row per choice, each the item's own row (its check box and label).
+            items.Children.Clear();
+            items.RowDefinitions.Clear();
+            foreach (var item in a.Children)
+            {
+                items.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                var row = item.ToNative();
+                (row.Parent as Panel)?.Children.Remove(row);
+                Grid.SetRow(row, items.RowDefinitions.Count - 1);
+                items.Children.Add(row);
+            }
         }
         public ChoicesListWidget()
         {

@@ -1,8 +1,6 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
-using Synotec.Win.Codes.FormWidgets;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -20,7 +18,11 @@ namespace Synotec.Win.Pages.FormWidgets
         }
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var file = (FileVWidget)vWidget;
+            AddButton(file.ChooseBtn);
+            AddButton(file.ViewBtn);
+            AddButton(file.ClearBtn);
         }
     }
 }

@@ -1,6 +1,5 @@
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.Codes.FormWidgets;
 using Synotec.Win.Pages;
 using Synotec.Win.UI.Controls;
 using System.Windows;
@@ -19,6 +18,15 @@ namespace Synotec.Win.Pages.FormWidgets
             // This creates UploadBtn, UploadAndPrintBtn and the other named elements, which stay
             // null until it runs.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The end page: the V view's description, logo and upload buttons joined to the named
+        /// elements.
+        /// </summary>
+        public FormEnd(FormEndVView view) : this()
+        {
+            FormWidgetBase.JoinByName(view, this);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Synotec.Win.Pages.Forms;
 
 namespace Synotec.Win.Pages.FormWidgets
 {
@@ -10,6 +9,15 @@ namespace Synotec.Win.Pages.FormWidgets
         {
             // Builds the named elements from FormStart.xaml, which stay null until this runs.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The start page of the form: the V view's labels and images joined to the named
+        /// elements.
+        /// </summary>
+        public FormStart(Synotec.Mobile.Presenters.FormStartVView view) : this()
+        {
+            FormWidgetBase.JoinByName(view, this);
         }
     }
 }

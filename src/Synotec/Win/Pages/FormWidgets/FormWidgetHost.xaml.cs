@@ -1,10 +1,8 @@
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
-using Synotec.Win.Codes.FormWidgets;
 using Synotec.Win.UI;
 using Synotec.Win.UI.Controls;
-using Synotec.Win.UI.Helpers;
 using System;
 using System.Linq;
 using System.Windows;
@@ -14,9 +12,39 @@ namespace Synotec.Win.Pages.FormWidgets
 {
     public partial class FormWidgetHost : UserControl, IDisposable
     {
+        private readonly FormWidgetHostVView _virtualHost;
+        private readonly System.Collections.Generic.List<FormWidgetBase> _widgets = new System.Collections.Generic.List<FormWidgetBase>();
+
+        /// <summary>
+        /// The header is joined to the V header; each V-widget gets its native widget, one row
+        /// each, and any other V button of the host (adding a repeat) follows them.
+        /// </summary>
         public FormWidgetHost(FormWidgetHostVView virtualHost)
         {
             InitializeComponent();
+            _virtualHost = virtualHost;
+            if (virtualHost.Header != null)
+                FormWidgetBase.JoinByName(virtualHost.Header, this);
+            var row = 0;
+            foreach (var vWidget in virtualHost.Widgets?.Children ?? new System.Collections.Generic.List<FormVWidget>())
+            {
+                var widget = CreateWidgetFromVirtual(vWidget);
+                widget.ConfigAndAttach(vWidget);
+                AddRow(widget, row++);
+                _widgets.Add(widget);
+            }
+            foreach (var vButton in virtualHost.Children.OfType<VButton>())
+            {
+                var button = new IconButton { Margin = new Thickness(10), HorizontalAlignment = HorizontalAlignment.Left, MinWidth = 160 };
+                AddRow(button, row++);
+                vButton.Attach(button);
+            }
+        }
+        private void AddRow(FrameworkElement element, int row)
+        {
+            Widgets.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Grid.SetRow(element, row);
+            Widgets.Children.Add(element);
         }
         public FormWidgetBase CreateWidgetFromVirtual(FormVWidget vWidget)
         {
@@ -27,8 +55,12 @@ namespace Synotec.Win.Pages.FormWidgets
             try
             {
                 // A null assembly name makes Activator search the calling assembly, and the type
-                // needs a public parameterless constructor.
-                widget = Activator.CreateInstance(null, "Synotec.Win.Pages.FormWidgets." + widgetClassname + "Widget").Unwrap();
+                // needs a public parameterless constructor; the signature widget takes the host's
+                // scroller instead.
+                if (widgetClassname.Equals("Signature"))
+                    widget = new SignatureWidget(WidgetScrollViewer);
+                else
+                    widget = Activator.CreateInstance(null, "Synotec.Win.Pages.FormWidgets." + widgetClassname + "Widget").Unwrap();
             }
             catch
             {
@@ -46,7 +78,9 @@ namespace Synotec.Win.Pages.FormWidgets
         }
         public void Dispose()
         {
-
+            foreach (var widget in _widgets)
+                widget.OnDetach();
+            _widgets.Clear();
         }
     }
 }

@@ -1,7 +1,5 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.UI.Helpers;
 using System.Windows.Controls;
 
 namespace Synotec.Win.Pages.FormWidgets
@@ -18,7 +16,14 @@ namespace Synotec.Win.Pages.FormWidgets
         }
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var media = (GalleryMediaVWidget)vWidget;
+            AddButton(media.CaptureBtn);
+            AddButton(media.ChooseBtn);
+            AddButton(media.ClearBtn);
+            AddImage(media.Image);
+            AddLabel(media.InfoText);
+            AddLabel(media.GeoText);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System.Windows.Controls;
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Win.UI.Controls;
-using Synotec.Win.UI.Helpers;
 
 namespace Synotec.Win.Pages.FormWidgets
 {
@@ -20,7 +18,13 @@ namespace Synotec.Win.Pages.FormWidgets
 
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-          
+            base.ConfigAndAttach(vWidget);
+            var geo = (GeoPointVWidget)vWidget;
+            AddLabel(geo.LocationDisplay);
+            AddButton(geo.GPSBtn);
+            AddButton(geo.MapBtn);
+            AddButton(geo.AddressBtn);
+            AddButton(geo.ClearBtn);
         }
     }
 }

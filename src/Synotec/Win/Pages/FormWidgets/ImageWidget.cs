@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile;
 
-using Synotec.Win.UI.Helpers;
 using Synotec.Win.UI;
 
 namespace Synotec.Win.Pages.FormWidgets

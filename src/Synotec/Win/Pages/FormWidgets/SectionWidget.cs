@@ -1,8 +1,6 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Win.UI.Controls;
-using Synotec.Win.UI.Helpers;
 using System.Windows.Controls;
 
 namespace Synotec.Win.Pages.FormWidgets
@@ -14,7 +12,13 @@ namespace Synotec.Win.Pages.FormWidgets
     {      
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var section = (SectionVWidget)vWidget;
+            _QuestionText.FontSize = 20;
+            AddImage(section.Image);
+            var divider = new Border { Height = 1, Background = System.Windows.Media.Brushes.LightGray, Margin = new System.Windows.Thickness(0, 5, 0, 5) };
+            AddToHorizontalLayout(divider);
+            section.Divider.Attach(divider);
         }
         public SectionWidget()
         {

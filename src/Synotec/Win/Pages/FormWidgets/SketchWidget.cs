@@ -1,12 +1,9 @@
 using System.Windows.Controls;
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Mobile.Presenters.Forms;
 using System.Windows.Media.Effects;
 using Synotec.Win.UI.Controls;
-using Synotec.Win.UI.Helpers;
 
 namespace Synotec.Win.Pages.FormWidgets
 {
@@ -18,7 +15,12 @@ namespace Synotec.Win.Pages.FormWidgets
     {
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-           
+            base.ConfigAndAttach(vWidget);
+            var sketch = (SketchVWidget)vWidget;
+            AddButton(sketch.CaptureBtn);
+            AddButton(sketch.ClearBtn);
+            AddLabel(sketch.InfoText);
+            AddImage(sketch.Image);
         }
         public SketchWidget()
         {

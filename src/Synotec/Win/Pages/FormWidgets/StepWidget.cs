@@ -1,10 +1,8 @@
 using Synotec.Mobile;
-using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Synotec.Win.Pages.Controls;
+using Synotec.Win.UI.Controls;
 using Synotec.Win.UI;
-using Synotec.Win.UI.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,7 +16,21 @@ namespace Synotec.Win.Pages.FormWidgets
     {    
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-
+            base.ConfigAndAttach(vWidget);
+            var steps = (StepVWidget)vWidget;
+            var stepsLayout = new StackPanel { Orientation = Orientation.Horizontal };
+            AddToHorizontalLayout(stepsLayout);
+            steps.OptionBtns.ChildrenChanged = a =>
+            {
+                stepsLayout.Children.Clear();
+                foreach (var vButton in a.Children)
+                {
+                    var button = new IconButton { Margin = new System.Windows.Thickness(0, 0, 5, 0), MinWidth = 80 };
+                    stepsLayout.Children.Add(button);
+                    vButton.Attach(button);
+                }
+            };
+            steps.OptionBtns.OnChildrenChanged();
         }
         public StepWidget()
         {

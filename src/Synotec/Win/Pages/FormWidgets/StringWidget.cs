@@ -7,7 +7,6 @@ using System.Windows.Input;
 
 using Synotec.Mobile;
 using Synotec.Mobile.Presenters;
-using Synotec.Mobile.Data.Models;
 using Synotec.Win.UI.Controls;
 using System.Windows.Threading;
 using Synotec.Mobile.Presenters.FormWidgets;
@@ -19,7 +18,17 @@ namespace Synotec.Win.Pages.FormWidgets
         protected TextBox _answer;
         public override void ConfigAndAttach(FormVWidget vWidget)
         {
-            
+            base.ConfigAndAttach(vWidget);
+            var stringWidget = (StringVWidget)vWidget;
+            _answer = new TextBox { MinWidth = 240, HorizontalAlignment = HorizontalAlignment.Stretch, TextWrapping = TextWrapping.Wrap };
+            _answer.AcceptsReturn = stringWidget.Answer.Lines > 1;
+            _answer.MinLines = System.Math.Max(1, stringWidget.Answer.Lines);
+            DataObject.AddPastingHandler(_answer, _OnAnswerPaste);
+            _answer.PreviewTextInput += _OnAnswerPreviewTextInput;
+            _answer.GotFocus += _OnAnswerGotFocus;
+            _answer.LostFocus += _OnAnswerLostFocus;
+            AddToHorizontalLayout(_answer);
+            stringWidget.Answer.Attach(_answer);
         }
         /// <summary>
         /// Gate for typed text: returning false drops the keystroke. The base accepts everything;
@@ -33,6 +42,9 @@ namespace Synotec.Win.Pages.FormWidgets
         {
             // This is null when the pasted data has no string form.
             var text = e.SourceDataObject.GetData(typeof(string)) as string;
+            // Pasted text goes through the same gate as typed text.
+            if (text == null || !this.AnswerAllowPartialTextUpdate(_answer.Text, _answer.SelectionStart, _answer.SelectionStart + text.Length - 1, text))
+                e.CancelCommand();
         }
         private void _OnAnswerPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
@@ -46,12 +58,20 @@ namespace Synotec.Win.Pages.FormWidgets
         }
         private void _OnAnswerGotFocus(object sender, RoutedEventArgs e)
         {
-          
+            // The caret goes to the end of the answer.
+            _answer.CaretIndex = _answer.Text.Length;
         }
         private void _OnAnswerLostFocus(object sender, RoutedEventArgs e)
         {
-           
+            _answer.Text = _answer.Text.Trim();
         }
-        public override void OnDetach() { }
+        public override void OnDetach()
+        {
+            if (_answer == null)
+                return;
+            _answer.PreviewTextInput -= _OnAnswerPreviewTextInput;
+            _answer.GotFocus -= _OnAnswerGotFocus;
+            _answer.LostFocus -= _OnAnswerLostFocus;
+        }
     }
 }

@@ -91,12 +91,10 @@ namespace Synotec.Win.UI.Controls
                 var camera = cmbWebCamList.SelectedItem as WebCameraId;
                 if (camera != null)
                 {
-                    this.reader = new MultiFormatReader();
-
                     // supportedFormats limits which symbologies are tried. TryHarder searches more
                     // thoroughly at more cost per frame. PureBarcode is off because camera frames
                     // show the code amid other content.
-                    this.reader.Hints = new ZXing.Common.DecodingOptions() { PossibleFormats = supportedFormats, TryHarder = true, PureBarcode = false }.Hints;
+                    this.reader = BitmapLuminanceSource.CreateReader(supportedFormats);
 
 
                     // 250 ms gives about four decode attempts per second.
@@ -135,7 +133,18 @@ namespace Synotec.Win.UI.Controls
             {
                 if (webCam != null && webCam.IsCapturing)
                 {
-                    ScanBarcode();
+                    // A frame that fails to read or decode is reported to ErrorOccurred.
+                    try
+                    {
+                        ScanBarcode();
+                    }
+                    catch (Exception ex)
+                    {
+                        if (this.ErrorOccurred != null)
+                        {
+                            this.ErrorOccurred(this, ex);
+                        }
+                    }
                 }
             }));
         }
@@ -151,10 +160,8 @@ namespace Synotec.Win.UI.Controls
                     {
                         if (capImg != null)
                         {
-                            var source = new BitmapLuminanceSource(capImg);
-
                             // decode returns null when this frame holds no readable barcode.
-                            var result = reader.decode(new BinaryBitmap(new HybridBinarizer(source)));
+                            var result = BitmapLuminanceSource.Decode(reader, capImg);
 
                             if (result != null)
                             {

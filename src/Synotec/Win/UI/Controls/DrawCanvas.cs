@@ -75,6 +75,12 @@ namespace Synotec.Win.UI.Controls
 
         private static void DrawBackgroundChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
+            // A background set later (e.g. the sketch's picture) replaces the ink canvas one.
+            DrawCanvas canvas = a as DrawCanvas;
+            if (canvas?.drawCanvas != null)
+            {
+                canvas.drawCanvas.Background = (Brush)b.NewValue;
+            }
         }
         
         public bool Enabled
@@ -109,7 +115,7 @@ namespace Synotec.Win.UI.Controls
             }
             if (colorPicker != null)
             {
-                colorPicker.SelectedColorChanged += SelectedColorChanged;
+                colorPicker.ColorChanged += SelectedColorChanged;
             }
 
             UpdateCanvas();
@@ -463,7 +469,7 @@ namespace Synotec.Win.UI.Controls
         public void PickColor(string title, Color selected)
         {
             colorPicker.Title = title;
-            colorPicker.SelectedColor = selected;
+            colorPicker.Show(title, selected);
             colorPicker.Visibility = Visibility.Visible;
         }
 
@@ -471,7 +477,7 @@ namespace Synotec.Win.UI.Controls
         {
             // Setting StrokeColor updates the ink colour through its change callback. The picker
             // is then hidden and its title cleared.
-            StrokeColor = b.NewColor;
+            StrokeColor = b.Color;
             StrokeColorChanged?.Invoke(this, b);
             ClearPicker();
         }

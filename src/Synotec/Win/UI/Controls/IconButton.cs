@@ -6,6 +6,17 @@ using System.Windows.Media;
 namespace Synotec.Win.UI.Controls
 {
     /// <summary>
+    /// Button sizes, in the order of the V layer's VSize so that one casts to the other.
+    /// </summary>
+    public enum WindowsSize
+    {
+        Medium,
+        Small,
+        Large,
+        NavBar
+    }
+
+    /// <summary>
     /// Button with an icon. The properties have no change callbacks, and the control does nothing
     /// with them itself; its default style uses them.
     /// </summary>
@@ -21,6 +32,10 @@ namespace Synotec.Win.UI.Controls
         public Visibility IconVisibility { get => (Visibility)GetValue(IconVisibilityProperty); set => SetValue(IconVisibilityProperty, value); }
         public static readonly DependencyProperty CornerRadiusProperty;
         public CornerRadius CornerRadius { get => (CornerRadius)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
+        public static readonly DependencyProperty SizeProperty;
+        public WindowsSize Size { get => (WindowsSize)GetValue(SizeProperty); set => SetValue(SizeProperty, value); }
+        public static readonly DependencyProperty IconTintProperty;
+        public Brush IconTint { get => (Brush)GetValue(IconTintProperty); set => SetValue(IconTintProperty, value); }
         static IconButton()
         {
             // No default value is given, so the type defaults apply: a null icon, Horizontal
@@ -34,6 +49,12 @@ namespace Synotec.Win.UI.Controls
             IconVisibilityProperty = DependencyProperty.Register("IconVisibility", typeof(Visibility), typeof(IconButton),
                 new FrameworkPropertyMetadata((PropertyChangedCallback)null));
             CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(IconButton),
+                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            // The default style sets the text size from it; Medium by default.
+            SizeProperty = DependencyProperty.Register("Size", typeof(WindowsSize), typeof(IconButton),
+                new FrameworkPropertyMetadata(WindowsSize.Medium));
+            // Null leaves the icon in its own colours; the default style masks the icon with it.
+            IconTintProperty = DependencyProperty.Register("IconTint", typeof(Brush), typeof(IconButton),
                 new FrameworkPropertyMetadata((PropertyChangedCallback)null));
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(IconButton), new FrameworkPropertyMetadata(typeof(IconButton)));

@@ -9,13 +9,12 @@ using System.Windows.Shapes;
 using Synotec.Mobile.UI;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using Synotec.Mobile.Orm;
-using Synotec.Win.DataAccess.Store;
-using Synotec.Win.WinBase;
 using System.IO.Compression;
 
 namespace Synotec.Win.UI.Controls
 {
+	public delegate void ColorChangedEventHandler(object sender, ColorChangedEventArgs e);
+
 	public class ColorChangedEventArgs : EventArgs
 	{
 		private Color color;
@@ -63,6 +62,12 @@ namespace Synotec.Win.UI.Controls
 		{
 			// Stops the press from bubbling to outer elements.
 			e.Handled = true;
+		}
+
+		public string Title
+		{
+			get { return this.TextColor.Text; }
+			set { this.TextColor.Text = value; }
 		}
 
 		public void Show(string title, Color selected)
@@ -165,6 +170,9 @@ namespace Synotec.Win.UI.Controls
 
 			ImageColor.MouseDown += Image_MouseDown;
 			ImageColor.MouseMove += Image_MouseMove;
+			// A press on the wheel panel stops there; a press elsewhere on the surface picks black.
+			b1.MouseDown += Border_MouseDown;
+			g.MouseDown += BackgroundSurface_MouseDown;
 
 			this.Child = g;
 		}

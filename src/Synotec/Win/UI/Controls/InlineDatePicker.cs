@@ -6,6 +6,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Synotec.Win.Utils;
+using Synotec.Common.Utils;
 using ServiceStack.Text;
 using Key = System.Windows.Input.Key;
 
@@ -348,19 +349,19 @@ namespace Synotec.Win.UI.Controls
         {
             // Marking the event handled keeps the typed text out of the box. Only input that
             // parses to an int other than -1 gets through.
-            e.Handled = e.Text.AsInt(-1) == -1;
+            e.Handled = e.Text.ParseIntSafe(-1) == -1;
         }
 
         private void NumberValidationTextBoxMonth(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = e.Text.AsInt(-1) == -1;
+            e.Handled = e.Text.ParseIntSafe(-1) == -1;
         }
 
         private static string ReadControl(TextBox control, string originalValue)
         {
             // Text that parses to -1 is treated the same as unparseable text, and the previous
             // value is kept.
-            var parsedString = control.Text.AsInt(-1);
+            var parsedString = control.Text.ParseIntSafe(-1);
 
             return parsedString == -1 ? originalValue : control.Text;
         }
@@ -610,9 +611,9 @@ namespace Synotec.Win.UI.Controls
 
             _ignore = true;
 
-            SetDaySafe(ReadControl(_day_TxtBox, _day.ToString()).AsInt(_day));
-            SetMonthSafe(ReadControl(_month_TxtBox, _month.ToString()).AsInt(_month));
-            SetYearSafe(ReadControl(_year_TxtBox, _year.ToString()).AsInt(_year));
+            SetDaySafe(ReadControl(_day_TxtBox, _day.ToString()).ParseIntSafe(_day));
+            SetMonthSafe(ReadControl(_month_TxtBox, _month.ToString()).ParseIntSafe(_month));
+            SetYearSafe(ReadControl(_year_TxtBox, _year.ToString()).ParseIntSafe(_year));
 
             // Day was only held to 1..31 above, so it is clamped again once month and year are
             // known. For example, 31/02/2023 becomes 28/02/2023. Year is only held to the MinDate
@@ -660,6 +661,8 @@ namespace Synotec.Win.UI.Controls
             RaiseEvent(args);
         }
     }
+
+    public delegate void DateSelectedChangedEventHandler(object sender, DateSelectedChangedRoutedEventArgs e);
 
     public class DateSelectedChangedRoutedEventArgs : RoutedEventArgs
     {

@@ -12,9 +12,6 @@ using System.Windows.Media.Animation;
 
 using Synotec.Mobile.UI;
 using System.Windows.Controls.Primitives;
-using Synotec.Win.WinBase;
-using Synotec.Mobile.Orm;
-using Synotec.Win.DataAccess.Store;
 
 namespace Synotec.Win.UI.Controls
 {
@@ -56,8 +53,8 @@ namespace Synotec.Win.UI.Controls
 		{
 
 			this._gMarker = m;
-			// Stacking order comes from v.Start.FwPt.N, truncated to int.
-			this._gMarker.ZIndex = (int)v.Start.FwPt.N;
+			// Stacking order comes from the annotation's index.
+			this._gMarker.ZIndex = v.Index;
 
 			// The annotation's own colours are overwritten here, so the foreground built below is
 			// always orange.

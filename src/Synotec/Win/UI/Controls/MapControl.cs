@@ -12,9 +12,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Synotec.Mobile.UI;
-using Synotec.Mobile.Orm;
-using Synotec.Win.DataAccess.Store;
-using Synotec.Win.WinBase;
 
 namespace Synotec.Win.UI.Controls
 {
@@ -215,10 +212,9 @@ namespace Synotec.Win.UI.Controls
 				// checked because any of them may be null.
 				pp.Closed += (s1, e1) => {
 					if (vanno != null)
-						if (vanno.MapMarker != null)
-							if (vanno.MapMarker.Marker != null)
-								if (vanno.MapMarker.Marker.Shape != null)
-									((MapCircleAnnotation)vanno.MapMarker.Marker.Shape).SetDisplayStyle(false, false);
+						if (vanno.ToNative() != null)
+							if (vanno.ToNative().Shape != null)
+								((MapCircleAnnotation)vanno.ToNative().Shape).SetDisplayStyle(false, false);
 				};
 
 				// The popup covers the whole control; if sizing throws, only the placement is
@@ -266,7 +262,7 @@ namespace Synotec.Win.UI.Controls
 		public override void Dispose()
 		{
 			base.Dispose();
-			GC.SuppressFinalize(this);
+			System.GC.SuppressFinalize(this);
 		}
 	}
 

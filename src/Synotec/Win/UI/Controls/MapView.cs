@@ -1,22 +1,10 @@
 using Synotec.Common;
-using Synotec.Common.Security;
 using Synotec.Win;
-using Synotec.Win.Common.Schedule;
-using Synotec.Win.Common.Services;
-using Synotec.Common.Communication;
-using Synotec.Common.Communication.Device;
-using Synotec.Common.Communication.Message;
-using Synotec.Win.Common.UI;
 using Synotec.Win.UI;
 using Synotec.Win.UI.Controls;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;
-using Synotec.Win.Security;
-using Synotec.Common.Log;
-using Composite.Model;
-using log4net;
 using Newtonsoft.Json.Linq;
-using Squirrel;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
@@ -79,6 +67,11 @@ namespace Synotec.Win.UI.Controls
             {
                 mapControl.HorizontalAlignment = HorizontalAlignment.Left;
                 mapControl.VerticalAlignment = VerticalAlignment.Top;
+
+                // The map reports taps and long presses through these callbacks.
+                mapControl.OnMarkerSelected = handleTap;
+                mapControl.OnPopupTapped = handlePopupTap;
+                mapControl.OnLongPress = handleLongPress;
 
                 // Each kept item is added once per template application, in this order:
                 // annotation, user location, then route.
@@ -236,6 +229,10 @@ namespace Synotec.Win.UI.Controls
 
         private void handlePopupTap(GMapMarker m)
         {
+            if (this.PopupTapped != null)
+            {
+                this.PopupTapped(this, m);
+            }
         }
 
         private void handleLongPress(PointLatLng p)

@@ -112,7 +112,20 @@ namespace Synotec.Win.UI.Controls
             // selected camera, and that file is then loaded as the preview.
             string file = capturePath;
 
-            webCam.SaveCurrentImage(file);
+            // A capture that cannot be saved (no camera running, no path) is reported to
+            // ErrorOccurred.
+            try
+            {
+                webCam.SaveCurrentImage(file);
+            }
+            catch (Exception ex)
+            {
+                if (this.ErrorOccurred != null)
+                {
+                    this.ErrorOccurred(this, ex);
+                }
+                return;
+            }
             
             if (imgCaptured != null)
             {

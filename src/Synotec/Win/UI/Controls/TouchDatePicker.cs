@@ -9,7 +9,7 @@ using Synotec.Common.Utils;
 
 namespace Synotec.Win.UI.Controls
 {
-    [TemplatePart(Name = "PART_InlinePicker", Type = typeof(InlineTimePicker))]
+    [TemplatePart(Name = "PART_InlinePicker", Type = typeof(InlineDatePicker))]
     [TemplatePart(Name = "PART_Popup", Type = typeof(Popup))]
     [TemplatePart(Name = "PART_DateText", Type = typeof(TextBox))]
     public class TouchDatePicker : Control
@@ -140,7 +140,7 @@ namespace Synotec.Win.UI.Controls
             base.OnGotFocus(e);
             PART_DateText.SelectAll();
 
-            PART_StdDTText.Visibility = Utils.SharedUtils.AppHideInlinePickers
+            PART_StdDTText.Visibility = SharedUtils.AppHideInlinePickers
                 ? Visibility.Visible : Visibility.Collapsed;
         }
     }

@@ -48,9 +48,69 @@ namespace Synotec.Win.UI.Controls
         public Action OnPageLoadFinished;
         public Action OnPageLoadStarted;
         public Action<String> OnTitleChanged;
+        public Action<String> OnPageLoadFailed;
+        /// <summary>
+        /// The browser tells only start and end: 0 when a page starts loading, 100 when it is in.
+        /// </summary>
+        public Action<double> OnLoadingProgressChanged;
         private DWebBrowserEvents2_TitleChangeEventHandler titleChangeHandler;
         private System.Windows.Controls.WebBrowser nativeBrowser;
         private object activeXBrowser;
+        private string webAddress;
+
+        /// <summary>
+        /// The address on show; setting it loads that address.
+        /// </summary>
+        public string WebAddress
+        {
+            get
+            {
+                if (nativeBrowser != null && nativeBrowser.Source != null)
+                {
+                    return nativeBrowser.Source.ToString();
+                }
+                return webAddress;
+            }
+            set
+            {
+                webAddress = value;
+                if (nativeBrowser != null && value != null)
+                {
+                    NavigateTo(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// An address that is no URI is reported through OnPageLoadFailed.
+        /// </summary>
+        private void NavigateTo(string address)
+        {
+            try
+            {
+                nativeBrowser.Navigate(address);
+            }
+            catch (UriFormatException ex)
+            {
+                if (this.OnPageLoadFailed != null)
+                {
+                    this.OnPageLoadFailed(ex.Message);
+                }
+            }
+        }
+
+        public bool CanGoBack()
+        {
+            return nativeBrowser != null && nativeBrowser.CanGoBack;
+        }
+
+        public void GoBack()
+        {
+            if (CanGoBack())
+            {
+                nativeBrowser.GoBack();
+            }
+        }
 
         public override void OnApplyTemplate()
         {
@@ -84,9 +144,15 @@ namespace Synotec.Win.UI.Controls
                     titleChangeHandler = new DWebBrowserEvents2_TitleChangeEventHandler(ActiveX_TitleChange);
                 }
 
-                if (this.ActiveXInstance != null)
+                if (this.ActiveXInstance is SHDocVw.WebBrowser)
                 {
                     (this.ActiveXInstance as SHDocVw.WebBrowser).TitleChange += titleChangeHandler;
+                }
+
+                // An address set before the template existed is loaded now.
+                if (webAddress != null)
+                {
+                    NavigateTo(webAddress);
                 }
 
                 base.OnApplyTemplate();
@@ -99,12 +165,20 @@ namespace Synotec.Win.UI.Controls
             {
                 this.OnPageLoadStarted();
             }
+            if (this.OnLoadingProgressChanged != null)
+            {
+                this.OnLoadingProgressChanged(0d);
+            }
         }
         private void NativeBrowser_Navigated(object sender, NavigationEventArgs e)
         {
             if (this.OnPageLoadFinished != null)
             {
                 this.OnPageLoadFinished();
+            }
+            if (this.OnLoadingProgressChanged != null)
+            {
+                this.OnLoadingProgressChanged(100d);
             }
         }
 
@@ -124,7 +198,7 @@ namespace Synotec.Win.UI.Controls
 
                 nativeBrowser.Navigated -= NativeBrowser_Navigated;
             }
-            if (this.ActiveXInstance != null && titleChangeHandler != null)
+            if (this.ActiveXInstance is SHDocVw.WebBrowser && titleChangeHandler != null)
             {
                 (this.ActiveXInstance as SHDocVw.WebBrowser).TitleChange -= titleChangeHandler;
             }

@@ -1,0 +1,489 @@
+using System;
+using System.Linq;
+using Synotec.Mobile.Presenters.Widgets;
+using Synotec.Mobile.UI;
+using TorriTia.Core.Model;
+using TorriTia.Core.Model.Data;
+using TorriTia.Core.Model.Instance;
+using TorriTia.Form.Api;
+
+namespace Synotec.Mobile.Presenters.FormWidgets
+{
+    /// <summary>
+    /// The widget factory: a question's type (control, data type, media type and appearance)
+    /// gives the kind of widget that shows it, and the kind gives its presenter,
+    /// "&lt;Kind&gt;WidgetPR" in this namespace.
+    /// </summary>
+    public static class FormWidgetPresenter
+    {
+        public static string GetWidgetKind(FormEntryPrompt prompt)
+        {
+            var appearance = (prompt.FormElement?.AppearanceAttr ?? "").ToLowerInvariant();
+            var element = prompt.FormElement;
+            if (element is GroupDef)
+                return appearance.Contains("table") ? "TableSection" : "Section";
+            if (appearance.Contains("rest"))
+                return "Rest";
+            switch (prompt.ControlType)
+            {
+                case Constants.CONTROL_TRIGGER:
+                    return "Action";
+                case Constants.CONTROL_UPLOAD:
+                    var mediaType = element?.GetProperty("mediatype") ?? "";
+                    if (appearance.Contains("signature"))
+                        return "Signature";
+                    if (appearance.Contains("draw") || appearance.Contains("annotate"))
+                        return "Sketch";
+                    if (mediaType.StartsWith("image"))
+                        return "GalleryMedia";
+                    if (mediaType.StartsWith("audio") || mediaType.StartsWith("video"))
+                        return "Audio";
+                    return "File";
+                case Constants.CONTROL_SELECT_ONE:
+                case Constants.CONTROL_SELECT_MULTI:
+                    return appearance.Contains("steps") ? "Step" : "ChoicesSuper";
+            }
+            switch (prompt.DataType)
+            {
+                case Constants.DATATYPE_DATE:
+                    return "Date";
+                case Constants.DATATYPE_TIME:
+                    return "Time";
+                case Constants.DATATYPE_DATE_TIME:
+                    return "DateTime";
+                case Constants.DATATYPE_GEOPOINT:
+                    return "GeoPoint";
+                case Constants.DATATYPE_BARCODE:
+                    return appearance.Contains("inline") ? "BarcodeInline" : "BarcodeCapture";
+                case Constants.DATATYPE_CHOICE:
+                case Constants.DATATYPE_CHOICE_LIST:
+                    return "ChoicesSuper";
+                default:
+                    return "String";
+            }
+        }
+
+        /// <summary>
+        /// The presenter type of a kind of widget; null when that widget is not in the program.
+        /// </summary>
+        public static Type GetPresenterType(string kind)
+        {
+            return typeof(FormWidgetPresenter).Assembly.GetType(typeof(FormWidgetPresenter).Namespace + "." + kind + "WidgetPR");
+        }
+
+        /// <summary>
+        /// The presenter of the widget for the question, joined to it and to the form's presenter.
+        /// </summary>
+        public static IFormWidgetPresenter Create(FormEntryPrompt prompt, FormPR parent)
+        {
+            // A question whose widget is not in the program falls back to a text box; a group
+            // without one shows no widget.
+            var type = GetPresenterType(GetWidgetKind(prompt)) ?? (prompt.FormElement is GroupDef ? null : GetPresenterType("String"));
+            if (type == null)
+                return null;
+            var widget = (IFormWidgetPresenter)Activator.CreateInstance(type);
+            ((IFormWidgetJoin)widget).Join(prompt, parent);
+            return widget;
+        }
+    }
+
+    internal interface IFormWidgetJoin
+    {
+        void Join(FormEntryPrompt prompt, FormPR parent);
+    }
+
+    /// <summary>
+    /// Base of the widget presenters: the question (Element, Question) of the form presenter
+    /// (Parent), its V-widget (View, _v) and its answer, which goes to the engine through the form
+    /// presenter.
+    /// </summary>
+    public abstract class FormWidgetPresenter<V> : WidgetPresenterBase<FormEntryPrompt, V, FormPR>, IFormWidgetPresenter, IFormWidgetJoin, System.ComponentModel.INotifyPropertyChanged
+        where V : FormVWidget, new()
+    {
+        #region widget state
+        /// <summary>
+        /// A property of the widget (by name) changed: a bound view shows it anew.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The widget changed what it shows (PublishUIChanged).
+        /// </summary>
+        public event Action<object> UIChanged;
+
+        /// <summary>
+        /// Runs once when the widget is released (through Release or Navigator.Release).
+        /// </summary>
+        protected event Action Released;
+
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            _v?.OnPropertyChanged(propertyName);
+        }
+
+        protected void PublishPropertyChangedEvent(string propertyName) => NotifyPropertyChanged(propertyName);
+
+        /// <summary>
+        /// As NotifyPropertyChanged; with alsoAnswer the answer is announced as changed too.
+        /// </summary>
+        protected void PubplishBasePropertyChangedEvent(string propertyName, bool alsoAnswer)
+        {
+            NotifyPropertyChanged(propertyName);
+            if (alsoAnswer)
+                NotifyPropertyChanged("Answer");
+        }
+
+        /// <summary>
+        /// The widget's answer changed.
+        /// </summary>
+        protected void SignalChanged() => NotifyPropertyChanged("Answer");
+
+        protected void PublishUIChanged(object sender) => UIChanged?.Invoke(sender);
+
+        /// <summary>
+        /// True when the question is locked against editing (a read-only form or question).
+        /// </summary>
+        protected bool? Edit { get => (Parent != null && Parent.IsReadOnly) || Model.IsReadOnly; }
+
+        /// <summary>
+        /// The state of the form the widget is in.
+        /// </summary>
+        public FormStateManager FormStateManager { get => new FormStateManager(this); }
+
+        /// <summary>
+        /// The widget is on the page shown.
+        /// </summary>
+        protected bool IsActive { get => Parent?.SelectedPage?.Widgets.Contains(this) == true; }
+
+        protected Synotec.Mobile.Abstraction.LoggerBase Logger { get => AppConfig.Logger ?? QuietLogger.Instance; }
+
+        /// <summary>
+        /// The widget is shown in the form designer's preview (never in the program).
+        /// </summary>
+        protected bool IsInDesignMode { get => false; }
+
+        /// <summary>
+        /// The widget's answer passes its checks.
+        /// </summary>
+        protected bool IsValid { get => _v == null || !_v.HasInvalidValue; }
+
+        /// <summary>
+        /// The widget is shown.
+        /// </summary>
+        protected bool IsVisible { get => _v != null && _v.Visible; }
+
+        /// <summary>
+        /// The widget's view shows its values anew; false when it is not attached.
+        /// </summary>
+        protected bool UpdateUI() => _v != null && _v.UpdateUI();
+
+        protected void DisplayAlert(string title, string message) => Dialogs.ShowAlert(message, title, "OK");
+
+        /// <summary>
+        /// The program's services.
+        /// </summary>
+        protected WidgetContainer Container { get => new WidgetContainer(); }
+
+        /// <summary>
+        /// Releases the widget's joins to the screens it opened.
+        /// </summary>
+        protected WidgetNavigator Navigator { get => new WidgetNavigator(() => { var released = Released; Released = null; released?.Invoke(); }); }
+
+        /// <summary>
+        /// A reopened entry: the widget takes its state (its answer) back from the engine.
+        /// </summary>
+        protected void InitialiseRunState(string kind, string bindingName, bool refresh)
+        {
+            var value = Model.AnswerValue?.GetDisplayText();
+            Answer = value == null ? null : new AnswerData { Value = value, Element = Model };
+            SetValue(value, _v.GetKeyName("value"));
+            if (refresh)
+                RefreshWidget(FormElementStateChange.ValueChanged);
+        }
+
+        /// <summary>
+        /// Keeps the widget's answer as its run state.
+        /// </summary>
+        protected void PersistRunState()
+        {
+            SetValue(Answer?.Value, _v?.GetKeyName("value") ?? Model.DataName + "/value");
+        }
+
+        protected void ClearValidationState()
+        {
+            if (_v == null)
+                return;
+            _v.HasInvalidValue = false;
+            if (_v.HelpText != null)
+                _v.HelpText.Text = null;
+        }
+
+        /// <summary>
+        /// The answer goes to the engine, which checks it; a failure shows under the question
+        /// (showAll: also when the answer is empty). True when it passes.
+        /// </summary>
+        protected bool Validate(bool showAll)
+        {
+            if (Answer == null && !showAll)
+            {
+                Parent?.Answer(Model.FormIndex, null);
+                return true;
+            }
+            var message = SaveAnswer();
+            if (_v != null)
+                _v.HasInvalidValue = !string.IsNullOrEmpty(message);
+            return string.IsNullOrEmpty(message);
+        }
+
+        protected void ShowBusyModal() => _v?.UpdateBusy(true, true);
+
+        protected void HideBusyModal() => _v?.UpdateBusy(false);
+        #endregion
+
+        protected V _v;
+
+        protected FormWidgetPresenter() : base(null, null)
+        {
+        }
+
+        void IFormWidgetJoin.Join(FormEntryPrompt prompt, FormPR parent)
+        {
+            Model = prompt;
+            Parent = parent;
+        }
+
+        public V View
+        {
+            get => _v;
+            protected set { _v = value; VView = value; }
+        }
+
+        public FormEntryPrompt Element => Model;
+        public FormEntryPrompt Question => Model;
+        public TreeReference Reference => Model.FormIndex.Reference;
+        public AnswerData Answer { get; set; }
+        public bool IsReadOnly => (Parent != null && Parent.IsReadOnly) || Model.IsReadOnly;
+        /// <summary>
+        /// The question's appearance attribute, lower case ("" when it has none).
+        /// </summary>
+        protected string Appearance => (Model.FormElement?.AppearanceAttr ?? "").ToLowerInvariant();
+        public int InteractColumn { get; protected set; } = -1;
+        /// <summary>
+        /// The layout the widget's own controls go in.
+        /// </summary>
+        public VLayout VStack => _v;
+        protected virtual bool CanClear => !IsReadOnly;
+        protected virtual bool DisplaySmall => false;
+        protected virtual bool DisplayHorizontal => Model.LayoutHorizontal(false);
+
+        public FormVWidget GetVWidget() => _v;
+
+        /// <summary>
+        /// The data-source column the question is bound to, or -1.
+        /// </summary>
+        public int getColumnIndex()
+        {
+            var element = Parent?.Screen?.Elements?.FirstOrDefault(e => e.Name == Model.DataName);
+            return element?.BoundColIndex ?? -1;
+        }
+
+        /// <summary>
+        /// Makes the V-widget with the question's title and hint.
+        /// </summary>
+        protected override void InitialiseView()
+        {
+            if (_v == null)
+                View = new V();
+            _v.Name = Model.DataName;
+            _v.Reference = Reference;
+            _v.Presenter = this;
+            _v.TitleText = new VLabel { Text = Model.QuestionText };
+            _v.HelpText = new VLabel();
+            _v.IsHorizontal = DisplayHorizontal;
+            _v.IsSmall = DisplaySmall;
+            _v.ReadOnly = IsReadOnly;
+            _v.Children.Add(_v.TitleText);
+            _v.Children.Add(_v.HelpText);
+        }
+
+        public abstract IAnswerData GetAnswer();
+
+        /// <summary>
+        /// The widget's answer goes to the engine; a failed constraint or required rule comes
+        /// back as its message, shown under the question.
+        /// </summary>
+        protected string SaveAnswer()
+        {
+            var message = Parent.Answer(Model.FormIndex, GetAnswer());
+            if (_v?.HelpText != null)
+                _v.HelpText.Text = message;
+            return message;
+        }
+
+        public virtual void ClearAnswer()
+        {
+            Answer = null;
+            Parent.Answer(Model.FormIndex, null);
+        }
+
+        public virtual void RefreshWidget(FormElementStateChange changeFlag)
+        {
+        }
+
+        public virtual void SetBinaryData(string result)
+        {
+        }
+
+        private readonly System.Collections.Generic.Dictionary<string, object> _state = new System.Collections.Generic.Dictionary<string, object>();
+
+        /// <summary>
+        /// Sets one of the widget's state values (key from the V-widget's GetKeyName); the
+        /// "validity" value marks the widget invalid or valid.
+        /// </summary>
+        protected void SetValue(object value, string key)
+        {
+            _state[key] = value;
+            if (_v != null && key == _v.GetKeyName("validity"))
+                _v.HasInvalidValue = Equals(value, Synotec.Mobile.Main.StateChange.INVALID);
+            // Heard once the current UI action is done (an UpdatePolicy may wait for it).
+            var reference = _v?.Reference;
+            VForm.InvokeAfterDelay(0, () => Synotec.Mobile.Main.FormData.SharedFormData.Notify(reference, key, "Changed"));
+        }
+
+        /// <summary>
+        /// How the widget updates around its slow actions (recording, playback).
+        /// </summary>
+        protected UpdatePolicy Policy { get; set; } = new UpdatePolicy();
+
+        /// <summary>
+        /// After a failed wait: the layout is no longer busy, and a fresh policy takes over.
+        /// </summary>
+        protected UpdatePolicy assureValidState(VLayout layout)
+        {
+            layout?.UpdateBusy(false);
+            return new UpdatePolicy();
+        }
+
+        protected object GetValue(string key) => _state.TryGetValue(key, out var value) ? value : null;
+
+        /// <summary>
+        /// Calls action on every control inside root, at any depth.
+        /// </summary>
+        protected void VisitVControls(VLayout root, Action<VControl> action)
+        {
+            if (root == null)
+                return;
+            foreach (var child in root.Children)
+            {
+                if (child is VControl control)
+                    action(control);
+                else if (child is VLayout layout)
+                    VisitVControls(layout, action);
+            }
+        }
+
+        /// <summary>
+        /// The widget's data changed: it refreshes.
+        /// </summary>
+        protected void NotifyDataChange() => _v?.NotifyDataChange();
+
+        public virtual void FocusWidget()
+        {
+        }
+
+        public override void Release()
+        {
+            Navigator.Release(this);
+            _v?.Detach();
+            base.Release();
+        }
+    }
+
+    /// <summary>
+    /// The form state a widget reads: an answer being loaded from a reopened entry
+    /// (LoadInProgress), what the form shows (FormManager) and the program's folders (Client).
+    /// </summary>
+    public class FormStateManager
+    {
+        private readonly IFormWidgetPresenter _widget;
+
+        public FormStateManager(IFormWidgetPresenter widget)
+        {
+            _widget = widget;
+        }
+
+        public bool LoadInProgress { get => _widget.Model?.AnswerValue != null; }
+
+        public FormStateManager FormManager { get => this; }
+
+        public FormStateManager Client { get => this; }
+
+        /// <summary>
+        /// An element is shown when it exists and is visible.
+        /// </summary>
+        public bool IsVisible(VVisualElement element) => element != null && element.Visible;
+
+        /// <summary>
+        /// The folder for the program's cached copies.
+        /// </summary>
+        public string CurrentAppCacheDirPath
+        {
+            get
+            {
+                var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Synotec", "cache");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Releases a widget's joins to the screens and services it used.
+    /// </summary>
+    public class WidgetNavigator
+    {
+        private readonly Action _release;
+
+        public WidgetNavigator(Action release)
+        {
+            _release = release;
+        }
+
+        public void Release(object widget) => _release();
+
+        /// <summary>
+        /// Shows a picture full size on the image screen: its bytes are written to a file of
+        /// the kind the presenter shows (a GIF, or a PNG).
+        /// </summary>
+        public void NavigateTo<TPresenter>(ResourceNavigateArg arg)
+        {
+            var ext = typeof(TPresenter) == typeof(GifResourcePR) ? ".gif" : ".png";
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+            arg.Data.Position = 0;
+            using (var file = System.IO.File.Create(path))
+                arg.Data.CopyTo(file);
+            AppConfig.Navigation.Navigate(Synotec.Mobile.Abstraction.AppView.ImageDisplay, new object[] { path });
+        }
+    }
+
+    /// <summary>
+    /// The program's services by interface.
+    /// </summary>
+    public class WidgetContainer
+    {
+        public T GetInstance<T>() where T : class => Synotec.Mobile.DependencyService.Get<T>();
+    }
+
+    /// <summary>
+    /// A logger that writes nothing (while the program's logger isn't set up).
+    /// </summary>
+    internal class QuietLogger : Synotec.Mobile.Abstraction.LoggerBase
+    {
+        public static readonly QuietLogger Instance = new QuietLogger();
+
+        public override void Debug(string message, [System.Runtime.CompilerServices.CallerMemberName] string location = "")
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Synotec.Mobile.UI
+{
+    /// <summary>
+    /// A plain view: a layout with a background and children and nothing else.
+    /// </summary>
+    public class VView : VLayout
+    {
+        public VView()
+        {
+        }
+
+        public VView(params VElement[] children) : base(children)
+        {
+        }
+    }
+}

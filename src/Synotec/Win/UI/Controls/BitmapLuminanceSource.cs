@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using ZXing;
+using ZXing.Common;
+
+namespace Synotec.Win.UI.Controls
+{
+    /// <summary>
+    /// ZXing luminance source over a camera frame: the bitmap's pixels are read as 32-bit BGRA
+    /// rows and handed to ZXing's RGB source.
+    /// </summary>
+    public class BitmapLuminanceSource : RGBLuminanceSource
+    {
+        public BitmapLuminanceSource(Bitmap bitmap)
+            : base(ReadPixels(bitmap), bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.BGRA32)
+        {
+        }
+
+        /// <summary>
+        /// The reader the scanner decodes its frames with: only the given formats (all when null),
+        /// searched thoroughly, the code amid other content (not a pure barcode image).
+        /// </summary>
+        public static MultiFormatReader CreateReader(List<BarcodeFormat> supportedFormats)
+        {
+            var reader = new MultiFormatReader();
+            reader.Hints = new DecodingOptions() { PossibleFormats = supportedFormats, TryHarder = true, PureBarcode = false }.Hints;
+            return reader;
+        }
+
+        /// <summary>
+        /// Decodes one frame; null when the frame holds no readable barcode.
+        /// </summary>
+        public static Result Decode(MultiFormatReader reader, Bitmap frame)
+        {
+            return Decode(reader, ReadPixels(frame), frame.Width, frame.Height);
+        }
+
+        /// <summary>
+        /// Decodes a frame's pixels, 32-bit BGRA rows of width pixels; null when they hold no
+        /// readable barcode.
+        /// </summary>
+        public static Result Decode(MultiFormatReader reader, byte[] bgra32, int width, int height)
+        {
+            return reader.decode(new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(bgra32, width, height, RGBLuminanceSource.BitmapFormat.BGRA32))));
+        }
+
+        private static byte[] ReadPixels(Bitmap bitmap)
+        {
+            int width = bitmap.Width;
+            int height = bitmap.Height;
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                // Stride may be wider than the row, so each row is copied on its own.
+                byte[] pixels = new byte[width * height * 4];
+                for (int y = 0; y < height; y++)
+                {
+                    Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * width * 4, width * 4);
+                }
+                return pixels;
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+        }
+    }
+}

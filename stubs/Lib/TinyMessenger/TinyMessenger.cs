@@ -1,0 +1,159 @@
+// Stand-in for TinyMessenger (not served by any registry here): the message hub the program publishes to and
+// subscribes on, its message interface and base types, and the subscription token. Not TinyMessenger's own code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace TinyMessenger
+{
+    /// <summary>A message sent through the hub.</summary>
+    public interface ITinyMessage
+    {
+        /// <summary>The object that sent the message (may be null).</summary>
+        object Sender { get; }
+    }
+
+    /// <summary>Base class for messages that carry their sender.</summary>
+    public abstract class TinyMessageBase : ITinyMessage
+    {
+        private readonly WeakReference _sender;
+
+        public object Sender
+        {
+            get { return _sender == null ? null : _sender.Target; }
+        }
+
+        protected TinyMessageBase(object sender)
+        {
+            _sender = sender == null ? null : new WeakReference(sender);
+        }
+    }
+
+    /// <summary>A message that carries one piece of content.</summary>
+    public class GenericTinyMessage<TContent> : TinyMessageBase
+    {
+        public TContent Content { get; protected set; }
+
+        public GenericTinyMessage(object sender, TContent content) : base(sender)
+        {
+            Content = content;
+        }
+    }
+
+    /// <summary>Names one subscription; disposing it removes the subscription from its hub.</summary>
+    public sealed class TinyMessageSubscriptionToken : IDisposable
+    {
+        private readonly WeakReference _hub;
+        private readonly Type _messageType;
+
+        public TinyMessageSubscriptionToken(ITinyMessengerHub hub, Type messageType)
+        {
+            if (hub == null)
+                throw new ArgumentNullException("hub");
+            if (!typeof(ITinyMessage).IsAssignableFrom(messageType))
+                throw new ArgumentOutOfRangeException("messageType");
+            _hub = new WeakReference(hub);
+            _messageType = messageType;
+        }
+
+        public Type MessageType
+        {
+            get { return _messageType; }
+        }
+
+        public void Dispose()
+        {
+            var hub = _hub.Target as ITinyMessengerHub;
+            if (hub != null)
+                hub.Unsubscribe(this);
+        }
+    }
+
+    public interface ITinyMessengerHub
+    {
+        TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage;
+        TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage;
+        void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken);
+        void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage;
+        void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
+        void PublishAsync<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
+    }
+
+    /// <summary>
+    /// Delivers each published message to every subscription whose message type the message is (its own type or a
+    /// base type/interface of it) and whose filter accepts it, in the order of subscribing.
+    /// </summary>
+    public sealed class TinyMessengerHub : ITinyMessengerHub
+    {
+        private sealed class Subscription
+        {
+            public TinyMessageSubscriptionToken Token;
+            public Func<ITinyMessage, bool> Accepts;
+            public Action<ITinyMessage> Deliver;
+        }
+
+        private readonly object _lock = new object();
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage
+        {
+            return Subscribe(deliveryAction, m => true);
+        }
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage
+        {
+            if (deliveryAction == null)
+                throw new ArgumentNullException("deliveryAction");
+            if (messageFilter == null)
+                throw new ArgumentNullException("messageFilter");
+
+            var token = new TinyMessageSubscriptionToken(this, typeof(TMessage));
+            var subscription = new Subscription
+            {
+                Token = token,
+                Accepts = m => m is TMessage && messageFilter((TMessage)m),
+                Deliver = m => deliveryAction((TMessage)m)
+            };
+            lock (_lock)
+            {
+                _subscriptions.Add(subscription);
+            }
+            return token;
+        }
+
+        public void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken)
+        {
+            if (subscriptionToken == null)
+                throw new ArgumentNullException("subscriptionToken");
+            lock (_lock)
+            {
+                _subscriptions.RemoveAll(s => s.Token == subscriptionToken);
+            }
+        }
+
+        public void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage
+        {
+            Unsubscribe(subscriptionToken);
+        }
+
+        public void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage
+        {
+            if (message == null)
+                throw new ArgumentNullException("message");
+
+            List<Subscription> receivers;
+            lock (_lock)
+            {
+                receivers = _subscriptions.Where(s => s.Accepts(message)).ToList();
+            }
+            foreach (var subscription in receivers)
+                subscription.Deliver(message);
+        }
+
+        public void PublishAsync<TMessage>(TMessage message) where TMessage : class, ITinyMessage
+        {
+            Task.Run(() => Publish(message));
+        }
+    }
+}

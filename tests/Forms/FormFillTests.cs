@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using FormElementBindType = Synotec.Mobile.Workers.FormElementBindType;
+using Synotec.Mobile.Abstraction;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
+using Synotec.Mobile.Presenters.FormWidgets;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using TorriTia.Core.Model;
+using TorriTia.Core.Model.Data;
+using TorriTia.Form.Api;
+using Xunit;
+
+namespace Tests.Forms
+{
+    /// <summary>
+    /// Filling a form the way the form screen drives the engine, and saving it with FormSaveToDisk:
+    /// the entry, its history entry and its queued upload (entry and file) in the store.
+    /// </summary>
+    [Collection("Store")]
+    public class FormFillTests : StoreTest
+    {
+        private const string Visit = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"" xmlns:jr=""http://openrosa.org/javarosa"">
+  <h:head><h:title>Visit</h:title></h:head>
+  <model>
+    <instance>
+      <data id=""visit"">
+        <name/>
+        <age/>
+        <photo/>
+        <meta><instanceID/></meta>
+      </data>
+    </instance>
+    <bind nodeset=""/data/name"" type=""string"" required=""true()""/>
+    <bind nodeset=""/data/age"" type=""int"" constraint="". &gt; 0 and . &lt; 120"" jr:constraintMsg=""Age must be 1 to 119""/>
+    <bind nodeset=""/data/photo"" type=""binary""/>
+    <bind nodeset=""/data/meta/instanceID"" type=""string""/>
+  </model>
+  <h:body>
+    <input ref=""/data/name""><label>Name</label></input>
+    <input ref=""/data/age""><label>Age</label></input>
+    <upload ref=""/data/photo"" mediatype=""image/*""><label>Photo</label></upload>
+  </h:body>
+</h:html>";
+
+        private static FormScreen MakeScreen(string template)
+        {
+            var screen = new FormScreen { Name = "Visit", VersionNo = 3, ProviderId = 7 };
+            Directory.CreateDirectory(Path.GetDirectoryName(screen.ConfigJsvPath));
+            File.WriteAllText(screen.ConfigJsvPath, "{\"Design\":{\"TemplateName\":\"Visit\"},\"HistoryDataName\":\"name\",\"HistoryDays\":30}");
+            File.WriteAllText(screen.GetFilePath(screen.AppTemplatePath), template);
+            return screen;
+        }
+
+        /// <summary>
+        /// A new entry opened in the form presenter, its XForm loaded into the engine.
+        /// </summary>
+        private static FormPR Open(FormScreen screen)
+        {
+            var pr = new FormPR(new FormPRParams(screen, AppView.Form, null));
+            Guid presented = Guid.Empty;
+            pr.EntryPresented += id => presented = id;
+            pr.StartEntry();
+            Assert.Equal(pr.ActiveEntry.Id, presented);
+            Assert.True(pr.LoadEntry(), pr.ErrorMessage);
+            return pr;
+        }
+
+        private static FormIndex Question(FormPR pr, string name)
+        {
+            return pr.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
+        }
+
+        private static int Save(FormPR pr, bool complete)
+        {
+            using (var saver = new FormSaveToDisk())
+                return saver.SaveForm(pr, complete);
+        }
+
+        [Fact]
+        public void FilledForm_SavedComplete_IsStoredWithHistoryAndQueuedUpload()
+        {
+            var pr = Open(MakeScreen(Visit));
+            var entry = pr.ActiveEntry;
+            Directory.CreateDirectory(entry.DataDirectory);
+            File.WriteAllBytes(Path.Combine(entry.DataDirectory, "photo.jpg"), new byte[] { 1, 2, 3 });
+
+            // The answers go to the engine page by page, as the widgets hand them on.
+            Assert.Equal("Age must be 1 to 119", pr.Answer(Question(pr, "age"), new IntegerData(200)));
+            Assert.Null(pr.Answer(Question(pr, "age"), new IntegerData(40)));
+            Assert.Null(pr.Answer(Question(pr, "name"), new StringData("Ann")));
+            Assert.Null(pr.Answer(Question(pr, "photo"), new FileData(Question(pr, "photo").Reference) { Value = "photo.jpg" }));
+            Assert.True(pr.HasChanges);
+
+            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, true));
+
+            var saved = FormEntry.Get(entry.Id);
+            Assert.True(saved.IsComplete);
+            Assert.Equal("Ann", saved.DisplayTitle);
+            Assert.Contains("<age type=\"Integer\">40</age>", File.ReadAllText(saved.SubmissionXmlPath));
+            Assert.Equal("40", saved.Answers.First(a => a.Name == "age").Value);
+
+            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == entry.Id);
+            Assert.Equal("Ann", hist.DisplayTitle);
+            Assert.Equal("Visit", hist.FormName);
+            Assert.Equal(3, hist.FormVersion);
+
+            var upload = Transfer.Get(entry.Id, TransferType.FormEntry);
+            Assert.Equal(TransferStatus.Pending, upload.TransferStatus);
+            var files = Transfer.Get(entry.Id, TransferType.FormEntryFileUp);
+            Assert.Contains("photo.jpg", files.Details);
+        }
+
+        [Fact]
+        public void IncompleteEntry_IsSavedWithoutUpload_AndCompletingItFailsValidation()
+        {
+            var pr = Open(MakeScreen(Visit));
+            pr.Answer(Question(pr, "age"), new IntegerData(30));
+
+            // The required name is missing: completing is refused and the failure listed.
+            Assert.Equal(FormSaveToDisk.VALIDATE_ERROR, Save(pr, true));
+            Assert.EndsWith("Name", pr.ValidationFails.Single().QuestionText);
+            Assert.Null(Transfer.Get(pr.ActiveEntry.Id, TransferType.FormEntry));
+
+            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, false));
+            var saved = FormEntry.Get(pr.ActiveEntry.Id);
+            Assert.False(saved.IsComplete);
+            Assert.Contains(FormEntry.GetEntries(false), e => e.Id == saved.Id);
+            Assert.Null(Transfer.Get(saved.Id, TransferType.FormEntry));
+            Assert.Empty(HistoryEntry.GetEntries());
+
+            // Resumed, the saved answers come back from the entry's instance.
+            var resumed = new FormPR(new FormPRParams(pr.Screen, AppView.Form, null)) { ActiveEntry = saved };
+            saved.FormScreen = pr.Screen;
+            Assert.True(resumed.LoadEntry());
+            Assert.Equal("30", resumed.Controller.GetQuestionPrompt(Question(resumed, "age")).AnswerValue.GetDisplayText());
+        }
+
+        [Fact]
+        public void PrintTemplate_IsFilledWithTheSavedAnswers()
+        {
+            var pr = Open(MakeScreen(Visit));
+            pr.Answer(Question(pr, "name"), new StringData("Ann <Lee>"));
+            pr.Answer(Question(pr, "age"), new IntegerData(40));
+            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, false));
+
+            var html = FormEntryPrintPR.FillTemplate(FormEntryPrintPR.ReadTemplate(), "Visit", 3, DateTime.Now, DateTime.MinValue, FormEntry.Get(pr.ActiveEntry.Id).Answers);
+            Assert.Contains("<h2>Visit v3</h2>", html);
+            Assert.Contains("</th><td>Ann &lt;Lee&gt;</td></tr>", html);
+            Assert.Contains("</th><td>40</td></tr>", html);
+            Assert.DoesNotContain("{{", html);
+        }
+
+        [Fact]
+        public void DataSourceBinding_UpsertsAndDeletesTheKeyedRow()
+        {
+            var ds = new DataSource { Id = Guid.NewGuid(), Name = "people" };
+            ds.SetHeaderConfigs(new List<HeaderConfig> { new HeaderConfig { Name = "id" }, new HeaderConfig { Name = "name" } });
+            ds.Create();
+            var key = new Synotec.Mobile.FormAnswer { Name = "id", Value = "p1" };
+            var bind = new DSBind
+            {
+                Id = ds.Id, BindType = FormElementBindType.Upsert, KeyDataName = "id", BoundRowId = "p1",
+                ColumnBinds = new List<DSColumnBind> { new DSColumnBind { ColumnIndex = 0, Answer = key }, new DSColumnBind { ColumnIndex = 1, Answer = new Synotec.Mobile.FormAnswer { Name = "name", Value = "Ann" } } }
+            };
+            using (var saver = new FormSaveToDisk())
+            {
+                saver.ProcessDataSourceBindings(new List<DSBind> { bind });
+                Assert.Equal("Ann", DataSource.Get(ds.Id).Rows.Single().Data[1]);
+
+                bind.BindType = FormElementBindType.Delete;
+                saver.ProcessDataSourceBindings(new List<DSBind> { bind });
+                Assert.Empty(DataSource.Get(ds.Id).Rows);
+            }
+        }
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Mobile;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using Xunit;
+
+namespace Tests.LoginScreens
+{
+    /// <summary>
+    /// Sign-in and task calls the sign-in and task presenters make, against the stand-in server.
+    /// </summary>
+    [Collection("Server")]
+    public class LoginTests : StoreTest
+    {
+        const string Email = "alex@example.com";
+        const string Password = "field-pass";
+        static readonly Guid TaskId = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
+
+        private readonly Service.StandInServer _server;
+
+        public LoginTests(Service.StandInServer server)
+        {
+            _server = server;
+            server.Use();
+            AppSettings.AuthenticationGUID = null;
+        }
+
+        /// <summary>
+        /// The signed-in user is the program's static state: the next test class starts signed out.
+        /// </summary>
+        public override void Dispose()
+        {
+            AppConfig.SetUser(null);
+            AppSettings.AuthenticationGUID = null;
+            AppState.Tasks = null;
+            base.Dispose();
+        }
+
+        private static LoginTxResponse SignIn(string password, out Exception error)
+        {
+            return LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = Email, Password = password, DeviceId = Guid.NewGuid() }, out error);
+        }
+
+        private static void RunTransfers()
+        {
+            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));
+            using (var done = new ManualResetEventSlim())
+            {
+                TransferWorker.Start(done.Set, 0, true);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "transfers did not finish: " + TransferWorker.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public void SignIn_TakesTheDirectMethod_StoresTheUser_AndQueuesTheFirstSync()
+        {
+            var method = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = Email }, out var error);
+            Assert.Null(error);
+            Assert.Equal(LoginAuthMethod.Direct, method.Method);
+
+            var result = SignIn(Password, out error);
+            Assert.Null(error);
+            Assert.True(LoginPR.StoreUser(result, Password));
+            LoginPR.QueueFirstSync(result.User.AccessKey, false);
+
+            var stored = AppUser.GetUsersInOrderOfLastSync(Email, Password).Single();
+            Assert.Equal(1, stored.Id);
+            Assert.Equal(_server.Url, stored.InstanceUrl);
+            Assert.Equal(stored.Id, AppConfig.User.Id);
+            Assert.Equal(result.User.AccessKey, AppSettings.AuthenticationGUID);
+            var queued = DatabaseManager.Query<Transfer>("select * from Transfer").Select(t => t.TransferType).ToList();
+            Assert.Contains(TransferType.UserContentSearch, queued);
+            Assert.Contains(TransferType.UserTaskSearch, queued);
+
+            // The first sync gives the user the start screen the portal opens.
+            RunTransfers();
+            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"), AppConfig.User.StartScreenKey);
+        }
+
+        [Fact]
+        public void SignIn_Again_UpdatesTheStoredUser_WithoutANewOne()
+        {
+            LoginPR.StoreUser(SignIn(Password, out _), Password);
+            var again = SignIn(Password, out _);
+
+            // A new access key runs the login steps again.
+            Assert.True(LoginPR.StoreUser(again, Password));
+            Assert.Single(AppUser.GetUsersInOrderOfLastSync(Email));
+        }
+
+        [Fact]
+        public void WrongPassword_IsRefused_WithTheServicesReason()
+        {
+            var result = SignIn("wrong-pass", out var error);
+
+            Assert.Equal(WebExceptionStatus.ProtocolError, Assert.IsType<WebException>(error).Status);
+            Assert.Equal("InvalidLogin", result.FailReason);
+            Assert.Null(AppSettings.AuthenticationGUID);
+        }
+
+        [Fact]
+        public void EmptyEmailOrPassword_IsRefused_BeforeAnyRequest()
+        {
+            Assert.Equal("You must enter your email address", LoginPR.RequiredFieldMissing(" ", Password));
+            Assert.Equal("You must enter your password", LoginPR.RequiredFieldMissing(Email, ""));
+            Assert.Null(LoginPR.RequiredFieldMissing(Email, Password));
+        }
+
+        [Fact]
+        public void UnreachableService_HandsBackTheFailure_WithNoAnswer()
+        {
+            AppConfig.Settings.ApiServiceUrl = "http://127.0.0.1:1";
+
+            var result = SignIn(Password, out var error);
+
+            Assert.Null(result);
+            Assert.IsType<WebException>(error);
+        }
+
+        [Fact]
+        public void TaskUpdated_ReachesTheServer()
+        {
+            LoginPR.StoreUser(SignIn(Password, out _), Password);
+            TransferScheduler.UserTaskSearch(Transfer.PRIORITY_BG_HIGH);
+            RunTransfers();
+
+            // Accepting the task (the details page's accept) stores it and queues its update.
+            AppState.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+            AppState.Tasks[AppState.GetTaskIndex(TaskId)].UserNotes = "Gauge replaced";
+            using (var queued = new ManualResetEventSlim())
+            {
+                TaskManager.Accept(1, TaskId).Finally(queued.Set);
+                Assert.True(queued.Wait(TimeSpan.FromSeconds(10)));
+            }
+            RunTransfers();
+
+            var onServer = File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json"));
+            Assert.Contains("\"InProgress\"", onServer);
+            Assert.Contains("Gauge replaced", onServer);
+        }
+
+        [Fact]
+        public void TaskList_LeavesOutRejectedAndCompleted_GroupedByStatus()
+        {
+            foreach (var status in new[] { TaskStatus.InProgress, TaskStatus.Completed, TaskStatus.Sent, TaskStatus.Rejected, TaskStatus.Accepted })
+                new Task { Id = Guid.NewGuid(), Name = status.ToString(), Status = status }.Create();
+
+            Assert.Equal(new[] { TaskStatus.Sent, TaskStatus.Accepted, TaskStatus.InProgress }, TasksPR.ListedTasks().Select(t => t.Status));
+        }
+
+        [Fact]
+        public void TaskClaimed_ReachesTheServer()
+        {
+            LoginPR.StoreUser(SignIn(Password, out _), Password);
+
+            var claim = LoginPR.CallService<TaskClaimResponse>(new TaskClaim { TaskId = TaskId }, out var error);
+
+            Assert.Null(error);
+            Assert.True(claim.Success);
+            Assert.Contains("\"Accepted\"", File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json")));
+        }
+    }
+}
