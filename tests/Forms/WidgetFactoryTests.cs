@@ -20,7 +20,7 @@ namespace Tests.Forms
   <h:head><h:title>Types</h:title></h:head>
   <model>
     <instance>
-      <data id=""types""><t/><i/><d/><day/><hour/><stamp/><one/><many/><steps/><pos/><code/><inline/><pic/><clip/><doc/><sig/><go/></data>
+      <data id=""types""><t/><i/><d/><day/><hour/><stamp/><one/><many/><steps/><pos/><code/><inline/><pic/><clip/><doc/><sig/><go/><sec><x/></sec><tab><y/></tab><api/></data>
     </instance>
     <bind nodeset=""/data/t"" type=""string""/>
     <bind nodeset=""/data/i"" type=""int""/>
@@ -38,6 +38,9 @@ namespace Tests.Forms
     <bind nodeset=""/data/clip"" type=""binary""/>
     <bind nodeset=""/data/doc"" type=""binary""/>
     <bind nodeset=""/data/sig"" type=""binary""/>
+    <bind nodeset=""/data/sec/x"" type=""string""/>
+    <bind nodeset=""/data/tab/y"" type=""string""/>
+    <bind nodeset=""/data/api"" type=""string""/>
   </model>
   <h:body>
     <input ref=""/data/t""><label>T</label></input>
@@ -57,6 +60,9 @@ namespace Tests.Forms
     <upload ref=""/data/doc"" mediatype=""application/*""><label>Doc</label></upload>
     <upload ref=""/data/sig"" mediatype=""image/*"" appearance=""signature""><label>Sig</label></upload>
     <trigger ref=""/data/go""><label>Go</label></trigger>
+    <group ref=""/data/sec""><label>Sec</label><input ref=""/data/sec/x""><label>X</label></input></group>
+    <group ref=""/data/tab"" appearance=""table""><label>Tab</label><input ref=""/data/tab/y""><label>Y</label></input></group>
+    <input ref=""/data/api"" appearance=""rest""><label>Api</label></input>
   </h:body>
 </h:html>";
 
@@ -71,16 +77,22 @@ namespace Tests.Forms
 
             var kinds = fc.FormDef.GetIndices(false).Where(i => i.Reference != null && fc.FormDef.GetChild(i) is TorriTia.Core.Model.Question)
                 .ToDictionary(i => i.Reference.GetNameLast(), i => FormWidgetPresenter.GetWidgetKind(fc.GetQuestionPrompt(i)));
+            // A group inside a page gets a widget as FormPR asks for it: a prompt of the group.
+            foreach (var i in fc.FormDef.GetIndices(false).Where(i => i.Reference != null && fc.FormDef.GetChild(i) is TorriTia.Core.Model.GroupDef))
+                kinds[i.Reference.GetNameLast()] = FormWidgetPresenter.GetWidgetKind(new TorriTia.Form.Api.FormEntryPrompt(fc.FormDef, i, false));
 
             var expected = new Dictionary<string, string>
             {
                 { "t", "String" }, { "i", "String" }, { "d", "String" }, { "day", "Date" }, { "hour", "Time" }, { "stamp", "DateTime" },
                 { "one", "ChoicesSuper" }, { "many", "ChoicesSuper" }, { "steps", "Step" }, { "pos", "GeoPoint" },
                 { "code", "BarcodeCapture" }, { "inline", "BarcodeInline" }, { "pic", "GalleryMedia" }, { "clip", "Audio" },
-                { "doc", "File" }, { "sig", "Signature" }, { "go", "Action" }
+                { "doc", "File" }, { "sig", "Signature" }, { "go", "Action" },
+                { "sec", "Section" }, { "tab", "TableSection" }, { "api", "Rest" }, { "x", "String" }
             };
             foreach (var e in expected)
                 Assert.True(e.Value == kinds[e.Key], e.Key + ": " + kinds[e.Key]);
+            Assert.Equal(typeof(SectionWidgetPR), FormWidgetPresenter.GetPresenterType("Section"));
+            Assert.Equal(typeof(RestWidgetPR), FormWidgetPresenter.GetPresenterType("Rest"));
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Tests.LoginScreens
         {
             AppConfig.SetUser(null);
             AppSettings.AuthenticationGUID = null;
-            AppState.Tasks = null;
+            AppConfig.Tasks = null;
             base.Dispose();
         }
 
@@ -133,8 +133,8 @@ namespace Tests.LoginScreens
             RunTransfers();
 
             // Accepting the task (the details page's accept) stores it and queues its update.
-            AppState.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
-            AppState.Tasks[AppState.GetTaskIndex(TaskId)].UserNotes = "Gauge replaced";
+            AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+            AppConfig.Tasks[AppConfig.GetTaskIndex(TaskId)].UserNotes = "Gauge replaced";
             using (var queued = new ManualResetEventSlim())
             {
                 TaskManager.Accept(1, TaskId).Finally(queued.Set);

@@ -1,7 +1,7 @@
 namespace Synotec.Common
 {
     /// <summary>
-    /// Names of the application's state values (MyVApplication.PushState*).
+    /// Names of the application's state values (AppConfig.PushState*).
     /// </summary>
     public static class CxStrings
     {

@@ -59,6 +59,11 @@ public class KeyValue
     public string Val { get; set; }
 
     /// <summary>
+    /// The value under its other name (Val).
+    /// </summary>
+    public string Value { get => Val; set => Val = value; }
+
+    /// <summary>
     /// The index order of the variable.
     /// </summary>
     [DataMember(EmitDefaultValue = false)]

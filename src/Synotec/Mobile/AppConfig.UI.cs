@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Utils;
 using TinyIoC;
 using TinyMessenger;
+using TorriTia.Core.Model.Instance;
 
 namespace Synotec.Mobile
 {
@@ -33,5 +37,76 @@ namespace Synotec.Mobile
         /// The UI context (ContextWin on the desktop) presenters fall back to.
         /// </summary>
         public static IContext Context { get; set; }
+
+        private static readonly Dictionary<string, Func<string, bool>> _downloaders = new Dictionary<string, Func<string, bool>>();
+        private static readonly Dictionary<string, object> _state = new Dictionary<string, object>();
+
+        /// <summary>
+        /// The application's shared state as the form widgets use it: a state value pushed under a
+        /// name (heard through StateChanged), with its name and value.
+        /// </summary>
+        public static event Action<string, object> StateChanged;
+
+        public static void PushStateInt(string key, object value)
+        {
+            _state[key] = value;
+            StateChanged?.Invoke(key, value);
+        }
+
+        public static void PushStateBool(string key, bool value) => PushStateInt(key, value);
+
+        /// <summary>
+        /// Plays the recording on the player screen; done runs once it is handed over. False when
+        /// there is no such file.
+        /// </summary>
+        public static bool PlayVoiceRecording(string file, Action done)
+        {
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+                return false;
+            Navigation.Navigate(AppView.ExtAudioPlay, new object[] { file });
+            done?.Invoke();
+            return true;
+        }
+
+        /// <summary>
+        /// Playback runs on the player screen, which stops it itself: nothing plays here, so this
+        /// just reports the stop.
+        /// </summary>
+        public static bool StopVoiceRecording(bool discard, Action<object> done)
+        {
+            done?.Invoke(discard);
+            return true;
+        }
+
+        /// <summary>
+        /// The widget of the question at reference fetches its file (from url, or its own answer
+        /// when url is null).
+        /// </summary>
+        public static void RegisterDownloader(TreeReference reference, Func<string, bool> download)
+        {
+            lock (_downloaders)
+                _downloaders[reference.ToString()] = download;
+        }
+
+        public static void UnregisterDownloader(TreeReference reference)
+        {
+            lock (_downloaders)
+                _downloaders.Remove(reference.ToString());
+        }
+
+        /// <summary>
+        /// Fetches the file of the question at reference; done runs once it is queued, and the
+        /// error is logged when nothing can fetch it.
+        /// </summary>
+        public static void DownloadBinary(TreeReference reference, Action done, Exception error, string dlurl = null)
+        {
+            Func<string, bool> download;
+            lock (_downloaders)
+                _downloaders.TryGetValue(reference?.ToString() ?? "", out download);
+            if (download != null && download(dlurl))
+                done?.Invoke();
+            else
+                Logger?.Error(error);
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Synotec.Context.ReStore;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
@@ -112,6 +115,36 @@ namespace Synotec.Mobile
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetUser(AppUser user) { User = user; }
+
+        /// <summary>
+        /// The tasks the task screens show, read from the local store.
+        /// </summary>
+        private static List<Task> _tasks;
+
+        public static List<Task> Tasks
+        {
+            get { return _tasks ?? (_tasks = Task.GetTasks(false).ToList()); }
+            set { _tasks = value; }
+        }
+
+        /// <summary>
+        /// The task last opened; its users are the ones a task can be reassigned to.
+        /// </summary>
+        public static Guid CurrentTaskId { get; set; }
+
+        /// <summary>
+        /// Where the task is in Tasks; a stored task not listed yet is added.
+        /// </summary>
+        public static int GetTaskIndex(Guid taskId)
+        {
+            var index = Tasks.FindIndex(t => t.Id == taskId);
+            if (index < 0)
+            {
+                Tasks.Add(Task.Get(taskId));
+                index = Tasks.Count - 1;
+            }
+            return index;
+        }
 
         /// <summary>
         /// The private setter means outside code refreshes the provider through ReloadProvider, not

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
+using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Abstraction
@@ -113,6 +115,136 @@ namespace Synotec.Mobile.Abstraction
             };
             CurrentPresenter.ScreenRun(() => dialog.Show());
         }
+
+        /// <summary>
+        /// The current screen's busy indicator, with its message.
+        /// </summary>
+        public void ShowLoading(string message)
+        {
+            CurrentPresenter?.SetBusy(true, message);
+        }
+
+        public void HideLoading()
+        {
+            CurrentPresenter?.SetBusy(false, null);
+        }
+
+        /// <summary>
+        /// What each widget let go of when it is released (the state it heard, the files it fetched).
+        /// </summary>
+        private readonly Dictionary<object, Action> _releases = new Dictionary<object, Action>();
+
+        /// <summary>
+        /// Runs once when the widget is released (through Release).
+        /// </summary>
+        public void OnRelease(object widget, Action release)
+        {
+            lock (_releases)
+                _releases[widget] = (_releases.TryGetValue(widget, out var released) ? released : null) + release;
+        }
+
+        /// <summary>
+        /// Releases a widget's joins to the screens and services it used.
+        /// </summary>
+        public void Release(object widget)
+        {
+            Action released;
+            lock (_releases)
+                if (_releases.TryGetValue(widget, out released))
+                    _releases.Remove(widget);
+            released?.Invoke();
+        }
+
+        /// <summary>
+        /// Shows a picture full size on the image screen: its bytes are written to a file of
+        /// the kind the presenter shows (a GIF, or a PNG).
+        /// </summary>
+        public void NavigateTo<TPresenter>(ResourceNavigateArg arg)
+        {
+            var ext = typeof(TPresenter) == typeof(GifResourcePR) ? ".gif" : ".png";
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+            arg.Data.Position = 0;
+            using (var file = System.IO.File.Create(path))
+                arg.Data.CopyTo(file);
+            Navigate(AppView.ImageDisplay, new object[] { path });
+        }
+
+        /// <summary>
+        /// The task screens' page stack, on the navigation: Stack shows a page, Pop goes back.
+        /// </summary>
+        private readonly List<string> _pageNames = new List<string>();
+
+        public class PageEntry
+        {
+            public object Model { get; set; }
+        }
+
+        public Dictionary<PageNames, PageEntry> Pages { get; } = Enum.GetValues(typeof(PageNames)).Cast<PageNames>().ToDictionary(p => p, p => new PageEntry());
+
+        public object Stack(PageNames page, object parameter = null)
+        {
+            _pageNames.Add(page.ToString());
+            switch (page)
+            {
+                case PageNames.Form:
+                    var form = Pages[PageNames.Form].Model as Form;
+                    OpenForm(form.ScreenKey, null);
+                    break;
+                case PageNames.LoginTimeout:
+                    Navigate(AppView.Login, new object[0]);
+                    break;
+                default:
+                    Navigate(AppView.TaskDetail, new[] { parameter });
+                    break;
+            }
+            return page;
+        }
+
+        public object Pop(int count = 1)
+        {
+            object page = null;
+            for (var i = 0; i < count; i++)
+            {
+                if (_pageNames.Count > 0)
+                {
+                    page = _pageNames[_pageNames.Count - 1];
+                    _pageNames.RemoveAt(_pageNames.Count - 1);
+                }
+                GoBack();
+            }
+            return page;
+        }
+
+        /// <summary>
+        /// The navigation keeps no page state apart from its screens, so there is nothing to save.
+        /// </summary>
+        public void SavePage(object page)
+        {
+        }
+
+        public void DoNotSavePage()
+        {
+        }
+
+        public string GetCurrentPageIndexName()
+        {
+            return _pageNames.LastOrDefault() ?? "";
+        }
+
+        public string GetPreviousPageIndexName()
+        {
+            return _pageNames.Count > 1 ? _pageNames[_pageNames.Count - 2] : "";
+        }
+    }
+
+    /// <summary>
+    /// The pages of the task screens' page stack (NavigationBase.Stack).
+    /// </summary>
+    public enum PageNames
+    {
+        TaskDetails,
+        Form,
+        LoginTimeout
     }
 
     /// <summary>

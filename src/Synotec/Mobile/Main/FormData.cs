@@ -120,4 +120,21 @@ namespace Synotec.Mobile.Main
             }
         }
     }
+
+    /// <summary>
+    /// A widget's state values (validity, recording) and the kinds of change that refresh it.
+    /// </summary>
+    public static class StateChange
+    {
+        public const string VALID = "VALID";
+        public const string INVALID = "INVALID";
+
+        /// <summary>
+        /// The change shows or hides the widget (or refreshes it whole).
+        /// </summary>
+        public static bool IsVisible(TorriTia.Core.Model.FormElementStateChange change)
+        {
+            return change == TorriTia.Core.Model.FormElementStateChange.Visibility || change == TorriTia.Core.Model.FormElementStateChange.All;
+        }
+    }
 }

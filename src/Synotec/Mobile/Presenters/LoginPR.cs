@@ -108,7 +108,7 @@ namespace Synotec.Mobile.Presenters
 		{
 			// DisplayBox returns the chosen option's index: 0 is Customer, 1 is Sales Rep. Any
 			// other value leaves both boxes unchanged.
-			this.NavigationService.DisplayBox("Make Selection", "Login to demo using:", b => {
+			this.DisplayBox("Make Selection", "Login to demo using:", b => {
 			if (b == 0)
 			{
 				this.Page.EmailBox.Text = "demo_customer@demo.example";
@@ -145,7 +145,7 @@ namespace Synotec.Mobile.Presenters
 			}
 
 			// show our loading box
-			this.NavigationService.ShowLoading();
+			this.ShowLoading();
 			// make our login service call
 			var loginReq = new LoginMethodTx
 			{
@@ -159,7 +159,7 @@ namespace Synotec.Mobile.Presenters
 				() => this.CallSaveAsync<LoginMethodTxResponse>(loginReq,
 					this.LoginMethodCallback,
 					this.LoginMethodError,
-					() => this.NavigationService.HideLoading()), execptionHandler: this.LoginHttpException);
+					() => this.HideLoading()), execptionHandler: this.LoginHttpException);
 		}
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace Synotec.Mobile.Presenters
 				() => this.CallSaveAsync<LoginTxResponse>(req,
 					this.LoginCallback,
 					this.LoginError,
-					() => this.NavigationService.HideLoading()), execptionHandler: this.LoginHttpException);
+					() => this.HideLoading()), execptionHandler: this.LoginHttpException);
 		}
 
 		private void ForgotPasswordTapped()
@@ -196,7 +196,7 @@ namespace Synotec.Mobile.Presenters
 			{
 				// A red box marks the email box as the field to correct.
 				this.Page.EmailBox.BgColor = "Red";
-				this.NavigationService.ShowMessage(Port.PORTAL_NAME, "You must enter a valid email address before you can log in");
+				this.ShowMessage(Port.PORTAL_NAME, "You must enter a valid email address before you can log in");
 			}
 		}
 
@@ -205,13 +205,13 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		private void ForgotPassword(string email)
 		{
-			this.NavigationService.ShowLoading();
+			this.ShowLoading();
 			var req = new LoginResetTx { Email = email, ProviderId = this.SelectedContext() };
 			Execute(
 				() => this.CallSaveAsync<LoginResetTxResponse>(req,
-					r => this.NavigationService.ShowMessageAsync(AppConfig.AppName, r.Message),
-					(r, ex) => this.NavigationService.ShowMessageAsync(AppConfig.AppName, r?.Message ?? "There are connection issues with the server"),
-					() => this.NavigationService.HideLoading()), execptionHandler: this.LoginHttpException);
+					r => this.ShowMessageAsync(AppConfig.AppName, r.Message),
+					(r, ex) => this.ShowMessageAsync(AppConfig.AppName, r?.Message ?? "There are connection issues with the server"),
+					() => this.HideLoading()), execptionHandler: this.LoginHttpException);
 		}
 
 		/// <summary>
@@ -236,7 +236,7 @@ namespace Synotec.Mobile.Presenters
 			if (result?.FailReason != null)
 			{
 				// FailReason is a content key, looked up to get the displayed text.
-				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				this.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
 				return;
 			}
 
@@ -276,12 +276,12 @@ namespace Synotec.Mobile.Presenters
 					// The login result comes back later as an app link, not through this method.
 					CrossAuthentication.OpenUrl(this._state.StartUrl, this.GetRedirectUri());
 
-					this.NavigationService.HideLoading();
+					this.HideLoading();
 				}
 				else
 				{
 					this.logger.LogError($"No external provider was available to complete authentication");
-					this.NavigationService.ShowMessageAsync("", $"An error occured logging in ({result.FailReason})");
+					this.ShowMessageAsync("", $"An error occured logging in ({result.FailReason})");
 				}
 			}
 		}
@@ -295,10 +295,10 @@ namespace Synotec.Mobile.Presenters
 		{
 			if (result?.FailReason != null)
 			{
-				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				this.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
 				return;
 			}
-			this.NavigationService.ShowMessageAsync(null, "There are connection issues with the server (Login Method)");
+			this.ShowMessageAsync(null, "There are connection issues with the server (Login Method)");
 		}
 		#endregion
 
@@ -306,7 +306,7 @@ namespace Synotec.Mobile.Presenters
 
 		private void AppSettingsCallback(AppSettingsTxResponse result)
 		{
-			this.NavigationService.HideLoading();
+			this.HideLoading();
 			var settings = AppConfig.Settings;
 			settings.DemoEnabled = result.DemoEnabled;
 			settings.ForgotPasswordEnabled = result.ForgotPasswordEnabled;
@@ -320,19 +320,19 @@ namespace Synotec.Mobile.Presenters
 			settings.HashCode = result.HashCode;
 			settings.Save();
 			this.IsModelReady = true;
-			this.NavigationService.ShowMessageAsync(null, "This user must reset their password");
+			this.ShowMessageAsync(null, "This user must reset their password");
 		}
 
 		private void AppSettingsError(AppSettingsTxResponse result, Exception ex)
 		{
-			this.NavigationService.ShowMessageAsync(null, "There are connection issues with the server");
+			this.ShowMessageAsync(null, "There are connection issues with the server");
 		}
 
 		private void LoginCallback(LoginTxResponse result)
 		{
 			if (result?.FailReason != null)
 			{
-				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				this.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
 				return;
 			}
 
@@ -343,12 +343,12 @@ namespace Synotec.Mobile.Presenters
 			if (result.Realm.EqualsCaseInsensitive(this._realm) is false)
 			{
 				// realm has changed reload app settings
-				this.NavigationService.ShowLoading();
+				this.ShowLoading();
 				var appSettingsRequest = new AppSettingsTx { TranslationsTag = AppConfig.Settings.TranslationETag };
 				this.CallSaveAsync<AppSettingsTxResponse>(appSettingsRequest,
 					this.AppSettingsCallback,
 					this.AppSettingsError,
-					() => this.NavigationService.HideLoading());
+					() => this.HideLoading());
 			}
 			else
 			{
@@ -422,10 +422,10 @@ namespace Synotec.Mobile.Presenters
 			// connection issue.
 			if (result?.FailReason != null)
 			{
-				this.NavigationService.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
+				this.ShowMessageAsync("Login failed to complete because:", this._contentManager.GetString(result.FailReason));
 				return;
 			}
-			this.NavigationService.ShowMessageAsync("Login Error", "There are connection issues with the server");
+			this.ShowMessageAsync("Login Error", "There are connection issues with the server");
 		}
 
 		private void PostRunLoginBits(bool runLoginBits)
@@ -435,14 +435,14 @@ namespace Synotec.Mobile.Presenters
 			// follows.
 			if (runLoginBits)
 			{
-				this.NavigationService.ReloadPortal();
+				this.ReloadPortal();
 			}
 			this.GotoPortal();
 		}
 
 		private void RunLoginBitsFailed()
 		{
-			this.NavigationService.ShowMessageAsync("Login Bits Fail", "Data service DoLoginBits has raise error");
+			this.ShowMessageAsync("Login Bits Fail", "Data service DoLoginBits has raise error");
 		}
 		#endregion
 
@@ -451,13 +451,13 @@ namespace Synotec.Mobile.Presenters
 		void LoginFailed(string message)
 		{
 			this.logger.LogError(message);
-			this.NavigationService.ShowMessageAsync("Authentication Error", message);
+			this.ShowMessageAsync("Authentication Error", message);
 		}
 
 		private void LoginHttpException(Exception ex)
 		{
 			this.logger.LogError("Login Method failed {0}", ex.Message);
-			this.NavigationService.ShowMessageAsync("", "An error occured logging in");
+			this.ShowMessageAsync("", "An error occured logging in");
 		}
 
 		async void DoAuthenticateUrlFlow(string url)
@@ -475,14 +475,14 @@ namespace Synotec.Mobile.Presenters
 				{
 					loginUrl = authority.GetLeftPart(UriPartial.Authority) + url;
 				}
-				this.NavigationService.ShowLoading();
+				this.ShowLoading();
 				var tsk = CrossExternalAuth.GetAuthenticationToken(this.GetAuthority(), "login");
-				this.NavigationService.HideLoading();
+				this.HideLoading();
 
 				if (tsk.IsFailedOrNotSuccess())
 				{
 					this.logger.LogError($"Authentication Error: {tsk.Exception.Format()}");
-					this.NavigationService.ShowMessageAsync("Authentication Error", $"{tsk.Exception.Format()}");
+					this.ShowMessageAsync("Authentication Error", $"{tsk.Exception.Format()}");
 				}
 				else
 				{
@@ -504,7 +504,7 @@ namespace Synotec.Mobile.Presenters
 					if (loginResult.IsError)
 					{
 						this.logger.LogError($"Authentication Error: {loginResult.Error}");
-						this.NavigationService.ShowMessageAsync("Authentication Error", $"{loginResult.Error}");
+						this.ShowMessageAsync("Authentication Error", $"{loginResult.Error}");
 					}
 					else
 					{
@@ -532,7 +532,7 @@ namespace Synotec.Mobile.Presenters
 						Execute(() => this.CallSaveAsync<LoginTxResponse>(reqTx,
 							this.LoginCallback,
 							this.LoginError,
-							() => this.NavigationService.HideLoading()), execptionHandler: this.LoginHttpException);
+							() => this.HideLoading()), execptionHandler: this.LoginHttpException);
 					}
 				}
 			}
@@ -543,10 +543,8 @@ namespace Synotec.Mobile.Presenters
 		#region Presenter Helpers
 
 		/// <summary>
-		/// The navigation, logger and content calls of this page are this presenter's own
-		/// helpers below.
+		/// The logger and content calls of this page are this presenter's own helpers below.
 		/// </summary>
-		private LoginPR NavigationService => this;
 		private LoginPR logger => this;
 		private LoginPR _contentManager => this;
 

@@ -45,9 +45,9 @@ namespace Synotec.Mobile.Presenters
             try
             {
                 this.User = UserManager.CurrentUser;
-                MainPR.Instance.ShowLoading("Checking for latest settings...");
+                AppConfig.Navigation.ShowLoading("Checking for latest settings...");
                 string stat = UserManager.FetchUserSettings();
-                MainPR.Instance.HideLoading();
+                AppConfig.Navigation.HideLoading();
                 // Taken after the fetch, so it holds whatever the fetch left on the user. The
                 // update check and the password-change handler read from this snapshot.
                 this._OriginalPwd = this.User.PasswordHash;
@@ -181,7 +181,7 @@ namespace Synotec.Mobile.Presenters
             }
             //Run a mini-sync to push all the user's points to the webservice.
             this.UploadStatus = "Packing outstandings...";
-            MainPR.Instance.ShowLoading("Uploading...");
+            AppConfig.Navigation.ShowLoading("Uploading...");
             // The upload and the dialogs that follow run on a pool thread. Both the success and
             // the failure path hide the loading overlay.
             ThreadPool.QueueUserWorkItem((o) =>
@@ -200,7 +200,7 @@ namespace Synotec.Mobile.Presenters
                         throw new InvalidOperationException(TransferWorker.ErrorMessage);
                     }
                     this.UploadStatus = "Force upload done.";
-                    MainPR.Instance.HideLoading();
+                    AppConfig.Navigation.HideLoading();
 
                     string uploadQueuedTxt = "";
                     var queuedCt = DataManager.Instance.CountOutstanding;
@@ -216,7 +216,7 @@ namespace Synotec.Mobile.Presenters
                 catch (Exception ex)
                 {
                     this.UploadStatus = "Force upload failed, please try again soon.";
-                    MainPR.Instance.HideLoading();
+                    AppConfig.Navigation.HideLoading();
                     DialogHost.InformationDialog("Force Update", "Force upload failed, please try again later.");
                 }
             });
@@ -362,13 +362,13 @@ namespace Synotec.Mobile.Presenters
         #region Response handlers
         private void HandleUpdateEmail(LoginTxResponse r)
         {
-            MainPR.Instance.HideLoading();
+            AppConfig.Navigation.HideLoading();
 
         }
 
         private void HandleUpdateEmailError(LoginTxResponse r, Exception ex)
         {
-            MainPR.Instance.HideLoading();
+            AppConfig.Navigation.HideLoading();
         }
 
         private void HandleUpdateDetailsResult()
@@ -378,7 +378,7 @@ namespace Synotec.Mobile.Presenters
 
         private void HandleUpdateDetailsError()
         {
-            MainPR.Instance.HideLoading();
+            AppConfig.Navigation.HideLoading();
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace Synotec.Mobile.Presenters
                 DialogHost.WarningDialog("Save User Profile", "Something went wrong, could not save user profile.");
                 return;
             }
-            MainPR.Instance.HideLoading();
+            AppConfig.Navigation.HideLoading();
         }
         #endregion
 
@@ -432,33 +432,6 @@ namespace Synotec.Mobile.Presenters
                 TransferScheduler.UserContentSearch(Transfer.PRIORITY_REALTIME);
                 TransferWorker.Start(null, Transfer.PRIORITY_REALTIME, true);
                 return null;
-            }
-        }
-
-        /// <summary>
-        /// The busy indicator and the screens of the presenter shown now.
-        /// </summary>
-        private class MainPR
-        {
-            public static MainPR Instance { get; } = new MainPR();
-
-            public void ShowLoading(string message)
-            {
-                AppConfig.Navigation.CurrentPresenter?.SetBusy(true, message);
-            }
-
-            public void HideLoading()
-            {
-                AppConfig.Navigation.CurrentPresenter?.SetBusy(false, null);
-            }
-
-            /// <summary>
-            /// Shows the screen registered for the presenter T.
-            /// </summary>
-            public void LaunchModal<T>(object[] parameters)
-            {
-                var mapping = AppConfig.Navigation.ViewMap.FirstOrDefault(m => m.PresenterType == typeof(T));
-                AppConfig.Navigation.Navigate(mapping?.AppView ?? AppView.Login, parameters);
             }
         }
 

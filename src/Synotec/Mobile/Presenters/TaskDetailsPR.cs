@@ -7,6 +7,7 @@ namespace Synotec.Mobile.Presenters
 
     using Common;
     using Common.ServiceModel.Mobile;
+    using Abstraction;
 
     using Models;
 
@@ -94,7 +95,7 @@ namespace Synotec.Mobile.Presenters
                         View.RestrictedSectionSegmentOne.AddDropdownMenuItems(_users, true);
                         // Preselects the logged-in user. The id is turned into a string to match
                         // the Value format used for the list items.
-                        View.RestrictedSectionSegmentOne.SetSelectedValue(Convert.ToString(AppState.LoggedInUser.Id));
+                        View.RestrictedSectionSegmentOne.SetSelectedValue(Convert.ToString(AppConfig.User.Id));
                     }
                 }).Catch(Error);
 
@@ -104,11 +105,11 @@ namespace Synotec.Mobile.Presenters
             }
             else
             {
-                View.RestrictedSectionSegmentOne.Text = $"Assigned to {AppState.LoggedInUser.Name}";
+                View.RestrictedSectionSegmentOne.Text = $"Assigned to {AppConfig.User.Name}";
             }
 
             // Set the view for the current status and assigned user
-            if (Model.AssignedUserId == AppState.LoggedInUser.Id)
+            if (Model.AssignedUserId == AppConfig.User.Id)
             {
                 View.RestrictedSection.CreateSegmentTwo();
                 View.RestrictedSectionSegmentTwo.BackColor = new VColour("#ffffff");
@@ -180,13 +181,13 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private void Claim()
         {
-            AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].Status = TaskStatus.Claimed;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].AssignedUserId = AppState.LoggedInUser.Id;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].AssignedUsername = AppState.LoggedInUser.Username;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Status = TaskStatus.Claimed;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId = AppConfig.User.Id;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUsername = AppConfig.User.Username;
             TaskManager.SaveTask(Model);
             View.ProgressSpinner.Show();
-            TaskManager.Claim(Model.OrganisationId, Model.Id, AppState.LoggedInUser.Username).ThenDo(a =>
+            TaskManager.Claim(Model.OrganisationId, Model.Id, AppConfig.User.Username).ThenDo(a =>
             {
                 View.ProgressSpinner.Hide();
 
@@ -195,11 +196,11 @@ namespace Synotec.Mobile.Presenters
                     // On success the server's UpdatedDate replaces the local timestamp and the
                     // server's activities replace the model's. The active task list is then
                     // reloaded and the popped page saved.
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                     Model.TaskActivities = a.TaskActivities;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                    PageManager.SavePage(PageManager.Pop());
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                    AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
                 }
             }).Catch(Error);
         }
@@ -244,11 +245,11 @@ namespace Synotec.Mobile.Presenters
                 {
                     // Marks the local entry deleted and saves it before the active task list is
                     // reloaded.
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].Deleted = true;
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Deleted = true;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                    PageManager.SavePage(PageManager.Pop());
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                    AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
                 }
                 else
                 {
@@ -263,8 +264,8 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private void Accept()
         {
-            AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].Status = TaskStatus.Accepted;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Status = TaskStatus.Accepted;
             TaskManager.SaveTask(Model);
 
             View.ProgressSpinner.Show();
@@ -273,11 +274,11 @@ namespace Synotec.Mobile.Presenters
                 View.ProgressSpinner.Hide();
                 if (a.Success)
                 {
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                     Model.TaskActivities = a.TaskActivities;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                    PageManager.SavePage(PageManager.Pop());
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                    AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
                 }
             }).Catch(Error);
         }
@@ -290,11 +291,11 @@ namespace Synotec.Mobile.Presenters
                 View.ProgressSpinner.Hide();
                 if (a.Success)
                 {
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].Deleted = true;
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Deleted = true;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                    PageManager.SavePage(PageManager.Pop());
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                    AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
                 }
             }).Catch(Error);
         }
@@ -326,7 +327,7 @@ namespace Synotec.Mobile.Presenters
                     View.ProgressSpinner.Hide();
                     QuitAllTasks();
                     Error(a);
-                    PageManager.Pop(2);
+                    AppConfig.Navigation.Pop(2);
                 });
             }
             else if (act.HasFields)
@@ -335,7 +336,7 @@ namespace Synotec.Mobile.Presenters
             }
             else if (Model.Status == TaskStatus.Accepted)
             {
-                AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+                AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
                 _currentActivity.Completed = true;
                 _currentActivity.CompletedDate = DateTime.Now;
                 TaskManager.SaveTaskActivity(_currentActivity);
@@ -420,21 +421,21 @@ namespace Synotec.Mobile.Presenters
                     }
                     form.ComputeValues();
 
-                    PageManager.Pages[PageNames.Form].Model = form;
+                    AppConfig.Navigation.Pages[PageNames.Form].Model = form;
                     // A form with no values never opens the Form page. It is saved with null
                     // content, and this task's details page is stacked again instead.
                     if (form.GetFormValues().Count == 0)
                     {
-                        AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+                        AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
                         TaskManager.SaveTask(Model);
                         DataManager.SaveForm(form.Guid, null);
-                        PageManager.DoNotSavePage();
-                        PageManager.Stack(PageNames.TaskDetails, _id);
+                        AppConfig.Navigation.DoNotSavePage();
+                        AppConfig.Navigation.Stack(PageNames.TaskDetails, _id);
                     }
                     else
                     {
-                        PageManager.DoNotSavePage();
-                        PageManager.Stack(PageNames.Form);
+                        AppConfig.Navigation.DoNotSavePage();
+                        AppConfig.Navigation.Stack(PageNames.Form);
                     }
                 }
                 else
@@ -466,7 +467,7 @@ namespace Synotec.Mobile.Presenters
                 View.ProgressSpinner.Hide();
                 QuitAllTasks();
                 Error(a);
-                PageManager.Pop(2);
+                AppConfig.Navigation.Pop(2);
             });
 
             return true;
@@ -496,7 +497,7 @@ namespace Synotec.Mobile.Presenters
             {
                 AddNavBarButton("ic_cancel");
 
-                if (PageManager.GetCurrentPageIndexName() == PageManager.GetPreviousPageIndexName())
+                if (AppConfig.Navigation.GetCurrentPageIndexName() == AppConfig.Navigation.GetPreviousPageIndexName())
                 {
                     AddNavBarButton("ic_skip");
                 }
@@ -508,7 +509,7 @@ namespace Synotec.Mobile.Presenters
             }
             else if (Model.Status == TaskStatus.Claimed)
             {
-                if (Model.AssignedUserId == AppState.LoggedInUser.Id)
+                if (Model.AssignedUserId == AppConfig.User.Id)
                 {
                     AddNavBarButton("ic_reassign");
                 }
@@ -525,9 +526,9 @@ namespace Synotec.Mobile.Presenters
             {
                 case Constants.AlignLeft:
                     QuitAllTasks();
-                    PageManager.Pop();
+                    AppConfig.Navigation.Pop();
                     // A current page name ending in "-" makes the next OnResume pop one more page.
-                    if (PageManager.GetCurrentPageIndexName().EndsWith("-"))
+                    if (AppConfig.Navigation.GetCurrentPageIndexName().EndsWith("-"))
                     {
                         _doBackOnResume = true;
                     }
@@ -536,7 +537,7 @@ namespace Synotec.Mobile.Presenters
                 case Constants.AlignRight:
                     // This is the condition that adds the skip button. In that state the right
                     // button finishes the task on the server instead of opening a dialog.
-                    if (PageManager.GetCurrentPageIndexName() == PageManager.GetPreviousPageIndexName())
+                    if (AppConfig.Navigation.GetCurrentPageIndexName() == AppConfig.Navigation.GetPreviousPageIndexName())
                     {
                         QuitAllTasks();
                         View.ProgressSpinner.Show();
@@ -545,11 +546,11 @@ namespace Synotec.Mobile.Presenters
                                 View.ProgressSpinner.Hide();
                                 if (a.Success)
                                 {
-                                    AppState.Tasks[AppState.GetTaskIndex(_id)].Deleted = true;
-                                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Deleted = true;
+                                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                                     TaskManager.SaveTask(Model);
-                                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                                    PageManager.Pop();
+                                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                                    AppConfig.Navigation.Pop();
                                 }
                             }).Catch(Error);
 
@@ -581,7 +582,7 @@ namespace Synotec.Mobile.Presenters
             if (_doBackOnResume)
             {
                 _doBackOnResume = false;
-                PageManager.Pop();
+                AppConfig.Navigation.Pop();
             }
             else
             {
@@ -615,11 +616,11 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Reads the AppState entry rather than Model.
+        /// Reads the AppConfig.Tasks entry rather than Model.
         /// </summary>
-        private bool IsNotUnclaimed(VVisualElement element) => AppState.Tasks[AppState.GetTaskIndex(_id)].Status != TaskStatus.Unclaimed;
+        private bool IsNotUnclaimed(VVisualElement element) => AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Status != TaskStatus.Unclaimed;
 
-        private void ReturnToPreviousPage(VVisualElement element) => PageManager.SavePage(PageManager.Pop());
+        private void ReturnToPreviousPage(VVisualElement element) => AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
 
         private bool IsClaimed(VVisualElement element) => Model.Status == TaskStatus.Claimed;
 
@@ -651,9 +652,9 @@ namespace Synotec.Mobile.Presenters
 
         private void UserPicked(VPicker picker)
         {
-            AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].AssignedUserId = AppState.LoggedInUser.Id;
-            AppState.Tasks[AppState.GetTaskIndex(_id)].AssignedUsername = AppState.LoggedInUser.Username;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId = AppConfig.User.Id;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUsername = AppConfig.User.Username;
             TaskManager.SaveTask(Model);
         }
 
@@ -702,7 +703,7 @@ namespace Synotec.Mobile.Presenters
         private void ShowLoginTimeout()
         {
             View.RestrictedSection.ShowDialog = false;
-            PageManager.Stack(PageNames.LoginTimeout);
+            AppConfig.Navigation.Stack(PageNames.LoginTimeout);
         }
 
         private void FinishTask()
@@ -714,12 +715,12 @@ namespace Synotec.Mobile.Presenters
                 View.ProgressSpinner.Hide();
                 if (a.Success)
                 {
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].Deleted = true;
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Deleted = true;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
                     // Pops without SavePage, unlike claim, accept and reassign.
-                    PageManager.Pop();
+                    AppConfig.Navigation.Pop();
                 }
             }).Catch(Error);
         }
@@ -736,7 +737,7 @@ namespace Synotec.Mobile.Presenters
                     // it stays here and is marked claimed.
                     if (a.Action == TaskAction.Reassigned)
                     {
-                        AppState.Tasks[AppState.GetTaskIndex(_id)].Deleted = true;
+                        AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Deleted = true;
                     }
                     else
                     {
@@ -746,21 +747,21 @@ namespace Synotec.Mobile.Presenters
                         if (_users.Count > 1)
                         {
                             Model.AssignedUserId = Convert.ToInt32(View.DynamicSecondField.SelectedValue);
-                            AppState.Tasks[AppState.GetTaskIndex(_id)].AssignedUserId =
+                            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId =
                                 Convert.ToInt32(View.DynamicSecondField.SelectedValue);
                         }
 
-                        AppState.Tasks[AppState.GetTaskIndex(_id)].Status = TaskStatus.Claimed;
-                        AppState.Tasks[AppState.GetTaskIndex(_id)].ClaimedOn = DateTime.Now;
+                        AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Status = TaskStatus.Claimed;
+                        AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].ClaimedOn = DateTime.Now;
                     }
 
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
-                    // Copies this page's activity list onto the AppState entry before saving and
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = a.UpdatedDate;
+                    // Copies this page's activity list onto the AppConfig.Tasks entry before saving and
                     // reloading.
-                    AppState.Tasks[AppState.GetTaskIndex(_id)].TaskActivities = Activities;
+                    AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].TaskActivities = Activities;
                     TaskManager.SaveTask(Model);
-                    AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
-                    PageManager.SavePage(PageManager.Pop());
+                    AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
+                    AppConfig.Navigation.SavePage(AppConfig.Navigation.Pop());
                 }
                 else
                 {
@@ -816,19 +817,19 @@ namespace Synotec.Mobile.Presenters
 
                     form.ComputeValues();
 
-                    PageManager.Pages[PageNames.Form].Model = form;
+                    AppConfig.Navigation.Pages[PageNames.Form].Model = form;
                     if (form.GetFormValues().Count == 0)
                     {
-                        AppState.Tasks[AppState.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
+                        AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
                         TaskManager.SaveTask(Model);
                         DataManager.SaveForm(form.Guid, null);
-                        PageManager.DoNotSavePage();
-                        PageManager.Stack(PageNames.TaskDetails, _id);
+                        AppConfig.Navigation.DoNotSavePage();
+                        AppConfig.Navigation.Stack(PageNames.TaskDetails, _id);
                     }
                     else
                     {
-                        PageManager.DoNotSavePage();
-                        PageManager.Stack(PageNames.Form);
+                        AppConfig.Navigation.DoNotSavePage();
+                        AppConfig.Navigation.Stack(PageNames.Form);
                     }
                 }
                 else
@@ -956,7 +957,7 @@ namespace Synotec.Mobile.Presenters
         {
             NavBar.ShowNavBar = true;
             QuitAllTasks();
-            PageManager.Pop();
+            AppConfig.Navigation.Pop();
         }
 
         /// <summary>
@@ -973,7 +974,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private void TimeoutVerify()
         {
-            PageManager.Stack(PageNames.LoginTimeout);
+            AppConfig.Navigation.Stack(PageNames.LoginTimeout);
         }
 
         /// <summary>

@@ -33,41 +33,6 @@ namespace Synotec.Mobile.Presenters
     }
 
     /// <summary>
-    /// The signed-in user and the tasks the task screens show, read from the local store.
-    /// </summary>
-    public static class AppState
-    {
-        private static List<Task> _tasks;
-
-        public static List<Task> Tasks
-        {
-            get { return _tasks ?? (_tasks = Task.GetTasks(false).ToList()); }
-            set { _tasks = value; }
-        }
-
-        public static AppUser LoggedInUser => AppConfig.User;
-
-        /// <summary>
-        /// The task last opened; its users are the ones a task can be reassigned to.
-        /// </summary>
-        public static Guid CurrentTaskId { get; set; }
-
-        /// <summary>
-        /// Where the task is in Tasks; a stored task not listed yet is added.
-        /// </summary>
-        public static int GetTaskIndex(Guid taskId)
-        {
-            var index = Tasks.FindIndex(t => t.Id == taskId);
-            if (index < 0)
-            {
-                Tasks.Add(Task.Get(taskId));
-                index = Tasks.Count - 1;
-            }
-            return index;
-        }
-    }
-
-    /// <summary>
     /// A call whose answer is handed to ThenDo, its failure to Catch, and after both Finally,
     /// each on the thread that made the call (the screen's).
     /// </summary>
@@ -170,12 +135,12 @@ namespace Synotec.Mobile.Presenters
     public static class TaskManager
     {
         /// <summary>
-        /// The task as AppState lists it, so changes made through either are one.
+        /// The task as AppConfig.Tasks lists it, so changes made through either are one.
         /// </summary>
         public static Task GetTask(Guid taskId, bool reload)
         {
-            AppState.CurrentTaskId = taskId;
-            return AppState.Tasks[AppState.GetTaskIndex(taskId)];
+            AppConfig.CurrentTaskId = taskId;
+            return AppConfig.Tasks[AppConfig.GetTaskIndex(taskId)];
         }
 
         public static List<TaskActivity> GetTaskActivities(Guid taskId)
@@ -258,7 +223,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private static Promise<TaskCallResult> Update(Guid taskId, Action<Task> change)
         {
-            var task = AppState.Tasks[AppState.GetTaskIndex(taskId)];
+            var task = AppConfig.Tasks[AppConfig.GetTaskIndex(taskId)];
             change(task);
             task.Update();
             return new Promise<TaskCallResult>(() =>
@@ -297,7 +262,7 @@ namespace Synotec.Mobile.Presenters
     {
         public static Promise<List<TaskUser>> GetUsersAsync(int organisationId, Action<List<TaskUser>> callback)
         {
-            var taskId = AppState.CurrentTaskId;
+            var taskId = AppConfig.CurrentTaskId;
             return new Promise<List<TaskUser>>(() =>
             {
                 var answer = TaskManager.Call<TaskReassignResponse>(new TaskReassign { TaskId = taskId });
@@ -419,83 +384,6 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         public static void SaveForm(Guid formId, object values)
         {
-        }
-    }
-
-    public enum PageNames
-    {
-        TaskDetails,
-        Form,
-        LoginTimeout
-    }
-
-    /// <summary>
-    /// The task screens' page stack, on the navigation: Stack shows a page, Pop goes back.
-    /// </summary>
-    public static class PageManager
-    {
-        private static readonly List<string> _names = new List<string>();
-
-        public class PageEntry
-        {
-            public object Model { get; set; }
-        }
-
-        public static Dictionary<PageNames, PageEntry> Pages { get; } = Enum.GetValues(typeof(PageNames)).Cast<PageNames>().ToDictionary(p => p, p => new PageEntry());
-
-        public static object Stack(PageNames page, object parameter = null)
-        {
-            _names.Add(page.ToString());
-            switch (page)
-            {
-                case PageNames.Form:
-                    var form = Pages[PageNames.Form].Model as Form;
-                    AppConfig.Navigation.OpenForm(form.ScreenKey, null);
-                    break;
-                case PageNames.LoginTimeout:
-                    AppConfig.Navigation.Navigate(AppView.Login, new object[0]);
-                    break;
-                default:
-                    AppConfig.Navigation.Navigate(AppView.TaskDetail, new[] { parameter });
-                    break;
-            }
-            return page;
-        }
-
-        public static object Pop(int count = 1)
-        {
-            object page = null;
-            for (var i = 0; i < count; i++)
-            {
-                if (_names.Count > 0)
-                {
-                    page = _names[_names.Count - 1];
-                    _names.RemoveAt(_names.Count - 1);
-                }
-                AppConfig.Navigation.GoBack();
-            }
-            return page;
-        }
-
-        /// <summary>
-        /// The navigation keeps no page state apart from its screens, so there is nothing to save.
-        /// </summary>
-        public static void SavePage(object page)
-        {
-        }
-
-        public static void DoNotSavePage()
-        {
-        }
-
-        public static string GetCurrentPageIndexName()
-        {
-            return _names.LastOrDefault() ?? "";
-        }
-
-        public static string GetPreviousPageIndexName()
-        {
-            return _names.Count > 1 ? _names[_names.Count - 2] : "";
         }
     }
 

@@ -111,9 +111,9 @@ namespace Synotec.Mobile.Presenters
 
         public override void OnResume()
         {
-            // Replaces AppState.Tasks with the stored active tasks before the model and rows are
+            // Replaces AppConfig.Tasks with the stored active tasks before the model and rows are
             // rebuilt, and again once a sync of the user's tasks has run.
-            AppState.Tasks = TaskManager.GetActiveTasksForUser(AppState.LoggedInUser.Id);
+            AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
             base.OnResume();
             TransferScheduler.UserTaskSearch(Transfer.PRIORITY_REALTIME);
             TransferWorker.Start(() => Context.QueueOnUiThread(() =>
@@ -135,7 +135,7 @@ namespace Synotec.Mobile.Presenters
             {
                 AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }
-            else if (t.Status == TaskStatus.Claimed && t.AssignedUserId == AppState.LoggedInUser.Id)
+            else if (t.Status == TaskStatus.Claimed && t.AssignedUserId == AppConfig.User.Id)
             {
                 AppConfig.Navigation.Navigate(AppView.TaskDetail, new object[] { t.Id });
             }

@@ -373,6 +373,70 @@ namespace Synotec.Common.ServiceModel.Screens
             get { return this.headers; }
             set { this.headers = value; }
         }
+
+        /// <summary>
+        /// The query values the request sends (set before it is sent; not part of the design).
+        /// </summary>
+        public Dictionary<string, string> QueryString { get; set; }
+
+        public string Method { get { return this.verb; } }
+
+        public object RequestBody { get { return this.body; } }
+
+        /// <summary>
+        /// The body the request carries: raw JSON, form fields or raw XML; None for a request whose
+        /// values go in its address (Json, Xml).
+        /// </summary>
+        public RestRawContentFormatTypes RawContentFormat
+        {
+            get
+            {
+                switch (this.format)
+                {
+                    case RESTFormat.RawJson:
+                        return RestRawContentFormatTypes.Json;
+                    case RESTFormat.UrlEncoded:
+                        return RestRawContentFormatTypes.FormUrlEncoded;
+                    case RESTFormat.RawXml:
+                        return RestRawContentFormatTypes.Xml;
+                    default:
+                        return RestRawContentFormatTypes.None;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The query values form-encoded ("a=1&amp;b=2"), null when there are none.
+        /// </summary>
+        public string RequestQueryBody
+        {
+            get
+            {
+                if (QueryString == null || QueryString.Count == 0)
+                    return null;
+                return string.Join("&", QueryString.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value ?? "")));
+            }
+        }
+
+        /// <summary>
+        /// The address called: the URL, with the query values when they don't go in the body.
+        /// </summary>
+        public string PathAndQuery
+        {
+            get
+            {
+                var query = RawContentFormat == RestRawContentFormatTypes.FormUrlEncoded ? null : RequestQueryBody;
+                return query == null ? this.url : this.url + (this.url != null && this.url.Contains("?") ? "&" : "?") + query;
+            }
+        }
+    }
+
+    public enum RestRawContentFormatTypes
+    {
+        None,
+        Json,
+        FormUrlEncoded,
+        Xml
     }
 
     [DataContract]

@@ -73,5 +73,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         public TreeReference Reference { get; private set; }
+
+        /// <summary>The file's name.</summary>
+        public string File { get => Value; }
     }
 }

@@ -151,7 +151,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     var p = result as VPopupList.PopupFileParams;
                     var im = (p.fileimportdata as AbstractSourceData);
                     im.Reference = _v.Reference;
-                    MyVApplication.Instance().PushStateInt(CxStrings.EF_FILE_SELECTED, im);
+                    AppConfig.PushStateInt(CxStrings.EF_FILE_SELECTED, im);
                     _v.NotifyDataChange();
                 }
             });
@@ -175,7 +175,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     // With no value set, nothing is played and an error message appears once the
                     // wait completes.
                     bool playback = _v.IsSet;
-                    var success = playback ? MyVApplication.Instance().PlayVoiceRecording(file, () =>
+                    var success = playback ? AppConfig.PlayVoiceRecording(file, () =>
                    {
                        btnimg.Text = starttext;
                        Policy.PreExecute(e => vstack.UpdateBusy(false));
@@ -210,7 +210,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     Policy.PreExecute(e => vstack.UpdateBusy(true, false));
                     // The callback restores the caption. A false return means stopping failed, so
                     // the policy is reset.
-                    if (MyVApplication.Instance().StopVoiceRecording(false, (a) =>
+                    if (AppConfig.StopVoiceRecording(false, (a) =>
                     {
                         btnimg.Text = starttext;
                         Policy.PreExecute(e => vstack.UpdateBusy(false));

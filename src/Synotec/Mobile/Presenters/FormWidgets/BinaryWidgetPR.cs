@@ -26,13 +26,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             base.Initialise();
             // A file picked for this question (EF_FILE_SELECTED) becomes its answer; its file is
             // fetched through this widget.
-            MyVApplication.Instance().StateChanged += HandleAppState;
-            MyVApplication.RegisterDownloader(Reference, Download);
-            Released += () =>
+            AppConfig.StateChanged += HandleAppState;
+            AppConfig.RegisterDownloader(Reference, Download);
+            AppConfig.Navigation.OnRelease(this, () =>
             {
-                MyVApplication.Instance().StateChanged -= HandleAppState;
-                MyVApplication.UnregisterDownloader(Reference);
-            };
+                AppConfig.StateChanged -= HandleAppState;
+                AppConfig.UnregisterDownloader(Reference);
+            });
             UpdateBinaryUI();
         }
 

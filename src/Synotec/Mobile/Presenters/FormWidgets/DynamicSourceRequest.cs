@@ -14,6 +14,11 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public string Source { get; private set; }
 
         /// <summary>
+        /// What the source gave when last fetched (a path or an address).
+        /// </summary>
+        public string Result { get; set; }
+
+        /// <summary>
         /// The request is no longer used.
         /// </summary>
         public void Release()

@@ -117,7 +117,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     var fp = rslt as VPopupList.PopupFileParams;
                     var asd = (fp.fileimportdata as AbstractSourceData);
                     asd.Reference = _v.Reference;
-                    MyVApplication.Instance().PushStateInt(CxStrings.EF_FILE_SELECTED, asd);
+                    AppConfig.PushStateInt(CxStrings.EF_FILE_SELECTED, asd);
                     _v.NotifyDataChange();
                 }
             };
@@ -152,11 +152,11 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 Exception ex = null;
                 var dlurl = targetUrl == null ? dlpath : null; // if we're providing a url allow it to be fetched externally, otherwise it must already be downloaded
 
-                MyVApplication.DownloadBinary(dlref, () =>
+                AppConfig.DownloadBinary(dlref, () =>
                 {
                     // On completion the pending-downloads flag is cleared and the widget
                     // refreshed, so the watermark reflects the new file.
-                    MyVApplication.Instance().PushStateBool(CxStrings.FORM_PENDING_BACKGROUND_DOWNLOADS, false);
+                    AppConfig.PushStateBool(CxStrings.FORM_PENDING_BACKGROUND_DOWNLOADS, false);
                     RefreshWidget(FormElementStateChange.ValueChanged);
                 }, ex ?? new Exception("Failed to download from server"), dlurl: dlurl);
 

@@ -76,9 +76,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public static IFormWidgetPresenter Create(FormEntryPrompt prompt, FormPR parent)
         {
-            // A question whose widget is not in the program falls back to a text box; a group
-            // without one shows no widget.
-            var type = GetPresenterType(GetWidgetKind(prompt)) ?? (prompt.FormElement is GroupDef ? null : GetPresenterType("String"));
+            // A question whose widget is not in the program falls back to a text box, a group
+            // (a table section) to a section.
+            var type = GetPresenterType(GetWidgetKind(prompt)) ?? GetPresenterType(prompt.FormElement is GroupDef ? "Section" : "String");
             if (type == null)
                 return null;
             var widget = (IFormWidgetPresenter)Activator.CreateInstance(type);
@@ -110,11 +110,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// The widget changed what it shows (PublishUIChanged).
         /// </summary>
         public event Action<object> UIChanged;
-
-        /// <summary>
-        /// Runs once when the widget is released (through Release or Navigator.Release).
-        /// </summary>
-        protected event Action Released;
 
         protected void NotifyPropertyChanged(string propertyName)
         {
@@ -149,7 +144,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// <summary>
         /// The state of the form the widget is in.
         /// </summary>
-        public FormStateManager FormStateManager { get => new FormStateManager(this); }
+        public FormStateManager FormStateManager { get => new FormStateManager(this, Parent); }
 
         /// <summary>
         /// The widget is on the page shown.
@@ -184,11 +179,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// The program's services.
         /// </summary>
         protected WidgetContainer Container { get => new WidgetContainer(); }
-
-        /// <summary>
-        /// Releases the widget's joins to the screens it opened.
-        /// </summary>
-        protected WidgetNavigator Navigator { get => new WidgetNavigator(() => { var released = Released; Released = null; released?.Invoke(); }); }
 
         /// <summary>
         /// A reopened entry: the widget takes its state (its answer) back from the engine.
@@ -394,7 +384,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void Release()
         {
-            Navigator.Release(this);
+            AppConfig.Navigation.Release(this);
             _v?.Detach();
             base.Release();
         }
@@ -407,10 +397,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     public class FormStateManager
     {
         private readonly IFormWidgetPresenter _widget;
+        private readonly FormPR _form;
 
-        public FormStateManager(IFormWidgetPresenter widget)
+        public FormStateManager(IFormWidgetPresenter widget, FormPR form = null)
         {
             _widget = widget;
+            _form = form;
         }
 
         public bool LoadInProgress { get => _widget.Model?.AnswerValue != null; }
@@ -418,6 +410,61 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public FormStateManager FormManager { get => this; }
 
         public FormStateManager Client { get => this; }
+
+        /// <summary>
+        /// The data the form reads and the engine running it.
+        /// </summary>
+        public FormStateManager DataManager { get => this; }
+
+        public ODKCollect.Logic.FormController CurrentFormRuntime { get => _form?.Controller; }
+
+        /// <summary>
+        /// The folder of the entry being filled (its files).
+        /// </summary>
+        public string CurrentAppWorkSpaceDirPath { get => _form?.ActiveEntry?.DataDirectory; }
+
+        /// <summary>
+        /// Resolves conditions (DataItemResolver), domain events (DomainManager) and names.
+        /// </summary>
+        public FormStateManager DataItemResolver { get => this; }
+
+        public FormStateManager DomainManager { get => this; }
+
+        /// <summary>
+        /// A condition (an XPath expression) evaluated on the form's data, as text.
+        /// </summary>
+        public string ResolveDataItemValue(string condition) => _widget.Model.EvalFormula(condition);
+
+        /// <summary>
+        /// The domain event of the code; its data names carry no prefix.
+        /// </summary>
+        public Synotec.Common.ServiceModel.Domains.Domain_Event FindDomainEventWithCode(string code) =>
+            new Synotec.Common.ServiceModel.Domains.Domain_Event { Code = code, Prefix = "" };
+
+        /// <summary>
+        /// A key sent to a service is the name it is given under.
+        /// </summary>
+        public string ResolveDomainName(string name) => name;
+
+        /// <summary>
+        /// The answer of the form's question of that data name (the name itself when no
+        /// question has it).
+        /// </summary>
+        public string ResolveDataName(string name)
+        {
+            var controller = CurrentFormRuntime;
+            if (controller == null)
+                return name;
+            foreach (var index in controller.FormDef.GetIndices(true))
+            {
+                if (!(controller.FormDef.GetChild(index) is TorriTia.Core.Model.Question))
+                    continue;
+                var prompt = controller.GetQuestionPrompt(index);
+                if (prompt.DataName == name)
+                    return prompt.AnswerValue?.GetDisplayText();
+            }
+            return name;
+        }
 
         /// <summary>
         /// An element is shown when it exists and is visible.
@@ -435,35 +482,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 System.IO.Directory.CreateDirectory(path);
                 return path;
             }
-        }
-    }
-
-    /// <summary>
-    /// Releases a widget's joins to the screens and services it used.
-    /// </summary>
-    public class WidgetNavigator
-    {
-        private readonly Action _release;
-
-        public WidgetNavigator(Action release)
-        {
-            _release = release;
-        }
-
-        public void Release(object widget) => _release();
-
-        /// <summary>
-        /// Shows a picture full size on the image screen: its bytes are written to a file of
-        /// the kind the presenter shows (a GIF, or a PNG).
-        /// </summary>
-        public void NavigateTo<TPresenter>(ResourceNavigateArg arg)
-        {
-            var ext = typeof(TPresenter) == typeof(GifResourcePR) ? ".gif" : ".png";
-            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
-            arg.Data.Position = 0;
-            using (var file = System.IO.File.Create(path))
-                arg.Data.CopyTo(file);
-            AppConfig.Navigation.Navigate(Synotec.Mobile.Abstraction.AppView.ImageDisplay, new object[] { path });
         }
     }
 

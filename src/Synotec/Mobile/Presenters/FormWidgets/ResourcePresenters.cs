@@ -4,7 +4,7 @@ using System.IO;
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// A widget's picture shown full size (WidgetNavigator.NavigateTo): the picture's bytes
+    /// A widget's picture shown full size (NavigationBase.NavigateTo): the picture's bytes
     /// (Data) and the kind of view that shows it (ViewType).
     /// </summary>
     public class ResourceNavigateArg

@@ -7,5 +7,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 	/// </summary>
 	public class RestVWidget : FormVWidget
 	{
+        /// <summary>The values the request sends (key: the name sent, value: the data name).</summary>
+        public System.Collections.Generic.List<Synotec.Common.KeyValue> Values { get; set; } = new System.Collections.Generic.List<Synotec.Common.KeyValue>();
+
+        /// <summary>Sends the request.</summary>
+        public VButton SendBtn { get; set; }
     }
 }

@@ -123,7 +123,18 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected override void InitialiseView()
         {
+            // The request comes from the form design's control for this question; its form data
+            // are the values it sends, and the button sends it.
+            base.InitialiseView();
+            RestRequest = Parent?.Screen?.Config?.Design?.GetControlsFlattened().FirstOrDefault(c => c.Name == Element.DataName)?.RestRequest;
+            View.Values = RestRequest?.FormData ?? View.Values;
+            View.SendBtn = new VButton { Text = "Send", Tapped = v => TryExecuteRequest(), Visible = RestRequest != null && !IsReadOnly };
+            View.Children.Add(View.SendBtn);
         }
+
+        private static readonly new Logger Logger = LogManager.GetCurrentClassLogger();
+
+        void ShowAlert(string title, string message) => DisplayAlert(title, message);
 
         /// <summary>
         /// Builds the query string from the view values, creates the HTTP request and sends it

@@ -2,22 +2,15 @@ using System;
 using System.IO;
 using System.Timers;
 using Synotec.Common;
-using Synotec.Mobile.Framework.RestSharp;
 using Synotec.Mobile.UI;
 using ImageTools;
 using ImageTools.IO.Gif;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using ServiceStack.Text;
-using CommonServiceLocator;
 using NLog;
-using Synotec.Common.ServiceModel.Files;
-using Synotec.Common.ServiceModel.Screens.Responses.File;
-using Synotec.Mobile.Framework;
 using Synotec.Mobile.Utility;
-using TorriTia.Core.Service.Model;
 using ServiceStack;
-using MimeTypes = Synotec.Common.MimeTypes;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -29,6 +22,20 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     {
         protected override void InitialiseView()
         {
+            // The section's header: its title, its picture (the group's "image" property, or one the
+            // form sets through "dynamic-image") and a divider under it.
+            View = new SectionVWidget { OrientationType = Element.LayoutHorizontal(false) ? OrientationTypes.Horizontal : OrientationTypes.Vertical };
+            View.DynamicImageContent = Element.FormElement?.GetProperty("image");
+            var dynamicImage = Element.FormElement?.GetProperty("dynamic-image");
+            if (!string.IsNullOrEmpty(dynamicImage))
+                View.DynamicMapSourceRequest = new DynamicSourceRequest(dynamicImage);
+            base.InitialiseView();
+            View.Image = new VImage { Tapped = ImageTapped, PathFn = v => ImageVisible ? Answer?.BinaryValue : null, VisibleFn = v => ImageVisible };
+            View.Divider = new VDivider();
+            View.Children.Add(View.Image);
+            View.Children.Add(View.Divider);
+            View.ImageVisible = View.HasBinary;
+
             View.UpdateUiCmd = UpdateUiCmd;
 
             View.IconVisible = this.FormStateManager.FormManager.IsVisible(View.IconMap);
@@ -233,7 +240,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 // GIF data opens in the GIF viewer, and anything else in the still-image viewer.
                 if (gif != null)
                 {
-                    Navigator.NavigateTo<GifResourcePR>(new GifResourcePR.NavigateArg
+                    AppConfig.Navigation.NavigateTo<GifResourcePR>(new GifResourcePR.NavigateArg
                     {
                         Data = outputStream,
                         ViewType = typeof(GifResourceVM)
@@ -241,7 +248,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     return;
                 }
 
-                Navigator.NavigateTo<ImageResourcePR>(new ImageResourcePR.NavigateArg
+                AppConfig.Navigation.NavigateTo<ImageResourcePR>(new ImageResourcePR.NavigateArg
                 {
                     Data = outputStream,
                     ViewType = typeof(ImageResourceVM)
@@ -251,6 +258,25 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             {
                 DisplayAlert("Unable to display the image.", e.Message);
             }
+        }
+
+        public System.Action UpdateUiCmd { get => () => UpdateUI(); }
+
+        /// <summary>
+        /// The section's picture is its answer (a file name or an address).
+        /// </summary>
+        public bool HasBinary { get => !string.IsNullOrEmpty(Answer?.BinaryValue); }
+        public FileData BinaryEntry { get => HasBinary ? new FileData(Reference) { Value = Answer.BinaryValue } : null; }
+        public DynamicSourceRequest DynamicMapSourceRequest { get => View?.DynamicMapSourceRequest; }
+        bool AnswerRequired { get => Element.IsRequired; }
+
+        /// <summary>
+        /// Fetches the form's picture for the section: its source's path or address.
+        /// </summary>
+        string UpdateDynamicMapSourceAsObject(DynamicSourceRequest request)
+        {
+            request.Result = request.Source;
+            return request.Result;
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
@@ -276,7 +302,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void Release()
         {
-            Navigator.Release(this);
+            AppConfig.Navigation.Release(this);
 
             NotifyPropertyChangedUtility.RemovePropertyChangedHandlers(this);
 

@@ -254,7 +254,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void Release()
         {
-            Navigator.Release(this);
+            AppConfig.Navigation.Release(this);
 
             NotifyPropertyChangedUtility.RemovePropertyChangedHandlers(this);
 

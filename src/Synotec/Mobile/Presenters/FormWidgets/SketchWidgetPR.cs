@@ -272,7 +272,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 var gif = ExtendedImage.Load(outputStream) as ReadableWriteableGifImage;
                 if (gif != null)
                 {
-                    Navigator.NavigateTo<GifResourcePR>(new GifResourcePR.NavigateArg
+                    AppConfig.Navigation.NavigateTo<GifResourcePR>(new GifResourcePR.NavigateArg
                     {
                         Data = outputStream,
                         ViewType = typeof(GifResourceVM)
@@ -280,7 +280,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     return;
                 }
 
-                Navigator.NavigateTo<ImageResourcePR>(new ImageResourcePR.NavigateArg
+                AppConfig.Navigation.NavigateTo<ImageResourcePR>(new ImageResourcePR.NavigateArg
                 {
                     Data = outputStream,
                     ViewType = typeof(ImageResourceVM)
@@ -340,7 +340,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void Release()
         {
-            Navigator.Release(this);
+            AppConfig.Navigation.Release(this);
 
             // Handlers are detached before the view is released, so the service no longer calls
             // back into this presenter.
