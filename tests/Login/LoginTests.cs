@@ -145,6 +145,13 @@ namespace Tests.LoginScreens
             var onServer = File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json"));
             Assert.Contains("\"InProgress\"", onServer);
             Assert.Contains("Gauge replaced", onServer);
+
+            // A file picked on the task's files page is sent as a task file.
+            var picked = Path.Combine(Folder, "gauge.txt");
+            File.WriteAllText(picked, "new gauge");
+            AppConfig.Tasks[AppConfig.GetTaskIndex(TaskId)].QueueUpload(picked);
+            RunTransfers();
+            Assert.Equal("new gauge", File.ReadAllText(Path.Combine(_server.DataFolder, "files", "TaskFile", TaskId.ToString(), "gauge.txt")));
         }
 
         [Fact]

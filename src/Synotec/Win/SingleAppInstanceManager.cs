@@ -29,6 +29,15 @@ namespace Synotec.Win
         protected override void OnStartupNextInstance(Microsoft.VisualBasic.ApplicationServices.StartupNextInstanceEventArgs eventArgs)
         {
             this.app.Activate();
+            // A link the later launch was started with (an app link, the sign-in provider's answer)
+            // goes to the screen on top, else to navigation.
+            var navigation = Synotec.Mobile.AppConfig.Navigation;
+            if (eventArgs.CommandLine.Count > 0 && navigation != null)
+            {
+                var url = eventArgs.CommandLine[0];
+                if (navigation.CurrentPresenter == null || !navigation.CurrentPresenter.OnIncomingAppLink(url))
+                    navigation.HandleIncomingAppLink(url);
+            }
         }
     }
 }

@@ -188,7 +188,7 @@ namespace Synotec.Mobile.Abstraction
             {
                 case PageNames.Form:
                     var form = Pages[PageNames.Form].Model as Form;
-                    OpenForm(form.ScreenKey, null);
+                    OpenForm(form.ScreenKey, null, form.Activity);
                     break;
                 case PageNames.LoginTimeout:
                     Navigate(AppView.Login, new object[0]);

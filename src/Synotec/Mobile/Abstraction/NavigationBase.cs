@@ -212,6 +212,8 @@ namespace Synotec.Mobile.Abstraction
             if (!string.IsNullOrWhiteSpace(alertMessage))
                 SystemMessages.AddWarning(alertMessage);
 
+            // Signed out: the next start or reset opens the sign-in screen.
+            AppConfig.SetUser(null);
             Navigate(AppView.Login, DefaultParameters);
         }
 
@@ -574,7 +576,7 @@ namespace Synotec.Mobile.Abstraction
         {
         }
 
-        public string OpenForm(Guid screenKey, List<KeyValue> fieldParams)
+        public string OpenForm(Guid screenKey, List<KeyValue> fieldParams, TaskActivity activity = null)
         {
             // get our screen and form definitions
             var screen = Screen.GetLatest<Screen>(screenKey);
@@ -584,6 +586,8 @@ namespace Synotec.Mobile.Abstraction
 
             // setup our entry
             var entry = FormEntry.New(definition.ProviderId, definition);
+            // A task activity's form is the activity's entry.
+            if (activity != null) { entry.TaskId = activity.TaskId; entry.ActivitySeqNo = activity.SeqNo; }
 
             // create our presenter; the form fills its fields from the parameters by their
             // data names
@@ -595,6 +599,7 @@ namespace Synotec.Mobile.Abstraction
             // presenter.
             formPR.EntryCompleted += () =>
             {
+                if (activity != null) { activity.OutcomeId = entry.Id; activity.CompletedDate = DateTime.Now; TaskManager.SaveTaskActivity(activity); }
                 this.Navigate(AppView.SavedEntries, new object[] { entry.Id });
             };
             formPR.ActiveEntry = entry;

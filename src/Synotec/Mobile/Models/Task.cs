@@ -212,7 +212,7 @@ namespace Synotec.Mobile.Models
             Directory.CreateDirectory(this.DataDirectory);
             var name = Path.GetFileName(pickedPath);
             File.Copy(pickedPath, this.GetFilePath(name), true);
-            TransferScheduler.EntryFileUpload(new List<string> { name }, this.Id, this.ProviderId, this.DataDirectory, AppSettings.UploadPriority);
+            TransferScheduler.TaskFileUpload(new List<string> { name }, this.Id, this.ProviderId, this.DataDirectory, AppSettings.UploadPriority);
         }
 
         public static Task Get(Guid taskId)

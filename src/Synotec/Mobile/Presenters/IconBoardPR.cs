@@ -149,6 +149,7 @@ namespace Synotec.Mobile.Presenters
             this.View.TasksLayout.Visible = count > 0;
             this.View.TasksLayout.Title.Text = "Tasks";
             this.View.TasksLayout.Details.Text = count + (count == 1 ? " task" : " tasks");
+            this.View.TasksLayout.Tapped = v => AppConfig.Navigation.Navigate(AppView.Tasks, new object[0]);
         }
 
         #region Design Access

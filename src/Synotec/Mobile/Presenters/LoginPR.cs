@@ -243,6 +243,8 @@ namespace Synotec.Mobile.Presenters
 			// Providers are stored before the SAML check, so they are kept even when no external
 			// flow starts.
 			this._providers = result.Providers;
+			this.Page.Contexts.ApplyItemsSource((this._providers ?? new List<ProviderData>()).Select(p => new VPickerItem { Text = p.Name }).ToList());
+			this.Page.Contexts.Visible = this.Page.Contexts.Items.Count() > 1;
 
 			// External login needs SAML and a provider list; if that or device support is missing,
 			// this method does nothing more.
@@ -437,7 +439,13 @@ namespace Synotec.Mobile.Presenters
 			{
 				this.ReloadPortal();
 			}
-			this.GotoPortal();
+			// With PIN sign-in on, the user sets its PIN on the PIN page, which then opens the portal.
+			if (AppConfig.Settings?.UsePin == true)
+			{
+				GotoPage<PinLoginPR>(false);
+				return;
+			}
+			GotoPortal();
 		}
 
 		private void RunLoginBitsFailed()
@@ -846,7 +854,7 @@ namespace Synotec.Mobile.Presenters
 		/// <summary>
 		/// Opens the signed-in user's start screen; without one stored here, the icon board.
 		/// </summary>
-		private void GotoPortal()
+		internal static void GotoPortal()
 		{
 			var startKey = AppConfig.User.StartScreenKey;
 			if (startKey != Guid.Empty && Screen.GetLatest<Screen>(startKey) != null)

@@ -62,7 +62,7 @@ namespace Synotec.Mobile.Presenters
 			}
 
 			AppConfig.SetUser(this.Model);
-			AppConfig.Navigation.OpenScreen(this.Model.StartScreenKey, null);
+			LoginPR.GotoPortal();
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Models;
 using Synotec.Common.ServiceModel.Screens;
@@ -76,7 +77,12 @@ namespace Synotec.Mobile.Presenters
         #region Nav Bar
         protected override void SetNavBar()
         {
-            
+            // The start screen (the icon board when the user has none) leads to the settings.
+            if (NavBar == null || ActiveUser == null || !(IsStartScreen || ActiveUser.StartScreenKey == Guid.Empty && this is IconBoardPR))
+                return;
+            NavBar.RightBtn0.Text = AppStrings.Current?.Settings;
+            NavBar.RightBtn0.Visible = true;
+            NavBar.RightBtn0.Tapped = e => AppConfig.Navigation.Navigate(AppView.Settings, new object[0]);
         }
 
         #endregion

@@ -85,6 +85,8 @@ namespace Synotec.Mobile.Presenters
             View.Email.Text = this.User?.EmailAddress;
             View.TxtEmail.Text = this.User?.EmailAddress;
             View.CbGroup.SelectedText = this.User?.Group;
+            View.CbGroup.ApplyItemsSource(new List<VPickerItem> { new VPickerItem { Text = this.User?.Group } });
+            View.CbGroup.SelectedIndex = 0;
             View.TxtSecretAns.Text = UserManager.Answer;
             View.ShowScrollbars.IsChecked = this.User?.ShowScrollbars ?? AppConfig.ShowScrollbarsDefault;
             View.RememberAnswers.IsChecked = this.User?.RememberAnswers == true;

@@ -49,13 +49,12 @@ namespace Synotec.Mobile.Presenters
 
         protected override void InitialisePage()
         {
-            // A task with no assignee that has never been claimed shows nothing but the hidden
-            // restricted section. Name, description, status and the activity list are left unset.
+            // A task with no assignee that has never been claimed starts with the restricted
+            // section hidden and goes on to the claim branch below, which offers the claim.
             if (Model.AssignedUserId <= 0 && Model.ClaimedOn == null)
             {
                 // Nothing really to do here
                 View.RestrictedSection.Visible = false;
-                return;
             }
 
             View.RestrictedSection.Visible = true;
@@ -68,13 +67,13 @@ namespace Synotec.Mobile.Presenters
             switch (Model.Status)
             {
                 case TaskStatus.Unclaimed:
-                    View.TaskStatus.ForeColor = new VColour(AppConstants.RedColour);
+                    View.TaskStatus.ForeColor = new VColor(AppConstants.RedColour);
                     break;
                 case TaskStatus.Claimed:
-                    View.TaskStatus.ForeColor = new VColour(AppConstants.GreyOrangeColour);
+                    View.TaskStatus.ForeColor = new VColor(AppConstants.GreyOrangeColour);
                     break;
                 case TaskStatus.Accepted:
-                    View.TaskStatus.ForeColor = new VColour(AppConstants.GreenColour);
+                    View.TaskStatus.ForeColor = new VColor(AppConstants.GreenColour);
                     break;
             }
 
@@ -112,21 +111,22 @@ namespace Synotec.Mobile.Presenters
             if (Model.AssignedUserId == AppConfig.User.Id)
             {
                 View.RestrictedSection.CreateSegmentTwo();
-                View.RestrictedSectionSegmentTwo.BackColor = new VColour("#ffffff");
-                View.RestrictedSectionSegmentOne.BackColor = new VColour("#ffffff");
+                View.RestrictedSectionSegmentTwo.BackColor = new VColor("#ffffff");
+                View.RestrictedSectionSegmentOne.BackColor = new VColor("#ffffff");
 
                 switch (Model.Status)
                 {
                     case TaskStatus.Unclaimed:
-                        View.RestrictedSectionSegmentTwo.BackColor = new VColour("#dcdcdc");
+                        View.RestrictedSectionSegmentTwo.BackColor = new VColor("#dcdcdc");
                         break;
 
                     case TaskStatus.Claimed:
-                        View.RestrictedSectionSegmentTwo.BackColor = new VColour(AppConstants.GreyOrangeColour);
+                        View.RestrictedSectionSegmentTwo.BackColor = new VColor(AppConstants.GreyOrangeColour);
+                        View.AccepRejectHeader.Visible = true;
                         break;
 
                     case TaskStatus.Accepted:
-                        View.RestrictedSectionSegmentTwo.BackColor = new VColour(AppConstants.GreenColour);
+                        View.RestrictedSectionSegmentTwo.BackColor = new VColor(AppConstants.GreenColour);
                         break;
                 }
 
@@ -135,7 +135,7 @@ namespace Synotec.Mobile.Presenters
             else if (Model.AssignedUserId == 0 && Model.ClaimedOn == null)
             {
                 View.RestrictedSection.AddSegments("Options", "Claim Task");
-                View.RestrictedSectionSegmentTwo.BackColor = new VColour("#808080");
+                View.RestrictedSectionSegmentTwo.BackColor = new VColor("#808080");
                 View.RestrictedSectionSegmentTwo.AddHorizontalLayout().AddPaddedLabel($"Claim this task to process it");
                 View.RestrictedSectionSegmentTwo.ItemTapped = Claim;
             }
@@ -215,7 +215,7 @@ namespace Synotec.Mobile.Presenters
             View.RestrictedSection.ShowDialog = true;
             View.DialogHeader.Text = "Task Assignment";
             View.DialogMessage.Text = "Choose a user to assign this task to:";
-            View.DialogMessageLayout.BackColor = new VColour("#FFFFFF");
+            View.DialogMessageLayout.BackColor = new VColor("#FFFFFF");
             View.DynamicSecondField.AddDropdownMenuItems(_users, true);
 
             View.Dialog.SetDialogHeight(20);

@@ -343,6 +343,11 @@ namespace Synotec.Mobile.Presenters
         public Guid ScreenKey => _activity.RelatedId;
 
         /// <summary>
+        /// The activity the form is opened for: its entry is linked to the activity's task and step.
+        /// </summary>
+        public TaskActivity Activity => _activity;
+
+        /// <summary>
         /// The entry's files are sent with the entry, so none wait on the service.
         /// </summary>
         public int HasMissingImages()

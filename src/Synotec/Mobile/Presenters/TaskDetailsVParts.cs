@@ -162,7 +162,7 @@ namespace Synotec.Mobile.Presenters
             set { _set(value?.ToString()); }
         }
 
-        public VColour ForeColor
+        public VColor ForeColor
         {
             set { if (_label != null) _label.FontColor = value; }
         }
@@ -189,7 +189,7 @@ namespace Synotec.Mobile.Presenters
             set { _text.Text = value; }
         }
 
-        public VColour BackColor
+        public VColor BackColor
         {
             set { _layout.BgColor = value; }
         }
@@ -374,16 +374,6 @@ namespace Synotec.Mobile.Presenters
     {
         public int ImageWidth { get; set; }
         public int Align { get; set; }
-    }
-
-    /// <summary>
-    /// A colour of the task screens; the same as VColor.
-    /// </summary>
-    public class VColour : VColor
-    {
-        public VColour(string hex) : base(hex)
-        {
-        }
     }
 
     public static class TaskDialogExtensions

@@ -121,7 +121,7 @@ namespace Synotec.Mobile.UI
         #region Main Members
         protected override bool SetNativeProperty([CallerMemberName] string propertyName = "")
         {
-            return true;
+            return base.SetNativeProperty(propertyName);
         }
         #endregion
 

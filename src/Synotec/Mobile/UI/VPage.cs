@@ -255,7 +255,7 @@ namespace Synotec.Mobile.UI
         /// Attaches each V element property of holder to the page element of the same name, then
         /// does the same inside each layout among them (layouts hold named elements too).
         /// </summary>
-        private void Join(VElement holder, ShelledPageBase page, HashSet<VElement> joined)
+        private void Join(VElement holder, ShelledPageBase page, HashSet<VElement> joined, string prefix = "")
         {
             foreach (var property in VPropertyManager.GetPropertiesOfType(holder, typeof(VVisualElement)))
             {
@@ -265,7 +265,8 @@ namespace Synotec.Mobile.UI
 
                 // An element already on that page element stays as it is, so attaching the page
                 // again (back to it) only re-attaches the shell parts.
-                var native = page.FindName(property.Name) as FrameworkElement;
+                // Inside a layout the page names an element after the layout too ("TasksLayout_Icon").
+                var native = (page.FindName(prefix + property.Name) ?? page.FindName(property.Name)) as FrameworkElement;
                 if (native != null && element.ToNative() != native)
                 {
                     element.Page = this;
@@ -273,7 +274,7 @@ namespace Synotec.Mobile.UI
                 }
 
                 if (element is VLayout)
-                    Join(element, page, joined);
+                    Join(element, page, joined, prefix + property.Name + "_");
             }
         }
 

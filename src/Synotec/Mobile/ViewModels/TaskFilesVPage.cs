@@ -100,6 +100,7 @@ namespace Synotec.Mobile.ViewModels
             {
                 Model.QueueUpload(path);
             }
+            Synotec.Mobile.Workers.TransferWorker.StartSilent();
             OnResume();
         }
 

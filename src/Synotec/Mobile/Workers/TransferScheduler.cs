@@ -83,6 +83,16 @@ namespace Synotec.Mobile.Workers
         }
 
         /// <summary>
+        /// Schedules a task file upload: sent as an entry's files are, under the task's id and type
+        /// </summary>
+        public static void TaskFileUpload(List<string> fileNames, Guid taskId, int providerId, string dataDirectory, int priority)
+        {
+            var transfer = Transfer.CreateFormEntryFileUpload(fileNames: fileNames, entryId: taskId, providerId: providerId, priority: priority, dataDirectory: dataDirectory, status: TransferStatus.Pending);
+            transfer.TransferType = TransferType.TaskFile;
+            Transfer.Enqueue(transfer);
+        }
+
+        /// <summary>
         /// Schedules a form entry file download
         /// </summary>
         public static void FileDownload(string filePath, Guid relatedId, TransferType type, int priority)

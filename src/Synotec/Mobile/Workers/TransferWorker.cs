@@ -102,7 +102,8 @@ namespace Synotec.Mobile.Workers
                     break;
 
                 case TransferType.FormEntryFileUp:
-                    // Each file is announced, cut into the parts the service asks for, and sent.
+                case TransferType.TaskFile when transfer.ReqType == ServiceClient.ReqType.Post:
+                    // Each file (an entry's, or a task's when posted) is announced, cut into the parts the service asks for, and sent.
                     foreach (var fileName in transfer.Details.FromJsv<List<string>>())
                     {
                         var path = Path.Combine(transfer.FilePath, fileName);

@@ -88,6 +88,10 @@ namespace Synotec.Win.Abstraction
 
         public override void RestartNotificationPolling()
         {
+            // One manager, polling at the settings' frequency.
+            if (_notificationManager == null)
+                _notificationManager = new Synotec.Mobile.Abstraction.NotificationManager(AppConfig.Settings.NotifyPollFrequency);
+            _notificationManager.RestartPolling();
         }
 
         public override void ShowNotification(

@@ -123,6 +123,7 @@ namespace Synotec.Win.Abstraction
                 else
                     Shell?.ReplacePage(view);
                 view.PageWillAppear();
+                presenter.OnResume();
 
                 // result is only reached on success; an exception from creation or a cast
                 // propagates and result is never called.

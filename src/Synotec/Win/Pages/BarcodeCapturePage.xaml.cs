@@ -9,6 +9,11 @@ namespace Synotec.Win.Pages
 	public partial class BarcodeCapturePage : ShelledPageBase
 	{
         public new BarcodeCapturePR Presenter { get { return (BarcodeCapturePR)base.Presenter; } }
+
+        public BarcodeCapturePage()
+        {
+            InitializeComponent();
+        }
     
 
        

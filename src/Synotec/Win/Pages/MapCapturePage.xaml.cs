@@ -14,6 +14,11 @@ namespace Synotec.Win.Pages
 	{
         public new MapCapturePR Presenter { get { return (MapCapturePR)base.Presenter; } }
 
+        public MapCapturePage()
+        {
+            InitializeComponent();
+        }
+
         protected override void AttachPage()
         {
             // The pins and the centre reach the map each time the presenter changes them.

@@ -17,6 +17,11 @@ namespace Synotec.Win.Pages
 	{
         public new SketchPR Presenter { get { return (SketchPR)base.Presenter; } }
 
+        public SketchPage()
+        {
+            InitializeComponent();
+        }
+
        
         protected override void AttachPage()
         {

@@ -33,10 +33,12 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
-        /// Each activity change appends just the last activity, and earlier ones remain.
+        /// Each activity change appends just the last activity; the first row of a rebuilt list
+        /// clears the rows shown before.
         /// </summary>
         void DisplayActivities(VDynamicLayout<TaskDetailsVActivity> activities)
         {
+            if (activities.Count == 1) Activities.Children.Clear();
             Activities.Children.Add(ActivityRow(activities.LastOrDefault()));
         }
 

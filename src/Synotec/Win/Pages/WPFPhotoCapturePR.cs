@@ -51,7 +51,8 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
-        /// Hands the capture path to the subscriber, if any, then leaves the page. Navigation back
+        /// Leaves the page, then hands the capture path to the subscriber, if any, so a screen the
+        /// subscriber opens with it (the sketch over a photo) stays on top. Navigation back
         /// happens even when nobody subscribed.
         /// </summary>
         public void CaptureOccurred()
@@ -63,9 +64,9 @@ namespace Synotec.Win.Pages
 
             // Passes the path as the result, not image data, so the file must exist before this
             // call.
-            if (OnCapture != null) OnCapture(AppView.ExtImageCapture, capturePath);
-
             AppConfig.Navigation.GoBack();
+
+            if (OnCapture != null) OnCapture(AppView.ExtImageCapture, capturePath);
         }
     }
 }

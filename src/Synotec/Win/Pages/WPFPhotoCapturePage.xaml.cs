@@ -10,6 +10,11 @@ namespace Synotec.Win.Pages
 	{
         public new WPFPhotoCapturePR Presenter { get { return (WPFPhotoCapturePR)base.Presenter; } }
 
+        public WPFPhotoCapturePage()
+        {
+            InitializeComponent();
+        }
+
        
         protected override void AttachPage()
         {
