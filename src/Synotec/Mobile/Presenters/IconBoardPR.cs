@@ -33,6 +33,8 @@ namespace Synotec.Mobile.Presenters
     {
         private List<IconBoardDesignControl> icons;
         private List<IconBoardDesignControl> trayIcons;
+        // The design control each tile or tray button was made from: tiles may share an image or have none.
+        private readonly Dictionary<VVisualElement, IconBoardDesignControl> buttonIcons = new Dictionary<VVisualElement, IconBoardDesignControl>();
 
         private int maxBadgeLength;
         private TinyMessenger.TinyMessageSubscriptionToken dataChangedToken;
@@ -199,6 +201,7 @@ namespace Synotec.Mobile.Presenters
             
             // clear any existing rows before repopulating
             this.View.IconRows.Clear();
+            buttonIcons.Clear();
             
             int currentRow = 0;
             // One row per started group, e.g. 7 icons at 3 per row gives ceil(7/3) = 3 rows. No
@@ -246,7 +249,7 @@ namespace Synotec.Mobile.Presenters
                     var row = this.View.IconRows[currentRow];
                     
                     // avoid creating the same icon
-                    var existingButton = row.FirstOrDefault(b => b.Image == IconImage(icon));
+                    var existingButton = row.FirstOrDefault(b => buttonIcons.TryGetValue(b, out var made) && made == icon);
                     if (existingButton == null)
                     {
                         row.Add(CreateBadgeButton(icon, IconTapped));
@@ -271,6 +274,7 @@ namespace Synotec.Mobile.Presenters
                 Image = IconImage(icon),
                 Tapped = tapped
             };
+            buttonIcons[badgeButton] = icon;
 
             // if another badge character is amongst the elements we need a number of spaces to line
             // it up with the ones without the badge character
@@ -377,14 +381,13 @@ namespace Synotec.Mobile.Presenters
         {
             var btn = (VButton)v;
             
-            // Matches by image; if images repeat, the last match in the descending list, the
-            // lowest Position, wins.
-            var selectedIcon = this.icons.LastOrDefault( p => p.Image == btn.Image);
+            // The tile's own design control, whatever its image.
+            var selectedIcon = buttonIcons.TryGetValue(btn, out var tile) ? tile : null;
             // Captured at tap time so the closure parses the next screen from this flake, not
             // whichever is current when it runs.
             var callingScreen = AppConfig.Navigation?.CurrentPresenter;
 
-            Logger.Log("You have pressed on an icon with the name " + selectedIcon.Image);
+            Logger.Log("You have pressed on an icon with the name " + selectedIcon?.Image);
 
             // Navigation runs only once the screen is dismissed, and is skipped when the element's
             // current page is a forms page.
@@ -415,9 +418,9 @@ namespace Synotec.Mobile.Presenters
             var btn = (VButton)v;
 
             var callingScreen = AppConfig.Navigation?.CurrentPresenter;
-            // This searches all model icons, not just the tray list.
-            var selectedIcon = this.trayIcons.LastOrDefault(p => IconImage(p) == btn.Image);
-            Logger.Log("You have pressed on an icon with the name " + selectedIcon.Image);
+            // The tray button's own design control.
+            var selectedIcon = buttonIcons.TryGetValue(btn, out var tray) ? tray : null;
+            Logger.Log("You have pressed on an icon with the name " + selectedIcon?.Image);
 
             var btnEvents = new Action<VVisualElement>(o =>
             {

@@ -18,6 +18,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             _v.Scanner = new VBarcodeScanner { ScanOccurred = HandleScannerResult };
             _v.Scanner.Visible = CameraVisible(_v.Scanner);
             VStack.Children.Add(_v.Scanner);
+            // A typed or scanner-wedge code is handed on when its edit ends (Enter or leaving the box).
+            _v.Typed = VStack.AddChildView(new VTextBox { Visible = !IsReadOnly, EditEnded = HandleTypedResult });
         }
 
         private bool CameraVisible(VVisualElement a)
@@ -29,6 +31,14 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             // Routes a scanner result through the scan handler.
             HandleBarCodeResult(a.ScanResult);
+        }
+
+        private void HandleTypedResult()
+        {
+            // Routes a typed code through the scan handler; the box empties for the next code.
+            var typed = _v.Typed.Text?.Trim();
+            _v.Typed.Text = "";
+            HandleBarCodeResult(typed);
         }
     }
 }

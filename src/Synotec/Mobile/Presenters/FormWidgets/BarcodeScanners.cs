@@ -52,6 +52,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 		private VBarcodeScanner scanner;
 
 		public VBarcodeScanner Scanner { get => scanner; set => scanner = value; }
+		/// <summary>A code typed, or sent by a scanner that types it (ending with Enter).</summary>
+		public VTextBox Typed { get; set; }
 
 		public BarcodeInlineVWidget() : base()
 		{

@@ -43,6 +43,11 @@ namespace Synotec.Win.Pages.FormWidgets
                 inline.Scanner.Attach(scanner);
                 inline.Scanner.StartScanning();
                 _scanner = inline.Scanner;
+                var typed = new TextBox { MinWidth = 240, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
+                // A scanner wedge ends its code with Enter; leaving the box ends the edit too.
+                typed.KeyDown += (s, e) => { if (e.Key == System.Windows.Input.Key.Enter) inline.Typed.OnEditEnded(); };
+                AddToHorizontalLayout(typed);
+                inline.Typed.Attach(typed);
             }
             AddButton((barcode as BarcodeCaptureVWidget)?.ScanBtn);
             AddButton(barcode.ClearBtn);
