@@ -115,7 +115,10 @@ namespace Synotec.Common.ServiceModel.Screens
         ExitSave,
         GeocodeAddress,
         Dialog,
-        CallWebService
+        CallWebService,
+        // How a form's choice question is shown: option buttons (Super) or a list of check boxes.
+        Super,
+        CheckBoxList
     }
 
     public enum ListingDesignControlType
@@ -194,7 +197,10 @@ namespace Synotec.Common.ServiceModel.Screens
         IconBoard,
         Mapping,
         FormDescription,
-        SharedForm
+        SharedForm,
+        // Screens that show what a search or a scanned code found.
+        SearchResults,
+        SearchCode
     }
 
     /// <summary>

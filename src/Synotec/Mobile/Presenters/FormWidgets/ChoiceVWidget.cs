@@ -25,5 +25,41 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 		public ChoiceVWidget() : base()
 		{
 		}
+
+		/// <summary>
+		/// The option button at index i; buttons are added as more choices are shown, and a tap
+		/// selects the choice at that index.
+		/// </summary>
+		public VOptionButton GetOptionButton(int i)
+		{
+			while (optionBtns.Count <= i)
+			{
+				var index = optionBtns.Count;
+				optionBtns.Add(new VOptionButton { Tapped = v => (Presenter as ChoicesSuperWidgetPR)?.ItemSelected(index) });
+			}
+			return (VOptionButton)optionBtns[i];
+		}
+
+		/// <summary>
+		/// Shows the choices anew as option buttons, check boxes or drop-down items.
+		/// </summary>
+		public void SetOptionButtons()
+		{
+			(Presenter as ChoicesSuperWidgetPR)?.ShowOptions();
+		}
+
+		/// <summary>
+		/// The buttons share the row; the shown page sizes them (each stretches or keeps its
+		/// text's width, as its HorizontalAlignment says).
+		/// </summary>
+		public void SetButtonWidths()
+		{
+		}
+
+		public void RefreshOptionsGrid()
+		{
+			optionBtns?.OnChildrenChanged();
+			(Presenter as ChoicesSuperWidgetPR)?.RefreshOptions();
+		}
 	}
 }

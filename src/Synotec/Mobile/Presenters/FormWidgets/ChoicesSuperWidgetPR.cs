@@ -1,49 +1,32 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
 using System.Timers;
+using System.Globalization;
 using TorriTia.Core.Model;
+using TorriTia.Core.Model.Logic;
 using TorriTia.Core.Model.Data;
-using TorriTia.Core.Model.Data.Helper;
 using Synotec.Common;
+using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.UI;
+using Synotec.Mobile;
+using Synotec.Mobile.Logging;
+using ZXing;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// Presents a choice question (one or many) as option buttons, a drop-down or a list of check
-    /// boxes, as the question's appearance says. An option can also be picked from a scanned code.
+    /// Presents a choice question as a grid of option buttons. An option can also be picked from a
+    /// search code, and the chosen value feeds the following answers.
     /// </summary>
-    public class ChoicesSuperWidgetPR : FormWidgetPresenter<ChoiceVWidget>, IGetsExternalData
+    public partial class ChoicesSuperWidgetPR : FormWidgetPresenter<ChoiceVWidget>, IGetsExternalData
     {
         protected override void InitialiseView()
         {
             base.InitialiseView();
-            Choices = (Element.FormElement as QuestionDef)?.Choices ?? new List<SelectChoice>();
-            ReadSelected();
-            var appearance = Appearance;
-            if (appearance.Contains("minimal") || appearance.Contains("dropdown"))
-            {
-                View.KeyPath = typeof(ChoiceVWidget).Namespace + ".ChoicesDropDown";
-                View.DropDown = new VPicker { ItemsFn = GetPickerItems, SelectionChanged = p => ItemSelected(p.SelectedIndex) };
-                View.Children.Add(View.DropDown);
-            }
-            else if (appearance.Contains("buttons") || appearance.Contains("quick"))
-            {
-                View.KeyPath = typeof(ChoiceVWidget).Namespace + ".ChoicesButtons";
-                View.OptionBtns = new VDynamicLayout<VButton>();
-                View.Children.Add(View.OptionBtns);
-            }
-            else
-            {
-                View.KeyPath = typeof(ChoiceVWidget).Namespace + ".ChoicesList";
-                View.ChoiceList = new VDynamicLayout<VCheckBoxListItem>();
-                View.Children.Add(View.ChoiceList);
-            }
-            View.BarcodeBtn = new VButton { Text = AppStrings.Current?.ScanBarcode, Tapped = ScanTapped };
-            View.BarcodeBtn.Visible = appearance.Contains("scan") && !IsReadOnly;
-            View.Children.Add(View.BarcodeBtn);
-            UpdateChoicesUI(Choices);
+            BuildView();
         }
 
         #region IGetsExternalData Members
@@ -52,13 +35,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         /// <summary>
         /// Elapsed is raised on a thread-pool thread because no SynchronizingObject is set, so
-        /// the selection is handed to the screen's thread.
+        /// SelectItem is handed to the screen's thread.
         /// </summary>
         private void delayedSelectTick(object sender, ElapsedEventArgs e)
         {
-            var index = delayedSelectIndex;
-            if (index != null)
-                Parent.ScreenRun(() => SelectItem(index.Value));
+            if (delayedSelectIndex != null)
+                Parent.ScreenRun(() => SelectItem(delayedSelectIndex.Value));
             // The timer is disposed after its first tick, so each ItemSelected call selects at
             // most once.
             if (delayedSelectTimer != null)
@@ -86,59 +68,45 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public SelectChoice AlwaysShowOption { get { return null; } }
 
         public bool IsWaitingForData { get { return true; } set { } }
+
+        private RowSortOrder SortOrder { get; set; }
         #endregion IGetsExternalData Members
-
-        /// <summary>
-        /// The question's choices; the selected values are kept by value.
-        /// </summary>
-        public List<SelectChoice> Choices { get; private set; }
-        private readonly HashSet<string> selectedValues = new HashSet<string>();
-        private bool IsMulti => Element.ControlType == Constants.CONTROL_SELECT_MULTI || Element.DataType == Constants.DATATYPE_CHOICE_LIST;
-
-        private void ReadSelected()
-        {
-            selectedValues.Clear();
-            var value = Element.AnswerValue?.Value;
-            if (value is Selection)
-                selectedValues.Add(((Selection)value).xmlValue ?? ((Selection)value).choice?.value);
-            else if (value is IEnumerable<Selection>)
-                foreach (var sel in (IEnumerable<Selection>)value)
-                    selectedValues.Add(sel.xmlValue ?? sel.choice?.value);
-        }
 
         #region Actions
 
         /// <summary>
-        /// Starts a scan through the barcode screen; the code comes back through
-        /// HandleBarCodeResult.
+        /// Logs the tap first, then starts a scan that reports back through HandleBarCodeResult.
         /// </summary>
         public void ScanTapped(object parameter)
         {
-            var config = BarcodeConfig.Default;
-            config.FieldName = Element.QuestionText;
-            AppConfig.Navigation.Navigate(Abstraction.AppView.BarcodeCapture, new object[] { config, (Action<string>)HandleBarCodeResult });
+            Logging.Logging.Instance.LogActivity(ActivityType.BarcodeScan, getQuestion().Reference);
+
+            BarCodeService.Instance.ScanBarCode(HandleBarCodeResult);
         }
 
         /// <summary>
-        /// A cancelled scan (no code) changes nothing; a code that matches a choice selects it.
+        /// A cancelled scan returns before anything is logged. The scanned text is only logged;
+        /// ApplyAnswer works from the stored value.
         /// </summary>
         public void HandleBarCodeResult(string scannedCode)
         {
-            if (string.IsNullOrEmpty(scannedCode))
+            if (scannedCode == VBarCodeButtonBase.NO_RESULT_OPERATION_CANCELED)
             {
                 return;
             }
-            var index = FindExactMatchIndex(scannedCode);
-            if (index >= 0)
-                ItemSelected(index);
+            Logging.Logging.Instance.LogActivity(ActivityType.BarcodeScanSuccessful, scannedCode);
+
+            ApplyAnswer();
         }
 
         /// <summary>
-        /// Compares the scanned code ordinally against each choice's value and label and returns
-        /// the first index in FilteredChoices, or -1 when there is no match.
+        /// Compares the form's search code ordinally against Value, Code and ExternalBarcode and
+        /// returns the first index in FilteredChoices. Returns -1 when there is no search code or
+        /// no match.
         /// </summary>
-        private int FindExactMatchIndex(string scannedText)
+        private int FindExactMatchIndex()
         {
+            var scannedText = MobileEngine.Instance.FormController.SearchCode;
             if (scannedText == null)
                 return -1;
             for (int i = 0; i < FilteredChoices.Count; i++)
@@ -146,7 +114,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 var sel = FilteredChoices[i];
                 if (sel != null)
                 {
-                    if (sel.value == scannedText || sel.GetDisplayText() == scannedText)
+                    if (sel.Value == scannedText || sel.Code == scannedText || sel.ExternalBarcode == scannedText)
                         return i;
                 }
             }
@@ -157,83 +125,198 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public List<SelectChoice> FilteredChoices { get; set; }
 
         /// <summary>
-        /// The drop-down's items, one per choice, the selected ones marked. Items are disabled
-        /// while read-only.
+        /// Re-filters and stores FilteredChoices as a side effect. Returns null rather than an
+        /// empty list when nothing passes the filter. Items are disabled while read-only.
         /// </summary>
         public List<VPickerItem> GetPickerItems(VPickerBase v)
         {
-            FilteredChoices = Choices;
+            FilteredChoices = Filter(Choices, v);
             if (FilteredChoices == null || FilteredChoices.Count == 0)
                 return null;
             return
                 (from c in FilteredChoices
                  select new VPickerItem
                  {
-                     ID = c.value,
-                     Text = c.GetDisplayText(),
-                     Index = FilteredChoices.IndexOf(c),
-                     Selected = selectedValues.Contains(c.value)
+                     Value = c.Value,
+                     Label = LocalisationString.Get(c.Label),
+                     IsEnabled = !readOnly
                  }).ToList();
         }
 
         /// <summary>
-        /// One button per choice, coloured from the palette by position; a selected choice uses
-        /// OptionBg and bold text.
+        /// Styles one button per scan element. Buttons beyond the end of FilteredChoices are
+        /// hidden, so FilteredChoices must be set before this runs.
         /// </summary>
         public void SetOptionButtons()
         {
             List<string> colors = OptionColors == null ? new List<string>() : OptionColors.ToList();
-            View.OptionBtns.Clear();
-            for (int i = 0; i < FilteredChoices.Count; i++)
+            int count = NumOfScanElements();
+            for (int i = 0; i < count; i++)
             {
-                var choice = FilteredChoices[i];
-                var index = i;
-                var button = new VButton { Text = choice.GetDisplayText() };
-                button.BgColor = selectedValues.Contains(choice.value) ? OptionBg : colors[i % colors.Count];
-                button.FontStyle = selectedValues.Contains(choice.value) ? VFontStyle.Bold : VFontStyle.Normal;
-                button.Enabled = !IsReadOnly;
-                button.Tapped = v => ItemSelected(index);
-                View.OptionBtns.Add(button);
+                var button = View.GetOptionButton(i);
+                var choice = i < FilteredChoices.Count ? FilteredChoices[i] : null;
+                if (choice == null)
+                {
+                    button.IsVisible = false;
+                    continue;
+                }
+                // The needle is the one-based position wrapped by the colour count. With 10
+                // colours, i = 0 gives "1" and i = 9 gives "0". When no colour starts with it, the
+                // first colour is used.
+                string needle = ((i + 1) % colors.Count).ToString(CultureInfo.InvariantCulture);
+                var selectedColor = colors.FirstOrDefault(c => c.StartsWith(needle));
+                if (selectedColor == null)
+                    selectedColor = colors[0];
+                // A colour set on the choice wins. Otherwise a selected choice uses OptionBg.
+                if (choice.Color != null)
+                {
+                    button.BGColorStr = choice.Color;
+                }
+                else
+                {
+                    button.BGColorStr = choice.Selected ?
+                        OptionBg : selectedColor;
+                }
+                if (choice.Selected)
+                    button.FontWeight = FontWeights.Bold;
+                else
+                    button.FontWeight = FontWeights.Normal;
+                if(choice.HideTextDisplay)
+                {
+                    button.ShowShadow = true;
+                    button.Cursor = VCursorType.None;
+                }
+                else
+                {
+                    button.ShowShadow = false;
+                    button.Cursor = show_super_selection ? VCursorType.None : VCursorType.Hand;
+                }
+                // A hidden label shows no text when the choice has an image, and shows its index
+                // display when it has none.
+                if (choice.HideLabel)
+                {
+                    if (choice.HasImage)
+                    {
+                        button.FontSize = 0.0;
+                        button.Text = null;
+                    }
+                    else
+                    {
+                        button.FontSize = 12.0;
+                        button.Text = QuestionData.GetIndexDisplay(ColumnDefinition.ColumnIndex, i);
+                    }
+                }
+                else
+                {
+                    button.Text = choice.DisplayLabel;
+                    button.FontSize = 12.0;
+                }
+                // Exactly one button is laid out and it is selected. It gets the taller height
+                // and, further down, a stretched 24-point style.
+                bool winningSelection = count == 1 && choice.Selected;
+                if (wrapButtonLabels || winningSelection)
+                {
+                    button.MinimumHeightRequest = 47;
+                }
+                else
+                {
+                    button.MinimumHeightRequest = 40;
+                }
+                button.IsEnabled = !readOnly;
+                button.ImageHeight = imageHeight;
+                button.ImageWidth = imageWidth;
+
+                // Set tooltip
+                if (HasToolTips)
+                {
+                    button.ShowToolTip = true;
+                    button.ToolTip = choice.ToolTipText;
+                }
+                else
+                {
+                    button.ShowToolTip = false;
+                }
+
+                // If it's the winning selection make it big and ugly.
+                if (winningSelection)
+                {
+                    button.HorizontalAlignment = HorizontalAlignment.Stretch;
+                    // Overrides the 12-point size set above, so this block must stay after the
+                    // label block.
+                    button.FontSize = 24;
+                    button.HorizontalContentAlignment = HorizontalAlignment.Center;
+                }
+                else
+                {
+                    button.HorizontalAlignment = Interaction != InteractionType.Super ?
+                        HorizontalAlignment.Stretch : HorizontalAlignment.Center;
+                    button.HorizontalContentAlignment = ContentAlignment;
+                }
+                // Read-only widgets skip the action lookup. A null element falls to the default
+                // case and gets no image.
+                Element? element = readOnly ? (Element?)null : QuestionData.GetNumberWithAction(MobileEngine.Instance.ScreenName, choice.Value);
+                
+                switch (element)
+                {
+                    case TorriTia.Core.Model.Logic.Element.Save:
+                    case TorriTia.Core.Model.Logic.Element.Back:
+                        button.Label.IsVisible = !choice.HasImage;
+                        button.SetImage(element.Value, TorriTia.Core.Model.Logic.ElementState.Loaded);
+                        // The fixed 43x43 action icon replaces the image size assigned earlier in
+                        // the loop.
+                        button.ImageWidth = 43;
+                        button.ImageHeight = 43;
+                        break;
+                    default:
+                        button.Label.IsVisible = false;
+                        button.SetImage(null);
+                        break;
+                }
             }
-            View.OptionBtns.OnChildrenChanged();
+            View.SetButtonWidths();
+            View.RefreshOptionsGrid();
+            // Runs the scan-result path with no code, after the buttons are laid out.
+            if (go_straight_to_scan_options)
+                HandleBarCodeResult(null);
         }
 
         /// <summary>
-        /// One check box per choice, ticked when selected.
-        /// </summary>
-        private void SetChoiceList()
-        {
-            View.ChoiceList.Clear();
-            for (int i = 0; i < FilteredChoices.Count; i++)
-            {
-                var item = GetChoicesListItem(i);
-                View.ChoiceList.Add(item);
-            }
-            View.ChoiceList.OnChildrenChanged();
-        }
-
-        /// <summary>
-        /// Replaces the choices and shows them in the widget's look.
+        /// Replaces the choices. On a back navigation with no choices left, the screen closes
+        /// before anything else runs.
         /// </summary>
         public void UpdateChoicesUI(List<SelectChoice> newChoices, string moreInfoText = null)
         {
-            ChoicesUpdating = true;
             Choices = newChoices;
-            FilteredChoices = Choices;
-
-            // A previous answer that is not among the new choices is dropped.
-            selectedValues.RemoveWhere(v => !Choices.Any(c => c.value == v));
-
-            if (View.OptionBtns != null)
-                SetOptionButtons();
-            if (View.ChoiceList != null)
-                SetChoiceList();
-            if (View.DropDown != null)
+            if(isBack && (Choices == null || Choices.Count == 0))
             {
-                View.DropDown.ApplyItemsSource(GetPickerItems(View.DropDown));
-                View.DropDown.SelectedIndex = FilteredChoices.FindIndex(c => selectedValues.Contains(c.value));
+                CloseScreen(this);
+                return;
             }
-            ChoicesUpdating = false;
+
+            // A previous answer that is not valid against the new choices is cleared before the
+            // buttons are redrawn.
+            if(!IsValidSelection(Answer) && value != null)
+            {
+                //If SortedByAlpha and Answer not within the subset of Choices
+                ClearValue();
+            }
+
+            if (View != null)
+                View.SetOptionButtons();
+
+            // Only search screens auto-select an exact match. The selection goes through
+            // ItemSelected, so it is deferred.
+            bool shouldSearchForExactMatch = (MobileEngine.Instance.ScreenType == ScreenType.SearchResults)
+                || (MobileEngine.Instance.ScreenType == ScreenType.SearchCode);
+
+            if (shouldSearchForExactMatch)
+            {
+                var exactMatchIndex = FindExactMatchIndex();
+                if (exactMatchIndex >= 0)
+                {
+                    ItemSelected(exactMatchIndex);
+                }
+            }
         }
 
         private int? delayedSelectIndex = null;
@@ -245,8 +328,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public void ItemSelected(int choiceIdx)
         {
-            if (ChoicesUpdating || IsReadOnly)
-                return;
             delayedSelectIndex = choiceIdx;
             delayedSelectTimer = new Timer();
             delayedSelectTimer.Interval = 1;
@@ -255,31 +336,31 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             return;
         }
 
-        /// <summary>
-        /// Selects the choice (one of many toggles it) and sends the answer to the engine.
-        /// </summary>
-        public void SelectItem(int choiceIdx)
+        private void SelectItem(int choiceIdx)
         {
             // Ignored while choices are updating.
-            if (ChoicesUpdating || choiceIdx < 0 || choiceIdx >= FilteredChoices.Count)
+            if (ChoicesUpdating || choiceIdx >= Choices.Count)
             {
                 return;
             }
 
             var option = FilteredChoices[choiceIdx];
-            if (IsMulti)
-            {
-                if (!selectedValues.Remove(option.value))
-                    selectedValues.Add(option.value);
-            }
-            else
-            {
-                selectedValues.Clear();
-                selectedValues.Add(option.value);
-            }
-            ApplyAnswer();
-            SaveAnswer();
-            UpdateChoicesUI(Choices);
+
+            MobileEngine.Instance.ViewModel.CurrentPresenter = this;
+
+            Logging.Logging.Instance.LogActivity(ActivityType.OptionSelected, option.Value);
+
+            // Hidden options are logged but never selected.
+            if (!option.Visible)
+                return;
+
+            // SelectValue returns the choice list that is fed back into UpdateChoicesUI.
+            var newChoices = QuestionData.SelectValue(FilteredChoices[choiceIdx].Value);
+            // Index is one-based and CurrentIndex is zero-based, so Index 3 gives 2.
+            ColumnDefinition.CurrentIndex = FilteredChoices[choiceIdx].Index - 1;
+
+            // On search screens this can select again through the timer.
+            UpdateChoicesUI(newChoices);
         }
         bool ChoicesUpdating;
 
@@ -297,28 +378,26 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 delayedSelectTimer.Dispose();
                 delayedSelectTimer = null;
             }
-            selectedValues.Clear();
             base.ClearAnswer();
-            UpdateChoicesUI(Choices);
+            View.RefreshOptionsGrid();
         }
 
-        /// <summary>
-        /// The engine's answer for the selected choices: one, or many, or none.
-        /// </summary>
         public override IAnswerData GetAnswer()
         {
-            var selected = Choices.Where(c => selectedValues.Contains(c.value)).Select(c => new Selection(c)).ToList();
-            if (selected.Count == 0)
-                return null;
-            if (IsMulti)
-                return new SelectMultiData(selected);
-            return new SelectOneData(selected[0]);
+            return new SelectOneAnswerData
+            {
+                ColumnIndex = getColumnIndex(),
+                Element = Question,
+                Mod = InteractColumn,
+                Value = Answer?.Value
+            }.ToData();
         }
 
         protected virtual void ApplyAnswer()
         {
-            // The answer text is the selected values, space separated as the instance holds them.
-            Answer = string.Join(" ", Choices.Where(c => selectedValues.Contains(c.value)).Select(c => c.value));
+            // barcodes don't use the value
+            if (value != null && value != QuestionData.NO_ANSWER && !QuestionData.Screen.AllowAnswerChanges)
+                Answer = value;
         }
 
         /// <summary>
@@ -328,10 +407,17 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             if (changeFlag == FormElementStateChange.PageValue)
             {
-                ReadSelected();
-                UpdateChoicesUI(Choices);
+                SetUIAfterValueChange(View);
             }
         }
+
+        #endregion
+
+        #region Overrides of FormWidgetPresenter
+
+        public InteractionType Interaction { get { return InteractionType.CheckBoxList; } }
+
+        public int InteractColumn { get { return 0; } }
 
         #endregion
 
@@ -347,13 +433,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected VCheckBoxListItem GetChoicesListItem(int choiceIdx)
         {
-            SelectChoice choice = FilteredChoices[choiceIdx];
-            var item = new VCheckBoxListItem();
-            item.TitleLeft.Text = choice.GetDisplayText();
-            item.CheckBox.IsChecked = selectedValues.Contains(choice.value);
-            item.CheckBox.Enabled = !IsReadOnly;
-            item.CheckBox.CheckedChange = v => ItemSelected(choiceIdx);
-            return item;
+            SelectChoice choice = Choices[choiceIdx];
+            return ChoicesListItem(choice, choiceIdx);
         }
 
         #endregion

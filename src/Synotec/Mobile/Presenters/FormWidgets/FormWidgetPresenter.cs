@@ -300,6 +300,32 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public abstract IAnswerData GetAnswer();
 
         /// <summary>
+        /// The question's label (greyed when disabled), the form's settings, the widgets' looks and
+        /// the mask shown for a hidden answer.
+        /// </summary>
+        protected VLabel QuestionLabel { get; set; }
+        protected DisplayQuestionnaire DisplayQuestionnaire { get => new DisplayQuestionnaire(Parent); }
+        protected WidgetTheme theme { get => WidgetTheme.Current; }
+        protected const string PasswordMask = "••••••";
+
+        /// <summary>
+        /// Sets the question's answer (Element.Answer); UpdateLogic sends it to the engine.
+        /// </summary>
+        protected void SetValue(object answer) => Model.Answer = answer;
+
+        /// <summary>
+        /// The answer set on the question (Element.Answer) goes to the engine, which re-runs the
+        /// form's logic; a failed check comes back as its message, shown under the question.
+        /// </summary>
+        protected string UpdateLogic(System.Collections.Generic.ISet<int> changed)
+        {
+            var message = Parent.Answer(Model.FormIndex, StringWidgetMembers.TakeAnswer(Model));
+            if (_v?.HelpText != null)
+                _v.HelpText.Text = message;
+            return message;
+        }
+
+        /// <summary>
         /// The widget's answer goes to the engine; a failed constraint or required rule comes
         /// back as its message, shown under the question.
         /// </summary>

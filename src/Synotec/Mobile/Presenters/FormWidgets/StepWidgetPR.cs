@@ -5,7 +5,6 @@ using System.Linq;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 
-using TorriTia.Core.Model.Data.Helper;
 using Synotec.Common;
 using Synotec.Mobile.UI;
 
@@ -17,95 +16,105 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     /// </summary>
     public class StepWidgetPR : FormWidgetPresenter<StepVWidget>
     {      
-        /// <summary>
-        /// The question's choices, one step each.
-        /// </summary>
-        public List<SelectChoice> Steps
+        public bool IsCurrentStep
         {
             get
             {
-                return (Element.FormElement as QuestionDef)?.Choices ?? new List<SelectChoice>();
+                return View.IsCurrentStep;
             }
         }
 
         public string SelectedBtnText { get; private set; }
-        public int SelectedIndex { get; private set; } = -1;
+        public int SelectedIndex { get; private set; }  
 
+        /// <summary>
+        /// The step chosen (-1: none): the step views show while the widget is the current step,
+        /// the chosen one in bold.
+        /// </summary>
+        public int CurrentStep
+        {
+            get { return SelectedIndex; }
+            set
+            {
+                SelectedIndex = value;
+                foreach (var v in View.StepViews)
+                {
+                    v.IsVisible = IsVisible(v);
+                    v.IsCurrent = v.StepIndex == value;
+                    if (v.IsCurrent)
+                        SelectedBtnText = v.Text;
+                }
+            }
+        }
+        
         protected override void InitialiseView()
         {
             base.InitialiseView();
-            View.OptionBtns = new VDynamicLayout<VButton>();
-            View.Children.Add(View.OptionBtns);
-            var value = Element.AnswerValue?.GetDisplayText();
-            SelectedIndex = Steps.FindIndex(c => c.value == value);
-            ShowSteps();
-        }
-
-        /// <summary>
-        /// One button per step; the selected one is bold.
-        /// </summary>
-        private void ShowSteps()
-        {
-            View.OptionBtns.Clear();
-            for (var i = 0; i < Steps.Count; i++)
-            {
-                var btn = new VButton { Text = Steps[i].GetDisplayText(), Index = i, Tapped = BtnTapped };
-                btn.FontStyle = i == SelectedIndex ? VFontStyle.Bold : VFontStyle.Normal;
-                btn.Enabled = !IsReadOnly;
-                View.OptionBtns.Add(btn);
-            }
-            View.OptionBtns.OnChildrenChanged();
-        }
+            // All step views are hidden first; CurrentStep shows them again, the chosen step in
+            // bold.
+            HideAllSteps();
+            CurrentStep = View.StepIndex;
+        }    
 
         private void HideAllSteps()
         {
-            SelectedIndex = -1;
-            SelectedBtnText = null;
-            ShowSteps();
-        }
-
-        public virtual void BtnTapped(VVisualElement ele)
-        {
-            if (IsReadOnly)
-                return;
-            SelectedIndex = ((VControl)ele).Index;
-            SelectedBtnText = Steps[SelectedIndex].GetDisplayText();
-
-            FollowSkipLogic();
-
-            ShowSteps();
+            foreach (var v in View.StepViews)
+            {
+                v.IsVisible = false;
+            }
         }
 
         /// <summary>
-        /// The step chosen is the answer; the engine's relevance rules decide what follows.
+        /// The element passed in is ignored; every element shows only while this widget is the
+        /// current step.
         /// </summary>
-        private void FollowSkipLogic()
+        protected new bool IsVisible(VVisualElement v) { 
+            return View.IsCurrentStep;
+        }
+        
+        public virtual void BtnTapped(VVisualElement ele)
         {
-            SaveAnswer();
+            var v = View.StepViews.FirstOrDefault(x => x.Equals(ele));
+
+            // Skip logic runs before CurrentStep moves, so the answer is stored and logic is
+            // updated before the next step is shown.
+            FollowSkipLogic(v);
+            
+            CurrentStep = v.StepIndex;
+        }
+
+        private void FollowSkipLogic(StepView ele)
+        {
+            // A null answer means nothing is stored and logic is not re-run.
+            var answer = View.GetAnswerFromSelected(ele);
+
+            if (answer != null)
+            {
+                SetValue(answer);
+                // Only this widget's own element index is passed to the logic update.
+                UpdateLogic(new HashSet<Int32> { View.Element.Index });
+            }
         }
 
         public override void ClearAnswer()
         {
-            // Hides the step choice and clears the stored answer.
+            // Only hides the step views; stored answers are not reset here.
             HideAllSteps();
-            base.ClearAnswer();
         }
 
         public override IAnswerData GetAnswer()
         {
-            if (SelectedIndex < 0)
-                return null;
-            return new SelectOneData(new Selection(Steps[SelectedIndex]));
+            var ans = new StepFormAnswer();
+            foreach (var v in View.StepViews) {
+                // Each step view gives one entry, keyed by its element.
+                ans.Answers.Add(v.Element, v.GetAnswer());
+            }
+
+            return ans as IAnswerData;            
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
-            if (changeFlag == FormElementStateChange.PageValue)
-            {
-                var value = Element.AnswerValue?.GetDisplayText();
-                SelectedIndex = Steps.FindIndex(c => c.value == value);
-                ShowSteps();
-            }
         }
     }
 }

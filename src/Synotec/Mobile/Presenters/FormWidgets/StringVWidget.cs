@@ -10,5 +10,36 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         #region Components
         public VTextBox Answer { get; set; }
         #endregion
+
+        /// <summary>
+        /// The widget's element of that name, at any depth (null when none).
+        /// </summary>
+        public T FindName<T>(string name) where T : VVisualElement => FindName<T>(this, name);
+
+        private static T FindName<T>(VLayout layout, string name) where T : VVisualElement
+        {
+            foreach (var child in layout.Children)
+            {
+                if (child is T found && found.Name == name)
+                    return found;
+                if (child is VLayout inner && FindName<T>(inner, name) is T deeper)
+                    return deeper;
+            }
+            return null;
+        }
+
+        public StringVWidget WidgetView { get => this; }
+
+        public string Text { get => Answer?.Text; }
+
+        public bool IsReadOnly { get => ReadOnly; }
+
+        public bool IsEnabled
+        {
+            get => Answer == null || Answer.Enabled;
+            set { if (Answer != null) Answer.Enabled = value; }
+        }
+
+        public void FocusWidget() => Answer?.Focus();
     }
 }

@@ -10,8 +10,8 @@ using Synotec.Common;
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// Presenter for a text question. It turns typed text into an integer, decimal or text answer
-    /// by data type, and greys its label when read-only.
+    /// Presenter for a text question. It turns typed text into an integer, decimal, currency or
+    /// boolean answer by data type, and greys its label when disabled.
     /// </summary>
     public class StringWidgetPR : FormWidgetPresenter<StringVWidget>
     {
@@ -19,44 +19,68 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         private VTextBox displayText;
         private VLabel errorMessages;
         private bool hasAnswer = false;
-        private bool editing = false;
-        private VLabel QuestionLabel;
+        private bool useBlueText = false;
         
         protected override void InitialiseView()
         {
             // Integer and decimal questions get their own V-widget, so the native widget that
             // shows them filters the keys typed.
             if (_v == null)
-                View = Element.DataType == Constants.DATATYPE_INTEGER || Element.DataType == Constants.DATATYPE_LONG ? new IntegerVWidget()
-                    : Element.DataType == Constants.DATATYPE_DECIMAL || Element.DataType == Constants.DATATYPE_DOUBLE ? new DecimalVWidget()
-                    : new StringVWidget();
+                View = Element.AnswerDataType == FormDataType.Integer ? new IntegerVWidget() : Element.AnswerDataType == FormDataType.Decimal ? new DecimalVWidget() : new StringVWidget();
             base.InitialiseView();
-            displayLabel = View.TitleText;
+            View.TitleText.Name = "txtLabel";
+            View.HelpText.Name = "lblCorrectError";
+            View.Children.Add(View.Answer = new VTextBox { Name = "tbDisplayText" });
+            displayLabel = View.FindName<VLabel>("txtLabel");
+
+            useBlueText = DisplayQuestionnaire.UseBlueText;
+            if (View.WidgetView.FindName<VLabel>("lblBarcode") != null)
+            {
+                var barcode = View.WidgetView.FindName<VLabel>("lblBarcode");
+                // The barcode label only gets the questionnaire barcode when the element has a
+                // barcode scan question; otherwise it is blanked.
+                barcode.Text = Element.BarcodeScanQuestion.IsPresent() ? DisplayQuestionnaire.Barcode : "";
+                barcode.Decorators.Add(theme.GetDetailLabelStyle());
+            }
 
             if (displayLabel != null)
             {
-                displayLabel.Text = Element.QuestionText;
+                displayLabel.Text = Element.DisplayName;
+                displayLabel.TextDecorators.Add(theme.GetPromptTextStyle());
             }
-            errorMessages = View.HelpText;
-            errorMessages.Visible = false;
-            displayText = View.Answer = new VTextBox();
-            View.Children.Add(displayText);
+            errorMessages = View.FindName<VLabel>("lblCorrectError");
+            errorMessages.IsVisible = false;
+            errorMessages.Decorators.Add(theme.GetDetailLabelStyle());
+            displayText = View.FindName<VTextBox>("tbDisplayText");
             this.QuestionLabel = displayLabel;
 
-            if (displayText != null)
+            if (errorMessages != null)
+            {
+                // Prompt and answer options are joined by a space and trimmed, so a null prompt
+                // with options "1-10" gives "1-10" with no leading space.
+                errorMessages.Text = (Element.Prompt.EmptyIfNull() + " " + Element.GetAnswerOptionsAsString()).Trim();
+                errorMessages.IsVisible = true;
+                errorMessages.Decorators.Add(theme.GetInfoLabelStyle());
+            }
+            if(displayText != null)
             {
                 // The text box is seeded from the stored answer.
-                displayText.Text = Element.AnswerValue == null ? "" : Element.AnswerValue.GetDisplayText();
+                displayText.Text = (string)Element.Answer.SafeGetValue();
                 // Recorded once here; OnEditStarted uses it to decide whether to drop the
                 // placeholder.
-                hasAnswer = Element.AnswerValue != null;
+                hasAnswer = Element.HasAnswer;
 
-                displayText.InputFormat = GetInputFormat();
-                displayText.Lines = GetLines();
-                displayText.Placeholder = GetAnswerHint();
-                displayText.Enabled = !IsReadOnly;
+                displayText.FormatType = Element.AnswerFormat;
+                displayText.Enabled = !View.IsReadOnly;
                 displayText.EditStarted = OnEditStarted;
                 displayText.EditEnded = OnEditEnded;
+
+                // Only the Password scan option masks the input.
+                if (Element.BarcodeScanQuestion.HasValue &&
+                    Element.BarcodeScanQuestion.Value == FormAnswerScanOption.Password)
+                {
+                    displayText.IsPassword = true;
+                }
             }
         }
 
@@ -66,45 +90,84 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             var hint = "";
 
-            // The question's constraint message tells what an answer must be.
+            // The hint is always empty at this point, so the prompt and options fallback always
+            // applies.
             if (String.IsNullOrWhiteSpace(hint))
             {
-                hint = (Element.ConstraintText ?? "").Trim();
+                hint = (Element.Prompt.EmptyIfNull() + " " + Element.GetAnswerOptionsAsString()).Trim();
             }
 
-            // Numbers get the hint for their kind when the question has none.
-            if (hint == "" && AppStrings.Current != null)
+            // Password scan questions show the mask instead of the prompt.
+            if (Element is BarcodeScanQuestionDef &&
+                (Element as BarcodeScanQuestionDef).FormAnswerScanOption == FormAnswerScanOption.Password)
             {
-                if (View is IntegerVWidget)
-                    hint = AppStrings.Current.IntegerHint;
-                else if (View is DecimalVWidget)
-                    hint = AppStrings.Current.DecimalHint;
+                hint = PasswordMask;
             }
 
             return hint;
         }
 
         /// <summary>
-        /// The appearance names the kind of text: an email, a phone number or a web address;
-        /// every other text gets None.
+        /// Only Email, Integer, Decimal and NumbersList map to a special input format; every other
+        /// format, Currency included, gets None.
         /// </summary>
         protected VInputFormat GetInputFormat()
         {
             var format = VInputFormat.None;
 
-            switch (Appearance)
+            switch (Element.AnswerFormat)
             {
-                case "email":
-                    format = VInputFormat.EmailAddress;
+                case FormAnswerFormat.Text:
                     break;
-                case "phone":
-                    format = VInputFormat.LocalPhone;
+                case FormAnswerFormat.Email:
+                    format = VInputFormat.Email;
                     break;
-                case "intlphone":
-                    format = VInputFormat.InternationalPhone;
+                case FormAnswerFormat.Name:
                     break;
-                case "url":
-                    format = VInputFormat.WebAddress;
+                case FormAnswerFormat.PhoneNumber:
+                    break;
+                case FormAnswerFormat.Url:
+                    break;
+                case FormAnswerFormat.IpAddress:
+                    break;
+                case FormAnswerFormat.Country:
+                    break;
+                case FormAnswerFormat.Password:
+                    break;
+                case FormAnswerFormat.Date:
+                    break;
+                case FormAnswerFormat.Individual:
+                    break;
+                case FormAnswerFormat.Integer:
+                    format = VInputFormat.Integer;
+                    break;
+                case FormAnswerFormat.Decimal:
+                    format = VInputFormat.Decimal;
+                    break;
+                case FormAnswerFormat.Currency:
+                    break;
+                case FormAnswerFormat.QrCode:
+                    break;
+                case FormAnswerFormat.Barcode:
+                    break;
+                case FormAnswerFormat.NumbersList:
+                    format = VInputFormat.NumbersList;
+                    break;
+                case FormAnswerFormat.EmailList:
+                    break;
+                case FormAnswerFormat.Guid:
+                    break;
+                case FormAnswerFormat.Image:
+                    break;
+                case FormAnswerFormat.Audio:
+                    break;
+                case FormAnswerFormat.RemindMe:
+                    break;
+                case FormAnswerFormat.DialNumber:
+                    break;
+                case FormAnswerFormat.SendMail:
+                    break;
+                case FormAnswerFormat.OpenUrl:
                     break;
                 default:
                     break;
@@ -114,16 +177,17 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// Text and barcode answers get 4 lines; every other type gets 0.
+        /// Text, QrCode and Barcode answers get 4 lines; every other format gets 0.
         /// </summary>
         protected int GetLines()
         {
             var lines = 0;
 
-            switch (Element.DataType)
+            switch (Element.AnswerFormat)
             {
-                case Constants.DATATYPE_TEXT:
-                case Constants.DATATYPE_BARCODE:
+                case FormAnswerFormat.Text:
+                case FormAnswerFormat.QrCode:
+                case FormAnswerFormat.Barcode:
                     lines = 4;
                     break;
                 default:
@@ -136,43 +200,59 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void ClearAnswer()
         {
-            displayText.Text = "";
-            base.ClearAnswer();
+        }
+
+        public override IAnswerData GetAnswer()
+        {
+            // Returns the raw view text whatever the data type; typed conversion only happens in
+            // SetAnswer.
+            return new StringAnswerData(View.Text);
         }
 
         /// <summary>
-        /// The typed text as the question's type of answer; empty text is no answer. A number
-        /// that does not parse goes to the engine as text, so its constraint reports it.
+        /// A failed TryParse leaves the type's default in the answer, so "abc" stores 0 for Integer
+        /// and 0m for Decimal or Currency.
         /// </summary>
-        public override IAnswerData GetAnswer()
+        protected void SetAnswer(VTextBox v)
         {
-            var text = displayText.Text;
-            if (string.IsNullOrEmpty(text))
-                return null;
-            switch (Element.DataType)
+            switch (Element.AnswerDataType)
             {
-                case Constants.DATATYPE_INTEGER:
-                case Constants.DATATYPE_LONG:
-                    long answeri;
-                    if (long.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out answeri))
-                        return new IntegerData(answeri);
+                case FormDataType.Integer:
+                    int answeri;
+                    int.TryParse(v.Text, out answeri);
+                    Element.Answer = answeri;
                     break;
-                case Constants.DATATYPE_DECIMAL:
-                case Constants.DATATYPE_DOUBLE:
-                    double answerd;
-                    // Every "." becomes the user culture's decimal separator before parsing.
-                    if (double.TryParse(text.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, CultureInfo.CurrentCulture, out answerd))
-                        return new DecimalData(answerd);
+                case FormDataType.Decimal:
+                    Decimal answerd;
+                    // Every "." becomes the user culture's decimal separator before parsing. With
+                    // a "," culture, "3.5" parses as 3.5, but "1.000" becomes "1,000" and parses
+                    // as 1000 because NumberStyles.Number allows group separators.
+                    Decimal.TryParse(v.Text.Replace(".", DisplayQuestionnaire.UserCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, DisplayQuestionnaire.UserCulture, out answerd);
+                    Element.Answer = answerd;
+                    break;
+                case FormDataType.Boolean:
+                    bool answert;
+                    // Boolean.TryParse accepts only "True" or "False", case-insensitively, so
+                    // "yes" stores false.
+                    Boolean.TryParse(v.Text, out answert);
+                    Element.Answer = answert;
+                    break;
+                case FormDataType.Currency:
+                    Decimal answerc;
+                    Decimal.TryParse(v.Text.Replace(".", DisplayQuestionnaire.UserCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, DisplayQuestionnaire.UserCulture, out answerc);
+                    Element.Answer = answerc;
+                    break;
+                default:
+                    Element.Answer = v.Text;
                     break;
             }
-            return new StringData(text);
+
         }
 
         public void OnEditStarted()
         {
             // Read-only widgets keep their placeholder.
-            if (IsReadOnly) return;
-            editing = true;
+            if (View.IsReadOnly) return;
 
             // The placeholder is cleared on editing only when the question had no answer at
             // initialisation.
@@ -184,30 +264,24 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public void OnEditEnded()
         {
-            // Finishing an edit sends the answer to the engine, which re-runs the form's logic; a
-            // failed check shows under the question.
-            editing = false;
-            var message = SaveAnswer();
-            errorMessages.Visible = message != null;
+            // Finishing an edit re-runs logic for this element only.
+            SetAnswer(displayText);
+            UpdateLogic(new HashSet<Int32> { Element.Index });
         }
 
         public override void FocusWidget()
         {
-            displayText.Focus();
+            View.FocusWidget();
         }
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
-            // A calculated or changed value shows again; the label is black when enabled and grey
-            // when read-only.
-            if (changeFlag == FormElementStateChange.PageValue && !editing)
+            // Only the Enabled flag is handled. The label is black when enabled and grey
+            // (128,128,128) when disabled.
+            if (changeFlag.HasFlag((FormElementStateChange.Enabled)))
             {
-                displayText.Text = Element.AnswerValue == null ? "" : Element.AnswerValue.GetDisplayText();
-            }
-            if (changeFlag == FormElementStateChange.Enabled || changeFlag == FormElementStateChange.PageValue)
-            {
-                displayText.Enabled = !IsReadOnly;
-                QuestionLabel.FontColor = !IsReadOnly ? "#000000" : "#808080";
+                View.IsEnabled = Element.IsEnabled;
+                QuestionLabel.TextColor = Element.IsEnabled ? new RGB(0, 0, 0) : new RGB(128, 128, 128); 
             }
         }
     }
