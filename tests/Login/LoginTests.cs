@@ -49,16 +49,6 @@ namespace Tests.LoginScreens
             return LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = Email, Password = password, DeviceId = Guid.NewGuid() }, out error);
         }
 
-        private static void RunTransfers()
-        {
-            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));
-            using (var done = new ManualResetEventSlim())
-            {
-                TransferWorker.Start(done.Set, 0, true);
-                Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "transfers did not finish: " + TransferWorker.ErrorMessage);
-            }
-        }
-
         [Fact]
         public void SignIn_TakesTheDirectMethod_StoresTheUser_AndQueuesTheFirstSync()
         {
@@ -81,7 +71,7 @@ namespace Tests.LoginScreens
             Assert.Contains(TransferType.UserTaskSearch, queued);
 
             // The first sync gives the user the start screen the portal opens.
-            RunTransfers();
+            Service.TransferTests.RunTransfers();
             Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"), AppConfig.User.StartScreenKey);
         }
 
@@ -130,7 +120,7 @@ namespace Tests.LoginScreens
         {
             LoginPR.StoreUser(SignIn(Password, out _), Password);
             TransferScheduler.UserTaskSearch(Transfer.PRIORITY_BG_HIGH);
-            RunTransfers();
+            Service.TransferTests.RunTransfers();
 
             // Accepting the task (the details page's accept) stores it and queues its update.
             AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
@@ -140,7 +130,7 @@ namespace Tests.LoginScreens
                 TaskManager.Accept(1, TaskId).Finally(queued.Set);
                 Assert.True(queued.Wait(TimeSpan.FromSeconds(10)));
             }
-            RunTransfers();
+            Service.TransferTests.RunTransfers();
 
             var onServer = File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json"));
             Assert.Contains("\"InProgress\"", onServer);
@@ -150,7 +140,7 @@ namespace Tests.LoginScreens
             var picked = Path.Combine(Folder, "gauge.txt");
             File.WriteAllText(picked, "new gauge");
             AppConfig.Tasks[AppConfig.GetTaskIndex(TaskId)].QueueUpload(picked);
-            RunTransfers();
+            Service.TransferTests.RunTransfers();
             Assert.Equal("new gauge", File.ReadAllText(Path.Combine(_server.DataFolder, "files", "TaskFile", TaskId.ToString(), "gauge.txt")));
         }
 

@@ -34,7 +34,7 @@ namespace Tests.Service
         }
 
         /// <summary>Runs the queue silently to its end.</summary>
-        private static void RunTransfers()
+        internal static void RunTransfers()
         {
             // A run that has just called back may not have stopped yet.
             SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));

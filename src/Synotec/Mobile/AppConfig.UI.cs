@@ -39,7 +39,6 @@ namespace Synotec.Mobile
         public static IContext Context { get; set; }
 
         private static readonly Dictionary<string, Func<string, bool>> _downloaders = new Dictionary<string, Func<string, bool>>();
-        private static readonly Dictionary<string, object> _state = new Dictionary<string, object>();
 
         /// <summary>
         /// The application's shared state as the form widgets use it: a state value pushed under a
@@ -49,7 +48,6 @@ namespace Synotec.Mobile
 
         public static void PushStateInt(string key, object value)
         {
-            _state[key] = value;
             StateChanged?.Invoke(key, value);
         }
 

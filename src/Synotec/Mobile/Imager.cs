@@ -28,7 +28,7 @@ namespace Synotec.Mobile
     }
 
     /// <summary>
-    /// The program's platform services by interface: what was registered, or the desktop's own.
+    /// The program's platform services by interface: the desktop's own.
     /// (Xamarin.Forms' DependencyService needs Forms.Init, which the WPF program never runs.)
     /// </summary>
     public static class DependencyService
@@ -39,16 +39,9 @@ namespace Synotec.Mobile
             { typeof(IAlertService), new AlertService() },
         };
 
-        public static void Register<T>(T service) where T : class
-        {
-            lock (_services)
-                _services[typeof(T)] = service;
-        }
-
         public static T Get<T>() where T : class
         {
-            lock (_services)
-                return _services.TryGetValue(typeof(T), out var service) ? (T)service : null;
+            return _services.TryGetValue(typeof(T), out var service) ? (T)service : null;
         }
     }
 

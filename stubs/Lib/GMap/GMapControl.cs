@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
-using GMap.NET.MapProviders;
 
 namespace GMap.NET.WindowsPresentation
 {
@@ -45,9 +44,6 @@ namespace GMap.NET.WindowsPresentation
         {
             get { return _markers; }
         }
-
-        /// <summary>The tile source; tiles are not drawn by this stand-in.</summary>
-        public GMapProvider MapProvider { get; set; }
 
         public int MinZoom { get; set; } = 1;
         public int MaxZoom { get; set; } = 19;

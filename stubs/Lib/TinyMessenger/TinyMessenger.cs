@@ -45,7 +45,6 @@ namespace TinyMessenger
     public sealed class TinyMessageSubscriptionToken : IDisposable
     {
         private readonly WeakReference _hub;
-        private readonly Type _messageType;
 
         public TinyMessageSubscriptionToken(ITinyMessengerHub hub, Type messageType)
         {
@@ -54,12 +53,6 @@ namespace TinyMessenger
             if (!typeof(ITinyMessage).IsAssignableFrom(messageType))
                 throw new ArgumentOutOfRangeException("messageType");
             _hub = new WeakReference(hub);
-            _messageType = messageType;
-        }
-
-        public Type MessageType
-        {
-            get { return _messageType; }
         }
 
         public void Dispose()

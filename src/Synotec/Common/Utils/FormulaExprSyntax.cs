@@ -33,14 +33,11 @@ namespace Synotec.Common.Utils
         /// </summary>
         public List<RowFormula> Children { get; } = new List<RowFormula>();
 
-        public FormulaPlaceholderType PlaceholderType { get; set; }
-
         public List<HeaderConfig> Headers { get; set; }
 
         public FormulaExpr(string formula, FormulaPlaceholderType fpType, List<HeaderConfig> headers = null)
         {
             this.Formula = formula;
-            this.PlaceholderType = fpType;
             this.Headers = headers;
         }
     }

@@ -9,14 +9,8 @@ namespace Synotec.Mobile.Http
 	/// </summary>
 	public static class CrossAuthentication
 	{
-		/// <summary>
-		/// The redirect address the page returns to, once a page has been opened.
-		/// </summary>
-		public static string RedirectUri { get; private set; }
-
 		public static void OpenUrl(string url, string redirectUri)
 		{
-			RedirectUri = redirectUri;
 			Process.Start(new ProcessStartInfo(new Uri(url).AbsoluteUri) { UseShellExecute = true });
 		}
 	}

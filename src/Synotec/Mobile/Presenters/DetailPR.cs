@@ -55,13 +55,6 @@ namespace Synotec.Mobile.Presenters
 		public event Action<VDynamicLayout<VDetailLine>> OnScreenLayoutChanged;
 
 		/// <summary>
-		/// The row shown, and the data source it comes from.
-		/// </summary>
-		public RowData Context { get { return context; } }
-		public DataSource DataSource { get { return dataSource; } }
-		public List<DetailDesignControl> DataLines { get { return dataLines; } }
-
-		/// <summary>
 		/// Starts as true, so the presenter counts as loaded until something clears it.
 		/// </summary>
 		public bool IsLoaded { get; set; } = true;
@@ -84,12 +77,7 @@ namespace Synotec.Mobile.Presenters
 		protected void LoadModel(object[] parameters)
 		{
 			parameters = parameters ?? new object[0];
-			var screen = parameters.OfType<DetailScreen>().FirstOrDefault();
-			if (screen == null)
-			{
-				var key = parameters.OfType<Guid>().FirstOrDefault();
-				screen = key == Guid.Empty ? null : (Screen.Get<DetailScreen>(key) ?? Screen.GetLatest<DetailScreen>(key));
-			}
+			var screen = ScreenParameters.ScreenFrom<DetailScreen>(parameters);
 			Model = screen ?? new DetailScreen();
 			dataSource = parameters.OfType<DataSource>().FirstOrDefault();
 			if (dataSource == null)

@@ -587,17 +587,6 @@ namespace Synotec.Mobile.Presenters
             if (print)
                 AppConfig.Navigation?.Navigate(AppView.FormEntryPrint, new object[] { ActiveEntry });
         }
-
-        /// <summary>
-        /// A notification for the form (a capture screen's result, a REST reply): shown to the
-        /// user, and the widgets refreshed.
-        /// </summary>
-        public void ProcessNotification(string message)
-        {
-            if (!string.IsNullOrEmpty(message))
-                ShowInfoMessage(message);
-            RefreshWidgets();
-        }
         #endregion
     }
 }

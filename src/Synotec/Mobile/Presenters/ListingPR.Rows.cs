@@ -93,12 +93,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         protected void InitFromParameters(object[] parameters)
         {
-            var screen = parameters.OfType<ListingScreen>().FirstOrDefault();
-            if (screen == null)
-            {
-                var key = parameters.OfType<Guid>().FirstOrDefault();
-                screen = key == Guid.Empty ? null : (Screen.Get<ListingScreen>(key) ?? Screen.GetLatest<ListingScreen>(key));
-            }
+            var screen = ScreenParameters.ScreenFrom<ListingScreen>(parameters);
             SelectionCallback = parameters.OfType<Func<RowData, bool>>().FirstOrDefault();
             var ds = parameters.OfType<DataSource>().FirstOrDefault();
             Model = screen ?? new ListingScreen { Name = ds?.Name, ScreenType = ScreenType.Listing };

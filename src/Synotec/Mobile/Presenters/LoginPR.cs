@@ -188,7 +188,7 @@ namespace Synotec.Mobile.Presenters
 		private void ForgotPasswordTapped()
 		{
 			var email = this.Page.EmailBox.Text;
-			if (!string.IsNullOrEmpty(email) && Validation.IsValidEmail(email))
+			if (!string.IsNullOrEmpty(email) && SharedUtils.IsValidEmail(email))
 			{
 				this.ForgotPassword(email);
 			}
@@ -196,7 +196,7 @@ namespace Synotec.Mobile.Presenters
 			{
 				// A red box marks the email box as the field to correct.
 				this.Page.EmailBox.BgColor = "Red";
-				this.ShowMessage(Port.PORTAL_NAME, "You must enter a valid email address before you can log in");
+				this.ShowMessageAsync(AppConfig.AppName, "You must enter a valid email address before you can log in");
 			}
 		}
 
@@ -561,14 +561,20 @@ namespace Synotec.Mobile.Presenters
 			set { this.IsReady = value; }
 		}
 
+		/// <summary>
+		/// The text for a content key; the key itself when no translation holds it.
+		/// </summary>
 		private string GetString(string key)
 		{
-			return this.ContentString(key);
-		}
-
-		private void ShowMessage(string title, string message)
-		{
-			this.ShowMessageAsync(title, message);
+			string text = null;
+			try
+			{
+				AppStrings.Current?.GetAllStrings()?.TryGetValue(key, out text);
+			}
+			catch (KeyNotFoundException)
+			{
+			}
+			return string.IsNullOrEmpty(text) ? key : text;
 		}
 
 		/// <summary>
@@ -619,25 +625,12 @@ namespace Synotec.Mobile.Presenters
 		}
 
 		/// <summary>
-		/// The text for a content key; the key itself when no translation holds it.
+		/// The provider picked on the page; the user's own when none is.
 		/// </summary>
 		private int SelectedContext()
 		{
 			var index = this.Page.Contexts.SelectedIndex;
 			return this._providers != null && index >= 0 && index < this._providers.Count ? this._providers[index].Id : this._appUser.ProviderId;
-		}
-
-		private string ContentString(string key)
-		{
-			string text = null;
-			try
-			{
-				AppStrings.Current?.GetAllStrings()?.TryGetValue(key, out text);
-			}
-			catch (KeyNotFoundException)
-			{
-			}
-			return string.IsNullOrEmpty(text) ? key : text;
 		}
 
 		private void LogError(string message, params object[] args)
@@ -875,25 +868,6 @@ namespace Synotec.Mobile.Presenters
 		}
 
 		#endregion
-	}
-
-	/// <summary>
-	/// The email check of the sign-in page.
-	/// </summary>
-	public static class Validation
-	{
-		public static bool IsValidEmail(string email)
-		{
-			return SharedUtils.IsValidEmail(email);
-		}
-	}
-
-	/// <summary>
-	/// The portal's name, as the sign-in messages show it.
-	/// </summary>
-	public static class Port
-	{
-		public const string PORTAL_NAME = AppConfig.AppName;
 	}
 
 	/// <summary>

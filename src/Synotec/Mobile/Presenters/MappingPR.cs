@@ -54,12 +54,7 @@ namespace Synotec.Mobile.Presenters
         protected override void InitialiseModel(object[] parameters)
         {
             parameters = parameters ?? new object[0];
-            var screen = parameters.OfType<MappingScreen>().FirstOrDefault();
-            if (screen == null)
-            {
-                var key = parameters.OfType<Guid>().FirstOrDefault();
-                screen = key == Guid.Empty ? null : (Screen.Get<MappingScreen>(key) ?? Screen.GetLatest<MappingScreen>(key));
-            }
+            var screen = ScreenParameters.ScreenFrom<MappingScreen>(parameters);
             Model = screen ?? new MappingScreen { ScreenType = ScreenType.Mapping };
             var layout = Model.Layout;
             PinControl = layout?.GetPin();

@@ -259,6 +259,23 @@ namespace Synotec.Mobile.Presenters {
         }
 
         /// <summary>
+        /// Buttons added since the nav bar was last set (SetNavBar starts again from 0).
+        /// </summary>
+        protected int _navButtons;
+
+        /// <summary>
+        /// The first button goes left on the nav bar, the next ones right; a tap reaches
+        /// NavBtnTapped with the button's index.
+        /// </summary>
+        protected void AddNavBarButton(string icon) {
+            var index = _navButtons++;
+            var btn = index == 0 ? Page.NavBar.LeftBtn0 : index == 1 ? Page.NavBar.RightBtn0 : Page.NavBar.RightBtn1;
+            btn.Icon = icon;
+            btn.Visible = true;
+            btn.Tapped = e => NavBtnTapped(index);
+        }
+
+        /// <summary>
         /// handle nav bar tap, can be overriden(override and don't call base to stop back from happening)
         /// </summary>
         /// <param name="btnIndex"></param>

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Synotec.Common;
 using Synotec.Common.Utils;
 using Synotec.Mobile.Abstraction;
+using Synotec.Mobile.Models;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Presenters
@@ -176,6 +177,25 @@ namespace Synotec.Mobile.Presenters
         public int WidthRequest {
             get { return _button.Width; }
             set { _button.Width = value; }
+        }
+    }
+
+    /// <summary>
+    /// The parameters a screen presenter is opened with.
+    /// </summary>
+    public static class ScreenParameters
+    {
+        /// <summary>
+        /// The screen a presenter is opened with: the screen itself, or the first Guid among the
+        /// parameters as its id or key; null when there is neither.
+        /// </summary>
+        public static T ScreenFrom<T>(object[] parameters) where T : Screen, new()
+        {
+            var screen = parameters?.OfType<T>().FirstOrDefault();
+            if (screen != null)
+                return screen;
+            var key = parameters?.OfType<Guid>().FirstOrDefault() ?? Guid.Empty;
+            return key == Guid.Empty ? null : (Screen.Get<T>(key) ?? Screen.GetLatest<T>(key));
         }
     }
 

@@ -858,8 +858,6 @@ namespace Synotec.Mobile.Presenters
             public const int AlignItemsCenter = 4;
         }
 
-        private int _navButtons;
-
         /// <summary>
         /// Raised with the activity rows each time one is added, so the page shows it.
         /// </summary>
@@ -904,19 +902,6 @@ namespace Synotec.Mobile.Presenters
             {
                 return index == 0 ? Constants.AlignLeft : Constants.AlignRight;
             }
-        }
-
-        /// <summary>
-        /// The first button goes left on the nav bar, the next ones right; a tap reaches
-        /// NavBtnTapped with the button's index.
-        /// </summary>
-        private void AddNavBarButton(string icon)
-        {
-            var index = _navButtons++;
-            var btn = index == 0 ? Page.NavBar.LeftBtn0 : index == 1 ? Page.NavBar.RightBtn0 : Page.NavBar.RightBtn1;
-            btn.Icon = icon;
-            btn.Visible = true;
-            btn.Tapped = e => NavBtnTapped(index);
         }
 
         /// <summary>

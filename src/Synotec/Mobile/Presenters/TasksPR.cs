@@ -64,24 +64,9 @@ namespace Synotec.Mobile.Presenters
             return item;
         }
 
-        private int _navButtons;
-
         private void Pop()
         {
             ExitPage();
-        }
-
-        /// <summary>
-        /// The first button goes left on the nav bar, the next ones right; a tap reaches
-        /// NavBtnTapped with the button's index.
-        /// </summary>
-        private void AddNavBarButton(string icon)
-        {
-            var index = _navButtons++;
-            var btn = index == 0 ? NavBar.LeftBtn0 : index == 1 ? NavBar.RightBtn0 : NavBar.RightBtn1;
-            btn.Icon = icon;
-            btn.Visible = true;
-            btn.Tapped = e => NavBtnTapped(index);
         }
 
         #region Event Handlers
@@ -103,7 +88,7 @@ namespace Synotec.Mobile.Presenters
                     break;
                 case 1:
                     // Refresh reuses OnResume, which syncs the tasks and reloads from storage before
-            // rebuilding.
+                    // rebuilding.
                     OnResume();
                     break;
             }

@@ -34,14 +34,14 @@ namespace Synotec.Mobile.UI
 
         #region ScreenDesignButton api
         /// <summary>
-        /// VMargin takes top, right, bottom, left in that order.
+        /// VSpacing takes top, right, bottom, left in that order.
         /// </summary>
         public static VButton ToVButton(this ScreenDesignButton sbtn, VSize size, int index = 0)
         {
             var vbtn = new VButton()
             {
-                Margin = new VMargin(sbtn.MarginTop, sbtn.MarginRight, sbtn.MarginBottom, sbtn.MarginLeft),
-                Padding = new VMargin(sbtn.PaddingTop, sbtn.PaddingRight, sbtn.PaddingBottom, sbtn.PaddingLeft),
+                Margin = new VSpacing(sbtn.MarginTop, sbtn.MarginRight, sbtn.MarginBottom, sbtn.MarginLeft),
+                Padding = new VSpacing(sbtn.PaddingTop, sbtn.PaddingRight, sbtn.PaddingBottom, sbtn.PaddingLeft),
                 FillParent = sbtn.FillParent,
                 Image = sbtn.IconBase64,
                 ImageRight = sbtn.IconRight
@@ -63,8 +63,8 @@ namespace Synotec.Mobile.UI
         {
             vbtn.IsLink = false;
             vbtn.LinkUrl = null;
-            vbtn.BgColor = sbtn.BackgroundColour;
-            vbtn.FontColor = sbtn.FontColour;
+            vbtn.BackgroundColour = sbtn.BackgroundColour;
+            vbtn.FontColour = sbtn.FontColour;
             // The standard radius is used only when no explicit radius is given (0) and the
             // standard one is positive.
             vbtn.StandardBorderRadius = (sbtn.BorderRadius == 0 && sbtn.StandardBorderRadius > 0);
@@ -77,16 +77,16 @@ namespace Synotec.Mobile.UI
 
             // The first button (index 0) is always visible, whatever its font style.
             var isfirst = index == 0;
-            // Sizes other than Medium and Small keep font, label and visibility as they were.
+            // Sizes other than Standard and Small keep font, label and visibility as they were.
             switch (size)
             {
-                case VSize.Medium:
+                case VSize.Standard:
                     {
-                        vbtn.FontStyle = sbtn.StandardFontStyle.ToVTextStyle();
+                        vbtn.Font = sbtn.StandardFontStyle.ToVTextStyle();
                         // ToTextSize without arguments returns 0 for every style, so only the font
                         // style varies here.
                         vbtn.FontSize = sbtn.StandardFontStyle.ToTextSize();
-                        vbtn.Text = sbtn.ButtonTitle;
+                        vbtn.Label.Strings = [sbtn.ButtonTitle];
                         // Other buttons are hidden when the standard style is None or Hidden.
                         vbtn.Visible = isfirst || (sbtn.StandardFontStyle != ScreenDesignFontStyle.None && sbtn.StandardFontStyle != ScreenDesignFontStyle.Hidden);
 
@@ -97,9 +97,9 @@ namespace Synotec.Mobile.UI
                     {
                         // A None small style falls back to the standard font style, and an empty
                         // SmallTitle falls back to ButtonTitle.
-                        vbtn.FontStyle = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToVTextStyle();
+                        vbtn.Font = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToVTextStyle();
                         vbtn.FontSize = (sbtn.SmallFontStyle != ScreenDesignFontStyle.None ? sbtn.SmallFontStyle : sbtn.StandardFontStyle).ToTextSize();
-                        vbtn.Text = string.IsNullOrEmpty(sbtn.SmallTitle) ? sbtn.ButtonTitle : sbtn.SmallTitle;
+                        vbtn.Label.Strings = string.IsNullOrEmpty(sbtn.SmallTitle) ? [sbtn.ButtonTitle] : [sbtn.SmallTitle];
                         // Only None hides a small button; Hidden still shows it.
                         vbtn.Visible = isfirst || sbtn.SmallFontStyle != ScreenDesignFontStyle.None;
                         break;
@@ -182,56 +182,56 @@ namespace Synotec.Mobile.UI
             // is -1 it is passed on, so LargeNavy with mediumSize -1 gives (int)(-1.33) = -1.
             if (mediumSize == -1 && offset == -1)
             {
-                label.FontStyle = style.ToVTextStyle();
+                label.Font = style.ToVTextStyle();
                 label.FontSize = style.ToTextSize();
             }
             else
             {
-                label.FontStyle = style.ToVTextStyle();
+                label.Font = style.ToVTextStyle();
                 label.FontSize = style.ToTextSize(mediumSize, offset);
             }
 
-            // Styles not listed, such as None and Hidden, leave FontColor unchanged. Bold is only
-            // ever set here, never reset.
+            // Styles not listed, such as None and Hidden, leave TextColour unchanged. FontBold is
+            // only ever set to true here, never reset.
             switch (style)
             {
                 case ScreenDesignFontStyle.NormalNavy:
                 case ScreenDesignFontStyle.MediumNavy:
                 case ScreenDesignFontStyle.LargeNavy:
-                    label.FontColor = VColor.DarkBlue;
+                    label.TextColour = Colour.DarkBlue;
                     break;
 
                 case ScreenDesignFontStyle.LargeWhite:
-                    label.FontColor = VColor.White;
+                    label.TextColour = Colour.White;
                     break;
 
                 case ScreenDesignFontStyle.LargeNavyBold:
-                    label.FontColor = VColor.DarkBlue;
-                    label.FontStyle = VFontStyle.Bold;
+                    label.TextColour = Colour.DarkBlue;
+                    label.FontBold = true;
                     break;
 
                 case ScreenDesignFontStyle.SmallBlue:
-                    label.FontColor = VColor.Blue;
+                    label.TextColour = Colour.Blue;
                     break;
 
                 case ScreenDesignFontStyle.SmallDarkRed:
-                    label.FontColor = VColor.DarkRed;
+                    label.TextColour = Colour.DarkRed;
                     break;
 
                 case ScreenDesignFontStyle.SmallGrey:
-                    label.FontColor = VColor.Grey;
+                    label.TextColour = Colour.Grey;
                     break;
 
                 case ScreenDesignFontStyle.MediumDarkGrey:
-                    label.FontColor = VColor.DarkGrey;
+                    label.TextColour = Colour.DarkGrey;
                     break;
 
                 case ScreenDesignFontStyle.MediumRed:
-                    label.FontColor = VColor.IntenzeRed;
+                    label.TextColour = Colour.IntenzeRed;
                     break;
                     
                 case ScreenDesignFontStyle.MediumOrange:                    
-                    label.FontColor = VColor.LightBrown;
+                    label.TextColour = Colour.LightBrown;
                     break;
             }
         }

@@ -101,17 +101,9 @@ namespace Synotec.Mobile.UI
         public Func<VButton, VSize> SizeFn { get; set; }
 
         /// <summary>
-        /// Design values a screen design gives a button (ScreenDesignUtils). Image and ImageRight
-        /// are the left and right icons; the radius reaches the native corner rounding.
+        /// The image a design gives the button; the radius reaches the native corner rounding.
         /// </summary>
         public string Image { get; set; }
-        public string ImageRight { get; set; }
-        public int ImageRightOffset { get; set; }
-        public int ImageRightSize { get; set; }
-        public bool StandardBorderRadius { get; set; }
-        public bool HasBorder { get; set; }
-        public bool IsLink { get; set; }
-        public string LinkUrl { get; set; }
 
         private VLabelTextPosition _textPosition;
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Synotec.Mobile.Presenters.FormWidgets;
 using TorriTia.Core.Model.Instance;
 
@@ -34,7 +33,6 @@ namespace Synotec.Mobile.UI
 
         public VFileButtons(FormVWidget owner)
         {
-            Owner = owner;
             var reference = owner?.Reference;
             Orientation = VLayoutOrientation.Horizontal;
             ChooseBtn = AddChildView(new VChooseButton(reference) { Name = "btn_choose" });
@@ -44,11 +42,10 @@ namespace Synotec.Mobile.UI
                 btn.OnTapped = p => { btn.Handler?.Invoke(p); OnTapped?.Invoke(p); };
         }
 
-        public FormVWidget Owner { get; private set; }
         public VChooseButton ChooseBtn { get; private set; }
         public VViewButton ViewBtn { get; private set; }
         public VUploadButton UploadBtn { get; private set; }
-        private IEnumerable<VButtonA> Buttons => new VButtonA[] { ChooseBtn, ViewBtn, UploadBtn };
+        private VButtonA[] Buttons => new VButtonA[] { ChooseBtn, ViewBtn, UploadBtn };
 
         public string ChooseTitle { get => ChooseBtn.Text; set => ChooseBtn.Text = value; }
         public string ViewTitle { get => ViewBtn.Text; set => ViewBtn.Text = value; }
@@ -61,7 +58,7 @@ namespace Synotec.Mobile.UI
 
         public VFileButtons AddHandlers(Action<object> handler)
         {
-            var buttons = new VButtonA[] { ChooseBtn, ViewBtn, UploadBtn };
+            var buttons = Buttons;
             if (_handled < buttons.Length)
                 buttons[_handled++].Handler = handler;
             return this;

@@ -38,10 +38,5 @@ namespace Synotec.Mobile.UI
             var t = (System.Windows.Thickness)new System.Windows.ThicknessConverter().ConvertFromInvariantString(text);
             return new VMargin((int)t.Top, (int)t.Right, (int)t.Bottom, (int)t.Left);
         }
-
-        public System.Windows.Thickness ToThickness()
-        {
-            return new System.Windows.Thickness(Left, Top, Right, Bottom);
-        }
     }
 }

@@ -6,12 +6,5 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VStackLayout : VLayout
     {
-        public VStackLayout()
-        {
-        }
-
-        public VStackLayout(params VElement[] children) : base(children)
-        {
-        }
     }
 }

@@ -5,12 +5,5 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public class VView : VLayout
     {
-        public VView()
-        {
-        }
-
-        public VView(params VElement[] children) : base(children)
-        {
-        }
     }
 }

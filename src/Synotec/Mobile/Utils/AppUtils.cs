@@ -12,7 +12,9 @@ using Synotec.Context;
 using Synotec.Context.ReStore;
 using Synotec.Locale;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Reminder;
 using Synotec.Mobile.UI;
+using Synotec.Serialization;
 using LiteDB;
 
 namespace Synotec.Mobile.Utils

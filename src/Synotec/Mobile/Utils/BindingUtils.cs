@@ -8,7 +8,9 @@ using Synotec.Context;
 using Synotec.Context.ReStore;
 using Synotec.Locale;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Reminder;
 using Synotec.Mobile.UI;
+using Synotec.Serialization;
 
 namespace Synotec.Mobile.Utils
 {

@@ -238,17 +238,9 @@ namespace Synotec.Mobile.Workers
 
         private static FormAnswer FindAnswer(List<FormAnswer> answers, string name)
         {
-            if (string.IsNullOrEmpty(name) || answers == null)
+            if (string.IsNullOrEmpty(name))
                 return null;
-            foreach (var a in answers)
-            {
-                if (a.Name == name && a.Answers == null)
-                    return a;
-                var inner = FindAnswer(a.Answers, name);
-                if (inner != null)
-                    return inner;
-            }
-            return null;
+            return FormEntryPrintPR.Flatten(answers).FirstOrDefault(a => a.Name == name);
         }
 
         public void Dispose()

@@ -10,7 +10,7 @@ namespace Synotec.Win.Abstraction
 {
     /// <summary>
     /// A geocoding search answer in Nominatim's XML shape: &lt;searchresults&gt; with one
-    /// &lt;place lat=".." lon=".." display_name=".."/&gt; per match.
+    /// &lt;place lat=".." lon=".."/&gt; per match.
     /// </summary>
     [XmlRoot("searchresults")]
     public class OsmGeoResponse
@@ -26,21 +26,15 @@ namespace Synotec.Win.Abstraction
 
         [XmlAttribute("lon")]
         public double Longitude { get; set; }
-
-        [XmlAttribute("display_name")]
-        public string DisplayName { get; set; }
     }
 
     /// <summary>
-    /// A reverse geocoding answer in Nominatim's XML shape: &lt;reversegeocode&gt; with a
-    /// &lt;result&gt; and the &lt;addressparts&gt; of the place.
+    /// A reverse geocoding answer in Nominatim's XML shape: &lt;reversegeocode&gt; with the
+    /// &lt;addressparts&gt; of the place.
     /// </summary>
     [XmlRoot("reversegeocode")]
     public class OsmGeoAddressResponse
     {
-        [XmlElement("result")]
-        public string Result { get; set; }
-
         [XmlElement("addressparts")]
         public OsmAddress Address { get; set; }
     }

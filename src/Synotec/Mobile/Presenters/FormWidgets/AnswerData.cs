@@ -47,13 +47,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public static implicit operator string(AnswerData answer) => answer?.Value;
     }
 
-    /// <summary>A date answer: yyyyMMdd.</summary>
+    /// <summary>A date answer: yyyy-MM-dd.</summary>
     public class DateAnswerData : AnswerData { }
 
-    /// <summary>A time answer: HHmmss.</summary>
+    /// <summary>A time answer: HH:mm:ss.</summary>
     public class TimeAnswerData : AnswerData { }
 
-    /// <summary>A date and time answer: yyyyMMddHHmmss.</summary>
+    /// <summary>A date and time answer: yyyy-MM-dd'T'HH:mm:ss.</summary>
     public class DateTimeAnswerData : AnswerData { }
 
     /// <summary>The chosen value of a choice question.</summary>

@@ -139,7 +139,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// <summary>
         /// True when the question is locked against editing (a read-only form or question).
         /// </summary>
-        protected bool? Edit { get => (Parent != null && Parent.IsReadOnly) || Model.IsReadOnly; }
+        protected bool? Edit { get => IsReadOnly; }
 
         /// <summary>
         /// The state of the form the widget is in.
@@ -193,7 +193,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// Keeps the widget's answer as its run state.
+        /// Announces the widget's answer as its run state.
         /// </summary>
         protected void PersistRunState()
         {
@@ -351,15 +351,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
         }
 
-        private readonly System.Collections.Generic.Dictionary<string, object> _state = new System.Collections.Generic.Dictionary<string, object>();
-
         /// <summary>
-        /// Sets one of the widget's state values (key from the V-widget's GetKeyName); the
-        /// "validity" value marks the widget invalid or valid.
+        /// Announces a change of one of the widget's state values (key from the V-widget's
+        /// GetKeyName); the "validity" value marks the widget invalid or valid.
         /// </summary>
         protected void SetValue(object value, string key)
         {
-            _state[key] = value;
             if (_v != null && key == _v.GetKeyName("validity"))
                 _v.HasInvalidValue = Equals(value, Synotec.Mobile.Main.StateChange.INVALID);
             // Heard once the current UI action is done (an UpdatePolicy may wait for it).
@@ -380,8 +377,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             layout?.UpdateBusy(false);
             return new UpdatePolicy();
         }
-
-        protected object GetValue(string key) => _state.TryGetValue(key, out var value) ? value : null;
 
         /// <summary>
         /// Calls action on every control inside root, at any depth.

@@ -35,13 +35,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public bool CanClear => HasDrawing || Answer != null;
 
-        public void Clear()
-        {
-            Canvas.Clear();
-            HasDrawing = false;
-            Answer = null;
-        }
-
         public void Release()
         {
             Canvas.DrawingUpdated = null;

@@ -14,19 +14,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// <summary>
         /// The widget's element of that name, at any depth (null when none).
         /// </summary>
-        public T FindName<T>(string name) where T : VVisualElement => FindName<T>(this, name);
-
-        private static T FindName<T>(VLayout layout, string name) where T : VVisualElement
-        {
-            foreach (var child in layout.Children)
-            {
-                if (child is T found && found.Name == name)
-                    return found;
-                if (child is VLayout inner && FindName<T>(inner, name) is T deeper)
-                    return deeper;
-            }
-            return null;
-        }
+        public T FindName<T>(string name) where T : VVisualElement => FindChildView<T>(e => e.Name == name);
 
         public StringVWidget WidgetView { get => this; }
 

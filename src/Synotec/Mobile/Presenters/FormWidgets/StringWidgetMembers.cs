@@ -324,14 +324,4 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             }
         }
     }
-
-    /// <summary>
-    /// A text answer.
-    /// </summary>
-    public class StringAnswerData : StringData
-    {
-        public StringAnswerData(string s) : base(s)
-        {
-        }
-    }
 }

@@ -206,7 +206,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             // Returns the raw view text whatever the data type; typed conversion only happens in
             // SetAnswer.
-            return new StringAnswerData(View.Text);
+            return new StringData(View.Text);
         }
 
         /// <summary>

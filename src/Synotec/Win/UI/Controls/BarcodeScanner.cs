@@ -160,8 +160,10 @@ namespace Synotec.Win.UI.Controls
                     {
                         if (capImg != null)
                         {
+                            var source = new BitmapLuminanceSource(capImg);
+
                             // decode returns null when this frame holds no readable barcode.
-                            var result = BitmapLuminanceSource.Decode(reader, capImg);
+                            var result = reader.decode(new BinaryBitmap(new HybridBinarizer(source)));
 
                             if (result != null)
                             {

@@ -30,14 +30,6 @@ namespace Synotec.Win.UI.Controls
         }
 
         /// <summary>
-        /// Decodes one frame; null when the frame holds no readable barcode.
-        /// </summary>
-        public static Result Decode(MultiFormatReader reader, Bitmap frame)
-        {
-            return Decode(reader, ReadPixels(frame), frame.Width, frame.Height);
-        }
-
-        /// <summary>
         /// Decodes a frame's pixels, 32-bit BGRA rows of width pixels; null when they hold no
         /// readable barcode.
         /// </summary>
