@@ -418,7 +418,8 @@ namespace Synotec.Mobile.Models
                 ActualCompleteLat = this.ActualCompleteLat,
                 ActualCompleteLon = this.ActualCompleteLon,
                 CompleteTime = this.CompleteTime,
-                StartTime = this.StartTime
+                StartTime = this.StartTime,
+                Activities = this.Activities.Select(a => new TaskActivityData { SeqNo = a.SeqNo, ActivityType = a.ActivityType, Details = a.Details, RelatedId = a.RelatedId, OutcomeId = a.OutcomeId, CompleteTime = a.CompleteTime, IsComplete = a.IsComplete, ETag = a.ETag }).ToList()
             };
         }
     }

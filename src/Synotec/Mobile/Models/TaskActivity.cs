@@ -28,11 +28,6 @@ namespace Synotec.Mobile.Models
         public DateTime CompleteTime { get; set; }
         public string Icon { get; set; }
         public string ETag { get; set; }
-        /// <summary>
-        /// Neither store persists this, so every loaded activity reads true from the initializer.
-        /// </summary>
-        [BsonIgnore]
-        [SQLite.Ignore]
         public bool IsComplete { get; set; } = true;
 
         /// <summary>

@@ -77,10 +77,10 @@ namespace Synotec.Mobile.Presenters
                     break;
             }
 
-            // Only an unassigned task loads the organisation's users. _users stays null until this
+            // An unassigned task or one the user holds loads the users. _users stays null until this
             // callback runs with a non-null list, and ReassignLink, HasUsers and
             // GetUserPickerItems all read it.
-            if (Model.AssignedUserId == 0)
+            if (Model.AssignedUserId == 0 || Model.AssignedUserId == AppConfig.User.Id)
             {
                 UserManager.GetUsersAsync(Model.OrganisationId, users =>
                 {
@@ -97,7 +97,10 @@ namespace Synotec.Mobile.Presenters
                         View.RestrictedSectionSegmentOne.SetSelectedValue(Convert.ToString(AppConfig.User.Id));
                     }
                 }).Catch(Error);
+            }
 
+            if (Model.AssignedUserId == 0)
+            {
                 View.RestrictedSectionSegmentOne.Text = string.IsNullOrEmpty(Model.ClaimedByUsername)
                     ? $"Unassigned, created by {Model.CreatedByUsername}"
                     : $"Unassigned, claimed by {Model.ClaimedByUsername}";
@@ -286,7 +289,7 @@ namespace Synotec.Mobile.Presenters
         private void Reject()
         {
             View.ProgressSpinner.Show();
-            TaskManager.Reject(Model.OrganisationId, Model.Id, $"{View.DynamicSecondField.SelectedValue}").ThenDo(a =>
+            TaskManager.Reject(Model.OrganisationId, Model.Id, View.AccepRejectHeader.RejectReason.Text).ThenDo(a =>
             {
                 View.ProgressSpinner.Hide();
                 if (a.Success)
@@ -535,9 +538,9 @@ namespace Synotec.Mobile.Presenters
 
                     break;
                 case Constants.AlignRight:
-                    // This is the condition that adds the skip button. In that state the right
+                    // The third button is the skip button SetNavBar adds. That right
                     // button finishes the task on the server instead of opening a dialog.
-                    if (AppConfig.Navigation.GetCurrentPageIndexName() == AppConfig.Navigation.GetPreviousPageIndexName())
+                    if (btnIndex == 2)
                     {
                         QuitAllTasks();
                         View.ProgressSpinner.Show();
