@@ -81,7 +81,8 @@ namespace Synotec.Mobile.Main
                 RecordingStateChanged?.Invoke(false);
                 done?.Invoke(written);
             });
-            AppConfig.Navigation.Navigate(Synotec.Mobile.Abstraction.AppView.ExtAudioCapture, new object[] { target });
+            // A video question's pending file (.mp4) takes a recorded video; a voice note's, audio.
+            AppConfig.Navigation.Navigate(PendingFile.EndsWith(".mp4") ? Synotec.Mobile.Abstraction.AppView.ExtVideoCapture : Synotec.Mobile.Abstraction.AppView.ExtAudioCapture, new object[] { target });
         }
 
         /// <summary>

@@ -271,6 +271,15 @@ namespace Synotec.Mobile.Presenters
             EntryCancelled?.Invoke();
             ExitPage();
         }
+
+        /// <summary>
+        /// The form is left: the widgets of the page it was at are released with it.
+        /// </summary>
+        public override void Release()
+        {
+            SelectedPage?.Detach();
+            base.Release();
+        }
         #endregion
 
         #region Pages
@@ -502,9 +511,10 @@ namespace Synotec.Mobile.Presenters
         {
             if (IsReadOnly || Controller == null)
                 return null;
+            var shown = ShownValues(index);
             var result = Controller.AnswerQuestion(index, data);
             HasChanges = true;
-            RefreshWidgets();
+            RefreshWidgets(shown != ShownValues(index));
             return result.Result == ValidationResult.OK ? null : FailMessage(result);
         }
 
@@ -516,14 +526,30 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// The widgets of the shown page show the engine's values again (calculations, relevance).
+        /// The widgets of the shown page show the engine's values again; when relevance or a
+        /// calculation changed the page's other questions, the page is shown anew (once the
+        /// answering widget is done).
         /// </summary>
-        public void RefreshWidgets()
+        public void RefreshWidgets(bool pageChanged)
         {
             if (SelectedPage == null)
                 return;
-            foreach (var w in SelectedPage.Widgets)
-                w.RefreshWidget(FormElementStateChange.PageValue);
+            if (pageChanged)
+                ScreenRun(() => { if (!IsExiting) ShowCurrent(); });
+            else
+                foreach (var w in SelectedPage.Widgets)
+                    w.RefreshWidget(FormElementStateChange.PageValue);
+        }
+
+        /// <summary>
+        /// The shown page's relevant questions with their values, but for the one answered (null
+        /// when the page shows no questions).
+        /// </summary>
+        private string ShownValues(FormIndex answered)
+        {
+            if (!(SelectedPage?.VView is FormWidgetHostVView))
+                return null;
+            return string.Join("\n", Controller.GetQuestionPrompts().Where(p => p.FormIndex != answered).Select(p => p.FormIndex + "=" + p.AnswerValue?.GetDisplayText()));
         }
 
         /// <summary>

@@ -347,8 +347,8 @@ namespace Synotec.Mobile.UI
     /// <summary>
     /// Returns false while not attached or when there is no native Image, so this method does not
     /// apply changes made before Attach. Otherwise it returns true, even for names it does not
-    /// handle. Because of CallerMemberName, a setter that calls this without arguments passes its
-    /// own property name.
+    /// handle (Visible goes to the base). Because of CallerMemberName, a setter that calls this
+    /// without arguments passes its own property name.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override bool SetNativeProperty([CallerMemberName]
@@ -379,11 +379,16 @@ namespace Synotec.Mobile.UI
         ;
       }
 
+      if (propertyName == "Visible")
+      {
+        return base.SetNativeProperty(propertyName);
+      }
+
       return true;
     }
 
     /// <summary>
-    /// Reads the backing fields Path_ and Size_ directly rather than the public properties.
+    /// Reads the path through Path (which keeps PathFn's value in Path_), and Size_ directly.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateImage(System.Windows.Controls.Image
@@ -391,7 +396,7 @@ namespace Synotec.Mobile.UI
     {
       // A null or whitespace-only path shows the built-in LocalResource picture, or clears the
       // source when there is none; it never reaches ResolveImage.
-      if (this.Path_ == null)
+      if (this.Path == null)
       {
         image.Source = this.LocalResourceImage();
       }

@@ -115,9 +115,9 @@ namespace Synotec.Mobile.UI
 
         private void _timePicker_TimeSelectedChangedEvent(object sender, global::Synotec.Win.UI.Controls.TimeSelectedChangedRoutedEventArgs e)
         {
-            // Only the time of day is kept, placed on default(DateTime). A pick of 14:30 on any
-            // day gives default(DateTime) plus 14:30:00.
-            DateTime currentTime = default(DateTime);
+            // The time of day is picked; the date held stays. A pick of 14:30 gives that date
+            // plus 14:30:00.
+            DateTime currentTime = Selected.Date;
             currentTime = currentTime.Add(e.NewTime);
 
             Selected = currentTime;

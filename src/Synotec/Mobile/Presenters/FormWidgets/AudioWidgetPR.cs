@@ -78,8 +78,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 if (BackgroundRecorder.Instance().IsStopped)
                 {
                     // The pending file is named from the question reference, so each question
-                    // records to its own temporary file.
-                    SetFile(CxPaths.PATH_TEMP_SOURCE_DATA + _v.Reference.ToString() + ".pending.wav");
+                    // records to its own temporary file; a video question's is a video (.mp4).
+                    var video = _bfqw.BinaryFileTypes.Length > 0 && _bfqw.BinaryFileTypes[0].StartsWith("video");
+                    SetFile(CxPaths.PATH_TEMP_SOURCE_DATA + _v.Reference.ToString() + (video ? ".pending.mp4" : ".pending.wav"));
                     VForm.InvokeAfterDelay(100, () =>
                     {
                         // Busy is shown before recording starts and cleared in the success

@@ -82,7 +82,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             if (appearance.Contains("minimal") || appearance.Contains("dropdown"))
             {
                 View.KeyPath = typeof(ChoiceVWidget).Namespace + ".ChoicesDropDown";
-                View.DropDown = new VPicker { ItemsFn = GetPickerItems, SelectionChanged = p => ItemSelected(p.SelectedIndex) };
+                // A list closed without a pick reports no choice (-1) or the one it shows: neither
+                // selects (nor, for many, toggles) a choice.
+                View.DropDown = new VPicker { ItemsFn = GetPickerItems, SelectionChanged = p => { if (p.SelectedIndex >= 0 && p.SelectedIndex != FilteredChoices.FindIndex(c => c.Selected)) ItemSelected(p.SelectedIndex); } };
                 View.Children.Add(View.DropDown);
             }
             else if (appearance.Contains("buttons") || appearance.Contains("quick"))

@@ -85,8 +85,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// A cancelled scan returns before anything is logged. The scanned text is only logged;
-        /// ApplyAnswer works from the stored value.
+        /// A cancelled scan returns before anything is logged. The scanned code (kept as the search
+        /// code) selects the choice it matches.
         /// </summary>
         public void HandleBarCodeResult(string scannedCode)
         {
@@ -96,7 +96,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             }
             Logging.Logging.Instance.LogActivity(ActivityType.BarcodeScanSuccessful, scannedCode);
 
-            ApplyAnswer();
+            var exactMatchIndex = FindExactMatchIndex();
+            if (exactMatchIndex >= 0)
+                ItemSelected(exactMatchIndex);
         }
 
         /// <summary>

@@ -14,10 +14,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     public class DateTimeWidgetPR : FormWidgetPresenter<DateTimeVWidget>
     {
         /// <summary>
-        /// Used as a modulus when minutes are rounded, so it must be positive on those paths. Zero
-        /// throws DivideByZeroException.
+        /// Used as a modulus when minutes are rounded; 1 (every minute) rounds none.
         /// </summary>
-        public int MinuteInterval { get; set; }
+        public int MinuteInterval { get; set; } = 1;
 
         protected override void InitialiseView()
         {

@@ -298,14 +298,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// Rewrites the entry in place with the resolved domain and data names before it is used in
-        /// the query string.
+        /// A copy of the entry with the resolved domain and data names, used in the query string;
+        /// the form design's entry stays as it is for the next send.
         /// </summary>
         private KeyValue ProcessQueryString(KeyValue keyValue)
         {
-            keyValue.Key = this.FormStateManager.DataManager.ResolveDomainName(keyValue.Key);
-            keyValue.Value = this.FormStateManager.DataManager.ResolveDataName(keyValue.Value);
-            return keyValue;
+            return new KeyValue(this.FormStateManager.DataManager.ResolveDomainName(keyValue.Key),
+                this.FormStateManager.DataManager.ResolveDataName(keyValue.Value), keyValue.Index);
         }
 
         private string GetQueryStringValue(KeyValue keyValue)

@@ -64,7 +64,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected override bool CanClear
         {
-            get { return (!IsReadOnly && ((SignatureDrawingPR) SignatureDrawingPR).CanClear); }
+            // The frame asks before the drawing is made: until then there is nothing to clear.
+            get { return (!IsReadOnly && SignatureDrawingPR != null && SignatureDrawingPR.CanClear); }
         }
 
         public bool IsDynamicImage

@@ -210,6 +210,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                         return;
 
                     // Handle an image capture.
+                    asked = true;
                     DependencyService.Get<IImager>().PromptImage(showC, View != null && View.CropImage);
                 }, "Use Camera", "Use Photo Library");
         }
@@ -316,17 +317,26 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             return request?.Source ?? "";
         }
 
+        /// <summary>
+        /// This question asked the shared imager for the picture on its way: only it takes it.
+        /// </summary>
+        bool asked;
+
         void HandleImageCaptured(object sender, string path)
         {
             // A picture to be cropped becomes the answer once cropped.
-            if (View != null && !View.CropImage && path != null)
+            if (asked && View != null && !View.CropImage && path != null)
                 SetBinaryData(path);
+            // Without a picture to crop, the ask ends here.
+            if (path == null || View == null || !View.CropImage)
+                asked = false;
         }
 
         void HandleImageCropped(object sender, string path)
         {
-            if (path != null)
+            if (asked && path != null)
                 SetBinaryData(path);
+            asked = false;
         }
 
         void HandleCropping(object sender, bool cropping)
@@ -334,8 +344,14 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             IsWaitingForData = cropping;
         }
 
+        /// <summary>
+        /// The preview shows the answer's picture (an answer set goes through the form, which
+        /// refreshes its widgets).
+        /// </summary>
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
+            View?.Image?.OnPropertyChanged("Visible");
+            View?.Image?.OnPropertyChanged("Path");
         }
 
         public override void Release()

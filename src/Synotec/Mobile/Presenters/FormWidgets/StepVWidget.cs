@@ -56,7 +56,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             get
             {
-                var value = Element?.AnswerValue?.GetDisplayText();
+                var value = (Element?.AnswerValue?.Value as TorriTia.Core.Model.Data.Helper.Selection)?.GetValue();
                 return StepViews.FindIndex(s => s.Choice.value == value);
             }
         }

@@ -211,7 +211,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         /// <summary>
         /// A failed TryParse leaves the type's default in the answer, so "abc" stores 0 for Integer
-        /// and 0m for Decimal or Currency.
+        /// and 0m for Decimal or Currency; an empty Integer or Decimal box stores no answer.
         /// </summary>
         protected void SetAnswer(VTextBox v)
         {
@@ -220,7 +220,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 case FormDataType.Integer:
                     int answeri;
                     int.TryParse(v.Text, out answeri);
-                    Element.Answer = answeri;
+                    Element.Answer = string.IsNullOrWhiteSpace(v.Text) ? null : (object)answeri;
                     break;
                 case FormDataType.Decimal:
                     Decimal answerd;
@@ -228,7 +228,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     // a "," culture, "3.5" parses as 3.5, but "1.000" becomes "1,000" and parses
                     // as 1000 because NumberStyles.Number allows group separators.
                     Decimal.TryParse(v.Text.Replace(".", DisplayQuestionnaire.UserCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Number, DisplayQuestionnaire.UserCulture, out answerd);
-                    Element.Answer = answerd;
+                    Element.Answer = string.IsNullOrWhiteSpace(v.Text) ? null : (object)answerd;
                     break;
                 case FormDataType.Boolean:
                     bool answert;
