@@ -42,13 +42,13 @@ namespace Tests.Capture
             return pixels;
         }
 
-        static Result Scan(BitMatrix matrix, List<BarcodeFormat> formats)
+        static Result Scan(BitMatrix matrix, List<BarcodeFormat> formats, int[] allowedLengths = null)
         {
-            return BitmapLuminanceSource.Decode(BitmapLuminanceSource.CreateReader(formats), Frame(matrix), matrix.Width, matrix.Height);
+            return BitmapLuminanceSource.Decode(BitmapLuminanceSource.CreateReader(formats, allowedLengths), Frame(matrix), matrix.Width, matrix.Height);
         }
 
         [Fact]
-        public void QrAndOneDCodes_AreRead_ABlankFrameOrAFormatNotAllowedIsNot()
+        public void QrAndOneDCodes_AreRead_ABlankFrameOrAFormatOrLengthNotAllowedIsNot()
         {
             var qr = new MultiFormatWriter().encode("SITE-42/VALVE-7", BarcodeFormat.QR_CODE, 240, 240);
             var code128 = new MultiFormatWriter().encode("A1234567", BarcodeFormat.CODE_128, 300, 80);
@@ -64,6 +64,44 @@ namespace Tests.Capture
 
             Assert.Null(Scan(qr, BarcodeConfig.Default.SupportedFormats));
             Assert.Null(Scan(new BitMatrix(200, 200), null));
+
+            // A field's minimum length goes to the reader: a shorter code is not taken.
+            var itf = new MultiFormatWriter().encode("123456", BarcodeFormat.ITF, 300, 80);
+            Assert.Equal("123456", Scan(itf, BarcodeConfig.Default.SupportedFormats, new BarcodeConfig(null, 6).AllowedLengths).Text);
+            Assert.Null(Scan(itf, BarcodeConfig.Default.SupportedFormats, new BarcodeConfig(null, 8).AllowedLengths));
+        }
+    }
+
+    /// <summary>
+    /// A location capture (the GPS button, the map's centre, the photo's watermark) calls back
+    /// with the position the device's location source reports.
+    /// </summary>
+    public class LocationCaptureTests
+    {
+        [Fact]
+        public void Capture_CallsBackWithTheReportedPosition()
+        {
+            var navigation = AppConfig.Navigation;
+            AppConfig.Navigation = null;
+            Environment.SetEnvironmentVariable(System.Device.Location.GeoCoordinateWatcher.PositionSetting, "51.5074,-0.1278");
+            try
+            {
+                var geo = new Geo();
+                GeoPosition captured = null;
+                var done = new ManualResetEventSlim();
+                geo.CaptureLocation(p => { captured = p; done.Set(); }, 5, 5, fastAcquisition: true);
+
+                Assert.True(done.Wait(10000));
+                Assert.NotNull(captured);
+                Assert.Equal(51.5074, captured.Latitude);
+                Assert.Equal(-0.1278, captured.Longitude);
+                Assert.Same(captured, geo.LastPosition);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(System.Device.Location.GeoCoordinateWatcher.PositionSetting, null);
+                AppConfig.Navigation = navigation;
+            }
         }
     }
 

@@ -473,6 +473,12 @@ namespace Synotec.Mobile.Abstraction
             }
 
             var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, null));
+            // A task activity's entry, once completed, is the activity's outcome (as in OpenForm).
+            var activity = entry.TaskId != Guid.Empty ? TaskActivity.Get(entry.TaskId, entry.ActivitySeqNo) : null;
+            formPR.EntryCompleted += () =>
+            {
+                if (activity != null) { activity.OutcomeId = entry.Id; activity.CompletedDate = DateTime.Now; TaskManager.SaveTaskActivity(activity); }
+            };
             formPR.ActiveEntry = entry;
             formPR.ResumeEditing(-1, false, false);
 
@@ -535,6 +541,12 @@ namespace Synotec.Mobile.Abstraction
 
         public string OpenScreen(Guid screenKey, string keyValue)
         {
+            // The built-in history and drafts screens are the app's own pages.
+            if (screenKey == CommonConstants.SCREEN_ENTRY_HISTORY || screenKey == CommonConstants.SCREEN_ENTRY_DRAFTS)
+            {
+                Navigate(screenKey == CommonConstants.SCREEN_ENTRY_HISTORY ? AppView.History : AppView.SavedEntries, new object[0]);
+                return null;
+            }
             var screen = Screen.GetLatest<Screen>(screenKey);
             if (screen == null)
             {

@@ -7,7 +7,10 @@ namespace Synotec.Mobile.Logging
     {
         BarcodeScan,
         BarcodeScanSuccessful,
-        OptionSelected
+        OptionSelected,
+        GpsTapped,
+        GpsCoordinatesRetrieved,
+        LocateTapped
     }
 
     /// <summary>
@@ -17,7 +20,7 @@ namespace Synotec.Mobile.Logging
     {
         public static readonly Logging Instance = new Logging();
 
-        public void LogActivity(ActivityType activity, object detail)
+        public void LogActivity(ActivityType activity, object detail = null)
         {
             AppConfig.Logger?.Debug(activity + ": " + detail, "Activity");
         }

@@ -61,7 +61,7 @@ namespace Synotec.Mobile.Presenters
             }
             else if (param is HistoryEntry hist)
             {
-                GeneratedTemplate = FillTemplate(template, hist.FormName, hist.FormVersion, hist.StartTime, hist.CompleteTime, hist.Answers);
+                GeneratedTemplate = FillTemplate(template, hist.FormName, hist.FormVersion, hist.StartTime, hist.CompleteTime, hist.Answers ?? HistoryEntryPR.ReadAnswers(hist));
             }
             GeneratedTemplatePath = GeneratedTemplatePath ?? Path.Combine(Path.GetTempPath(), "FormEntryPrint-" + Guid.NewGuid().ToString("N") + ".html");
             Page = new PrintVPage { HtmlPrinter = new VHtmlPrinter() };

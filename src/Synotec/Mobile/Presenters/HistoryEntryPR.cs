@@ -35,7 +35,7 @@ namespace Synotec.Mobile.Presenters
 		/// <summary>
 		/// The answers saved with the entry: the answers.json of the last of its data folders.
 		/// </summary>
-		private static List<FormAnswer> ReadAnswers(HistoryEntry entry)
+		internal static List<FormAnswer> ReadAnswers(HistoryEntry entry)
 		{
 			for (var ii = 99; ii >= 0; ii--)
 			{

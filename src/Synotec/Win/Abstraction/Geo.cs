@@ -48,8 +48,10 @@ namespace Synotec.Win.Abstraction
 
         void OnPositionChanged(object sender, GeoPositionChangedEventArgs<GeoCoordinate> e)
         {
-            // Only the latest fix is kept, and each event overwrites it.
+            // Each fix goes to OnLocationChanged, which keeps it as LastPosition for the capture;
+            // the watcher gives no accuracy, so it is unknown (-1).
             _lastCoord = e.Position.Location;
+            OnLocationChanged(new GeoPosition(_lastCoord.Latitude, _lastCoord.Longitude) { Accuracy = -1 });
         }
 
         public override bool HasMaps { get { return true; } }

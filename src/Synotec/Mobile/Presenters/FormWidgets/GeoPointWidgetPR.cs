@@ -8,6 +8,7 @@ using Synotec.Common;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.UI;
 using Synotec.Mobile;
+using Synotec.Mobile.Logging;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -64,7 +65,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             }
 
             View.LocationDisplay.Text = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}, {1:0.000000} (±{2:0} m)", Position.Latitude, Position.Longitude, Position.Accuracy)
-                + (Address == null ? "" : Environment.NewLine + Address.ToString());
+                + (Address == null ? "" : Environment.NewLine + Address.GetDisplayText(true));
         }
 
         #region Overrides of BinaryWidgetPR
@@ -129,11 +130,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     if (AddressEnabled)
                         View.AddressBtn.Visible = false;
                 }
+                Logging.Logging.Instance.LogActivity(ActivityType.GpsTapped, Question.Reference);
                 AppConfig.Geo.CaptureLocation(p => Parent.ScreenRun(() => SetLocation(p)), 30, Accuracy);
             }
         }
-
-        private bool hasBeenUpdated;
 
         /// <summary>
         /// Called with the located position once the GPS wait finishes (null when none came).
@@ -143,10 +143,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             RefreshWidget(FormElementStateChange.All);
             if (position == null)
                 return;
+            Logging.Logging.Instance.LogActivity(ActivityType.GpsCoordinatesRetrieved, position.ToString());
 
             Position = position;
             Answer = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", position.Latitude, position.Longitude, position.Altitude, position.Accuracy);
-            hasBeenUpdated = true;
             SaveAnswer();
 
             UpdatePositionDisplay();
@@ -170,6 +170,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             View.MapBtn.Visible = false;
             View.AddressBtn.Visible = false;
             View.ClearBtn.Visible = false;
+            Logging.Logging.Instance.LogActivity(ActivityType.LocateTapped);
             GetLocationAddress();
         }
 
@@ -253,9 +254,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 || changeFlag == FormElementStateChange.PageValue
                 || changeFlag == FormElementStateChange.All)
             {
-                // On a page-value refresh, the GPS, map and locate buttons stay hidden once a
-                // position has been taken. Other flags show them unless read-only.
-                var gpsButtonVisible = (changeFlag != FormElementStateChange.PageValue || !hasBeenUpdated) && !IsReadOnly;
+                // The GPS, map and locate buttons show unless read-only.
+                var gpsButtonVisible = !IsReadOnly;
                 View.ClearBtn.Visible = CanClear && Answer != null && !IsReadOnly;
                 View.MapBtn.Visible = gpsButtonVisible && MapsEnabled;
                 View.GPSBtn.Visible = gpsButtonVisible;

@@ -41,7 +41,8 @@ namespace Synotec.Win.Pages.FormWidgets
                 var scanner = new BarcodeScanner { Height = 240, MinWidth = 320 };
                 AddToHorizontalLayout(scanner);
                 inline.Scanner.Attach(scanner);
-                inline.Scanner.StartScanning();
+                // The camera part comes with the scanner's template, applied once it is loaded.
+                scanner.Loaded += (s, e) => inline.Scanner.StartScanning();
                 _scanner = inline.Scanner;
                 var typed = new TextBox { MinWidth = 240, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
                 // A scanner wedge ends its code with Enter; leaving the box ends the edit too.

@@ -94,7 +94,7 @@ namespace Synotec.Win.UI.Controls
                     // supportedFormats limits which symbologies are tried. TryHarder searches more
                     // thoroughly at more cost per frame. PureBarcode is off because camera frames
                     // show the code amid other content.
-                    this.reader = BitmapLuminanceSource.CreateReader(supportedFormats);
+                    this.reader = BitmapLuminanceSource.CreateReader(supportedFormats, allowedLengths);
 
 
                     // 250 ms gives about four decode attempts per second.
@@ -163,7 +163,7 @@ namespace Synotec.Win.UI.Controls
                             var source = new BitmapLuminanceSource(capImg);
 
                             // decode returns null when this frame holds no readable barcode.
-                            var result = reader.decode(new BinaryBitmap(new HybridBinarizer(source)));
+                            var result = reader.decodeWithState(new BinaryBitmap(new HybridBinarizer(source)));
 
                             if (result != null)
                             {

@@ -19,13 +19,14 @@ namespace Synotec.Win.UI.Controls
         }
 
         /// <summary>
-        /// The reader the scanner decodes its frames with: only the given formats (all when null),
-        /// searched thoroughly, the code amid other content (not a pure barcode image).
+        /// The reader the scanner decodes its frames with: only the given formats (all when null)
+        /// and code lengths (any when null), searched thoroughly, the code amid other content (not
+        /// a pure barcode image).
         /// </summary>
-        public static MultiFormatReader CreateReader(List<BarcodeFormat> supportedFormats)
+        public static MultiFormatReader CreateReader(List<BarcodeFormat> supportedFormats, int[] allowedLengths)
         {
             var reader = new MultiFormatReader();
-            reader.Hints = new DecodingOptions() { PossibleFormats = supportedFormats, TryHarder = true, PureBarcode = false }.Hints;
+            reader.Hints = new DecodingOptions() { PossibleFormats = supportedFormats, AllowedLengths = allowedLengths, TryHarder = true, PureBarcode = false }.Hints;
             return reader;
         }
 
@@ -35,7 +36,7 @@ namespace Synotec.Win.UI.Controls
         /// </summary>
         public static Result Decode(MultiFormatReader reader, byte[] bgra32, int width, int height)
         {
-            return reader.decode(new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(bgra32, width, height, RGBLuminanceSource.BitmapFormat.BGRA32))));
+            return reader.decodeWithState(new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(bgra32, width, height, RGBLuminanceSource.BitmapFormat.BGRA32))));
         }
 
         private static byte[] ReadPixels(Bitmap bitmap)

@@ -129,7 +129,14 @@ namespace Synotec.Win.UI.Controls
             
             if (imgCaptured != null)
             {
-                imgCaptured.Source = new BitmapImage(new Uri(file));
+                // Loaded whole at once, so the preview holds no lock on the file that the
+                // watermark then saves over and the answer moves.
+                var preview = new BitmapImage();
+                preview.BeginInit();
+                preview.CacheOption = BitmapCacheOption.OnLoad;
+                preview.UriSource = new Uri(file);
+                preview.EndInit();
+                imgCaptured.Source = preview;
 
                 // Tag keeps the saved file path for whoever reads the image.
                 imgCaptured.Tag = file;
@@ -143,8 +150,8 @@ namespace Synotec.Win.UI.Controls
 
         void btnStartCamera_Click(object sender, RoutedEventArgs e)
         {
-            // The Start button passes no capture path.
-            this.StartCamera(null);
+            // The Start button keeps the capture path of the last start.
+            this.StartCamera(this.capturePath);
         }
 
         void cmbWebCamList_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Common.ServiceModel.Screens;
+using Synotec.Mobile;
+using Synotec.Mobile.Abstraction;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using TorriTia.Core.Model.Data;
+using Xunit;
+
+namespace Tests.Forms
+{
+    /// <summary>
+    /// Saved entries and history as the navigation reaches them: the built-in screens, a task
+    /// activity's draft opened again, and the print of a history entry.
+    /// </summary>
+    [Collection("Store")]
+    public class EntryHistoryTests : StoreTest
+    {
+        private const string Note = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"">
+  <h:head><h:title>Note</h:title></h:head>
+  <model>
+    <instance><data id=""note""><remark/><meta><instanceID/></meta></data></instance>
+    <bind nodeset=""/data/remark"" type=""string""/>
+    <bind nodeset=""/data/meta/instanceID"" type=""string""/>
+  </model>
+  <h:body>
+    <input ref=""/data/remark""><label>Remark</label></input>
+  </h:body>
+</h:html>";
+
+        /// <summary>
+        /// Records the screens it is asked to show; a form screen's parameter is its presenter.
+        /// </summary>
+        class RecordingNavigation : NavigationBase
+        {
+            public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
+
+            public AppView Last => Shown.Last().Item1;
+
+            protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result)
+            {
+                Shown.Add(Tuple.Create(mapping.AppView, parameters));
+                ScreenStack.Push(new NavigationAction { AppView = mapping.AppView, Parameters = parameters });
+            }
+
+            protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result) { }
+            public override string OpenNewEmail(string toAddress) => null;
+            public override string OpenNewSMS(string toNumber) => null;
+            public override string OpenWeb(string webAddress) => null;
+            public override string OpenDialer(string phoneNumber) => null;
+            public override void LaunchAppForReturn(string url) { }
+        }
+
+        readonly RecordingNavigation nav = new RecordingNavigation();
+        readonly NavigationBase before = AppConfig.Navigation;
+
+        public EntryHistoryTests()
+        {
+            foreach (AppView view in Enum.GetValues(typeof(AppView)))
+                nav.RegisterView(view, typeof(object), typeof(object));
+            AppConfig.Navigation = nav;
+        }
+
+        public override void Dispose()
+        {
+            AppConfig.Navigation = before;
+            base.Dispose();
+        }
+
+        private static FormScreen AddForm()
+        {
+            var screen = Screen.FromDownload(new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = ScreenType.Form, Name = "Note", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Note}}" },
+                Transfer.PRIORITY_BG_NORMAL).To<FormScreen>();
+            File.WriteAllText(screen.GetFilePath(screen.AppTemplatePath), Note);
+            return screen;
+        }
+
+        /// <summary>
+        /// The form presenter the navigation was last asked to show, with its remark answered.
+        /// </summary>
+        private FormPR ShownForm(string remark)
+        {
+            Assert.Equal(AppView.Form, nav.Last);
+            var pr = (FormPR)nav.Shown.Last().Item2[0];
+            var index = pr.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == "remark");
+            Assert.Null(pr.Answer(index, new StringData(remark)));
+            return pr;
+        }
+
+        /// <summary>
+        /// The form's upload button: the entry is completed.
+        /// </summary>
+        private static void Complete(FormPR pr)
+        {
+            typeof(FormPR).GetMethod("Complete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pr, new object[] { false });
+        }
+
+        [Fact]
+        public void HistoryAndDraftsKeys_OpenHistoryAndSavedEntries()
+        {
+            Assert.Null(nav.OpenScreen(CommonConstants.SCREEN_ENTRY_HISTORY, null));
+            Assert.Equal(AppView.History, nav.Last);
+
+            Assert.Null(nav.OpenScreen(CommonConstants.SCREEN_ENTRY_DRAFTS, null));
+            Assert.Equal(AppView.SavedEntries, nav.Last);
+        }
+
+        [Fact]
+        public void TaskActivityDraft_ReopenedAndCompleted_IsTheActivitysOutcome()
+        {
+            var screen = AddForm();
+            var activity = new TaskActivity { TaskId = Guid.NewGuid(), SeqNo = 1, ActivityType = TaskActivityType.FillOutForm };
+            activity.Create();
+
+            // Started from the task, saved as a draft and left.
+            Assert.Null(nav.OpenForm(screen.ScreenKey, null, activity));
+            var draft = ShownForm("half done");
+            using (var saver = new FormSaveToDisk())
+                Assert.Equal(FormSaveToDisk.SAVED, saver.SaveForm(draft, false));
+            var entryId = draft.ActiveEntry.Id;
+            Assert.Equal(Guid.Empty, TaskActivity.Get(activity.TaskId, 1).OutcomeId);
+
+            // Opened again from the saved entries and completed.
+            Assert.Null(nav.OpenEntry(entryId));
+            Complete(ShownForm("done"));
+
+            Assert.True(FormEntry.Get(entryId).IsComplete);
+            Assert.Equal(entryId, TaskActivity.Get(activity.TaskId, 1).OutcomeId);
+        }
+
+        [Fact]
+        public void HistoryEntryPrintedByItsId_ShowsItsAnswers()
+        {
+            var screen = AddForm();
+            Assert.Null(nav.OpenForm(screen.ScreenKey, null));
+            var pr = ShownForm("Gate <left> open");
+            using (var saver = new FormSaveToDisk())
+                Assert.Equal(FormSaveToDisk.SAVED, saver.SaveForm(pr, true));
+            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == pr.ActiveEntry.Id);
+
+            // The print interaction hands the id. The printer is a WPF element, missing here,
+            // and is made after the template is filled.
+            var print = new FormEntryPrintPR();
+            Assert.Throws<FileNotFoundException>(() => print.Initialise(new object[] { hist.Id }));
+            Assert.Contains("</th><td>Gate &lt;left&gt; open</td></tr>", print.GeneratedTemplate);
+        }
+    }
+}
