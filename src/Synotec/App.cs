@@ -53,12 +53,13 @@ namespace Synotec
             AppConfig.DownloadService = new DownloadService();
 
             // The texts: the stored translations, with the built-in English ("English.ini", every
-            // text its default) always among them, in the device's language where there is one.
+            // text its default) always among them, in the language chosen in the settings, else the
+            // device's language where there is one.
             if (!StoredTranslation.GetAll().Any(t => t.Name == "English.ini"))
                 StoredTranslation.Save("{}", "English.ini");
             var strings = new AppStrings();
             strings.LoadTranslations();
-            strings.SetTranslation();
+            strings.SetTranslation(AppConfig.Settings.CurrentTranslation);
             AppStrings.SetCurrent(strings);
 
             var navigation = new Navigation { Shell = shell };

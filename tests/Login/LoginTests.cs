@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Common.Utils;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
@@ -63,6 +64,8 @@ namespace Tests.LoginScreens
 
             var stored = AppUser.GetUsersInOrderOfLastSync(Email, Password).Single();
             Assert.Equal(1, stored.Id);
+            // The device the sign-in sent (its access key's) is the one the user keeps.
+            Assert.Equal(result.User.DeviceId, stored.DeviceIdPlain);
             Assert.Equal(_server.Url, stored.InstanceUrl);
             Assert.Equal(stored.Id, AppConfig.User.Id);
             Assert.Equal(result.User.AccessKey, AppSettings.AuthenticationGUID);
@@ -70,9 +73,60 @@ namespace Tests.LoginScreens
             Assert.Contains(TransferType.UserContentSearch, queued);
             Assert.Contains(TransferType.UserTaskSearch, queued);
 
-            // The first sync gives the user the start screen the portal opens.
+            // The first sync gives the user the start screen the portal opens (found by its key).
             Service.TransferTests.RunTransfers();
-            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"), AppConfig.User.StartScreenKey);
+            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e00"), AppConfig.User.StartScreenKey);
+            Assert.Equal("Sites", Screen.GetLatest<Screen>(AppConfig.User.StartScreenKey)?.Name);
+        }
+
+        [Fact]
+        public void LoginMethod_AnswersTheUsersProviders_AndAReasonForAnUnknownEmail()
+        {
+            var method = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = Email }, out var error);
+            Assert.Null(error);
+            Assert.Null(method.FailReason);
+            Assert.Equal("Field Services", Assert.Single(method.Providers).Name);
+
+            var unknown = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = "nobody@example.com" }, out error);
+            Assert.Equal("InvalidLogin", unknown.FailReason);
+        }
+
+        [Fact]
+        public void SignIn_AnswersTheProvidersRealm_AndTheAppSettingsThatFollowKeepIt()
+        {
+            var result = SignIn(Password, out _);
+            // A realm other than the stored settings' fetches the app settings (LoginPR.LoginCallback).
+            Assert.False(result.Realm.EqualsCaseInsensitive(AppConfig.Settings.DefaultRealm));
+            LoginPR.StoreUser(result, Password);
+
+            var settings = LoginPR.CallService<AppSettingsTxResponse>(new AppSettingsTx { TranslationsTag = AppConfig.Settings.TranslationETag }, out var error);
+            Assert.Null(error);
+            Assert.True(settings.ForgotPasswordEnabled);
+            Assert.NotNull(settings.NewTranslationJsv);
+            // Stored, they match the next sign-in's realm: no second fetch.
+            Assert.True(SignIn(Password, out _).Realm.EqualsCaseInsensitive(settings.DefaultRealm));
+        }
+
+        [Fact]
+        public void DemoAccounts_TheSignInPageFills_SignIn()
+        {
+            // The demo choices LoginPR.DemoTapped fills in.
+            foreach (var demo in new[] { "demo_customer@demo.example", "demo_rep@demo.example" })
+            {
+                var result = LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = demo, Password = "DEMO_PASSWORD", DeviceId = Guid.NewGuid() }, out var error);
+                Assert.Null(error);
+                Assert.Equal(demo, result.User.Email);
+            }
+        }
+
+        [Fact]
+        public void EmailCheck_TakesAnAddress_AndRefusesOtherText()
+        {
+            Assert.True(SharedUtils.IsValidEmail(Email));
+            Assert.False(SharedUtils.IsValidEmail("alex"));
+            Assert.False(SharedUtils.IsValidEmail("alex@example"));
+            Assert.False(SharedUtils.IsValidEmail("alex @example.com"));
+            Assert.False(SharedUtils.IsValidEmail(null));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Synotec.Mobile
     {
         private readonly List<string> _entries = new List<string>();
 
-        public bool Recording { get; set; } = true;
+        public bool Recording { get; set; }
 
         public IReadOnlyList<string> Entries
         {

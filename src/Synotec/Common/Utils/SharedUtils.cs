@@ -37,7 +37,7 @@ namespace Synotec.Common.Utils
         private static Regex engUsToRegex;
         private static Regex engBritishToRegex;
         private static Regex engCaToRegex;
-        public static Regex ValidEmailRegex;
+        public static Regex ValidEmailRegex = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         private static Regex jsTagRegex;
 
         /// <summary>
@@ -549,12 +549,12 @@ namespace Synotec.Common.Utils
         }
 
         /// <summary>
-        /// Returns true for any string, including null.
+        /// A name, an '@' and a domain with a dot, without spaces; false for null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsValidEmail(string strIn)
         {
-            return true;
+            return strIn != null && ValidEmailRegex.IsMatch(strIn);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

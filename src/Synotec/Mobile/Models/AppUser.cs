@@ -492,14 +492,15 @@ namespace Synotec.Mobile.Models
         }
 
         /// <summary>
-        /// A new user on this device: a new device id and file key, kept encrypted under the password.
+        /// A new user on this device: a new device id (unless it has the one its sign-in sent) and file
+        /// key, kept encrypted under the password.
         /// </summary>
         public void Initialise(string password)
         {
             Password = password;
             ConfirmPassword = password;
             CreationDate = DateTime.Now;
-            DeviceIdPlain = Guid.NewGuid();
+            DeviceIdPlain = DeviceIdPlain == Guid.Empty ? Guid.NewGuid() : DeviceIdPlain;
             FileKeyPlain = Guid.NewGuid().ToString("N");
             Encrypt();
         }

@@ -35,6 +35,8 @@ namespace Synotec.Mobile.Presenters
 		private AppUser _appUser;
 		private string _userCode;
 		private AuthType _authType;
+		private Action _passwordChanged;
+		private string _newPassword;
 
 		#endregion
 
@@ -42,6 +44,15 @@ namespace Synotec.Mobile.Presenters
 		protected override void InitialiseModel(object[] parameters)
 		{
 			this.Page = new LoginVPage();
+			// From the settings' change password ([done, 1, new password]): the current password
+			// signs in and the service takes the new one.
+			if (parameters != null && parameters.Length > 2 && parameters[1] is int action && action == 1)
+			{
+				this._passwordChanged = parameters[0] as Action;
+				this._newPassword = parameters[2] as string;
+			}
+			// The user last signed in (from the users store) is the one a PIN sign-in is for.
+			AppConfig.SetUser(AppConfig.User ?? AppUser.GetUsersInOrderOfLastSync().FirstOrDefault());
 			this.Model = AppConfig.User ?? new AppUser();
 			this._appUser = this.Model;
 			var appSettings = AppConfig.Settings;
@@ -91,8 +102,8 @@ namespace Synotec.Mobile.Presenters
 		public override void OnResume()
 		{
 			// With PIN login enabled for a user with a PIN, resuming goes to the PIN page and skips
-			// the base resume.
-			if (this._usePin && this._appUser.PinLogin)
+			// the base resume (a password change signs in with the password).
+			if (this._usePin && this._appUser.PinLogin && this._passwordChanged == null)
 			{
 				GotoPage<PinLoginPR>(false);
 				return;
@@ -172,8 +183,9 @@ namespace Synotec.Mobile.Presenters
 			{
 				Email = this.Page.EmailBox.Text,
 				Password = this.Page.PasswordBox.Text,
+				NewPassword = this._newPassword,
 				SelectedProviderId = this.SelectedContext(),
-				DeviceId = this._appUser.DeviceIdPlain,
+				DeviceId = AppUser.GetUsersInOrderOfLastSync(this.Page.EmailBox.Text, this.Page.PasswordBox.Text).FirstOrDefault()?.DeviceIdPlain ?? Guid.NewGuid(),
 				AccessKey = AppSettings.AuthenticationGUID
 			};
 
@@ -340,6 +352,15 @@ namespace Synotec.Mobile.Presenters
 
 			bool runLoginBits = StoreUser(result, this.Page.PasswordBox.Text);
 			this._appUser = AppConfig.User;
+			if (this._passwordChanged != null)
+			{
+				// The service holds the new password: the user's file key and ids are kept under
+				// it, and the settings screen is told and shown again.
+				UpdateApplication(this._appUser, t => t.ApplyNewPassword(this._newPassword));
+				this._passwordChanged();
+				this.ExitPage();
+				return;
+			}
 			// Realm comparison ignores case. On a change, IsModelReady is set only once the
 			// settings arrive in AppSettingsCallback.
 			if (result.Realm.EqualsCaseInsensitive(this._realm) is false)
@@ -383,7 +404,7 @@ namespace Synotec.Mobile.Presenters
 			{
 				runLoginBits = true;
 				// add new user
-				UpdateApplication(new AppUser(), t =>
+				UpdateApplication(new AppUser { DeviceIdPlain = result.User.DeviceId }, t =>
 				{
 					t.Initialise(password);
 					t.FromLoginTx(result);
@@ -497,7 +518,7 @@ namespace Synotec.Mobile.Presenters
 					// A cancelled task becomes the literal "Canceled" and a null result an empty
 					// string; either one is sent as saml_login_url.
 					string result = tsk.IsCanceled ? "Canceled" : tsk.Result ?? "";
-					UriBuilder ub = new UriBuilder(url);
+					UriBuilder ub = new UriBuilder(authority.Scheme + ":" + url);
 					if (ub.Query.StartsWithCaseInsensitive("?"))
 					{
 						// UriBuilder.Query includes the leading '?' and the setter adds one back,

@@ -166,9 +166,15 @@ namespace Synotec.Mobile.Presenters
 
         public void ChangePasswordTapped(object parameter)
         {
-            // The sign-in screen is given the result callback followed by the value 1.
+            // The sign-in screen is given the result callback followed by the value 1 and the new
+            // password, typed twice here; the current password signs in there.
             // HandleChangePasswordResult runs when it calls back.
-            AppConfig.Navigation.Navigate(AppView.Login, new object[] { new Action(this.HandleChangePasswordResult), 1 });
+            if (string.IsNullOrEmpty(this._View.NewPassword.Text) || this._View.NewPassword.Text != this._View.ConfirmPassword.Text)
+            {
+                DialogHost.WarningDialog("Change Password", "The new password and its confirmation must match.");
+                return;
+            }
+            AppConfig.Navigation.Navigate(AppView.Login, new object[] { new Action(this.HandleChangePasswordResult), 1, this._View.NewPassword.Text });
         }
         #endregion
 
@@ -194,6 +200,9 @@ namespace Synotec.Mobile.Presenters
                     Transfer.ResetErrorsToPending();
                     using (var done = new ManualResetEventSlim())
                     {
+                        // A sync already running (opening the settings starts one) ends first:
+                        // Start calls back only for a run it starts.
+                        SpinWait.SpinUntil(() => !TransferWorker.IsRunning);
                         TransferWorker.Start(done.Set, 0, true);
                         done.Wait();
                     }

@@ -39,11 +39,11 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         VLabel newPasswordLabel = new VLabel();
         
-        VTextBox newPassword = new VTextBox();
+        VPasswordBox newPassword = new VPasswordBox();
         
         VLabel confirmPasswordLabel = new VLabel();
         
-        VTextBox confirmPassword = new VTextBox();
+        VPasswordBox confirmPassword = new VPasswordBox();
         
         VButton changePasswordBtn = new VButton();
         
@@ -226,7 +226,7 @@ namespace Synotec.Mobile.Presenters
             }
         }
 
-        public VTextBox NewPassword
+        public VPasswordBox NewPassword
         {
             get
             {
@@ -252,7 +252,7 @@ namespace Synotec.Mobile.Presenters
             }
         }
 
-        public VTextBox ConfirmPassword
+        public VPasswordBox ConfirmPassword
         {
             get
             {

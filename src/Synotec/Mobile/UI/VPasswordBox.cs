@@ -51,8 +51,8 @@ namespace Synotec.Mobile.UI
     }
 
     /// <summary>
-    /// Does not call the base method, so the base handling of Text, Lines and MaxLength never runs
-    /// for this box. It only checks attachment and the native box.
+    /// Does not call the base method, so the base handling of Lines and MaxLength never runs for
+    /// this box. Text is written to the native box's Password (unless it holds it already).
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override bool SetNativeProperty([CallerMemberName]
@@ -68,6 +68,11 @@ namespace Synotec.Mobile.UI
       if (native == null)
       {
         return false;
+      }
+
+      if (propertyName == "Text" && native.Password != (this.Text ?? ""))
+      {
+        native.Password = this.Text ?? "";
       }
 
       return true;
