@@ -196,7 +196,7 @@ namespace Synotec.Common
                     }
                     else
                     {
-                        cmp = x.Data[sort.Header].CompareTo(y.Data[sort.Header]);
+                        cmp = string.Compare(x.Data[sort.Header], y.Data[sort.Header]);
                     }
                     // Keys are tried in sortOrder sequence and the first difference decides,
                     // negated for descending. List.Sort is not stable, so rows equal on every key

@@ -230,8 +230,10 @@ namespace Synotec.Mobile.Abstraction
         public void NavigateInteractionAsync(ScreenDesignInteraction interaction, string title, Action<string> result)
         {
             // ensure the interaction has a screen, entry, task or address to go to (a dialog may
-            // use the form that is showing)
-            if (interaction.InteractionType != InteractionType.Dialog && string.IsNullOrWhiteSpace(interaction.InteractValue)) return;
+            // use the form that is showing); a screen is named in InteractScreen, its key value
+            // then in InteractValue, else the screen in InteractValue
+            var screenValue = string.IsNullOrWhiteSpace(interaction.InteractScreen) ? interaction.InteractValue : interaction.InteractScreen;
+            if (interaction.InteractionType != InteractionType.Dialog && string.IsNullOrWhiteSpace(interaction.InteractionType == InteractionType.OpenScreen ? screenValue : interaction.InteractValue)) return;
 
             // get our continueflag
             var continueFlag = GetContinueFlag(interaction, title);
@@ -243,11 +245,12 @@ namespace Synotec.Mobile.Abstraction
                 case InteractionType.Dialog:
                     {
                         // An entry is opened as it is saved; a screen key opens its screen (a
-                        // form opens a new entry). A dialog without a key of its own uses the
-                        // form of the current presenter.
+                        // form opens a new entry with the current screen's row values). A dialog
+                        // without a key of its own uses the form of the current presenter.
                         FormEntry entry = null;
+                        List<KeyValue> fieldParams = null;
                         Guid key;
-                        Guid.TryParse(interaction.InteractValue, out key);
+                        Guid.TryParse(interaction.InteractionType == InteractionType.OpenEntry ? interaction.InteractValue : screenValue, out key);
                         if (interaction.InteractionType == InteractionType.OpenEntry)
                         {
                             entry = FormEntry.Get(key);
@@ -265,21 +268,22 @@ namespace Synotec.Mobile.Abstraction
                             // An unknown screen key ends the interaction without calling result.
                             if (screen == null && formScreen == null) return;
 
-                            // a screen that is not a form is simply shown
+                            // a screen that is not a form is shown for the key value
                             if (formScreen == null)
                             {
-                                Navigate(screen.AppView, new object[] { screen.Id, null });
+                                Navigate(screen.AppView, new object[] { screen.Id, screenValue == interaction.InteractValue ? null : interaction.InteractValue });
                                 result(continueFlag);
                                 return;
                             }
 
                             // setup our entry
                             entry = FormEntry.New(formScreen.ProviderId, formScreen);
+                            fieldParams = CurrentPresenter?.Data as List<KeyValue>;
                         }
 
                         // create our presneter
 
-                        var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, interaction.InteractionType == InteractionType.Dialog ? interaction : null));
+                        var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, interaction.InteractionType == InteractionType.Dialog ? interaction : null) { FieldParams = fieldParams });
                         formPR.EntryPresented += (id) =>
                         {
                             result(continueFlag);
@@ -318,9 +322,30 @@ namespace Synotec.Mobile.Abstraction
                     result(continueFlag);
                     break;
                 case InteractionType.OpenWeb:
-                case InteractionType.OpenURLInApp:
                     OpenWeb(interaction.InteractValue);
                     result(continueFlag);
+                    break;
+                case InteractionType.OpenURLInApp:
+                    Navigate(AppView.WebDisplay, new object[] { interaction.InteractValue });
+                    result(continueFlag);
+                    break;
+                case InteractionType.ShowMapCoords:
+                    {
+                        // the position "lat lon"; text that holds none opens nothing
+                        var position = new GeoPosition(interaction.InteractValue);
+                        if (double.IsNaN(position.Latitude) || double.IsNaN(position.Longitude)) return;
+                        Navigate(AppView.MapDisplay, new object[] { new MapDisplayParameters { Points = new List<GeoPosition> { position }, ScreenTitle = title } });
+                        result(continueFlag);
+                        break;
+                    }
+                case InteractionType.ShowMapAddress:
+                    // the address is looked up; one not found opens nothing
+                    AppConfig.Geo?.Geocode(context, interaction.InteractValue, found =>
+                    {
+                        if (found == null || found.Count == 0) return;
+                        Navigate(AppView.MapDisplay, new object[] { new MapDisplayParameters { Points = found, ScreenTitle = title } });
+                        result(continueFlag);
+                    });
                     break;
                 case InteractionType.CreateSMS:
                     OpenNewSMS(interaction.InteractValue);

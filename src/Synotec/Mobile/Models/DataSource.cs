@@ -453,6 +453,14 @@ namespace Synotec.Mobile.Models
                 : item.Data[Headers.IndexOf(titleCell)];
         }
 
+        /// <summary>
+        /// The row's values by column name (the field parameters of a form opened from the row).
+        /// </summary>
+        public List<KeyValue> GetRowValues(RowData row)
+        {
+            return (Headers ?? new List<HeaderConfig>()).Select((h, i) => new KeyValue(h.Name, i < row.Data.Count ? row.Data[i] : null)).ToList();
+        }
+
         public ScreenDesignInteraction GetInteractionForRow(RowData row)
         {
             var interaction = new ScreenDesignInteraction(Interaction, InteractColumn, InteractTarget);
@@ -736,7 +744,7 @@ namespace Synotec.Mobile.Models
                     if (rowData == null)
                     {
                         // On first pass we need to create the rows, columns that are not loaded stay empty
-                        rowData = new RowData { Data = new List<string>(new string[headers.Count]) };
+                        rowData = new RowData { Index = r, Data = new List<string>(new string[headers.Count]) };
                         allRows.Add(rowData);
                     }
                     // Each stored row is a one-element list. A null or empty entry leaves the cell

@@ -60,6 +60,12 @@ namespace Synotec.Mobile.Presenters
 		public bool IsLoaded { get; set; } = true;
 
 		/// <summary>
+		/// The row shown, its values by column name: a form opened from this screen starts with
+		/// them.
+		/// </summary>
+		public override object Data => context == null ? null : dataSource?.GetRowValues(context);
+
+		/// <summary>
 		/// Parameters, in any order: the detail screen (or its key), the row to show (or the key
 		/// value of its interaction column) and the data source the row comes from. Without a data
 		/// source the design's first one is used.

@@ -76,11 +76,13 @@ namespace Synotec.Mobile.Presenters
         #endregion
 
         /// <summary>
-        /// Builds one page row per filter line.
+        /// Builds one page row per filter line; with none, the page is told its lines are gone.
         /// </summary>
         public void DrawFilterLines()
         {
             Page.FilterLines.Clear();
+            if (FilterLines.Count == 0)
+                OnFilterLayoutChanged?.Invoke(Page.FilterLines);
             for (int i = 0; i < FilterLines.Count; i++)
                 AddPageLine(i);
         }
@@ -390,7 +392,7 @@ namespace Synotec.Mobile.Presenters
         /// <summary>
         /// The choices for a line's value: a column linked to another data source lists that
         /// source's titles; a date column offers yesterday, today and tomorrow first; then the
-        /// column's distinct values in the data source.
+        /// column's distinct values in all the data source's rows (not only those filtered).
         /// </summary>
         public List<VPickerItem> GetValueItems(int idx)
         {
@@ -414,7 +416,7 @@ namespace Synotec.Mobile.Presenters
                     values.Add(new KeyValuePair<string, string>(Strings.Tomorrow, DateTime.Today.AddDays(1).ToString(format)));
                 }
                 var col = AllHeaders.IndexOf(h);
-                values.AddRange((TheDS.Rows ?? new List<RowData>()).Where(r => col < r.Data.Count && !string.IsNullOrEmpty(r.Data[col]))
+                values.AddRange((TheDS.HashRows ?? new HashSet<RowData>()).Where(r => col < r.Data.Count && !string.IsNullOrEmpty(r.Data[col]))
                     .Select(r => r.Data[col]).Distinct().OrderBy(v => v).Select(v => new KeyValuePair<string, string>(v, v)));
             }
             var model = values.GroupBy(v => v.Value).Select(g => g.First()).Select((v, i) => new VPickerItem() { Text = v.Key, ID = v.Value, Index = i + 1 }).ToList();

@@ -89,7 +89,7 @@ namespace Synotec.Mobile.Presenters
 
         /// <summary>
         /// Parameters, in any order: the listing screen (or its id or key), the data source to list
-        /// (else the design's), and a selection callback.
+        /// when the design names none, and a selection callback.
         /// </summary>
         protected void InitFromParameters(object[] parameters)
         {
@@ -99,11 +99,11 @@ namespace Synotec.Mobile.Presenters
             Model = screen ?? new ListingScreen { Name = ds?.Name, ScreenType = ScreenType.Listing };
             var layout = Model.Layout;
             RowLine = layout?.Controls == null ? null : layout.GetRowLine();
-            if (ds == null)
+            if (screen != null)
             {
                 var dsName = RowLine?.DataSource ?? FilterBar?.DataSource;
                 ds = (dsName == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == dsName || d.ExternalId == dsName))
-                    ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null);
+                    ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null) ?? ds;
             }
             DataSource = ds;
             SetColumns();
@@ -169,7 +169,7 @@ namespace Synotec.Mobile.Presenters
             lock (ds.GetLockObj())
             {
                 ds.LoadRows(ds.AllColumnIndexes, false, ActiveFilters());
-                rows = ds.Rows ?? new List<RowData>();
+                rows = (ds.Rows ?? new List<RowData>()).ToList();
             }
             if (!string.IsNullOrWhiteSpace(SearchText))
             {
@@ -180,17 +180,8 @@ namespace Synotec.Mobile.Presenters
             if (GroupBy != null && GroupBy.Type != RowSortType.None && GroupBy.Header >= 0)
                 sorts.Add(GroupBy);
             sorts.AddRange(DefaultSortField ?? GetDefaultSortField());
-            IOrderedEnumerable<RowData> sorted = null;
-            foreach (var order in sorts.Where(o => o.Header >= 0 && o.Header < ds.Headers.Count))
-            {
-                var c = order.Header;
-                Func<RowData, string> key = row => c < row.Data.Count ? row.Data[c] : null;
-                if (sorted == null)
-                    sorted = order.Type == RowSortType.Desc ? rows.OrderByDescending(key) : rows.OrderBy(key);
-                else
-                    sorted = order.Type == RowSortType.Desc ? sorted.ThenByDescending(key) : sorted.ThenBy(key);
-            }
-            return sorted == null ? rows : sorted.ToList();
+            rows.FastSort(ds.Headers, sorts, ds.GetDateFormat());
+            return rows;
         }
 
         /// <summary>
@@ -442,7 +433,8 @@ namespace Synotec.Mobile.Presenters
 
         /// <summary>
         /// The screen the interaction names (its screen, by id, key or name): a form opens a new
-        /// entry with the row's values by column name; another screen is shown on the row.
+        /// entry with the row's values by column name; another screen is shown on the row (a
+        /// listing or map on its own design's data source).
         /// </summary>
         public static bool OpenScreenForRow(ScreenDesignInteraction interaction, RowData row, DataSource dataSource)
         {
@@ -450,9 +442,7 @@ namespace Synotec.Mobile.Presenters
             if (screen == null || AppConfig.Navigation == null) return false;
             if (screen.ScreenType == ScreenType.Form || screen.ScreenType == ScreenType.SharedForm)
             {
-                var headers = dataSource?.Headers ?? new List<HeaderConfig>();
-                var values = headers.Select((h, i) => new KeyValue(h.Name, Cell(row, i))).ToList();
-                AppConfig.Navigation.OpenForm(screen.ScreenKey, values);
+                AppConfig.Navigation.OpenForm(screen.ScreenKey, dataSource?.GetRowValues(row) ?? new List<KeyValue>());
                 return true;
             }
             AppConfig.Navigation.Navigate(screen.AppView, new object[] { screen.Id, row, dataSource });

@@ -427,14 +427,13 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Only handles messages from this presenter or about its data source. Hiding the list is
-        /// posted to the UI thread, but the empty view is cleared immediately on the calling
-        /// thread.
+        /// Only handles messages from this presenter or about its data source. Hiding the list and
+        /// clearing the empty view are posted to the UI thread.
         /// </summary>
         private void OnUpdateStart(DSUpdateStartMessage a) {
             if (a.Source != this && !IsOwnDataSource(a.Source)) return;
-            ScreenRun(() =>{ SetListVisible(false); });
-            page.ListEmptyView = null;
+            ScreenRun(() =>{ SetListVisible(false);
+                             if (Page != null) page.ListEmptyView = null; });
         }
 
         /// <summary>

@@ -153,10 +153,10 @@ namespace Synotec.Mobile.Presenters {
                             });
                         }
                         catch (Exception e) {
-                            // Any error goes back and shows the alert.
+                            // Any error goes back, and the screen gone back to shows the alert.
                             ScreenRun(() => {
                                 AppConfig.Navigation.GoBack();
-                                ShowAlert(e.Message);
+                                AppConfig.Navigation.CurrentPresenter?.ShowAlert(e.Message);
                             });
                         }
                     });
@@ -219,7 +219,7 @@ namespace Synotec.Mobile.Presenters {
                 staticMap["zoom"] = Page.Map.GetZoom(Page.Map.Bounds, Page.Map.Radius).ToStringInvariant();
                 foreach (var pin in pins) {
                     // Pins are joined with '|' onto whatever the "pins" parameter already holds.
-                    staticMap["pins"] = (staticMap["pins"] + "|" + pin);
+                    staticMap["pins"] = (staticMap["pins"] + "|" + pin.ToLatLonString());
                 }
                 staticMap["zoom"] = "";
                 // Exactly two pins use "ds"; any other count uses "d".

@@ -49,7 +49,7 @@ namespace Synotec.Mobile.Presenters
 
         /// <summary>
         /// Parameters, in any order: the mapping screen (or its id or key) and the data source to
-        /// show (else the design's).
+        /// show when the design names none.
         /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
@@ -60,11 +60,11 @@ namespace Synotec.Mobile.Presenters
             PinControl = layout?.GetPin();
             FilterBar = layout?.GetFilterBar();
             DataSource = parameters.OfType<DataSource>().FirstOrDefault();
-            if (DataSource == null)
+            if (screen != null)
             {
                 var dsName = PinControl?.DataSource ?? FilterBar?.DataSource;
                 DataSource = (dsName == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == dsName || d.ExternalId == dsName))
-                    ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null);
+                    ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null) ?? DataSource;
             }
             InitialiseData(true);
             Title = layout?.Title ?? Model.Name ?? DataSource?.Name;
@@ -143,7 +143,8 @@ namespace Synotec.Mobile.Presenters
 
         /// <summary>
         /// The filters kept with the data source, else the design's default filter (which also
-        /// goes first when the design overrides the kept ones).
+        /// goes first when the design overrides the kept ones); read on the first load, then the
+        /// user's filter stands.
         /// </summary>
         List<RowFormula> CreateFormulas()
         {
@@ -160,7 +161,7 @@ namespace Synotec.Mobile.Presenters
 
         private void LoadFilters()
         {
-            _formulas = IsUsingFilter || _formulas == null ? CreateFormulas() : _formulas;
+            _formulas = _formulas ?? CreateFormulas();
             IsUsingFilter = _formulas.Any(f => f.InUse);
         }
 

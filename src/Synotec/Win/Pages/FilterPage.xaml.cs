@@ -32,20 +32,22 @@ namespace Synotec.Win.Pages
 
         /// <summary>
         /// Each layout change appends only the newest filter line to FilterLines; the first line
-        /// of a new drawing replaces those shown.
+        /// of a new drawing replaces those shown, and a drawing with no lines clears them.
         /// </summary>
         void DisplayFilter(VDynamicLayout<VFilterLine> filters)
         {
-            if (filters.Count == 1)
+            if (filters.Count <= 1)
             {
                 FilterLines.Children.Clear();
                 FilterLines.RowDefinitions.Clear();
             }
+            ClearBtn.IsEnabled = Presenter.CanClearFilter;
+            if (filters.Count == 0)
+                return;
             var line = CreateLine(filters.Children.LastOrDefault());
             FilterLines.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             Grid.SetRow(line, FilterLines.RowDefinitions.Count - 1);
             FilterLines.Children.Add(line);
-            ClearBtn.IsEnabled = Presenter.CanClearFilter;
         }
 
         /// <summary>

@@ -18,5 +18,14 @@ namespace Synotec.Win.Pages
             Move_L(1);
             Scale(-1, 1, 1, 1);
         }
+
+        /// <summary>
+        /// A label wires no tap of its own: a click on the count below the list is its tap
+        /// ("tap for more").
+        /// </summary>
+        private void MoreInfo_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            Presenter.Page.MoreInfo.FireTapped();
+        }
     }
 }

@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ServiceStack.Text;
+using Synotec.Common;
+using Synotec.Common.ServiceModel.Mobile;
+using Synotec.Common.ServiceModel.Screens;
+using Synotec.Mobile;
+using Synotec.Mobile.Abstraction;
+using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
+using Synotec.Mobile.Workers;
+using Tests.Data;
+using TinyMessenger;
+using Xunit;
+
+namespace Tests.Screens
+{
+    /// <summary>
+    /// Navigation that records what it is asked to show, and puts a presenter handed to it on
+    /// the stack (the screens' pages are WPF, so none is made here).
+    /// </summary>
+    public class RecordingNavigation : NavigationBase
+    {
+        public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
+        public readonly List<string> Handed = new List<string>();
+
+        public RecordingNavigation()
+        {
+            foreach (AppView view in Enum.GetValues(typeof(AppView)))
+                RegisterView(view, typeof(object));
+        }
+
+        public object[] Last(AppView view) => Shown.Last(s => s.Item1 == view).Item2;
+
+        protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result)
+        {
+            Shown.Add(Tuple.Create(mapping.AppView, parameters));
+            ScreenStack.Push(new NavigationAction { Presenter = parameters?.FirstOrDefault() as IPagePresenter, AppView = mapping.AppView, Parameters = parameters });
+        }
+
+        protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result) { Handed.Add("external:" + toView); }
+        public override string OpenNewEmail(string toAddress) { Handed.Add("mailto:" + toAddress); return null; }
+        public override string OpenNewSMS(string toNumber) { Handed.Add("sms:" + toNumber); return null; }
+        public override string OpenWeb(string webAddress) { Handed.Add(webAddress); return null; }
+        public override string OpenDialer(string phoneNumber) { Handed.Add("tel:" + phoneNumber); return null; }
+        public override void LaunchAppForReturn(string url) { }
+    }
+
+    /// <summary>
+    /// What a detail's buttons and a listing's rows open, the screens built from designs over a
+    /// data source of the local store.
+    /// </summary>
+    [Collection("Store")]
+    public class InteractionTests : StoreTest
+    {
+        private const string Visit = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"">
+  <h:head><h:title>Visit</h:title>
+  <model><instance><data id=""visit""><name/><age/></data></instance></model></h:head>
+  <h:body><input ref=""/data/name""><label>Name</label></input><input ref=""/data/age""><label>Age</label></input></h:body>
+</h:html>";
+
+        private readonly RecordingNavigation nav = new RecordingNavigation();
+
+        public InteractionTests()
+        {
+            AppConfig.Navigation = nav;
+            AppConfig.MessengerHub = new TinyMessengerHub();
+        }
+
+        public override void Dispose()
+        {
+            AppConfig.Navigation = null;
+            AppConfig.MessengerHub = null;
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// A data source of the store: name (the title), age (a number) and city.
+        /// </summary>
+        private static DataSource Visits(string name = "Visits")
+        {
+            var id = Guid.NewGuid();
+            var headers = new List<HeaderConfig>
+            {
+                new HeaderConfig { Name = "name", DisplayAt = RowDisplayPosition.Title },
+                new HeaderConfig { Name = "age", DataType = ItemDataType.Number },
+                new HeaderConfig { Name = "city" }
+            };
+            DataSource.FromDownload(new DataSourceData { Id = id, ExternalId = name, Name = name, HeadersJsv = ServiceStackCommon.Serialize(headers), RowCount = 4 }, DateTime.Now, 1);
+            var ds = DataSource.Get(id);
+            ds.ShardRowsToDisk(new[] { "Cid|40|Paris", "Ann|9|Paris", "Bob|10|Rome", "Dan|2|Paris" }
+                .Select(r => new RowData { Data = r.Split('|').ToList() }).ToList(), ds.AllColumnIndexes);
+            return DataSource.Get(id);
+        }
+
+        private static T Design<T>(ScreenType type, object layout) where T : Screen, new()
+        {
+            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = type + " screen", VersionNo = 1, ProviderId = 7, ConfigJsv = TypeSerializer.SerializeToString(layout, layout.GetType()) };
+            Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
+            return Screen.Get<T>(data.Id);
+        }
+
+        private static FormScreen VisitForm()
+        {
+            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = ScreenType.Form, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
+            Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
+            var form = Screen.Get<FormScreen>(data.Id);
+            File.WriteAllText(form.GetFilePath(form.AppTemplatePath), Visit);
+            return form;
+        }
+
+        /// <summary>
+        /// The answer of the named question in the form shown last.
+        /// </summary>
+        internal static string FormValue(RecordingNavigation nav, string name)
+        {
+            var form = (FormPR)nav.Last(AppView.Form)[0];
+            var index = form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
+            return form.Controller.GetQuestionPrompt(index).AnswerValue?.GetDisplayText();
+        }
+
+        internal class Listing : ListingPR { public void Init(params object[] p) => InitFromParameters(p); }
+
+        class Detail : DetailPR
+        {
+            public void Init(params object[] p) => LoadModel(p);
+            public void Start() => InitialisePage();
+            // As a tap on the line's button does (OnActionTapped).
+            public void Tap(DetailDesignControl line) => RunInteraction(line.RightBtn0.Interaction, LineValue(line), line.RightBtn0.Title.Text);
+        }
+
+        private static DetailDesignControl Line(string text, int column, ScreenDesignInteraction interaction)
+        {
+            return new DetailDesignControl { Type = DetailDesignControlType.detailLine, Label = new ScreenDesignTranslationText { Text = text }, DeprecatedDSColumnBind = column,
+                RightBtn0 = new ScreenDesignButton { Title = new ScreenDesignTranslationText { Text = text }, Interaction = interaction } };
+        }
+
+        [Fact]
+        public void DetailButtons_OpenTheScreenInInteractScreen_AFormWithTheRowsValues_AScreenForTheRowsKey_AfterASyncTheRowStays()
+        {
+            var ds = Visits();
+            var form = VisitForm();
+            var other = Design<ListingScreen>(ScreenType.Listing, new ListingDesign());
+            var detail = Design<DetailScreen>(ScreenType.Detail, new DetailDesign
+            {
+                Controls = new List<DetailDesignControl>
+                {
+                    Line("Visit", 0, new ScreenDesignInteraction(InteractionType.OpenScreen, 0, form.ScreenKey.ToString())),
+                    Line("More", 2, new ScreenDesignInteraction(InteractionType.OpenScreen, 0, other.ScreenKey.ToString()))
+                }
+            });
+            var shown = new Detail();
+            shown.Init(detail.Id, ds.Rows[2], ds);
+            shown.Start();
+            nav.Navigate(AppView.Detail, new object[] { shown });
+            var lines = shown.BuildLines();
+
+            // The form named in InteractScreen opens a new entry with the row's values.
+            shown.Tap(lines[0]);
+            Assert.Equal("Bob", FormValue(nav, "name"));
+            Assert.Equal("10", FormValue(nav, "age"));
+
+            // Another screen opens for the row's key value.
+            nav.GoBack();
+            shown.Tap(lines[1]);
+            Assert.Equal(new object[] { other.Id, "Bob" }, nav.Last(AppView.Listing));
+
+            // A sync of the data source: the detail shows its row, read again by its index.
+            Assert.Equal(new[] { 0, 1, 2, 3 }, DataSource.Get(ds.Id).Rows.Select(r => r.Index));
+            AppConfig.MessengerHub.Publish(new DSUpdateEndMessage { Source = DataSource.Get(ds.Id) });
+            Assert.Equal("Bob", shown.LineValue(lines[0]));
+        }
+
+        [Fact]
+        public void ARowOpeningAListing_ListsThatListingsOwnDataSource_SortedByNumberValue()
+        {
+            var visits = Visits();
+            var cities = Visits("Cities");
+            var byAge = Design<ListingScreen>(ScreenType.Listing, new ListingDesign
+            {
+                Controls = new List<ListingDesignControl> { new ListingDesignControl { Type = ListingDesignControlType.rowLine, DataSource = "Cities", DSOrderBind = new RowSortOrder { Header = 1, Type = RowSortType.Asc } } }
+            });
+
+            ListingPR.OpenScreenForRow(new ScreenDesignInteraction(InteractionType.OpenScreen, 0, byAge.ScreenKey.ToString()), visits.Rows[0], visits);
+            var listing = new Listing();
+            listing.Init(nav.Last(AppView.Listing));
+            Assert.Equal(cities.Id, listing.DataSource.Id);
+            Assert.Equal(new[] { "2", "9", "10", "40" }, listing.QueryRows().Select(r => r.Data[1]));
+        }
+    }
+
+    /// <summary>
+    /// The stand-in server's seeded screens, and addresses looked up by its geocoding.
+    /// </summary>
+    [Collection("Server")]
+    public class SeededScreenTests : StoreTest
+    {
+        private readonly Tests.Service.StandInServer _server;
+        private readonly RecordingNavigation nav = new RecordingNavigation();
+
+        public SeededScreenTests(Tests.Service.StandInServer server)
+        {
+            _server = server;
+            server.Use();
+            server.SignIn();
+            AppConfig.Navigation = nav;
+        }
+
+        public override void Dispose()
+        {
+            AppConfig.Navigation = null;
+            AppConfig.Geo = null;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void SeededListing_ShowsItsColumns_ATappedRowOpensTheSeededFormWithTheRowsValues()
+        {
+            TransferScheduler.UserContentSearch(Transfer.PRIORITY_BG_HIGH);
+            TransferScheduler.HostedDataSources(Transfer.PRIORITY_BG_NORMAL);
+            Tests.Service.TransferTests.RunTransfers();
+
+            var listing = new InteractionTests.Listing();
+            listing.Init(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"));
+            listing.Load();
+            Assert.True(SpinWait.SpinUntil(() => listing.FilteredRows.Count == 3, TimeSpan.FromSeconds(10)));
+            var row = listing.FilteredRows[0];
+            Assert.Equal("Pump station 3", row.Data[listing.TitleColumnIndex]);
+            Assert.Equal("S1", row.Data[listing.SubLeftColumnIndex]);
+
+            listing.OpenRow(0);
+            Assert.Equal("S1", InteractionTests.FormValue(nav, "site"));
+            Assert.StartsWith("-33.8688 151.2093", InteractionTests.FormValue(nav, "location"));
+        }
+
+        [Fact]
+        public void MapCoordsOrAddress_OpenTheMapDisplay_InAppWebOpensTheWebDisplay()
+        {
+            var flags = new List<string>();
+            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.ShowMapCoords, InteractValue = "48.85 2.35" }, "Cid", flags.Add);
+            var shown = (MapDisplayParameters)nav.Last(AppView.MapDisplay)[0];
+            Assert.Equal("Cid", shown.ScreenTitle);
+            Assert.Equal(2.35, shown.Points.Single().Longitude, 6);
+
+            // An address is looked up by the geocoding (the stand-in's places) first.
+            AppConfig.Settings.GeocodeUrl = _server.Url + "/geo";
+            AppConfig.Geo = new Synotec.Win.Abstraction.Geo();
+            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.ShowMapAddress, InteractValue = "Mill Lane" }, "Mill", flags.Add);
+            Assert.True(SpinWait.SpinUntil(() => flags.Count == 2, TimeSpan.FromSeconds(10)));
+            Assert.Equal(-36.8601, ((MapDisplayParameters)nav.Last(AppView.MapDisplay)[0]).Points.Single().Latitude, 4);
+
+            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenURLInApp, InteractValue = "http://localhost/help" }, "Help", flags.Add);
+            Assert.Equal(new object[] { "http://localhost/help" }, nav.Last(AppView.WebDisplay));
+            Assert.Empty(nav.Handed);
+            Assert.Equal(new[] { "Cid", "Mill", "Help" }, flags);
+        }
+    }
+}
