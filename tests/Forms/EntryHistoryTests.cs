@@ -106,11 +106,14 @@ namespace Tests.Forms
         [Fact]
         public void HistoryAndDraftsKeys_OpenHistoryAndSavedEntries()
         {
-            Assert.Null(nav.OpenScreen(CommonConstants.SCREEN_ENTRY_HISTORY, null));
+            // a tile or button naming the built-in screens
+            var opened = new List<string>();
+            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenScreen, InteractValue = CommonConstants.SCREEN_ENTRY_HISTORY.ToString() }, "History", opened.Add);
             Assert.Equal(AppView.History, nav.Last);
 
-            Assert.Null(nav.OpenScreen(CommonConstants.SCREEN_ENTRY_DRAFTS, null));
+            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenScreen, InteractValue = CommonConstants.SCREEN_ENTRY_DRAFTS.ToString() }, "Drafts", opened.Add);
             Assert.Equal(AppView.SavedEntries, nav.Last);
+            Assert.Equal(new[] { "History", "Drafts" }, opened);
         }
 
         [Fact]

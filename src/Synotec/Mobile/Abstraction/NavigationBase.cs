@@ -265,14 +265,12 @@ namespace Synotec.Mobile.Abstraction
                             var formScreen = screen == null ? (CurrentPresenter?.CurrentEntry as FormEntry)?.FormScreen
                                            : screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
 
-                            // An unknown screen key ends the interaction without calling result.
-                            if (screen == null && formScreen == null) return;
-
-                            // a screen that is not a form is shown for the key value
+                            // a screen that is not a form (or a built-in one) is shown for the key
+                            // value; an unknown screen key ends the interaction without calling result.
                             if (formScreen == null)
                             {
-                                Navigate(screen.AppView, new object[] { screen.Id, screenValue == interaction.InteractValue ? null : interaction.InteractValue });
-                                result(continueFlag);
+                                if (OpenScreen(key, screenValue == interaction.InteractValue ? null : interaction.InteractValue) == null)
+                                    result(continueFlag);
                                 return;
                             }
 
