@@ -13,7 +13,7 @@ namespace Synotec.Mobile
     /// </summary>
     public static partial class AppConfig
     {
-        public static readonly string AppVersion;
+        public static readonly string AppVersion = typeof(AppConfig).Assembly.GetName().Version.ToString();
         /// <summary>
         /// These are const, so their values are copied into calling assemblies when those
         /// assemblies are compiled. Changing them means rebuilding every project that uses them.

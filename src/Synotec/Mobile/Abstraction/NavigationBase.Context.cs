@@ -105,6 +105,7 @@ namespace Synotec.Mobile.Abstraction
                 return;
 
             dialog.Title = title;
+            dialog.Message = null;
             dialog.Option1 = options.Count > 0 ? options[0].Key : null;
             dialog.Option2 = options.Count > 1 ? options[1].Key : null;
             dialog.Option3 = options.Count > 2 ? options[2].Key : null;

@@ -30,8 +30,8 @@ namespace Synotec.Mobile.Presenters
             get
             {
                 // ExternalRootDirectory is joined by plain concatenation, so it must end with a
-                // separator.
-                return ((ImagePath == null || File.Exists(ExternalRootDirectory + "images/" + ImagePath)));
+                // separator. A full path is used as given.
+                return ((ImagePath == null || File.Exists(Path.Combine(ExternalRootDirectory + "images/", ImagePath))));
             }
         }
 
@@ -45,8 +45,8 @@ namespace Synotec.Mobile.Presenters
         #endregion
 
         /// <summary>
-        /// The first parameter is the path of the image to show, under the data folder's
-        /// "images/".
+        /// The first parameter is the path of the image to show: a full path, or one under the data
+        /// folder's "images/".
         /// </summary>
         protected override void InitialiseModel(object[] parameters)
         {
@@ -66,7 +66,7 @@ namespace Synotec.Mobile.Presenters
             else if (ImagePath == null)
                 Page.Image.Path = "icons/image_not_found.png";
             else
-                Page.Image.Path = ExternalRootDirectory + "images/" + ImagePath;
+                Page.Image.Path = Path.Combine(ExternalRootDirectory + "images/", ImagePath);
 
             this.Title = Strings.Display_Image;
         }

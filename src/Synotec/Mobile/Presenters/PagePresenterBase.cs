@@ -267,10 +267,11 @@ namespace Synotec.Mobile.Presenters {
         /// The first button goes left on the nav bar, the next ones right; a tap reaches
         /// NavBtnTapped with the button's index.
         /// </summary>
-        protected void AddNavBarButton(string icon) {
+        protected void AddNavBarButton(string icon, string text = null) {
             var index = _navButtons++;
             var btn = index == 0 ? Page.NavBar.LeftBtn0 : index == 1 ? Page.NavBar.RightBtn0 : Page.NavBar.RightBtn1;
             btn.Icon = icon;
+            btn.Text = text;
             btn.Visible = true;
             btn.Tapped = e => NavBtnTapped(index);
         }
@@ -396,6 +397,9 @@ namespace Synotec.Mobile.Presenters {
                 Page.Dialog.Title = "pop";
                 Page.Dialog.Message = alertMessage;
                 Page.Dialog.Option1 = "Ok";
+                Page.Dialog.Option2 = "";
+                Page.Dialog.Option3 = "";
+                Page.Dialog.OptionSelected = null;
                 Page.Dialog.Show();
             });
         }

@@ -77,6 +77,21 @@ namespace Synotec.Mobile.Presenters
         #region Nav Bar
         protected override void SetNavBar()
         {
+            // The design's title bar buttons (left, right, second right) go on the nav bar, each
+            // tap reaching NavBtnTapped with its index; an unset button leaves its place empty.
+            var design = GetNavBarDesign();
+            _navLeft0 = design?.LeftBtn0;
+            _navRight0 = design?.RightBtn0;
+            _navRight1 = design?.RightBtn1;
+            _navButtons = 0;
+            if (NavBar != null)
+                foreach (var btn in new[] { _navLeft0, _navRight0, _navRight1 })
+                {
+                    if (btn != null && CanDisplayButton(btn) && !String.IsNullOrEmpty(btn.Title?.Text) && btn.Title.Text != DesignNoneText)
+                        AddNavBarButton(btn.Icon, btn.Title.Text);
+                    else
+                        _navButtons++;
+                }
             // The start screen (the icon board when the user has none) leads to the settings.
             if (NavBar == null || ActiveUser == null || !(IsStartScreen || ActiveUser.StartScreenKey == Guid.Empty && this is IconBoardPR))
                 return;

@@ -100,10 +100,15 @@ namespace Synotec.Mobile.UI
         }
         public Func<VButton, VSize> SizeFn { get; set; }
 
+        private string _image;
         /// <summary>
-        /// The image a design gives the button; the radius reaches the native corner rounding.
+        /// The image a design gives the button, drawn as its icon.
         /// </summary>
-        public string Image { get; set; }
+        public string Image
+        {
+            get { return _image; }
+            set { if (_image != value) { _image = value; SetNativeProperty(); } }
+        }
 
         private VLabelTextPosition _textPosition;
         /// <summary>
@@ -147,6 +152,7 @@ namespace Synotec.Mobile.UI
                 // (see SetNativeProperty).
                 SetNativeProperty(nameof(IconTint));
                 SetNativeProperty(nameof(IconSize));
+                SetNativeProperty(nameof(Image));
                 SetNativeProperty(nameof(Icon));
                 SetNativeProperty(nameof(Size));
                 if (_borderRadius > 0) SetNativeProperty(nameof(BorderRadius));
@@ -168,6 +174,7 @@ namespace Synotec.Mobile.UI
                 // IconTint must be set before Icon for the tinted image to be chosen.
                 if (propertyName == "Icon" && !string.IsNullOrEmpty(_icon)) ToNative().IconSource =
                         ResourceUtil.GetImage(_icon + (_iconTint == null ? string.Empty : "." + _iconTint));
+                if (propertyName == "Image" && !string.IsNullOrEmpty(_image)) ToNative().IconSource = ResourceUtil.GetImage(_image);
                 // Zero or negative sizes are ignored and the native size stays as it was.
                 if (propertyName == "IconSize" && _iconSize > 0) ToNative().IconDimension = _iconSize;
                 if (propertyName == "IconTint" && !string.IsNullOrEmpty(_iconTint)) ToNative().IconTint = ConvertUtil.ToWindowsBrush(_iconTint);

@@ -73,7 +73,7 @@ namespace Synotec.Mobile.UI
         {
             if (_normalDialog != null)
             {
-                _normalDialog.SetTitle(_title);
+                _normalDialog.SetTitle(_title ?? Message);
                 _normalDialog.SetCancelable(_canUserCancel);
                 // Every ShowNative call adds another Closed handler. A dialog the user closes
                 // clears both flags.
@@ -101,13 +101,14 @@ namespace Synotec.Mobile.UI
         }
 
         /// <summary>
-        /// Pushes only the title and cancelability, and does nothing before the controller exists.
+        /// Pushes only the title (the message when no title is set) and cancelability, and does
+        /// nothing before the controller exists.
         /// </summary>
         public override bool UpdateUI()
         {
             if (_normalDialog != null)
             {
-                _normalDialog.SetTitle(_title);
+                _normalDialog.SetTitle(_title ?? Message);
                 _normalDialog.SetCancelable(_canUserCancel);
             }
 

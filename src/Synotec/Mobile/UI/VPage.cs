@@ -315,7 +315,7 @@ namespace Synotec.Mobile.UI
             {
                 Title = new VLabel(),
                 TitleImage = new VImage(),
-                BackBtn = new VButton(),
+                BackBtn = new VButton() { Text = "Back" },
                 LeftBtn0 = new VButton(),
                 RightBtn0 = new VButton(),
                 RightBtn1 = new VButton()

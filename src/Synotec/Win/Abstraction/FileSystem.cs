@@ -17,11 +17,13 @@ namespace Synotec.Win.Abstraction
         }
 
         /// <summary>
-        /// The application root is the program's data folder on this machine.
+        /// The application root is the program's data folder on this machine; app recordings are
+        /// kept in its "Recordings" folder.
         /// </summary>
         public FileSystem()
         {
             AppRoot = Synotec.Context.AppInfo.DataFolder;
+            AppRecordingRoot = Path.Combine(AppRoot, "Recordings");
             Directory.CreateDirectory(AppRoot);
         }
 

@@ -7,6 +7,7 @@ using Synotec.Mobile;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile.Presenters;
+using Synotec.Mobile.UI.Objects;
 using Synotec.Win.Pages;
 using Synotec.Win.UI.Controls;
 
@@ -47,6 +48,8 @@ namespace Synotec.Win.Abstraction
             if (current != null)
             {
                 CurrentView = current.VPage;
+                // The page gone back to is again the one whose content changes are shown.
+                VPageRoot.Instance.Current = current.VPage;
                 if (_pages.Count > 0)
                     _pages.Peek().PageWillAppear();
                 current.OnResume();

@@ -43,16 +43,20 @@ namespace Synotec.Win.Pages
 
         /// <summary>
         /// Replaces all markers, one per annotation, with the annotation kept in Tag. The view is
-        /// not zoomed to fit them.
+        /// not zoomed to fit them. A tap on a marker's pin selects the marker.
         /// </summary>
         public void SetAnnotations(VDynamicLayout<VMapAnnotation> annos)
         {
             if (this.Map.Map == null) return;
             this.Map.Map.Markers.Clear();
             foreach(var anno in annos.Children) {
-                this.Map.Map.Markers.Add(new GMapMarker(new PointLatLng(anno.Latitude, anno.Longitude)) { 
-                    Tag = anno
-                });
+                var marker = new GMapMarker(new PointLatLng(anno.Latitude, anno.Longitude)) { 
+                    Tag = anno,
+                    Shape = new System.Windows.Shapes.Ellipse { Width = 14, Height = 14, Fill = System.Windows.Media.Brushes.Red, Stroke = System.Windows.Media.Brushes.White, StrokeThickness = 2 },
+                    Offset = new Point(-7, -7)
+                };
+                marker.Shape.MouseLeftButtonUp += (s, e) => this.Map.Map.OnMarkerSelected?.Invoke(marker);
+                this.Map.Map.Markers.Add(marker);
             }
         }
     }

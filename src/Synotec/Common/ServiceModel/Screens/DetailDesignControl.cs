@@ -36,9 +36,6 @@ namespace Synotec.Common.ServiceModel.Screens
         [DataMember(Name = "visibility")]
         public string Visibility { get; set; }
 
-        [DataMember(Name = "rightBtn0")]
-        public ScreenDesignButton RightBtn0 { get; set; }
-
         #region Depricated Properties
 
         /// <summary>

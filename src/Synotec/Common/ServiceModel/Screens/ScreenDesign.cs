@@ -37,6 +37,17 @@ namespace Synotec.Common.ServiceModel.Screens
     [DataContract]
     public class ScreenDesignControlBase
     {
+        /// <summary>
+        /// The buttons a title bar control puts on the nav bar: left, right and second right.
+        /// </summary>
+        [DataMember(Name = "leftBtn0")]
+        public ScreenDesignButton LeftBtn0 { get; set; }
+
+        [DataMember(Name = "rightBtn0")]
+        public ScreenDesignButton RightBtn0 { get; set; }
+
+        [DataMember(Name = "rightBtn1")]
+        public ScreenDesignButton RightBtn1 { get; set; }
     }
 
     /// <summary>

@@ -52,6 +52,16 @@ namespace Synotec.Win.UI.Controls
 			base.OnMouseDown(e);
 
 			System.Diagnostics.Debug.WriteLine("Orientation - Down");
+
+			// A press held for a second is a long press at the point pressed; the timer's
+			// Elapsed is handed to the UI thread.
+			lastLocation = e.GetPosition(this);
+			longpress = 0;
+			if (ltimer == null) {
+				ltimer = new System.Timers.Timer(1000) { AutoReset = false };
+				ltimer.Elapsed += (s, a) => this.Dispatcher.BeginInvoke((Action)(() => ltimer_Elapsed(s, a)));
+			}
+			ltimer.Enabled = true;
 		}
 
 		Point lastLocation;
@@ -104,6 +114,11 @@ namespace Synotec.Win.UI.Controls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
+			base.OnMouseMove(e);
+
+			// Dragging the map is no long press.
+			if (IsDragging && ltimer != null)
+				ltimer.Enabled = false;
 		}
 
 		protected override void OnStylusDown(StylusDownEventArgs e)

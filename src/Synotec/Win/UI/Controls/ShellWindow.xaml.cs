@@ -32,6 +32,7 @@ namespace Synotec.Win.UI.Controls {
         private VNavBar _lastNavBar;
         private bool _dropBackStackOnNavigated;
         private bool _dropReplacedPageOnNavigated;
+        private bool _popping;
 
         private ProgressDialogController _normalDialog;
 
@@ -74,6 +75,20 @@ namespace Synotec.Win.UI.Controls {
             }
 
             this._isClosed = true;
+        }
+
+        /// <summary>
+        /// Back or forward in the frame's own journal (Backspace, Alt+Left, the mouse's back
+        /// button) is stopped: back goes through the program's navigation, which pops the page.
+        /// </summary>
+        private void PageFrame_Navigating(object sender, NavigatingCancelEventArgs e) {
+            if (this._popping || (e.NavigationMode != NavigationMode.Back && e.NavigationMode != NavigationMode.Forward)) {
+                return;
+            }
+            e.Cancel = true;
+            if (e.NavigationMode == NavigationMode.Back) {
+                this.Dispatcher.BeginInvoke((Action)(() => Synotec.Mobile.AppConfig.Navigation?.GoBack()));
+            }
         }
 
         private void PageFrame_Navigated(object sender, NavigationEventArgs e) {
@@ -133,7 +148,9 @@ namespace Synotec.Win.UI.Controls {
         /// </summary>
         public void PopPage() {
             Page current = this.PageFrame.Content as Page;
+            this._popping = true;
             this.PageFrame.GoBack();
+            this._popping = false;
             if (current != null) {
                 this._pageNavBars.Remove(current);
             }

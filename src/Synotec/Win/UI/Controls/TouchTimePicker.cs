@@ -75,7 +75,10 @@ namespace Synotec.Win.UI.Controls
 
         private static object OnCoerceSelectedTime(DependencyObject d, object baseValue) { return baseValue; }
 
-        private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { }
+        private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((TouchTimePicker)d).RaiseEvent(new TimeSelectedChangedRoutedEventArgs(SelectedTimeChangedEvent) { OldTime = (TimeSpan)e.OldValue, NewTime = (TimeSpan)e.NewValue });
+        }
 
         bool preventLostFocus = false;
 
