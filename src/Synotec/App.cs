@@ -65,17 +65,6 @@ namespace Synotec
             var navigation = new Navigation { Shell = shell };
             RegisterViews(navigation);
             AppConfig.Navigation = navigation;
-
-            AppConfig.IoC.Register<IContext>(AppConfig.Context);
-            AppConfig.IoC.Register<ITinyMessengerHub>(AppConfig.MessengerHub);
-            AppConfig.IoC.Register<LoggerBase>(AppConfig.Logger);
-            AppConfig.IoC.Register<DeviceBase>(AppConfig.DeviceInfo);
-            AppConfig.IoC.Register<GeoBase>(AppConfig.Geo);
-            AppConfig.IoC.Register<StylesBase>(AppConfig.Styles);
-            AppConfig.IoC.Register<FileSystemBase>(AppConfig.FileSystem);
-            AppConfig.IoC.Register<UploadServiceBase>(AppConfig.UploadService);
-            AppConfig.IoC.Register<DownloadServiceBase>(AppConfig.DownloadService);
-            AppConfig.IoC.Register<NavigationBase>(navigation);
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ using Synotec.Mobile.Presenters.FormWidgets;
 namespace Synotec.Mobile
 {
     /// <summary>
-    /// The state of the screen being worked on: its name and type, the code last searched or
-    /// scanned (FormController.SearchCode) and the widget last used (ViewModel.CurrentPresenter).
+    /// The state of the screen being worked on: its name and type (those of the form on show) and
+    /// the code last searched or scanned (FormController.SearchCode).
     /// </summary>
     public class MobileEngine
     {
@@ -17,15 +17,11 @@ namespace Synotec.Mobile
             public string SearchCode { get; set; }
         }
 
-        public class EngineViewModel
-        {
-            public object CurrentPresenter { get; set; }
-        }
+        private static Models.FormScreen Screen => (AppConfig.Navigation?.CurrentPresenter as Presenters.FormPR)?.Screen;
 
         public EngineFormController FormController { get; } = new EngineFormController();
-        public EngineViewModel ViewModel { get; } = new EngineViewModel();
-        public string ScreenName { get; set; }
-        public ScreenType ScreenType { get; set; } = ScreenType.Form;
+        public string ScreenName => Screen?.Name;
+        public ScreenType ScreenType => Screen?.ScreenType ?? ScreenType.Form;
     }
 
     /// <summary>

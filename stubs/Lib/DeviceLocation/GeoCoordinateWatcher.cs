@@ -18,26 +18,19 @@ namespace System.Device.Location
             Longitude = longitude;
         }
 
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-
-        public override string ToString()
-        {
-            return Latitude.ToString(CultureInfo.InvariantCulture) + ", " + Longitude.ToString(CultureInfo.InvariantCulture);
-        }
+        public double Latitude { get; }
+        public double Longitude { get; }
     }
 
-    /// <summary>A location and when it was taken.</summary>
+    /// <summary>A location.</summary>
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T position)
+        public GeoPosition(T position)
         {
-            Timestamp = timestamp;
             Location = position;
         }
 
-        public T Location { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
+        public T Location { get; }
     }
 
     public class GeoPositionChangedEventArgs<T> : EventArgs
@@ -51,7 +44,7 @@ namespace System.Device.Location
     }
 
     /// <summary>Reports the position named by the GEO_POSITION setting while started.</summary>
-    public class GeoCoordinateWatcher : IDisposable
+    public class GeoCoordinateWatcher
     {
         public const string PositionSetting = "GEO_POSITION";
 
@@ -87,11 +80,6 @@ namespace System.Device.Location
             }
         }
 
-        public void Dispose()
-        {
-            Stop();
-        }
-
         private void Poll(object state)
         {
             var value = Environment.GetEnvironmentVariable(PositionSetting);
@@ -103,7 +91,7 @@ namespace System.Device.Location
                 _lastValue = value;
             }
 
-            var args = new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, coordinate));
+            var args = new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(coordinate));
             if (_context != null)
                 _context.Post(_ => Raise(args), null);
             else

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 
 namespace TinyMessenger
 {
@@ -66,16 +65,13 @@ namespace TinyMessenger
     public interface ITinyMessengerHub
     {
         TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage;
-        TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage;
         void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken);
-        void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage;
         void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
-        void PublishAsync<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
     }
 
     /// <summary>
     /// Delivers each published message to every subscription whose message type the message is (its own type or a
-    /// base type/interface of it) and whose filter accepts it, in the order of subscribing.
+    /// base type/interface of it), in the order of subscribing.
     /// </summary>
     public sealed class TinyMessengerHub : ITinyMessengerHub
     {
@@ -91,21 +87,14 @@ namespace TinyMessenger
 
         public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage
         {
-            return Subscribe(deliveryAction, m => true);
-        }
-
-        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage
-        {
             if (deliveryAction == null)
                 throw new ArgumentNullException("deliveryAction");
-            if (messageFilter == null)
-                throw new ArgumentNullException("messageFilter");
 
             var token = new TinyMessageSubscriptionToken(this, typeof(TMessage));
             var subscription = new Subscription
             {
                 Token = token,
-                Accepts = m => m is TMessage && messageFilter((TMessage)m),
+                Accepts = m => m is TMessage,
                 Deliver = m => deliveryAction((TMessage)m)
             };
             lock (_lock)
@@ -125,11 +114,6 @@ namespace TinyMessenger
             }
         }
 
-        public void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage
-        {
-            Unsubscribe(subscriptionToken);
-        }
-
         public void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage
         {
             if (message == null)
@@ -142,11 +126,6 @@ namespace TinyMessenger
             }
             foreach (var subscription in receivers)
                 subscription.Deliver(message);
-        }
-
-        public void PublishAsync<TMessage>(TMessage message) where TMessage : class, ITinyMessage
-        {
-            Task.Run(() => Publish(message));
         }
     }
 }

@@ -21,11 +21,6 @@ namespace WebEye.Controls.Wpf
         }
 
         public string Name { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 
     public class WebCameraControl : UserControl

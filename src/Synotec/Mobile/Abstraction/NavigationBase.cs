@@ -256,7 +256,6 @@ namespace Synotec.Mobile.Abstraction
                             entry = FormEntry.Get(key);
                             // An unknown entry ends the interaction without calling result.
                             if (entry == null) return;
-                            entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
                         }
                         else
                         {
@@ -488,7 +487,6 @@ namespace Synotec.Mobile.Abstraction
             }
 
             // An entry whose form is no longer here cannot be shown.
-            entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
             if (entry.FormScreen == null)
             {
                 SystemMessages.AddWarning(LocalizationKeys.CannotView.GetString());

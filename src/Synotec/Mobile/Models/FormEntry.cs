@@ -73,9 +73,13 @@ namespace Synotec.Mobile.Models
         {
             get { return FormScreen?.Icon; }
         }
+        /// <summary>
+        /// The entry's form: the one set, else the stored screen its FormId names.
+        /// </summary>
         [SQLite.Ignore]
         [LiteDB.BsonIgnore]
-        public FormScreen FormScreen { get; set; }
+        public FormScreen FormScreen { get { return _formScreen ?? (_formScreen = Screen.Get<FormScreen>(FormId)); } set { _formScreen = value; } }
+        private FormScreen _formScreen;
 
         [LiteDB.BsonIgnore]
         [SQLite.Ignore]

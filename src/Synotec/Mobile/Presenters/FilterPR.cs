@@ -38,11 +38,6 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         public DataSource TheDS => Model;
 
-        /// <summary>
-        /// The filter lines being edited, one per page row.
-        /// </summary>
-        public List<RowFormula> Lines => FilterLines;
-        
         #region Method overrides.
         /// <summary>
         /// Parameters: the data source to filter and the listing's current lines (copied, so the
@@ -57,7 +52,6 @@ namespace Synotec.Mobile.Presenters
             AllHeaders = Model.Headers ?? new List<HeaderConfig>();
             var lines = parameters.OfType<List<RowFormula>>().FirstOrDefault() ?? (Model.Headers == null ? new List<RowFormula>() : Model.ReadFilters());
             FilterLines = lines.Select(Copy).ToList();
-            _filters = new Dictionary<string, string>();
             _selectedOptions = new Dictionary<Guid, DataSource>();
             Page = new FilterVPage();
             Title = "Filter " + Model.Name;
@@ -458,7 +452,6 @@ namespace Synotec.Mobile.Presenters
                 FilterLines[idx].DataValues = null;
             }
             FilterLines[idx].InUse = selecteds.Count > 0;
-            _filters[FilterLines[idx].HeaderName ?? idx.ToString()] = FilterLines[idx].DataValue;
 
             FBAfter(idx);
         }

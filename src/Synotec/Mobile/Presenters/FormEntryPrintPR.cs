@@ -54,7 +54,6 @@ namespace Synotec.Mobile.Presenters
             else if (param is FormEntry entry)
             {
                 Model = entry;
-                entry.FormScreen = entry.FormScreen ?? Screen.Get<FormScreen>(entry.FormId);
                 GeneratedTemplatePath = entry.GennedTemplatePath;
                 GeneratedTemplate = FillTemplate(template, entry.FormScreen?.Name ?? entry.DisplayTitle, entry.FormScreen?.VersionNo ?? 0,
                     entry.StartTime, entry.CompleteTime, entry.Answers);

@@ -143,7 +143,7 @@ namespace Synotec.Mobile.Presenters
             if (ActiveEntry == null)
                 StartEntry();
             if (ActiveEntry.FormScreen == null)
-                ActiveEntry.FormScreen = NavParameters?.Screen ?? Models.Screen.Get<FormScreen>(ActiveEntry.FormId);
+                ActiveEntry.FormScreen = NavParameters?.Screen;
             IsReadOnly = readOnly;
             if (!LoadEntry())
             {

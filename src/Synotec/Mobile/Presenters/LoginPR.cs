@@ -258,9 +258,8 @@ namespace Synotec.Mobile.Presenters
 			this.Page.Contexts.ApplyItemsSource((this._providers ?? new List<ProviderData>()).Select(p => new VPickerItem { Text = p.Name }).ToList());
 			this.Page.Contexts.Visible = this.Page.Contexts.Items.Count() > 1;
 
-			// External login needs SAML and a provider list; if that or device support is missing,
-			// this method does nothing more.
-			// The direct method signs in with the password (LoginStep2).
+			// External login needs the service's OIDC configuration: without it the direct method
+			// signs in with the password (LoginStep2); without device support this method does nothing more.
 			var samlLogin = result.Method == LoginAuthMethod.Oidc && result.OidcConfig != null;
 
 			if (!samlLogin)

@@ -45,8 +45,6 @@ namespace Synotec.Mobile.Presenters
 			Model.Clear();
 			Model.AddRange(FormEntry.GetEntries(false));
 			Model.AddRange(FormEntry.GetEntries(true).Where(e => Transfer.Get(e.Id, TransferType.FormEntry)?.TransferStatus != TransferStatus.Transferred));
-			foreach (var e in Model.Where(e => e.FormScreen == null))
-				e.FormScreen = Screen.Get<FormScreen>(e.FormId);
 			Page.EntryList.SetModel(Model);
 		}
 

@@ -348,8 +348,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
             var option = FilteredChoices[choiceIdx];
 
-            MobileEngine.Instance.ViewModel.CurrentPresenter = this;
-
             Logging.Logging.Instance.LogActivity(ActivityType.OptionSelected, option.Value);
 
             // Hidden options are logged but never selected.
