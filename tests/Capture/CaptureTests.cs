@@ -167,9 +167,12 @@ namespace Tests.Capture
 
         sealed class ScreenContext : IContext
         {
+            int _ran;
             public ScreenContext(GeoBase geo) { Geolocation = Geocoder = geo; }
             public object Context => this;
-            public void QueueOnUiThread(Action action) => action();
+            /// <summary>How many answers ran on the screen's UI thread (the geocoder's each come here).</summary>
+            public int Ran => Volatile.Read(ref _ran);
+            public void QueueOnUiThread(Action action) { action(); Interlocked.Increment(ref _ran); }
             public NavigationBase Navigation => null;
             public LoggerBase Logger => null;
             public GeoBase Geolocation { get; }
@@ -189,6 +192,7 @@ namespace Tests.Capture
             Assert.True(shown.Wait(10000));
             Assert.Equal("Harbour Road", map.Address.ThoroughFare);
             Assert.Equal("12", map.Address.SubThoroughFare);
+            Assert.Equal("NZ", map.Address.CountryISO);
 
             Assert.Equal("-36.85 174.764 0 4", map.Answer);
             var answer = new Synotec.Mobile.FormAnswer { Type = FormElementType.GeoPoint, Value = map.Answer }.GetGeoPosition();
@@ -200,14 +204,15 @@ namespace Tests.Capture
         [Fact]
         public void PointChosenAgain_BeforeTheAddressCame_Wins()
         {
-            var map = new MapCapturePR { Context = new ScreenContext(new Geo()) };
-            bool firstShown = false;
-            var shown = new ManualResetEventSlim();
+            var context = new ScreenContext(new Geo());
+            var map = new MapCapturePR { Context = context };
+            bool firstShown = false, shown = false;
             map.SelectPoint(new GeoPosition(-36.85, 174.764), a => firstShown = true);
-            map.SelectPoint(new GeoPosition(-36.8601, 174.7), a => shown.Set());
+            map.SelectPoint(new GeoPosition(-36.8601, 174.7), a => shown = true);
 
-            Assert.True(shown.Wait(10000));
-            Thread.Sleep(500);
+            // Both answers have come back: only the later point's is shown.
+            Assert.True(SpinWait.SpinUntil(() => context.Ran == 2, 10000));
+            Assert.True(shown);
             Assert.False(firstShown);
             Assert.Equal(-36.8601, map.SelectedPosition.Latitude);
             Assert.NotEqual("Harbour Road", map.Address?.ThoroughFare);

@@ -8,11 +8,9 @@ namespace Tests.Common
     public class GeoTests
     {
         [Fact]
-        public void Position_RoundTripsThroughItsDataString_AndRowCells()
+        public void Position_ShowsItsFix_AndIsReadFromRowCells()
         {
-            var pos = new GeoPosition("51.5 -0.125 30 5");
-            Assert.Equal("51.5 -0.125 30 5", pos.ToDataString());
-            Assert.Equal(pos.ToDataString(), new GeoPosition(pos.Geometry).ToString());
+            var pos = new GeoPosition(51.5, -0.125) { Accuracy = 5 };
             Assert.Equal("Lat: 51.500000, Lon: -0.125000, Accuracy: 16 ft", pos.GetDisplayText(true, MeasurementType.Imperial));
 
             var row = new RowData { Data = new List<string> { "x", "10 20" } };

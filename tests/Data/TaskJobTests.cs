@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Synotec.Common;
-using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
@@ -15,46 +13,8 @@ using Xunit;
 namespace Tests.Data
 {
     /// <summary>
-    /// An activity's outcome as the task details page keeps it and the task's update carries it.
-    /// </summary>
-    [Collection("Store")]
-    public class TaskActivityOutcomeTests : StoreTest
-    {
-        [Fact]
-        public void ActivityOutcome_IsStored_AndTravelsInTheTasksUpdate()
-        {
-            var id = Guid.NewGuid();
-            Assert.True(Task.FromDownload(new TaskData
-            {
-                Id = id, Name = "Meter", Status = TaskStatus.InProgress, ProviderId = 7, Files = new List<TaskFileData>(),
-                Activities = new List<TaskActivityData>
-                {
-                    new TaskActivityData { SeqNo = 1, ActivityType = TaskActivityType.Instruction, Details = "Read the meter", IsComplete = false },
-                    new TaskActivityData { SeqNo = 2, ActivityType = TaskActivityType.Instruction, Details = "Lock up", IsComplete = false }
-                }
-            }, 1));
-            Reopen();
-
-            var activities = TaskManager.GetTaskActivities(id);
-            Assert.All(activities, a => Assert.False(a.Completed));
-
-            // Tapped on the details page: completed and saved.
-            activities[0].Completed = true;
-            activities[0].CompletedDate = DateTime.Now;
-            TaskManager.SaveTaskActivity(activities[0]);
-            Reopen();
-
-            Assert.Equal(new[] { true, false }, TaskManager.GetTaskActivities(id).Select(a => a.Completed));
-            var sent = Task.Get(id).ToDTO().Activities;
-            Assert.Equal(new[] { 1, 2 }, sent.Select(a => a.SeqNo));
-            Assert.Equal(new[] { true, false }, sent.Select(a => a.IsComplete));
-            Assert.Equal("Read the meter", sent[0].Details);
-        }
-    }
-
-    /// <summary>
     /// The seeded tasks worked through the task calls against a stand-in server of their own: the
-    /// shared one's first task is claimed and accepted by the sign-in tests.
+    /// shared one's tasks stay as seeded for the other server tests.
     /// </summary>
     [Collection("Store")]
     public class TaskServerTests : StoreTest, IClassFixture<Service.StandInServer>

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Context.ReStore;
@@ -107,7 +106,7 @@ namespace Tests.Data
 
             // A damaged file is not taken for defaults.
             System.IO.File.WriteAllText(System.IO.Path.Combine(AppConfig.FileSystem.AppRoot, ThisApp.Info.CodeName + "_settings.txt"), "{ not json");
-            Assert.ThrowsAny<Exception>(() => AppSettings.GetInstance());
+            Assert.Throws<Newtonsoft.Json.JsonReaderException>(() => AppSettings.GetInstance());
         }
     }
 }

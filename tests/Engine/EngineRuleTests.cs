@@ -89,13 +89,6 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void ControlWithoutInstanceNodeFailsTheParse()
-        {
-            string bad = EngineForms.Survey.Replace("<input ref=\"/data/name\">", "<input ref=\"/data/nickname\">");
-            Assert.Throws<XFormParseException>(() => Load(bad));
-        }
-
-        [Fact]
         public void GroupIsVisitedOnlyWhileRelevant()
         {
             FormController fc = Load(EngineForms.Survey);

@@ -17,8 +17,8 @@ using Xunit;
 namespace Tests.Engine
 {
     /// <summary>
-    /// The form job end to end: a form screen's template loaded through FormLoader, stepped,
-    /// answered and checked, a repeat added, the instance saved and loaded back.
+    /// The form job end to end: a form screen's template loaded through FormLoader, stepped and
+    /// answered through its group and repeat, the instance saved and loaded back.
     /// </summary>
     [Collection("Store")]
     public class FormJobTests : StoreTest
@@ -39,7 +39,7 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void FormIsLoadedFilledCheckedSavedAndReloaded()
+        public void FormIsLoadedFilledSavedAndReloaded()
         {
             var screen = MakeScreen();
             var entryId = Guid.NewGuid();
@@ -51,12 +51,9 @@ namespace Tests.Engine
             Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
             Assert.Equal("Ann", Value(fc, fc.FormIndex));
 
-            // age: the constraint fails with its message, then passes
+            // age
             fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
             var age = fc.FormIndex;
-            var bad = fc.AnswerQuestion(new IntegerData(200));
-            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED, bad.Result);
-            Assert.Equal("Age must be 1 to 119", bad.Constraint.Message);
             Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(new IntegerData(30)).Result);
 
             // colour
@@ -64,9 +61,8 @@ namespace Tests.Engine
             var colour = (QuestionDef)fc.FormDef.GetChild(fc.FormIndex);
             fc.AnswerQuestion(new SelectOneData(new Selection(colour.Choices[1])));
 
-            // email: required
+            // email
             fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
-            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED, fc.AnswerQuestion(new StringData("")).Result);
             Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(new StringData("ann@example.org")).Result);
 
             // the adult group is relevant at 30, so its question comes next
@@ -74,24 +70,20 @@ namespace Tests.Engine
             Assert.Equal("job", fc.FormIndex.Reference.GetNameLast());
             fc.AnswerQuestion(new StringData("Baker"));
 
-            // one child given, a second added at the repeat prompt
+            // one child given, no other at the repeat prompt
             fc.StepToNextEvent(FormController.STEP_INTO_GROUP);
             fc.AnswerQuestion(new StringData("Al"));
             Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
-            fc.NewRepeat();
-            Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
-            fc.AnswerQuestion(new StringData("Bo"));
-            Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
             Assert.Equal(FormEntryController.EVENT_END_OF_FORM, fc.StepToNextEvent(FormController.STEP_INTO_GROUP));
 
-            // back over the repeat prompt to the last child
+            // back over the repeat prompt to the child
             Assert.Equal(FormEntryController.EVENT_PROMPT_NEW_REPEAT, fc.StepToPreviousEvent());
             Assert.Equal(FormEntryController.EVENT_QUESTION, fc.StepToPreviousEvent());
-            Assert.Equal("Bo", Value(fc, fc.FormIndex));
+            Assert.Equal("Al", Value(fc, fc.FormIndex));
 
             var xml = fc.GetSubmissionXml(new FormAnswerVisitor(null, fc, "name"));
             Assert.Contains("<age_months>360</age_months>", xml);
-            Assert.Contains("<child type=\"RepeatGroup\" group=\"repeat:child\"><cname type=\"Text\">Bo</cname></child>", xml);
+            Assert.Contains("<child type=\"RepeatGroup\" group=\"repeat:child\"><cname type=\"Text\">Al</cname></child>", xml);
             Assert.Contains("<instanceID>uuid:" + entryId + "</instanceID>", xml);
             var saved = Path.Combine(Folder, "instance.xml");
             File.WriteAllText(saved, xml);

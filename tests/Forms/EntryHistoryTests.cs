@@ -153,7 +153,9 @@ namespace Tests.Forms
             // and is made after the template is filled.
             var print = new FormEntryPrintPR();
             Assert.Throws<FileNotFoundException>(() => print.Initialise(new object[] { hist.Id }));
+            Assert.Contains("<h2>Note v1</h2>", print.GeneratedTemplate);
             Assert.Contains("</th><td>Gate &lt;left&gt; open</td></tr>", print.GeneratedTemplate);
+            Assert.DoesNotContain("{{", print.GeneratedTemplate);
         }
     }
 }

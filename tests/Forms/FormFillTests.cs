@@ -142,21 +142,6 @@ namespace Tests.Forms
         }
 
         [Fact]
-        public void PrintTemplate_IsFilledWithTheSavedAnswers()
-        {
-            var pr = Open(MakeScreen(Visit));
-            pr.Answer(Question(pr, "name"), new StringData("Ann <Lee>"));
-            pr.Answer(Question(pr, "age"), new IntegerData(40));
-            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, false));
-
-            var html = FormEntryPrintPR.FillTemplate(FormEntryPrintPR.ReadTemplate(), "Visit", 3, DateTime.Now, DateTime.MinValue, FormEntry.Get(pr.ActiveEntry.Id).Answers);
-            Assert.Contains("<h2>Visit v3</h2>", html);
-            Assert.Contains("</th><td>Ann &lt;Lee&gt;</td></tr>", html);
-            Assert.Contains("</th><td>40</td></tr>", html);
-            Assert.DoesNotContain("{{", html);
-        }
-
-        [Fact]
         public void DataSourceBinding_UpsertsAndDeletesTheKeyedRow()
         {
             var ds = new DataSource { Id = Guid.NewGuid(), Name = "people" };

@@ -87,11 +87,13 @@ namespace Tests.Forms
                 { "one", "ChoicesSuper" }, { "many", "ChoicesSuper" }, { "steps", "Step" }, { "pos", "GeoPoint" },
                 { "code", "BarcodeCapture" }, { "inline", "BarcodeInline" }, { "pic", "GalleryMedia" }, { "clip", "Audio" },
                 { "doc", "File" }, { "sig", "Signature" }, { "go", "Action" },
-                { "sec", "Section" }, { "tab", "TableSection" }, { "api", "Rest" }, { "x", "String" }
+                { "sec", "Section" }, { "api", "Rest" }, { "x", "String" }
             };
             foreach (var e in expected)
                 Assert.True(e.Value == kinds[e.Key], e.Key + ": " + kinds[e.Key]);
-            Assert.Equal(typeof(SectionWidgetPR), FormWidgetPresenter.GetPresenterType("Section"));
+            // A table group has no widget of its own: it is shown as a section.
+            var table = fc.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == "tab");
+            Assert.IsType<SectionWidgetPR>(FormWidgetPresenter.Create(new TorriTia.Form.Api.FormEntryPrompt(fc.FormDef, table, false), null));
             Assert.Equal(typeof(RestWidgetPR), FormWidgetPresenter.GetPresenterType("Rest"));
         }
     }

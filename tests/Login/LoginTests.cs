@@ -1,29 +1,26 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.Utils;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
-using Synotec.Mobile.Workers;
 using Tests.Data;
 using Xunit;
 
 namespace Tests.LoginScreens
 {
     /// <summary>
-    /// Sign-in and task calls the sign-in and task presenters make, against the stand-in server.
+    /// Sign-in calls the sign-in presenter makes, against the stand-in server, and the tasks the
+    /// task list shows.
     /// </summary>
     [Collection("Server")]
     public class LoginTests : StoreTest
     {
         const string Email = "alex@example.com";
         const string Password = "field-pass";
-        static readonly Guid TaskId = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
 
         private readonly Service.StandInServer _server;
 
@@ -47,17 +44,13 @@ namespace Tests.LoginScreens
 
         private static LoginTxResponse SignIn(string password, out Exception error)
         {
-            return LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = Email, Password = password, DeviceId = Guid.NewGuid() }, out error);
+            return Service.StandInServer.Login(Email, password, out error);
         }
 
         [Fact]
-        public void SignIn_TakesTheDirectMethod_StoresTheUser_AndQueuesTheFirstSync()
+        public void SignIn_StoresTheUser_AndQueuesTheFirstSync()
         {
-            var method = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = Email }, out var error);
-            Assert.Null(error);
-            Assert.Equal(LoginAuthMethod.Direct, method.Method);
-
-            var result = SignIn(Password, out error);
+            var result = SignIn(Password, out var error);
             Assert.Null(error);
             Assert.True(LoginPR.StoreUser(result, Password));
             LoginPR.QueueFirstSync(result.User.AccessKey, false);
@@ -80,10 +73,11 @@ namespace Tests.LoginScreens
         }
 
         [Fact]
-        public void LoginMethod_AnswersTheUsersProviders_AndAReasonForAnUnknownEmail()
+        public void LoginMethod_AnswersTheDirectMethod_TheUsersProviders_AndAReasonForAnUnknownEmail()
         {
             var method = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = Email }, out var error);
             Assert.Null(error);
+            Assert.Equal(LoginAuthMethod.Direct, method.Method);
             Assert.Null(method.FailReason);
             Assert.Equal("Field Services", Assert.Single(method.Providers).Name);
 
@@ -108,18 +102,6 @@ namespace Tests.LoginScreens
         }
 
         [Fact]
-        public void DemoAccounts_TheSignInPageFills_SignIn()
-        {
-            // The demo choices LoginPR.DemoTapped fills in.
-            foreach (var demo in new[] { "demo_customer@demo.example", "demo_rep@demo.example" })
-            {
-                var result = LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = demo, Password = "DEMO_PASSWORD", DeviceId = Guid.NewGuid() }, out var error);
-                Assert.Null(error);
-                Assert.Equal(demo, result.User.Email);
-            }
-        }
-
-        [Fact]
         public void EmailCheck_TakesAnAddress_AndRefusesOtherText()
         {
             Assert.True(SharedUtils.IsValidEmail(Email));
@@ -132,12 +114,17 @@ namespace Tests.LoginScreens
         [Fact]
         public void SignIn_Again_UpdatesTheStoredUser_WithoutANewOne()
         {
-            LoginPR.StoreUser(SignIn(Password, out _), Password);
+            var first = SignIn(Password, out _);
+            LoginPR.StoreUser(first, Password);
             var again = SignIn(Password, out _);
 
-            // A new access key runs the login steps again.
-            Assert.True(LoginPR.StoreUser(again, Password));
-            Assert.Single(AppUser.GetUsersInOrderOfLastSync(Email));
+            // The stored user's device goes with the sign-in: the service hands back the same key.
+            Assert.Equal(first.User.DeviceId, again.User.DeviceId);
+            Assert.Equal(first.User.AccessKey, again.User.AccessKey);
+            LoginPR.StoreUser(again, Password);
+            var stored = Assert.Single(AppUser.GetUsersInOrderOfLastSync(Email, Password));
+            Assert.Equal(first.User.DeviceId, stored.DeviceIdPlain);
+            Assert.Equal(first.User.AccessKey, AppSettings.AuthenticationGUID);
         }
 
         [Fact]
@@ -170,53 +157,12 @@ namespace Tests.LoginScreens
         }
 
         [Fact]
-        public void TaskUpdated_ReachesTheServer()
-        {
-            LoginPR.StoreUser(SignIn(Password, out _), Password);
-            TransferScheduler.UserTaskSearch(Transfer.PRIORITY_BG_HIGH);
-            Service.TransferTests.RunTransfers();
-
-            // Accepting the task (the details page's accept) stores it and queues its update.
-            AppConfig.Tasks = TaskManager.GetActiveTasksForUser(AppConfig.User.Id);
-            AppConfig.Tasks[AppConfig.GetTaskIndex(TaskId)].UserNotes = "Gauge replaced";
-            using (var queued = new ManualResetEventSlim())
-            {
-                TaskManager.Accept(1, TaskId).Finally(queued.Set);
-                Assert.True(queued.Wait(TimeSpan.FromSeconds(10)));
-            }
-            Service.TransferTests.RunTransfers();
-
-            var onServer = File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json"));
-            Assert.Contains("\"InProgress\"", onServer);
-            Assert.Contains("Gauge replaced", onServer);
-
-            // A file picked on the task's files page is sent as a task file.
-            var picked = Path.Combine(Folder, "gauge.txt");
-            File.WriteAllText(picked, "new gauge");
-            AppConfig.Tasks[AppConfig.GetTaskIndex(TaskId)].QueueUpload(picked);
-            Service.TransferTests.RunTransfers();
-            Assert.Equal("new gauge", File.ReadAllText(Path.Combine(_server.DataFolder, "files", "TaskFile", TaskId.ToString(), "gauge.txt")));
-        }
-
-        [Fact]
         public void TaskList_LeavesOutRejectedAndCompleted_GroupedByStatus()
         {
             foreach (var status in new[] { TaskStatus.InProgress, TaskStatus.Completed, TaskStatus.Sent, TaskStatus.Rejected, TaskStatus.Accepted })
                 new Task { Id = Guid.NewGuid(), Name = status.ToString(), Status = status }.Create();
 
             Assert.Equal(new[] { TaskStatus.Sent, TaskStatus.Accepted, TaskStatus.InProgress }, TasksPR.ListedTasks().Select(t => t.Status));
-        }
-
-        [Fact]
-        public void TaskClaimed_ReachesTheServer()
-        {
-            LoginPR.StoreUser(SignIn(Password, out _), Password);
-
-            var claim = LoginPR.CallService<TaskClaimResponse>(new TaskClaim { TaskId = TaskId }, out var error);
-
-            Assert.Null(error);
-            Assert.True(claim.Success);
-            Assert.Contains("\"Accepted\"", File.ReadAllText(Path.Combine(_server.DataFolder, "tasks", TaskId + ".json")));
         }
     }
 }

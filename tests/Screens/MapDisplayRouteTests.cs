@@ -11,7 +11,7 @@ namespace Tests.Screens
     /// The map display's route, asked of the service's map routing (the stand-in server).
     /// </summary>
     [Collection("Server")]
-    public class MapDisplayRouteTests
+    public class MapDisplayRouteTests : Tests.Data.StoreTest
     {
         private readonly Tests.Service.StandInServer _server;
 

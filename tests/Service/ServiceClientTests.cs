@@ -1,7 +1,5 @@
 using System;
-using System.Net;
 using Synotec.Common.ServiceModel.Mobile;
-using Synotec.Mobile;
 using Synotec.Mobile.Workers;
 using Xunit;
 
@@ -15,16 +13,6 @@ namespace Tests.Service
         public ServiceClientTests(StandInServer server)
         {
             _server = server;
-        }
-
-        [Fact]
-        public void WrongSignIn_ThrowsProtocolError_WithTheServicesErrorCode()
-        {
-            var e = Assert.Throws<WebException>(() => _server.SignIn("alex@example.com", "wrong-pass"));
-
-            Assert.Equal(WebExceptionStatus.ProtocolError, e.Status);
-            var error = Assert.IsType<ErrorResponse>(e.Response.GetResponse(_server.Url));
-            Assert.Equal(ServiceErrorResponseCode.AuthenticationFailed, error.ErrorCode);
         }
 
         [Fact]

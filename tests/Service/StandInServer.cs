@@ -1,12 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
+using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Workers;
 using Xunit;
 
@@ -60,19 +62,22 @@ namespace Tests.Service
         }
 
         /// <summary>
-        /// Signs in as a seeded user the way the program does: a new user on this device sends its
-        /// device id in a LoginTx, takes the answer and becomes the current user; the access key the
-        /// answer hands out goes with each later request.
+        /// The sign-in page's request (LoginPR.LoginStep2): the device of the user stored for
+        /// these credentials, else a new one, and the access key held.
         /// </summary>
-        public string SignIn(string email = "alex@example.com", string password = "field-pass")
+        public static LoginTxResponse Login(string email, string password, out Exception error)
         {
-            var user = new AppUser();
-            user.Initialise(password);
-            var answer = ServiceClient.Send<LoginTxResponse>(ServiceClient.ReqType.Put, Url + "/mobile/v2/login",
-                new LoginTx { Email = email, Password = password, DeviceId = user.DeviceIdPlain });
-            user.FromLoginTx(answer);
-            AppConfig.SetUser(user);
-            return AppSettings.AuthenticationGUID = answer.User.AccessKey;
+            var device = AppUser.GetUsersInOrderOfLastSync(email, password).FirstOrDefault()?.DeviceIdPlain ?? Guid.NewGuid();
+            return LoginPR.CallService<LoginTxResponse>(new LoginTx { Email = email, Password = password, DeviceId = device, AccessKey = AppSettings.AuthenticationGUID }, out error);
+        }
+
+        /// <summary>
+        /// Signs in as a seeded user the way the sign-in page does: its request, and the answer
+        /// stored as the signed-in user with the access key it hands out (LoginPR.StoreUser).
+        /// </summary>
+        public void SignIn(string email = "alex@example.com", string password = "field-pass")
+        {
+            LoginPR.StoreUser(Login(email, password, out _), password);
         }
 
         public void Dispose()

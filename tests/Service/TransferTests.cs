@@ -153,6 +153,14 @@ namespace Tests.Service
                 Assert.Equal(TransferStatus.Error, entry.TransferStatus);
                 Assert.Equal(0, entry.Attempts);
                 Assert.Contains("no longer on this device", entry.LastError);
+
+                // One the service refuses (a key for a user it does not know) fails at once with its error.
+                AppSettings.AuthenticationGUID = ServiceAccess.MakeAccessKey(Guid.NewGuid().ToString(), "1", "99");
+                TransferScheduler.UserContentSearch(Transfer.PRIORITY_BG_HIGH);
+                RunTransfers();
+                var refused = Transfer.Get(TransferType.UserContentSearch).Single();
+                Assert.Equal(TransferStatus.Error, refused.TransferStatus);
+                Assert.Equal(ServiceErrorResponseCode.AuthenticationFailed, refused.ErrorCode);
             }
             finally
             {

@@ -33,19 +33,9 @@ namespace Tests.UI
         }
 
         [Fact]
-        public void Geocode_FindsTheAddress_ReverseGivesTheNearestPlace_UnknownGivesNull()
+        public void Geocode_OfAnUnknownAddress_GivesNull()
         {
-            var geo = new Geo();
-
-            var found = Wait<List<GeoPosition>>(cb => geo.Geocode(null, "Mill Lane", cb));
-            Assert.Equal(-36.8601, Assert.Single(found).Latitude, 4);
-
-            Assert.Null(Wait<List<GeoPosition>>(cb => geo.Geocode(null, "Nowhere Street", cb)));
-
-            var address = Wait<GeoAddress>(cb => geo.ReverseGeocode(null, new GeoPosition(-36.85, 174.764), cb));
-            Assert.Equal("Harbour Road", address.ThoroughFare);
-            Assert.Equal("12", address.SubThoroughFare);
-            Assert.Equal("NZ", address.CountryISO);
+            Assert.Null(Wait<List<GeoPosition>>(cb => new Geo().Geocode(null, "Nowhere Street", cb)));
         }
     }
 }

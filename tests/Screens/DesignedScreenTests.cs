@@ -16,7 +16,7 @@ namespace Tests.Screens
     /// Screens built from a design over a data source of the local store.
     /// </summary>
     [Collection("Store")]
-    public class ScreenDesignTests : StoreTest
+    public class DesignedScreenTests : StoreTest
     {
         private DataSource Orders()
         {
