@@ -12,6 +12,7 @@ using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Workers;
 using Tests.Data;
+using Tests.UI;
 using TorriTia.Core.Model.Data;
 using Xunit;
 
@@ -36,36 +37,11 @@ namespace Tests.Forms
   </h:body>
 </h:html>";
 
-        /// <summary>
-        /// Records the screens it is asked to show; a form screen's parameter is its presenter.
-        /// </summary>
-        class RecordingNavigation : NavigationBase
-        {
-            public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
-
-            public AppView Last => Shown.Last().Item1;
-
-            protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result)
-            {
-                Shown.Add(Tuple.Create(mapping.AppView, parameters));
-                ScreenStack.Push(new NavigationAction { AppView = mapping.AppView, Parameters = parameters });
-            }
-
-            protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result) { }
-            public override string OpenNewEmail(string toAddress) => null;
-            public override string OpenNewSMS(string toNumber) => null;
-            public override string OpenWeb(string webAddress) => null;
-            public override string OpenDialer(string phoneNumber) => null;
-            public override void LaunchAppForReturn(string url) { }
-        }
-
         readonly RecordingNavigation nav = new RecordingNavigation();
         readonly NavigationBase before = AppConfig.Navigation;
 
         public EntryHistoryTests()
         {
-            foreach (AppView view in Enum.GetValues(typeof(AppView)))
-                nav.RegisterView(view, typeof(object), typeof(object));
             AppConfig.Navigation = nav;
         }
 

@@ -7,6 +7,7 @@ using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Main;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Tests.Data;
+using Tests.UI;
 using Xunit;
 
 namespace Tests.Forms
@@ -18,34 +19,10 @@ namespace Tests.Forms
     [Collection("Store")]
     public class WidgetTests : StoreTest
     {
-        /// <summary>
-        /// The system's views (file pickers) as the program registers them; what each is asked
-        /// to show is recorded.
-        /// </summary>
-        class RecordingNavigation : NavigationBase
-        {
-            public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
-
-            protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result) { }
-
-            protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result)
-            {
-                Shown.Add(Tuple.Create(toView, parameters));
-            }
-
-            public override string OpenNewEmail(string toAddress) => null;
-            public override string OpenNewSMS(string toNumber) => null;
-            public override string OpenWeb(string webAddress) => null;
-            public override string OpenDialer(string phoneNumber) => null;
-            public override void LaunchAppForReturn(string url) { }
-        }
-
         readonly RecordingNavigation nav = new RecordingNavigation();
 
         public WidgetTests()
         {
-            foreach (var view in new[] { AppView.ExtAudioCapture, AppView.ExtVideoCapture })
-                nav.RegisterView(view, null);
             AppConfig.Navigation = nav;
         }
 

@@ -13,42 +13,12 @@ using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Workers;
 using Tests.Data;
+using Tests.UI;
 using TinyMessenger;
 using Xunit;
 
 namespace Tests.Screens
 {
-    /// <summary>
-    /// Navigation that records what it is asked to show, and puts a presenter handed to it on
-    /// the stack (the screens' pages are WPF, so none is made here).
-    /// </summary>
-    public class RecordingNavigation : NavigationBase
-    {
-        public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
-        public readonly List<string> Handed = new List<string>();
-
-        public RecordingNavigation()
-        {
-            foreach (AppView view in Enum.GetValues(typeof(AppView)))
-                RegisterView(view, typeof(object));
-        }
-
-        public object[] Last(AppView view) => Shown.Last(s => s.Item1 == view).Item2;
-
-        protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result)
-        {
-            Shown.Add(Tuple.Create(mapping.AppView, parameters));
-            ScreenStack.Push(new NavigationAction { Presenter = parameters?.FirstOrDefault() as IPagePresenter, AppView = mapping.AppView, Parameters = parameters });
-        }
-
-        protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result) { Handed.Add("external:" + toView); }
-        public override string OpenNewEmail(string toAddress) { Handed.Add("mailto:" + toAddress); return null; }
-        public override string OpenNewSMS(string toNumber) { Handed.Add("sms:" + toNumber); return null; }
-        public override string OpenWeb(string webAddress) { Handed.Add(webAddress); return null; }
-        public override string OpenDialer(string phoneNumber) { Handed.Add("tel:" + phoneNumber); return null; }
-        public override void LaunchAppForReturn(string url) { }
-    }
-
     /// <summary>
     /// What a detail's buttons and a listing's rows open, the screens built from designs over a
     /// data source of the local store.
@@ -117,7 +87,7 @@ namespace Tests.Screens
         /// </summary>
         internal static string FormValue(RecordingNavigation nav, string name)
         {
-            var form = (FormPR)nav.Last(AppView.Form)[0];
+            var form = (FormPR)nav.LastShown(AppView.Form)[0];
             var index = form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
             return form.Controller.GetQuestionPrompt(index).AnswerValue?.GetDisplayText();
         }
@@ -166,7 +136,7 @@ namespace Tests.Screens
             // Another screen opens for the row's key value.
             nav.GoBack();
             shown.Tap(lines[1]);
-            Assert.Equal(new object[] { other.Id, "Bob" }, nav.Last(AppView.Listing));
+            Assert.Equal(new object[] { other.Id, "Bob" }, nav.LastShown(AppView.Listing));
 
             // A sync of the data source: the detail shows its row, read again by its index.
             Assert.Equal(new[] { 0, 1, 2, 3 }, DataSource.Get(ds.Id).Rows.Select(r => r.Index));
@@ -186,7 +156,7 @@ namespace Tests.Screens
 
             ListingPR.OpenScreenForRow(new ScreenDesignInteraction(InteractionType.OpenScreen, 0, byAge.ScreenKey.ToString()), visits.Rows[0], visits);
             var listing = new Listing();
-            listing.Init(nav.Last(AppView.Listing));
+            listing.Init(nav.LastShown(AppView.Listing));
             Assert.Equal(cities.Id, listing.DataSource.Id);
             Assert.Equal(new[] { "2", "9", "10", "40" }, listing.QueryRows().Select(r => r.Data[1]));
         }
@@ -241,7 +211,7 @@ namespace Tests.Screens
         {
             var flags = new List<string>();
             nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.ShowMapCoords, InteractValue = "48.85 2.35" }, "Cid", flags.Add);
-            var shown = (MapDisplayParameters)nav.Last(AppView.MapDisplay)[0];
+            var shown = (MapDisplayParameters)nav.LastShown(AppView.MapDisplay)[0];
             Assert.Equal("Cid", shown.ScreenTitle);
             Assert.Equal(2.35, shown.Points.Single().Longitude, 6);
 
@@ -250,10 +220,10 @@ namespace Tests.Screens
             AppConfig.Geo = new Synotec.Win.Abstraction.Geo();
             nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.ShowMapAddress, InteractValue = "Mill Lane" }, "Mill", flags.Add);
             Assert.True(SpinWait.SpinUntil(() => flags.Count == 2, TimeSpan.FromSeconds(10)));
-            Assert.Equal(-36.8601, ((MapDisplayParameters)nav.Last(AppView.MapDisplay)[0]).Points.Single().Latitude, 4);
+            Assert.Equal(-36.8601, ((MapDisplayParameters)nav.LastShown(AppView.MapDisplay)[0]).Points.Single().Latitude, 4);
 
             nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenURLInApp, InteractValue = "http://localhost/help" }, "Help", flags.Add);
-            Assert.Equal(new object[] { "http://localhost/help" }, nav.Last(AppView.WebDisplay));
+            Assert.Equal(new object[] { "http://localhost/help" }, nav.LastShown(AppView.WebDisplay));
             Assert.Empty(nav.Handed);
             Assert.Equal(new[] { "Cid", "Mill", "Help" }, flags);
         }

@@ -20,38 +20,10 @@ namespace Tests.UI
     [Collection("Store")]
     public class NavigationTests : StoreTest
     {
-        class RecordingNavigation : NavigationBase
-        {
-            public readonly List<Tuple<AppView, object[]>> Shown = new List<Tuple<AppView, object[]>>();
-            public readonly List<string> Handed = new List<string>();
-
-            public AppView Last => Shown.Last().Item1;
-
-            protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result)
-            {
-                Shown.Add(Tuple.Create(mapping.AppView, parameters));
-                ScreenStack.Push(new NavigationAction { AppView = mapping.AppView, Parameters = parameters });
-            }
-
-            protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result)
-            {
-                Handed.Add("external:" + toView);
-            }
-
-            public override string OpenNewEmail(string toAddress) { Handed.Add("mailto:" + toAddress); return null; }
-            public override string OpenNewSMS(string toNumber) { Handed.Add("sms:" + toNumber); return null; }
-            public override string OpenWeb(string webAddress) { Handed.Add(webAddress); return null; }
-            public override string OpenDialer(string phoneNumber) { Handed.Add("tel:" + phoneNumber); return null; }
-            public override void LaunchAppForReturn(string url) { }
-        }
-
-        readonly RecordingNavigation nav = new RecordingNavigation();
+        readonly RecordingNavigation nav = new RecordingNavigation(AppView.Tasks);
 
         public NavigationTests()
         {
-            foreach (AppView view in Enum.GetValues(typeof(AppView)))
-                if (view != AppView.Tasks)
-                    nav.RegisterView(view, typeof(object), typeof(object));
             SystemMessages.Clear();
         }
 

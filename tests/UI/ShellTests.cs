@@ -22,19 +22,6 @@ namespace Tests.UI
     [Collection("Store")]
     public class ShellTests : StoreTest
     {
-        class WebNavigation : NavigationBase
-        {
-            public readonly List<string> Opened = new List<string>();
-
-            protected override void NavInternal(ViewMapping mapping, object[] parameters, Action<bool> result) { }
-            protected override void NavExternal(AppView toView, object[] parameters, Action<bool> result) { }
-            public override string OpenNewEmail(string toAddress) { return null; }
-            public override string OpenNewSMS(string toNumber) { return null; }
-            public override string OpenWeb(string webAddress) { lock (Opened) Opened.Add(webAddress); return null; }
-            public override string OpenDialer(string phoneNumber) { return null; }
-            public override void LaunchAppForReturn(string url) { }
-        }
-
         class Listing : ListingPR
         {
             public void Init(params object[] p) => InitFromParameters(p);
@@ -58,7 +45,7 @@ namespace Tests.UI
         [Fact]
         public void TitleBarButtonsOfTheDesign_RunTheirInteractionWhenTapped()
         {
-            var nav = new WebNavigation();
+            var nav = new RecordingNavigation();
             AppConfig.Navigation = nav;
             var layout = new ListingDesign
             {
@@ -75,9 +62,9 @@ namespace Tests.UI
 
             listing.TapNavButton(0);
             listing.TapNavButton(2);
-            Assert.True(SpinWait.SpinUntil(() => { lock (nav.Opened) return nav.Opened.Count == 2; }, 10000));
-            Assert.Contains("http://127.0.0.1/map", nav.Opened);
-            Assert.Contains("http://127.0.0.1/help", nav.Opened);
+            Assert.True(SpinWait.SpinUntil(() => { lock (nav.Handed) return nav.Handed.Count == 2; }, 10000));
+            Assert.Contains("http://127.0.0.1/map", nav.Handed);
+            Assert.Contains("http://127.0.0.1/help", nav.Handed);
         }
 
         [Fact]
