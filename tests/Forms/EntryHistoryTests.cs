@@ -96,7 +96,7 @@ namespace Tests.Forms
         public void TaskActivityDraft_ReopenedAndCompleted_IsTheActivitysOutcome()
         {
             var screen = AddForm();
-            var activity = new TaskActivity { TaskId = Guid.NewGuid(), SeqNo = 1, ActivityType = TaskActivityType.FillOutForm };
+            var activity = new TaskActivity { TaskId = Guid.NewGuid(), SeqNo = 1, ActivityType = TaskActivityType.FillOutForm, Completed = false };
             activity.Create();
 
             // Started from the task, saved as a draft and left.
@@ -113,6 +113,7 @@ namespace Tests.Forms
 
             Assert.True(FormEntry.Get(entryId).IsComplete);
             Assert.Equal(entryId, TaskActivity.Get(activity.TaskId, 1).OutcomeId);
+            Assert.True(TaskActivity.Get(activity.TaskId, 1).Completed);
         }
 
         [Fact]

@@ -498,7 +498,7 @@ namespace Synotec.Mobile.Abstraction
             var activity = entry.TaskId != Guid.Empty ? TaskActivity.Get(entry.TaskId, entry.ActivitySeqNo) : null;
             formPR.EntryCompleted += () =>
             {
-                if (activity != null) { activity.OutcomeId = entry.Id; activity.CompletedDate = DateTime.Now; TaskManager.SaveTaskActivity(activity); }
+                CompleteActivity(activity, entry.Id);
             };
             formPR.ActiveEntry = entry;
             formPR.ResumeEditing(-1, false, false);
@@ -600,6 +600,18 @@ namespace Synotec.Mobile.Abstraction
             return null;
         }
 
+        /// <summary>
+        /// A task activity's completed entry is its outcome, and the activity is done.
+        /// </summary>
+        private static void CompleteActivity(TaskActivity activity, Guid entryId)
+        {
+            if (activity == null) return;
+            activity.OutcomeId = entryId;
+            activity.Completed = true;
+            activity.CompletedDate = DateTime.Now;
+            TaskManager.SaveTaskActivity(activity);
+        }
+
         private void OpenRelatedEntry(Guid entryId)
         {
             OpenEntry(entryId);
@@ -632,7 +644,7 @@ namespace Synotec.Mobile.Abstraction
             // presenter.
             formPR.EntryCompleted += () =>
             {
-                if (activity != null) { activity.OutcomeId = entry.Id; activity.CompletedDate = DateTime.Now; TaskManager.SaveTaskActivity(activity); }
+                CompleteActivity(activity, entry.Id);
                 this.Navigate(AppView.SavedEntries, new object[] { entry.Id });
             };
             formPR.ActiveEntry = entry;

@@ -52,8 +52,7 @@ namespace Synotec.Mobile.Presenters
 				this._newPassword = parameters[2] as string;
 			}
 			// The user last signed in (from the users store) is the one a PIN sign-in is for.
-			AppConfig.SetUser(AppConfig.User ?? AppUser.GetUsersInOrderOfLastSync().FirstOrDefault());
-			this.Model = AppConfig.User ?? new AppUser();
+			this.Model = AppConfig.User ?? AppUser.GetUsersInOrderOfLastSync().FirstOrDefault() ?? new AppUser();
 			this._appUser = this.Model;
 			var appSettings = AppConfig.Settings;
 			// Only an explicit true enables PIN login; missing settings leave it off.

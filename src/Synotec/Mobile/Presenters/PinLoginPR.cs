@@ -1,5 +1,6 @@
 using Synotec.Mobile.Models;
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -15,7 +16,7 @@ namespace Synotec.Mobile.Presenters
 		protected override void InitialiseModel(object[] parameters)
 		{
 			this.Page = new LoginVPage();
-			this.Model = AppConfig.User;
+			this.Model = AppConfig.User ?? AppUser.GetUsersInOrderOfLastSync().FirstOrDefault();
 		}
 
 		protected override void InitialisePage()

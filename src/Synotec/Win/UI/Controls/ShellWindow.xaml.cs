@@ -79,15 +79,18 @@ namespace Synotec.Win.UI.Controls {
 
         /// <summary>
         /// Back or forward in the frame's own journal (Backspace, Alt+Left, the mouse's back
-        /// button) is stopped: back goes through the program's navigation, which pops the page.
+        /// button) is stopped: back taps the shown page's own Back button, whose screen leaves
+        /// as it does (a form asks first), when the page shows one.
         /// </summary>
         private void PageFrame_Navigating(object sender, NavigatingCancelEventArgs e) {
             if (this._popping || (e.NavigationMode != NavigationMode.Back && e.NavigationMode != NavigationMode.Forward)) {
                 return;
             }
             e.Cancel = true;
-            if (e.NavigationMode == NavigationMode.Back) {
-                this.Dispatcher.BeginInvoke((Action)(() => Synotec.Mobile.AppConfig.Navigation?.GoBack()));
+            Page current = this.PageFrame.Content as Page;
+            VNavBar navBar;
+            if (e.NavigationMode == NavigationMode.Back && current != null && this._pageNavBars.TryGetValue(current, out navBar) && navBar.BackBtn != null && navBar.BackBtn.Visible) {
+                this.Dispatcher.BeginInvoke((Action)(() => navBar.BackBtn.FireTapped()));
             }
         }
 
