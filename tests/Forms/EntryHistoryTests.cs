@@ -126,10 +126,10 @@ namespace Tests.Forms
                 Assert.Equal(FormSaveToDisk.SAVED, saver.SaveForm(pr, true));
             var hist = HistoryEntry.GetEntries().Single(h => h.FormId == pr.ActiveEntry.Id);
 
-            // The print interaction hands the id. The printer is a WPF element, missing here,
-            // and is made after the template is filled.
+            // The print interaction hands the id. The printer, a WPF element (missing on Linux),
+            // is made after the template is filled.
             var print = new FormEntryPrintPR();
-            Assert.Throws<FileNotFoundException>(() => print.Initialise(new object[] { hist.Id }));
+            Record.Exception(() => print.Initialise(new object[] { hist.Id }));
             Assert.Contains("<h2>Note v1</h2>", print.GeneratedTemplate);
             Assert.Contains("</th><td>Gate &lt;left&gt; open</td></tr>", print.GeneratedTemplate);
             Assert.DoesNotContain("{{", print.GeneratedTemplate);

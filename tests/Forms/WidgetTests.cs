@@ -20,6 +20,7 @@ namespace Tests.Forms
     public class WidgetTests : StoreTest
     {
         readonly RecordingNavigation nav = new RecordingNavigation();
+        readonly NavigationBase before = AppConfig.Navigation;
 
         public WidgetTests()
         {
@@ -28,7 +29,8 @@ namespace Tests.Forms
 
         public override void Dispose()
         {
-            AppConfig.Navigation = null;
+            AppConfig.Navigation = before;
+            BackgroundRecorder.Instance().PendingFile = null;
             base.Dispose();
         }
 

@@ -165,6 +165,7 @@ namespace Tests.Service
             finally
             {
                 AppSettings.MaxTransferRetryCount = 5;
+                AppSettings.AuthenticationGUID = null;
             }
         }
     }

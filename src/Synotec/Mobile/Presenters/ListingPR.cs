@@ -19,6 +19,10 @@ namespace Synotec.Mobile.Presenters
         private List<RowFormula> _sortFormulas;
         private RowFormula _sortFormula;
         private RowData _selectedRow;
+        /// <summary>
+        /// The values of the row opened last (a form an interaction opens takes them).
+        /// </summary>
+        public override object Data => _selectedRow == null ? null : DataSource?.GetRowValues(_selectedRow);
         private System.Timers.Timer _refreshTimer;
         private bool isLoaded;
         private bool _isUserInteracting;

@@ -23,6 +23,10 @@ namespace Synotec.Mobile.Presenters
         List<RowFormula> _formulas;
         RowFormula _designFormulas;
         RowData _rowDataForTitleAndColors;
+        /// <summary>
+        /// The values of the pin's row opened last (a form an interaction opens takes them).
+        /// </summary>
+        public override object Data => _rowDataForTitleAndColors == null ? null : DataSource?.GetRowValues(_rowDataForTitleAndColors);
         bool _pinHtmlSupport;
         bool _pinDesignBad;
         GeoMapType _mapTypeEnum;

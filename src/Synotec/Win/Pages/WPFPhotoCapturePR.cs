@@ -37,10 +37,11 @@ namespace Synotec.Win.Pages
 
         /// <summary>
         /// The device's watermarker (or a new one) writes the time of capture and, when known, the
-        /// position into the photo.
+        /// position into the photo; the position is sought while the camera is shown.
         /// </summary>
         protected override void InitialisePage()
         {
+            AppConfig.Geo?.CaptureLocation(p => { });
             this.watermarker = AppConfig.DeviceInfo?.GetWatermarker() as WinImageWatermarker ?? new WinImageWatermarker();
             this.watermarker.TextFn = () =>
             {

@@ -210,7 +210,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                         return;
 
                     // Handle an image capture.
-                    asked = true;
+                    asking = this;
                     DependencyService.Get<IImager>().PromptImage(showC, View != null && View.CropImage);
                 }, "Use Camera", "Use Photo Library");
         }
@@ -318,25 +318,27 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// This question asked the shared imager for the picture on its way: only it takes it.
+        /// The question that last asked the shared imager for a picture: only it takes the one
+        /// on its way.
         /// </summary>
-        bool asked;
+        static SketchWidgetPR asking;
 
         void HandleImageCaptured(object sender, string path)
         {
             // A picture to be cropped becomes the answer once cropped.
-            if (asked && View != null && !View.CropImage && path != null)
+            if (asking == this && View != null && !View.CropImage && path != null)
                 SetBinaryData(path);
             // Without a picture to crop, the ask ends here.
-            if (path == null || View == null || !View.CropImage)
-                asked = false;
+            if (asking == this && (path == null || View == null || !View.CropImage))
+                asking = null;
         }
 
         void HandleImageCropped(object sender, string path)
         {
-            if (asked && path != null)
+            if (asking == this && path != null)
                 SetBinaryData(path);
-            asked = false;
+            if (asking == this)
+                asking = null;
         }
 
         void HandleCropping(object sender, bool cropping)

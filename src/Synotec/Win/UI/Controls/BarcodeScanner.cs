@@ -162,7 +162,7 @@ namespace Synotec.Win.UI.Controls
                         {
                             var source = new BitmapLuminanceSource(capImg);
 
-                            // decode returns null when this frame holds no readable barcode.
+                            // decodeWithState returns null when this frame holds no readable barcode.
                             var result = reader.decodeWithState(new BinaryBitmap(new HybridBinarizer(source)));
 
                             if (result != null)
