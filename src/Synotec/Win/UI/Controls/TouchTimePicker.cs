@@ -77,7 +77,10 @@ namespace Synotec.Win.UI.Controls
 
         private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((TouchTimePicker)d).RaiseEvent(new TimeSelectedChangedRoutedEventArgs(SelectedTimeChangedEvent) { OldTime = (TimeSpan)e.OldValue, NewTime = (TimeSpan)e.NewValue });
+            var picker = (TouchTimePicker)d;
+            // The text box shows the time in the display format.
+            picker.TimeText = DateTime.Today.Add((TimeSpan)e.NewValue).ToString(picker.DisplayFormat);
+            picker.RaiseEvent(new TimeSelectedChangedRoutedEventArgs(SelectedTimeChangedEvent) { OldTime = (TimeSpan)e.OldValue, NewTime = (TimeSpan)e.NewValue });
         }
 
         bool preventLostFocus = false;
