@@ -7,7 +7,6 @@ using Synotec.Mobile.Presenters;
 using Synotec.Win.Abstraction;
 using Synotec.Win.Pages;
 using Synotec.Win.UI.Controls;
-using TinyIoC;
 using TinyMessenger;
 
 namespace Synotec
@@ -37,12 +36,11 @@ namespace Synotec
 
         /// <summary>
         /// Sets up what AppConfig holds for the user interface: the UI context, the services, the
-        /// IoC container and message hub, the recorder, and the navigation with its views.
+        /// message hub, the recorder, and the navigation with its views.
         /// </summary>
         private void InitialiseServices(ShellWindow shell)
         {
             AppConfig.Context = new ContextWin(this.Dispatcher);
-            AppConfig.IoC = TinyIoCContainer.Current;
             AppConfig.MessengerHub = new TinyMessengerHub();
             AppConfig.Logger = new Logger();
             AppConfig.Recorder = new AppRecorder();

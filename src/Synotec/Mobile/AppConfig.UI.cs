@@ -18,9 +18,12 @@ namespace Synotec.Mobile
         private static AppRecorder _recorder;
 
         /// <summary>
+        /// No container: the program registers and resolves nothing through one.
+        /// </summary>
+        public static TinyIoCContainer IoC { get; } = null;
+        /// <summary>
         /// Set once by App at start (AppnMain → App.OnStartup), then shared by every screen.
         /// </summary>
-        public static TinyIoCContainer IoC { get; set; }
         public static ITinyMessengerHub MessengerHub { get; set; }
         public static LoggerBase Logger { get; set; }
         /// <summary>

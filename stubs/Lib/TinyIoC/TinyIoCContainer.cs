@@ -1,13 +1,12 @@
-// Stand-in for TinyIoC (not served by any registry here): the container the program holds (AppConfig.IoC).
+// Stand-in for TinyIoC (not served by any registry here): the type of the container AppConfig.IoC names.
 // Not TinyIoC's own code.
 
 namespace TinyIoC
 {
     /// <summary>
-    /// The process-wide container; the program registers nothing in it and resolves nothing from it.
+    /// The container type; the program registers nothing in one and resolves nothing from one.
     /// </summary>
     public class TinyIoCContainer
     {
-        public static TinyIoCContainer Current { get; } = new TinyIoCContainer();
     }
 }

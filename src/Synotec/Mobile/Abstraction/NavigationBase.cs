@@ -265,10 +265,10 @@ namespace Synotec.Mobile.Abstraction
                                            : screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
 
                             // a screen that is not a form (or a built-in one) is shown for the key
-                            // value; an unknown screen key ends the interaction without calling result.
+                            // value; no key, or an unknown one, ends the interaction without calling result.
                             if (formScreen == null)
                             {
-                                if (OpenScreen(key, screenValue == interaction.InteractValue ? null : interaction.InteractValue) == null)
+                                if (key != Guid.Empty && OpenScreen(key, screenValue == interaction.InteractValue ? null : interaction.InteractValue) == null)
                                     result(continueFlag);
                                 return;
                             }

@@ -241,7 +241,6 @@ namespace Synotec.Mobile.Presenters
             };
             var colour = PinColorColumnIndex >= 0 && PinColorColumnIndex < row.Data.Count && PinControl?.DisableCondStyles != true ? row.Data[PinColorColumnIndex] : null;
             annotation.BgColor = colour ?? PinControl?.PinColor;
-            _rowDataForTitleAndColors = row;
             return annotation;
         }
 

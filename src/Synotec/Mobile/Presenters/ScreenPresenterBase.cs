@@ -168,7 +168,8 @@ namespace Synotec.Mobile.Presenters
                 }
 
 
-                RunInteraction(btn);
+                // the interaction shows its screen from the UI thread
+                ScreenRun(() => RunInteraction(btn));
                 
             });
         }

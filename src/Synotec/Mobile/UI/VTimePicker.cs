@@ -116,7 +116,8 @@ namespace Synotec.Mobile.UI
         private void _timePicker_TimeSelectedChangedEvent(object sender, global::Synotec.Win.UI.Controls.TimeSelectedChangedRoutedEventArgs e)
         {
             // The time of day is picked; the date held stays. A pick of 14:30 gives that date
-            // plus 14:30:00.
+            // plus 14:30:00. The time this side set is no pick.
+            if (e.NewTime == Selected.TimeOfDay) return;
             DateTime currentTime = Selected.Date;
             currentTime = currentTime.Add(e.NewTime);
 

@@ -37,11 +37,10 @@ namespace Synotec.Win.Pages
 
         /// <summary>
         /// The device's watermarker (or a new one) writes the time of capture and, when known, the
-        /// position into the photo; the position is sought while the camera is shown.
+        /// position into the photo.
         /// </summary>
         protected override void InitialisePage()
         {
-            AppConfig.Geo?.CaptureLocation(p => { });
             this.watermarker = AppConfig.DeviceInfo?.GetWatermarker() as WinImageWatermarker ?? new WinImageWatermarker();
             this.watermarker.TextFn = () =>
             {

@@ -365,6 +365,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             DependencyService.Get<IImager>().ImageCaptured -= HandleImageCaptured;
             DependencyService.Get<IImager>().ImageCropped -= HandleImageCropped;
             DependencyService.Get<IImager>().Cropping -= HandleCropping;
+            if (asking == this)
+                asking = null;
 
             NotifyPropertyChangedUtility.RemovePropertyChangedHandlers(this);
 

@@ -41,8 +41,10 @@ namespace Synotec.Win.Pages.FormWidgets
                 var scanner = new BarcodeScanner { Height = 240, MinWidth = 320 };
                 AddToHorizontalLayout(scanner);
                 inline.Scanner.Attach(scanner);
-                // The camera part comes with the scanner's template, applied once it is loaded.
+                // The camera part comes with the scanner's template, applied once it is loaded; a
+                // screen that covers the form unloads it and frees the camera.
                 scanner.Loaded += (s, e) => inline.Scanner.StartScanning();
+                scanner.Unloaded += (s, e) => inline.Scanner.StopScanning();
                 _scanner = inline.Scanner;
                 var typed = new TextBox { MinWidth = 240, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
                 // A scanner wedge ends its code with Enter; leaving the box ends the edit too.
