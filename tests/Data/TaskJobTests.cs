@@ -13,20 +13,12 @@ using Xunit;
 namespace Tests.Data
 {
     /// <summary>
-    /// The seeded tasks worked through the task calls against a stand-in server of their own: the
-    /// shared one's tasks stay as seeded for the other server tests.
+    /// Signed in to a stand-in server for the test, signed out after it.
     /// </summary>
-    [Collection("Store")]
-    public class TaskServerTests : StoreTest, IClassFixture<Service.StandInServer>
+    public abstract class SignedInTest : StoreTest
     {
-        static readonly Guid ToClaim = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
-        internal static readonly Guid ToAcceptOrReject = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b02");
-
-        private readonly Service.StandInServer _server;
-
-        public TaskServerTests(Service.StandInServer server)
+        protected SignedInTest(Service.StandInServer server)
         {
-            _server = server;
             server.Use();
             server.SignIn();
         }
@@ -37,6 +29,24 @@ namespace Tests.Data
             AppSettings.AuthenticationGUID = null;
             AppConfig.Tasks = null;
             base.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The seeded tasks worked through the task calls against a stand-in server of their own: the
+    /// shared one's tasks stay as seeded for the other server tests.
+    /// </summary>
+    [Collection("Store")]
+    public class TaskServerTests : SignedInTest, IClassFixture<Service.StandInServer>
+    {
+        static readonly Guid ToClaim = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
+        internal static readonly Guid ToAcceptOrReject = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b02");
+
+        private readonly Service.StandInServer _server;
+
+        public TaskServerTests(Service.StandInServer server) : base(server)
+        {
+            _server = server;
         }
 
         internal static void Sync()
@@ -104,20 +114,10 @@ namespace Tests.Data
     /// uploader keeps the first server address it is given).
     /// </summary>
     [Collection("Server")]
-    public class TaskFileTests : StoreTest
+    public class TaskFileTests : SignedInTest
     {
-        public TaskFileTests(Service.StandInServer server)
+        public TaskFileTests(Service.StandInServer server) : base(server)
         {
-            server.Use();
-            server.SignIn();
-        }
-
-        public override void Dispose()
-        {
-            AppConfig.SetUser(null);
-            AppSettings.AuthenticationGUID = null;
-            AppConfig.Tasks = null;
-            base.Dispose();
         }
 
         [Fact]

@@ -35,6 +35,21 @@ namespace Synotec.Mobile.UI
         /// </summary>
         public string Watermark { get; set; }
 
+        public bool IsDataValueWhenReadOnly { get; set; }
+
+        public string DataValue { get; set; }
+
+        /// <summary>
+        /// The element's path on its page (empty until the path is set).
+        /// </summary>
+        public string RoutePath
+        {
+            get
+            {
+                return this.UIPath == null ? null : this.UIPath.PathString;
+            }
+        }
+
         #region Public Methods
         public override void Attach(FrameworkElement element)
         {

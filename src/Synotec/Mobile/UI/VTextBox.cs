@@ -265,21 +265,6 @@ namespace Synotec.Mobile.UI
     /// </summary>
     public System.Action<VTextBox> AfterTextChange { get; set; }
 
-    public bool IsDataValueWhenReadOnly { get; set; }
-
-    public string DataValue { get; set; }
-
-    /// <summary>
-    /// The element's path on its page (empty until the path is set).
-    /// </summary>
-    public string RoutePath
-    {
-      get
-      {
-        return this.UIPath == null ? null : this.UIPath.PathString;
-      }
-    }
-
     private bool IsTabStop_;
     public bool IsTabStop
     {

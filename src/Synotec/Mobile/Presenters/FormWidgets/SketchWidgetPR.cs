@@ -325,20 +325,21 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         void HandleImageCaptured(object sender, string path)
         {
-            // A picture to be cropped becomes the answer once cropped.
-            if (asking == this && View != null && !View.CropImage && path != null)
+            // A picture to be cropped becomes the answer once cropped; otherwise the ask ends here.
+            if (asking != this || path != null && View != null && View.CropImage)
+                return;
+            asking = null;
+            if (path != null && View != null)
                 SetBinaryData(path);
-            // Without a picture to crop, the ask ends here.
-            if (asking == this && (path == null || View == null || !View.CropImage))
-                asking = null;
         }
 
         void HandleImageCropped(object sender, string path)
         {
-            if (asking == this && path != null)
+            if (asking != this)
+                return;
+            asking = null;
+            if (path != null)
                 SetBinaryData(path);
-            if (asking == this)
-                asking = null;
         }
 
         void HandleCropping(object sender, bool cropping)
