@@ -215,6 +215,7 @@ namespace Synotec.Mobile.Presenters
         private void ReassignLink()
         {
             View.RestrictedSection.SegmentTwoShadow();
+            View.DynamicDialogOkay = null;
             View.RestrictedSection.ShowDialog = true;
             View.DialogHeader.Text = "Task Assignment";
             View.DialogMessage.Text = "Choose a user to assign this task to:";
@@ -600,11 +601,11 @@ namespace Synotec.Mobile.Presenters
         public void ShowQuitDialog()
         {
             View.RestrictedSection.SegmentTwoShadow();
-            View.RestrictedSection.ShowDialog = true;
             View.DialogHeader.Text = "Quit Task";
             View.DialogMessage.Text = "Are you sure? Any unsaved data will be lost.";
             View.DynamicDialogOkay = QuitTaskOG;
             View.DynamicDialogCancel = ChangeDialogColor;
+            View.RestrictedSection.ShowDialog = true;
 
             SetNavBar();
             NavBar.ShowNavBar = false;

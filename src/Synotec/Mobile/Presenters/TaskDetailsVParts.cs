@@ -52,8 +52,8 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Shows the page's dialog with the texts set, or the reassign section when it has users
-        /// to pick from.
+        /// Shows the page's dialog with the texts and Ok/Cancel its caller set before asking, or the
+        /// reassign section when its caller set no Ok.
         /// </summary>
         internal void ShowTaskDialog(bool show)
         {
@@ -62,7 +62,7 @@ namespace Synotec.Mobile.Presenters
                 ReassignHeader.Visible = false;
                 return;
             }
-            if (ReassignHeader.ReassignUsers.Items.Count > 0 && DynamicDialogOkay == null)
+            if (DynamicDialogOkay == null)
             {
                 ReassignHeader.Visible = true;
                 return;
