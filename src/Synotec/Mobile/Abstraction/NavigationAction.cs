@@ -24,6 +24,11 @@ namespace Synotec.Mobile.Abstraction
         public object[] Parameters { get; set; }
 
         /// <summary>
+        /// The task page NavigationBase.Stack opened this screen for, if any.
+        /// </summary>
+        public string PageName { get; set; }
+
+        /// <summary>
         /// An action with no presenter exits without doing anything.
         /// </summary>
         public void Exit()

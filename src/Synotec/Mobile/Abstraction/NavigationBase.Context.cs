@@ -171,9 +171,11 @@ namespace Synotec.Mobile.Abstraction
         }
 
         /// <summary>
-        /// The task screens' page stack, on the navigation: Stack shows a page, Pop goes back.
+        /// The task screens' page stack, on the navigation: Stack shows a page, Pop goes back. A
+        /// page's name is kept on the screen Stack opened for it, so it goes when that screen is
+        /// left, whichever way.
         /// </summary>
-        private readonly List<string> _pageNames = new List<string>();
+        private List<string> _pageNames => ScreenStack.Reverse().Select(a => a.PageName).Where(n => n != null).ToList();
 
         public class PageEntry
         {
@@ -184,7 +186,7 @@ namespace Synotec.Mobile.Abstraction
 
         public object Stack(PageNames page, object parameter = null)
         {
-            _pageNames.Add(page.ToString());
+            var screens = ScreenStack.Count;
             switch (page)
             {
                 case PageNames.Form:
@@ -198,6 +200,8 @@ namespace Synotec.Mobile.Abstraction
                     Navigate(AppView.TaskDetail, new[] { parameter });
                     break;
             }
+            if (ScreenStack.Count > screens)
+                ScreenStack.Peek().PageName = page.ToString();
             return page;
         }
 
@@ -209,7 +213,6 @@ namespace Synotec.Mobile.Abstraction
                 if (_pageNames.Count > 0)
                 {
                     page = _pageNames[_pageNames.Count - 1];
-                    _pageNames.RemoveAt(_pageNames.Count - 1);
                 }
                 GoBack();
             }
