@@ -20,7 +20,8 @@ namespace Tests.Forms
 {
     /// <summary>
     /// Saved entries and history as the navigation reaches them: the built-in screens, a task
-    /// activity's draft opened again, and the print of a history entry.
+    /// activity's draft opened again or restarted, a task activity's form left, and the print of
+    /// a history entry.
     /// </summary>
     [Collection("Store")]
     public class EntryHistoryTests : StoreTest
@@ -92,8 +93,10 @@ namespace Tests.Forms
             Assert.Equal(new[] { "History", "Drafts" }, opened);
         }
 
-        [Fact]
-        public void TaskActivityDraft_ReopenedAndCompleted_IsTheActivitysOutcome()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TaskActivityDraft_ReopenedOrRestartedAndCompleted_IsTheActivitysOutcome(bool restart)
         {
             var screen = AddForm();
             var activity = new TaskActivity { TaskId = Guid.NewGuid(), SeqNo = 1, ActivityType = TaskActivityType.FillOutForm, Completed = false };
@@ -107,13 +110,35 @@ namespace Tests.Forms
             var entryId = draft.ActiveEntry.Id;
             Assert.Equal(Guid.Empty, TaskActivity.Get(activity.TaskId, 1).OutcomeId);
 
-            // Opened again from the saved entries and completed.
-            Assert.Null(nav.OpenEntry(entryId));
+            // Opened again (or restarted) from the saved entries and completed.
+            if (restart)
+                typeof(NavigationBase).GetMethod("RestartEntry", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nav, new object[] { FormEntry.Get(entryId) });
+            else
+                Assert.Null(nav.OpenEntry(entryId));
             Complete(ShownForm("done"));
 
             Assert.True(FormEntry.Get(entryId).IsComplete);
             Assert.Equal(entryId, TaskActivity.Get(activity.TaskId, 1).OutcomeId);
             Assert.True(TaskActivity.Get(activity.TaskId, 1).Completed);
+        }
+
+        [Fact]
+        public void TaskActivityForm_LeftByBack_LeavesTheTaskPageItsSkip()
+        {
+            var screen = AddForm();
+            var taskId = Guid.NewGuid();
+            nav.Navigate(AppView.TaskDetail, new object[] { taskId });
+
+            // The task page stacks the activity's form; the user goes back without sending it.
+            nav.Pages[PageNames.Form].Model = new Form(new TaskActivity { TaskId = taskId, SeqNo = 1, RelatedId = screen.ScreenKey }, null, null);
+            nav.Stack(PageNames.Form);
+            Assert.Equal(AppView.Form, nav.Last);
+            Assert.Equal("Form", nav.GetCurrentPageIndexName());
+            nav.GoBack();
+
+            // The task page offers its skip (finish) button when the two names match.
+            Assert.Equal("", nav.GetCurrentPageIndexName());
+            Assert.Equal(nav.GetPreviousPageIndexName(), nav.GetCurrentPageIndexName());
         }
 
         [Fact]

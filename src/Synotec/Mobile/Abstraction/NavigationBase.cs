@@ -520,6 +520,9 @@ namespace Synotec.Mobile.Abstraction
         private void RestartEntry(FormEntry entry)
         {
             var formPR = new FormPR(new FormPRParams(entry.FormScreen, AppView.Form, null));
+            // A task activity's entry, once completed, is the activity's outcome (as in OpenEntry).
+            var activity = entry.TaskId != Guid.Empty ? TaskActivity.Get(entry.TaskId, entry.ActivitySeqNo) : null;
+            formPR.EntryCompleted += () => CompleteActivity(activity, entry.Id);
             formPR.EntryPresented += (key) =>
             {
                 if (File.Exists(entry.InstanceXmlPath))
