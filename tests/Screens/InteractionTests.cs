@@ -92,7 +92,17 @@ namespace Tests.Screens
             return form.Controller.GetQuestionPrompt(index).AnswerValue?.GetDisplayText();
         }
 
-        internal class Listing : ListingPR { public void Init(params object[] p) => InitFromParameters(p); }
+        internal class Listing : ListingPR
+        {
+            public void Init(params object[] p) => InitFromParameters(p);
+            public void TapTitleBar(ScreenDesignButton btn) => RunInteraction(btn);
+        }
+
+        class Map : MappingPR
+        {
+            public Map(DataSource ds) { DataSource = ds; Model = new MappingScreen(); }
+            public void TapTitleBar(ScreenDesignButton btn) => RunInteraction(btn);
+        }
 
         class Detail : DetailPR
         {
@@ -142,6 +152,40 @@ namespace Tests.Screens
             Assert.Equal(new[] { 0, 1, 2, 3 }, DataSource.Get(ds.Id).Rows.Select(r => r.Index));
             AppConfig.MessengerHub.Publish(new DSUpdateEndMessage { Source = DataSource.Get(ds.Id) });
             Assert.Equal("Bob", shown.LineValue(lines[0]));
+        }
+
+        [Fact]
+        public void AfterARowOpenedAFormAndTheUserCameBack_ATitleBarFormOfTheListingOrMapStartsEmpty()
+        {
+            var ds = Visits();
+            var form = VisitForm();
+            var open = new ScreenDesignInteraction(InteractionType.OpenScreen, 0, form.ScreenKey.ToString());
+            var titleBar = new ScreenDesignButton { Title = new ScreenDesignTranslationText { Text = "New visit" }, Interaction = open };
+            var screen = Design<ListingScreen>(ScreenType.Listing, new ListingDesign
+            {
+                Controls = new List<ListingDesignControl> { new ListingDesignControl { Type = ListingDesignControlType.rowLine, DataSource = "Visits", Interaction = open } }
+            });
+            var listing = new Listing();
+            listing.Init(screen.Id);
+            // Without a hub the rows loaded go straight to the listing (its page is WPF, not made here).
+            AppConfig.MessengerHub = null;
+            listing.Load();
+            Assert.True(SpinWait.SpinUntil(() => listing.FilteredRows.Count == 4, TimeSpan.FromSeconds(10)));
+            var map = new Map(ds) { PinControl = new MappingDesignControl { Interaction = open } };
+
+            foreach (var (view, shown, openRow, tapTitleBar) in new (AppView, IPagePresenter, Action, Action<ScreenDesignButton>)[]
+                { (AppView.Listing, listing, () => listing.OpenRow(0), listing.TapTitleBar), (AppView.Mapping, map, () => map.OpenRow(ds.Rows[0]), map.TapTitleBar) })
+            {
+                nav.Navigate(view, new object[] { shown });
+                openRow();
+                Assert.NotNull(FormValue(nav, "name"));
+
+                // Back from the row's form (the shell resumes the screen shown again).
+                nav.GoBack();
+                shown.OnResume();
+                tapTitleBar(titleBar);
+                Assert.Null(FormValue(nav, "name"));
+            }
         }
 
         [Fact]

@@ -20,7 +20,8 @@ namespace Synotec.Mobile.Presenters
         private RowFormula _sortFormula;
         private RowData _selectedRow;
         /// <summary>
-        /// The values of the row opened last (a form an interaction opens takes them).
+        /// The values of the row opened last (a form an interaction opens takes them), until the
+        /// screen shows again.
         /// </summary>
         public override object Data => _selectedRow == null ? null : DataSource?.GetRowValues(_selectedRow);
         private System.Timers.Timer _refreshTimer;
@@ -214,6 +215,7 @@ namespace Synotec.Mobile.Presenters
 
         public override void OnResume(){
             base.OnResume();
+            _selectedRow = null;
             UpdateTitle();
         }
 

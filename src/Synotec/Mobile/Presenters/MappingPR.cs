@@ -24,7 +24,8 @@ namespace Synotec.Mobile.Presenters
         RowFormula _designFormulas;
         RowData _rowDataForTitleAndColors;
         /// <summary>
-        /// The values of the pin's row opened last (a form an interaction opens takes them).
+        /// The values of the pin's row opened last (a form an interaction opens takes them), until
+        /// the screen shows again.
         /// </summary>
         public override object Data => _rowDataForTitleAndColors == null ? null : DataSource?.GetRowValues(_rowDataForTitleAndColors);
         bool _pinHtmlSupport;
@@ -272,6 +273,7 @@ namespace Synotec.Mobile.Presenters
         public override void OnResume()
         {
             base.OnResume();
+            _rowDataForTitleAndColors = null;
         }
         #endregion
 

@@ -1,6 +1,7 @@
 using System;
 using Synotec.Mobile.UI;
 using Synotec.Mobile.Utility;
+using Synotec.Win.UI.Controls;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
 using Xamarin.Forms;
@@ -128,6 +129,9 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         public override void ClearAnswer()
         {
             base.ClearAnswer();
+            // The saved signature is the canvas's background: the strokes and it both go.
+            View.SignatureCanvas.Clear();
+            View.SignatureCanvas.ToNative().ClearValue(DrawCanvas.DrawBackgroundProperty);
 
             NotifyPropertyChanged("SignatureFileName");
             NotifyPropertyChanged("SignatureFilePath");
@@ -149,6 +153,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             this.ClearValidationState();
             this.Validate(false);
             SignatureDrawingPR.Answer = this.Answer;
+            UpdateBinaryUI();
         }
 
         /// <summary>
