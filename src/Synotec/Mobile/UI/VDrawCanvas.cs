@@ -377,7 +377,8 @@ namespace Synotec.Mobile.UI
 				aEl.StrokeColor = ColorOf(_StrokeColor);
 				// The fields are used here because NativeElement is already assigned, so the
 				// properties would read back from the native element.
-				aEl.DrawBackground = BrushOf(_DrawBgPath);
+				if (_DrawBgPath != null)
+					aEl.DrawBackground = BrushOf(_DrawBgPath);
 				// Enabled if either source says so. With _Enabled false and a function returning
 				// true, the canvas is enabled. With the default _Enabled true, the function cannot
 				// disable it.
