@@ -38,7 +38,7 @@ namespace Tests.Screens
 
         class Listing : ListingPR { public void Init(params object[] p) => InitFromParameters(p); }
         class Detail : DetailPR { public void Init(params object[] p) => LoadModel(p); }
-        class Board : IconBoardPR { public void Init(params object[] p) => LoadModel(p); }
+        internal class Board : IconBoardPR { public void Init(params object[] p) => LoadModel(p); }
 
         [Fact]
         public void Listing_ShowsTheDataSourceRowsSorted_SearchMatchesShownColumns_FilterStateNarrowsThem()

@@ -73,9 +73,9 @@ namespace Tests.Screens
             return Screen.Get<T>(data.Id);
         }
 
-        private static FormScreen VisitForm()
+        private static FormScreen VisitForm(ScreenType type = ScreenType.Form)
         {
-            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = ScreenType.Form, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
+            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
             Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
             var form = Screen.Get<FormScreen>(data.Id);
             File.WriteAllText(form.GetFilePath(form.AppTemplatePath), Visit);
@@ -159,6 +159,23 @@ namespace Tests.Screens
             listing.Init(nav.LastShown(AppView.Listing));
             Assert.Equal(cities.Id, listing.DataSource.Id);
             Assert.Equal(new[] { "2", "9", "10", "40" }, listing.QueryRows().Select(r => r.Data[1]));
+        }
+
+        [Fact]
+        public void ASharedForm_OpensAsAForm_FromTheIconBoardsTile_AndFromAListingRowWithTheRowsValues()
+        {
+            var visits = Visits();
+            var shared = VisitForm(ScreenType.SharedForm);
+
+            // The board's tile for it (a board of the user's screens) opens a new entry.
+            var tile = Screen.GetAllAsIcons(Guid.Empty).Single(i => i.ScreenKey == shared.ScreenKey);
+            nav.NavigateInteractionAsync(new DesignedScreenTests.Board().ParseNextScreen(tile), tile.IconText, flag => { });
+            Assert.Equal(shared.ScreenKey, ((FormPR)nav.LastShown(AppView.Form)[0]).Screen.ScreenKey);
+
+            nav.GoBack();
+            ListingPR.OpenScreenForRow(new ScreenDesignInteraction(InteractionType.OpenScreen, 0, shared.ScreenKey.ToString()), visits.Rows[1], visits);
+            Assert.Equal("Ann", FormValue(nav, "name"));
+            Assert.Equal(2, nav.Shown.Count(s => s.Item1 == AppView.Form));
         }
     }
 

@@ -262,7 +262,7 @@ namespace Synotec.Mobile.Abstraction
                             // get our screen
                             var screen = key != Guid.Empty ? Screen.GetLatest<Screen>(key) : null;
                             var formScreen = screen == null ? (CurrentPresenter?.CurrentEntry as FormEntry)?.FormScreen
-                                           : screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
+                                           : screen.AppView == AppView.Form ? screen.To<FormScreen>() : null;
 
                             // a screen that is not a form (or a built-in one) is shown for the key
                             // value; no key, or an unknown one, ends the interaction without calling result.
@@ -577,7 +577,7 @@ namespace Synotec.Mobile.Abstraction
 
             // A form screen with the id of one of its entries opens that entry; otherwise a form
             // opens a new entry.
-            if (screen.ScreenType == ScreenType.Form)
+            if (screen.AppView == AppView.Form)
             {
                 Guid entryId;
                 if (Guid.TryParse(keyValue, out entryId))
@@ -626,7 +626,7 @@ namespace Synotec.Mobile.Abstraction
             // get our screen and form definitions
             var screen = Screen.GetLatest<Screen>(screenKey);
             if (screen == null) return GENERIC_ERROR;
-            var definition = screen.ScreenType == ScreenType.Form ? screen.To<FormScreen>() : null;
+            var definition = screen.AppView == AppView.Form ? screen.To<FormScreen>() : null;
             if (definition == null) return GENERIC_ERROR;
 
             // setup our entry

@@ -143,6 +143,7 @@ namespace Synotec.Mobile.Models
         public static Dictionary<ScreenType, AppView> ScreenToViewMap = new Dictionary<ScreenType, AppView>()
         {
             { ScreenType.Form, AppView.Form },
+            { ScreenType.SharedForm, AppView.Form },
             { ScreenType.Detail, AppView.Detail },
             { ScreenType.Listing, AppView.Listing },
             { ScreenType.IconBoard, AppView.IconBoard },
