@@ -136,4 +136,23 @@ namespace Tests.Data
             Assert.NotNull(Task.Get(TaskServerTests.ToAcceptOrReject).UploadFiles.Single().ServerUri);
         }
     }
+
+    /// <summary>
+    /// The icon board's task strip over the seeded tasks, against the shared stand-in server.
+    /// </summary>
+    [Collection("Server")]
+    public class TaskStripTests : SignedInTest
+    {
+        public TaskStripTests(Service.StandInServer server) : base(server)
+        {
+        }
+
+        [Fact]
+        public void TaskStrip_CountsTheTasksTheTasksPageLists_AClaimedTaskWaitingToBeAcceptedToo()
+        {
+            TaskServerTests.Sync();
+            Assert.Equal(TaskDetailsStatus.Claimed, Task.Get(TaskServerTests.ToAcceptOrReject).Status);
+            Assert.Equal(2, IconBoardPR.TasksCount);
+        }
+    }
 }

@@ -68,8 +68,8 @@ namespace Tests.LoginScreens
 
             // The first sync gives the user the start screen the portal opens (found by its key).
             Service.TransferTests.RunTransfers();
-            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e00"), AppConfig.User.StartScreenKey);
-            Assert.Equal("Sites", Screen.GetLatest<Screen>(AppConfig.User.StartScreenKey)?.Name);
+            Assert.Equal(Guid.Parse("1a6f4c82-9d3e-4b57-a0c8-2e7b5d4f3c00"), AppConfig.User.StartScreenKey);
+            Assert.Equal("Home", Screen.GetLatest<Screen>(AppConfig.User.StartScreenKey)?.Name);
         }
 
         [Fact]

@@ -224,6 +224,31 @@ namespace Tests.Screens
         }
 
         [Fact]
+        public void SeededStartScreen_IsAnIconBoard_WhoseTilesOpenSitesTheFormHistoryAndSavedEntries()
+        {
+            TransferScheduler.UserContentSearch(Transfer.PRIORITY_BG_HIGH);
+            Tests.Service.TransferTests.RunTransfers();
+
+            // The signed-in user's start screen is shown on the icon board.
+            nav.Start(null);
+            var board = new DesignedScreenTests.Board();
+            board.Init(nav.LastShown(AppView.IconBoard));
+            Assert.Equal(ScreenType.IconBoard, board.Model.ScreenType);
+            var tiles = board.VisibleIcons(IconBoardControlType.iconItem);
+            Assert.Equal(new[] { "Sites", "Site Inspection", "History", "Saved entries" }, tiles.Select(board.IconText));
+
+            // Each tile, tapped on the board, opens its screen.
+            foreach (var tile in tiles)
+            {
+                nav.NavigateInteractionAsync(board.ParseNextScreen(tile), board.IconText(tile), flag => { });
+                nav.GoBack();
+            }
+            Assert.Equal(new[] { AppView.IconBoard, AppView.Listing, AppView.Form, AppView.History, AppView.SavedEntries }, nav.Shown.Select(s => s.Item1));
+            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"), nav.LastShown(AppView.Listing)[0]);
+            Assert.Equal("Site Inspection", ((FormPR)nav.LastShown(AppView.Form)[0]).Screen.Name);
+        }
+
+        [Fact]
         public void MapCoordsOrAddress_OpenTheMapDisplay_InAppWebOpensTheWebDisplay()
         {
             var flags = new List<string>();

@@ -21,6 +21,7 @@ namespace Tests.Service
     {
         static readonly Guid FormScreenId = Guid.Parse("5d1c0f3e-8a41-4c2e-9b7a-0c6f1e2d3a41");
         static readonly Guid ListScreenId = Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01");
+        static readonly Guid BoardScreenId = Guid.Parse("1a6f4c82-9d3e-4b57-a0c8-2e7b5d4f3c01");
         static readonly Guid TaskId = Guid.Parse("9e3f1a27-6c4b-4d8e-b5a0-3f2e1d0c9b01");
         static readonly Guid SitesId = Guid.Parse("3a8b2c1d-4e5f-4a6b-8c7d-9e0f1a2b3c01");
 
@@ -54,7 +55,7 @@ namespace Tests.Service
             RunTransfers();
 
             var screens = Screen.GetAll<Screen>();
-            Assert.Equal(new[] { ListScreenId, FormScreenId }.OrderBy(g => g), screens.Select(s => s.Id).OrderBy(g => g));
+            Assert.Equal(new[] { BoardScreenId, ListScreenId, FormScreenId }.OrderBy(g => g), screens.Select(s => s.Id).OrderBy(g => g));
             // The form's XForm came down with its screen, and the screen opens it as downloaded.
             var form = screens.Single(s => s.Id == FormScreenId).To<FormScreen>();
             Assert.Equal("Site Inspection", new FormLoader().LoadForm(form, null, null, Guid.NewGuid(), null, false).FormDef.Title);

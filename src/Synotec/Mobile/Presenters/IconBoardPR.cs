@@ -143,11 +143,15 @@ namespace Synotec.Mobile.Presenters
             base.OnResume();
             RenderTasksLayout();
         }
+        /// <summary>
+        /// How many tasks the strip tells of: those the Tasks page lists.
+        /// </summary>
+        public static int TasksCount => TasksPR.ListedTasks().Count;
+
         private void RenderTasksLayout()
         {
-            // The strip under the tiles tells how many tasks are waiting; hidden when none.
-            var tasks = Task.GetTasks(true);
-            var count = tasks == null ? 0 : tasks.Count;
+            // The strip under the tiles tells how many tasks the Tasks page lists; hidden when none.
+            var count = TasksCount;
             this.View.TasksLayout.Visible = count > 0;
             this.View.TasksLayout.Title.Text = "Tasks";
             this.View.TasksLayout.Details.Text = count + (count == 1 ? " task" : " tasks");
