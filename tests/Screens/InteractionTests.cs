@@ -73,9 +73,9 @@ namespace Tests.Screens
             return Screen.Get<T>(data.Id);
         }
 
-        private static FormScreen VisitForm()
+        private static FormScreen VisitForm(ScreenType type = ScreenType.Form)
         {
-            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = ScreenType.Form, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
+            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
             Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
             var form = Screen.Get<FormScreen>(data.Id);
             File.WriteAllText(form.GetFilePath(form.AppTemplatePath), Visit);
@@ -204,6 +204,23 @@ namespace Tests.Screens
             Assert.Equal(cities.Id, listing.DataSource.Id);
             Assert.Equal(new[] { "2", "9", "10", "40" }, listing.QueryRows().Select(r => r.Data[1]));
         }
+
+        [Fact]
+        public void ASharedForm_OpensAsAForm_FromTheIconBoardsTile_AndFromAListingRowWithTheRowsValues()
+        {
+            var visits = Visits();
+            var shared = VisitForm(ScreenType.SharedForm);
+
+            // The board's tile for it (a board of the user's screens) opens a new entry.
+            var tile = Screen.GetAllAsIcons(Guid.Empty).Single(i => i.ScreenKey == shared.ScreenKey);
+            nav.NavigateInteractionAsync(new DesignedScreenTests.Board().ParseNextScreen(tile), tile.IconText, flag => { });
+            Assert.Equal(shared.ScreenKey, ((FormPR)nav.LastShown(AppView.Form)[0]).Screen.ScreenKey);
+
+            nav.GoBack();
+            ListingPR.OpenScreenForRow(new ScreenDesignInteraction(InteractionType.OpenScreen, 0, shared.ScreenKey.ToString()), visits.Rows[1], visits);
+            Assert.Equal("Ann", FormValue(nav, "name"));
+            Assert.Equal(2, nav.Shown.Count(s => s.Item1 == AppView.Form));
+        }
     }
 
     /// <summary>
@@ -248,6 +265,31 @@ namespace Tests.Screens
             listing.OpenRow(0);
             Assert.Equal("S1", InteractionTests.FormValue(nav, "site"));
             Assert.StartsWith("-33.8688 151.2093", InteractionTests.FormValue(nav, "location"));
+        }
+
+        [Fact]
+        public void SeededStartScreen_IsAnIconBoard_WhoseTilesOpenSitesTheFormHistoryAndSavedEntries()
+        {
+            TransferScheduler.UserContentSearch(Transfer.PRIORITY_BG_HIGH);
+            Tests.Service.TransferTests.RunTransfers();
+
+            // The signed-in user's start screen is shown on the icon board.
+            nav.Start(null);
+            var board = new DesignedScreenTests.Board();
+            board.Init(nav.LastShown(AppView.IconBoard));
+            Assert.Equal(ScreenType.IconBoard, board.Model.ScreenType);
+            var tiles = board.VisibleIcons(IconBoardControlType.iconItem);
+            Assert.Equal(new[] { "Sites", "Site Inspection", "History", "Saved entries" }, tiles.Select(board.IconText));
+
+            // Each tile, tapped on the board, opens its screen.
+            foreach (var tile in tiles)
+            {
+                nav.NavigateInteractionAsync(board.ParseNextScreen(tile), board.IconText(tile), flag => { });
+                nav.GoBack();
+            }
+            Assert.Equal(new[] { AppView.IconBoard, AppView.Listing, AppView.Form, AppView.History, AppView.SavedEntries }, nav.Shown.Select(s => s.Item1));
+            Assert.Equal(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"), nav.LastShown(AppView.Listing)[0]);
+            Assert.Equal("Site Inspection", ((FormPR)nav.LastShown(AppView.Form)[0]).Screen.Name);
         }
 
         [Fact]
