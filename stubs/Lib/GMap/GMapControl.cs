@@ -45,8 +45,8 @@ namespace GMap.NET.WindowsPresentation
             get { return _markers; }
         }
 
-        public int MinZoom { get; set; } = 1;
-        public int MaxZoom { get; set; } = 19;
+        private const int MinZoom = 1;
+        private const int MaxZoom = 19;
 
         /// <summary>The point shown at the control's centre.</summary>
         public PointLatLng Position
@@ -145,6 +145,14 @@ namespace GMap.NET.WindowsPresentation
             if (addBlurEffect)
                 path.Effect = new BlurEffect { KernelType = KernelType.Gaussian, Radius = 3d, RenderingBias = RenderingBias.Performance };
             return path;
+        }
+
+        /// <summary>The map takes the space it is offered (its content's size where that is unbounded).</summary>
+        protected override Size MeasureOverride(Size constraint)
+        {
+            var size = base.MeasureOverride(constraint);
+            return new Size(double.IsInfinity(constraint.Width) ? size.Width : constraint.Width,
+                double.IsInfinity(constraint.Height) ? size.Height : constraint.Height);
         }
 
         public virtual void Dispose()
