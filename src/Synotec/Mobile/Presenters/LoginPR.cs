@@ -85,6 +85,8 @@ namespace Synotec.Mobile.Presenters
 			this.Page.LoginBtn.Tapped = e => this.LoginTapped(null);
 			this.Page.DemoBtn.Tapped = e => this.DemoTapped(null);
 			this.Page.ForgotPasswordBtn.Tapped = e => this.ForgotPasswordTapped();
+			// "New user" leads back to the password sign-in (PinLoginPR), so it has no use here.
+			this.Page.UserBtn.Visible = false;
 		}
 
 		protected override void InitialiseNavBar()

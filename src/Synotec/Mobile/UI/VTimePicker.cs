@@ -104,9 +104,10 @@ namespace Synotec.Mobile.UI
 
             // Same mapping as in SetNativeProperty, so a new property has to be added in both
             // places. PlaceholderFn is pushed in neither; the touch picker has no inline-label or
-            // placeholder setting, so DisplayInline and Placeholder stay on this side.
+            // placeholder setting, so DisplayInline and Placeholder stay on this side. An unset
+            // DisplayFormat leaves the control its own.
             _timePicker.Display24Hour = cacheNativeDisplay24Hour;
-            _timePicker.DisplayFormat = cacheNativeDisplayFormat;
+            if (cacheNativeDisplayFormat != null) _timePicker.DisplayFormat = cacheNativeDisplayFormat;
             _timePicker.MinuteInterval = cacheNativeMinuteInterval;
             _timePicker.SelectedTime = Selected.TimeOfDay;
 
@@ -152,7 +153,7 @@ namespace Synotec.Mobile.UI
                     _timePicker.Display24Hour = cacheNativeDisplay24Hour;
                     break;
                 case "DisplayFormat":
-                    _timePicker.DisplayFormat = cacheNativeDisplayFormat;
+                    if (cacheNativeDisplayFormat != null) _timePicker.DisplayFormat = cacheNativeDisplayFormat;
                     break;
                 case "MinuteInterval":
                     _timePicker.MinuteInterval = cacheNativeMinuteInterval;
