@@ -78,8 +78,8 @@ namespace Synotec.Mobile
 		public string DataHashCode { get; set; }
 
 		/// <summary>
-		/// Base address of the geocoding service (Nominatim's search and reverse requests); the
-		/// stand-in server answers them under /geo.
+		/// Base address of the geocoding service: address search and reverse geocoding send
+		/// Nominatim's search and reverse requests to it.
 		/// </summary>
 		public string GeocodeUrl { get; set; }
 

@@ -1,5 +1,5 @@
 // Stand-in for TinyMessenger (not served by any registry here): the message hub the program publishes to and
-// subscribes on, its message interface and base types, and the subscription token. Not TinyMessenger's own code.
+// subscribes on, its message interface and the subscription token. Not TinyMessenger's own code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,33 +11,6 @@ namespace TinyMessenger
     {
         /// <summary>The object that sent the message (may be null).</summary>
         object Sender { get; }
-    }
-
-    /// <summary>Base class for messages that carry their sender.</summary>
-    public abstract class TinyMessageBase : ITinyMessage
-    {
-        private readonly WeakReference _sender;
-
-        public object Sender
-        {
-            get { return _sender == null ? null : _sender.Target; }
-        }
-
-        protected TinyMessageBase(object sender)
-        {
-            _sender = sender == null ? null : new WeakReference(sender);
-        }
-    }
-
-    /// <summary>A message that carries one piece of content.</summary>
-    public class GenericTinyMessage<TContent> : TinyMessageBase
-    {
-        public TContent Content { get; protected set; }
-
-        public GenericTinyMessage(object sender, TContent content) : base(sender)
-        {
-            Content = content;
-        }
     }
 
     /// <summary>Names one subscription; disposing it removes the subscription from its hub.</summary>

@@ -523,14 +523,12 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// The marker tapped is found by its position; its row is published on the message hub
-        /// (the row selected) and opened.
+        /// The marker tapped is found by its position; its row is opened.
         /// </summary>
         void HandleMapPinTapped(VMapView v)
         {
             var row = RowAt(v.Selected);
             if (row == null) return;
-            AppConfig.MessengerHub?.Publish(new TinyMessenger.GenericTinyMessage<RowData>(this, row));
             OpenRow(row);
         }
 

@@ -294,14 +294,14 @@ namespace Synotec.Mobile.UI
 
 
         /// <summary>
-        /// A tap from the native control; taps closer together than the throttle timeout count
-        /// once.
-        /// </summary>
-        /// <summary>
         /// The element leaves its native control for good.
         /// </summary>
         public virtual void Release() => Detach();
 
+        /// <summary>
+        /// A tap from the native control; taps closer together than the throttle timeout count
+        /// once.
+        /// </summary>
         public void FireTapped()
         {
             if (tappedThrottler == null)

@@ -8,6 +8,8 @@ using Synotec.Mobile.UI;
 using Synotec.Win.UI.Controls;
 using GMap.NET.WindowsPresentation;
 using GMap.NET;
+using System.Windows.Media;
+using System.Windows.Shapes;
 
 namespace Synotec.Win.Pages
 {
@@ -52,7 +54,7 @@ namespace Synotec.Win.Pages
             foreach(var anno in annos.Children) {
                 var marker = new GMapMarker(new PointLatLng(anno.Latitude, anno.Longitude)) { 
                     Tag = anno,
-                    Shape = new System.Windows.Shapes.Ellipse { Width = 14, Height = 14, Fill = System.Windows.Media.Brushes.Red, Stroke = System.Windows.Media.Brushes.White, StrokeThickness = 2 },
+                    Shape = new Ellipse { Width = 14, Height = 14, Fill = Brushes.Red, Stroke = Brushes.White, StrokeThickness = 2 },
                     Offset = new Point(-7, -7)
                 };
                 marker.Shape.MouseLeftButtonUp += (s, e) => this.Map.Map.OnMarkerSelected?.Invoke(marker);

@@ -221,7 +221,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// A form keeps the answer a user changes (it isn't a scan-only screen).
+        /// False for a form: ApplyAnswer, the only place a pick becomes the widget's Answer, takes
+        /// the pick only while this is false, so true would drop every pick.
         /// </summary>
         private class ChoiceScreen
         {
