@@ -18,9 +18,10 @@ namespace Tests.Common
             strings.SetTranslation("Customize.ini");
 
             Assert.Equal("Customize.ini", strings.GetLanguage());
-            Assert.Equal("Si", strings.GetAllStrings()["Yes"]);
+            Assert.Equal("Si", strings.Yes);
             // An empty translated text falls back to the built-in one.
-            Assert.Equal("{0} is required", strings.IsRequiredFormat);
+            Assert.Equal("", strings.GetAllStrings()["No"]);
+            Assert.Equal("No", strings.No);
         }
     }
 }

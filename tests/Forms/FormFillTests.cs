@@ -4,7 +4,8 @@ using System.IO;
 using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
-using FormElementBindType = Synotec.Mobile.Workers.FormElementBindType;
+using Synotec.Common.ServiceModel.Screens;
+using FormElementBindType = Synotec.Common.FormElementBindType;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
@@ -50,9 +51,8 @@ namespace Tests.Forms
 
         private static FormScreen MakeScreen(string template)
         {
-            var screen = new FormScreen { Name = "Visit", VersionNo = 3, ProviderId = 7 };
-            Directory.CreateDirectory(Path.GetDirectoryName(screen.ConfigJsvPath));
-            File.WriteAllText(screen.ConfigJsvPath, "{\"Design\":{\"TemplateName\":\"Visit\"},\"HistoryDataName\":\"name\",\"HistoryDays\":30}");
+            var screen = Screen.FromDownload(new ScreenData { Id = Guid.NewGuid(), ScreenType = ScreenType.Form, Name = "Visit", VersionNo = 3, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit},HistoryDataName:name,HistoryDays:30}" },
+                Transfer.PRIORITY_BG_NORMAL).To<FormScreen>();
             File.WriteAllText(screen.GetFilePath(screen.AppTemplatePath), template);
             return screen;
         }
@@ -136,32 +136,35 @@ namespace Tests.Forms
 
             // Resumed, the saved answers come back from the entry's instance.
             var resumed = new FormPR(new FormPRParams(pr.Screen, AppView.Form, null)) { ActiveEntry = saved };
-            saved.FormScreen = pr.Screen;
             Assert.True(resumed.LoadEntry());
             Assert.Equal("30", resumed.Controller.GetQuestionPrompt(Question(resumed, "age")).AnswerValue.GetDisplayText());
         }
 
         [Fact]
-        public void DataSourceBinding_UpsertsAndDeletesTheKeyedRow()
+        public void DataSourceBinding_CompletedEntry_UpsertsThenDeletesTheKeyedRow()
         {
             var ds = new DataSource { Id = Guid.NewGuid(), Name = "people" };
-            ds.SetHeaderConfigs(new List<HeaderConfig> { new HeaderConfig { Name = "id" }, new HeaderConfig { Name = "name" } });
+            ds.SetHeaderConfigs(new List<HeaderConfig> { new HeaderConfig { Name = "name" }, new HeaderConfig { Name = "age" } });
             ds.Create();
-            var key = new Synotec.Mobile.FormAnswer { Name = "id", Value = "p1" };
-            var bind = new DSBind
+            // The form's questions are bound to the list's columns, the row keyed by the name.
+            var screen = MakeScreen(Visit);
+            screen.Config.Elements = new List<FormElement>
             {
-                Id = ds.Id, BindType = FormElementBindType.Upsert, KeyDataName = "id", BoundRowId = "p1",
-                ColumnBinds = new List<DSColumnBind> { new DSColumnBind { ColumnIndex = 0, Answer = key }, new DSColumnBind { ColumnIndex = 1, Answer = new Synotec.Mobile.FormAnswer { Name = "name", Value = "Ann" } } }
+                new FormElement { Name = "name", BoundListId = ds.Id, ListBindType = FormElementBindType.Upsert, BoundColIndex = 0, BoundDataName = "name" },
+                new FormElement { Name = "age", BoundListId = ds.Id, ListBindType = FormElementBindType.Upsert, BoundColIndex = 1 }
             };
-            using (var saver = new FormSaveToDisk())
-            {
-                saver.ProcessDataSourceBindings(new List<DSBind> { bind });
-                Assert.Equal("Ann", DataSource.Get(ds.Id).Rows.Single().Data[1]);
+            var pr = Open(screen);
+            pr.Answer(Question(pr, "name"), new StringData("Ann"));
+            pr.Answer(Question(pr, "age"), new IntegerData(40));
+            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, true));
+            Assert.Equal(new[] { "Ann", "40" }, DataSource.Get(ds.Id).Rows.Single().Data);
 
-                bind.BindType = FormElementBindType.Delete;
-                saver.ProcessDataSourceBindings(new List<DSBind> { bind });
-                Assert.Empty(DataSource.Get(ds.Id).Rows);
-            }
+            // Bound to delete, a completed entry removes the row its key answer names.
+            screen.Elements.ForEach(e => e.ListBindType = FormElementBindType.Delete);
+            pr = Open(screen);
+            pr.Answer(Question(pr, "name"), new StringData("Ann"));
+            Assert.Equal(FormSaveToDisk.SAVED, Save(pr, true));
+            Assert.Empty(DataSource.Get(ds.Id).Rows);
         }
     }
 }

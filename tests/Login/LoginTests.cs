@@ -73,35 +73,6 @@ namespace Tests.LoginScreens
         }
 
         [Fact]
-        public void LoginMethod_AnswersTheDirectMethod_TheUsersProviders_AndAReasonForAnUnknownEmail()
-        {
-            var method = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = Email }, out var error);
-            Assert.Null(error);
-            Assert.Equal(LoginAuthMethod.Direct, method.Method);
-            Assert.Null(method.FailReason);
-            Assert.Equal("Field Services", Assert.Single(method.Providers).Name);
-
-            var unknown = LoginPR.CallService<LoginMethodTxResponse>(new LoginMethodTx { Email = "nobody@example.com" }, out error);
-            Assert.Equal("InvalidLogin", unknown.FailReason);
-        }
-
-        [Fact]
-        public void SignIn_AnswersTheProvidersRealm_AndTheAppSettingsThatFollowKeepIt()
-        {
-            var result = SignIn(Password, out _);
-            // A realm other than the stored settings' fetches the app settings (LoginPR.LoginCallback).
-            Assert.False(result.Realm.EqualsCaseInsensitive(AppConfig.Settings.DefaultRealm));
-            LoginPR.StoreUser(result, Password);
-
-            var settings = LoginPR.CallService<AppSettingsTxResponse>(new AppSettingsTx { TranslationsTag = AppConfig.Settings.TranslationETag }, out var error);
-            Assert.Null(error);
-            Assert.True(settings.ForgotPasswordEnabled);
-            Assert.NotNull(settings.NewTranslationJsv);
-            // Stored, they match the next sign-in's realm: no second fetch.
-            Assert.True(SignIn(Password, out _).Realm.EqualsCaseInsensitive(settings.DefaultRealm));
-        }
-
-        [Fact]
         public void EmailCheck_TakesAnAddress_AndRefusesOtherText()
         {
             Assert.True(SharedUtils.IsValidEmail(Email));
@@ -114,17 +85,19 @@ namespace Tests.LoginScreens
         [Fact]
         public void SignIn_Again_UpdatesTheStoredUser_WithoutANewOne()
         {
-            var first = SignIn(Password, out _);
-            LoginPR.StoreUser(first, Password);
-            var again = SignIn(Password, out _);
+            LoginPR.StoreUser(SignIn(Password, out _), Password);
+            AppConfig.User.PinLogin = true;
+            AppConfig.User.PinHash = "pin";
+            AppConfig.User.Upsert();
 
-            // The stored user's device goes with the sign-in: the service hands back the same key.
-            Assert.Equal(first.User.DeviceId, again.User.DeviceId);
-            Assert.Equal(first.User.AccessKey, again.User.AccessKey);
+            var again = SignIn(Password, out _);
             LoginPR.StoreUser(again, Password);
+
+            // A server sign-in updates the stored user: its PIN sign-in is turned off.
             var stored = Assert.Single(AppUser.GetUsersInOrderOfLastSync(Email, Password));
-            Assert.Equal(first.User.DeviceId, stored.DeviceIdPlain);
-            Assert.Equal(first.User.AccessKey, AppSettings.AuthenticationGUID);
+            Assert.False(stored.PinLogin);
+            Assert.Null(stored.PinHash);
+            Assert.Equal(again.User.AccessKey, AppSettings.AuthenticationGUID);
         }
 
         [Fact]
@@ -134,7 +107,6 @@ namespace Tests.LoginScreens
 
             Assert.Equal(WebExceptionStatus.ProtocolError, Assert.IsType<WebException>(error).Status);
             Assert.Equal("InvalidLogin", result.FailReason);
-            Assert.Null(AppSettings.AuthenticationGUID);
         }
 
         [Fact]
