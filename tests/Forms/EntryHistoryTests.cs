@@ -11,7 +11,6 @@ using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Workers;
-using Tests.Data;
 using Tests.UI;
 using TorriTia.Core.Model.Data;
 using Xunit;
@@ -24,7 +23,7 @@ namespace Tests.Forms
     /// a history entry.
     /// </summary>
     [Collection("Store")]
-    public class EntryHistoryTests : StoreTest
+    public class EntryHistoryTests : NavigationTest
     {
         private const string Note = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"">
   <h:head><h:title>Note</h:title></h:head>
@@ -37,20 +36,6 @@ namespace Tests.Forms
     <input ref=""/data/remark""><label>Remark</label></input>
   </h:body>
 </h:html>";
-
-        readonly RecordingNavigation nav = new RecordingNavigation();
-        readonly NavigationBase before = AppConfig.Navigation;
-
-        public EntryHistoryTests()
-        {
-            AppConfig.Navigation = nav;
-        }
-
-        public override void Dispose()
-        {
-            AppConfig.Navigation = before;
-            base.Dispose();
-        }
 
         private static FormScreen AddForm()
         {

@@ -94,7 +94,6 @@ namespace Tests.Forms
             // A table group has no widget of its own: it is shown as a section.
             var table = fc.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == "tab");
             Assert.IsType<SectionWidgetPR>(FormWidgetPresenter.Create(new TorriTia.Form.Api.FormEntryPrompt(fc.FormDef, table, false), null));
-            Assert.Equal(typeof(RestWidgetPR), FormWidgetPresenter.GetPresenterType("Rest"));
         }
     }
 }

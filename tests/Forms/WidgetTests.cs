@@ -6,7 +6,6 @@ using Synotec.Mobile;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Main;
 using Synotec.Mobile.Presenters.FormWidgets;
-using Tests.Data;
 using Tests.UI;
 using Xunit;
 
@@ -17,19 +16,10 @@ namespace Tests.Forms
     /// recorder an audio or video question records through.
     /// </summary>
     [Collection("Store")]
-    public class WidgetTests : StoreTest
+    public class WidgetTests : NavigationTest
     {
-        readonly RecordingNavigation nav = new RecordingNavigation();
-        readonly NavigationBase before = AppConfig.Navigation;
-
-        public WidgetTests()
-        {
-            AppConfig.Navigation = nav;
-        }
-
         public override void Dispose()
         {
-            AppConfig.Navigation = before;
             BackgroundRecorder.Instance().PendingFile = null;
             base.Dispose();
         }

@@ -29,14 +29,23 @@ namespace Tests.Screens
             return DataSource.Get(id);
         }
 
-        private static T Design<T>(ScreenType type, object layout) where T : Screen, new()
+        /// <summary>
+        /// A screen of the store with the design given.
+        /// </summary>
+        internal static T Design<T>(ScreenType type, object layout) where T : Screen, new()
         {
             var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = type + " screen", VersionNo = 1, ProviderId = 7, ConfigJsv = TypeSerializer.SerializeToString(layout, layout.GetType()) };
             Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
             return Screen.Get<T>(data.Id);
         }
 
-        class Listing : ListingPR { public void Init(params object[] p) => InitFromParameters(p); }
+        internal class Listing : ListingPR
+        {
+            public void Init(params object[] p) => InitFromParameters(p);
+            public void TapTitleBar(ScreenDesignButton btn) => RunInteraction(btn);
+            public void ShowNavBar() => SetNavBar();
+            public void TapNavButton(int index) => NavBtnTapped(index);
+        }
         class Detail : DetailPR { public void Init(params object[] p) => LoadModel(p); }
         internal class Board : IconBoardPR { public void Init(params object[] p) => LoadModel(p); }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using ServiceStack.Text;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
@@ -12,7 +11,6 @@ using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Workers;
-using Tests.Data;
 using Tests.UI;
 using TinyMessenger;
 using Xunit;
@@ -24,7 +22,7 @@ namespace Tests.Screens
     /// data source of the local store.
     /// </summary>
     [Collection("Store")]
-    public class InteractionTests : StoreTest
+    public class InteractionTests : NavigationTest
     {
         private const string Visit = @"<h:html xmlns=""http://www.w3.org/2002/xforms"" xmlns:h=""http://www.w3.org/1999/xhtml"">
   <h:head><h:title>Visit</h:title>
@@ -32,17 +30,13 @@ namespace Tests.Screens
   <h:body><input ref=""/data/name""><label>Name</label></input><input ref=""/data/age""><label>Age</label></input></h:body>
 </h:html>";
 
-        private readonly RecordingNavigation nav = new RecordingNavigation();
-
         public InteractionTests()
         {
-            AppConfig.Navigation = nav;
             AppConfig.MessengerHub = new TinyMessengerHub();
         }
 
         public override void Dispose()
         {
-            AppConfig.Navigation = null;
             AppConfig.MessengerHub = null;
             base.Dispose();
         }
@@ -66,13 +60,6 @@ namespace Tests.Screens
             return DataSource.Get(id);
         }
 
-        private static T Design<T>(ScreenType type, object layout) where T : Screen, new()
-        {
-            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = type + " screen", VersionNo = 1, ProviderId = 7, ConfigJsv = TypeSerializer.SerializeToString(layout, layout.GetType()) };
-            Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
-            return Screen.Get<T>(data.Id);
-        }
-
         private static FormScreen VisitForm(ScreenType type = ScreenType.Form)
         {
             var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = "Visit", VersionNo = 1, ProviderId = 7, ConfigJsv = "{Design:{TemplateName:Visit}}" };
@@ -90,12 +77,6 @@ namespace Tests.Screens
             var form = (FormPR)nav.LastShown(AppView.Form)[0];
             var index = form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
             return form.Controller.GetQuestionPrompt(index).AnswerValue?.GetDisplayText();
-        }
-
-        internal class Listing : ListingPR
-        {
-            public void Init(params object[] p) => InitFromParameters(p);
-            public void TapTitleBar(ScreenDesignButton btn) => RunInteraction(btn);
         }
 
         class Map : MappingPR
@@ -123,8 +104,8 @@ namespace Tests.Screens
         {
             var ds = Visits();
             var form = VisitForm();
-            var other = Design<ListingScreen>(ScreenType.Listing, new ListingDesign());
-            var detail = Design<DetailScreen>(ScreenType.Detail, new DetailDesign
+            var other = DesignedScreenTests.Design<ListingScreen>(ScreenType.Listing, new ListingDesign());
+            var detail = DesignedScreenTests.Design<DetailScreen>(ScreenType.Detail, new DetailDesign
             {
                 Controls = new List<DetailDesignControl>
                 {
@@ -161,11 +142,11 @@ namespace Tests.Screens
             var form = VisitForm();
             var open = new ScreenDesignInteraction(InteractionType.OpenScreen, 0, form.ScreenKey.ToString());
             var titleBar = new ScreenDesignButton { Title = new ScreenDesignTranslationText { Text = "New visit" }, Interaction = open };
-            var screen = Design<ListingScreen>(ScreenType.Listing, new ListingDesign
+            var screen = DesignedScreenTests.Design<ListingScreen>(ScreenType.Listing, new ListingDesign
             {
                 Controls = new List<ListingDesignControl> { new ListingDesignControl { Type = ListingDesignControlType.rowLine, DataSource = "Visits", Interaction = open } }
             });
-            var listing = new Listing();
+            var listing = new DesignedScreenTests.Listing();
             listing.Init(screen.Id);
             // Without a hub the rows loaded go straight to the listing (its page is WPF, not made here).
             AppConfig.MessengerHub = null;
@@ -193,13 +174,13 @@ namespace Tests.Screens
         {
             var visits = Visits();
             var cities = Visits("Cities");
-            var byAge = Design<ListingScreen>(ScreenType.Listing, new ListingDesign
+            var byAge = DesignedScreenTests.Design<ListingScreen>(ScreenType.Listing, new ListingDesign
             {
                 Controls = new List<ListingDesignControl> { new ListingDesignControl { Type = ListingDesignControlType.rowLine, DataSource = "Cities", DSOrderBind = new RowSortOrder { Header = 1, Type = RowSortType.Asc } } }
             });
 
             ListingPR.OpenScreenForRow(new ScreenDesignInteraction(InteractionType.OpenScreen, 0, byAge.ScreenKey.ToString()), visits.Rows[0], visits);
-            var listing = new Listing();
+            var listing = new DesignedScreenTests.Listing();
             listing.Init(nav.LastShown(AppView.Listing));
             Assert.Equal(cities.Id, listing.DataSource.Id);
             Assert.Equal(new[] { "2", "9", "10", "40" }, listing.QueryRows().Select(r => r.Data[1]));
@@ -227,22 +208,19 @@ namespace Tests.Screens
     /// The stand-in server's seeded screens, and addresses looked up by its geocoding.
     /// </summary>
     [Collection("Server")]
-    public class SeededScreenTests : StoreTest
+    public class SeededScreenTests : NavigationTest
     {
         private readonly Tests.Service.StandInServer _server;
-        private readonly RecordingNavigation nav = new RecordingNavigation();
 
         public SeededScreenTests(Tests.Service.StandInServer server)
         {
             _server = server;
             server.Use();
             server.SignIn();
-            AppConfig.Navigation = nav;
         }
 
         public override void Dispose()
         {
-            AppConfig.Navigation = null;
             AppConfig.Geo = null;
             base.Dispose();
         }
@@ -254,7 +232,7 @@ namespace Tests.Screens
             TransferScheduler.HostedDataSources(Transfer.PRIORITY_BG_NORMAL);
             Tests.Service.TransferTests.RunTransfers();
 
-            var listing = new InteractionTests.Listing();
+            var listing = new DesignedScreenTests.Listing();
             listing.Init(Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01"));
             listing.Load();
             Assert.True(SpinWait.SpinUntil(() => listing.FilteredRows.Count == 3, TimeSpan.FromSeconds(10)));

@@ -41,4 +41,25 @@ namespace Tests.UI
         public override string OpenDialer(string phoneNumber) { Handed.Add("tel:" + phoneNumber); return null; }
         public override void LaunchAppForReturn(string url) { }
     }
+
+    /// <summary>
+    /// A test of the store with a recording navigation as the program's; the one it replaced
+    /// comes back after.
+    /// </summary>
+    public abstract class NavigationTest : Data.StoreTest
+    {
+        protected readonly RecordingNavigation nav = new RecordingNavigation();
+        readonly NavigationBase before = AppConfig.Navigation;
+
+        protected NavigationTest()
+        {
+            AppConfig.Navigation = nav;
+        }
+
+        public override void Dispose()
+        {
+            AppConfig.Navigation = before;
+            base.Dispose();
+        }
+    }
 }
