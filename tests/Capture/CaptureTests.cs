@@ -139,9 +139,8 @@ namespace Tests.Capture
 
         protected T Widget<T>(string name) where T : class, IFormWidgetPresenter
         {
-            var index = Form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
             // The widget's view is not made: V elements need WPF.
-            return (T)FormWidgetPresenter.Create(Form.Controller.GetQuestionPrompt(index), Form);
+            return (T)FormWidgetPresenter.Create(Form.Controller.GetQuestionPrompt(Forms.FormFillTests.Question(Form, name)), Form);
         }
 
         protected string Saved(string name)

@@ -82,6 +82,9 @@ namespace Tests.Data
             var toAccept = Task.Get(ToAcceptOrReject);
             Assert.Equal(AppConfig.User.Id, toAccept.AssignedUserId);
             Assert.Equal(TaskDetailsStatus.Claimed, toAccept.Status);
+            // The icon board's task strip counts the tasks the tasks page lists, the claimed one
+            // waiting to be accepted too.
+            Assert.Equal(2, IconBoardPR.TasksCount);
 
             Assert.True(Wait(TaskManager.Claim(1, ToClaim, AppConfig.User.Username)).Success);
             Assert.Equal("Accepted", (string)OnServer(ToClaim)["Status"]);
@@ -134,25 +137,6 @@ namespace Tests.Data
             Assert.Equal("reading.txt", file.Name);
             Assert.Equal(4, file.FileSize);
             Assert.NotNull(Task.Get(TaskServerTests.ToAcceptOrReject).UploadFiles.Single().ServerUri);
-        }
-    }
-
-    /// <summary>
-    /// The icon board's task strip over the seeded tasks, against the shared stand-in server.
-    /// </summary>
-    [Collection("Server")]
-    public class TaskStripTests : SignedInTest
-    {
-        public TaskStripTests(Service.StandInServer server) : base(server)
-        {
-        }
-
-        [Fact]
-        public void TaskStrip_CountsTheTasksTheTasksPageLists_AClaimedTaskWaitingToBeAcceptedToo()
-        {
-            TaskServerTests.Sync();
-            Assert.Equal(TaskDetailsStatus.Claimed, Task.Get(TaskServerTests.ToAcceptOrReject).Status);
-            Assert.Equal(2, IconBoardPR.TasksCount);
         }
     }
 }

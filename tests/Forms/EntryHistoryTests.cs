@@ -52,8 +52,7 @@ namespace Tests.Forms
         {
             Assert.Equal(AppView.Form, nav.Last);
             var pr = (FormPR)nav.Shown.Last().Item2[0];
-            var index = pr.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == "remark");
-            Assert.Null(pr.Answer(index, new StringData(remark)));
+            Assert.Null(pr.Answer(FormFillTests.Question(pr, "remark"), new StringData(remark)));
             return pr;
         }
 

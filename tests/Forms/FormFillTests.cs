@@ -71,7 +71,7 @@ namespace Tests.Forms
             return pr;
         }
 
-        private static FormIndex Question(FormPR pr, string name)
+        internal static FormIndex Question(FormPR pr, string name)
         {
             return pr.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
         }

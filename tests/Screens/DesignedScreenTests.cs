@@ -46,7 +46,13 @@ namespace Tests.Screens
             public void ShowNavBar() => SetNavBar();
             public void TapNavButton(int index) => NavBtnTapped(index);
         }
-        class Detail : DetailPR { public void Init(params object[] p) => LoadModel(p); }
+        internal class Detail : DetailPR
+        {
+            public void Init(params object[] p) => LoadModel(p);
+            public void Start() => InitialisePage();
+            // As a tap on the line's button does (OnActionTapped).
+            public void Tap(DetailDesignControl line) => RunInteraction(line.RightBtn0.Interaction, LineValue(line), line.RightBtn0.Title.Text);
+        }
         internal class Board : IconBoardPR { public void Init(params object[] p) => LoadModel(p); }
 
         [Fact]

@@ -75,22 +75,13 @@ namespace Tests.Screens
         internal static string FormValue(RecordingNavigation nav, string name)
         {
             var form = (FormPR)nav.LastShown(AppView.Form)[0];
-            var index = form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
-            return form.Controller.GetQuestionPrompt(index).AnswerValue?.GetDisplayText();
+            return form.Controller.GetQuestionPrompt(Forms.FormFillTests.Question(form, name)).AnswerValue?.GetDisplayText();
         }
 
         class Map : MappingPR
         {
             public Map(DataSource ds) { DataSource = ds; Model = new MappingScreen(); }
             public void TapTitleBar(ScreenDesignButton btn) => RunInteraction(btn);
-        }
-
-        class Detail : DetailPR
-        {
-            public void Init(params object[] p) => LoadModel(p);
-            public void Start() => InitialisePage();
-            // As a tap on the line's button does (OnActionTapped).
-            public void Tap(DetailDesignControl line) => RunInteraction(line.RightBtn0.Interaction, LineValue(line), line.RightBtn0.Title.Text);
         }
 
         private static DetailDesignControl Line(string text, int column, ScreenDesignInteraction interaction)
@@ -113,7 +104,7 @@ namespace Tests.Screens
                     Line("More", 2, new ScreenDesignInteraction(InteractionType.OpenScreen, 0, other.ScreenKey.ToString()))
                 }
             });
-            var shown = new Detail();
+            var shown = new DesignedScreenTests.Detail();
             shown.Init(detail.Id, ds.Rows[2], ds);
             shown.Start();
             nav.Navigate(AppView.Detail, new object[] { shown });

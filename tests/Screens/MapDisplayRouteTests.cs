@@ -11,20 +11,15 @@ namespace Tests.Screens
     /// The map display's route, asked of the service's map routing (the stand-in server).
     /// </summary>
     [Collection("Server")]
-    public class MapDisplayRouteTests : Tests.Data.StoreTest
+    public class MapDisplayRouteTests : Tests.Data.SignedInTest
     {
-        private readonly Tests.Service.StandInServer _server;
-
-        public MapDisplayRouteTests(Tests.Service.StandInServer server)
+        public MapDisplayRouteTests(Tests.Service.StandInServer server) : base(server)
         {
-            _server = server;
         }
 
         [Fact]
         public void Route_IsAskedLegByLeg_JoinedAtTheStops_RefusedWithoutAccess()
         {
-            _server.Use();
-            _server.SignIn();
             var stops = new List<GeoPosition>
             {
                 new GeoPosition { Latitude = 51.5, Longitude = -0.12 },

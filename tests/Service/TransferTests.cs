@@ -17,7 +17,7 @@ namespace Tests.Service
     /// The transfer queue run by the program's worker against the stand-in server.
     /// </summary>
     [Xunit.Collection("Server")]
-    public class TransferTests : StoreTest
+    public class TransferTests : SignedInTest
     {
         static readonly Guid FormScreenId = Guid.Parse("5d1c0f3e-8a41-4c2e-9b7a-0c6f1e2d3a41");
         static readonly Guid ListScreenId = Guid.Parse("2c7d9e41-5b3a-4f60-8e1d-9a0b7c6d5e01");
@@ -27,11 +27,9 @@ namespace Tests.Service
 
         private readonly StandInServer _server;
 
-        public TransferTests(StandInServer server)
+        public TransferTests(StandInServer server) : base(server)
         {
             _server = server;
-            server.Use();
-            server.SignIn();
         }
 
         /// <summary>Runs the queue silently to its end.</summary>
@@ -166,7 +164,6 @@ namespace Tests.Service
             finally
             {
                 AppSettings.MaxTransferRetryCount = 5;
-                AppSettings.AuthenticationGUID = null;
             }
         }
     }
