@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Synotec.Common;
-using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile;
 using Synotec.Mobile.Abstraction;
@@ -31,13 +30,6 @@ namespace Tests.UI
         {
             AppConfig.SetUser(null);
             base.Dispose();
-        }
-
-        static Screen AddScreen(ScreenType type)
-        {
-            var data = new ScreenData { Id = Guid.NewGuid(), ScreenKey = Guid.NewGuid(), ScreenType = type, Name = "Orders", VersionNo = 1, ProviderId = 7 };
-            Screen.FromDownload(data, Transfer.PRIORITY_BG_LOW);
-            return Screen.Get<Screen>(data.Id);
         }
 
         [Fact]
@@ -74,7 +66,7 @@ namespace Tests.UI
         [Fact]
         public void Interactions_OpenTheirScreenTaskOrAddress_AndReportTheContinueFlag()
         {
-            var listing = AddScreen(ScreenType.Listing);
+            var listing = Screens.DesignedScreenTests.Design<Screen>(ScreenType.Listing, new ListingDesign());
             var task = new Task { Id = Guid.NewGuid(), Name = "Visit", ProviderId = 7 };
             task.Create();
             var flags = new List<string>();
@@ -120,7 +112,7 @@ namespace Tests.UI
             nav.OpenStartScreen(true, true, null, null);
             Assert.Equal(AppView.Login, nav.Last);
 
-            var start = AddScreen(ScreenType.Detail);
+            var start = Screens.DesignedScreenTests.Design<Screen>(ScreenType.Detail, new DetailDesign());
             AppConfig.SetUser(new AppUser { Id = 3, ProviderId = 7, StartScreenKey = start.ScreenKey });
             nav.Start(null);
             Assert.Equal(AppView.Detail, nav.Last);
