@@ -81,7 +81,7 @@ namespace GMap.NET.WindowsPresentation
         }
 
         /// <summary>Where a geographic point falls on the control (in device-independent pixels).</summary>
-        public Point FromLatLngToLocal(PointLatLng point)
+        internal Point FromLatLngToLocal(PointLatLng point)
         {
             var centre = ToPixel(_position, _zoom);
             var p = ToPixel(point, _zoom);

@@ -23,7 +23,7 @@ namespace GMap.NET.WindowsPresentation
         }
 
         /// <summary>The map showing this marker, while it is in a map's Markers.</summary>
-        public GMapControl Map { get; internal set; }
+        internal GMapControl Map { get; set; }
 
         /// <summary>Any object the caller keeps with the marker.</summary>
         public object Tag { get; set; }
@@ -54,7 +54,7 @@ namespace GMap.NET.WindowsPresentation
         }
 
         /// <summary>The points a route passes through; null for a plain marker.</summary>
-        public virtual List<PointLatLng> Points
+        internal virtual List<PointLatLng> Points
         {
             get { return null; }
         }
@@ -100,13 +100,13 @@ namespace GMap.NET.WindowsPresentation
             _points = points;
         }
 
-        public override List<PointLatLng> Points
+        internal override List<PointLatLng> Points
         {
             get { return _points; }
         }
 
         /// <summary>Rebuilds the route's line for the map's current centre and zoom.</summary>
-        public virtual void RegenerateShape(GMapControl map)
+        internal void RegenerateShape(GMapControl map)
         {
             if (map == null)
                 return;

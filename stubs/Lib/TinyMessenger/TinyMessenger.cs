@@ -18,12 +18,8 @@ namespace TinyMessenger
     {
         private readonly WeakReference _hub;
 
-        public TinyMessageSubscriptionToken(ITinyMessengerHub hub, Type messageType)
+        internal TinyMessageSubscriptionToken(ITinyMessengerHub hub)
         {
-            if (hub == null)
-                throw new ArgumentNullException("hub");
-            if (!typeof(ITinyMessage).IsAssignableFrom(messageType))
-                throw new ArgumentOutOfRangeException("messageType");
             _hub = new WeakReference(hub);
         }
 
@@ -63,7 +59,7 @@ namespace TinyMessenger
             if (deliveryAction == null)
                 throw new ArgumentNullException("deliveryAction");
 
-            var token = new TinyMessageSubscriptionToken(this, typeof(TMessage));
+            var token = new TinyMessageSubscriptionToken(this);
             var subscription = new Subscription
             {
                 Token = token,

@@ -15,7 +15,7 @@ namespace WebEye.Controls.Wpf
     /// <summary>Names one video capture device.</summary>
     public class WebCameraId
     {
-        public WebCameraId(string name)
+        internal WebCameraId(string name)
         {
             Name = name;
         }
@@ -25,8 +25,8 @@ namespace WebEye.Controls.Wpf
 
     public class WebCameraControl : UserControl
     {
-        public const string ImageSetting = "CAMERA_IMAGE";
-        public static readonly WebCameraId StandInCamera = new WebCameraId("Stand-in camera");
+        private const string ImageSetting = "CAMERA_IMAGE";
+        private static readonly WebCameraId StandInCamera = new WebCameraId("Stand-in camera");
 
         private readonly Image _preview;
 
