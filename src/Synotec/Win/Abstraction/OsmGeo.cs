@@ -51,25 +51,15 @@ namespace Synotec.Win.Abstraction
         [XmlElement("country_code")] public string CountryCode { get; set; }
 
         /// <summary>
-        /// The most precise part the answer has: the street (with its number), else the suburb,
-        /// city or state.
+        /// The address parts; without a road, the street is the most precise part the answer has:
+        /// the suburb, city or state.
         /// </summary>
-        public string TopAddressComponent
-        {
-            get
-            {
-                if (!string.IsNullOrEmpty(Road))
-                    return string.IsNullOrEmpty(HouseNumber) ? Road : HouseNumber + " " + Road;
-                return new[] { Suburb, City, State }.FirstOrDefault(p => !string.IsNullOrEmpty(p));
-            }
-        }
-
         public GeoAddress ToGeoAddress()
         {
             return new GeoAddress
             {
                 SubThoroughFare = HouseNumber,
-                ThoroughFare = Road ?? TopAddressComponent,
+                ThoroughFare = Road ?? new[] { Suburb, City, State }.FirstOrDefault(p => !string.IsNullOrEmpty(p)),
                 Locality = Suburb ?? City,
                 SubAdminArea = County,
                 AdminArea = State,

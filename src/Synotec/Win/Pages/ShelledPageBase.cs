@@ -58,29 +58,15 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
-        /// Nav bar layout the page asks for: button index → offset (Move_R), the buttons moved to
-        /// the left (Move_L) and each button's scale, -1 hiding it (Scale: back, left, right 0,
-        /// right 1).
+        /// Nav bar layout the page asks for: a button's offset (Move_R), a button moved to the left
+        /// (Move_L), each button's scale (Scale). The shell lays its nav bar out from the page's V
+        /// nav bar (ShellWindow.ShowNavBar), so these change nothing.
         /// </summary>
-        protected readonly System.Collections.Generic.Dictionary<int, int> _rightOffsets = new System.Collections.Generic.Dictionary<int, int>();
-        protected readonly System.Collections.Generic.List<int> _leftMoves = new System.Collections.Generic.List<int>();
-        protected int[] _navScales = new int[0];
+        protected void Move_R(int index, int offset) { }
 
-        protected void Move_R(int index, int offset)
-        {
-            _rightOffsets[index] = offset;
-        }
+        protected void Move_L(int index) { }
 
-        protected void Move_L(int index)
-        {
-            if (!_leftMoves.Contains(index))
-                _leftMoves.Add(index);
-        }
-
-        protected void Scale(params int[] scales)
-        {
-            _navScales = scales ?? new int[0];
-        }
+        protected void Scale(params int[] scales) { }
 
         protected Thickness GetThickness(double uniform)
         {

@@ -70,38 +70,35 @@ namespace Synotec.Win.Pages.FormWidgets
         /// A button for the V-button, attached to it and added to the answer controls; none when
         /// the V-button is not there.
         /// </summary>
-        protected IconButton AddButton(VButton vButton)
+        protected void AddButton(VButton vButton)
         {
             if (vButton == null)
-                return null;
+                return;
             var button = new IconButton { Margin = new Thickness(0, 5, 5, 5), MinWidth = 120 };
             AddToHorizontalLayout(button);
             vButton.Attach(button);
-            return button;
         }
         /// <summary>
         /// A text block for the V-label, attached to it and added to the answer controls.
         /// </summary>
-        protected TextBlock AddLabel(VLabel vLabel)
+        protected void AddLabel(VLabel vLabel)
         {
             if (vLabel == null)
-                return null;
+                return;
             var text = new TextBlock { TextWrapping = TextWrapping.Wrap, VerticalAlignment = VerticalAlignment.Center };
             AddToHorizontalLayout(text);
             vLabel.Attach(text);
-            return text;
         }
         /// <summary>
         /// An image for the V-image, attached to it and added to the answer controls.
         /// </summary>
-        protected Image AddImage(VImage vImage, double maxHeight = 240)
+        protected void AddImage(VImage vImage)
         {
             if (vImage == null)
-                return null;
-            var image = new Image { MaxHeight = maxHeight, HorizontalAlignment = HorizontalAlignment.Left, Stretch = System.Windows.Media.Stretch.Uniform };
+                return;
+            var image = new Image { MaxHeight = 240, HorizontalAlignment = HorizontalAlignment.Left, Stretch = System.Windows.Media.Stretch.Uniform };
             AddToHorizontalLayout(image);
             vImage.Attach(image);
-            return image;
         }
         /// <summary>
         /// Joins the V elements a view holds in its properties to the native elements of the same

@@ -479,11 +479,11 @@ namespace Synotec.Win.UI.Controls {
 
     }
 
+    public delegate void TimeSelectedChangedEventHandler(object sender, TimeSelectedChangedRoutedEventArgs e);
+
     /// <summary>
     /// NewTime carries the value after clamping to MinTime and MaxTime.
     /// </summary>
-    public delegate void TimeSelectedChangedEventHandler(object sender, TimeSelectedChangedRoutedEventArgs e);
-
     public class TimeSelectedChangedRoutedEventArgs : RoutedEventArgs {
         private TimeSpan _newTime;
         private TimeSpan _oldTime;
