@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Synotec.Mobile.Presenters.FormWidgets;
 using Synotec.Mobile;
 
+using Synotec.Win.UI.Helpers;
 using Synotec.Win.UI;
 
 namespace Synotec.Win.Pages.FormWidgets

@@ -1,5 +1,7 @@
 using Synotec.Mobile;
+using Synotec.Mobile.Data.Models;
 using Synotec.Mobile.Presenters.FormWidgets;
+using Synotec.Win.UI.Helpers;
 using System.Windows.Controls;
 
 namespace Synotec.Win.Pages.FormWidgets
