@@ -44,7 +44,9 @@ namespace Tests.Capture
 
         static Result Scan(BitMatrix matrix, List<BarcodeFormat> formats, int[] allowedLengths = null)
         {
-            return BitmapLuminanceSource.Decode(BitmapLuminanceSource.CreateReader(formats, allowedLengths), Frame(matrix), matrix.Width, matrix.Height);
+            // As the scanner decodes a camera frame (its pixels as 32-bit BGRA rows).
+            var frame = new RGBLuminanceSource(Frame(matrix), matrix.Width, matrix.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
+            return BitmapLuminanceSource.CreateReader(formats, allowedLengths).decodeWithState(new BinaryBitmap(new HybridBinarizer(frame)));
         }
 
         [Fact]

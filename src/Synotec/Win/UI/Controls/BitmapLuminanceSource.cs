@@ -30,15 +30,6 @@ namespace Synotec.Win.UI.Controls
             return reader;
         }
 
-        /// <summary>
-        /// Decodes a frame's pixels, 32-bit BGRA rows of width pixels; null when they hold no
-        /// readable barcode.
-        /// </summary>
-        public static Result Decode(MultiFormatReader reader, byte[] bgra32, int width, int height)
-        {
-            return reader.decodeWithState(new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(bgra32, width, height, RGBLuminanceSource.BitmapFormat.BGRA32))));
-        }
-
         private static byte[] ReadPixels(Bitmap bitmap)
         {
             int width = bitmap.Width;
