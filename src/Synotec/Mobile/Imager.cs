@@ -109,7 +109,7 @@ namespace Synotec.Mobile
 
             public Synotec.Mobile.Presenters.FormPR Parent => null;
             public bool IsWaitingForData { get; set; } = true;
-            public string BinaryData => _original == null ? null : Path.GetFileName(_original);
+            public string BinaryData => Path.GetFileName(_original);
             public string BinaryPath => _original;
             public string BackgroundBinaryPath => null;
             public byte[] _OriginalData => _original != null && File.Exists(_original) ? File.ReadAllBytes(_original) : null;

@@ -44,14 +44,12 @@ namespace Synotec.Mobile.Presenters
     /// </summary>
     public class FormPageItem
     {
-        public FormPageItem(VLayout vView, FormIndex index)
+        public FormPageItem(VLayout vView)
         {
             VView = vView;
-            Index = index;
         }
 
         public VLayout VView { get; private set; }
-        public FormIndex Index { get; private set; }
         public List<IFormWidgetPresenter> Widgets { get; } = new List<IFormWidgetPresenter>();
 
         /// <summary>
@@ -345,7 +343,7 @@ namespace Synotec.Mobile.Presenters
             start.StartedAt.Text = ActiveEntry?.StartTimeDisplay();
             start.CompletedAt.Text = ActiveEntry != null && ActiveEntry.IsComplete ? ActiveEntry.CompleteTimeDisplay() : null;
             start.LeftRightLabel.Text = "Swipe or use the arrows to move between questions";
-            Select(new FormPageItem(start, FormIndex.CreateBeginningOfFormIndex()));
+            Select(new FormPageItem(start));
             Controller?.JumpToIndex(FormIndex.CreateBeginningOfFormIndex());
         }
 
@@ -366,7 +364,7 @@ namespace Synotec.Mobile.Presenters
             host.Widgets = new VDynamicLayout<FormVWidget>();
             host.Children.Add(host.Header);
             host.Children.Add(host.Widgets);
-            var page = new FormPageItem(host, Controller.FormIndex);
+            var page = new FormPageItem(host);
             host.Presenter = page;
             var caption = Controller.GetCaptionPrompt(Controller.FormIndex);
             host.Header.Title.Text = caption?.QuestionText;
@@ -426,7 +424,7 @@ namespace Synotec.Mobile.Presenters
             end.UploadAndPrintBtn.Text = AppStrings.Current?.UploadAndPrint ?? end.UploadAndPrintBtn.Text;
             end.UploadBtn.Tapped = v => Complete(false);
             end.UploadAndPrintBtn.Tapped = v => Complete(true);
-            Select(new FormPageItem(end, Controller?.FormIndex));
+            Select(new FormPageItem(end));
         }
 
         /// <summary>
@@ -446,7 +444,7 @@ namespace Synotec.Mobile.Presenters
                 item.Button.Tapped = v => JumpTo(index);
                 view.InvalidList.Add(item);
             }
-            Select(new FormPageItem(view, null));
+            Select(new FormPageItem(view));
         }
 
         public void NextPage()

@@ -506,9 +506,7 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         public void MovePin(GeoPoint point) {
             if (point == null) return;
-            Page.Map.Center = point;
-            var pin = Page.Map.Annotations.FirstOrDefault(h => IsRemovablePin(h));
-            if (pin != null) pin.Position = point;
+            CentreOn(point);
             HandleLongPress(Page.Map);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Synotec.Mobile.UI;
 
 namespace Synotec.Mobile.Presenters
@@ -44,18 +43,12 @@ namespace Synotec.Mobile.Presenters
 		#endregion
 
 		/// <summary>
-		/// The controls added to the page, with the layout each was added with (visibility, offsets
-		/// and the elements it is placed against).
-		/// </summary>
-		public Dictionary<VVisualElement, object[]> Controls { get; } = new Dictionary<VVisualElement, object[]>();
-
-		/// <summary>
-		/// Adds a control with its layout; a control added again takes the new layout.
+		/// Lays a control out on the page. The layout values (the mobile layout's visibility, offsets
+		/// and the elements it is placed against) have no part on the desktop, where the page's XAML
+		/// places the control.
 		/// </summary>
 		public void AddControl(VVisualElement control, object[] layout, bool addToPage)
 		{
-			if (addToPage)
-				Controls[control] = layout;
 		}
 
 		/// <summary>

@@ -101,7 +101,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         protected string fileName(string path)
         {
-            return path == null ? null : Path.GetFileName(path);
+            return Path.GetFileName(path);
         }
 
         private SelectionListReturnDelegate _pendingSource;
@@ -317,11 +317,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         private static bool IsNumeric(string value)
         {
             int number;
-            return IsNumeric(value, out number);
-        }
-
-        private static bool IsNumeric(string value, out int number)
-        {
             return int.TryParse(value?.TrimEnd(Path.DirectorySeparatorChar), out number);
         }
         #endregion
