@@ -7,8 +7,7 @@ using System.Linq;
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
     /// <summary>
-    /// Presenter for a field whose answer is a form event raised by tapping a button. It returns no
-    /// answer data.
+    /// Presenter for a field whose answer is a form event raised by tapping a button.
     /// </summary>
     public class ActionWidgetPR : FormWidgetPresenter<ActionVWidget>, IGetsExternalData
     {

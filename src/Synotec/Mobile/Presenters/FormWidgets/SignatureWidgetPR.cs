@@ -145,7 +145,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         /// </summary>
         public override void SetBinaryData(string result)
         {
-            Logger?.Info("Response Result:" + result);
+            Logger.Info("Response Result:" + result);
             result = StoreBinary(result);
             if (result == null)
                 return;
