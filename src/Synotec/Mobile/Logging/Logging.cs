@@ -10,7 +10,8 @@ namespace Synotec.Mobile.Logging
         OptionSelected,
         GpsTapped,
         GpsCoordinatesRetrieved,
-        LocateTapped
+        LocateTapped,
+        WidgetLoaded
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.UI;
 using Synotec.Mobile;
+using Synotec.Mobile.Logging;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -12,6 +13,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     /// </summary>
     public class DateWidgetPR : DateTimeWidgetPR
     {
+        protected override void InitialiseView()
+        {
+            base.InitialiseView();
+            Logging.Logging.Instance.LogActivity(ActivityType.WidgetLoaded, Question.Reference);
+        }
+
         protected override void AddPickers()
         {
             View.Children.Add(View.Date);

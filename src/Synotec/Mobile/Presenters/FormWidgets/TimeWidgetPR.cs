@@ -4,6 +4,7 @@ using Synotec.Common;
 using Synotec.Common.ServiceModel.Screens;
 using Synotec.Mobile.UI;
 using Synotec.Mobile;
+using Synotec.Mobile.Logging;
 
 namespace Synotec.Mobile.Presenters.FormWidgets
 {
@@ -13,6 +14,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
     /// </summary>
     public class TimeWidgetPR : DateTimeWidgetPR
     {
+        protected override void InitialiseView()
+        {
+            base.InitialiseView();
+            Logging.Logging.Instance.LogActivity(ActivityType.WidgetLoaded, Question.Reference);
+        }
+
         protected override void AddPickers()
         {
             View.Children.Add(View.Time);
