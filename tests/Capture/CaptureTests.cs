@@ -177,7 +177,6 @@ namespace Tests.Capture
             public LoggerBase Logger => null;
             public GeoBase Geolocation { get; }
             public GeoBase Geocoder { get; }
-            public DeviceBase Device => null;
             public void Dispose() { }
         }
 

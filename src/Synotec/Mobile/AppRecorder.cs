@@ -18,8 +18,6 @@ namespace Synotec.Mobile
             get { lock (_entries) return _entries.ToArray(); }
         }
 
-        public event Action<string> Recorded;
-
         public void Record(string method, int hashCode, IDictionary<string, string> parameters)
         {
             if (!Recording)
@@ -28,7 +26,6 @@ namespace Synotec.Mobile
             var entry = method + " " + hashCode + " " + (parameters == null ? "" : string.Join(";", parameters));
             lock (_entries)
                 _entries.Add(entry);
-            Recorded?.Invoke(entry);
         }
 
         public void Clear()

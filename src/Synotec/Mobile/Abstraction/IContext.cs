@@ -22,7 +22,5 @@ namespace Synotec.Mobile.Abstraction
         GeoBase Geolocation { get; }
 
         GeoBase Geocoder { get; }
-
-        DeviceBase Device { get; }
     }
 }

@@ -118,7 +118,7 @@ namespace Synotec.Mobile.Presenters
                     Columns = new VColumn[]
                     {
                         new VColumn(Icon),
-                        new VColumn(new VLayout(Name, Description)) { Width = VSizeType.Fill, HorizontalMargin = 15 }
+                        new VColumn(new VLayout(Name, Description)) { WidthType = VSizeType.Fill, HorizontalMargin = 15 }
                     }
                 });
             }

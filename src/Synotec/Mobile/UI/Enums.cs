@@ -1,15 +1,10 @@
 namespace Synotec.Mobile.UI
 {
-    /// <summary>
-    /// Left and Right turn a page; Row and Column say how a table's pages run.
-    /// </summary>
     public enum PageDirection
     {
         None,
         Left,
-        Right,
-        Row,
-        Column
+        Right
     }
 
     /// <summary>
@@ -98,12 +93,5 @@ namespace Synotec.Mobile.UI
         Fill,
         Center,
         MaintainAspectRatio
-    }
-
-    public enum VAlertActionStyle
-    {
-        Default,
-        Cancel,
-        Destructive
     }
 }

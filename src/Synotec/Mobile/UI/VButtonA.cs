@@ -4,7 +4,7 @@ using TorriTia.Core.Model.Instance;
 namespace Synotec.Mobile.UI
 {
     /// <summary>
-    /// A form widget's button: it belongs to the question at Reference, may show an icon, and
+    /// A form widget's button: it belongs to the question at reference, may show an icon, and
     /// hands the tap to OnTapped.
     /// </summary>
     public class VButtonA : VButton
@@ -13,10 +13,7 @@ namespace Synotec.Mobile.UI
 
         public VButtonA(TreeReference reference, TextType textType = TextType.Body) : base(textType)
         {
-            Reference = reference;
         }
-
-        public TreeReference Reference { get; private set; }
 
         public string IconPath { get => Icon; set => Icon = value; }
         public int IconWidth { get => IconSize; set => IconSize = value; }

@@ -40,8 +40,6 @@ namespace Synotec.Mobile.UI
         }
 
         public VColumn[] Columns { get; private set; }
-
-        public VSizeType HeightType { get; set; } = VSizeType.WrapVertical;
     }
 
     /// <summary>
@@ -57,12 +55,6 @@ namespace Synotec.Mobile.UI
         public VElement Content { get; private set; }
 
         public VSizeType WidthType { get; set; } = VSizeType.WrapHorizontal;
-
-        public VSizeType Width
-        {
-            get { return WidthType; }
-            set { WidthType = value; }
-        }
 
         public int HorizontalMargin { get; set; }
     }

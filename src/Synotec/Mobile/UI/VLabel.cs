@@ -23,7 +23,6 @@ namespace Synotec.Mobile.UI
             set { if (_text != value) { _text = value; SetNativeProperty(); } }
         }
         public Func<VLabel, string> TextFn { get; set; }
-        public TextType TextType { get; private set; }
         /// <summary>
         /// Horizontal placement: left, middle or right.
         /// </summary>
@@ -51,7 +50,6 @@ namespace Synotec.Mobile.UI
         /// </summary>
         public VLabel(TextType textType)
         {
-            TextType = textType;
             if (textType == TextType.Title)
                 FontStyle = VFontStyle.Bold;
         }

@@ -9,8 +9,8 @@ using Synotec.Win.UI;
 namespace Synotec.Mobile.UI
 {
     /// <summary>
-    /// Wraps a WPF Panel. The only native event is a left-button press reported as a tap, and no
-    /// properties reach the panel.
+    /// Wraps a WPF Panel. The only native event is a left-button press reported as a tap, and only
+    /// the properties every element has (VVisualElement's) reach the panel.
     /// </summary>
     public class VLayout : VVisualElement
     {
@@ -36,21 +36,11 @@ namespace Synotec.Mobile.UI
 
         #region Properties
         /// <summary>
-        /// The elements placed in this layout, in order.
-        /// </summary>
-        [IgnoreState]
-        /// <summary>
-        /// The layout is busy with a slow action (its controls are disabled meanwhile).
-        /// </summary>
-        public bool IsBusy { get; private set; }
-
-        /// <summary>
         /// Marks the layout busy or not: while busy its controls are disabled, unless
         /// keepEnabled (the action can be stopped from them).
         /// </summary>
         public void UpdateBusy(bool busy, bool keepEnabled = true)
         {
-            IsBusy = busy;
             foreach (var child in Children)
             {
                 if (child is VControl control)
@@ -86,6 +76,9 @@ namespace Synotec.Mobile.UI
             return null;
         }
 
+        /// <summary>
+        /// The elements placed in this layout, in order.
+        /// </summary>
         public List<VElement> Children { get; } = new List<VElement>();
 
         public VLayoutOrientation Orientation { get; set; }

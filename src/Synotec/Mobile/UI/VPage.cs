@@ -1,4 +1,3 @@
-using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.UI.Objects;
 using Synotec.Win.Pages;
 using Synotec.Win.UI.Controls;
@@ -354,12 +353,6 @@ namespace Synotec.Mobile.UI
             }
         }
 
-        /// <summary>
-        /// The app context the presenter gave this page.
-        /// </summary>
-        [IgnoreState]
-        public IContext Context { get; set; }
-
         public bool IsVisible { get; set; } = true;
 
         /// <summary>
@@ -380,13 +373,6 @@ namespace Synotec.Mobile.UI
         /// </summary>
         [IgnoreState]
         public VTextBox ActiveEditor { get; set; }
-
-        /// <summary>
-        /// The area at the bottom of a page.
-        /// </summary>
-        public class BottomContainer : VLayout
-        {
-        }
 
         /// <summary>
         /// <para>

@@ -14,20 +14,14 @@ namespace Synotec.Mobile.UI
         public bool Selected { get; set; }
 
         /// <summary>
-        /// Key of the entry (callers also name it FieldValue).
+        /// Key of the entry.
         /// </summary>
         public string ID { get; set; }
 
-        public string FieldValue { get { return ID; } set { ID = value; } }
-
         /// <summary>
-        /// Callers name the shown text Display or Value as well as Text.
+        /// Callers name the shown text Value as well as Text.
         /// </summary>
-        public string Display { get { return Text; } set { Text = value; } }
-
         public string Value { get { return Text; } set { Text = value; } }
-
-        public int Position { get { return Index; } set { Index = value; } }
 
         public override string ToString()
         {

@@ -18,7 +18,6 @@ namespace Synotec.Mobile.UI
         /// <summary>What a popup list hands back.</summary>
         public class SelectionListPopupParams
         {
-            public object Selected { get; set; }
         }
 
         /// <summary>A file picked or captured (fileimportdata: an AbstractSourceData).</summary>

@@ -403,8 +403,6 @@ namespace Synotec.Mobile.UI
         [IgnoreState]
         public VMargin Padding { get; set; } = new VMargin(0);
 
-        public bool FillParent { get; set; }
-
         public VSizeType WidthType { get; set; } = VSizeType.Fill;
 
         public VSizeType HeightType { get; set; } = VSizeType.WrapVertical;

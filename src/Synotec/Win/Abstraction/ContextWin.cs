@@ -28,8 +28,6 @@ namespace Synotec.Win.Abstraction
 
         public GeoBase Geocoder => Mobile.AppConfig.Geo;
 
-        public DeviceBase Device => Mobile.AppConfig.DeviceInfo;
-
         public void QueueOnUiThread(Action action)
         {
             // BeginInvoke queues and returns at once, so the action runs after this call returns.

@@ -19,9 +19,7 @@ namespace Synotec.Common.ServiceModel.Screens
         /// </summary>
         public static class ControlTypes
         {
-            public const ListingDesignControlType TitleBar = ListingDesignControlType.titleBar;
             public const ListingDesignControlType FilterBar = ListingDesignControlType.filterBar;
-            public const ListingDesignControlType RowLine = ListingDesignControlType.rowLine;
         }
 
         /// <summary>

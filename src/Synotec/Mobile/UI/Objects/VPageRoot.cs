@@ -3,8 +3,8 @@ using System;
 namespace Synotec.Mobile.UI.Objects
 {
     /// <summary>
-    /// The root the pages' content goes through: the page attached last is the current one, and a
-    /// new layout for it is handed to that page's ContentChanged handler.
+    /// The root the pages' content goes through: the page attached last is the current one, and
+    /// its ContentChanged handler hears of each new layout.
     /// </summary>
     public class VPageRoot
     {
@@ -17,14 +17,8 @@ namespace Synotec.Mobile.UI.Objects
 
         public VPage Current { get; set; }
 
-        public VLayout Layout { get; private set; }
-
-        public VTransitionAnimation Animation { get; private set; }
-
         public void NavigateToLayout(VLayout layout, VTransitionAnimation animation)
         {
-            Layout = layout;
-            Animation = animation;
             Current?.ContentChanged?.Invoke();
         }
     }
