@@ -209,8 +209,7 @@ namespace Synotec.Mobile.Abstraction {
                     _warmupTimer.Start();
                 }
                 else {
-                    // With a screen showing, warm-up begins only after the location prompt calls
-                    // back.
+                    // With a screen showing, the location message is shown as the warm-up begins.
                     pr.ShowInfoMessage(BUSY_LOCATION_TITLE);
                     _warmupTimer = new Timer { Interval = (_warmup * 1000), AutoReset = true };
                     _warmupTimer.Elapsed += GeoServiceBase_Elapsed;

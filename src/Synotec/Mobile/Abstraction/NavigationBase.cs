@@ -369,7 +369,7 @@ namespace Synotec.Mobile.Abstraction
 
         private string GetContinueFlag(ScreenDesignInteraction interaction, string title)
         {
-            // A null, empty or whitespace ContinueFlag falls back to the title.
+            // A null, empty or whitespace ReloadDatanames falls back to the title.
             return (string.IsNullOrWhiteSpace(interaction.ReloadDatanames) ? title : interaction.ReloadDatanames);
         }
 
@@ -643,8 +643,8 @@ namespace Synotec.Mobile.Abstraction
             insertData.FieldParams = fieldParams;
 
             var formPR = new FormPR(insertData);
-            // Once the entry is completed, the app moves to EntrySaved and hands over this
-            // presenter.
+            // Once the entry is completed, the app moves to SavedEntries and hands over the
+            // entry's id.
             formPR.EntryCompleted += () =>
             {
                 CompleteActivity(activity, entry.Id);
@@ -666,7 +666,7 @@ namespace Synotec.Mobile.Abstraction
             // make sure we have a place to save it
             var outPath = Path.Combine(AppConfig.FileSystem.TempFilesRoot ?? Path.GetTempPath(), "Downloads");
             Directory.CreateDirectory(outPath);
-            // For "/files/report.pdf", the request goes to SyncUrlBase plus that path and the file
+            // For "/files/report.pdf", the request goes to ApiServiceUrl plus that path and the file
             // is saved as "report.pdf" in the temp folder.
             var outFile = Path.Combine(outPath, Path.GetFileName(filePath));
             var http = new HttpClient();

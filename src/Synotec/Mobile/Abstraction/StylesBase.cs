@@ -46,7 +46,7 @@ namespace Synotec.Mobile.Abstraction
         public virtual string Color_Overdue { get { return "#851010"; } }
 
         /// <summary>
-        /// Defaults to AccessBlue unless a subclass overrides it.
+        /// Defaults to Classic unless a subclass overrides it.
         /// </summary>
         public virtual AppTheme UI_Theme { get { return AppTheme.Classic; } }
 

@@ -136,8 +136,8 @@ namespace Synotec.Mobile.UI
                 if (propertyName == "BadgeFontColor") ToNative().BadgeForeground = ConvertUtil.ToWindowsBrush(_badgeFontColor);
                 if (propertyName == "BadgeFontStyle")
                 {
-                    ToNative().BadgeFontStyle = _badgeFontStyle == VFontStyle.Italic ? FontStyles.Italic : FontStyles.Normal;
-                    ToNative().BadgeFontWeight = _badgeFontStyle == VFontStyle.Bold ? FontWeights.Bold : FontWeights.Normal;
+                    ToNative().BadgeFontStyle = _badgeFontStyle.ToFontStyle();
+                    ToNative().BadgeFontWeight = _badgeFontStyle.ToFontWeight();
                 }
             }
 

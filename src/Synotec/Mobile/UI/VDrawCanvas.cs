@@ -139,7 +139,7 @@ namespace Synotec.Mobile.UI
 				if (IsReleased || !(NativeElement is DrawCanvas))
 					return _DrawBgPathFn;
 
-				// While attached this returns a new delegate that reads the native path, not the
+				// While attached this returns a new delegate that reads the kept path, not the
 				// function that was assigned. A reference comparison with the assigned function
 				// therefore fails.
 				return x=>_DrawBgPath;

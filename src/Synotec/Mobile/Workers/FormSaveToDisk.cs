@@ -113,9 +113,7 @@ namespace Synotec.Mobile.Workers
         }
 
         /// <summary>
-        /// This method is called from two places. 1. At the end of saving a form and sending for upload, in
-        /// a background thread. 2. After the submission has been received by the back end and Accepted and the
-        /// entry is being deleted.
+        /// Called at the end of saving a completed form, from SendForUpload.
         /// </summary>
         public void SendSubmission(string submissionXml, FormAnswerVisitor visitor, HistoryEntry hist)
         {
