@@ -275,7 +275,7 @@ namespace Synotec.Mobile.Presenters
             var badgeButton = new VBadgeButton()
             {
                 Text = IconText(icon),
-                Image = IconImage(icon),
+                Image = icon.Image,
                 Tapped = tapped
             };
             buttonIcons[badgeButton] = icon;
@@ -329,11 +329,6 @@ namespace Synotec.Mobile.Presenters
         public string IconText(IconBoardDesignControl icon)
         {
             return icon.IconBtn != null ? icon.IconBtn.GetTitleText(_evalContext) : (icon.IconText ?? AreaManagerText(icon.DeprecatedIconTitle));
-        }
-
-        public string IconImage(IconBoardDesignControl icon)
-        {
-            return icon.Image;
         }
 
         /// <summary>

@@ -62,8 +62,6 @@ namespace Synotec.Mobile.Presenters
             set { if (Model != null) Model.DefaultSortField = value; }
         }
 
-        public bool SearchVisible => Model == null || Model.SearchVisible;
-
         /// <summary>
         /// The listing's screen and its design.
         /// </summary>
@@ -73,10 +71,6 @@ namespace Synotec.Mobile.Presenters
         /// The listing's page.
         /// </summary>
         private ListingVPage page => Page;
-
-        public bool ShowExtraSpace => Model != null && Model.ShowExtraSpace;
-
-        public bool ShowDividers => Model == null || Model.ShowDividers;
 
         public ListingColors CurrentColors { get; private set; } = new ListingColors();
 
@@ -102,7 +96,7 @@ namespace Synotec.Mobile.Presenters
             if (screen != null)
             {
                 var dsName = RowLine?.DataSource ?? FilterBar?.DataSource;
-                ds = (dsName == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == dsName || d.ExternalId == dsName))
+                ds = ScreenParameters.DataSourceNamed(dsName)
                     ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null) ?? ds;
             }
             DataSource = ds;

@@ -57,8 +57,7 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// Returns at once if already released. The page background is reset to the screen colour
-        /// only when the model has no controls.
+        /// Returns at once if already released.
         /// </summary>
         public override void Release(){
             if (IsReleased) return;
@@ -108,7 +107,7 @@ namespace Synotec.Mobile.Presenters
             _isUserInteracting = false;
             UpdateActivity();
             UpdateTitle();
-            Page.SearchBox.Visible = SearchVisible;
+            Page.SearchBox.Visible = Model.SearchVisible;
             if (Model.SearchVisible){
                 Page.SearchBox.Enabled = true;
                 // Both events are wired, so the search runs on every edit and again after typing
@@ -170,16 +169,16 @@ namespace Synotec.Mobile.Presenters
         }
 
         /// <summary>
-        /// The sort of the rows: the design's order-by column (descending when its Type is Desc,
-        /// compared with SameText), else the data source's own sort order. Columns already in the
-        /// list are skipped, and the result is empty, never null, when nothing sorts.
+        /// The sort of the rows: the design's order-by column (in its direction), else the data
+        /// source's own sort order. Columns already in the list are skipped, and the result is
+        /// empty, never null, when nothing sorts.
         /// </summary>
         private List<RowSortOrder> GetDefaultSortField() { 
             List<RowSortOrder> values = new List<RowSortOrder>();
             var orderBind = RowLine != null ? RowLine.DSOrderBind : null;
             if (orderBind == null && FilterBar != null) orderBind = FilterBar.DSOrderBind;
             if (orderBind != null && orderBind.Type != RowSortType.None){
-                values.Add(new RowSortOrder { Header = orderBind.Header, Type = HelperKit.StringValue.SameText(orderBind.Type.ToString(), "Desc") ? RowSortType.Desc : RowSortType.Asc });
+                values.Add(new RowSortOrder { Header = orderBind.Header, Type = orderBind.Type });
             }
             // The field, not the property: reading the property syncs the sort order, which
             // comes here.
@@ -200,7 +199,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         protected override ScreenDesignInteraction PrepareInteraction(ScreenDesignInteraction interaction, string value) {
             if (interaction == null) return null;
-            if (HelperKit.StringValue.SameText(interaction.InteractionType.ToString(), "RefreshScreen")){
+            if (interaction.InteractionType == InteractionType.RefreshScreen){
                 Reload(false, true);
                 return null;
             }

@@ -820,11 +820,11 @@ namespace Synotec.Mobile.Presenters
 				// A run already going takes the queued transfers too, so the portal opens at once.
 				if (TransferWorker.IsRunning)
 				{
-					this.QueueOnUi(() => this.PostRunLoginBits(true));
+					this.ScreenRun(() => this.PostRunLoginBits(true));
 				}
 				else
 				{
-					TransferWorker.Start(() => this.QueueOnUi(() => this.PostRunLoginBits(true)), Transfer.PRIORITY_BG_LOW);
+					TransferWorker.Start(() => this.ScreenRun(() => this.PostRunLoginBits(true)), Transfer.PRIORITY_BG_LOW);
 				}
 			}
 			catch (Exception ex)
@@ -851,18 +851,6 @@ namespace Synotec.Mobile.Presenters
 			TransferScheduler.UserContentSearch(Transfer.PRIORITY_REALTIME);
 			TransferScheduler.UserTaskSearch(Transfer.PRIORITY_REALTIME);
 			TransferScheduler.AllDataSourceUpdates();
-		}
-
-		private void QueueOnUi(Action action)
-		{
-			if (this.Context != null)
-			{
-				this.Context.QueueOnUiThread(action);
-			}
-			else
-			{
-				action();
-			}
 		}
 
 		/// <summary>

@@ -288,8 +288,6 @@ namespace Synotec.Mobile.Presenters
             RowAdded?.Invoke(_page.Activities);
             return row;
         }
-
-        public TaskActivityRow this[int index] => new TaskActivityRow(this, _page.Activities[index]);
     }
 
     /// <summary>
