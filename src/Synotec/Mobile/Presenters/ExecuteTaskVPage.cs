@@ -155,7 +155,7 @@ namespace Synotec.Mobile.Presenters
             {
                 Accept  = new VButton { Name = "Details_Accept", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Petroil };
                 Reject = new VButton { Name = "Details_Reject", WidthType = VSizeType.Fill, HorizontalAlign = VHorizontalAlign.Center, FontColor = VColor.Pomegranate };
-                // The placeholder here is literal text, not a Key like the buttons carry.
+                // The placeholder here is literal text.
                 RejectReason = new VTextBox { HorizontalAlign = VHorizontalAlign.Stretch, WidthType = VSizeType.Fill, Placeholder = "Please specify a reason for your rejection", Lines = 3, FontColor = VColor.Pale, HeightType = VSizeType.Fill };
                 
                 Children.Add(new VStackLayout
