@@ -89,7 +89,7 @@ namespace Synotec.Mobile.Presenters
 			if (dataSource == null)
 			{
 				var dsName = Model.Layout?.Controls?.Select(c => c.DataSource).FirstOrDefault(n => !string.IsNullOrEmpty(n));
-				dataSource = (dsName == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == dsName || d.ExternalId == dsName))
+				dataSource = ScreenParameters.DataSourceNamed(dsName)
 					?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null);
 			}
 			contextTable = dataSource?.Name;
@@ -329,7 +329,7 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		private void GoToLinkedDS()
 		{
-			var linked = DataSource.GetAll().FirstOrDefault(d => d.Name == linkedControl?.DataSource || d.ExternalId == linkedControl?.DataSource);
+			var linked = ScreenParameters.DataSourceNamed(linkedControl?.DataSource);
 			if (linked == null)
 				return;
 			AppConfig.Navigation?.Navigate(AppView.Listing, new object[] { linked, new Func<RowData, bool>(HandleLinkedDsSelection) });
@@ -341,7 +341,7 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		private bool HandleLinkedDsSelection(RowData row)
 		{
-			var linked = DataSource.GetAll().FirstOrDefault(d => d.Name == linkedControl?.DataSource || d.ExternalId == linkedControl?.DataSource);
+			var linked = ScreenParameters.DataSourceNamed(linkedControl?.DataSource);
 			if (linked == null || row == null)
 				return false;
 			dataSource = linked;

@@ -68,7 +68,7 @@ namespace Synotec.Mobile.Presenters
             if (screen != null)
             {
                 var dsName = PinControl?.DataSource ?? FilterBar?.DataSource;
-                DataSource = (dsName == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == dsName || d.ExternalId == dsName))
+                DataSource = ScreenParameters.DataSourceNamed(dsName)
                     ?? Model.DataSourceIds.Select(DataSource.Get).FirstOrDefault(d => d != null) ?? DataSource;
             }
             InitialiseData(true);

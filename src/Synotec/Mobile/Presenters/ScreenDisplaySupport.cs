@@ -197,6 +197,14 @@ namespace Synotec.Mobile.Presenters
             var key = parameters?.OfType<Guid>().FirstOrDefault() ?? Guid.Empty;
             return key == Guid.Empty ? null : (Screen.Get<T>(key) ?? Screen.GetLatest<T>(key));
         }
+
+        /// <summary>
+        /// The data source a design names, by its name or external id; null when none has it.
+        /// </summary>
+        public static DataSource DataSourceNamed(string name)
+        {
+            return name == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == name || d.ExternalId == name);
+        }
     }
 
     /// <summary>
