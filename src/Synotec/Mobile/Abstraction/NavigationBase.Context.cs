@@ -100,7 +100,7 @@ namespace Synotec.Mobile.Abstraction
         /// </summary>
         public void ShowDialog(string title, List<KeyValuePair<string, Action>> options, int defaultOption, bool cancellable)
         {
-            var dialog = CurrentPresenter?.Page?.Dialog;
+            var dialog = CurrentPresenter?.VPage?.Dialog;
             if (dialog == null)
                 return;
 

@@ -48,8 +48,6 @@ namespace Synotec.Mobile.Presenters
 
         object CurrentEntry { get; }
 
-        VPage Page { get; }
-
         bool IsExiting { get; set; }
 
         void ScreenRun(System.Action action);

@@ -154,13 +154,9 @@ namespace Synotec.Mobile.Presenters {
         }
 
         /// <summary>
-        /// The page, as presenters name it (View) and through the interface.
+        /// The page, as presenters name it.
         /// </summary>
         protected V View {
-            get { return Page; }
-        }
-
-        VPage IPagePresenter.Page {
             get { return Page; }
         }
 
@@ -449,7 +445,7 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         protected void SetExit() {
             if (PrevPresenter != null) {
-                var prevVPage = (PrevPresenter.Page);
+                var prevVPage = (PrevPresenter.VPage);
                 var navigation = Context?.Navigation;
                 // The previous presenter is marked IsExiting while its page is made current.
                 // PrevPresenter is null during the switch and restored afterwards.
