@@ -639,15 +639,15 @@ namespace Synotec.Mobile.Presenters
             var items = new List<VPickerItem>();
             foreach (var i in _users)
             {
-                // A user whose Value is "0" becomes the "Default" item. Every other user keeps its
+                // A user whose Key is "0" becomes the "Default" item. Every other user keeps its
                 // id as the field value.
                 if (i.Key != "0")
                 {
-                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, FieldValue = Convert.ToString(i.Key)});
                 }
                 else
                 {
-                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, FieldValue = "Default"});
                 }
             }
 
