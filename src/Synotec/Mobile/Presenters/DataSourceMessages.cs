@@ -13,7 +13,6 @@ namespace Synotec.Mobile.Presenters
     {
         public object Sender { get; set; }
         public object Source { get; set; }
-        public Guid PageId { get; set; }
     }
 
     /// <summary>
@@ -31,8 +30,8 @@ namespace Synotec.Mobile.Presenters
     }
 
     /// <summary>
-    /// The screens' subscriptions on the message hub (the Xamarin MessagingCenter and the
-    /// MessengerService are other names for it).
+    /// The screens' subscriptions on the message hub (the Xamarin MessagingCenter is another
+    /// name for it).
     /// </summary>
     public static class MessagingCenterExtensions
     {

@@ -44,13 +44,6 @@ namespace Synotec.Mobile.Presenters
     /// </summary>
     public class ContextMap
     {
-        private readonly IContext _context;
-
-        public ContextMap(IContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// Hands the directions to the system's map handler: "ds" from the first pin to the
         /// second, "d" to the last pin from where the device is. The pins come '|'-separated in
@@ -220,7 +213,7 @@ namespace Synotec.Mobile.Presenters
 
         extension(IContext context)
         {
-            public ContextMap Map => new ContextMap(context);
+            public ContextMap Map => new ContextMap();
         }
 
         extension(VMapView map)

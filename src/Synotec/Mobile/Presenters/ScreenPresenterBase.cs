@@ -153,7 +153,7 @@ namespace Synotec.Mobile.Presenters
                 ScreenDesignButton btn = null;
 
                 // Index 0 is the left button, and 1 and 2 are the right buttons. Any other index
-                // leaves btn null, and RunInteraction reads btn.ButtonText without a null check.
+                // leaves btn null, and RunInteraction reads btn.Title without a null check.
                 switch (btnIndex)
                 {
                     case 0:
