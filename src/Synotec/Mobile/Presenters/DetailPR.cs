@@ -359,7 +359,7 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		private void HandleDataSourceUpdateStarting(DSUpdateStartMessage message)
 		{
-			if (message.Source == this || (dataSource != null && message.Source is DataSource && ((DataSource)message.Source).Id == dataSource.Id))
+			if (message.Source == this || IsDataSource(message.Source, dataSource))
 				HandleDataSourceUpdating();
 		}
 
@@ -368,7 +368,7 @@ namespace Synotec.Mobile.Presenters
 		/// </summary>
 		private void HandleDataSourceUpdateFinished(DSUpdateEndMessage message)
 		{
-			if (message.Source == this || (dataSource != null && message.Source is DataSource && ((DataSource)message.Source).Id == dataSource.Id))
+			if (message.Source == this || IsDataSource(message.Source, dataSource))
 			{
 				SetBusy(false, null);
 				HandleRowDataSourceChanged();

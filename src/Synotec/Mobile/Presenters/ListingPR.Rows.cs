@@ -343,12 +343,6 @@ namespace Synotec.Mobile.Presenters
             Page.ItemsList.ItemTapped = null;
         }
 
-        private bool IsOwnDataSource(object source)
-        {
-            var ds = source as DataSource;
-            return ds != null && DataSource != null && ds.Id == DataSource.Id;
-        }
-
         private string CellOf(RowData row, string headerName)
         {
             var idx = DataSource?.Headers?.FindIndex(h => h.Name == headerName) ?? -1;

@@ -436,7 +436,7 @@ namespace Synotec.Mobile.Presenters
         /// clearing the empty view are posted to the UI thread.
         /// </summary>
         private void OnUpdateStart(DSUpdateStartMessage a) {
-            if (a.Source != this && !IsOwnDataSource(a.Source)) return;
+            if (a.Source != this && !IsDataSource(a.Source, DataSource)) return;
             ScreenRun(() =>{ SetListVisible(false);
                              if (Page != null) page.ListEmptyView = null; });
         }
@@ -450,7 +450,7 @@ namespace Synotec.Mobile.Presenters
         /// </summary>
         private void OnUpdateEnd(DSUpdateEndMessage a) {
             // A sync that updated this screen's data source loads the rows again.
-            if (a.Source != this && IsOwnDataSource(a.Source)) {
+            if (a.Source != this && IsDataSource(a.Source, DataSource)) {
                 ScreenRun(() => Reload(false, true));
                 return;
             }

@@ -435,14 +435,8 @@ namespace Synotec.Mobile.Presenters
         #region Messages
         private void DataSourceUpdateStart(DSUpdateStartMessage obj)
         {
-            if (obj.Source == this || IsOwnDataSource(obj.Source))
+            if (obj.Source == this || IsDataSource(obj.Source, DataSource))
                 ShowProgressBar();
-        }
-
-        private bool IsOwnDataSource(object source)
-        {
-            var ds = source as DataSource;
-            return ds != null && DataSource != null && ds.Id == DataSource.Id;
         }
 
         private void DataSourceUpdateEnd(DSUpdateEndMessage obj)
@@ -455,7 +449,7 @@ namespace Synotec.Mobile.Presenters
                 {
                     // Update-end messages reach every subscribed screen. Only the screen whose data
                     // source (or screen id, the message's PageId) it is rebuilds its data.
-                    if ((Model != null && Model.Id == obj.PageId) || IsOwnDataSource(obj.Source))
+                    if ((Model != null && Model.Id == obj.PageId) || IsDataSource(obj.Source, DataSource))
                     {
 
                         // The screen is marked as not loaded before its data is rebuilt and

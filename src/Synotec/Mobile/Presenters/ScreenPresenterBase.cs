@@ -212,6 +212,15 @@ namespace Synotec.Mobile.Presenters
             return interaction;
         }
 
+        /// <summary>
+        /// Whether a hub message's source is the screen's data source (the same id).
+        /// </summary>
+        protected static bool IsDataSource(object source, DataSource dataSource)
+        {
+            var ds = source as DataSource;
+            return ds != null && dataSource != null && ds.Id == dataSource.Id;
+        }
+
         protected virtual bool EvalBoolean(string formula)
         {
             bool result = false;
