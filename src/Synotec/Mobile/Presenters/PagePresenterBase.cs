@@ -245,6 +245,7 @@ namespace Synotec.Mobile.Presenters {
         /// Refresh the content's header bar, can be overriden
         /// </summary>
         protected virtual void SetNavBar() {
+            _navButtons = 0;
         }
 
         /// <summary>

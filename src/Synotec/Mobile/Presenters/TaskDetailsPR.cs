@@ -495,7 +495,6 @@ namespace Synotec.Mobile.Presenters
         protected override void SetNavBar()
         {
             base.SetNavBar();
-            _navButtons = 0;
             AddNavBarButton("ic_list");
             if (Model.Status == TaskStatus.Accepted)
             {

@@ -74,7 +74,6 @@ namespace Synotec.Mobile.Presenters
         protected override void SetNavBar()
         {
             base.SetNavBar();
-            _navButtons = 0;
             AddNavBarButton("ic_arrow_back_left");
             AddNavBarButton("ic_refresh");
         }
