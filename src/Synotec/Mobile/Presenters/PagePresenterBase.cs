@@ -513,7 +513,7 @@ namespace Synotec.Mobile.Presenters {
             if (Model != null) {
                 // Only VControls inside enumerable bind properties of M are disposed; other
                 // property values are left alone.
-                foreach (var p in typeof(M).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0)) {
+                foreach (var p in PropertyManager.GetBindProperties(typeof(M)).Values) {
                     var value = p.GetValue(Model, null);
                     if (value is IEnumerable<VControl>) {
                         value = value as IEnumerable<VControl>;
