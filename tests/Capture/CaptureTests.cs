@@ -44,7 +44,9 @@ namespace Tests.Capture
 
         static Result Scan(BitMatrix matrix, List<BarcodeFormat> formats, int[] allowedLengths = null)
         {
-            return BitmapLuminanceSource.Decode(BitmapLuminanceSource.CreateReader(formats, allowedLengths), Frame(matrix), matrix.Width, matrix.Height);
+            // As the scanner decodes a camera frame (its pixels as 32-bit BGRA rows).
+            var frame = new RGBLuminanceSource(Frame(matrix), matrix.Width, matrix.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
+            return BitmapLuminanceSource.CreateReader(formats, allowedLengths).decodeWithState(new BinaryBitmap(new HybridBinarizer(frame)));
         }
 
         [Fact]
@@ -139,9 +141,8 @@ namespace Tests.Capture
 
         protected T Widget<T>(string name) where T : class, IFormWidgetPresenter
         {
-            var index = Form.Controller.FormDef.GetIndices(false).First(i => i.Reference != null && i.Reference.GetNameLast() == name);
             // The widget's view is not made: V elements need WPF.
-            return (T)FormWidgetPresenter.Create(Form.Controller.GetQuestionPrompt(index), Form);
+            return (T)FormWidgetPresenter.Create(Form.Controller.GetQuestionPrompt(Forms.FormFillTests.Question(Form, name)), Form);
         }
 
         protected string Saved(string name)
