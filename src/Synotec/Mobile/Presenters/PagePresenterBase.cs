@@ -154,13 +154,9 @@ namespace Synotec.Mobile.Presenters {
         }
 
         /// <summary>
-        /// The page, as presenters name it (View) and through the interface.
+        /// The page, as presenters name it.
         /// </summary>
         protected V View {
-            get { return Page; }
-        }
-
-        VPage IPagePresenter.Page {
             get { return Page; }
         }
 
@@ -249,6 +245,7 @@ namespace Synotec.Mobile.Presenters {
         /// Refresh the content's header bar, can be overriden
         /// </summary>
         protected virtual void SetNavBar() {
+            _navButtons = 0;
         }
 
         /// <summary>
@@ -449,7 +446,7 @@ namespace Synotec.Mobile.Presenters {
         /// </summary>
         protected void SetExit() {
             if (PrevPresenter != null) {
-                var prevVPage = (PrevPresenter.Page);
+                var prevVPage = (PrevPresenter.VPage);
                 var navigation = Context?.Navigation;
                 // The previous presenter is marked IsExiting while its page is made current.
                 // PrevPresenter is null during the switch and restored afterwards.
@@ -516,7 +513,7 @@ namespace Synotec.Mobile.Presenters {
             if (Model != null) {
                 // Only VControls inside enumerable bind properties of M are disposed; other
                 // property values are left alone.
-                foreach (var p in typeof(M).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0)) {
+                foreach (var p in PropertyManager.GetBindProperties(typeof(M)).Values) {
                     var value = p.GetValue(Model, null);
                     if (value is IEnumerable<VControl>) {
                         value = value as IEnumerable<VControl>;

@@ -44,13 +44,6 @@ namespace Synotec.Mobile.Presenters
     /// </summary>
     public class ContextMap
     {
-        private readonly IContext _context;
-
-        public ContextMap(IContext context)
-        {
-            _context = context;
-        }
-
         /// <summary>
         /// Hands the directions to the system's map handler: "ds" from the first pin to the
         /// second, "d" to the last pin from where the device is. The pins come '|'-separated in
@@ -197,6 +190,14 @@ namespace Synotec.Mobile.Presenters
             var key = parameters?.OfType<Guid>().FirstOrDefault() ?? Guid.Empty;
             return key == Guid.Empty ? null : (Screen.Get<T>(key) ?? Screen.GetLatest<T>(key));
         }
+
+        /// <summary>
+        /// The data source a design names, by its name or external id; null when none has it.
+        /// </summary>
+        public static DataSource DataSourceNamed(string name)
+        {
+            return name == null ? null : DataSource.GetAll().FirstOrDefault(d => d.Name == name || d.ExternalId == name);
+        }
     }
 
     /// <summary>
@@ -212,7 +213,7 @@ namespace Synotec.Mobile.Presenters
 
         extension(IContext context)
         {
-            public ContextMap Map => new ContextMap(context);
+            public ContextMap Map => new ContextMap();
         }
 
         extension(VMapView map)

@@ -153,7 +153,7 @@ namespace Synotec.Mobile.Presenters
                 ScreenDesignButton btn = null;
 
                 // Index 0 is the left button, and 1 and 2 are the right buttons. Any other index
-                // leaves btn null, and RunInteraction reads btn.ButtonText without a null check.
+                // leaves btn null, and RunInteraction reads btn.Title without a null check.
                 switch (btnIndex)
                 {
                     case 0:
@@ -210,6 +210,15 @@ namespace Synotec.Mobile.Presenters
         {
             // Unchanged by default; screens that bind a row's value override this.
             return interaction;
+        }
+
+        /// <summary>
+        /// Whether a hub message's source is the screen's data source (the same id).
+        /// </summary>
+        protected static bool IsDataSource(object source, DataSource dataSource)
+        {
+            var ds = source as DataSource;
+            return ds != null && dataSource != null && ds.Id == dataSource.Id;
         }
 
         protected virtual bool EvalBoolean(string formula)
