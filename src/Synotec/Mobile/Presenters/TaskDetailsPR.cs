@@ -639,14 +639,14 @@ namespace Synotec.Mobile.Presenters
             foreach (var i in _users)
             {
                 // A user whose Key is "0" becomes the "Default" item. Every other user keeps its
-                // id as the field value.
+                // id as its ID.
                 if (i.Key != "0")
                 {
-                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, FieldValue = Convert.ToString(i.Key)});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, ID = Convert.ToString(i.Key)});
                 }
                 else
                 {
-                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, FieldValue = "Default"});
+                    items.Add(new VPickerItem {Index = items.Count, Text = i.Val, ID = "Default"});
                 }
             }
 
