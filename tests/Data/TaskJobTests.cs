@@ -94,9 +94,11 @@ namespace Tests.Data
             Assert.False(activity.Completed);
             activity.Completed = true;
             TaskManager.SaveTaskActivity(activity);
+            // Each update leaves with the run its own call starts.
             Wait(TaskManager.Accept(1, ToClaim));
+            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));
             Wait(TaskManager.Reject(1, ToAcceptOrReject, "Meter room locked"));
-            Service.TransferTests.RunTransfers();
+            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(10));
 
             var claimed = OnServer(ToClaim);
             Assert.Equal("InProgress", (string)claimed["Status"]);

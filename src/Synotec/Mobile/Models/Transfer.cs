@@ -129,7 +129,7 @@ namespace Synotec.Mobile.Models
 
         public static Transfer CreateTaskUpdateRequest(Task task)
         {
-            return Create(TransferType.TaskUpdate, task.Id, PRIORITY_BG_HIGH, ServiceClient.UrlTaskUpdate);
+            return Create(TransferType.TaskUpdate, task.Id, AppSettings.UploadPriority, ServiceClient.UrlTaskUpdate);
         }
 
         /// <summary>

@@ -34,6 +34,9 @@ namespace Synotec.Win.Pages
         void DisplayTiles(VDynamicLayout<VDynamicLayout<VBadgeButton>> tiles)
         {
             IconRows.Children.Clear();
+            // One vertical stack in the grid's one cell, so each tile row shows below the one before.
+            var rowsPnl = new StackPanel();
+            IconRows.Children.Add(rowsPnl);
             foreach (var row in tiles.Children)
             {
                 var stackPnl = new StackPanel();
@@ -59,7 +62,7 @@ namespace Synotec.Win.Pages
                 double? maxTextRow = row.Children.Select(r => (double?)NativeTile(r).MinHeight).Max();
                 foreach (var column in row.Children.Where(r => NativeTile(r).MinHeight != maxTextRow)) NativeTile(column).MinHeight = maxTextRow ?? 0;
 
-                IconRows.Children.Add(stackPnl);
+                rowsPnl.Children.Add(stackPnl);
             }
         }
 
