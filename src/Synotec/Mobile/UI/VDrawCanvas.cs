@@ -335,11 +335,12 @@ namespace Synotec.Mobile.UI
         }
 
         /// <summary>
-        /// The picture at path as a background brush; no path gives no brush.
+        /// The picture at path as a background brush, read at once so the file is not kept open;
+        /// no path gives no brush.
         /// </summary>
         static System.Windows.Media.Brush BrushOf(string path)
         {
-            return path == null ? null : new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute)));
+            return path == null ? null : new System.Windows.Media.ImageBrush(Synotec.Win.UI.Converters.ResolveImage.Resolve(path));
         }
 
         /// <summary>

@@ -69,6 +69,9 @@ namespace Synotec.Mobile.UI
             // VControl's Attach keeps the element (a TextBlock or a control) and its hooks.
             base.Attach(element);
 
+            // A click raises Tapped, as a panel's does (VLayout); a page's label is a TextBlock,
+            // which is no Control.
+            element.MouseLeftButtonDown += (a, b) => FireTapped();
             if (_control != null)
             {
                 _control.MouseDoubleClick += (a, b) => FireDoubleTapped();

@@ -33,6 +33,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 View.Time.Selected = stored;
                 View.DisplayText.Text = Element.AnswerValue.GetDisplayText();
             }
+            else
+                View.Date.Selected = DateTime.Today; // an unanswered question opens at today
             // Both pickers are disabled while the question is read-only.
             View.Date.Enabled = !IsReadOnly;
             View.Time.Enabled = !IsReadOnly;
