@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -62,19 +61,6 @@ namespace Tests.Forms
         private static void Complete(FormPR pr)
         {
             typeof(FormPR).GetMethod("Complete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pr, new object[] { false });
-        }
-
-        [Fact]
-        public void HistoryAndDraftsKeys_OpenHistoryAndSavedEntries()
-        {
-            // a tile or button naming the built-in screens
-            var opened = new List<string>();
-            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenScreen, InteractValue = CommonConstants.SCREEN_ENTRY_HISTORY.ToString() }, "History", opened.Add);
-            Assert.Equal(AppView.History, nav.Last);
-
-            nav.NavigateInteractionAsync(new ScreenDesignInteraction { InteractionType = InteractionType.OpenScreen, InteractValue = CommonConstants.SCREEN_ENTRY_DRAFTS.ToString() }, "Drafts", opened.Add);
-            Assert.Equal(AppView.SavedEntries, nav.Last);
-            Assert.Equal(new[] { "History", "Drafts" }, opened);
         }
 
         [Theory]

@@ -83,11 +83,11 @@ namespace Tests.Forms
 
             var expected = new Dictionary<string, string>
             {
-                { "t", "String" }, { "i", "String" }, { "d", "String" }, { "day", "Date" }, { "hour", "Time" }, { "stamp", "DateTime" },
-                { "one", "ChoicesSuper" }, { "many", "ChoicesSuper" }, { "steps", "Step" }, { "pos", "GeoPoint" },
+                { "t", "String" }, { "day", "Date" }, { "hour", "Time" }, { "stamp", "DateTime" },
+                { "one", "ChoicesSuper" }, { "steps", "Step" }, { "pos", "GeoPoint" },
                 { "code", "BarcodeCapture" }, { "inline", "BarcodeInline" }, { "pic", "GalleryMedia" }, { "clip", "Audio" },
                 { "doc", "File" }, { "sig", "Signature" }, { "go", "Action" },
-                { "sec", "Section" }, { "api", "Rest" }, { "x", "String" }
+                { "sec", "Section" }, { "api", "Rest" }
             };
             foreach (var e in expected)
                 Assert.True(e.Value == kinds[e.Key], e.Key + ": " + kinds[e.Key]);

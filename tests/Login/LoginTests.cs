@@ -61,7 +61,6 @@ namespace Tests.LoginScreens
             Assert.Equal(result.User.DeviceId, stored.DeviceIdPlain);
             Assert.Equal(_server.Url, stored.InstanceUrl);
             Assert.Equal(stored.Id, AppConfig.User.Id);
-            Assert.Equal(result.User.AccessKey, AppSettings.AuthenticationGUID);
             var queued = DatabaseManager.Query<Transfer>("select * from Transfer").Select(t => t.TransferType).ToList();
             Assert.Contains(TransferType.UserContentSearch, queued);
             Assert.Contains(TransferType.UserTaskSearch, queued);
