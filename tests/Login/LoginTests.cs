@@ -4,6 +4,7 @@ using System.Net;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.Utils;
+using Synotec.Context.ReStore;
 using Synotec.Mobile;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Presenters;
@@ -50,6 +51,8 @@ namespace Tests.LoginScreens
         [Fact]
         public void SignIn_StoresTheUser_AndQueuesTheFirstSync()
         {
+            // As the program starts: no provider chosen.
+            XPlatUtils.PersistentValues.CurrentProvider = null;
             var result = SignIn(Password, out var error);
             Assert.Null(error);
             Assert.True(LoginPR.StoreUser(result, Password));
@@ -67,6 +70,7 @@ namespace Tests.LoginScreens
 
             // The first sync gives the user the start screen the portal opens (found by its key).
             Service.TransferTests.RunTransfers();
+            AppConfig.ReloadProvider();
             Assert.Equal(Guid.Parse("1a6f4c82-9d3e-4b57-a0c8-2e7b5d4f3c00"), AppConfig.User.StartScreenKey);
             Assert.Equal("Home", Screen.GetLatest<Screen>(AppConfig.User.StartScreenKey)?.Name);
         }

@@ -119,8 +119,8 @@ namespace Tests.UI
             Assert.Equal(start.Id, nav.Shown.Last().Item2[0]);
 
             // a stored launch value applies to one start only
-            AppConfig.GlobalValues[NavigationBase.LaunchAppKey] = "x";
             AppConfig.SetUser(new AppUser { Id = 4, ProviderId = 7 });
+            AppConfig.GlobalValues[NavigationBase.LaunchAppKey] = "x";
             nav.OpenStartScreen(true, true, null, null);
             Assert.Equal(AppView.IconBoard, nav.Last);
             Assert.False(AppConfig.GlobalValues.ContainsKey(NavigationBase.LaunchAppKey));

@@ -114,7 +114,17 @@ namespace Synotec.Mobile
         public static AppUser User { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _user; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private set { _user = value; } }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void SetUser(AppUser user) { User = user; }
+        public static void SetUser(AppUser user)
+        {
+            User = user;
+            // The signed-in user's provider is the current one, so its data is read from and
+            // stored in that provider's database.
+            if (user != null)
+            {
+                XPlatUtils.PersistentValues.CurrentProvider = DbHelper.GetUsersConnection().Get<Provider>(user.ProviderId);
+                ReloadProvider();
+            }
+        }
 
         /// <summary>
         /// The tasks the task screens show, read from the local store.

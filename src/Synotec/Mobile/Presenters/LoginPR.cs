@@ -397,6 +397,9 @@ namespace Synotec.Mobile.Presenters
 		public static bool StoreUser(LoginTxResponse result, string password)
 		{
 			bool runLoginBits = false;
+			// The provider signed in to is stored, so the user becomes current with it.
+			if (result.Provider != null)
+				Provider.FromDownload(result.Provider);
 			// A stored user matches only on both Id and instance URL, so the same Id on another
 			// instance is added as a new user.
 			AppUser existing = AppUser.GetUsersInOrderOfLastSync(result.User.Email, password).FirstOrDefault(t => t.Id == result.User.UserId && t.InstanceUrl == AppConfig.Settings.ApiServiceUrl);
