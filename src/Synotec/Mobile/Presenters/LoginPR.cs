@@ -697,7 +697,8 @@ namespace Synotec.Mobile.Presenters
 
 		private void HideLoading(int delay = 0)
 		{
-			this.Page.LoadingIndicator.Dismiss();
+			// A page already left (a password change exits it) dismissed its indicator on release.
+			this.Page?.LoadingIndicator.Dismiss();
 		}
 
 		private void ShowMessageAsync(string title, string message)
