@@ -77,8 +77,11 @@ namespace Tests.Service
             File.WriteAllBytes(FormEntry.GetFilePath(entry.Id, "photo.jpg"), photo);
             File.WriteAllBytes(FormEntry.GetFilePath(entry.Id, "empty.txt"), new byte[0]);
 
+            // The sign-in's first sync is a run that is not silent; after it, the completion
+            // starts the run that sends the entry.
+            TransferWorker.IsSilent = false;
             TransferScheduler.EntryUpload(entry);
-            RunTransfers();
+            SpinWait.SpinUntil(() => !TransferWorker.IsRunning, TimeSpan.FromSeconds(60));
 
             var held = File.ReadAllText(Path.Combine(_server.DataFolder, "formentries", entry.Id + ".json"));
             Assert.Contains("<site>S1</site>", held);

@@ -70,7 +70,8 @@ namespace Synotec.Mobile.Workers
             if (files.Any())
                 TransferScheduler.EntryFileUpload(fileNames: files, entryId: entry.Id, providerId: entry.ProviderId, dataDirectory: FormEntry.GetDataDirectory(entry.Id), priority: AppSettings.UploadPriority);
 
-            if (TransferWorker.IsSilent && !TransferWorker.IsDisabled)
+            // A run that is not silent takes the upload itself; with none going, one is started.
+            if ((TransferWorker.IsSilent || !TransferWorker.IsRunning) && !TransferWorker.IsDisabled)
                 TransferWorker.StartSilent();
         }
 
