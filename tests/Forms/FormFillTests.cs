@@ -5,6 +5,7 @@ using System.Linq;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Common.ServiceModel.Screens;
+using Synotec.Mobile;
 using FormElementBindType = Synotec.Common.FormElementBindType;
 using Synotec.Mobile.Abstraction;
 using Synotec.Mobile.Models;
@@ -14,6 +15,7 @@ using Synotec.Mobile.Workers;
 using Tests.Data;
 using TorriTia.Core.Model;
 using TorriTia.Core.Model.Data;
+using TorriTia.Core.Model.Data.Helper;
 using TorriTia.Form.Api;
 using Xunit;
 
@@ -34,18 +36,21 @@ namespace Tests.Forms
         <name/>
         <age/>
         <photo/>
+        <condition/>
         <meta><instanceID/></meta>
       </data>
     </instance>
     <bind nodeset=""/data/name"" type=""string"" required=""true()""/>
     <bind nodeset=""/data/age"" type=""int"" constraint="". &gt; 0 and . &lt; 120"" jr:constraintMsg=""Age must be 1 to 119""/>
     <bind nodeset=""/data/photo"" type=""binary""/>
+    <bind nodeset=""/data/condition"" type=""select1""/>
     <bind nodeset=""/data/meta/instanceID"" type=""string""/>
   </model>
   <h:body>
     <input ref=""/data/name""><label>Name</label></input>
     <input ref=""/data/age""><label>Age</label></input>
     <upload ref=""/data/photo"" mediatype=""image/*""><label>Photo</label></upload>
+    <select1 ref=""/data/condition""><label>Condition</label><item><label>Good</label><value>good</value></item></select1>
   </h:body>
 </h:html>";
 
@@ -95,6 +100,8 @@ namespace Tests.Forms
             Assert.Null(pr.Answer(Question(pr, "age"), new IntegerData(40)));
             Assert.Null(pr.Answer(Question(pr, "name"), new StringData("Ann")));
             Assert.Null(pr.Answer(Question(pr, "photo"), new FileData(Question(pr, "photo").Reference) { Value = "photo.jpg" }));
+            var condition = Question(pr, "condition");
+            Assert.Null(pr.Answer(condition, new SelectOneData(new Selection(((QuestionDef)pr.Controller.FormDef.GetChild(condition)).Choices[0]))));
             Assert.True(pr.HasChanges);
 
             Assert.Equal(FormSaveToDisk.SAVED, Save(pr, true));
@@ -104,6 +111,8 @@ namespace Tests.Forms
             Assert.Equal("Ann", saved.DisplayTitle);
             Assert.Contains("<age type=\"Integer\">40</age>", File.ReadAllText(saved.SubmissionXmlPath));
             Assert.Equal("40", saved.Answers.First(a => a.Name == "age").Value);
+            // A choice read back shows its chosen value, as History and the printout show it.
+            Assert.Equal("good", saved.Answers.First(a => a.Name == "condition").GetAnswerText(new DisplayDateTimeFormatter()));
 
             var hist = HistoryEntry.GetEntries().Single(h => h.FormId == entry.Id);
             Assert.Equal("Ann", hist.DisplayTitle);

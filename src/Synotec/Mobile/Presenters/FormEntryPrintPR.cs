@@ -8,6 +8,7 @@ using Synotec.Mobile.UI;
 using Synotec.Mobile.Models;
 using Synotec.Mobile.Workers;
 using Synotec.Common;
+using Synotec.Common.Utils;
 
 namespace Synotec.Mobile.Presenters
 {
@@ -84,7 +85,7 @@ namespace Synotec.Mobile.Presenters
         {
             var formatter = new DisplayDateTimeFormatter();
             var rows = new StringBuilder();
-            foreach (var answer in Flatten(answers).Where(a => a.IsUsableField() && a.Irrelevant != true))
+            foreach (var answer in Flatten(answers).Where(a => a.Irrelevant != true))
                 rows.AppendLine("<tr><th>" + WebUtility.HtmlEncode(answer.QuestionText ?? answer.Name) + "</th><td>" + WebUtility.HtmlEncode(answer.GetAnswerText(formatter)) + "</td></tr>");
             var user = AppConfig.User;
             return template
@@ -102,7 +103,7 @@ namespace Synotec.Mobile.Presenters
         {
             foreach (var a in answers ?? new List<FormAnswer>())
             {
-                if (a.Answers == null)
+                if (a.Answers == null || FormElementTypeUtility.FormSelectAllTypes.Contains(a.Type))
                     yield return a;
                 else
                     foreach (var inner in Flatten(a.Answers))

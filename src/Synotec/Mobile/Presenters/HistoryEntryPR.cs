@@ -60,7 +60,7 @@ namespace Synotec.Mobile.Presenters
 			header.CompletedAt.Text = Model.CompleteTimeDisplay();
 
 			var formatter = new DisplayDateTimeFormatter();
-			foreach (var answer in FormEntryPrintPR.Flatten(Model.Answers).Where(a => a.IsUsableField() && a.Irrelevant != true))
+			foreach (var answer in FormEntryPrintPR.Flatten(Model.Answers).Where(a => a.Irrelevant != true))
 			{
 				var view = new HistoryEntryAnswerVView { TitleText = new VLabel(), AnswerElement = new VLabel(), FooterText = new VLabel() };
 				view.TitleText.Text = answer.QuestionText ?? answer.Name;

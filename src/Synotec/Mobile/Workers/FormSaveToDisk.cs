@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Synotec.Common;
+using Synotec.Common.Utils;
 using Synotec.Common.ServiceModel.Mobile;
 using Synotec.Mobile.Presenters;
 using Synotec.Mobile.Models;
@@ -229,6 +230,9 @@ namespace Synotec.Mobile.Workers
                     answer.Answers = ReadAnswers(node);
                 else
                     answer.Value = node.Value;
+                // A choice answer holds its chosen values as its answers, which its text is built from.
+                if (FormElementTypeUtility.FormSelectAllTypes.Contains(type))
+                    answer.Answers = node.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => new FormAnswer { Name = answer.Name, Value = v }).ToList();
                 answers.Add(answer);
             }
             return answers;
