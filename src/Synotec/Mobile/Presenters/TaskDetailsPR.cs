@@ -156,6 +156,8 @@ namespace Synotec.Mobile.Presenters
                     btLayout.CustomImageName = !btActivity.Completed
                                                    ? AppConstants.ActivityIncomplete
                                                    : AppConstants.ActivityComplete;
+                    // The row's check box shows from the start whether its activity is done.
+                    View.Activities[btLayout.ItemId].Checkbox.IsChecked = btActivity.Completed;
                     btLayout.ShowFlexibleImage = true;
                     btLayout.ImageWidth = AppConstants.TaskListImageWidth;
                     btLayout.Padding.AddAbsolute(chartDesignWidth: AppConstants.TaskListImagePadding);
