@@ -543,10 +543,11 @@ namespace Synotec.Mobile.Presenters {
         }
 
         /// <summary>
-        /// The map type label opens or closes the map type menu.
+        /// The map type label opens or closes the map type menu, and the address search with it.
         /// </summary>
         private void OnMapType_Tapped() {
             Page.VwMenu.ToggleVisibility();
+            Page.VwSearch.Visible = Page.VwMenu.Visible;
         }
 
         private bool IsRemovablePin(VMapAnnotation annotation) {
