@@ -79,6 +79,8 @@ namespace Synotec.Mobile.UI
         {
             var lb = sender as global::Synotec.Win.UI.Controls.NotEditableListView;
             if (lb == null) return;
+            // Only a release on an item taps it, not one on the scrollbar.
+            if (ItemsControl.ContainerFromElement(lb, e.OriginalSource as DependencyObject) == null) return;
 
             // A tap counts only when exactly one non-null item is selected.
             if (lb.SelectedItems.Count != 1) return;
