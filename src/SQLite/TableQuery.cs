@@ -35,8 +35,8 @@ namespace SQLite
 
         public SQLiteConnection Connection
         {
-            get { return null; }
-            private set { }
+            get { return connection; }
+            private set { connection = value; }
         }
 
         public TableMapping Table
