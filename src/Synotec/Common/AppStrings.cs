@@ -215,10 +215,9 @@ namespace Synotec.Common
 			// start and end of the whole text. Example: [Strings], a newline, then Yes = "Si";
 			// becomes Yes : "Si" after these three steps.
 			cleaning = cleaning.Replace("=", ":").Trim();
-			// Looks up the stored custom translation before parsing. The id passed is the position
-			// of "Customize.ini" among the loaded translation names. IndexOf gives -1 when that
-			// name is not loaded.
-			var translationExists = StoredTranslation.GetById(this.GetTranslationNames().IndexOf("Customize.ini"));
+			// Looks up the stored custom translation by its stored name before parsing. The result
+			// is null when no stored record is named "Customize.ini".
+			var translationExists = StoredTranslation.GetAll().FirstOrDefault(t => StoredTranslation.GetNameForTranslation(t.Id) == "Customize.ini");
 			// Any exception from tokenising, from the loop or from saving is caught below. A
 			// failure before the save calls leaves the stored translation as it was.
 			try
