@@ -84,7 +84,7 @@ namespace Synotec.Common
         {
             bool MatchCell(string val)
             {
-                var reMatch = regex.Match(val);
+                var reMatch = regex.Match(val ?? string.Empty);
                 return reMatch.Success;
             }
 
@@ -233,14 +233,13 @@ namespace Synotec.Common
 
             bool HasFilters(T i)
             {
-                // The value is recorded before filters run, so a later row with the same value is
-                // dropped even when this row fails a filter.
+                // The value is recorded only once a row passes the filters, so a row failing a
+                // filter does not hide a later row with the same value.
                 if (isDistinct)
                 {
                     // only the last column matters
                     var dval = i.Data[distinctValueColumn];
                     if (distinctHash.Contains(dval)) return false;
-                    distinctHash.Add(dval);
                 }
 
                 if (filters == null || filters.Count == 0) return true;
@@ -285,7 +284,7 @@ namespace Synotec.Common
             }
 
             // Result order is always-shown rows first, then passing rows in source order.
-            answer.AddRange(rows.Where(i => HasFilters(i)));
+            answer.AddRange(rows.Where(i => HasFilters(i) && (!isDistinct || distinctHash.Add(i.Data[distinctValueColumn]))));
             return answer;
         }
 
