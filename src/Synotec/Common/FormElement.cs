@@ -120,7 +120,7 @@ namespace Synotec.Common
 			// Doubling single quotes keeps XPathRef inside the SQL string literal, so "/a'b"
 			// becomes '/a''b/text()'. An ElementType with no SqlTypeMap entry throws
 			// KeyNotFoundException.
-			return String.Format(@"xmlescape((xpath( p.formXml, '{0}/text()')).{1}) as [{2}] ", XPathRef?.Replace("'", "''"), SqlTypeMap[ElementType], XPathRef);
+			return String.Format(@"xmlescape((xpath( p.formXml, '{0}/text()')).{1}) as [{2}] ", XPathRef?.Replace("'", "''"), SqlTypeMap[ElementType], XPathRef?.Replace("]", "]]"));
 		}
 
 		public string GetNodeExistXPath()
