@@ -24,7 +24,7 @@ namespace Synotec.Common.Utils
             this IEnumerable<TAnswer> answers, string dataname)
             where TAnswer : FormAnswerBase<TAnswer>
         {
-            return answers.FirstOrDefault(a => a.ElementDataName == dataname);
+            return answers.FirstOrDefault(a => a != null && a.ElementDataName == dataname);
         }
 
         /// <summary>
@@ -37,6 +37,8 @@ namespace Synotec.Common.Utils
         {
             foreach (var a in answers)
             {
+                if (a == null)
+                    continue;
                 if (a.ElementDataName == dataname)
                     result.Add(a);
                 if (a.RepeatAnswers != null && a.RepeatAnswers.Count > 0)
@@ -60,6 +62,8 @@ namespace Synotec.Common.Utils
         {
             foreach (var a in answers)
             {
+                if (a == null)
+                    continue;
                 if (a.ElementDataName == dataname)
                     result.Add((a, parent));
                 if (a.RepeatAnswers != null && a.RepeatAnswers.Count > 0)
@@ -86,7 +90,7 @@ namespace Synotec.Common.Utils
 
             foreach (var n in parent.RepeatAnswers)
             {
-                var ans = n.FirstOrDefault(a => a.ElementDataName == dataname);
+                var ans = n.FirstOrDefault(a => a != null && a.ElementDataName == dataname);
                 if (ans != null)
                     return ans;
             }
@@ -113,6 +117,8 @@ namespace Synotec.Common.Utils
         {
             foreach (var a in answers)
             {
+                if (a == null)
+                    continue;
                 if (a.ElementDataName == dataname)
                     return null;
                 if (a.RepeatAnswers != null && a.RepeatAnswers.Count > 0)
@@ -200,13 +206,13 @@ namespace Synotec.Common.Utils
                         case FormElementType.SELECTMULTIPLE:
                             // The stored value is space-separated choice values; each is written
                             // as its label, joined by ", ".
-                            string[] values = a.DataValue.Split(' ');
+                            string[] values = a.DataValue.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                             for (int i = 0; i < values.Length; i++)
                             {
                                 string v = values[i];
                                 var vl = a.ElementChoices.Find(c => c.Value == v);
 
-                                builder.Append(vl.Label);
+                                builder.Append(vl != null ? vl.Label : v);
                                 if ((i + 1) < values.Length)
                                     builder.Append(", ");
                             }
@@ -303,7 +309,7 @@ namespace Synotec.Common.Utils
 
         /// <summary>
         /// Picks the decoding from the leading bytes. A leading '&lt;' uses the reader's default; a
-        /// UTF-8 BOM or an FF FE mark is skipped; anything else is read as UTF-16 without a mark.
+        /// UTF-8 BOM or an FF FE mark is skipped; anything else uses the reader's default.
         /// An empty buffer throws IndexOutOfRangeException.
         /// </summary>
         private static TextReader CreateXmlReader(byte[] xmlBuffer)
@@ -319,7 +325,7 @@ namespace Synotec.Common.Utils
                 else if (xmlBuffer[0_0] == 0xFF && xmlBuffer[0_1] == 0xFE)
                     return new StreamReader(new MemoryStream(xmlBuffer, 2, xmlBuffer.Length - 2), Encoding.Unicode);
                 else
-                    return new StreamReader(new MemoryStream(xmlBuffer), Encoding.Unicode);
+                    return new StreamReader(new MemoryStream(xmlBuffer));
             }
 
             return new StreamReader(new MemoryStream(xmlBuffer));
@@ -551,6 +557,8 @@ namespace Synotec.Common.Utils
         {
                 foreach (var a in that)
                 {
+                    if (a == null)
+                        continue;
                     if (a.ElementParent is FormAnswerBase<TAnswer> ea && ea.ElementType == FormElementType.SELECTONE_EXT)
                     {
                         protectedFields.Add(ea.ElementDataName);
