@@ -70,7 +70,7 @@ namespace Synotec.Common.Utils
         public static readonly Regex HideIfEndRegex = new Regex(@"\{{2}!HIDEIFEND\}{2}",
             RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant
         );
-        public static readonly Regex HideIfStartEndRegex = new Regex(@"\{\{!HIDEIFSTART\((.*?)\)\}\}([\s\s]*?)\{\{!HIDEIFEND\}\}",
+        public static readonly Regex HideIfStartEndRegex = new Regex(@"\{\{!HIDEIFSTART\((.*?)\)\}\}([\s\S]*?)\{\{!HIDEIFEND\}\}",
             RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant
         );
         public static readonly Regex RepeatHideIfStartRegex = new Regex(@"\{\{!REPEATHIDESTARTIF\((.*?)\)\}\}",
@@ -95,13 +95,13 @@ namespace Synotec.Common.Utils
         /// The lazy body stops at the first {{!REPEATEND}}, so a repeat block cannot hold another
         /// one.
         /// </summary>
-        public static readonly Regex RepeatRegex = new Regex(@"\{\{!REPEAT\}\}([\s\s]*?)\{\{!REPEATEND\}\}",
+        public static readonly Regex RepeatRegex = new Regex(@"\{\{!REPEAT\}\}([\s\S]*?)\{\{!REPEATEND\}\}",
             RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.CultureInvariant
         );
         /// <summary>
         /// Everything between {{!}} and {{!!}} is dropped, markers included.
         /// </summary>
-        public static readonly Regex HideRepeatPlaceholder = new Regex(@"\{\{!\}\}([\s\s]*?)\{\{!!\}\}",
+        public static readonly Regex HideRepeatPlaceholder = new Regex(@"\{\{!\}\}([\s\S]*?)\{\{!!\}\}",
             RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.CultureInvariant
         );
         public static readonly Regex ExcelImageRegex = new Regex(@"\$\<((ABCDE(.*?))(=|กย))(.*?)\>",
@@ -138,7 +138,7 @@ namespace Synotec.Common.Utils
                         ? $"{{pre}}{{{prefix}|item{infix.Trim().Trim('`')}}}{suffix}{{post}}"
                         : $"{{pre}}{infix.Trim().Trim('`')}{suffix}{{post}}")
                     : $"{{pre}}{{{prefix}|item{suffix.Trim().Trim('`')}}}{infix}{suffix}{{post}}";
-                    return $"{{pre}}{res.Trim()}{{post}}";
+                    return res.Trim();
                 }, null, -1, replaceWithAnswerText, removeTrailing);
             });
         }
