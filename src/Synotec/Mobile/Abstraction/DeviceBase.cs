@@ -23,7 +23,7 @@ namespace Synotec.Mobile.Abstraction {
         /// Forces the use of a mouse-only interface. This is used only to provide communication from the Web client technology.
         /// </summary>
         /// <value><c>true</c> if [mouse only]; otherwise, <c>false</c>.</value>
-        public bool MouseOnly { get; set; } = true;
+        public bool MouseOnly { get; set; } = false;
 
         /// <summary>
         /// The device has a scanner of its own (a handheld's trigger); a desktop scans through
