@@ -244,9 +244,11 @@ namespace Synotec.Mobile.Abstraction {
             // wire up to local 
             if(LastPosition != null) {
                 // The first reading is always taken. After that, a reading replaces the last one
-                // only if the previous accuracy is unknown (-1) or the two accuracies differ by
-                // less than 3. For example, 8 against 10 is taken, but 4 against 10 is not.
+                // only if the previous accuracy is unknown (-1), the new reading is more accurate,
+                // or the two accuracies differ by less than 3. For example, 8 against 10 and 4
+                // against 10 are both taken.
                 if(LastPosition.Accuracy == -1 ||
+                    (position.Accuracy >= 0 && position.Accuracy < LastPosition.Accuracy) ||
                     Math.Abs(position.Accuracy - LastPosition.Accuracy) < 3) {
                     LastPosition = position;
                 }
