@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Synotec.Common.Utils;
 using Synotec.Common;
 using Synotec.Common.ServiceModel.Mobile;
@@ -44,14 +45,14 @@ namespace Synotec.Mobile
 			// yields 0.
 			var answerCoordinates = CatalogueList.Parse(RawValue);
 			var coordinates = answerCoordinates.Length == 2 ? answerCoordinates : null;
-			return coordinates == null ? 0 : Convert.ToDouble(coordinates[0]);
+			return coordinates == null ? 0 : Convert.ToDouble(coordinates[0], CultureInfo.InvariantCulture);
 		}
 
 		public double GetLongitude()
 		{
 			var answerCoordinates = CatalogueList.Parse(RawValue);
 			var coordinates = answerCoordinates.Length == 2 ? answerCoordinates : null;
-			return coordinates == null ? 0 : Convert.ToDouble(coordinates[1]);
+			return coordinates == null ? 0 : Convert.ToDouble(coordinates[1], CultureInfo.InvariantCulture);
 		}
 
 		public Uri GetStaticMapImageUri()
