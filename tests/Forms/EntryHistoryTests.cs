@@ -119,7 +119,7 @@ namespace Tests.Forms
             var pr = ShownForm("Gate <left> open");
             using (var saver = new FormSaveToDisk())
                 Assert.Equal(FormSaveToDisk.SAVED, saver.SaveForm(pr, true));
-            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == pr.ActiveEntry.Id);
+            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == pr.ActiveEntry.FormId);
 
             // The print interaction hands the id. The printer, a WPF element (missing on Linux),
             // is made after the template is filled.

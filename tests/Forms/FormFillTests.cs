@@ -114,7 +114,7 @@ namespace Tests.Forms
             // A choice read back shows its chosen value, as History and the printout show it.
             Assert.Equal("good", saved.Answers.First(a => a.Name == "condition").GetAnswerText(new DisplayDateTimeFormatter()));
 
-            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == entry.Id);
+            var hist = HistoryEntry.GetEntries().Single(h => h.FormId == entry.FormId);
             Assert.Equal("Ann", hist.DisplayTitle);
             Assert.Equal("Visit", hist.FormName);
             Assert.Equal(3, hist.FormVersion);

@@ -37,14 +37,14 @@ namespace Synotec.Mobile.Models
         {
             get
             {
-                // Returns the first of up to 100 folders, history/<Id>0 to history/<Id>99, that
-                // holds no answers.json; once a folder gets that file, later reads move on to the
-                // next one.
+                // Finds the first of up to 100 folders, history/<Id>0 to history/<Id>99, that
+                // holds no answers.json and returns the folder before it, or folder 0 when that
+                // one is still empty, so reads after answers.json is written keep the same folder.
                 for (var ii = 0; ii < 100; ii++)
                 {
                     var path = FileHelper.AppDataDirectory("history/" + Id + ii).FullName;
                     if (!FileHelper.DataExists(path, "answers.json"))
-                        return path;
+                        return ii == 0 ? path : FileHelper.AppDataDirectory("history/" + Id + (ii - 1)).FullName;
                 }
 
                 // Reached only when all 100 folders already hold answers.json.
@@ -131,7 +131,7 @@ namespace Synotec.Mobile.Models
         /// </summary>
         public void Save(FormEntry forEntry, int expireDays)
         {
-            FormId = forEntry.Id;
+            FormId = forEntry.FormId;
             FormKey = forEntry.ScreenKey;
             FormName = forEntry.FormScreen?.Name ?? forEntry.DisplayTitle;
             FormVersion = forEntry.FormScreen?.VersionNo ?? 0;
