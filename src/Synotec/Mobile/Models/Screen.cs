@@ -415,6 +415,7 @@ namespace Synotec.Mobile.Models
                     MediaFileJsv = s.MediaFileJsv,
                     Description = s.Description,
                     DisplayOrder = s.DisplayOrder,
+                    IsHidden = s.IsHidden,
                     Name = s.Name,
                     ExternalId = s.ExternalId,
                     Icon = s.Icon,
