@@ -197,6 +197,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                         }
                         else
                         {
+                            Policy.PreExecute(e => vstack.UpdateBusy(false));
                             VErrorMessage.Error(_v, FormMain.ERR_PLAYBACK_FAILED_1CB);
                         }
 
