@@ -368,6 +368,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             {
                 // if something was removed, the best thing we can do is regenerate everything
                 InitialiseView();
+                Undo();
             }
             else if (args.ChangeType == ModelChangeType.Insert && args.Node.Reference.BaseElement.ParentElement == Definition && args.Node.ParentMultiplicity == RowData.Count)
             {
