@@ -180,6 +180,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                             // disposed, so the body is complete before the reply is awaited.
                             httpRequest.GetRequestStreamAsync().ContinueWith(t =>
                             {
+                                if (t.IsFaulted)
+                                {
+                                    OnRestResponseError(t.Exception.GetBaseException(), null);
+                                    return;
+                                }
+
                                 using (Stream stream = t.Result)
                                 {
                                     stream.Write(bytes, 0, bytes.Length);
@@ -198,6 +204,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                             httpRequest.ContentLength = bytes.Length;
                             httpRequest.GetRequestStreamAsync().ContinueWith(t =>
                             {
+                                if (t.IsFaulted)
+                                {
+                                    OnRestResponseError(t.Exception.GetBaseException(), null);
+                                    return;
+                                }
+
                                 using (Stream stream = t.Result)
                                 {
                                     stream.Write(bytes, 0, bytes.Length);
@@ -206,6 +218,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                                 ReadRequest(httpRequest);
                             });
                         }
+                    }
+                    else
+                    {
+                        ReadRequest(httpRequest);
                     }
 
                     break;
@@ -225,6 +241,12 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                         httpRequest.ContentLength = bytes.Length;
                         httpRequest.GetRequestStreamAsync().ContinueWith(t =>
                         {
+                            if (t.IsFaulted)
+                            {
+                                OnRestResponseError(t.Exception.GetBaseException(), null);
+                                return;
+                            }
+
                             using (Stream stream = t.Result)
                             {
                                 stream.Write(bytes, 0, bytes.Length);
@@ -233,6 +255,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                             ReadRequest(httpRequest);
                         });
                     }
+                    else
+                    {
+                        ReadRequest(httpRequest);
+                    }
 
                     break;
 
@@ -240,6 +266,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     httpRequest.Method = RestRequest.Method;
                     httpRequest.ContentType = MimeTypes.Xml;
                     httpRequest.Accept = MimeTypes.Xml;
+                    ReadRequest(httpRequest);
                     break;
 
                 // Any other format is sent without a body, and its response is read straight away.
@@ -259,6 +286,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             // because GetResponseAsync returns the base WebResponse type.
             httpRequest.GetResponseAsync().ContinueWith(t =>
             {
+                if (t.IsFaulted)
+                {
+                    var ex = t.Exception.GetBaseException();
+                    OnRestResponseError(ex, (ex as WebException)?.Response as HttpWebResponse);
+                    return;
+                }
+
                 var httpResponse = (HttpWebResponse) t.Result;
                 OnRestRequesting(httpRequest);
                 DisplayResponse(httpResponse);
@@ -268,8 +302,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         void DisplayResponse(HttpWebResponse httpWebResponse)
         {
-            // The body is decoded with the charset the server declares, not a fixed encoding.
-            var encoding = Encoding.GetEncoding(httpWebResponse.CharacterSet);
+            // The body is decoded with the charset the server declares, or UTF-8 when none is declared.
+            var encoding = string.IsNullOrEmpty(httpWebResponse.CharacterSet)
+                ? Encoding.UTF8
+                : Encoding.GetEncoding(httpWebResponse.CharacterSet);
             var responseStream = httpWebResponse.GetResponseStream();
             using (var reader = new StreamReader(responseStream, encoding))
             {
