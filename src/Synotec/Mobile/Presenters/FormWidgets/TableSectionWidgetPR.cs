@@ -168,8 +168,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             }
 
 
-            // Rows are only loaded here when neither paging nor column limiting is on.
-            if (!PagingAndSearchEnabled && !LimitReturnedColumns)
+            // Rows are only loaded here when column limiting is off.
+            if (!LimitReturnedColumns)
             {
                 AddResponse();
 
@@ -216,6 +216,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     
                     //fill columns with data
                     _sentData();
+
+                    if (PagingAndSearchEnabled)
+                    {
+                        _nextBtn.Visible = CurrentPage < LastPage;
+                        if (_lblPgNum != null)
+                            _lblPgNum.Text = "Page " + (CurrentPage + 1) + " of " + (LastPage + 1);
+                    }
                 }
             }
 
@@ -237,8 +244,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             if (PageDirection == PageDirection.Row && PagingAndSearchEnabled)
             {
                 // The search form always sits at the top of the stack.
-                _stackView.Controls.Insert(0, View.FindName<VView>("searchform"));
-                if (!_stackView.Controls.Contains(_lblPgNum))
+                if (!_stackView.Controls.Contains(View.FindName<VView>("searchform")))
+                    _stackView.Controls.Insert(0, View.FindName<VView>("searchform"));
+                if (!_stackView.Controls.Contains(_lblPgNum) &&
+                    !_stackView.Controls.Contains(View.FindName<VView>("hLayout")))
                     _stackView.Controls.Add(View.FindName<VView>("hLayout")); //page number and buttons
             }
 
@@ -572,7 +581,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 sbar != null &&
                 sbar.Text != null &&
                 sbar.Text.Length > 0 &&
-                _lastSearch != "")
+                !_lastSearch.Equals(sbar.Text))
             {
 
                 if (sbar.Text.Contains("!"))
@@ -909,11 +918,6 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             if (!UseQuery) QuestionLabel.OptionalRendering = QuestionLabelRendering.FieldAndMessages;
             else QuestionLabel.OptionalRendering = QuestionLabelRendering.FieldOnly;
 
-            // All four sources are cleared, so the rebuild loads no rows from them.
-            Element.FromDBQueryValues = null;
-            Element.FromDBValues = null;
-            Element.FromFileValues = null;
-            Element.FromRemoteDBValues = null;
             // The column count is set after this call because InitialiseView resets it to 1.
             this.InitialiseView();
 
