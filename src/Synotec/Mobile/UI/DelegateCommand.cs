@@ -70,8 +70,8 @@ namespace Synotec.Mobile.UI
         /// <returns><see langword="true"/> if this instance [can execute] the specified parameter; otherwise, <see langword="false"/>.</returns>
         public bool CanExecute(object parameter)
         {
-            // Returns true for every parameter, so command sources bound to this stay enabled.
-            return true;
+            // Returns the result of the stored predicate; the parameter is not used.
+            return this.canExecute();
         }
         /// <summary>
         /// Invalidates cached CanExecute status.
