@@ -76,6 +76,9 @@ namespace Synotec.Mobile.UI
                     currenti = currenti.Owner;
                 }
 
+                if (builder.Length > 0)
+                    level.Add(builder.ToString());
+
                 // Levels were collected child first; reversing puts the root first.
                 level.Reverse();
                 state = string.Join("", level);
