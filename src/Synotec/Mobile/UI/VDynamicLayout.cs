@@ -57,6 +57,7 @@ namespace Synotec.Mobile.UI
             }
             set
             {
+                value.UpdatePath(this);
                 _children[index] = value;
                 _childrenChanged = true;
             }
