@@ -83,9 +83,9 @@ namespace Synotec.Mobile.UI
                     IsShowing = false;
                 };
                 ShowLoadingDialog();
-
-                _nativeIsShowing = true;
             }
+
+            _nativeIsShowing = true;
 
             // Returns true even when no controller exists yet, and nothing is shown in that case.
             return true;
@@ -93,6 +93,8 @@ namespace Synotec.Mobile.UI
 
         protected override void DismissNative()
         {
+            _nativeIsShowing = false;
+
             if (_normalDialog != null)
             {
                 // CloseAsync is not awaited.
