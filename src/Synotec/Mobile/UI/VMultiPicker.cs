@@ -104,6 +104,8 @@ namespace Synotec.Mobile.UI
 
         public override void Detach()
         {
+            if (pickerView != null)
+                pickerView.SelectedItemChanged -= PickerView_SelectedItemChanged;
             pickerView = null;
 
             base.Detach();
