@@ -99,19 +99,24 @@ namespace Synotec.Mobile.UI
 
         public void DetachBtns()
         {
-            // Only btnBack is checked by the caller, so all four buttons must be set before this
-            // runs.
+            // Only btnBack is checked by the caller, so the other buttons are checked here before
+            // they are detached.
             btnBack.Detach();
-            btnLeft1.Detach();
-            btnRight1.Detach();
-            btnRight2.Detach();
+            if (btnLeft1 != null)
+                btnLeft1.Detach();
+            if (btnRight1 != null)
+                btnRight1.Detach();
+            if (btnRight2 != null)
+                btnRight2.Detach();
         }
 
         public override void Detach()
         {
-            // Title and TitleImage must be non-null here, since both are detached unconditionally.
-            lbTitle.Detach();
-            imgTitle.Detach();
+            // Title and TitleImage are detached only when they are set.
+            if (lbTitle != null)
+                lbTitle.Detach();
+            if (imgTitle != null)
+                imgTitle.Detach();
 
             //if NavBar has been already attached to
             //a native object, and it is then detached...
