@@ -79,7 +79,6 @@ namespace Synotec.Mobile.UI
 
             int Val = pickerView.SelectedIndex;
 
-            cacheNativeSelected = Val;
             OnSelectionChange(Val);
         }
 
@@ -98,7 +97,6 @@ namespace Synotec.Mobile.UI
             // control, the event this raises finds the values equal and is dropped.
             if (cacheNativeSelected == Val) return;
 
-            cacheNativeSelected = Val;
             OnSelectionChange(Val);
         }
 
@@ -117,6 +115,11 @@ namespace Synotec.Mobile.UI
 
         public override void Detach()
         {
+            if (pickerView != null)
+            {
+                pickerView.PickerLostFocus -= PickerView_PickerLostFocus;
+                pickerView.SelectedItemChanged -= PickerView_SelectedItemChanged;
+            }
             pickerView = null;
 
             base.Detach();
