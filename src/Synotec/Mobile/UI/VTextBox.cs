@@ -355,9 +355,9 @@ namespace Synotec.Mobile.UI
       {
         var tb = this.ToNative();
         // The caret is captured before formatting and restored afterwards. The selection length
-        // equals the old length minus the new length. For example, caret 3 in "5551" (length 4)
-        // gives end 7; if the formatted text is still 4 long, the caret returns to 3 with nothing
-        // selected.
+        // equals the old length minus the new length, and is never below zero. For example,
+        // caret 3 in "5551" (length 4) gives end 7; if the formatted text is still 4 long, the
+        // caret returns to 3 with nothing selected.
         var start = tb.CaretIndex;
         var end = start + tb.Text.Length;
         if (this.InputFormat_== VInputFormat.LocalPhone)
@@ -374,7 +374,7 @@ namespace Synotec.Mobile.UI
         }
 
         
-        tb.Select(start, end - tb.Text.Length);
+        tb.Select(start, Math.Max(0, end - start - tb.Text.Length));
         Text = tb.Text;
         this.OnTextChange(tb.Text);
       }
