@@ -131,6 +131,7 @@ namespace Synotec.Mobile.UI
 
         public override void Detach()
         {
+            if (_timePicker != null) _timePicker.SelectedTimeChanged -= _timePicker_TimeSelectedChangedEvent;
             _timePicker = null;
 
             base.Detach();
