@@ -186,7 +186,7 @@ namespace Synotec.Mobile.Utils
 		private static void UpdateIndexes()
 		{
 
-			using (var d = GetConnection())
+			var d = GetConnection();
 			{
 				// Locales and Media are mapped as references to other collections rather than
 				// embedded documents.
