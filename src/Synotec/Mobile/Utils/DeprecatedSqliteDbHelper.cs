@@ -186,7 +186,7 @@ namespace Synotec.Mobile.Utils
             string tdroidUserId = Session.Instance.GetUserId();
             string userName = Session.Instance.GetUserData();
 
-            var keyvalue = USERSDBCONN.Get<TDroidUser>(tdroidUserId);
+            var keyvalue = USERSDBCONN.Find<TDroidUser>(tdroidUserId);
 
             if (keyvalue == null)
             {
@@ -196,12 +196,9 @@ namespace Synotec.Mobile.Utils
                     key = Guid.NewGuid().ToString();
                     StorageManager.SetInternalSharedData(DeviceStorageIdentifierKeys.USERKEY64, key);
 
-                    var options = new SQLiteConnectionString(UsersDbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
-                    var insertingConnection = new DeprecatedSqliteSerializedConnection(options);
-
                     var createdRow = new TDroidUser() { Key64 = key, TDroidUserId = tdroidUserId, Username = userName };
 
-                    insertingConnection.Insert(createdRow);
+                    USERSDBCONN.Insert(createdRow);
 
                     keyvalue = createdRow;
                 }
