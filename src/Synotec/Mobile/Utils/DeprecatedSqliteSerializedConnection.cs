@@ -32,7 +32,6 @@ namespace Synotec.Mobile.Utils
             }
             catch (AbandonedMutexException)
             {
-                PoolMutex = new Mutex(true, "DBPOOL");
                 Debug.WriteLine("Abandoned Mutex");
             }
         }
@@ -42,6 +41,7 @@ namespace Synotec.Mobile.Utils
         /// </summary>
         public void Dispose()
         {
+            base.Dispose();
             PoolMutex.ReleaseMutex();
         }
 

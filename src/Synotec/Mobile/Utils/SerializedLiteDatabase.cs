@@ -87,7 +87,7 @@ namespace Synotec.Mobile.Utils
             }
             catch (AbandonedMutexException)
             {
-                PoolMutex = new Mutex(true, "DBPOOL", out _ownsMutex);
+                _ownsMutex = true;
                 _ownerThread = Thread.CurrentThread.ManagedThreadId;
                 Debug.WriteLine("Abandoned Mutex");
             }
