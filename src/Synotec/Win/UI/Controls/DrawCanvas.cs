@@ -342,8 +342,8 @@ namespace Synotec.Win.UI.Controls
             curAnnotation.Measure(size);
             curAnnotation.Arrange(new Rect(size));
 
-            RenderTargetBitmap rtb = new RenderTargetBitmap((int)curAnnotation.ActualWidth,
-                                        (int)curAnnotation.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            RenderTargetBitmap rtb = new RenderTargetBitmap(Math.Max(1, (int)curAnnotation.ActualWidth),
+                                        Math.Max(1, (int)curAnnotation.ActualHeight), 96, 96, PixelFormats.Pbgra32);
             rtb.Render(curAnnotation);
 
             // Pbgra32 uses 4 bytes per pixel, so a 200-pixel row is 800 bytes.
@@ -364,6 +364,14 @@ namespace Synotec.Win.UI.Controls
             // annotation gives 1000x400.
             RenderTargetBitmap mainBmp = new RenderTargetBitmap((int)Math.Max(drawCanvas.ActualWidth, curAnnotation.ActualWidth),
                                                     (int)Math.Max(drawCanvas.ActualHeight, curAnnotation.ActualHeight), 96, 96, PixelFormats.Pbgra32);
+            Rectangle backRect = new Rectangle();
+            backRect.Fill = drawCanvas.Background;
+            backRect.Width = drawCanvas.ActualWidth;
+            backRect.Height = drawCanvas.ActualHeight;
+            Size backSize = new Size(backRect.Width, backRect.Height);
+            backRect.Measure(backSize);
+            backRect.Arrange(new Rect(backSize));
+            mainBmp.Render(backRect);
             Rectangle imageRect = new Rectangle();
             imageRect.Fill = new ImageBrush(BitmapFrame.Create(imageData))
             {
