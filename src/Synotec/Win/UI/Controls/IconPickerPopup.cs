@@ -137,7 +137,7 @@ namespace Synotec.Win.UI.Controls
 
 			Grid g2 = new Grid();
 
-			Border b1b = new Border() { Height = 32d, BorderThickness = new Thickness(0d, 0d, 0d, 0d), BorderBrush = Brushes.White, Background = Brushes.Transparent, RenderTransformOrigin = new Point(0.5d, 0.5d) };
+			Border b1b = new Border() { Height = 32d, BorderThickness = new Thickness(0d, 0d, 0d, 0d), BorderBrush = Brushes.White, Background = Brushes.Transparent, RenderTransformOrigin = new Point(0.5d, 0.5d), VerticalAlignment = VerticalAlignment.Top };
 
 			TextColor = new TextBlock() { Text = string.Empty, Foreground  = Brushes.Black, VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(8d, 0d, 8d, 0d) };
 
@@ -158,6 +158,7 @@ namespace Synotec.Win.UI.Controls
 			sttb.ApplyAnimationClock(ScaleTransform.ScaleYProperty, c);
 
 			g.Children.Add(b1);
+			g.Children.Add(b1b);
 
 			g2.Children.Add(vb);
 
