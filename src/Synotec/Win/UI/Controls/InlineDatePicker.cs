@@ -202,6 +202,11 @@ namespace Synotec.Win.UI.Controls
         private static void OnSelectedDateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var datePicker = (InlineDatePicker)sender;
+            var newDate = (DateTime)e.NewValue;
+
+            datePicker.SetCurrentValue(SelectedYearProperty, newDate.Year);
+            datePicker.SetCurrentValue(SelectedMonthProperty, newDate.Month);
+            datePicker.SetCurrentValue(SelectedDayProperty, newDate.Day);
 
             WriteItemToControl(datePicker);
             datePicker.RaiseSelectedDateChanged((DateTime)e.NewValue, (DateTime)e.OldValue);
@@ -627,7 +632,7 @@ namespace Synotec.Win.UI.Controls
 
             // The boxes are rewritten even when SelectedDate did not change and so no callback
             // fired. This way rejected text is replaced by the values actually kept.
-            WriteToControls();
+            WriteItemToControl(this);
         }
 
         private void WriteToControls()
