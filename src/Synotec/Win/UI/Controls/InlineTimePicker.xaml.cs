@@ -26,7 +26,7 @@ namespace Synotec.Win.UI.Controls {
         private TextBox _hourTextBox;
         private TextBox _minuteTextBox;
         private TextBox _amPmDesignatorTextBox;
-        private Button _amPmButton;
+        private ButtonBase _amPmButton;
         private Boolean _isTimeToggle = false;
 
         private string newVal = string.Empty;
@@ -237,19 +237,19 @@ namespace Synotec.Win.UI.Controls {
 
         public override void OnApplyTemplate() {
             base.OnApplyTemplate();
-            Button button = this.GetTemplateChild("PART_MinuteDown") as Button;
+            ButtonBase button = this.GetTemplateChild("PART_MinuteDown") as ButtonBase;
             if (button != null) {
                 button.Click += MinuteDown_Clicked;
             }
-            button = this.GetTemplateChild("PART_HourUp") as Button;
+            button = this.GetTemplateChild("PART_HourUp") as ButtonBase;
             if (button != null) {
                 button.Click += HourUp_Clicked;
             }
-            button = this.GetTemplateChild("PART_MinuteUp") as Button;
+            button = this.GetTemplateChild("PART_MinuteUp") as ButtonBase;
             if (button != null) {
                 button.Click += MinuteUp_Clicked;
             }
-            button = this.GetTemplateChild("PART_HourDown") as Button;
+            button = this.GetTemplateChild("PART_HourDown") as ButtonBase;
             if (button != null) {
                 button.Click += HourDown_Clicked;
             }
@@ -270,7 +270,7 @@ namespace Synotec.Win.UI.Controls {
                 this._minuteTextBox.TextChanged += Minutes_ValuesChanged;
             }
 
-            this._amPmButton = this.GetTemplateChild("PART_AmPm") as Button;
+            this._amPmButton = this.GetTemplateChild("PART_AmPm") as ButtonBase;
             if (this._amPmButton != null) {
                 this._amPmButton.Click += AmPmButton_Click;
 
