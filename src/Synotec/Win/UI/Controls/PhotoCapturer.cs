@@ -169,7 +169,7 @@ namespace Synotec.Win.UI.Controls
                 webCam.StopCapture();
                 StopCamera();
 
-                var camera = cmbWebCamList.SelectedItem as WebCameraId;
+                var camera = (cmbWebCamList != null ? cmbWebCamList.SelectedItem : null) as WebCameraId;
                 if (camera != null)
                 {
                     webCam.StartCapture(camera);
