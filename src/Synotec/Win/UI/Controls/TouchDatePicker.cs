@@ -30,7 +30,7 @@ namespace Synotec.Win.UI.Controls
         public static readonly DependencyProperty DisplayFormatProperty =
             DependencyProperty.Register("DisplayFormat",
             typeof (string), typeof(TouchDatePicker), new UIPropertyMetadata(
-                SharedUtils.FormatCulture.DateTimeFormat.ShortTimePattern));
+                SharedUtils.FormatCulture.DateTimeFormat.ShortDatePattern));
 
         public static readonly DependencyProperty ButtonBrushProperty =
             DependencyProperty.Register("ButtonBrush",
