@@ -23,10 +23,6 @@ namespace TorriTia.Core.Model.Data {
             position = new GeoPosition(geoString);
         }
 
-        public GeoPointData(GeoPosition position) : this(position, new GeoAddress())
-        {
-        }
-
         public GeoPointData(GeoPosition position, GeoAddress address)
         {
             this.position = position;
@@ -83,7 +79,7 @@ namespace TorriTia.Core.Model.Data {
 		/// this round trip.
 		/// </summary>
 		public virtual IAnswerData Cast(UncastData data){
-			return new GeoPointData(new GeoPosition(new UncastData(data.GetString()).GetString()));
+			return new GeoPointData(new GeoPosition(new UncastData(data.GetString()).GetString()), new GeoAddress());
 		}
 		#endregion
 	}
