@@ -50,7 +50,14 @@ namespace TorriTia.Core.Model.Data.Helper {
 			// Layout is name, then length, then raw bytes. It must mirror WriteExternal.
 			int length = ExtUtil.ReadInt(dataIn);
 			data = new byte[length];
-			dataIn.Read(data, 0, length);
+			int offset = 0;
+			while (offset < length) {
+				int read = dataIn.Read(data, offset, length - offset);
+				if (read <= 0) {
+					throw new EndOfStreamException();
+				}
+				offset += read;
+			}
 		}
 
 		public virtual void WriteExternal(BinaryWriter dataOut) {
