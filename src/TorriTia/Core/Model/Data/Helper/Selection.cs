@@ -51,8 +51,13 @@ namespace TorriTia.Core.Model.Data.Helper {
 		#region // Methods
 
 		public virtual Selection Clone() {
-			// Goes through the choice constructor, so a selection built only from a value or an
-			// index has no choice to clone from and throws.
+			// Goes through the choice constructor when a choice is attached; otherwise the value
+			// and index are copied directly.
+			if(choice == null) {
+				Selection s = new Selection(xmlValue);
+				s.index = index;
+				return s;
+			}
 			return new Selection(choice);
 		}
 
