@@ -478,6 +478,7 @@ namespace TorriTia.Core.Model.Instance
 				{
 					foreach (var child in this.mChildren)
 					{
+						if (!includeTemplates && child.mMult == TreeReference.INDEX_TEMPLATE) continue;
 						var childCopy = child.DeepCopy(includeTemplates);
 						elementCopy.AddChild(childCopy);
 					}
@@ -487,6 +488,7 @@ namespace TorriTia.Core.Model.Instance
 			{
 				foreach (var item in this.mIndexedChildren.Items)
 				{
+					if (!includeTemplates && item.mMult == TreeReference.INDEX_TEMPLATE) continue;
 					var childCopy = item.DeepCopy(includeTemplates);
 					elementCopy.AddChild(childCopy);
 				}
@@ -846,6 +848,7 @@ namespace TorriTia.Core.Model.Instance
 		{
 			if (!incoming.IsLeaf())
 			{
+				if (this.mChildren != null) EnsureRangeIndexEnabled();
 				for (IEnumerator<TreeElement> en = incoming.mChildren.GetEnumerator(); en.MoveNext();)
 				{
 					TreeElement tc = en.Current;
@@ -1064,9 +1067,9 @@ namespace TorriTia.Core.Model.Instance
 			{
 				var populatedChildren = new List<TreeElement>();
 
-				foreach (var te in this.mChildren)
+				foreach (var te in this.mChildren ?? Enumerable.Empty<TreeElement>())
 				{
-					if ((te.mMult != TreeReference.INDEX_TEMPLATE) && te.mAbsoluteBlank)
+					if ((te.mMult != TreeReference.INDEX_TEMPLATE) && !te.mAbsoluteBlank)
 					{
 						populatedChildren.Add(te);
 					}
