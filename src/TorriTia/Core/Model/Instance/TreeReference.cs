@@ -250,6 +250,10 @@ namespace TorriTia.Core.Model.Instance
 					return null;
 				}
 			}
+			if (contextRef == null)
+			{
+				return null;
+			}
 			contextualizedRef.mRefLevel = REF_ABSOLUTE;
 			for (int i = contextRef.Size() - 1; i >= 0; --i)
 			{
@@ -291,7 +295,7 @@ namespace TorriTia.Core.Model.Instance
 		{
 			for (int i = 0; i < mMultiplicity.Count; i++)
 			{
-				if (mRefLevel == REF_ABSOLUTE || mMultiplicity[i] < -1)
+				if (mMultiplicity[i] < -1)
 				{ 	//collapse juncture
 					mMultiplicity.RemoveAt(i);
 					mNames.RemoveAt(i);
@@ -322,7 +326,7 @@ namespace TorriTia.Core.Model.Instance
 		 */
 		public virtual bool IsParentOf(TreeReference child, bool properParent)
 		{
-			if (this.Size() >= child.Size())
+			if (this.Size() > child.Size())
 			{
 				return false;
 			}
