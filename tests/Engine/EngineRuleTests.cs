@@ -198,10 +198,11 @@ namespace Tests.Engine
         {
             string form = EngineForms.Survey
                 .Replace("<instance>", @"<itext>
-      <translation lang=""en"" default=""true()""><text id=""job""><value>Job of <output value=""/data/name""/></value></text></translation>
-      <translation lang=""fr""><text id=""job""><value>Métier de <output value=""/data/name""/></value></text></translation>
+      <translation lang=""en"" default=""true()""><text id=""job""><value>Job of <output value=""/data/name""/></value></text><text id=""adult""><value>Adults</value></text></translation>
+      <translation lang=""fr""><text id=""job""><value>Métier de <output value=""/data/name""/></value></text><text id=""adult""><value>Adultes</value></text></translation>
     </itext>
     <instance>")
+                .Replace("<group ref=\"/data/adult\"><label>Adult</label>", "<group ref=\"/data/adult\"><label ref=\"jr:itext('adult')\"/>")
                 .Replace("<input ref=\"job\"><label>Job</label>", "<input ref=\"job\"><label ref=\"jr:itext('job')\"/>");
             FormController fc = Load(form);
             fc.AnswerQuestion(At(fc, "/data/name"), new StringData("Ann"));
@@ -211,6 +212,8 @@ namespace Tests.Engine
             Assert.Equal("Job of Ann", fc.GetQuestionPrompt(job).GetQuestionText("job", job.Reference));
             fc.Language = "fr";
             Assert.Equal("Métier de Ann", fc.GetQuestionPrompt(job).GetQuestionText("job", job.Reference));
+            // A group's title is its own text when no keyed ":label" text is given.
+            Assert.Equal("Adultes", fc.GetCaptionPrompt(At(fc, "/data/adult")).QuestionText);
         }
 
         [Fact]

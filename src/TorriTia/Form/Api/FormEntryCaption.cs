@@ -229,7 +229,7 @@ namespace TorriTia.Form.Api
                     {
                         key += node.Multiplicity;
                     }
-                    String textk = this.GetQuestionText(textID + key);
+                    String textk = form.LocalTextProcessor.getText(textID + key) != null ? this.GetQuestionText(textID + key) : textID + key;
                     // The keyed text replaces the base text unless the lookup came back as the key
                     // id string itself.
                     if (textk.CompareTo(textID + key) != 0)
@@ -269,7 +269,7 @@ namespace TorriTia.Form.Api
             {
                 GroupDef group = (GroupDef)element;
 
-                string repeatText = this.GetRawQuestionText(group.TextID + typeKey);
+                string repeatText = form.LocalTextProcessor.getText(group.TextID + typeKey) != null ? this.GetRawQuestionText(group.TextID + typeKey) : null;
                 if (repeatText == null || repeatText.TrimEnd(' ').Length == 0)
                 {
                     return null;
@@ -472,7 +472,7 @@ namespace TorriTia.Form.Api
                     }
                     else
                     {
-                        if (mult >= 0)
+                        if (mult >= 0 && form.LocalTextProcessor.getText(TextID + "[@rep='" + mult + "']") != null)
                         {
                             txt = GetQuestionText(TextID + "[@rep='" + mult + "']");
                         }
