@@ -251,7 +251,7 @@ namespace TorriTia.Xform.Parse
                 // path finds no element. A found element that is not an IQuestionDef makes the
                 // cast throw.
                 var q = (IQuestionDef) formDef.FindElementByRef(qRef) ??
-                        (IQuestionDef) GetFormElementRef(b.Controls[0] as QuestionDef);
+                        (IQuestionDef) formDef.FindElementByRef(GetFormElementRef(b.Controls[0] as QuestionDef));
 
                 if (q == null)
                 {
