@@ -314,15 +314,15 @@ namespace Synotec.Common.Utils
         /// </summary>
         private static TextReader CreateXmlReader(byte[] xmlBuffer)
         {
-            if (xmlBuffer[0_0] != '<')
+            if (xmlBuffer[0] != '<')
             {
                 // UTF8
-                if (xmlBuffer[0_0] == 0xEF &&
-                    xmlBuffer[0_1] == 0xBB &&
-                    xmlBuffer[0_2] == 0xBF)
+                if (xmlBuffer[0] == 0xEF &&
+                    xmlBuffer[1] == 0xBB &&
+                    xmlBuffer[2] == 0xBF)
                     return new StreamReader(new MemoryStream(xmlBuffer, 3, xmlBuffer.Length - 3));
                 // UNI
-                else if (xmlBuffer[0_0] == 0xFF && xmlBuffer[0_1] == 0xFE)
+                else if (xmlBuffer[0] == 0xFF && xmlBuffer[1] == 0xFE)
                     return new StreamReader(new MemoryStream(xmlBuffer, 2, xmlBuffer.Length - 2), Encoding.Unicode);
                 else
                     return new StreamReader(new MemoryStream(xmlBuffer));
