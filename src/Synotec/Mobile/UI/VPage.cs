@@ -300,13 +300,13 @@ namespace Synotec.Mobile.UI
 
         public VPage()
         {
-            // Each new VPage replaces the instances held in GC, so GC always refers to the most
-            // recently constructed page's indicator and toast.
-            GC.LoadingIndicator = new VLoadingIndicator();
-            LoadingIndicator = GC.LoadingIndicator;
+            // Each new VPage replaces the instances held in GlobalControls, so GlobalControls always
+            // refers to the most recently constructed page's indicator and toast.
+            GlobalControls.LoadingIndicator = new VLoadingIndicator();
+            LoadingIndicator = GlobalControls.LoadingIndicator;
 
-            GC.Toast = new VToast();
-            Toast = GC.Toast;
+            GlobalControls.Toast = new VToast();
+            Toast = GlobalControls.Toast;
 
             Dialog = new VDialogBox();
             InputDialog = new VInputDialogBox();

@@ -4,7 +4,7 @@ namespace Synotec.Mobile.UI
     /// Global controls: the loading indicator and toast of the page constructed last, which the
     /// shell shows.
     /// </summary>
-    public static class GC
+    public static class GlobalControls
     {
         public static VLoadingIndicator LoadingIndicator { get; set; }
 
