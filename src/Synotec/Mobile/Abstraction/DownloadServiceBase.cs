@@ -25,7 +25,7 @@ namespace Synotec.Mobile.Abstraction {
                         FileDownloader.DownloadAllParts(FileStat.Get(Path.GetFileName(next), AppConfig.FileSystem));
                 }
                 catch (Exception e) {
-                    LogProvider.WriteLine("Download stopped: " + BTW.GetErrorMessage(e));
+                    LogProvider.WriteLine("Download stopped: " + ExceptionMessages.GetErrorMessage(e));
                 }
             } while (repeat && !token.WaitHandle.WaitOne(TimeSpan.FromMinutes(1)));
         }

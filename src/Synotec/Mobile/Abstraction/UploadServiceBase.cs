@@ -23,7 +23,7 @@ namespace Synotec.Mobile.Abstraction {
                             FileUploader.UploadPart(part);
             }
             catch (Exception e) {
-                LogProvider.WriteLine("Upload stopped: " + BTW.GetErrorMessage(e));
+                LogProvider.WriteLine("Upload stopped: " + ExceptionMessages.GetErrorMessage(e));
             }
         }
 

@@ -52,7 +52,7 @@ namespace Synotec.Mobile.Workers
         }
     }
 
-    public static class BTW
+    public static class ExceptionMessages
     {
         /// <summary>
         /// The exception's message followed by those of the exceptions inside it.

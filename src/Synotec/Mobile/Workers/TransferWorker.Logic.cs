@@ -162,7 +162,7 @@ namespace Synotec.Mobile.Workers
                                         }
                                         catch (Exception e)
                                         {
-                                            LogProvider.WriteLine(BTW.GetErrorMessage(e));
+                                            LogProvider.WriteLine(ExceptionMessages.GetErrorMessage(e));
                                             t = 1000 * 10;
                                             MessageProvider.Error(string.Format(AppStrings.Current.CannotOpenFile, AppSettings.DatabaseBackupFile));
                                         }
@@ -188,7 +188,7 @@ namespace Synotec.Mobile.Workers
                                         // check mobile internet connection
                                         AsyncBlockRecord.AccessForever(
                                             WarnNetConnection,
-                                            string.Format(AppStrings.Current.SynchronisationFailedNoConn, BTW.GetErrorMessage(e)));
+                                            string.Format(AppStrings.Current.SynchronisationFailedNoConn, ExceptionMessages.GetErrorMessage(e)));
 
                                         // no service for user.
                                         // must be mobile
@@ -243,7 +243,7 @@ namespace Synotec.Mobile.Workers
                                 TransfersFailed = true;
                                 cancelTransfer?.Cancel();
                                 if (callBack == null || !IsSilent)
-                                    MessageProvider.Error(BTW.GetErrorMessage(e));
+                                    MessageProvider.Error(ExceptionMessages.GetErrorMessage(e));
                             }
                         }
                         IsRunning = false;
@@ -266,7 +266,7 @@ namespace Synotec.Mobile.Workers
             }
             catch (Exception e)
             {
-                LogProvider.WriteLine(BTW.GetErrorMessage(e));
+                LogProvider.WriteLine(ExceptionMessages.GetErrorMessage(e));
             }
 
             if (transfer.Url.StartsWith("http:"))
@@ -285,7 +285,7 @@ namespace Synotec.Mobile.Workers
 
         private static void HandleDownloadOrUploadException(Exception e, Transfer transfer)
         {
-            var errorMessage = BTW.GetErrorMessage(e);
+            var errorMessage = ExceptionMessages.GetErrorMessage(e);
             LogProvider.WriteLine(errorMessage);
 
             if (e is WebException && ((WebException)e).Status == WebExceptionStatus.ProtocolError)
@@ -308,7 +308,7 @@ namespace Synotec.Mobile.Workers
             if (e is FormatException || e is WebException)
             {
                 errorCounter++;
-                ErrorMessage = BTW.GetErrorMessage(e);
+                ErrorMessage = ExceptionMessages.GetErrorMessage(e);
                 transfer.Attempts++;
                 transfer.TransferStatus = transfer.Attempts < AppSettings.MaxTransferRetryCount ? TransferStatus.Pending : TransferStatus.Error;
                 var minute = 60000L;
