@@ -317,7 +317,7 @@ namespace Synotec.Win.UI.Controls {
                 } else {
                     this.SelectedHour = this.SelectedHour - 1;
                 }
-                this.SelectedTime = new TimeSpan(this.SelectedHour, this.SelectedMinute, 0); ;
+                this.SelectedTime = new TimeSpan(this.SelectedHour, this.SelectedMinute, 0);
             }
         }
 
