@@ -217,7 +217,7 @@ namespace Synotec.Common
 			cleaning = cleaning.Replace("=", ":").Trim();
 			// Looks up the stored custom translation by its stored name before parsing. The result
 			// is null when no stored record is named "Customize.ini".
-			var translationExists = StoredTranslation.GetAll().FirstOrDefault(t => StoredTranslation.GetNameForTranslation(t.Id) == "Customize.ini");
+			var translationExists = StoredTranslation.GetAll().FirstOrDefault(t => t.Name == "Customize.ini");
 			// Any exception from tokenising, from the loop or from saving is caught below. A
 			// failure before the save calls leaves the stored translation as it was.
 			try
