@@ -33,17 +33,12 @@ namespace Synotec.Mobile.Presenters
 		}
 
 		/// <summary>
-		/// The answers saved with the entry: the answers.json of the last of its data folders.
+		/// The answers saved with the entry: the answers.json of its data folder.
 		/// </summary>
 		internal static List<FormAnswer> ReadAnswers(HistoryEntry entry)
 		{
-			for (var ii = 99; ii >= 0; ii--)
-			{
-				var path = Path.Combine(FileHelper.AppDataDirectory("history/" + entry.Id + ii).FullName, "answers.json");
-				if (File.Exists(path))
-					return JsonConvert.DeserializeObject<List<FormAnswer>>(File.ReadAllText(path));
-			}
-			return new List<FormAnswer>();
+			var path = Path.Combine(entry.DataDirectory, "answers.json");
+			return File.Exists(path) ? JsonConvert.DeserializeObject<List<FormAnswer>>(File.ReadAllText(path)) : new List<FormAnswer>();
 		}
 
 		protected override void InitialisePage()
