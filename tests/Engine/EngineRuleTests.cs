@@ -134,6 +134,25 @@ namespace Tests.Engine
             AnswerValidationResult good = fc.AnswerQuestion(age, new IntegerData(40));
             Assert.Equal(ValidationResult.OK, good.Result);
             Assert.Equal(40L, fc.GetQuestionPrompt(age).AnswerValue.Value);
+
+            // A group has no answer to check.
+            Assert.Equal(ValidationResult.OK, fc.ValidateAnswer(At(fc, "/data/adult"), null).Result);
+
+            // A constraint with brackets of its own is checked whole.
+            fc = Load(EngineForms.Survey.Replace("<bind nodeset=\"/data/name\" type=\"string\"/>", "<bind nodeset=\"/data/name\" type=\"string\" constraint=\"regex(., '^[0-9]{4}$')\"/>"));
+            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED, fc.AnswerQuestion(At(fc, "/data/name"), new StringData("12a4")).Result);
+            Assert.Equal(ValidationResult.OK, fc.AnswerQuestion(At(fc, "/data/name"), new StringData("1234")).Result);
+        }
+
+        [Fact]
+        public void PromptIsReadOnlyByItsOwnQuestionNotTheCurrentOne()
+        {
+            FormController fc = Load(EngineForms.Survey);
+            fc.JumpToIndex(At(fc, "/data/age_months"));
+
+            Assert.False(fc.GetQuestionPrompt(At(fc, "/data/name")).IsReadOnly);
+            fc.JumpToIndex(At(fc, "/data/name"));
+            Assert.True(fc.GetQuestionPrompt(At(fc, "/data/age_months")).IsReadOnly);
         }
 
         [Fact]

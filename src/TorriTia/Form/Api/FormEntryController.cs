@@ -81,7 +81,7 @@ namespace TorriTia.Form.Api
             var instance = this.Model.Form.MainInstance;
 
             var element = instance.ResolveReference(index.Reference) as Question;
-            var validationResult = ValidateAnswer(index, element, data, false);
+            var validationResult = element != null ? ValidateAnswer(index, element, data, false) : AnswerValidationResult.SuccessResult();
             if (element != null)
             {
                 if (validationResult.Result != ValidationResult.OK)
@@ -122,9 +122,10 @@ namespace TorriTia.Form.Api
             var constraint = element.Constraint;
             var constraintString = constraint != null ? constraint.Expression : null;
 
-            // The constraint expression must contain '['. The text between the first '[' and the
-            // next ']' is kept, e.g. "x[.>3]" gives ".>3".
-            var constraintParts = constraintString != null ? constraintString.Split('[')[1].Split(']') : null;
+            // The constraint expression is the node's path with the test in brackets. The text
+            // between the first '[' and the last ']' is kept, e.g. "x[regex(., '[0-9]')]" gives
+            // "regex(., '[0-9]')".
+            var constraintParts = constraintString != null ? new[] { constraintString.Substring(constraintString.IndexOf('[') + 1, constraintString.LastIndexOf(']') - constraintString.IndexOf('[') - 1) } : null;
             var conToPass = constraintParts != null && constraintParts.Length > 0 ? constraintParts[0] : null;
 
             // Rewrites "selected($MULTICHOICE,'a')" to ".='a'", so the multi-choice test becomes

@@ -63,7 +63,7 @@ namespace TorriTia.Form.Api
 
         public FormEntryPrompt GetQuestionPrompt(FormIndex index)
         {
-            return new FormEntryPrompt(this.Form, index, this.IsIndexReadonly());
+            return new FormEntryPrompt(this.Form, index, this.IsIndexReadonly(index));
         }
 
         public FormEntryPrompt QuestionPrompt
