@@ -92,9 +92,12 @@ namespace Tests.UI
         }
 
         [Fact]
-        public void AppLink_TooShortOrUnmarked_ResetsToLaunch_AMarkedOneRoutesByItsSegments()
+        public void AppLink_TooShortUnmarkedOrUnreadable_ResetsToLaunch_AMarkedOneRoutesByItsSegments()
         {
             nav.HandleIncomingAppLink("short");
+            Assert.Equal(AppView.Login, nav.Last);
+            nav.HandleIncomingAppLink("synotec://app.formdesigner/not*base64");
+            Assert.Equal(2, nav.Shown.Count);
             Assert.Equal(AppView.Login, nav.Last);
 
             var payload = Uri.EscapeDataString(Convert.ToBase64String(Encoding.Unicode.GetBytes("orders/42")));

@@ -374,8 +374,8 @@ namespace Synotec.Mobile.Abstraction
         }
 
         /// <summary>
-        /// Any link that is too short, or has no marker, only resets to launch. Otherwise, at most
-        /// one launch rule is added before the reset.
+        /// Any link that is too short, has no marker or has an unreadable payload only resets to
+        /// launch. Otherwise, at most one launch rule is added before the reset.
         /// </summary>
         public void HandleIncomingAppLink(string url)
         {
@@ -396,9 +396,14 @@ namespace Synotec.Mobile.Abstraction
 			var ext = markerIndex + ".formdesigner/".Length;
 			var enc = url.Substring(ext);
 			var dec = Uri.UnescapeDataString(enc);
-			// A payload that is not valid base64 makes Convert.FromBase64String throw
-			// FormatException, so ResetToLaunch is not reached.
-			var bytes = Convert.FromBase64String(dec);
+			// A payload that is not valid base64 only resets to launch.
+			byte[] bytes;
+			try {
+				bytes = Convert.FromBase64String(dec);
+			} catch (FormatException) {
+				ResetToLaunch();
+				return;
+			}
 			// Encoding.Unicode is UTF-16 little-endian, so the payload must have been encoded that
 			// way.
 			var decUrl = System.Text.Encoding.Unicode.GetString(bytes);
