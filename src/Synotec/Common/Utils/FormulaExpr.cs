@@ -122,11 +122,10 @@ namespace Synotec.Common.Utils
                 return EmptyP.IsMatch(temp) ? "" : temp;
             }));
 
-            // Prepare runs before _preppedExpression is assigned, so an override sees the value
-            // from the previous call, or null on the first.
-            this.Prepare();
             // Finally replace all of the match substring with the reworked values
             _preppedExpression = final;
+            // Prepare runs after _preppedExpression is assigned, so an override sees the new value.
+            this.Prepare();
         }
         public virtual void Prepare() { }
 

@@ -41,12 +41,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         {
             if (delayedSelectIndex != null)
                 Parent.ScreenRun(() => SelectItem(delayedSelectIndex.Value));
-            // The timer is disposed after its first tick, so each ItemSelected call selects at
-            // most once.
-            if (delayedSelectTimer != null)
+            // The firing timer is disposed after its first tick, so each ItemSelected call selects
+            // at most once; a timer that a re-entered ItemSelected started meanwhile keeps running.
+            var firingTimer = (Timer)sender;
+            firingTimer.Stop();
+            firingTimer.Dispose();
+            if (delayedSelectTimer == firingTimer)
             {
-                delayedSelectTimer.Stop();
-                delayedSelectTimer.Dispose();
                 delayedSelectTimer = null;
             }
             return;

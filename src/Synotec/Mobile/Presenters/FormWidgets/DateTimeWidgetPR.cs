@@ -111,17 +111,18 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         protected void SetSelectedDateTime(DateTime value, bool handleInvalidMinutes = false)
         {
-            View.Date.Selected = value.Date;
             if (handleInvalidMinutes)
             {
                 // Rounds up to the next step. With a step of 15, minute 7 becomes 15 and minute 53
-                // becomes the next hour's minute 0, because AddMinutes carries into the hour.
+                // becomes the next hour's minute 0, because AddMinutes carries into the hour (and
+                // the day, which the date then follows).
                 var remainder = value.Minute % MinuteInterval;
                 if (remainder > 0)
                 {
                     value = value.AddMinutes(MinuteInterval - remainder);
                 }
             }
+            View.Date.Selected = value.Date;
             View.Time.Selected = value;
             ValueChanged();
         }

@@ -172,15 +172,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
             this.Logger.Info("UpdateBinaryUI");
             base.UpdateBinaryUI();
 
+            // The view's visibility is set first, so the image and ImageCtrl read the new value.
+            this.View.ImageVisible = true;
             NotifyPropertyChanged("IsDynamicImage");
             NotifyPropertyChanged("ImageUri");
             NotifyPropertyChanged("ImageFilePath");
             NotifyPropertyChanged("Icon");
             NotifyPropertyChanged("ImageVisible");
-
-            // ImageCtrl is notified after the view's visibility is set, so the control reads the
-            // new value.
-            this.View.ImageVisible = true;
             NotifyPropertyChanged("ImageCtrl");
 
             SignalChanged();

@@ -49,13 +49,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 displayLabel.TextDecorators.Add(theme.GetPromptTextStyle());
             }
             errorMessages = View.FindName<VLabel>("lblCorrectError");
-            errorMessages.IsVisible = false;
-            errorMessages.Decorators.Add(theme.GetDetailLabelStyle());
             displayText = View.FindName<VTextBox>("tbDisplayText");
             this.QuestionLabel = displayLabel;
 
             if (errorMessages != null)
             {
+                errorMessages.IsVisible = false;
+                errorMessages.Decorators.Add(theme.GetDetailLabelStyle());
                 // Prompt and answer options are joined by a space and trimmed, so a null prompt
                 // with options "1-10" gives "1-10" with no leading space.
                 errorMessages.Text = (Element.Prompt.EmptyIfNull() + " " + Element.GetAnswerOptionsAsString()).Trim();
