@@ -17,7 +17,7 @@ namespace Synotec.Common
 		public int? ExpirySecs { get; set; }
 		[Alias("S")]
 		public bool? Sound { get; set; }
-		[Alias("R")]
+		[Alias("V")]
 		public DateTime? Received { get; set; }
 		[Alias("U")]
 		public string Url { get; set; }

@@ -357,8 +357,8 @@ namespace Synotec.Mobile.Presenters {
                 return;
             }
             // In parallel mode the popup is shown but IsBusy is reset to false, so IsBusy doesn't
-            // report that popup.
-            SetBusy(isBusy, busyMessage);
+            // report that popup; closing it is therefore forced.
+            SetBusy(isBusy, busyMessage, !isBusy);
             if (isBusy) {
                 IsBusy = false;
             }

@@ -454,10 +454,9 @@ namespace Synotec.Mobile.Presenters
             }).Finally(() =>
             {
                 View.ProgressSpinner.Hide();
+                // The fetch runs on after this method returns, so its failure is reported here.
+                if (exception != null) Error(exception);
             });
-
-            // Error is called only when exception has already been set by the time this line runs.
-            if (exception != null) Error(exception);
         }
 
         /// <summary>

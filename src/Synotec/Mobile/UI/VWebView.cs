@@ -343,12 +343,17 @@ namespace Synotec.Mobile.UI
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Detach()
         {
-            // Only raises the detach notification. Nothing else is changed here.
+            // The five handlers Attach registered are removed, then the detach is announced.
             if (!IsReleased)
             {
                 var aElement = NativeElement as WebView;
                 if (aElement != null)
                 {
+                    aElement.OnPageLoadFailed -= OnLoadFailed;
+                    aElement.OnPageLoadStarted -= OnPageLoadstarted;
+                    aElement.OnPageLoadFinished -= OnPageLoadCompleted;
+                    aElement.OnLoadingProgressChanged -= OnLoadingProgressChanged;
+                    aElement.OnTitleChanged -= OnTitleChanged;
                     RaiseDetached();
                 }
             }
