@@ -125,8 +125,8 @@ namespace TorriTia.Form.Api
             // The constraint expression is the node's path with the test in brackets. The text
             // between the first '[' and the last ']' is kept, e.g. "x[regex(., '[0-9]')]" gives
             // "regex(., '[0-9]')".
-            var constraintParts = constraintString != null ? new[] { constraintString.Substring(constraintString.IndexOf('[') + 1, constraintString.LastIndexOf(']') - constraintString.IndexOf('[') - 1) } : null;
-            var conToPass = constraintParts != null && constraintParts.Length > 0 ? constraintParts[0] : null;
+            var testStart = constraintString != null ? constraintString.IndexOf('[') + 1 : 0;
+            var conToPass = constraintString != null ? constraintString.Substring(testStart, constraintString.LastIndexOf(']') - testStart) : null;
 
             // Rewrites "selected($MULTICHOICE,'a')" to ".='a'", so the multi-choice test becomes
             // an equality on the current value.
