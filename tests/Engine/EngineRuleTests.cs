@@ -168,6 +168,10 @@ namespace Tests.Engine
             Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED, empty.Result);
             Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED, none.Result);
             Assert.Equal("a@b.c", fc.GetQuestionPrompt(email).AnswerValue.GetDisplayText());
+
+            // A required choice left empty is refused too, though it has no constraint.
+            fc = Load(EngineForms.Survey.Replace("<bind nodeset=\"/data/colour\" type=\"select1\"/>", "<bind nodeset=\"/data/colour\" type=\"select1\" required=\"true()\"/>"));
+            Assert.Equal(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED, fc.AnswerQuestion(At(fc, "/data/colour"), new SelectOneData()).Result);
         }
 
         [Fact]

@@ -209,8 +209,7 @@ namespace TorriTia.Form.Api
                     && (data is StringData 
                          || data is TorriTia.Core.Model.Data.SelectMultiData 
                          || data is TorriTia.Core.Model.Data.SelectOneData)
-                    && data.GetDisplayText().Length == 0
-                        && !String.IsNullOrEmpty(conToPass))
+                    && data.GetDisplayText().Length == 0)
                 {
                     return AnswerValidationResult.FailWithConstraint(ValidationResult.CONSTRAINT_VIOLATED_REQUIRED,
                         constraint);
