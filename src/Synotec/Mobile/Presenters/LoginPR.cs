@@ -530,8 +530,14 @@ namespace Synotec.Mobile.Presenters
 						ub.Query = ub.Query.TrimStart('?') + $"&saml_login_url={WebUtility.UrlEncode(result)}";
 					}
 					loginUrl = this.CreateResetUrl(loginUrl, true);
-					// _oidcClient and _state are set only in LoginMethodCallback, so this step
-					// depends on that call having prepared a login first.
+					// _oidcClient and _state are set only in LoginMethodCallback. A link that comes
+					// with no login prepared, as after a restart, is refused here.
+					if (this._oidcClient == null || this._state == null)
+					{
+						this.logger.LogError("Authentication Error: no login was started");
+						this.ShowMessageAsync("Authentication Error", "No login was started, please log in again");
+						return;
+					}
 					LoginResult loginResult = await this._oidcClient.ProcessResponseAsync(ub.ToString(), this._state);
 					if (loginResult.IsError)
 					{

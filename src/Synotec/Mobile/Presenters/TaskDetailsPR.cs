@@ -77,10 +77,10 @@ namespace Synotec.Mobile.Presenters
                     break;
             }
 
-            // An unassigned task or one the user holds loads the users. _users stays null until this
-            // callback runs with a non-null list, and ReassignLink, HasUsers and
-            // GetUserPickerItems all read it.
-            if (Model.AssignedUserId == 0 || Model.AssignedUserId == AppConfig.User.Id)
+            // An unassigned task, one the user holds or a claimed one (which SetNavBar offers to
+            // reassign) loads the users. _users stays null until this callback runs with a
+            // non-null list, and ReassignLink, HasUsers and GetUserPickerItems all read it.
+            if (Model.AssignedUserId == 0 || Model.AssignedUserId == AppConfig.User.Id || Model.Status == TaskStatus.Claimed)
             {
                 UserManager.GetUsersAsync(Model.OrganisationId, users =>
                 {
@@ -107,7 +107,7 @@ namespace Synotec.Mobile.Presenters
             }
             else
             {
-                View.RestrictedSectionSegmentOne.Text = $"Assigned to {AppConfig.User.Name}";
+                View.RestrictedSectionSegmentOne.Text = $"Assigned to {(Model.AssignedUserId == AppConfig.User.Id ? AppConfig.User.Name : Model.AssignedUsername)}";
             }
 
             // Set the view for the current status and assigned user
@@ -656,9 +656,11 @@ namespace Synotec.Mobile.Presenters
 
         private void UserPicked(VPicker picker)
         {
+            // The "Default" item stands for the user whose Key is "0".
+            var picked = picker.Items[picker.SelectedIndex];
             AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].UpdatedOn = DateTime.Now;
-            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId = AppConfig.User.Id;
-            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUsername = AppConfig.User.Username;
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId = picked.ID == "Default" ? 0 : Convert.ToInt32(picked.ID);
+            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUsername = picked.Text;
             TaskManager.SaveTask(Model);
         }
 
@@ -753,6 +755,8 @@ namespace Synotec.Mobile.Presenters
                             Model.AssignedUserId = Convert.ToInt32(View.DynamicSecondField.SelectedValue);
                             AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUserId =
                                 Convert.ToInt32(View.DynamicSecondField.SelectedValue);
+                            AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].AssignedUsername =
+                                _users.Find(u => u.Key == View.DynamicSecondField.SelectedValue)?.Val;
                         }
 
                         AppConfig.Tasks[AppConfig.GetTaskIndex(_id)].Status = TaskStatus.Claimed;
@@ -841,9 +845,7 @@ namespace Synotec.Mobile.Presenters
                     DialogSpinner.Show(
                         "This form is not available at the moment, try later. Please verify you have reported all your time at the number above.");
                 }
-            }).Catch(a => { exception = a; }).Finally(() => { View.ProgressSpinner.Hide(); });
-
-            if (exception != null) Error(exception);
+            }).Catch(a => { exception = a; }).Finally(() => { View.ProgressSpinner.Hide(); if (exception != null) Error(exception); });
         }
 
         #region Task Details Parts

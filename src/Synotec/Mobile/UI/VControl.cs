@@ -59,9 +59,11 @@ namespace Synotec.Mobile.UI
             if (_control != null)
             {
                 // A right-button press is reported as Released.
-                _control.MouseRightButtonDown += (a, b) => FireReleased();
+                _control.MouseRightButtonDown += Control_MouseRightButtonDown;
             }
         }
+
+        private void Control_MouseRightButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e) => FireReleased();
         #endregion
 
         #region Main Methods
@@ -76,8 +78,8 @@ namespace Synotec.Mobile.UI
             if (propertyName == "FontSize") _control.FontSize = _FontSize;
             if (propertyName == "FontStyle")
             {
-                // Bold maps to oblique plus bold weight, and any other style resets both.
-                _control.FontStyle = _FontStyle == VFontStyle.Bold ? FontStyles.Oblique : FontStyles.Normal;
+                // Bold maps to bold weight and Italic to italic; any other style resets both.
+                _control.FontStyle = _FontStyle.ToFontStyle();
                 _control.FontWeight = _FontStyle == VFontStyle.Bold ? FontWeights.Bold : FontWeights.Normal;
             }
 
@@ -100,6 +102,7 @@ namespace Synotec.Mobile.UI
         #region Public Methods
         public override void Detach()
         {
+            if (_control != null) _control.MouseRightButtonDown -= Control_MouseRightButtonDown;
             _control = null;
         }
 

@@ -215,7 +215,8 @@ namespace Synotec.Mobile.UI
       {
         Synotec.Win.UI.Views.LifecycleHelpers.KeepAliveWhileVisible(native);
         // The named selector is located only after load, so wiring waits for Loaded when the
-        // control is not yet loaded. Otherwise it runs at once. Both branches do the same work.
+        // control is not yet loaded. Otherwise it runs at once. Both branches do the same work,
+        // and set the one accept handler, so a reload or a second Attach doesn't add another.
         if (native.IsLoaded == false)
         {
           native.Loaded += (s, e) =>
@@ -223,7 +224,7 @@ namespace Synotec.Mobile.UI
             var datepicker = Synotec.Win.ViewHelpers.GetFirstLevelControl<Synotec.Win.UI.Controls.DateSelectControl>(native, "DatePickerView");
             if (datepicker != null)
             {
-              datepicker.DateAccepted += (s1, e1) =>
+              datepicker.DateAccepted = (s1, e1) =>
               {
                 this.OnDateChange(e1.NewDate);
               };
@@ -241,7 +242,7 @@ namespace Synotec.Mobile.UI
           var datepicker = Synotec.Win.ViewHelpers.GetFirstLevelControl<Synotec.Win.UI.Controls.DateSelectControl>(native, "DatePickerView");
           if (datepicker != null)
           {
-            datepicker.DateAccepted += (s1, e1) =>
+            datepicker.DateAccepted = (s1, e1) =>
             {
               this.OnDateChange(e1.NewDate);
             };
@@ -278,8 +279,7 @@ namespace Synotec.Mobile.UI
       var datepicker = Synotec.Win.ViewHelpers.GetFirstLevelControl<Synotec.Win.UI.Controls.DateSelectControl>(native, "DatePickerView");
       if (datepicker != null)
       {
-        // Assigning null drops every DateAccepted handler on the selector, not only the one added
-        // in Attach. Base Detach is not called.
+        // Assigning null drops the DateAccepted handler set in Attach. Base Detach is not called.
         datepicker.DateAccepted = null;
       }
     }

@@ -94,8 +94,9 @@ namespace Synotec.Win.Pages
         }
 
         /// <summary>
-        /// Each new tab is placed by item count and adds a column definition. With 3 items it goes
-        /// to column 3 % 2 = 1, row 3 / 2 = 1.
+        /// Each new tab is placed by its index, the item count less one, and adds a column
+        /// definition, and a row when it starts one. The third tab (index 2) goes to column
+        /// 2 % 2 = 0, row 2 / 2 = 1.
         /// </summary>
         void DisplayTabLayout(VDynamicLayout<VButton> view)
         {
@@ -107,9 +108,11 @@ namespace Synotec.Win.Pages
                 return;
             var button = new IconButton { Margin = GetThickness(5), Width = 85, Height = 48 };
             tab.Attach(button);
-            var col = view.Children.Count % COL_NO;
-            var row = view.Children.Count / COL_NO;
+            var col = (view.Children.Count - 1) % COL_NO;
+            var row = (view.Children.Count - 1) / COL_NO;
             PagesTab.ColumnDefinitions.Add(new ColumnDefinition());
+            if (PagesTab.RowDefinitions.Count <= row)
+                PagesTab.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             var container = new Grid();
             container.Children.Add(button);
             PagesTab.Children.Add(container);

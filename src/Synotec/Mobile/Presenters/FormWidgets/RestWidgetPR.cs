@@ -69,13 +69,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         }
 
         /// <summary>
-        /// With RestRequest set, the request runs unconditionally. Otherwise it runs only when both
-        /// Event and RequestCondition are set and the condition resolves to "true". Any other case
-        /// just logs.
+        /// With no Event and RequestCondition, the request runs unconditionally. With both set, it
+        /// runs only when the condition resolves to "true". Without a request the first case just
+        /// logs.
         /// </summary>
         public void TryExecuteRequest()
         {
-            if (RestRequest != null)
+            if (RestRequest != null && (Event == null || RequestCondition == null))
             {
                 ProcessWidgetAnswer();
             }

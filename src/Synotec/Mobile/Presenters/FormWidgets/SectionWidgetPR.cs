@@ -80,11 +80,19 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         /// <summary>
         /// The view gives the interval in seconds, but the timer takes milliseconds: 5 becomes
-        /// 5000. Only an existing timer is restarted; nothing is created here.
+        /// 5000.
         /// </summary>
         public void ResetDynamicImageTimer()
         {
             this.dynamicImageTimer?.Stop();
+
+            // The first reset makes the timer. It fires once; each tick restarts it after a
+            // successful update.
+            if (dynamicImageTimer == null)
+            {
+                dynamicImageTimer = new Timer { AutoReset = false };
+                dynamicImageTimer.Elapsed += UpdateDynamicImageTimer;
+            }
 
             if (dynamicImageTimer != null)
             {

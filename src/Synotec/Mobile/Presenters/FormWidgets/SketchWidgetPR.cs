@@ -77,14 +77,21 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         private Timer dynamicImageTimer = null;
 
         /// <summary>
-        /// The interval is in seconds and converted to milliseconds: 10 becomes 10000. A timer that
-        /// was never created stays absent.
+        /// The interval is in seconds and converted to milliseconds: 10 becomes 10000.
         /// </summary>
         public void ResetDynamicImageTimer()
         {
             if (dynamicImageTimer != null)
             {
                 this.dynamicImageTimer.Stop();
+            }
+
+            // The first reset makes the timer. It fires once; each tick restarts it after a
+            // successful update.
+            if (dynamicImageTimer == null)
+            {
+                dynamicImageTimer = new Timer { AutoReset = false };
+                dynamicImageTimer.Elapsed += UpdateDynamicImageTimer;
             }
 
             if (dynamicImageTimer != null)

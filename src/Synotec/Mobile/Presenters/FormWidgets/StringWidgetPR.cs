@@ -276,12 +276,13 @@ namespace Synotec.Mobile.Presenters.FormWidgets
 
         public override void RefreshWidget(FormElementStateChange changeFlag)
         {
-            // Only the Enabled flag is handled. The label is black when enabled and grey
-            // (128,128,128) when disabled.
+            // Only the Enabled flag is handled. The label, where the layout has one, is black when
+            // enabled and grey (128,128,128) when disabled.
             if (changeFlag.HasFlag((FormElementStateChange.Enabled)))
             {
                 View.IsEnabled = Element.IsEnabled;
-                QuestionLabel.TextColor = Element.IsEnabled ? new RGB(0, 0, 0) : new RGB(128, 128, 128); 
+                if (QuestionLabel != null)
+                    QuestionLabel.TextColor = Element.IsEnabled ? new RGB(0, 0, 0) : new RGB(128, 128, 128); 
             }
         }
     }

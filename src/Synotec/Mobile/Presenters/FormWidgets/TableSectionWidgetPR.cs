@@ -37,6 +37,7 @@ namespace Synotec.Mobile.Presenters.FormWidgets
         
         VTextBox sbar;
         private VView _stackView;
+        private StringVWidget _response;
         
         private List<TableRow> _dbrows;
         private List<TableRow> _fileRows;
@@ -133,7 +134,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                 sbar = View.FindName<VTextBox>("searchbutton_text");
                 sbar.Id = DisplayQuestionnaire.GenerateElementId("TextBox", Element.Prefix, Element.Index);
 
-                _searchBtn.Events.Add(TableSectionVWidget.SearchEvent, (EventHandler)((x, b) => LoadSearch()));
+                // Set, not added: ResetGrid runs this again on each search, and one handler stays.
+                _searchBtn.Events[TableSectionVWidget.SearchEvent] = (EventHandler)((x, b) => LoadSearch());
 
                 PageSize = int.Parse(attr.SafeGetValue("PAGE_SIZE", "5"));
                 CurrentPage = 0;
@@ -159,8 +161,8 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     _lblPgNum = View.FindName<VLabel>("pageslabel");
                     _lblPgNum.TextDecorators.Add(new BoldDecorator()); 
 
-                    _previousBtn.Events.Add(TableSectionVWidget.ButtonTappedEvent, (EventHandler)ButtonPressed);
-                    _nextBtn.Events.Add(TableSectionVWidget.ButtonTappedEvent, (EventHandler)ButtonPressed);
+                    _previousBtn.Events[TableSectionVWidget.ButtonTappedEvent] = (EventHandler)ButtonPressed;
+                    _nextBtn.Events[TableSectionVWidget.ButtonTappedEvent] = (EventHandler)ButtonPressed;
 
                     //page number
                     _lblPgNum.Text = "Page " + (CurrentPage + 1) + " of " + (LastPage + 1);
@@ -560,6 +562,10 @@ namespace Synotec.Mobile.Presenters.FormWidgets
                     };
                     res.WidgetLabel.Text = Element.Response;
                 }
+
+                // The one from an earlier InitialiseView (a search) gives way to this one.
+                _stackView.Controls.Remove(_response);
+                _stackView.Controls.Add(_response = res);
             }
         }
         #endregion

@@ -259,14 +259,14 @@ namespace Synotec.Win.UI.Controls {
                 // before they reach the box. Back and Delete raise no text input and still work.
                 this._hourTextBox.PreviewTextInput += this.ValidateInteger;
                 this._hourTextBox.KeyDown += TextBox_KeyDown;
+                this._hourTextBox.TextChanged += Hour_ValuesChanged;
             }
 
             this._minuteTextBox = this.GetTemplateChild("PART_Minutes") as TextBox;
             if (this._minuteTextBox != null) {
                 this._minuteTextBox.PreviewTextInput += this.ValidateInteger;
                 this._minuteTextBox.KeyDown += TextBox_KeyDown;
-                // Only the minutes box turns typed text back into a value, since the hour box has
-                // no TextChanged handler.
+                // Each box turns typed text back into its value.
                 this._minuteTextBox.TextChanged += Minutes_ValuesChanged;
             }
 
@@ -366,7 +366,9 @@ namespace Synotec.Win.UI.Controls {
 
             decimal v;
             if (decimal.TryParse(this._hourTextBox.Text, out v)) {
-                this.SelectedHour = (int)v;
+                // The 12-hour form shows 0 as "12" and 13 to 23 less 12, so its text is read back
+                // into the half of the day the time is in.
+                this.SelectedHour = this.Display24Hour ? (int)v : (int)v % 12 + (this.SelectedHour >= 12 ? 12 : 0);
                 this.SelectedTime = new TimeSpan(this.SelectedHour, this.SelectedMinute, 0);
             }
         }
